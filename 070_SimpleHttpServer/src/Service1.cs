@@ -1,0 +1,42 @@
+using System.ComponentModel;
+using System.ServiceProcess;
+using System.Threading;
+
+namespace SimpleHttpServer
+{
+    class Service1 : ServiceBase
+    {
+        private IContainer components = null;
+
+        public Service1()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            HttpServer server = new MyHttpServer(5332);
+            Thread thread = new Thread(new ThreadStart(server.listen));
+            thread.Start();
+        }
+
+        protected override void OnStop()
+        {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            components = new Container();
+            this.ServiceName = "MelrilinICserver";
+        }
+    }
+}

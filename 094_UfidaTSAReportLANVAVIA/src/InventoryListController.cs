@@ -1,0 +1,134 @@
+using System.Collections.Generic;
+using Ufida.T.BAP.Web.Voucher;
+using Ufida.T.BAP.Web.Base.Attribute;
+using Ufida.T.SA.DTO;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Web.Voucher.VoucherList;
+using Ufida.T.BAP.Web.Common.WebControl;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.LANVAVIA;
+using Ufida.T.ST.Interface;
+using Ufida.T.BAP.Web.Workflow;
+using Ufida.T.BAP.Web.Base.Action;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.WebControls;
+using Ufida.T.EAP.Data;
+using Ufida.T.BAP.Web.Base;
+using Ufida.T.EAP.Report;
+using Ufida.T.EAP.Aop;
+using Ufida.T.SA.Report.Interface;
+using Smart.Web.UI.WebControls.SmartGrid;
+using Ufida.T.SA.Interface;
+
+namespace Ufida.T.SA.Report.LANVAVIA
+{
+    /// <summary>
+    /// The client script object this controller binds to, which is loaded by ImportJsFile.
+    /// </summary>
+    [ClientObjectAttribute("Ufida.T.SA.Client.InventoryBusinessCentre")]
+    public class InventoryListController : VoucherListController<IVoucherService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
+    {
+        public HiddenField selectId;
+        public HiddenField selectRowId;
+        private IInventoryBusinessCentre inventoryCentreService = ServiceFactory.getService() as IInventoryBusinessCentre;
+
+        protected override void CollectControls(Dictionary<string, Control> viewControls)
+        {
+            base.CollectControls(viewControls);
+            if (viewControls.ContainsKey("selectId"))
+            {
+                this.selectId = viewControls["selectId"] as HiddenField;
+            }
+            if (viewControls.ContainsKey("selectRowId"))
+            {
+                this.selectRowId = viewControls["selectRowId"] as HiddenField;
+            }
+        }
+
+        /// <summary>
+        /// Filter controls are used without a null check, so each named filter must exist. This
+        /// page has no Inventory or Person reference handlers, unlike the customer list.
+        /// </summary>
+        protected override void InitControl()
+        {
+            base.InitControl();
+
+            //天数
+            TextComboBox tcb = SearchManager.FindFilterControlByName<TextComboBox>("Numberdays");
+            tcb.OnValueChange = "ChangeNumberdays";
+
+            //业务
+            RefComboBox BusiTypeRef = SearchManager.FindFilterControlByName<RefComboBox>("BusiType.Code");
+            BusiTypeRef.OnRefChanged = "ChangeBusiType";
+            
+            //是否
+            RefComboBox Cond = SearchManager.FindFilterControlByName<RefComboBox>("Condition");
+            Cond.OnRefChanged = "ChangeCondition";
+
+            //金额
+            NumTextBox Amount = SearchManager.FindFilterControlByName<NumTextBox>("Amount");
+            Amount.OnValueChange = "ChangeAmount";
+            Amount.BeforeDropDown = "ChangeAmountStyle";
+        }
+
+
+        /// <summary>
+        /// In simple search, reuses the SQL stored in session under "list_" + business code + user
+        /// id.
+        /// </summary>
+        protected override void InitSearchSql()
+        {
+            string searchStyle = GetQueryString("SearchStyle");
+            if (searchStyle == "Simple")
+            {
+                object obj = Session["list_" + BusinessCode + UserInfo.UserID];
+                if (obj != null)
+                {
+                    SearchSql = obj.ToString();
+                }
+            }
+        }
+
+        /// <summary>
+        /// After any action the list switches to advanced mode, so FindPage no longer calls the
+        /// inventory service.
+        /// </summary>
+        protected override void ExecuteAction(ActionContext ctx)
+        {
+            base.ExecuteAction(ctx);
+            searchStyle = "Advanced";
+        }
+
+        /// <summary>
+        /// Outside advanced mode, pages come from the inventory service and a null result becomes
+        /// an empty table. In advanced mode it returns null.
+        /// </summary>
+        public override UFTable FindPage(string selectedFields, string whereOql)
+        {
+            UFTable table = null;        
+            if (searchStyle != "Advanced")
+            {
+                table = this.inventoryCentreService.FindPage(ref this.TotalCount, ref this.TotalPage, PageIndex, PageSize, this.searchStyle);
+                if (table == null)
+                {
+                    table = new UFTable();
+                }
+            }
+            else
+            {
+                table = null;
+            }
+            return table;
+        }
+
+        protected override void ImportJsFile()
+        {
+            base.ImportJsFile();
+            AddJsFile("SA/Js/SA-resx.js");
+            AddJsFile("UA/JS/SCM-resx.js");
+            AddJsFile("SA/CharacterCentre/js/InventoryBusinessCentre.js");
+        }
+    }
+}

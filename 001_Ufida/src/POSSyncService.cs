@@ -20,7 +20,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string SyncBaseData(string latestTS, string posNum, int accnum, string key, string idStore)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncBaseData(latestTS, posNum, accnum, key, idStore);
        
     }
@@ -28,35 +28,35 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string SyncBaseDataForOpen(string latestBaseTS, string latestOtherTS, string posNum, int accNum, string key, string idStore)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncBaseDataForOpen(latestBaseTS,latestOtherTS, posNum, accNum, key, idStore);
     }
 
     [WebMethod]
     public string SyncBaseDataForRealTime(string latestBaseTS, string latestOtherTS, string posNum, int accNum, string key, string idStore)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncBaseDataForRealTime(latestBaseTS, latestOtherTS, posNum, accNum, key, idStore);
     }
 
     [WebMethod]
     public string SyncBaseDataForInit(string posNum, int accNum, string key)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncBaseDataForInit(posNum, accNum, key);
     }
 
     [WebMethod]
     public string CheckKey(string key, string posNum,string idStore, int accNum)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.CheckKey(key, posNum, idStore, accNum);
        
     }
     [WebMethod]
     public string Ping(string port)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.Ping(port);
 
     }
@@ -64,7 +64,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string SyncBusiData(byte[] busiData, int accNum, string posNum, string key, string idStore, string version)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncBusiData(busiData, accNum, posNum, key, idStore, version);
         
     }
@@ -74,7 +74,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string UploadTemplate(byte[] templateData, int accNum, string posNum, string key, string idStore)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.UploadTemplate(templateData, accNum, posNum, key, idStore);
         
     }
@@ -82,7 +82,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string DownloadTemplate(int accNum,string posNum,string key,string idStore, string posMaxTS)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.DownloadTemplate(accNum,posNum,key,idStore, posMaxTS);
     
     }
@@ -90,21 +90,21 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string SyncOnHand(int accNum, string posNum, string key, string idStore, string idwarehouse)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SyncOnHand(accNum,posNum,key,idStore, idwarehouse);
      
     }
     [WebMethod]
     public string QueryOnHand(string[] idInventory, string idWarehouse, int accnum, bool isQueryAround)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.QueryOnHand(idInventory, idWarehouse, accnum, isQueryAround);
       
     }
     [WebMethod]
     public string RegisterPOSNum(string key, int accNum, string idStore, string posNum)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.RegisterPOSNum(key, accNum,idStore, posNum);
       
     }
@@ -114,7 +114,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string ModifyPWD(string key, int accNum, string idStore, string posNum, string idUser, string oldPWD, string newPWD)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.ModifyPWD(key, accNum, idStore, posNum,idUser,oldPWD,newPWD);
     }
 
@@ -122,7 +122,7 @@ public class POSSyncService : System.Web.Services.WebService
     public string QueryRetailVoucher(int accNum, string posNum, string key, string idStore, string retailCode)
     {
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.QueryRetailVoucher(accNum, posNum, key, idStore, retailCode);
     
     }
@@ -131,7 +131,7 @@ public class POSSyncService : System.Web.Services.WebService
     public string QueryAccountStoreInfoNew(int accNum, string posNum, string version, string userName,string  pwd)
     {
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.QueryAccountStoreInfoNew(accNum, posNum, version, userName, pwd);
 
     }
@@ -141,7 +141,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public byte[] QueryAccountStoreInfo(int accNum, string posNum, string version, string userName, string pwd)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.QueryAccountStoreInfo(accNum, posNum, version, userName, pwd);
     }
 
@@ -149,7 +149,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public string RegAQDStore(string AQD, int accNum, string idStore,bool isDelExist)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.RegAQDStore(AQD, accNum,idStore, isDelExist);
     }
 
@@ -205,7 +205,7 @@ public class POSSyncService : System.Web.Services.WebService
     [WebMethod]
     public  int CheckKeyStatus(string key, string idStore, int accNum)
     {
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.CheckKey(key, idStore, accNum);
 
 
@@ -216,7 +216,7 @@ public class POSSyncService : System.Web.Services.WebService
     {
 
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.SaveMemberIntegral(key, idStore, accNum, idMember, integral, createdate, voucherCode, type);
     }
 
@@ -227,7 +227,7 @@ public class POSSyncService : System.Web.Services.WebService
     {
 
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.BeforeSave(key,idStore,accNum,idMember,integral,createdate,voucherCode,type,idPromotions,quantitys,idInventorys, idVoucher, idStorageMembers, storageAmounts, storageType);
     }
 
@@ -237,7 +237,7 @@ public class POSSyncService : System.Web.Services.WebService
     {
 
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return retailService.GetLimitedSaleQuantity(key, idStore, accNum, idMember, IdSalesPromotion, IdSalesPromotion_b);
     }
 
@@ -246,76 +246,76 @@ public class POSSyncService : System.Web.Services.WebService
     {
 
 
-        IPOSSyncServices retailService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices retailService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return 1;
     }
 
     [WebMethod]
     public void afterTempTableHandle()
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         posService.afterTempTableHandle();
     }
 
     [WebMethod]
     public string AfterSave(string key, string idStore, int accNum, string storagekey)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.AfterSave(key, idStore, accNum, storagekey);
 
     }
     [WebMethod]
     public string getMemberById(int accNum,string id)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getMemberById(accNum, id);
     }
     [WebMethod]
     public bool IsOnline(int accNum)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.IsOnline(accNum);
     }
     [WebMethod]
     public string[] getMembersByKey(int accNum,string key,string item,string filter)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getMembersByKey(accNum, key, item, filter);
     }
     [WebMethod]
     public string getCardInfo(int accNum, string key)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getCardInfo(accNum, key);
     }
     [WebMethod]
     public string[] getCardInfoFromEvery(int accNum, string key)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getCardInfoFromEvery(accNum, key);
     }
     [WebMethod]
     public string[] getCardInfoFromCode(int accNum, string key)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getCardInfoFromCode(accNum, key);
     }
     [WebMethod]
     public string[] getCardInfoFromICCard(int accNum, string key)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getCardInfoFromICCard(accNum, key);
     }
     [WebMethod]
     public string getCodebyID(int accNum, string key)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.getCodebyID(accNum, key);
     }
     [WebMethod]
     public string ue_itemchanged(int accNum, string item,string value,string iddepartment)
     {
-        IPOSSyncServices posService = ServiceFactory.getService() as IPOSSyncServices;
+        IPOSSyncServices posService = ServiceFactory.getService(typeof(IPOSSyncServices)) as IPOSSyncServices;
         return posService.ue_itemchanged(accNum, item, value, iddepartment);
      
     }

@@ -22,7 +22,7 @@ public class global_asax : System.Web.HttpApplication
 
     void Application_Start(object sender, EventArgs e)
     {
-        IOperationLogService logService = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        IOperationLogService logService = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IOperationLogService));
         PropertyInfo p = typeof(System.Web.HttpRuntime).GetProperty("FileChangesMonitor", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
         object o = p.GetValue(null, null);
         FieldInfo f = o.GetType().GetField("_dirMonSubdirs", BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.NonPublic);
@@ -37,7 +37,7 @@ public class global_asax : System.Web.HttpApplication
         AjaxPro.DTOConverter.DtoFieldTypeProvider = DtoMetadata.GetDtoFieldType;
 
         //消息中心服务初始化
-        IMessageCenterService msgCenter = (IMessageCenterService)ServiceFactory.getService();
+        IMessageCenterService msgCenter = (IMessageCenterService)ServiceFactory.getService(typeof(IMessageCenterService));
         msgCenter.HostInit();
     }
 
@@ -45,7 +45,7 @@ public class global_asax : System.Web.HttpApplication
     {
         System.Threading.Thread.Sleep(5000);
 
-        IMessageCenterService msgCenter = (IMessageCenterService)ServiceFactory.getService();
+        IMessageCenterService msgCenter = (IMessageCenterService)ServiceFactory.getService(typeof(IMessageCenterService));
         msgCenter.HostInit();
     }
 
@@ -71,13 +71,13 @@ public class global_asax : System.Web.HttpApplication
 
         UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(sessionID);
 
-        IMutex mutex = (IMutex)ServiceFactory.getService(null, sessionID);
+        IMutex mutex = (IMutex)ServiceFactory.getService(typeof(IMutex), sessionID);
         mutex.ClearApplyAsUserBySession(sessionID);
 
         LANVAVIALogManager.Log("上一个错误的进程号：" + MessageHandle.GetLastError());
         LANVAVIALogManager.Log("Session_End:" + sessionID);
 
-        ILogin lo = (ILogin)ServiceFactory.getService(null, sessionID);
+        ILogin lo = (ILogin)ServiceFactory.getService(typeof(ILogin), sessionID);
         lo.UnRegister();
     }
 
@@ -198,12 +198,12 @@ public class global_asax : System.Web.HttpApplication
             {
                 try
                 {
-                    ILogin login = (ILogin)ServiceFactory.getService();
+                    ILogin login = (ILogin)ServiceFactory.getService(typeof(ILogin));
                     int result = login.GetDogState();
                     if (result == 2)
                     {
                         UserOnlineStatusHelp.DeleteUserOnlineInf();
-                        IMutex mutex = (IMutex)ServiceFactory.getService(null, Session.SessionID);
+                        IMutex mutex = (IMutex)ServiceFactory.getService(typeof(IMutex), Session.SessionID);
                         mutex.ClearApplyAsUser();
                         login.UnRegister();
 

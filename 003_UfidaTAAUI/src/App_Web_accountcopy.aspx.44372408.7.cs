@@ -57,7 +57,7 @@ namespace Ufida.T.AA.UI {
         
         protected System.Web.UI.HtmlControls.HtmlForm form1;
         
-        private IAccountService accountService = ServiceFactory.getService() as IAccountService;
+        private IAccountService accountService = ServiceFactory.getService(typeof(IAccountService)) as IAccountService;
         
         protected string pSkinPath = "Ufida";
         
@@ -110,7 +110,7 @@ namespace Ufida.T.AA.UI {
         /// Maps a calendar date to its accounting year through the period service.
         /// </summary>
         private int GetYear(DateTime date) {
-            IPeriodService service = ServiceFactory.getService() as IPeriodService;
+            IPeriodService service = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             return service.GetYear(date);
         }
         
@@ -218,7 +218,7 @@ namespace Ufida.T.AA.UI {
                         this.Page.Theme = Convert.ToString(this.Session["Skin"]);
                     }
                     else {
-                        Ufida.T.EAP.Portal.Interface.ISkin iskin = ((Ufida.T.EAP.Portal.Interface.ISkin)(Ufida.T.EAP.Aop.ServiceFactory.getService()));
+                        Ufida.T.EAP.Portal.Interface.ISkin iskin = ((Ufida.T.EAP.Portal.Interface.ISkin)(Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.ISkin))));
                         System.Data.DataTable dt = iskin.GetUserSkin().DataTable;
                         if ((dt.Rows.Count != 0)) {
                             // Every row overwrites the session skin, so the last row wins. An

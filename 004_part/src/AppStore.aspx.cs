@@ -45,7 +45,7 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
 
     public class AppStoreController
     {
-        private static IAppStoreService appStoreService = (IAppStoreService)ServiceFactory.getService();
+        private static IAppStoreService appStoreService = (IAppStoreService)ServiceFactory.getService(typeof(IAppStoreService));
 
         private bool DBPersisterIsOK = false;
 
@@ -229,7 +229,7 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
         private string GetServerPath()
         {
             string returnUrl = string.Empty;
-            IMessageCenterService messageCenterService = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService messageCenterService = ServiceFactory.getService(typeof(IMessageCenterService)) as IMessageCenterService;
             HostAddressSetting host = messageCenterService.GetSettings(typeof(HostAddressSetting)) as HostAddressSetting;
 
             if (host.IsFixIP)
@@ -885,7 +885,7 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
         {
             throw new BusinessException();
         }
-        IOperationAuthService apth = ServiceFactory.getService() as IOperationAuthService;
+        IOperationAuthService apth = ServiceFactory.getService(typeof(IOperationAuthService)) as IOperationAuthService;
         if (!apth.IsHasAuth(userInfo.UserID, "APPSTORE", "Management"))
         {
             throw new Exception("您没有应用商店管理权限！");

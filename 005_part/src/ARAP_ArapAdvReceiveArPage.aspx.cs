@@ -47,11 +47,11 @@ public class ARAP_ArapAdvReceiveArPage : System.Web.UI.Page
     protected System.Web.UI.HtmlControls.HtmlForm form1;
 
     public Ufida.T.EAP.Interface.IEnumService enumService =
-        ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+        ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
     public IPeriodService periodService =
-        ServiceFactory.getService() as IPeriodService;
+        ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
     public ISearchService searchService =
-        ServiceFactory.getService() as ISearchService;
+        ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
     #region 属性
     protected new DefaultProfile Profile
     {
@@ -183,10 +183,10 @@ public class ARAP_ArapAdvReceiveArPage : System.Web.UI.Page
 
         try
         {
-            IArapStrikeBalance advReceivePayment = ServiceFactory.getService() as IArapStrikeBalance;
+            IArapStrikeBalance advReceivePayment = ServiceFactory.getService(typeof(IArapStrikeBalance)) as IArapStrikeBalance;
             ServiceFactory.getService();
             Ufida.T.EAP.Privilege.Interface.IUserService userService =
-            ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
+            ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IUserService)) as Ufida.T.EAP.Privilege.Interface.IUserService;
 
             DateTime currentTime =Ufida.T.BAP.Base.BusinessContext.Current.UserInfo.LoginDate;
             Ufida.T.EAP.Privilege.UserDTO currentUser = userService.GetCurrentUser();
@@ -279,7 +279,7 @@ public class ARAP_ArapAdvReceiveArPage : System.Web.UI.Page
 
      public void CancelMutex(string url, string functionTag,string taskID)
     {
-        Ufida.T.EAP.Mutex.Interface.IMutex mutexService = ServiceFactory.getService() as Ufida.T.EAP.Mutex.Interface.IMutex;
+        Ufida.T.EAP.Mutex.Interface.IMutex mutexService = ServiceFactory.getService(typeof(Ufida.T.EAP.Mutex.Interface.IMutex)) as Ufida.T.EAP.Mutex.Interface.IMutex;
         List<string> lstFuntion = new List<string>();
         lstFuntion.Add(functionTag);
         mutexService.ClearApplyAsFunctions(url,lstFuntion,taskID);

@@ -23,10 +23,10 @@ using Ufida.T.EAP.AppBase;
 [AjaxPro.AjaxNamespace("CommonPage_printservices_BarcodePrint")]
 public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState
 {
-    IEnumService enumService = ServiceFactory.getService() as IEnumService;
-    IPrintService printService = ServiceFactory.getService() as IPrintService;
-    IInvBarCodeSolutionService barcodesolutions = ServiceFactory.getService() as IInvBarCodeSolutionService;
-    IInventoryBarCodeService invbarcode = ServiceFactory.getService() as IInventoryBarCodeService;
+    IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
+    IPrintService printService = ServiceFactory.getService(typeof(IPrintService)) as IPrintService;
+    IInvBarCodeSolutionService barcodesolutions = ServiceFactory.getService(typeof(IInvBarCodeSolutionService)) as IInvBarCodeSolutionService;
+    IInventoryBarCodeService invbarcode = ServiceFactory.getService(typeof(IInventoryBarCodeService)) as IInventoryBarCodeService;
     VoucherInfo v = new VoucherInfo();
     LabelControlInfo info = new LabelControlInfo();
     TableInfo tableinfo = new TableInfo();
@@ -44,7 +44,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
     /// 用来赋值的表
     /// </summary>
     DataTable detailedatatable = new DataTable();
-    IInventoryService inventoryService = ServiceFactory.getService() as IInventoryService;
+    IInventoryService inventoryService = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
 
     /// <summary>
     /// 默认的打印模板
@@ -56,7 +56,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
     private IList<DTO> INVDtoLists = new List<DTO>();
     string detailsselectcode = "";
     string curr_barcodesolutions = "";
-    IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
+    IAccountOptionService accOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
 
     protected void Page_InitComplete(object sender, EventArgs e)
     {

@@ -51,9 +51,9 @@ public class DragDesign_BaseFilesSet : BasePage
     protected DropDownComboList DropDownComboList1;
     protected HtmlForm frmMain;
 
-    public static IVoucherService vouService = (IVoucherService)ServiceFactory.getService();
-    public static IVoucherDesignService vouDesService = (IVoucherDesignService)ServiceFactory.getService();
-    public static IUserService userService = (IUserService)ServiceFactory.getService();
+    public static IVoucherService vouService = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
+    public static IVoucherDesignService vouDesService = (IVoucherDesignService)ServiceFactory.getService(typeof(IVoucherDesignService));
+    public static IUserService userService = (IUserService)ServiceFactory.getService(typeof(IUserService));
     public IList<TongGrid> Grids = new List<TongGrid>();
     protected string strVoucherName = "";
     protected string strDTOName = "";
@@ -855,7 +855,7 @@ public class DragDesign_BaseFilesSet : BasePage
 
         VoucherHelper.ResetVoucher(voucherInfo.Name);
 
-        IOperationLogService lvService = (IOperationLogService)ServiceFactory.getService();
+        IOperationLogService lvService = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
         string dd = ResourceHelper.GetResourceValue("Voucher", "Voucher8009") + voucherInfo.Title;
         lvService.AddLog(Ufida.T.EAP.CommonDTO.BringType.NormalType, "SYS", "SYS0803",dd , Ufida.T.EAP.CommonDTO.Status.Success, "", "");
 
@@ -944,7 +944,7 @@ public class DragDesign_BaseFilesSet : BasePage
     [AjaxPro.AjaxMethod]
     public string GetMutexError()
     {
-        IMutex mService = ServiceFactory.getService() as IMutex;
+        IMutex mService = ServiceFactory.getService(typeof(IMutex)) as IMutex;
 
         try
         {

@@ -26,7 +26,7 @@ public partial class BaseInfo_DR_Member_ChangeCard : System.Web.UI.Page
     /// <summary>
     /// MemberChangeCard 服务对象
     /// </summary>
-    private IMemberChangeCard memberChangeCardService = ServiceFactory.getService() as IMemberChangeCard;
+    private IMemberChangeCard memberChangeCardService = ServiceFactory.getService(typeof(IMemberChangeCard)) as IMemberChangeCard;
 
     #endregion
 
@@ -172,7 +172,7 @@ public partial class BaseInfo_DR_Member_ChangeCard : System.Web.UI.Page
     [AjaxPro.AjaxMethod]
     public string GetICAccinformation(string sysID, string name)
     {
-        IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+        IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
         AccInformationDTO accInformation = service.GetAccountInfo(sysID, name);
         if (accInformation != null)
         {

@@ -560,7 +560,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
          private decimal? GetRetailPrice(object idInventory, object idUnit)
          {
              decimal? retailPrice = null;
-             Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryService;
+             Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryService)) as Ufida.T.AA.Interface.IInventoryService;
              Ufida.T.AA.DTO.InventoryDTO inventoryDto = inventoryService.FindById(idInventory);
              if (inventoryDto != null && inventoryDto.InventoryPriceDTOs != null)
              {
@@ -596,7 +596,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
              // The partner ID is stored in the session alongside the dictionaries and is used to
              // look up the partner's own code and name for the gift.
              string partnerID = System.Web.HttpContext.Current.Session["PromotionPartner_" + userId] as string;
-             Ufida.T.AA.Interface.PriceStrategy.IInventoryMutiCodeStrategyService inventoryMutiCodeService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.PriceStrategy.IInventoryMutiCodeStrategyService;
+             Ufida.T.AA.Interface.PriceStrategy.IInventoryMutiCodeStrategyService inventoryMutiCodeService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.PriceStrategy.IInventoryMutiCodeStrategyService)) as Ufida.T.AA.Interface.PriceStrategy.IInventoryMutiCodeStrategyService;
 
              if (promotionSchemeDic.ContainsKey(invSchemeKey))
              {
@@ -784,7 +784,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
              // filter strings below. Null input is treated as an empty string.
              string escapedCode = (codeOrBarcode ?? "").Replace("'", "''");
              //存货条码
-             Ufida.T.AA.Interface.IInventoryBarCodeService invBarCodeService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryBarCodeService;
+             Ufida.T.AA.Interface.IInventoryBarCodeService invBarCodeService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryBarCodeService)) as Ufida.T.AA.Interface.IInventoryBarCodeService;
              Ufida.T.EAP.Data.UFTable tableInvBarCode = invBarCodeService.FindTable("idInventoryDTO,idUnit", "barCode='" + escapedCode + "'");
              if (tableInvBarCode != null && tableInvBarCode.Count > 0)
              {
@@ -796,7 +796,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
              else
              {
                  //首先，去库存编码表查询有没有与这个编码相同的编码，如果找到，取出产品ID找具体的产品实体
-                 Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryService;
+                 Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryService)) as Ufida.T.AA.Interface.IInventoryService;
                  Ufida.T.EAP.Data.UFTable tableInv = inventoryService.FindTable("id,code,name", "code='" + escapedCode + "'");
                  if (tableInv != null && tableInv.Count > 0)
                  {
@@ -876,8 +876,8 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
          {
              if (selPresentDto == null)
                  return;
-             Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryService;
-             Ufida.T.AA.Interface.IUnitService unitService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IUnitService;
+             Ufida.T.AA.Interface.IInventoryService inventoryService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryService)) as Ufida.T.AA.Interface.IInventoryService;
+             Ufida.T.AA.Interface.IUnitService unitService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IUnitService)) as Ufida.T.AA.Interface.IUnitService;
              // Quotes in the IDs are doubled because they go inside quoted filter literals.
              Ufida.T.AA.DTO.InventoryDTO inventoryDto = inventoryService.FindListWithLevel("ID,Code,Name,isSingleUnit,idunit,idunitgroup,unit.ID,unit.Code,unit.Name,unit.changeRate,unit.IsMainUnit,unit.ChangeType1.Id,InvUnitPriceDTOs.RateOfExchange,InvUnitPriceDTOs.idunit", "ID='" + selPresentDto.Idinventory.ToString().Replace("'", "''") + "'", 2)[0] as Ufida.T.AA.DTO.InventoryDTO;            
              Ufida.T.AA.DTO.UnitDTO unitDto = unitService.FindListWithLevel("ID,Code,Name,changeRate,IsMainUnit,ChangeType1.Id", "ID='" + selPresentDto.Idunit.ToString().Replace("'", "''") + "'", 2)[0] as Ufida.T.AA.DTO.UnitDTO;

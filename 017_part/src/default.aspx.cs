@@ -59,27 +59,27 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
 {
     #region 依赖对象
 
-    private Ufida.T.EAP.Portal.Interface.ISkin changeSkin = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.ISkin;
+    private Ufida.T.EAP.Portal.Interface.ISkin changeSkin = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.ISkin)) as Ufida.T.EAP.Portal.Interface.ISkin;
 
-    private Ufida.T.EAP.Portal.Interface.IPortalSet portalSetService = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IPortalSet;
+    private Ufida.T.EAP.Portal.Interface.IPortalSet portalSetService = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.IPortalSet)) as Ufida.T.EAP.Portal.Interface.IPortalSet;
 
-    private Ufida.T.EAP.Portal.Interface.IOftenUsingFunc oftenUsingFuncService = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IOftenUsingFunc;
+    private Ufida.T.EAP.Portal.Interface.IOftenUsingFunc oftenUsingFuncService = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.IOftenUsingFunc)) as Ufida.T.EAP.Portal.Interface.IOftenUsingFunc;
 
-    private Ufida.T.EAP.Portal.Interface.IHistory historyService = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IHistory;
+    private Ufida.T.EAP.Portal.Interface.IHistory historyService = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.IHistory)) as Ufida.T.EAP.Portal.Interface.IHistory;
 
-    private Ufida.T.EAP.Portal.Interface.IQuickSearch quickSearchServie = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IQuickSearch;
+    private Ufida.T.EAP.Portal.Interface.IQuickSearch quickSearchServie = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.IQuickSearch)) as Ufida.T.EAP.Portal.Interface.IQuickSearch;
 
-    private Ufida.T.EAP.Privilege.Interface.IUserService userService = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
+    private Ufida.T.EAP.Privilege.Interface.IUserService userService = ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IUserService)) as Ufida.T.EAP.Privilege.Interface.IUserService;
 
-    private IPagePreConditionService pagePreConditionServcie = Ufida.T.EAP.Aop.ServiceFactory.getService() as IPagePreConditionService;
+    private IPagePreConditionService pagePreConditionServcie = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPagePreConditionService)) as IPagePreConditionService;
 
-    private IMessageCenterService messageService = ServiceFactory.getService() as IMessageCenterService;
+    private IMessageCenterService messageService = ServiceFactory.getService(typeof(IMessageCenterService)) as IMessageCenterService;
 
-    private IMutex mutex = ServiceFactory.getService() as IMutex;
+    private IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
 
-    private IDogWrapper dogwww = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.Login.Interface.IDogWrapper;
+    private IDogWrapper dogwww = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.Login.Interface.IDogWrapper)) as Ufida.T.SM.Login.Interface.IDogWrapper;
 
-    private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+    private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
 
     #endregion
 
@@ -522,21 +522,21 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
             // 清理在线表
             UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(sessionID);
             // 清理功能互斥
-            IMutex mutexService = ServiceFactory.getService() as IMutex;
+            IMutex mutexService = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             mutexService.ClearApplyAsUserBySession(sessionID);
             // 清理按功能权限控制的对象属性缓存
             var ctx = (UserInfo)Session["UserInfo"];
             if (ctx != null)
             {
-                var holdAuthService=ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService;
+                var holdAuthService=ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService)) as Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService;
                 holdAuthService.ClearAuthCache(ctx.UserID);
             }
 
             Session["Skin"] = null;
-            ILogin login = Ufida.T.EAP.Aop.ServiceFactory.getService() as ILogin;
+            ILogin login = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ILogin)) as ILogin;
             login.UnRegister();
             // 记录日志
-            IOperationLogService opSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IOperationLogService;
+            IOperationLogService opSrv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IOperationLogService)) as IOperationLogService;
             opSrv.AddLog(BringType.PAGE, "SYS", "SYS00", ResourceHelper.GetResourceValue("SysManage", "SysManage2166"), Status.NORMAL);
             System.Web.Security.FormsAuthentication.SignOut();
             string rsurl = string.Concat(Session["RSURL"]);
@@ -862,7 +862,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
 
             var data = Session["SSO_EsnCallerParam"] as Ufida.T.SM.Esn.Interface.EsnCallerParam;
             var ctx1 = System.Web.HttpContext.Current.Session["UserInfo"] as Ufida.T.EAP.DataStruct.Context.UserInfo;
-            Ufida.T.EAP.Privilege.Interface.IUserService uS = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
+            Ufida.T.EAP.Privilege.Interface.IUserService uS = ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IUserService)) as Ufida.T.EAP.Privilege.Interface.IUserService;
             MenuView view=new MenuView();
             if (data.ActionType==Ufida.T.SM.Esn.Interface.MelriLinActionTypeEnum.List)
             {
@@ -884,7 +884,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
 
                 if (data.MenuCode.ToUpper()=="DI25")
                 {
-                    var esn = ServiceFactory.getService() as Ufida.T.SM.Esn.Interface.IEsn;
+                    var esn = ServiceFactory.getService(typeof(Ufida.T.SM.Esn.Interface.IEsn)) as Ufida.T.SM.Esn.Interface.IEsn;
                     PartnerDTO dto = esn.FindPartnerByUserID(ctx1.UserID);
                     if (dto!=null)
                     {
@@ -928,7 +928,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         {
             if (portalSetService == null)
             {
-                portalSetService = ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IPortalSet;
+                portalSetService = ServiceFactory.getService(typeof(Ufida.T.EAP.Portal.Interface.IPortalSet)) as Ufida.T.EAP.Portal.Interface.IPortalSet;
             }
             return portalSetService.CheckMenuVisibilityByCode(Code);
         }
@@ -1051,7 +1051,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
     /// <returns></returns>
     private ExternalAccountBindingDTO GetOriginalDTO()
     {
-        Ufida.T.SM.Interface.IExternalAccount impl = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.Interface.IExternalAccount;
+        Ufida.T.SM.Interface.IExternalAccount impl = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.Interface.IExternalAccount)) as Ufida.T.SM.Interface.IExternalAccount;
         string source = "lanmeriaPay";
         List<ExternalAccountBindingDTO> dtolist = impl.GetAccountBindingBySource(source);
 

@@ -40,7 +40,7 @@ using Ufida.T.EAP.Domains;
     [AjaxNamespace("ReportPage")]
     public partial class FormReport_Default : FormReportControlerBase, IRequiresSessionState
     {
-        private IReportType reportTypeService = ServiceFactory.getService() as IReportType;
+        private IReportType reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
         protected string havemenus = "";
         private string expandedUrl = "";
         private string imageUrl = "";
@@ -58,14 +58,14 @@ using Ufida.T.EAP.Domains;
         protected int pageCount;
         protected bool IsCarryPerioded;
         private Dictionary<string, string> _KeyDict = new Dictionary<string, string>();
-        ITemplateInterface templateService = ServiceFactory.getService() as ITemplateInterface;
-        IReportInterface reportService = ServiceFactory.getService() as IReportInterface;
-        private IKeyWords _IKeyWords = ServiceFactory.getService() as IKeyWords;
-        private IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-        private IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
-        protected IFunctionEnable functionEnableService = ServiceFactory.getService() as IFunctionEnable;
-        private IHoldFunctionAuthService holdFunService = ServiceFactory.getService() as IHoldFunctionAuthService;
-        private IOperationLogService operationService = ServiceFactory.getService() as IOperationLogService;
+        ITemplateInterface templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
+        IReportInterface reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
+        private IKeyWords _IKeyWords = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords;
+        private IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+        private IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
+        protected IFunctionEnable functionEnableService = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
+        private IHoldFunctionAuthService holdFunService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
+        private IOperationLogService operationService = ServiceFactory.getService(typeof(IOperationLogService)) as IOperationLogService;
         private AccountType accountType = AccountType.Other;
         protected override void OnInit(EventArgs e)
         {
@@ -94,12 +94,12 @@ using Ufida.T.EAP.Domains;
         {
             if (reportTypeService == null)
             {
-                reportTypeService = ServiceFactory.getService() as IReportType;
+                reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             }
             List<ReportTypeDTO> reportTypeSubDtoList = new List<ReportTypeDTO>();
             if (reportTypeService == null)
             {
-                reportTypeService = ServiceFactory.getService() as IReportType;
+                reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             }
             if (string.Compare(CurrentSubSys.ToString(), ReportSubSysDTO.QT.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -388,7 +388,7 @@ using Ufida.T.EAP.Domains;
             string url = System.Web.HttpContext.Current.Request.Url.ToString().ToLower();
             int index = url.IndexOf("/formreport/");
             url = url.Substring(index);
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             string menucode = GetMenuCode();
             mutex.RegisterFunctionByTask(url, menucode, this.taskId);
         }
@@ -399,7 +399,7 @@ using Ufida.T.EAP.Domains;
             try
             {
                 string url = System.Web.HttpContext.Current.Request.Url.ToString();
-                IMutex mutex = ServiceFactory.getService() as IMutex;
+                IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                 mutex.ClearMutex(taskId);
                 return true;
             }
@@ -441,7 +441,7 @@ using Ufida.T.EAP.Domains;
         private void InitTemplateMenu()
         {
             string CurMenuCode = GetMenuCode();
-            IOperationService operation = ServiceFactory.getService() as IOperationService;
+            IOperationService operation = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
 
             List<ToolButtonInfo> _MenuData = operation.GetButtons(CurMenuCode, 1) as List<ToolButtonInfo>;
             if (_MenuData != null && _MenuData.Count > 0)
@@ -473,10 +473,10 @@ using Ufida.T.EAP.Domains;
                 curTypeId = selectedNodeValue.Value;
             }
             string CurMenuCode = GetMenuCode();
-            IOperationService operation = ServiceFactory.getService() as IOperationService;
+            IOperationService operation = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
 
             List<ToolButtonInfo> _MenuData = operation.GetButtons(CurMenuCode, 1) as List<ToolButtonInfo>;
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService(typeof(IUserService)) as IUserService;
             bool flag = false;
             string notReadonlyMenu = "Edit,Delete,Query,Print,Import,Export,SendEmail";
             if (curTypeId.Length < 1 && !userService.IsAccountManager(CurrentUser.UserID))
@@ -533,9 +533,9 @@ using Ufida.T.EAP.Domains;
         public List<Ufida.T.BAP.Web.Base.ObjectInfo.ToolbarItemInfo> GetUserTopBarMenuTemplate(string typeid, string nodeCss, string subSysID)
         {
             string CurMenuCode = "FIR01";
-            IOperationService operation = ServiceFactory.getService() as IOperationService;
+            IOperationService operation = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
             List<Ufida.T.BAP.Web.Base.ObjectInfo.ToolbarItemInfo> _MenuData2 = new List<Ufida.T.BAP.Web.Base.ObjectInfo.ToolbarItemInfo>();
-            IHoldFunctionAuthService holdFuncService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService holdFuncService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
             List<ToolButtonInfo> _MenuData = operation.GetButtons(CurMenuCode, 1) as List<ToolButtonInfo>;
 
             if (_MenuData != null && _MenuData.Count > 0)
@@ -596,11 +596,11 @@ using Ufida.T.EAP.Domains;
             {
                 CurMenuCode = "FIR20";
             }
-            IOperationService operation = ServiceFactory.getService() as IOperationService;
-            IHoldFunctionAuthService holdFuncService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IOperationService operation = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
+            IHoldFunctionAuthService holdFuncService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
 
             List<ToolButtonInfo> _MenuData = operation.GetButtons(CurMenuCode, 1) as List<ToolButtonInfo>;
-            var reportService = ServiceFactory.getService();
+            var reportService = ServiceFactory.getService(typeof(IReportInterface));
             List<Ufida.T.BAP.Web.Base.ObjectInfo.ToolbarItemInfo> _MenuData2 = new List<Ufida.T.BAP.Web.Base.ObjectInfo.ToolbarItemInfo>();
             string proof = "Read,Edit,Delete,Query,Print,Import,Export,SendEmail,ViewTable,Find";
              if (_MenuData != null && _MenuData.Count > 0)
@@ -661,7 +661,7 @@ using Ufida.T.EAP.Domains;
         {
 
             List<TreeNodeInfo> tnlist = new List<TreeNodeInfo>();
-            IReportType _ireportType = ServiceFactory.getService() as IReportType;
+            IReportType _ireportType = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             TreeNodeInfo tn = null;
             List<ReportTypeDTO> reportTypeSubDtoList = new List<ReportTypeDTO>();
             reportTypeSubDtoList = _ireportType.GetAllReportType();
@@ -688,7 +688,7 @@ using Ufida.T.EAP.Domains;
             }
             if (tnlist.Count == 0 && strType == "ReportData")
             {
-                ITemplateInterface tempIf = ServiceFactory.getService() as
+                ITemplateInterface tempIf = ServiceFactory.getService(typeof(ITemplateInterface)) as
                     ITemplateInterface;
                 List<ReportTemplateBasicDTO> tempDTO = tempIf.GetTemplateBasicByTypeID(ReportSubSysDTO.ZQT, new Guid(value));
                 foreach (ReportTemplateBasicDTO dto in tempDTO)
@@ -715,7 +715,7 @@ using Ufida.T.EAP.Domains;
             bool flag = true;
             if (flag)
             {
-                IReportType _ireportType = ServiceFactory.getService() as IReportType;
+                IReportType _ireportType = ServiceFactory.getService(typeof(IReportType)) as IReportType;
                 List<ReportTypeDTO> reportTypeSubDtoList = _ireportType.GetAllReportType();
 
                 foreach (ReportTypeDTO rptpdt in reportTypeSubDtoList)
@@ -729,7 +729,7 @@ using Ufida.T.EAP.Domains;
             }
             if (flag && strType == "ReportData")
             {
-                ITemplateInterface tempIf = ServiceFactory.getService() as
+                ITemplateInterface tempIf = ServiceFactory.getService(typeof(ITemplateInterface)) as
                     ITemplateInterface;
                 List<ReportTemplateBasicDTO> tempDTO = tempIf.GetTemplateBasicByTypeID(ReportSubSysDTO.ZQT, new Guid(typeID));
                 foreach (ReportTemplateBasicDTO dto in tempDTO)
@@ -756,7 +756,7 @@ using Ufida.T.EAP.Domains;
             {
                 return flag;
             }
-            ITemplateInterface tempIf = ServiceFactory.getService() as ITemplateInterface;
+            ITemplateInterface tempIf = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             List<ReportTemplateBasicDTO> tempDTO = tempIf.GetTemplateBasicByTable(CurrentSubSys);
             foreach (ReportTemplateBasicDTO dto in tempDTO)
             {
@@ -794,7 +794,7 @@ using Ufida.T.EAP.Domains;
 
                     if (reportTypeService == null)
                     {
-                        reportTypeService = ServiceFactory.getService() as IReportType;
+                        reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
                     }
                     blresult = reportTypeService.DelReportType(new Guid(typeId));
                 }
@@ -814,7 +814,7 @@ using Ufida.T.EAP.Domains;
         {
             if (reportTypeService == null)
             {
-                reportTypeService = ServiceFactory.getService() as IReportType;
+                reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             }
             ReportTypeDTO rptDTO = new ReportTypeDTO();
             rptDTO = reportTypeService.GetReportTypeByID(new Guid(typeId));
@@ -833,7 +833,7 @@ using Ufida.T.EAP.Domains;
         {
             if (reportTypeService == null)
             {
-                reportTypeService = ServiceFactory.getService() as IReportType;
+                reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             }
             ReportTypeDTO rptDTO = new ReportTypeDTO();
             rptDTO = reportTypeService.GetReportTypeByID(new Guid(typeId));
@@ -863,7 +863,7 @@ using Ufida.T.EAP.Domains;
             try
             {
                 //首先判断是否存在模板 
-                ITemplateInterface tempIf = ServiceFactory.getService() as ITemplateInterface;
+                ITemplateInterface tempIf = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
                 List<ReportTemplateBasicDTO> tempDTO = tempIf.GetTemplateBasicByTypeID(CurrentSubSys, new Guid(typeId));
                 if (tempDTO.Count > 0)
                 {
@@ -892,7 +892,7 @@ using Ufida.T.EAP.Domains;
             try
             {
                 //首先判断是否存在模板 
-                ITemplateInterface tempIf = ServiceFactory.getService() as ITemplateInterface;
+                ITemplateInterface tempIf = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
                 List<ReportTemplateBasicDTO> tempDTO = tempIf.GetTemplateBasicByTypeID(CurrentSubSys, new Guid(typeId));
                 if (tempDTO.Count > 0)
                 {
@@ -922,7 +922,7 @@ using Ufida.T.EAP.Domains;
             }
             try
             {
-                IReportInterface ireportInterFace = ServiceFactory.getService() as IReportInterface;
+                IReportInterface ireportInterFace = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
                 if (typeId.Length > 0)
                 {
                     //选中的是模板
@@ -982,7 +982,7 @@ using Ufida.T.EAP.Domains;
             {
                 if (reportTypeService == null)
                 {
-                    reportTypeService = ServiceFactory.getService() as IReportType;
+                    reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
                 }
                 List<ReportTypeDTO> reportTypeSubDtoList = reportTypeService.GetReportTypeByParentID(new Guid(typeId));
                 if (reportTypeSubDtoList.Count > 0)
@@ -1150,7 +1150,7 @@ using Ufida.T.EAP.Domains;
                 }
                 if (reportTypeService == null)
                 {
-                    reportTypeService = ServiceFactory.getService() as IReportType;
+                    reportTypeService = ServiceFactory.getService(typeof(IReportType)) as IReportType;
                 }
                 if (pageNumb < 1)
                 {
@@ -1174,7 +1174,7 @@ using Ufida.T.EAP.Domains;
                 List<ReportBasicDTO> reportBasicDTOList = new List<ReportBasicDTO>();
                 if (reportService == null)
                 {
-                    reportService = ServiceFactory.getService() as IReportInterface;
+                    reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
                 }
                 if (pageNumb < 1)
                 {
@@ -1362,7 +1362,7 @@ using Ufida.T.EAP.Domains;
         //权限验证
         private bool HasReportAuth(string menucode)
         {
-          IHoldFunctionAuthService holdFuncService = ServiceFactory.getService() as IHoldFunctionAuthService;
+          IHoldFunctionAuthService holdFuncService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
           bool auth = holdFuncService.IsHasAuth(CurrentUser.UserID, menucode, "Read");
           return auth;
         }
@@ -1700,7 +1700,7 @@ using Ufida.T.EAP.Domains;
             {
                 try
                 {
-                    IBusinessAdpterService bisnessAdpter = ServiceFactory.getService() as IBusinessAdpterService;
+                    IBusinessAdpterService bisnessAdpter = ServiceFactory.getService(typeof(IBusinessAdpterService)) as IBusinessAdpterService;
 
                     IList<ToolButtonInfo> toolBarInfoList = bisnessAdpter.getToolBarButtons(CurMenuCode, 1);
 
@@ -1792,11 +1792,11 @@ using Ufida.T.EAP.Domains;
             String[] reportId = reportIds.Split(';');
             if (reportService == null)
             {
-                reportService = ServiceFactory.getService() as IReportInterface;
+                reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
 
             //删除报表时删除报表公式值表中的数据
-            IReportFormulaValue reportformulaservice = ServiceFactory.getService() as IReportFormulaValue;
+            IReportFormulaValue reportformulaservice = ServiceFactory.getService(typeof(IReportFormulaValue)) as IReportFormulaValue;
 
 
             for (int i = 0; i < reportId.Length; i++)
@@ -2085,7 +2085,7 @@ using Ufida.T.EAP.Domains;
             }
             if (reportService == null)
             {
-                reportService = ServiceFactory.getService() as IReportInterface;
+                reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             List<ReportBasicDTO> srcDTO = reportService.GetReportBasicByIds(rids);
             string tempId = "";
@@ -2100,7 +2100,7 @@ using Ufida.T.EAP.Domains;
             }
             if (templateService == null)
             {
-                templateService = ServiceFactory.getService() as ITemplateInterface;
+                templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             }
             templateBasic = templateService.GetTemplateBasicByID(new Guid(templateId));
             SetSubSys(templateBasic.SubSysId);
@@ -2188,7 +2188,7 @@ using Ufida.T.EAP.Domains;
                     formatDTO.UpdateID = reportId;
                     if (reportService == null)
                     {
-                        reportService = ServiceFactory.getService() as IReportInterface;
+                        reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
                     }
                     if (!bIsExist)
                     { 
@@ -2233,7 +2233,7 @@ using Ufida.T.EAP.Domains;
             ReportTemplateBasicDTO model = new ReportTemplateBasicDTO();
             if (templateService == null)
             {
-                templateService = ServiceFactory.getService() as ITemplateInterface;
+                templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             }
             model = templateService.GetTemplateBasicByID(new Guid(templateId));
             if (model.TemplateName.Length > 0)
@@ -2337,7 +2337,7 @@ using Ufida.T.EAP.Domains;
             {
                 return true;
             }
-            IOperationService operation = ServiceFactory.getService() as IOperationService;
+            IOperationService operation = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
             string menuCode = "";
             if (!PageCommon.IsGuidValidate(reportId))
             {

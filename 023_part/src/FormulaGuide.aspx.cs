@@ -17,10 +17,10 @@ using Ufida.T.EAP.UFWeb.UI;
 [AjaxNamespace("ReportPage")]
 public partial class FormReport_FormulaGuide : FormReportControlerBase
 {
-    private IReportFormulaType reportFormulaTypeService = ServiceFactory.getService() as IReportFormulaType;
-    private IReportFormula reportFormulaService = ServiceFactory.getService() as IReportFormula;
-    private IFormulaExpert formulaExpertService = ServiceFactory.getService() as IFormulaExpert;
-    private IReportFormulaExtend reportFormulaExtendService = ServiceFactory.getService() as IReportFormulaExtend;
+    private IReportFormulaType reportFormulaTypeService = ServiceFactory.getService(typeof(IReportFormulaType)) as IReportFormulaType;
+    private IReportFormula reportFormulaService = ServiceFactory.getService(typeof(IReportFormula)) as IReportFormula;
+    private IFormulaExpert formulaExpertService = ServiceFactory.getService(typeof(IFormulaExpert)) as IFormulaExpert;
+    private IReportFormulaExtend reportFormulaExtendService = ServiceFactory.getService(typeof(IReportFormulaExtend)) as IReportFormulaExtend;
     protected string pageTitle = "";
     protected string currFormulaTypeId = "";
     protected string strFormula = "";
@@ -49,7 +49,7 @@ public partial class FormReport_FormulaGuide : FormReportControlerBase
     protected string formulaTextId;
     private string GetFirstFormula()
     {
-        IReportFormulaEngine engine = ServiceFactory.getService() as IReportFormulaEngine;
+        IReportFormulaEngine engine = ServiceFactory.getService(typeof(IReportFormulaEngine)) as IReportFormulaEngine;
         try
         {
             List<Dictionary<string, string[]>> analyseRes = engine.AnalyseFormula(strFormula);

@@ -104,7 +104,7 @@ namespace Ufida.T.AA.UI
             // way and must stay in step.
             string codeFrom = "enumfreeitem" + Request.QueryString["id"];
             string id = Request.QueryString["idInventory"];
-            Ufida.T.AA.Interface.IInventoryService inv = (Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryService);
+            Ufida.T.AA.Interface.IInventoryService inv = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryService)) as Ufida.T.AA.Interface.IInventoryService);
             IList<Ufida.T.AA.DTO.FreeItemsAvailableDTO> AvailableList = new List<Ufida.T.AA.DTO.FreeItemsAvailableDTO>();
             AvailableList = inv.GetFreeEnumAvail(codeFrom, id);
 
@@ -145,7 +145,7 @@ namespace Ufida.T.AA.UI
         {
             string codeFrom = "enumfreeitem" + Request.QueryString["id"];
             string id = Request.QueryString["idInventory"];
-            Ufida.T.AA.Interface.IInventoryService inv = (Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IInventoryService);
+            Ufida.T.AA.Interface.IInventoryService inv = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.AA.Interface.IInventoryService)) as Ufida.T.AA.Interface.IInventoryService);
             // HiddenField1 and HiddenField2 are filled by client script with the chosen values and
             // are passed to the service as they are.
             string a = HiddenField1.Value;
@@ -187,7 +187,7 @@ namespace Ufida.T.AA.UI
         public bool IsHasAuth(string menuCode, string privilegeName)
         {
             Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService holdFunctionAuthService =
-                (Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService);
+                (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService)) as Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService);
 
             // Checks the given menu and privilege for the user returned by
             // LoginInfoHelper.GetUserID; the caller only picks the menu and privilege names.

@@ -25,7 +25,7 @@ public partial class AM_Asset_frm_DeleteAlert : System.Web.UI.Page
 
     protected void GetAndDisplayHandleVoucher()
     {
-        IAMCommonService commonService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAMCommonService;
+        IAMCommonService commonService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAMCommonService)) as IAMCommonService;
 
         // Each value is passed whole as a single array element, so a query parameter holding
         // several IDs or codes is never split here.

@@ -58,14 +58,14 @@ namespace Ufida.T.EAP.FormReport.UI
         protected int enableYear = -1;    //会计年                      
         protected int enableMonth = -1;    //会计月                 
 
-        private IReportInterface _IReportInterface = ServiceFactory.getService() as IReportInterface;
-        private ITemplateInterface templateService = ServiceFactory.getService() as ITemplateInterface;
-        protected IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-        private IKeyWords keyWordsService = ServiceFactory.getService() as IKeyWords;
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount _IAccount = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
-        private IReportInterface reportService = ServiceFactory.getService() as IReportInterface;
-        protected IFunctionEnable functionEnableService = ServiceFactory.getService() as IFunctionEnable;
-        protected IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        private IReportInterface _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
+        private ITemplateInterface templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
+        protected IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+        private IKeyWords keyWordsService = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords;
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount _IAccount = ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.IAccount)) as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+        private IReportInterface reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
+        protected IFunctionEnable functionEnableService = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
+        protected IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
         protected PeriodDTO startPeriod = new PeriodDTO();  //建账日期存msSQL
         #endregion
 
@@ -210,7 +210,7 @@ namespace Ufida.T.EAP.FormReport.UI
         {
             List<ReportTemplateModelDTO> tempReportModelList = new List<ReportTemplateModelDTO>();
             List<ReportTemplateFormulasDTO> tempReportFormulaList = new List<ReportTemplateFormulasDTO>();
-            ITemplateInterface templateService = ServiceFactory.getService() as ITemplateInterface;         
+            ITemplateInterface templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;         
             Int32 pos = fileName.LastIndexOf('.');
             if (pos > 0)
             {
@@ -331,7 +331,7 @@ namespace Ufida.T.EAP.FormReport.UI
                     if (versionNode != null)
                     {
                         string fileVersion = versionNode.Attributes["Value"].Value;
-                        ICompileInfo IService = ServiceFactory.getService() as ICompileInfo;
+                        ICompileInfo IService = ServiceFactory.getService(typeof(ICompileInfo)) as ICompileInfo;
                         string productVersion = IService.GetCompileInfo().ProductVersion;
                         int compareReast = string.Compare(fileVersion, productVersion, true);
                     }
@@ -361,7 +361,7 @@ namespace Ufida.T.EAP.FormReport.UI
                     File.Delete(cllFilePath);
                     List<ReportTemplateModelDTO> tempReportModelList = new List<ReportTemplateModelDTO>();
                     List<ReportTemplateFormulasDTO> tempReportFormulaList = new List<ReportTemplateFormulasDTO>();
-                    ITemplateInterface templateService = ServiceFactory.getService() as ITemplateInterface;
+                    ITemplateInterface templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
 
                     pos = cllFileName.LastIndexOf('.');
                     if (pos > 0)
@@ -569,7 +569,7 @@ namespace Ufida.T.EAP.FormReport.UI
         private void ImportReportData()
         {
 
-            IReportInterface reportService = ServiceFactory.getService() as IReportInterface;
+            IReportInterface reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             string reportId = ObjectID.NewObjectID().ToString();
             StringBuilder str = new StringBuilder();
             str.Append(" <script language=\"javascript\" type=\"text/javascript\">");
@@ -906,7 +906,7 @@ namespace Ufida.T.EAP.FormReport.UI
         {
             if (this._IReportInterface == null)
             {
-                _IReportInterface = ServiceFactory.getService() as IReportInterface;
+                _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             if (string.Compare(currentOperate, FormReportControlerBase.OperatorType.ReportData.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -1273,11 +1273,11 @@ namespace Ufida.T.EAP.FormReport.UI
             string flag = "false";
             if (periodService == null)
             {
-                periodService = ServiceFactory.getService() as IPeriodService;
+                periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             }
             if (reportService == null)
             {
-                reportService = ServiceFactory.getService() as IReportInterface;
+                reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             year = year.Length > 0 ? year : this.CurrentUser.LoginDate.Year.ToString();
             month = month.Length > 0 ? month : periodService.GetPeriod(this.CurrentUser.LoginDate).ToString();
@@ -1311,7 +1311,7 @@ namespace Ufida.T.EAP.FormReport.UI
         {
             if (periodService == null)
             {
-                periodService = ServiceFactory.getService() as IPeriodService;
+                periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             }
 
             List<ReportKeyWordsDataDTO> keyDataList = new List<ReportKeyWordsDataDTO>();
@@ -1383,7 +1383,7 @@ namespace Ufida.T.EAP.FormReport.UI
             {
                 return false;
             }
-            IReportInterface reportService = ServiceFactory.getService() as IReportInterface;
+            IReportInterface reportService = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             bool flag = false;
 
             ReportBasicDTO oldReport = null;//电子发票存在相同键值的问题更改相同的键值就会新插入一个单据,并且覆盖原单据

@@ -30,7 +30,7 @@ public partial class BaseInfo_InventoryBatchUpdate : System.Web.UI.Page
     private SearchControlManager scm;
     private int UpdateItemNum;
     PrivilegeManager privilegeManager = new PrivilegeManager();
-    IEnumService myEnumService = ServiceFactory.getService() as IEnumService;
+    IEnumService myEnumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
     private string UpdateItemName = "";
     private string TargetValue = "";
     private string EnumItemId = "";
@@ -405,7 +405,7 @@ public partial class BaseInfo_InventoryBatchUpdate : System.Web.UI.Page
             selSql = "InventoryDTO.IdInventoryClass <> '" + TargetValue.Replace("'", "''") + "' and " + selSql;
         }
 
-        IUpdateValidate masterDAOUpdateValidate = ServiceFactory.getService() as IUpdateValidate;
+        IUpdateValidate masterDAOUpdateValidate = ServiceFactory.getService(typeof(IUpdateValidate)) as IUpdateValidate;
         UFTable[] retDs = null;
         try
         {

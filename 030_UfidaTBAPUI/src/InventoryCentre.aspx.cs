@@ -20,7 +20,7 @@ namespace Ufida.T.BAP.UI
     /// </summary>
     public partial class InventoryCentre : TongPage, IRequiresSessionState
     {
-        IInventoryService inventoryService = ServiceFactory.getService() as IInventoryService;
+        IInventoryService inventoryService = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
 
         private DropDownGrid DropDownGrid1 = new DropDownGrid();
 

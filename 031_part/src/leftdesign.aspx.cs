@@ -29,8 +29,8 @@ using Ufida.T.BAP.Web.ClientComponent;
 public partial class LeftDesign : System.Web.UI.Page
 {
     //打印接口定义
-    private IPrintService printService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IPrintService;
-    private IOperationLogService oprtLog = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+    private IPrintService printService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPrintService)) as IPrintService;
+    private IOperationLogService oprtLog = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IOperationLogService));
     public string _clsid;
     public string _codebase;
 

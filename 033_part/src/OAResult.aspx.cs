@@ -34,7 +34,7 @@ public class ARAP_OAResult : System.Web.UI.Page, System.Web.SessionState.IRequir
         AjaxPro.Utility.RegisterTypeForAjax(GetType());
         Grid.ColumnSizeable = true;
         Smart.Web.UI.WebControls.SmartGrid grid = Grid;
-        IArapOriginalAmount service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IArapOriginalAmount;
+        IArapOriginalAmount service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IArapOriginalAmount)) as IArapOriginalAmount;
         int rowIndex = 0;
         int rowIndex1 = 0;
         int pageSize =(this.QueryString["PageSize"].ToString()!=string.Empty)?Convert.ToInt32(this.QueryString["PageSize"].ToString()):50;

@@ -34,7 +34,7 @@ public class Purchase_Common_OrderTracking : Page, System.Web.SessionState.IRequ
     private int totalCount;
     private int totalPage;
 
-    private IPurchaseOrder purchaseOrderService = ServiceFactory.getService() as IPurchaseOrder;
+    private IPurchaseOrder purchaseOrderService = ServiceFactory.getService(typeof(IPurchaseOrder)) as IPurchaseOrder;
     private string selectFields = string.Empty;
     private string defaultWhereOql = string.Empty;
     private string whereOql = string.Empty;
@@ -57,14 +57,14 @@ public class Purchase_Common_OrderTracking : Page, System.Web.SessionState.IRequ
     {
         get
         {
-            return ServiceFactory.getService() as IPurchaseOption;
+            return ServiceFactory.getService(typeof(IPurchaseOption)) as IPurchaseOption;
         }
     }
     private IPurchaseAuth purchaseAuthService
     {
         get
         {
-            return ServiceFactory.getService() as IPurchaseAuth;
+            return ServiceFactory.getService(typeof(IPurchaseAuth)) as IPurchaseAuth;
         }
     }
     protected string OrderSqlWithCreateTime

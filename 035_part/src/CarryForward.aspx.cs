@@ -33,11 +33,11 @@ using Ufida.T.EAP.AccountUpdate;
 
 public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
 {
-    private IAccount account = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    private IBack backBe = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    private IPeroidCarryForward peroidCarryForward = (IPeroidCarryForward)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    private AccountInfo accInfo = (AccountInfo)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    private IPeriodService period = (IPeriodService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+    private IAccount account = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccount));
+    private IBack backBe = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBack));
+    private IPeroidCarryForward peroidCarryForward = (IPeroidCarryForward)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPeroidCarryForward));
+    private AccountInfo accInfo = (AccountInfo)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(AccountInfo));
+    private IPeriodService period = (IPeriodService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPeriodService));
     protected string pSkinPath = "ufida";
     public static string state = "";
     public delegate bool AsyncDelegateGetPage(Paras paras);
@@ -127,7 +127,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
             }
             ufsUser.DataSource = this.ddlAccountCode.Value.Split(',')[3];
 
-            Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable service = (Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)Ufida.T.EAP.Aop.ServiceFactory.getService();
+            Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable service = (Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable));
 
             CheckBoxCarryForward.Visible = service.IsEnable("StdAccount") || service.IsEnable("Ledger");
             if (!CheckBoxCarryForward.Visible)
@@ -162,7 +162,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
     {
         string versionNo = "";
         string dsName = "";
-        account = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        account = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccount));
         UFTable acctable = account.GetAccount(accountCode);
         if (acctable != null && acctable.DataTable != null && acctable.DataTable.Rows.Count > 0)
         {
@@ -272,7 +272,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
 
     private string GetPeriodType()
     {
-        Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable service = (Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable service = (Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable));
         if (service.IsEnable("StdAccount") || service.IsEnable("Ledger") || service.IsEnable("CS") || service.IsEnable("Asset"))
         {
             return "FI";
@@ -444,7 +444,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
                 AccountName = newAccountName.Trim().Replace("'", "''")
             };
 
-            ICompileInfo iCmp = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICompileInfo;
+            ICompileInfo iCmp = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ICompileInfo)) as ICompileInfo;
             string sProductVersion = iCmp.GetCompileInfo().ProductVersion;
             accountNew.VersionNum = sProductVersion;
 
@@ -454,7 +454,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
 
             WindowsIdentity id = WindowsIdentity.GetCurrent(TokenAccessLevels.AllAccess);
 
-            IPeroidCarryForward ayncPcfService = (IPeroidCarryForward)Ufida.T.EAP.Aop.ServiceFactory.getAyncService((Ufida.T.EAP.Aop.AyncListener)null);
+            IPeroidCarryForward ayncPcfService = (IPeroidCarryForward)Ufida.T.EAP.Aop.ServiceFactory.getAyncService(typeof(IPeroidCarryForward), (Ufida.T.EAP.Aop.AyncListener)null);
             bool cfDetail_newadd = Convert.ToBoolean(cfDetail);
 
             string hostandport = AccountManager.GetHostAndPort();
@@ -482,7 +482,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
             if (!bLocal)
             {
                 string serverName = Convert.ToString(dtConfig.Rows[0]["DatabaseServer"]);
-                IAccount AccSerBe = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+                IAccount AccSerBe = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccount)) as IAccount;
                 backPath = AccSerBe.GetRemoteDBDataPath(serverName);
             }
         }
@@ -535,7 +535,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
     [AjaxMethod]
     public string CheckMutex(string url, string accNum, string functionTag)
     {
-        IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMutex;
+        IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IMutex)) as IMutex;
         try   //异常则表示参照功能已被占用
         {
             mutex.RegisterFunction(url, accNum, functionTag);
@@ -556,7 +556,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
     [AjaxMethod]
     public void LogOutFunction(string url, string accNum, string functionTag)
     {
-        IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMutex;
+        IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IMutex)) as IMutex;
         if (mutex != null)
         {
             mutex.LogoutFunction(url, accNum, functionTag); //退出功能
@@ -574,7 +574,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
     [AjaxMethod]
     public bool IsCarryPerioded(string accNum)
     {
-        IAccount ia = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        IAccount ia = (IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccount));
         bool isHave = false;
         UserInfo userInfo = (UserInfo)Session["UserInfo"];
         if (userInfo == null)
@@ -619,7 +619,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
             throw new SessionException();
         }
 
-        IBack backBe = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        IBack backBe = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBack));
         if (backPath == null)
         {
             backPath = Ufida.T.EAP.Login.AccountManager.GPath;
@@ -647,9 +647,9 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
         LANVAVIALogManager.Log("期间结转--开始备份账套");
 
         string hostandport = AccountManager.GetHostAndPort();
-        IVersionUpdate updateBE = (IVersionUpdate)Ufida.T.EAP.Aop.ServiceFactory.getService(new Ufida.T.EAP.Aop.CallParas(hostandport));
+        IVersionUpdate updateBE = (IVersionUpdate)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IVersionUpdate), new Ufida.T.EAP.Aop.CallParas(hostandport));
         updateBE.SetUserInfo((UserInfo)Session["UserInfo"]);
-        IBack iBackOp = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(new Ufida.T.EAP.Aop.CallParas(hostandport));
+        IBack iBackOp = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBack), new Ufida.T.EAP.Aop.CallParas(hostandport));
         //下面用户模拟
         try
         {

@@ -27,11 +27,11 @@ using Ufida.T.EAP.Domains;
 
 public partial class PrintDesign : System.Web.UI.Page
 {
-    private Ufida.T.EAP.AppStore.Interface.ISecurity security = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.AppStore.Interface.ISecurity;
-    private IPrintService printService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IPrintService;
-    private Ufida.T.EAP.Interface.IVoucherService vouService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
-    private Ufida.T.EAP.Report.Interface.IReportPrint reportService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Report.Interface.IReportPrint;
-    private IOperationLogService oprtLog = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+    private Ufida.T.EAP.AppStore.Interface.ISecurity security = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.AppStore.Interface.ISecurity)) as Ufida.T.EAP.AppStore.Interface.ISecurity;
+    private IPrintService printService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPrintService)) as IPrintService;
+    private Ufida.T.EAP.Interface.IVoucherService vouService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
+    private Ufida.T.EAP.Report.Interface.IReportPrint reportService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Report.Interface.IReportPrint)) as Ufida.T.EAP.Report.Interface.IReportPrint;
+    private IOperationLogService oprtLog = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IOperationLogService));
     public string _clsid,_codebase;
     private string voucherName="";
     private void setMenuTips() {

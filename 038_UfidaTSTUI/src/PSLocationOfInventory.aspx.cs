@@ -24,7 +24,7 @@ namespace Ufida.T.ST.UI
 
     public class PSLocationOfInventory : Page, IRequiresSessionState
     {
-        private IOperationAuthService operationAuthService = ServiceFactory.getService() as IOperationAuthService;
+        private IOperationAuthService operationAuthService = ServiceFactory.getService(typeof(IOperationAuthService)) as IOperationAuthService;
         protected HtmlHead Head1;
         protected Label LabAuditStatus;
         protected Label LabCode;

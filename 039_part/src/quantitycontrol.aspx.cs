@@ -173,7 +173,7 @@ using Ufida.T.ST.Interface;
             bool isOK = false, isPwd = false, isContinue = false;
 
              string voucherCode = Request.QueryString["Code"];
-             ICommonOfStock iCommonOfStock = (ServiceFactory.getService() as ICommonOfStock);
+             ICommonOfStock iCommonOfStock = (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock);
 
             // The top/low stock mode is read first. Its CONTROL, PASSWORD and TIP values each set
             // a separate flag, and the button setup below checks these flags in a fixed order.
@@ -655,7 +655,7 @@ using Ufida.T.ST.Interface;
         [AjaxMethod]
         public bool HLStockPasswordValid(string password)
         {
-            IAccountOptionService iAccountOption = (ServiceFactory.getService() as IAccountOptionService);
+            IAccountOptionService iAccountOption = (ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService);
             // The password is checked against the account option "HLStockControlPassword", which
             // is used by the top/low stock password mode.
             return iAccountOption.IsPasswordValid("HLStockControlPassword", password);

@@ -69,9 +69,9 @@ public class CommonPage_RefDataSelect : System.Web.UI.UserControl
     #endregion
 
     #region 创建服务对象
-    IColumnSetService columnSetService = (IColumnSetService)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    IRefSetService refSetService = (IRefSetService)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    IEnumService enumService = (IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService(); 
+    IColumnSetService columnSetService = (IColumnSetService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IColumnSetService));
+    IRefSetService refSetService = (IRefSetService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IRefSetService));
+    IEnumService enumService = (IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IEnumService)); 
     #endregion
 
     #region 定义变量

@@ -57,12 +57,12 @@ namespace Ufida.T.ST.UI
 {
     public partial class Stock_StockTools_RestartCostingVoucher : Ufida.T.LANVAVIA.Base.DialogPageBase, Ufida.T.EAP.Aop.AyncListener
     {
-        private ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        private ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
 
         public string currSkin = "Ufida";
         private string whereOQL = "";
 
-        private IWarehouseService warehouseService = ServiceFactory.getService() as IWarehouseService;
+        private IWarehouseService warehouseService = ServiceFactory.getService(typeof(IWarehouseService)) as IWarehouseService;
 
         public string helpImgUrl = "";
 
@@ -186,7 +186,7 @@ namespace Ufida.T.ST.UI
         protected void ListLoadWar()
         {
 
-            IInventoryCosting invcosting = ServiceFactory.getService() as IInventoryCosting;
+            IInventoryCosting invcosting = ServiceFactory.getService(typeof(IInventoryCosting)) as IInventoryCosting;
             DataTable table = invcosting.GetWarehouse();
             SetCheckBox(table);
 
@@ -241,7 +241,7 @@ namespace Ufida.T.ST.UI
             string year = sprit[0];
             string month = sprit[1];
 
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             PeriodDTO dto = new PeriodDTO();
 
             periodService.GetPeriodInfo(Convert.ToInt16(year), Convert.ToInt16(month), ref dto);
@@ -251,7 +251,7 @@ namespace Ufida.T.ST.UI
                 throw new BusinessException("ST8000017");
             }
 
-            IInventoryCosting invcosting = ServiceFactory.getService() as IInventoryCosting;
+            IInventoryCosting invcosting = ServiceFactory.getService(typeof(IInventoryCosting)) as IInventoryCosting;
             string UserdefnvcPri = "";
             string UserdefnvcPub = "";
             string Userdefdecm = "";
@@ -338,7 +338,7 @@ namespace Ufida.T.ST.UI
                     }
                 }
 
-                IInventoryCosting invcosting = ServiceFactory.getService() as IInventoryCosting;
+                IInventoryCosting invcosting = ServiceFactory.getService(typeof(IInventoryCosting)) as IInventoryCosting;
 
                 string warString = Session["warID"] == null ? sb.ToString() : Session["warID"].ToString();
                 string voucherString = Session["voucherid"] == null ? sb1.ToString() : Session["voucherid"].ToString();
@@ -360,7 +360,7 @@ namespace Ufida.T.ST.UI
                     invcosting.SaveWarehouse("");
                 }
 
-                IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+                IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
                 PeriodDTO dto = new PeriodDTO();
                 periodService.GetPeriodInfo(Convert.ToInt16(year), Convert.ToInt16(month), ref dto);
                 //年度已经结转不可以重算
@@ -380,7 +380,7 @@ namespace Ufida.T.ST.UI
 
         private string GetFirstNoProcessedPeriod()
         {
-            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo service = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo service = ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO dto = service.GetFirstNoTerminalProcessedPeriod();
             string year;
             string id;
@@ -423,7 +423,7 @@ namespace Ufida.T.ST.UI
                 CheckBox isProdouctionCostSelectCheckBox = isProdouctionCostSelectCheckBoxControl.SearcherControl1 as CheckBox;
                 isProdouctionCostSelectCheckBox.Attributes.Add("onclick", "isProdouctionCostSelectChange();");
 
-                IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+                IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
                 AccInformationDTO dto = service.GetAccountInfo("SM", "Manufacture");
                 if (((MarketingOrganDTO)GetCurrentMarketingOrgan()).ID.ToString().ToUpper() != "4AD74463-E871-4DC1-BEB0-6E6EAA0A6386" || (!dto.Value.Equals("1")))
                 {
@@ -506,7 +506,7 @@ namespace Ufida.T.ST.UI
         [AjaxMethod]
         public DataTable GetWarForWarIds(string warids)
         {
-            IInventoryCosting invcosting = Ufida.T.EAP.Aop.ServiceFactory.getService() as IInventoryCosting;
+            IInventoryCosting invcosting = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IInventoryCosting)) as IInventoryCosting;
             warids = warids.Remove(warids.LastIndexOf(","));
             if (warids.Equals("''"))
             {
@@ -539,7 +539,7 @@ namespace Ufida.T.ST.UI
         {
             Session["__InvenoryRestartCosting_Flag_Ajax__"] = null;
             Session["InvenoryRestartCosting_Error"] = null;
-            IInventoryCosting invcosting = ServiceFactory.getAyncService(this) as IInventoryCosting;
+            IInventoryCosting invcosting = ServiceFactory.getAyncService(typeof(IInventoryCosting), this) as IInventoryCosting;
             invcosting.RestartCosting(this.whereOQL);
         }
         #endregion
@@ -553,7 +553,7 @@ namespace Ufida.T.ST.UI
             {
                 this.whereOQL = searchService.GetCurrentSearchPlanSQLWhere("Stock_RestartInventoryCosting", SearchStyle.All);
                 string date = DateTime.Now.ToString("yyyy-MM-dd");
-                IInventoryCosting invcosting = ServiceFactory.getService() as IInventoryCosting;
+                IInventoryCosting invcosting = ServiceFactory.getService(typeof(IInventoryCosting)) as IInventoryCosting;
                 int flag = invcosting.RestartCostingCheck(this.whereOQL, out date);
                 obj.Add(flag == 2);
                 obj.Add(date);
@@ -614,7 +614,7 @@ namespace Ufida.T.ST.UI
         {
             try
             {
-                Ufida.T.EAP.Mutex.Interface.IMutex service = ServiceFactory.getService() as Ufida.T.EAP.Mutex.Interface.IMutex;
+                Ufida.T.EAP.Mutex.Interface.IMutex service = ServiceFactory.getService(typeof(Ufida.T.EAP.Mutex.Interface.IMutex)) as Ufida.T.EAP.Mutex.Interface.IMutex;
                 Session["voucherid"] = null;
                 Session["warID"] = null;
                 Session["period"] = null;
@@ -650,7 +650,7 @@ namespace Ufida.T.ST.UI
         #region 静态方法
         public static MarketingOrganDTO GetCurrentMarketingOrgan()
         {
-            IUserService service = (IUserService)ServiceFactory.getService();
+            IUserService service = (IUserService)ServiceFactory.getService(typeof(IUserService));
             Ufida.T.EAP.Privilege.UserDTO dto = service.GetCurrentUser();
             return ((Ufida.T.EAP.Privilege.DTO.UserDTO)dto).MarketingOrganDTO;
         }

@@ -48,9 +48,9 @@ public partial class RestoreChoose : BasePage
     private string fileNoExistFailed = "FileNoExistFailed";
     private string restorationSuccessCsp=string.Empty;
     private string hostAndPort = AccountManager.GetHostAndPort();
-    IAccount AccountServer = ServiceFactory.getService() as IAccount;
-    Ufida.T.EAP.AccountUpdate.IUpdate accountUpdate = ServiceFactory.getService() as Ufida.T.EAP.AccountUpdate.IUpdate;
-    private IOperationLogService oprtLog = ServiceFactory.getService() as IOperationLogService;
+    IAccount AccountServer = ServiceFactory.getService(typeof(IAccount)) as IAccount;
+    Ufida.T.EAP.AccountUpdate.IUpdate accountUpdate = ServiceFactory.getService(typeof(Ufida.T.EAP.AccountUpdate.IUpdate)) as Ufida.T.EAP.AccountUpdate.IUpdate;
+    private IOperationLogService oprtLog = ServiceFactory.getService(typeof(IOperationLogService)) as IOperationLogService;
     public string MenuCode = "SYS0104";
     public string RequestUrl = "SM/BackUpRestore/RestoreChoose.aspx#800:400";
     public string helpLink = "";
@@ -83,7 +83,7 @@ public partial class RestoreChoose : BasePage
         {
             if (back == null)
             {
-                back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+                back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
             }
             UserInfo ctx = (UserInfo)Session["UserInfo"];
             ((LinkColumn)RestorePlanGrid.ColumnFromName("ImageButton")).LinkText = null;
@@ -107,7 +107,7 @@ public partial class RestoreChoose : BasePage
             if (!ctx.IsAdmin)
             {
                 // 账套申请
-                mutex = ServiceFactory.getService() as IMutex;
+                mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                 string mutexUrl = this.curMutexUrl;
                 mutex.LogoutFunction(mutexUrl, this.MenuCode);
                 mutex.RegisterFunction(mutexUrl, this.MenuCode);
@@ -223,7 +223,7 @@ public partial class RestoreChoose : BasePage
             {
                 return false;
             }
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService(typeof(IUserService)) as IUserService;
             UserDTO uDTO = userService.GetCurrentUser();
             return userService.IsAccountManager(uDTO.ID.ToString());
         }
@@ -235,7 +235,7 @@ public partial class RestoreChoose : BasePage
 
     private void AfterRestore()
     {
-        IAppStoreService appstore = ServiceFactory.getService() as IAppStoreService;
+        IAppStoreService appstore = ServiceFactory.getService(typeof(IAppStoreService)) as IAppStoreService;
         try
         {
             if (accInfo == null || String.IsNullOrEmpty(accInfo.DsName))
@@ -383,7 +383,7 @@ public partial class RestoreChoose : BasePage
     {
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
 
         string sysDisk = this.GetSysDisk();
@@ -420,7 +420,7 @@ public partial class RestoreChoose : BasePage
     {
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
 
         DataTable dt = new DataTable();
@@ -431,7 +431,7 @@ public partial class RestoreChoose : BasePage
             isLocal = Convert.ToBoolean(dt.Rows[0]["IsLocal"]);
             if (!isLocal)
             {
-                IAccount account = ServiceFactory.getService() as IAccount;
+                IAccount account = ServiceFactory.getService(typeof(IAccount)) as IAccount;
                 string dbServerHost = Convert.ToString(dt.Rows[0]["DatabaseServer"]);
                 string path = account.GetRemoteDBDataPath(dbServerHost);
                 return path;
@@ -447,7 +447,7 @@ public partial class RestoreChoose : BasePage
         {
             if (back == null)
             {
-                back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+                back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
             }
 
             string accNum = Convert.ToString(Request.Params["name"]);
@@ -677,7 +677,7 @@ public partial class RestoreChoose : BasePage
                     File.Delete(tempPath);
 
                     string restoreResult = string.Empty;
-                    ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+                    ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
                     if (iCSPService.CheckAccountHasOrg(accountInfo.DsName))
                     {
                         restoreResult = restorationSuccessCsp;
@@ -804,7 +804,7 @@ public partial class RestoreChoose : BasePage
     {
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
         LANVAVIALogManager.Log("本地文件恢复，开始上传附件");
         AccountManager accMgr = new AccountManager();
@@ -933,7 +933,7 @@ public partial class RestoreChoose : BasePage
                                 AccountServer.CreateAccount(backInfo);
 
                                 AccountServer.UpdateAccountStatus(backInfo.DsName, backInfo.VersionNum);
-                                IAccountOptionService optionService = ServiceFactory.getService() as IAccountOptionService;
+                                IAccountOptionService optionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
                                 optionService.ClearAccountInfoCache(dbName);
                                 LANVAVIALogManager.Log("恢复帐套：恢复帐套后清除选项缓存");
                             }
@@ -967,7 +967,7 @@ public partial class RestoreChoose : BasePage
                             accInfo = backInfo;
                             back.RestoreDatabaseForWebCreate(dbName, dbPath, filenameUncompress, sName);
                             AccountServer.UpdateAccount(temNum.ToString(), backInfo);
-                            IAccountOptionService optionService = ServiceFactory.getService() as IAccountOptionService;
+                            IAccountOptionService optionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
                             optionService.ClearAccountInfoCache(dbName);
                             LANVAVIALogManager.Log("恢复帐套：恢复帐套后清除选项缓存");
                         }
@@ -979,7 +979,7 @@ public partial class RestoreChoose : BasePage
                         File.Delete(fname);
 
                         string restoreResult = string.Empty;
-                        ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+                        ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
                         if (iCSPService.CheckAccountHasOrg(backInfo.DsName))
                         {
                             restoreResult = restorationSuccessCsp;
@@ -1081,7 +1081,7 @@ public partial class RestoreChoose : BasePage
                         fileStream.Close();
                         File.Delete(fname);
 
-                        ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+                        ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
                         if (iCSPService.CheckAccountHasOrg(backInfo.DsName))
                         {
                             restoreResult = restorationSuccessCsp;
@@ -1124,7 +1124,7 @@ public partial class RestoreChoose : BasePage
         {
             if (back == null)
             {
-                back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+                back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
             }
             string databaseName = Session["databaseName"].ToString();
             string filenameUncompress = Session["tempFile"].ToString();
@@ -1141,12 +1141,12 @@ public partial class RestoreChoose : BasePage
             UserInfo ctx = (UserInfo)Session["UserInfo"];
 
             //账套清缓存
-            IAccountOptionService optionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService optionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             optionService.ClearAccountInfoCache(databaseName);
             LANVAVIALogManager.Log("恢复帐套：恢复帐套后清除选项缓存");
 
             string restoreResult = string.Empty;
-            ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+            ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
             if (iCSPService.CheckAccountHasOrg(backInfo.DsName))
             {
                 restoreResult = restorationSuccessCsp;
@@ -1394,7 +1394,7 @@ public partial class RestoreChoose : BasePage
                 {
                     restoreAccountCodeName = dbName;
                 }
-                ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+                ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
                 if (iCSPService.CheckAccountHasOrg(restoreAccountCodeName))
                 {
                     restoreResult = restorationSuccessCsp;
@@ -1436,14 +1436,14 @@ public partial class RestoreChoose : BasePage
         bool hasError = true;
         try
         {
-            IMutex _mutex = ServiceFactory.getService() as IMutex;
+            IMutex _mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
 
             string sessionId = Session.SessionID;
             UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(sessionId);
 
             _mutex.ClearApplyAsUser();
             Session["Skin"] = null;
-            ILogin login = ServiceFactory.getService() as ILogin;
+            ILogin login = ServiceFactory.getService(typeof(ILogin)) as ILogin;
             login.UnRegister();
             System.Web.Security.FormsAuthentication.SignOut();
             Session.Clear();
@@ -1460,7 +1460,7 @@ public partial class RestoreChoose : BasePage
     {
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
         UserInfo ctx = (UserInfo)Session["UserInfo"];
         if (ctx == null)
@@ -1526,7 +1526,7 @@ public partial class RestoreChoose : BasePage
         BackupFileAdditionalInfo accountInfo = null;
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
         try
         {
@@ -1617,7 +1617,7 @@ public partial class RestoreChoose : BasePage
     {
         if (back == null)
         {
-            back = (IBack)ServiceFactory.getService(new CallParas(hostAndPort));
+            back = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(hostAndPort));
         }
         try
         {
@@ -1727,7 +1727,7 @@ public partial class RestoreChoose : BasePage
         bool hasError = true;
         try
         {
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             string mutexUrl = curMutexUrl;
             if (this.rdoCoverAccount != null)
             {
@@ -1754,7 +1754,7 @@ public partial class RestoreChoose : BasePage
     [AjaxPro.AjaxMethod]
     public string CheckMutex(string url, string accNum, string functionTag)
     {
-        IMutex mutex = ServiceFactory.getService() as IMutex;
+        IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
         try
         {
             try
@@ -1786,7 +1786,7 @@ public partial class RestoreChoose : BasePage
     [AjaxPro.AjaxMethod]
     public void LogOutFunction(string url, string accNum, string functionTag)
     {
-        IMutex mutex = ServiceFactory.getService() as IMutex;
+        IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
         if (mutex != null)
         {
             try
@@ -1820,7 +1820,7 @@ public partial class RestoreChoose : BasePage
         LANVAVIALogManager.Log("开始停用账套：" + databaseName + "的协同办公;");
         try
         {
-            ICSPService iCSPService = ServiceFactory.getService() as ICSPService;
+            ICSPService iCSPService = ServiceFactory.getService(typeof(ICSPService)) as ICSPService;
             iCSPService.StopRestoredOrgByDsName(databaseName);
         }
         catch (Exception ex)

@@ -38,14 +38,14 @@ public class FormReport_search : FormReportControlerBase
     protected System.Web.UI.WebControls.Button btnBack;
     protected System.Web.UI.HtmlControls.HtmlForm form1;
 
-    protected IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+    protected IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
 
-    protected IKeyWords keyWordsService = ServiceFactory.getService() as IKeyWords; 
-    protected IAccount _IAccount = ServiceFactory.getService() as IAccount;
-    protected IFunctionEnable functionEnableService = ServiceFactory.getService() as IFunctionEnable;
-    protected IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+    protected IKeyWords keyWordsService = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords; 
+    protected IAccount _IAccount = ServiceFactory.getService(typeof(IAccount)) as IAccount;
+    protected IFunctionEnable functionEnableService = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
+    protected IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
 
-    private IAccountOptionService accOptionService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+    private IAccountOptionService accOptionService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
 
     protected PeriodDTO startPeriod = new PeriodDTO();
     protected string templateId = "";
@@ -136,7 +136,7 @@ public class FormReport_search : FormReportControlerBase
         bool templateNotNull = true;
         if (PageCommon.IsGuidValidate(templateId))
         {
-            ITemplateInterface templateBll = ServiceFactory.getService() as ITemplateInterface;
+            ITemplateInterface templateBll = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             ReportTemplateBasicDTO baseTemplate = templateBll.GetTemplateBasicByID(new Guid(templateId));
             if (baseTemplate != null && baseTemplate.TemplateName.Length > 0)
             {
@@ -298,7 +298,7 @@ public class FormReport_search : FormReportControlerBase
                 {
                     //单个类id且不为空
 
-                    IReportType service = ServiceFactory.getService() as IReportType;
+                    IReportType service = ServiceFactory.getService(typeof(IReportType)) as IReportType;
                     ReportTypeDTO dto = service.GetReportTypeByID(new Guid(templateId));
                     // Only an existing type with a non-empty TypeID counts. A template GUID that
                     // is not a type id returns false.
@@ -319,7 +319,7 @@ public class FormReport_search : FormReportControlerBase
     /// <returns></returns>
     private List<ReportTypeDTO> GetReportTypeDTOListByParentID(String parentID)
     {
-        IReportType service = ServiceFactory.getService() as IReportType;
+        IReportType service = ServiceFactory.getService(typeof(IReportType)) as IReportType;
         List<ReportTypeDTO> tempList = service.GetReportTypeByParentID(new Guid(parentID));
         List<ReportTypeDTO> childList = new List<ReportTypeDTO>();
         List<ReportTypeDTO> list4parentid;
@@ -344,8 +344,8 @@ public class FormReport_search : FormReportControlerBase
     {
         string retStr = "";
         List<ReportTypeDTO> typeList = null;
-        IReportType service = ServiceFactory.getService() as IReportType;
-        ITemplateInterface tempService = ServiceFactory.getService() as ITemplateInterface;
+        IReportType service = ServiceFactory.getService(typeof(IReportType)) as IReportType;
+        ITemplateInterface tempService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
 
         if (String.IsNullOrEmpty(typeId))
         {
@@ -732,8 +732,8 @@ public class FormReport_search : FormReportControlerBase
         if (PageCommon.IsGuidValidate(templateId))
         {
   
-            ITemplateInterface templateBll = ServiceFactory.getService() as ITemplateInterface;
-            IReportType IReportTypeBLL = ServiceFactory.getService() as IReportType;
+            ITemplateInterface templateBll = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
+            IReportType IReportTypeBLL = ServiceFactory.getService(typeof(IReportType)) as IReportType;
             ReportTemplateBasicDTO template = templateBll.GetTemplateBasicByID(new Guid(templateId));
             ReportTypeDTO bastType = IReportTypeBLL.GetReportTypeByID(new Guid(templateId));
             // The template branch requires a name longer than one character, and the type branch

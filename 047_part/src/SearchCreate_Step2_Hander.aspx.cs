@@ -54,15 +54,15 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
     private static string colsTitle = "A;B;C;D;E;F;G;H;I;J;K;L;M;N;O;P;Q;R;S;T;U;V;W;X;Y;Z;AA;AB;AC;AD;AE;AF;AG;AH;AI;AJ;AK;AL;AM;AN;AO;AP;AQ;AR;AS;AT;AU;AV;AW;AX;AY;AZ;BA;BB;BC;BD;BE;BF;BG;BH;BI;BJ;BK;BL;BM;BN;BO;BP;BQ;BR;BS;BT;BU;BV;BW;BX;BY;BZ;CA;CB;CC;CD;CE;CF;CG;CH;CI;CJ;CK;CL;CM;CN;CO;CP;CQ;CR;CS;CT;CU;CV;CW;CX;CY;CZ;DA;DB;DC;DD;DE;DF;DG;DH;DI;DJ;DK;DL;DM;DN;DO;DP;DQ;DR;DS;DT;DU;DV;DW;DX;DY;DZ;EA;EB;EC;ED;EE;EF;EG;EH;EI;EJ;EK;EL;EM;EN;EO;EP;EQ;ER;ES;ET;EU;EV;EW;EX;EY;EZ;FA;FB;FC;FD;FE;FF;FG;FH;FI;FJ;FK;FL;FM;FN;FO;FP;FQ;FR;FS;FT;FU;FV;FW;FX;FY;FZ;GA;GB;GC;GD;GE;GF;GG;GH;GI;GJ;GK;GL;GM;GN;GO;GP;GQ;GR;GS;GT;GU;GV;GW;GX;GY;GZ;HA;HB;HC;HD;HE;HF;HG;HH;HI;HJ;HK;HL;HM;HN;HO;HP;HQ;HR;HS;HT;HU;HV;HW;HX;HY;HZ;IA;IB;IC;ID;IE;IF;IG;IH;II;IJ;IK;IL;IM;IN;IO;IP;IQ;IR;IS;IT;IU".ToLower();
         private FormReportControlerBase.AccountType accountType = FormReportControlerBase.AccountType.TUIIAccount;
         protected string urlquery = "?";
-        private IReportInterface _IReportInterface = ServiceFactory.getService() as IReportInterface;
-        private IReportFormulaEngine reportFormulaEngine = ServiceFactory.getService() as IReportFormulaEngine;
-        private ITemplateInterface templateService = ServiceFactory.getService() as ITemplateInterface;
-        private IKeyWords keyWordsService = ServiceFactory.getService() as IKeyWords;
-        private IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-        private Ufida.T.SM.AccountOption.Interface.IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
-        private Ufida.T.EAP.Privilege.Interface.IOperationService _IOperationService = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IOperationService;
-        private Ufida.T.EAP.FormReport.Interface.IReportType reportType = ServiceFactory.getService() as Ufida.T.EAP.FormReport.Interface.IReportType;
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount _IAccount = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+        private IReportInterface _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
+        private IReportFormulaEngine reportFormulaEngine = ServiceFactory.getService(typeof(IReportFormulaEngine)) as IReportFormulaEngine;
+        private ITemplateInterface templateService = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
+        private IKeyWords keyWordsService = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords;
+        private IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+        private Ufida.T.SM.AccountOption.Interface.IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
+        private Ufida.T.EAP.Privilege.Interface.IOperationService _IOperationService = ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IOperationService)) as Ufida.T.EAP.Privilege.Interface.IOperationService;
+        private Ufida.T.EAP.FormReport.Interface.IReportType reportType = ServiceFactory.getService(typeof(Ufida.T.EAP.FormReport.Interface.IReportType)) as Ufida.T.EAP.FormReport.Interface.IReportType;
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount _IAccount = ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.IAccount)) as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
 
         private Dictionary<string, string> dicGetdata_Get_FormulaValue = new Dictionary<string, string>();
 
@@ -253,7 +253,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
         /// </summary>
         private void GetTemplateData(string curPageId)
         {
-            ITemplateInterface template = ServiceFactory.getService() as ITemplateInterface;
+            ITemplateInterface template = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             try
             {
                 //得到基础数据
@@ -264,7 +264,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
                 string script = "";
                 string strsheetsText = "var obj = document.getElementById(\"" + PageCommon.GetCellName() + "\");";
                 CellScriptCreator cellSet = new CellScriptCreator("obj");
-                IReportServiceOutExtend outExtend = ServiceFactory.getService() as IReportServiceOutExtend;
+                IReportServiceOutExtend outExtend = ServiceFactory.getService(typeof(IReportServiceOutExtend)) as IReportServiceOutExtend;
                 List<ReportTemplateModelDTO> outDataList = new List<ReportTemplateModelDTO>();
                 bool isChange = false;
                 outDataList = outExtend.ProcessTemplateModel(base.CurrentSubSys, dataList, ref isChange);
@@ -313,7 +313,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             StringBuilder sb = new StringBuilder();
             this.keyWordsString = "";
             List<ReportKeyWordsDataDTO> list = new List<ReportKeyWordsDataDTO>();
-            IKeyWords KeyWordsService = ServiceFactory.getService() as IKeyWords;
+            IKeyWords KeyWordsService = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords;
             list = KeyWordsService.GetTemplateKeyWords(new Guid(PageId));
             sb.Append(keyWordsString);
             foreach (ReportKeyWordsDataDTO dto in list)
@@ -352,7 +352,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
                 this.Session[updateId] = list;
                 #endregion
 
-                ITemplateInterface template = ServiceFactory.getService() as ITemplateInterface;
+                ITemplateInterface template = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
                 List<ReportTemplateFormulasDTO> modelList = template.GetTemplateFormulasByID(new Guid(PageId));//公式模版列表
                 List<ReportTemplateModelDTO> sheetsRowAndCol = template.GetTemplateModelByID(new Guid(PageId));//获取表格行数列数
                 string str = "";
@@ -465,7 +465,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             Dictionary<int, string> dictSheetCalculatedFormula = new Dictionary<int, string>();//存放计算后的表公式列表
             if (reportFormulaEngine == null)
             {
-                reportFormulaEngine = ServiceFactory.getService() as IReportFormulaEngine;
+                reportFormulaEngine = ServiceFactory.getService(typeof(IReportFormulaEngine)) as IReportFormulaEngine;
             }            
             string sheetCalculatedFormula = reportFormulaEngine.CalculateReport(new Guid(templateId),  //调用报表计算引擎，生成计算后的公式
             keywordsList, sheetIndex, ref dicFormulaValue);            
@@ -827,12 +827,12 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             formula = Server.HtmlDecode(formula);
             if (reportFormulaEngine == null)
             {
-                reportFormulaEngine = ServiceFactory.getService() as IReportFormulaEngine;
+                reportFormulaEngine = ServiceFactory.getService(typeof(IReportFormulaEngine)) as IReportFormulaEngine;
             }
             formulaList = reportFormulaEngine.AnalyseFormula(formula);
             if (_IReportInterface == null)
             {
-                _IReportInterface = ServiceFactory.getService() as IReportInterface;
+                _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             string year = "";
             string period = "";
@@ -1315,7 +1315,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             string url = HttpContext.Current.Request.Url.ToString().ToLower();
             int num = url.IndexOf("/formreport/");
             url = url.Substring(num);
-            IMutex mutx = ServiceFactory.getService() as IMutex;
+            IMutex mutx = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             string functionCode = GetMutxFunctionCode();
             mutx.RegisterFunctionByTask(url, functionCode, taskId);
         }
@@ -1550,7 +1550,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
         {
             if (_IReportInterface == null)
             {
-                _IReportInterface = ServiceFactory.getService() as IReportInterface;
+                _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             if (string.Compare(currentOperate, OperatorType.Report.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
             {
@@ -1599,7 +1599,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             {
                 return false;
             }
-            IReportInterface _IReportInterface = ServiceFactory.getService() as IReportInterface;
+            IReportInterface _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             bool isSucceed = false;
             ReportBasicDTO exsitReportBasicInfo = null;
             //判断是否存在此报表如果不存在，则创建，存在则更新
@@ -1670,7 +1670,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
                 sb.Append("</ReportModel>");
                 string xml = sb.ToString();
                 //save report formula value                
-                IReportFormulaValue reportFormulaService = ServiceFactory.getService() as IReportFormulaValue; //保存值
+                IReportFormulaValue reportFormulaService = ServiceFactory.getService(typeof(IReportFormulaValue)) as IReportFormulaValue; //保存值
                 isSucceed = reportFormulaService.UpdateReportFormulaValue(reportId, templateId, xml, curSheet);
                 #endregion
             }
@@ -1693,7 +1693,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
         {
             if (_IReportInterface == null)
             {
-                _IReportInterface = ServiceFactory.getService() as IReportInterface;
+                _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             ReportBasicDTO basicDTO = _IReportInterface.GetReportBasicByID(new Guid(reportId));
 
@@ -1715,7 +1715,7 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
             StringBuilder sb = new StringBuilder();
             if (_IReportInterface == null)
             {
-                _IReportInterface = ServiceFactory.getService() as IReportInterface;
+                _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
             }
             List<string> errorList =
                 _IReportInterface.CheckReportData(new Guid(reportId));

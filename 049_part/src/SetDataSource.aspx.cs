@@ -708,9 +708,9 @@ public class CommonPage_printservices_SetDataSource : Page, System.Web.SessionSt
     }
     #endregion
 
-    private Ufida.T.EAP.Print.Interface.IPrintService printService = ServiceFactory.getService() as IPrintService;
-    private Ufida.T.EAP.Interface.IVoucherService vouService = ServiceFactory.getService() as IVoucherService;
-    private Ufida.T.EAP.Report.Interface.IReportPrint reportService = ServiceFactory.getService() as IReportPrint;
+    private Ufida.T.EAP.Print.Interface.IPrintService printService = ServiceFactory.getService(typeof(IPrintService)) as IPrintService;
+    private Ufida.T.EAP.Interface.IVoucherService vouService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
+    private Ufida.T.EAP.Report.Interface.IReportPrint reportService = ServiceFactory.getService(typeof(IReportPrint)) as IReportPrint;
     private string voucherName = "";
     [AjaxMethod]
     public List<TreeNodeInfo> LoadTreeNodes(string nodeValue, string voucherName, string templetaID, string printDirType, bool isSys)

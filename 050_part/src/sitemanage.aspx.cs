@@ -132,7 +132,7 @@ public class RuntimeView : BasePage, IRequiresSessionState
         //--加载系统数据
        
         #region{手动设置服务名称}
-        ILogin serivce = ServiceFactory.getService() as ILogin;
+        ILogin serivce = ServiceFactory.getService(typeof(ILogin)) as ILogin;
         DataTable dtSiteTable = serivce.GetSiteTable();
         SetResource(ref dtSiteTable);
         this.SiteGrid.DataSource = dtSiteTable;
@@ -153,7 +153,7 @@ public class RuntimeView : BasePage, IRequiresSessionState
             if (AccountManager.GetSetupVersion() == VersionTypeEnum.Standard)
             {
                 // 商业版+财务版一体化情况下只显示一行汇总信息
-                ILogin serivce = ServiceFactory.getService() as ILogin;
+                ILogin serivce = ServiceFactory.getService(typeof(ILogin)) as ILogin;
                 if (serivce.IsBizFiPack())
                 {
                     dt.Rows.Clear();
@@ -301,7 +301,7 @@ public class RuntimeView : BasePage, IRequiresSessionState
             UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(sessionID);
 
             //清除契约锁
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             mutex.ClearApplyAsUser(userol.AccountNum, userol.UserID);
         }
     }

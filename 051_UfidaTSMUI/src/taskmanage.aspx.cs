@@ -95,7 +95,7 @@ namespace Ufida.T.SM.UI
         [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
         private void ShowTask()
         {
-            IMutex Service = (IMutex)ServiceFactory.getService();
+            IMutex Service = (IMutex)ServiceFactory.getService(typeof(IMutex));
             DataTable dataTable = Service.GetTasks(true, null, null, TaskState.ANY, null, true).DataTable;
 
             // A null or empty table skips filtering and is bound as it is.

@@ -442,9 +442,9 @@ namespace Ufida.T.EAP.Formula
         [AjaxPro.AjaxMethod()]
         public List<TreeNodeInfo> LoadTreeNodes(string value, string data, string subSys)
         {
-            IReportFormulaExtend formulaExtend = Aop.ServiceFactory.getService() as IReportFormulaExtend;
-            IReportFormulaType formulaType = Aop.ServiceFactory.getService() as IReportFormulaType;
-            IReportFormula formulaService = Aop.ServiceFactory.getService() as IReportFormula;
+            IReportFormulaExtend formulaExtend = Aop.ServiceFactory.getService(typeof(IReportFormulaExtend)) as IReportFormulaExtend;
+            IReportFormulaType formulaType = Aop.ServiceFactory.getService(typeof(IReportFormulaType)) as IReportFormulaType;
+            IReportFormula formulaService = Aop.ServiceFactory.getService(typeof(IReportFormula)) as IReportFormula;
 
             ReportSubSysDTO report = 0;
             List<ReportFormulaTypeDTO> listTree = new List<ReportFormulaTypeDTO>();
@@ -598,7 +598,7 @@ namespace Ufida.T.EAP.Formula
         [AjaxPro.AjaxMethod()]
         public Formula GetFormula(string formulaId)
         {
-            IReportFormula formulaService = Aop.ServiceFactory.getService() as IReportFormula;
+            IReportFormula formulaService = Aop.ServiceFactory.getService(typeof(IReportFormula)) as IReportFormula;
 
             
 
@@ -690,7 +690,7 @@ namespace Ufida.T.EAP.Formula
         {
             bool isLeaf = true;
 
-            var service = Aop.ServiceFactory.getService() as IReportFormulaType;
+            var service = Aop.ServiceFactory.getService(typeof(IReportFormulaType)) as IReportFormulaType;
 
             var list = service.GetAllFormulaType();
             foreach (ReportFormulaTypeDTO typeDTO in list)
@@ -713,7 +713,7 @@ namespace Ufida.T.EAP.Formula
                 return isTemplate;
             }
 
-            var service = Aop.ServiceFactory.getService() as ITemplateInterface;
+            var service = Aop.ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
 
             var list = service.GetTemplateBasicByTable(ReportSubSysDTO.Voucher);
             foreach (ReportTemplateBasicDTO typeDTO in list)

@@ -46,8 +46,8 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
     private String dlGroupId = "A3CEC8DC-257F-4DE9-80B1-D09E2D73135F";
     //用户组 主管组
     private string masterGroupId = "F4CD8148-6B07-4E49-97DA-BC3C97049CA2";
-    private IOperationService _IOperationService = ServiceFactory.getService() as IOperationService;
-    private IFunctionAuthService functionAuth = (IFunctionAuthService)ServiceFactory.getService();
+    private IOperationService _IOperationService = ServiceFactory.getService(typeof(IOperationService)) as IOperationService;
+    private IFunctionAuthService functionAuth = (IFunctionAuthService)ServiceFactory.getService(typeof(IFunctionAuthService));
     protected VoucherHelper voucherHelper;
 
     #endregion
@@ -402,7 +402,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
     [AjaxMethod]
     public string StopedBeforeChecked(string userId)
     {
-        IWFAuditService wfService = (IWFAuditService)ServiceFactory.getService();
+        IWFAuditService wfService = (IWFAuditService)ServiceFactory.getService(typeof(IWFAuditService));
         bool b = wfService.CheckHasUnHandledWFTasksByUserID(userId);
         if (b)
         {
@@ -459,7 +459,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
     [AjaxMethod]
     public string UnbindSpace(string uid)
     {
-        ILogin accountService = ServiceFactory.getService() as ILogin;
+        ILogin accountService = ServiceFactory.getService(typeof(ILogin)) as ILogin;
         if (!accountService.SSORemoveAssociateForEsn(uid))
         {
             return "0";
@@ -738,7 +738,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
                 {
                     if (!groupId.Equals(masterGroupId, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        IAccount accountService = (IAccount)ServiceFactory.getService();
+                        IAccount accountService = (IAccount)ServiceFactory.getService(typeof(IAccount));
                         UFTable table = accountService.GetAccounts();
                         if (table.DataTable != null)
                         {
@@ -818,7 +818,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
     /// <returns></returns>
     private bool bUserGroupIsChange(UserDTO userDto)
     {
-        IUserService _userService = ServiceFactory.getService() as IUserService;
+        IUserService _userService = ServiceFactory.getService(typeof(IUserService)) as IUserService;
 
         string oldUserGroupID = string.Empty;
         oldUserGroupID = _userService.FindUserGroup(userDto.ID.ToString())[0]["GroupId"].ToString();
@@ -846,7 +846,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
         }
         us.ClearUserSessionCache(dto.ID.ToString());//清空登录信息缓存
 
-        IPrivilegeCacheService ipcService = ServiceFactory.getService() as IPrivilegeCacheService;
+        IPrivilegeCacheService ipcService = ServiceFactory.getService(typeof(IPrivilegeCacheService)) as IPrivilegeCacheService;
         ipcService.ClearPrivilegeCache();
         //判断当前用户是否是将自己修改了
         if (dto.ID != null && userinfo.UserID.ToLower() == dto.ID.ToString().ToLower())
@@ -927,7 +927,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
             u.ID = ObjectID.NewObjectID();
         }
         bool b = false;
-        IPersonService personService = ServiceFactory.getService() as IPersonService;
+        IPersonService personService = ServiceFactory.getService(typeof(IPersonService)) as IPersonService;
         if (dto.GetFieldValue("IdCode") != null)//表示按id建立关系
         {
             string perId = "";
@@ -1047,12 +1047,12 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
     }
     #endregion
 
-    IAccountOptionService iaccountoption = (IAccountOptionService)ServiceFactory.getService();
-    private IFunctionEnable ifun = (IFunctionEnable)ServiceFactory.getService();
-    private IUserDefineArticleService userDefine = (IUserDefineArticleService)ServiceFactory.getService();
-    private IMarketingOrganService marketSerivce = (IMarketingOrganService)ServiceFactory.getService();
-    private IAccount accountService = (IAccount)ServiceFactory.getService();
-    private IOperationLogService oprtLog = (IOperationLogService)ServiceFactory.getService();
-    private IHoldFunctionAuthService iholdFunAuth = (IHoldFunctionAuthService)ServiceFactory.getService();
+    IAccountOptionService iaccountoption = (IAccountOptionService)ServiceFactory.getService(typeof(IAccountOptionService));
+    private IFunctionEnable ifun = (IFunctionEnable)ServiceFactory.getService(typeof(IFunctionEnable));
+    private IUserDefineArticleService userDefine = (IUserDefineArticleService)ServiceFactory.getService(typeof(IUserDefineArticleService));
+    private IMarketingOrganService marketSerivce = (IMarketingOrganService)ServiceFactory.getService(typeof(IMarketingOrganService));
+    private IAccount accountService = (IAccount)ServiceFactory.getService(typeof(IAccount));
+    private IOperationLogService oprtLog = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
+    private IHoldFunctionAuthService iholdFunAuth = (IHoldFunctionAuthService)ServiceFactory.getService(typeof(IHoldFunctionAuthService));
 
 }

@@ -130,7 +130,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                 //获取当前版本
                 if (currentVersion.Equals(version))
                 {
-                    IVersionUpdate upgradeup = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+                    IVersionUpdate upgradeup = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
                     upgradeup.SetUserInfo(CurrentUserInfo);
                     string currentVersionStr = upgradeup.GetCurProductVersionNum();
                     currentVersion = new TongVersion(currentVersionStr);
@@ -285,8 +285,8 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         public string GetDefaultBackupPath()
         {
             string backPath = string.Empty;
-            accountService = ServiceFactory.getService() as IAccount;
-            backService = (IBack)ServiceFactory.getService(new CallParas(HostWithPort));
+            accountService = ServiceFactory.getService(typeof(IAccount)) as IAccount;
+            backService = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(HostWithPort));
             DataTable configTable = new DataTable();
             configTable = backService.GetConfigTable();
             bool isLocal = true;
@@ -319,7 +319,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         public string CheckBackupPath(string path)
         {
             DataTable dtConfig = new DataTable();
-            backService = (IBack)ServiceFactory.getService();
+            backService = (IBack)ServiceFactory.getService(typeof(IBack));
             dtConfig = backService.GetConfigTable();
             string serverName = "";
             bool isLocal = true;
@@ -378,7 +378,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             try
             {
 
-                upgradeService = (IUpgrade)ServiceFactory.getService(new CallParas(HostWithPort));
+                upgradeService = (IUpgrade)ServiceFactory.getService(typeof(IUpgrade), new CallParas(HostWithPort));
                 UpgradeContext upgradeContext = new UpgradeContext();
                 upgradeContext.CurrentAccDB = DSName;
                 LANVAVIALogManager.Log("HostWithPort：" + HostWithPort);
@@ -450,10 +450,10 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             }
 
             LANVAVIALogManager.Log("call accountService.UpdateAccountNo");
-            accountService = ServiceFactory.getService() as IAccount;
+            accountService = ServiceFactory.getService(typeof(IAccount)) as IAccount;
             accountService.UpdateAccountNo(CurrentVersion.ToString(), DSName);
             accountService.SetAccountIsUninstall(DSName, false);
-            serverRefreshService = (IServerRefresh)ServiceFactory.getService();
+            serverRefreshService = (IServerRefresh)ServiceFactory.getService(typeof(IServerRefresh));
             serverRefreshService.RefreshDBConnection();
             serverRefreshService.ClearCache();
             LANVAVIALogManager.Log("升级账套过程执行完成");
@@ -478,7 +478,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         [AjaxPro.AjaxMethod]
         public String[] RestoreUpgradeValidate(string path)
         {
-            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = versionUpdateService.GetBackupFileAdditionalInfo(path);
             string[] messages = new string[2];
@@ -541,8 +541,8 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             LANVAVIALogManager.Log("RestoreUpgrade begin");
             Session["DATA_Upgrade_Result"] = "";
             UpgradeProcessState upgradeState = new UpgradeProcessState();
-            accountService = ServiceFactory.getService() as IAccount;
-            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            accountService = ServiceFactory.getService(typeof(IAccount)) as IAccount;
+            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = versionUpdateService.GetBackupFileAdditionalInfo(path);
             bool result = CheckHasDoubleAccount(additionalInfo);
@@ -576,7 +576,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                     outDsName = accStruct.DsName;
                     #endregion
                 }
-                serverRefreshService = (IServerRefresh)ServiceFactory.getService();
+                serverRefreshService = (IServerRefresh)ServiceFactory.getService(typeof(IServerRefresh));
                 serverRefreshService.RefreshDBConnection();
                 serverRefreshService.ClearCache();
                 #endregion
@@ -603,7 +603,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             {
                 Session["DATA_Upgrade_Result"] = "";
                 #region 升级
-                upgradeService = (IUpgrade)ServiceFactory.getService(new CallParas(HostWithPort));
+                upgradeService = (IUpgrade)ServiceFactory.getService(typeof(IUpgrade), new CallParas(HostWithPort));
                 UpgradeContext upgradeContext = new UpgradeContext();
                 upgradeContext.CurrentAccDB = outDsName;
                 upgradeContext.UpgradeInfo = upgradeService.GetProductInfo(upgradeContext.CurrentAccDB);//获取升级产品信息
@@ -648,7 +648,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                 }
                 accountService.UpdateAccountNo(upgradeContext.UpgradeInfo.HighEndVersion.ToString(), outDsName);
                 accountService.SetAccountIsUninstall(upgradeContext.CurrentAccDB, false);
-                serverRefreshService = (IServerRefresh)ServiceFactory.getService();
+                serverRefreshService = (IServerRefresh)ServiceFactory.getService(typeof(IServerRefresh));
                 serverRefreshService.RefreshDBConnection();
                 serverRefreshService.ClearCache();
                 LANVAVIALogManager.Log("升级后缓存信息完成");
@@ -683,11 +683,11 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         [AjaxPro.AjaxMethod]
         public void EndAccVersionUpdate(string serverFilePath)
         {
-            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = versionUpdateService.GetBackupFileAdditionalInfo(serverFilePath);
             LogoutMutex(additionalInfo.AccountNum, "SYS10004");
-            serverRefreshService = (IServerRefresh)ServiceFactory.getService();
+            serverRefreshService = (IServerRefresh)ServiceFactory.getService(typeof(IServerRefresh));
             serverRefreshService.RefreshDBConnection();
             serverRefreshService.ClearCache();
         }
@@ -699,7 +699,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         [AjaxPro.AjaxMethod]
         public int CheckFileIsValidate(string serverFilePath)
         {
-            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
             UserInfo user = CurrentUserInfo;
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             return versionUpdateService.CheckFileIsValidate(serverFilePath);
@@ -714,12 +714,12 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             LANVAVIALogManager.Log("UpgradeByPostCode");
             bool needCatch = false;
             System.Text.StringBuilder stb = new System.Text.StringBuilder();
-            accountOptionService = ServiceFactory.getService() as IAccountOptionService;
-            accountService = ServiceFactory.getService() as IAccount;
+            accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
+            accountService = ServiceFactory.getService(typeof(IAccount)) as IAccount;
             try
             {
                 accountOptionService.ClearAccountInfoCache(context.CurrentAccDB);
-                var versionControl = ServiceFactory.getService() as IVersionControl;
+                var versionControl = ServiceFactory.getService(typeof(IVersionControl)) as IVersionControl;
                 AccountStruct accountStruct = new AccountStruct();
                 accountStruct.Version = context.UpgradeInfo.HighEndProduct.ToString();
                 accountStruct.VersionNum = context.UpgradeInfo.HighEndVersion.ToString();
@@ -734,7 +734,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                 stb.Append(err.Message);
             }
             /*设置所有功能的启用禁用操作*/
-            var functionEnable = ServiceFactory.getService() as IFunctionEnable;
+            var functionEnable = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
             try
             {
                 functionEnable.DoAllFunctionOperator(context.CurrentAccDB);
@@ -761,7 +761,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             /*设置所有单据审核操作*/
             try
             {
-                var auditService = ServiceFactory.getService() as IVoucherTypeService;
+                var auditService = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
                 auditService.DoAllAuditOperate(context.CurrentAccDB);
                 LANVAVIALogManager.Log("UpgradeByPostCode5");
             }
@@ -771,7 +771,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                 needCatch = true;
                 stb.Append(err.Message);
             }
-            var optExpressinoService = ServiceFactory.getService() as IOptExpressionService;
+            var optExpressinoService = ServiceFactory.getService(typeof(IOptExpressionService)) as IOptExpressionService;
 
             //重算返回的是出错信息,暂时都不用
             IList<AccInformationDTO> funList;
@@ -821,7 +821,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         /// <returns></returns>
         private string CheckHasMutex(string accountNum, string functionCode)
         {
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             if (mutex != null)
             {
                 try
@@ -848,7 +848,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         /// <param name="functionCode"></param>
         private void LogoutMutex(string accountNum, string functionCode)
         {
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService(typeof(IMutex)) as IMutex;
             if (mutex != null)
             {
                 mutex.LogoutFunction("WebSite\\CommonPage\\SetupAccount\\VersionUpdate\\VersionUpdate.aspx", accountNum, functionCode);
@@ -861,7 +861,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         /// <returns></returns>
         private bool CheckHasDoubleAccount(BackupFileAdditionalInfo additionalInfo)
         {
-            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            versionUpdateService = (IVersionUpdate)ServiceFactory.getService(typeof(IVersionUpdate), new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             return versionUpdateService.CheckHasDoubleAccount(additionalInfo);
         }
@@ -875,7 +875,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         private string CheckLocal(string path)
         {
 
-            accountService = (IAccount)ServiceFactory.getService(new CallParas(HostWithPort));
+            accountService = (IAccount)ServiceFactory.getService(typeof(IAccount), new CallParas(HostWithPort));
             return accountService.CheckDBDataPath(path);
         }
         /// <summary>
@@ -887,7 +887,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         private string CheckRemote(string path, string serverName)
         {
 
-            accountService = ServiceFactory.getService() as IAccount;
+            accountService = ServiceFactory.getService(typeof(IAccount)) as IAccount;
             string errorMessage = accountService.CheckRemotePath(path, serverName);
             if (errorMessage == null)
             {
@@ -907,7 +907,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         /// <returns></returns>
         private bool BackupAccount(string backupPath)
         {
-            backService = (IBack)ServiceFactory.getService(new CallParas(HostWithPort));
+            backService = (IBack)ServiceFactory.getService(typeof(IBack), new CallParas(HostWithPort));
             DateTime backuptime = DateTime.Now;
             string Postfix = backuptime.ToString("yyyyMMddHHmmss");
             string backupFileName = "[" + AccountNum.ToString().PadLeft(6, '0') + "]" + AccountName + Postfix;
@@ -978,7 +978,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
         {
             if (accountOptionService == null)
             {
-                accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             }
             var data = accountOptionService.GetAccountInfo(sysId, name);
             return data;

@@ -55,8 +55,8 @@ namespace Ufida.T.SM.MessageCenter.UI
         protected System.Web.UI.HtmlControls.HtmlForm form2010;
         protected System.Web.UI.WebControls.Label lblShow;
 
-        private Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule voucherRuleService = ServiceFactory.getService() as Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule;
-        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+        private Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule voucherRuleService = ServiceFactory.getService(typeof(Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule)) as Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule;
+        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
         /// <summary>
         /// 保存数据时使用的formatStr
         /// </summary>
@@ -452,7 +452,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         /// </summary>
         private void LoadDTOData()
         {
-            IMessageCenterService msgCenterService = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService msgCenterService = ServiceFactory.getService(typeof(IMessageCenterService)) as IMessageCenterService;
             if (CurrentDTO.SMS)
             {
                 SMSettings dto = msgCenterService.GetSettings(typeof(SMSettings)) as SMSettings;
@@ -613,7 +613,7 @@ namespace Ufida.T.SM.MessageCenter.UI
                         return;
                     }
                 }
-                IVoucherMessageRule voucherMsgRule = ServiceFactory.getService() as IVoucherMessageRule;
+                IVoucherMessageRule voucherMsgRule = ServiceFactory.getService(typeof(IVoucherMessageRule)) as IVoucherMessageRule;
 
                 // This is the second pass over formatStr, which GetSendTime must already have
                 // built. The "{0}" it left is replaced with the voucher id, with ';' removed.
@@ -833,7 +833,7 @@ namespace Ufida.T.SM.MessageCenter.UI
                     return;
                 }
 
-                ISMSTemplate smsTemplate = ServiceFactory.getService() as ISMSTemplate;
+                ISMSTemplate smsTemplate = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
                 voucherMessageRuleDTO.SMSTemplateDTO = smsTemplate.FindDtoByObject(this.voucherMessageRuleDTO.IdmessageObject.ToString());
                 if (voucherMessageRuleDTO.SMSTemplateDTO != null && !string.IsNullOrEmpty(voucherMessageRuleDTO.SMSTemplateDTO.SelectFields))
                 {
@@ -904,7 +904,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         /// </summary>
         private void LoadPrintTemplate()
         {
-            Ufida.T.EAP.Print.Interface.IPrintService service = ServiceFactory.getService() as Ufida.T.EAP.Print.Interface.IPrintService;
+            Ufida.T.EAP.Print.Interface.IPrintService service = ServiceFactory.getService(typeof(Ufida.T.EAP.Print.Interface.IPrintService)) as Ufida.T.EAP.Print.Interface.IPrintService;
             IList<Ufida.T.EAP.Print.DTO.PrintTemplateDTO> templateList = service.GetSelectTemplateList(this.printTemplateName);
             List<EnumItem> printEnumItems = new List<EnumItem>();
             foreach (Ufida.T.EAP.Print.DTO.PrintTemplateDTO dto in templateList)
@@ -948,7 +948,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         [AjaxPro.AjaxMethod]
         public bool IsNeedAudit(string menuCode)
         {
-            Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService service = ServiceFactory.getService() as Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService;
+            Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService service = ServiceFactory.getService(typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService)) as Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService;
 
             // Single quotes are doubled before the value is put into the filter. Only the first
             // match found is used.
@@ -961,7 +961,7 @@ namespace Ufida.T.SM.MessageCenter.UI
 
         [AjaxPro.AjaxMethod]
         public int GetSmsServiceType() {
-            IMessageCenterService msgCenterService = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService msgCenterService = ServiceFactory.getService(typeof(IMessageCenterService)) as IMessageCenterService;
             SMSettings dto = msgCenterService.GetSettings(typeof(SMSettings)) as SMSettings;
             if (dto != null) {
                 return dto.ServiceType;
@@ -979,7 +979,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             if (string.IsNullOrEmpty(strMessageType) || strMessageType == "undefine") {
                 return false;
             }
-            IMessageCenterService msgCenterService = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService msgCenterService = ServiceFactory.getService(typeof(IMessageCenterService)) as IMessageCenterService;
             MessageType msgType = MessageType.Email;
             // Unknown names fall back to e-mail.
             switch (strMessageType.ToLower()) { 
@@ -1003,7 +1003,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         /// </summary>
         [AjaxPro.AjaxMethod]
         public bool CheckESNOpen() {
-            IAccount service = ServiceFactory.getService() as IAccount;
+            IAccount service = ServiceFactory.getService(typeof(IAccount)) as IAccount;
             UserInfo information = System.Web.HttpContext.Current.Session["UserInfo"] as UserInfo;
             bool isBandCloud = service.CheckHasBindEns(information.AccountID);
             return isBandCloud;
@@ -1025,7 +1025,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             if (string.Compare(menuCode, "SA03", true) == 0)
             {
                 UserInfo information = (UserInfo)System.Web.HttpContext.Current.Session["UserInfo"];
-                IAccount service = ServiceFactory.getService() as IAccount;
+                IAccount service = ServiceFactory.getService(typeof(IAccount)) as IAccount;
                 isPartnerSpace = service.CheckHasBindPartnerSpace(information.AccountID);
             }
             return isPartnerSpace;

@@ -72,7 +72,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
         public string GetWFXMLByBizCode(string bizCode)
         {
-            IWFSolutionService service = ServiceFactory.getService() as IWFSolutionService;
+            IWFSolutionService service = ServiceFactory.getService(typeof(IWFSolutionService)) as IWFSolutionService;
             string wfXML = service.GetWFSolutionXMLByBizCode(bizCode);
 
             #region 解决UAP平台bug菜单配置为空问题，将搜索名称SearchName赋值
@@ -181,10 +181,10 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
             WFSessionMsg sessionMsg = new WFSessionMsg();
             sessionMsg.ClearSession();
 
-            IWFSolutionService service = ServiceFactory.getService() as IWFSolutionService;
+            IWFSolutionService service = ServiceFactory.getService(typeof(IWFSolutionService)) as IWFSolutionService;
             service.SaveWFSolution(bizCode, xml);
 
-            IWFAuditService iaudit = ServiceFactory.getService() as IWFAuditService;
+            IWFAuditService iaudit = ServiceFactory.getService(typeof(IWFAuditService)) as IWFAuditService;
             return iaudit.CheckHasUnHandledWFTasksByBizCode(bizCode);
         }
 
@@ -196,7 +196,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
         [AjaxPro.AjaxMethod]
         public String GetConditionDescription(string planID)
         {
-            IWFAuditService service = ServiceFactory.getService() as IWFAuditService;
+            IWFAuditService service = ServiceFactory.getService(typeof(IWFAuditService)) as IWFAuditService;
             return service.GetConditionDescription(planID);
         }
 
@@ -206,13 +206,13 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
         [AjaxPro.AjaxMethod]
         public bool CheckHasInProcess(string bizCode)
         {
-            IWFAuditService iWFAudit = ServiceFactory.getService() as IWFAuditService;
+            IWFAuditService iWFAudit = ServiceFactory.getService(typeof(IWFAuditService)) as IWFAuditService;
             return iWFAudit.CheckHasInProcess(bizCode);
         }
 
         private List<string> GetOriginalUserIDList()
         {
-            IUserService ser = (IUserService)ServiceFactory.getService();
+            IUserService ser = (IUserService)ServiceFactory.getService(typeof(IUserService));
             DataTable dtUserByPrjCode = ser.ConstructUserMenu().DataTable;
 
             List<string> userIDList = new List<string>();
@@ -264,7 +264,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
         [AjaxPro.AjaxMethod]
         public bool ClearUnHandledTaskAndSubmitLogs(string bizCode)
         {
-            IWFAuditService iWFAudit = ServiceFactory.getService() as IWFAuditService;
+            IWFAuditService iWFAudit = ServiceFactory.getService(typeof(IWFAuditService)) as IWFAuditService;
             return iWFAudit.ClearUnHandledTaskAndSubmitLogs(bizCode);
         }
 
@@ -304,7 +304,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
 
         private void UpdateSearchPlan(SearchPlanInfo searchPlan)
         {
-            ISearchService service = ServiceFactory.getService() as ISearchService;
+            ISearchService service = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             service.UpdateSearchPlanInfo(searchPlan, false);
         }
 
@@ -315,7 +315,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
         /// <returns></returns>
         private SearchPlanInfo GetSearchPlan(string planID)
         {
-            ISearchService service = ServiceFactory.getService() as ISearchService;
+            ISearchService service = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             return service.GetSearchPlanInfoByID(planID);
         } 
 
@@ -349,7 +349,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
                 return;
             }
 
-            ISearchService service = ServiceFactory.getService() as ISearchService;
+            ISearchService service = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             service.DeleteSearchPlanInfo(planID);
         }
 

@@ -55,12 +55,12 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
     private UserInfo user;
 
     private Hashtable htUserDefineItems = new Hashtable();
-    public static IUserDefineArticleIOService myUDAService = ServiceFactory.getService() as Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleIOService;
-    public static IEnumService myEnumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
-    public static IVoucherService vouService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
-    public static IUserDefineService userDefineService = ServiceFactory.getService() as Ufida.T.EAP.VoucherDesign.Interface.IUserDefineService;	
-    public static IDTODictService dtoDictService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IDTODictService;
-    public static Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable functionEnableService = ServiceFactory.getService() as Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable;
+    public static IUserDefineArticleIOService myUDAService = ServiceFactory.getService(typeof(Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleIOService)) as Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleIOService;
+    public static IEnumService myEnumService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
+    public static IVoucherService vouService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
+    public static IUserDefineService userDefineService = ServiceFactory.getService(typeof(Ufida.T.EAP.VoucherDesign.Interface.IUserDefineService)) as Ufida.T.EAP.VoucherDesign.Interface.IUserDefineService;	
+    public static IDTODictService dtoDictService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService)) as Ufida.T.EAP.Interface.IDTODictService;
+    public static Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable functionEnableService = ServiceFactory.getService(typeof(Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)) as Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable;
     #endregion
 
     #region base override
@@ -210,7 +210,7 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
         VoucherHelper.Refresh();
         hidValue.Value = "0";
 
-        IOperationLogService myOperationLogService = (IOperationLogService)ServiceFactory.getService();
+        IOperationLogService myOperationLogService = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
         if (voucherInfo.VoucherStyle != 6)
         {
             myOperationLogService.AddLog(BringType.Right, "SYS", "SYS0704", voucherInfo.Title + ResourceHelper.GetResourceValue("Voucher", "Voucher8048"), Status.Success, "",
@@ -1446,7 +1446,7 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
     [AjaxMethod]
     public bool IsDateTime(string idDto, string fldName)
     {
-        IUserDefineService userDefineService = ServiceFactory.getService() as IUserDefineService;
+        IUserDefineService userDefineService = ServiceFactory.getService(typeof(IUserDefineService)) as IUserDefineService;
         if (string.IsNullOrEmpty(idDto))
             idDto = "00000000-0000-0000-0000-000000000000";
 
@@ -1643,7 +1643,7 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
 
             VoucherHelper.Refresh();
 
-            IOperationLogService myOperationLogService = (IOperationLogService)ServiceFactory.getService();
+            IOperationLogService myOperationLogService = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
             if (voucherInfo.VoucherStyle != 6)
             {
                 myOperationLogService.AddLog(BringType.Right, "SYS", "SYS0704", voucherInfo.Title + ResourceHelper.GetResourceValue("Voucher", "Voucher8048"), Status.Success, "",

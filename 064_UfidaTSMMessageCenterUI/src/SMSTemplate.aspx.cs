@@ -53,13 +53,13 @@ namespace Ufida.T.SM.MessageCenter.UI
         protected global::System.Web.UI.WebControls.Label lblDetailSendUnit;
 
         //短信服务
-        private ISMSTemplate smsService = ServiceFactory.getService() as ISMSTemplate;
+        private ISMSTemplate smsService = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
         /// <summary>
         /// The services are fetched once per page instance through the same factory call, cast by
         /// interface; a failed cast leaves the field null.
         /// </summary>
-        private IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
-        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+        private IVoucherTypeService voucherTypeService = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
+        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
 
         #region 内容数据项
         /// <summary>
@@ -282,7 +282,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         {
             // The first argument to IsHasAuth is passed empty; the right is looked up by menu code
             // and action name.
-            IHoldFunctionAuthService priviledgeService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService priviledgeService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
             isHasAdd = priviledgeService.IsHasAuth("", menuCode, "Add");
             isHasUpdate = priviledgeService.IsHasAuth("", menuCode, "Edit");
         }
@@ -645,7 +645,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             }
             VoucherTypeDTO dto = voucherTypeService.FindById(this.messageObject);
 
-            IVoucherService vouservice = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vouservice = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo voucherinfo = vouservice.getVoucherInfo(dto.VoucherName);
             foreach (TableInfo tableinfo in voucherinfo.Tables)
             {
@@ -675,7 +675,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             }
             VoucherTypeDTO dto = voucherTypeService.FindById(messageObject);
 
-            IVoucherService vouservice = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vouservice = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo voucherinfo = vouservice.getVoucherInfo(dto.VoucherName);
             foreach (TableInfo tableinfo in voucherinfo.Tables)
             {
@@ -1128,7 +1128,7 @@ namespace Ufida.T.SM.MessageCenter.UI
 
             try
             {
-                IMessageAssociateInfo service = ServiceFactory.getService() as IMessageAssociateInfo;
+                IMessageAssociateInfo service = ServiceFactory.getService(typeof(IMessageAssociateInfo)) as IMessageAssociateInfo;
                 // Single quotes are doubled so the object id cannot end the SQL string literal.
                 string condition = string.Format(@" messageobject='{0}' and associatetype='E329F348-E490-47FC-B8A7-B6A9CE26E15C'", (messageObject ?? string.Empty).Replace("'", "''"));
                 service.FindDTO(condition);
@@ -1149,12 +1149,12 @@ namespace Ufida.T.SM.MessageCenter.UI
         /// </summary>
         private void GetVoucherDataItem(string voucherName)
         {
-            IVoucherService service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService service = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo info = service.getVoucherInfo(voucherName);
 
 
             IList<string> dtoSetedFields = new List<string>();
-            ISMSTemplate smsService = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate smsService = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
             // The returned field names are compared in lower case, so they are expected in lower
             // case.
             dtoSetedFields = smsService.getDTODevelopFields(info.DtoName);
@@ -1247,12 +1247,12 @@ namespace Ufida.T.SM.MessageCenter.UI
         private void GetVoucherDataItem2(string voucherName)
         {
 
-            IVoucherService service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService service = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo info = service.getVoucherInfo(voucherName);
 
 
             IList<string> dtoSetedFields = new List<string>();
-            ISMSTemplate smsService = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate smsService = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
             dtoSetedFields = smsService.getDTODevelopFields(info.DtoName);
 
 
@@ -1422,7 +1422,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         private void AddTableColumn3(TableInfo tinfo, bool isMoreDetail)
         {
             IList<string> dtoSetedFields = new List<string>();
-            ISMSTemplate smsService = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate smsService = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
             string dtoName = tinfo.DtoName;
             dtoSetedFields = smsService.getDTODevelopFields(dtoName);
 
@@ -1651,7 +1651,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         private string FormatFieldByPrintTemplate(string oldField)
         {
             string associatefield = string.Empty;
-            IMessageAssociateInfo service = ServiceFactory.getService() as IMessageAssociateInfo;
+            IMessageAssociateInfo service = ServiceFactory.getService(typeof(IMessageAssociateInfo)) as IMessageAssociateInfo;
             //单据数据项
             UFTable tbl = service.FindTable(@"associatefield", string.Format(@"messageobject='{0}' and associatetype='FC996A2E-17C2-4838-999C-568AA1BEC96C'", (messageObject ?? string.Empty).Replace("'", "''")));
 
@@ -1761,7 +1761,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             #region 表体字段
             try
             {
-                IReportService service = ServiceFactory.getService() as IReportService;
+                IReportService service = ServiceFactory.getService(typeof(IReportService)) as IReportService;
                 IList<ReportTableCol> cols = service.GetOnlyReportTableColsByName(dto.Code, null, false);
                 foreach (ReportTableCol col in cols)
                 {
@@ -1797,7 +1797,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             {
                 this.messageObject = Request.QueryString["MessageObject"];
             }
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem dto = service.getEnumItem(this.messageObject);
             #region 表头部分
             //Add a DetailCount ListItem.
@@ -1817,7 +1817,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             #region 表体字段
             try
             {
-                IColumnSetService columnservice = ServiceFactory.getService() as IColumnSetService;
+                IColumnSetService columnservice = ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
                 // Alert fields come from the column set named by the enum Code.
                 UFTable tblcol = columnservice.GetColumnSetTable(dto.Code, @"Field,Caption,isSystem", false);
 
@@ -1850,7 +1850,7 @@ namespace Ufida.T.SM.MessageCenter.UI
         /// <returns>返回找到的主键的值</returns>
         private string GetEnumItemIDByCode(string messageRuleType)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem item = enumService.getEnumValue(@"MessageType", messageRuleType);
             return item != null ? item.Id : null;
         }

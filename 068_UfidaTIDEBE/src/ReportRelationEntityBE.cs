@@ -26,7 +26,7 @@ namespace Ufida.T.IDE.BE
         {
             // The customization switch is read again on every call. If the service is not an
             // IAccountOptionService, the cast gives null and the next line throws.
-            var accountOptionService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountOptionService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var allowCustomerDevelop = (bool)accountOptionService.GetAccValue(typeof(bool), "AllowCustomerDevelop");
 
             // The three status checks are independent. A DTO in any other status passes through

@@ -50,13 +50,13 @@ public class RegistOrgRetT : RegistOrgRetPageBase, System.Web.SessionState.IRequ
 
         try
         {
-            ICSPService svr = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as ICSPService;
+            ICSPService svr = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ICSPService))) as ICSPService;
             bool bIsTokenValid = svr.CheckAppConnection();
             if (!bIsTokenValid)
             {
                 string ServiceName = "MelriLinUpgradeService1160";
                 string host = ClientConstants.nowUseHost + ":" + ClientConstants.YYTPort;
-                IServiceMonitor service1 = ((IServiceMonitor)(ServiceFactory.getService(new CallParas(host))));
+                IServiceMonitor service1 = ((IServiceMonitor)(ServiceFactory.getService(typeof(IServiceMonitor), new CallParas(host))));
                 service1.StartServic(ServiceName);
             }
         }

@@ -28,11 +28,11 @@ using System.Text;
 [AjaxNamespace("SearchCreateStep2")]
 public class FormReport_SearchCreate_Step2 : FormReportControlerBase
 {
-    protected IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-    protected IKeyWords keyWordsService = ServiceFactory.getService() as IKeyWords;
-    protected IAccount _IAccount = ServiceFactory.getService() as IAccount;
-    protected IFunctionEnable functionEnableService = ServiceFactory.getService() as IFunctionEnable;
-    protected IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+    protected IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+    protected IKeyWords keyWordsService = ServiceFactory.getService(typeof(IKeyWords)) as IKeyWords;
+    protected IAccount _IAccount = ServiceFactory.getService(typeof(IAccount)) as IAccount;
+    protected IFunctionEnable functionEnableService = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
+    protected IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
     protected PeriodDTO startPeriod = new PeriodDTO();
     protected string templateId = "";
     protected string KeyWordsTable = "";
@@ -45,8 +45,8 @@ public class FormReport_SearchCreate_Step2 : FormReportControlerBase
     List<ReportKeyWordsDTO> KeyList = new List<ReportKeyWordsDTO>();
     List<ReportKeyWordsDataDTO> Datalist = new List<ReportKeyWordsDataDTO>();
 
-    IReportInterface _IReportInterface = ServiceFactory.getService() as IReportInterface;
-    ITemplateInterface _ITemplateInterface = ServiceFactory.getService() as ITemplateInterface;
+    IReportInterface _IReportInterface = ServiceFactory.getService(typeof(IReportInterface)) as IReportInterface;
+    ITemplateInterface _ITemplateInterface = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
 
 
 
@@ -119,7 +119,7 @@ public class FormReport_SearchCreate_Step2 : FormReportControlerBase
     {
         if (PageCommon.IsGuidValidate(templateId))
         {
-            ITemplateInterface _iTemplate = ServiceFactory.getService() as ITemplateInterface;
+            ITemplateInterface _iTemplate = ServiceFactory.getService(typeof(ITemplateInterface)) as ITemplateInterface;
             ReportTemplateBasicDTO template = _iTemplate.GetTemplateBasicByID(new Guid(templateId));
             // A template name overrides the query-string name only when it is longer than one
             // character.

@@ -84,7 +84,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod()]
         public VoucherTypeDTO GetVoucherTypeDTO()
         {
-            IVoucherTypeService service = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService service = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
             VoucherTypeDTO dto = service.GetCodeRule("AA1060");
             return dto;
         }

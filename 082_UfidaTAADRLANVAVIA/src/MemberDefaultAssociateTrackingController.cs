@@ -23,7 +23,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
     {
         protected override UFTable GetGridData()
         {
-            IMember service = ServiceFactory.getService() as IMember;
+            IMember service = ServiceFactory.getService(typeof(IMember)) as IMember;
             int relationPosition = int.Parse(Request.QueryString["RelationPosition"]);
             string sourceVoucherID = Request.QueryString["SourceVoucherID"];
             string sourceVoucherType = Request.QueryString["SourceVoucherType"];
@@ -79,7 +79,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
                                 ) temp
                                  ";
             sql = sql.Replace("{0}", (voucherCode ?? "").Replace("'", "''"));
-            IMember service = ServiceFactory.getService() as IMember;
+            IMember service = ServiceFactory.getService(typeof(IMember)) as IMember;
             UFDataTable dt = service.search(sql);
             if (dt.Count == 0 || dt.Count > 1)
                 return null;

@@ -44,7 +44,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
     [ClientObject("Ufida.T.AA.DR.Client.MemberEdit")]
     public class MemberEditController : BaseInfoCardController<IMember, MemberDTO>
     {
-        private IHoldFunctionAuthService iHoldFunctionAuthService = ServiceFactory.getService() as IHoldFunctionAuthService;
+        private IHoldFunctionAuthService iHoldFunctionAuthService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
         protected override void InitControl()
         {
             base.InitControl();
@@ -329,7 +329,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
                 SetFunctionState("IntegralForStorage", Ufida.T.BAP.Web.Base.FunctionState.Hide);
             }
             string user = this.UserInfo.UserID;
-            IHoldFunctionAuthService functionAuthService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService functionAuthService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
             bool flag = functionAuthService.IsHasHoldFunctionAuth(user, "ME26", "Add");
 
             if (!flag)
@@ -408,7 +408,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             {
                 CardState=CommonVoucherState.Browsed;
             }
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = (IUserService)ServiceFactory.getService(typeof(IUserService));
             UserDTO user = userService.GetCurrentUser();
             if (!user.IdMarketingOrgan.ToString().Equals("4AD74463-E871-4DC1-BEB0-6E6EAA0A6386", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -442,7 +442,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod]
         public bool IsAutoEncoding()
         {
-            Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService shows = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService;
+            Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService shows = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService)) as Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService;
             return shows.IsAutoEncoding("AA1060");
         }
 
@@ -462,7 +462,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod]
         public bool IsHeadMarketingOrgan()
         {
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = (IUserService)ServiceFactory.getService(typeof(IUserService));
             UserDTO user = userService.GetCurrentUser();
             if (user.IdMarketingOrgan.ToString().Equals("4AD74463-E871-4DC1-BEB0-6E6EAA0A6386", StringComparison.InvariantCultureIgnoreCase))
             {
@@ -488,7 +488,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         private bool CodeCanBeChanged()
         {
             bool result = false;
-            IVoucherTypeService typeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService typeService = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
             result = typeService.IsEditable("AA1060");
 
             return result;
@@ -503,7 +503,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod]
         public string GetICAccinformation(string sysID, string name)
         {
-            IAccountOptionService option = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService option = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO dto = option.GetAccountInfo(sysID, name);
             if (dto != null)
             {
@@ -617,7 +617,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         {
             //页面顶部及底部图片隐藏
             VoucherInfo.Tables[0].Visible = false;
-            IHoldFieldAuthService fieldAuthService = ServiceFactory.getService() as IHoldFieldAuthService;
+            IHoldFieldAuthService fieldAuthService = ServiceFactory.getService(typeof(IHoldFieldAuthService)) as IHoldFieldAuthService;
             int MemberAuthType = fieldAuthService.GetFieldAuthType(this.UserInfo.UserID, "AA1060", "ConsumerFieldInfo");
             if (GetHoldFunctionAuth("AA1060", "ConsumerInfo") && MemberAuthType >= 1)
             {
@@ -657,7 +657,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             labelControlp.RefWhere += where;
 
 
-            IHoldRowAuthService rowAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService rowAuthService = ServiceFactory.getService(typeof(IHoldRowAuthService)) as IHoldRowAuthService;
             where = "and " + rowAuthService.GetUserPartnerClassAuth().Replace("PartnerClassDTO.","");
             LabelControlInfo labelControl2 = VoucherInfo.FindLabelControl("PartnerClass");
             labelControl2.DropDownWhere += where;

@@ -30,7 +30,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
     {
         #region 事务锁
 
-        private IMutex mutexService = ServiceFactory.getService() as IMutex;
+        private IMutex mutexService = ServiceFactory.getService(typeof(IMutex)) as IMutex;
 
         /// <summary>
         /// 清理事务锁
@@ -66,7 +66,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
 
         public ResponseData AjaxClickEvent(Dictionary<string, object> data)
         {
-            ICommon commonService = ServiceFactory.getService() as ICommon;
+            ICommon commonService = ServiceFactory.getService(typeof(ICommon)) as ICommon;
             ResponseData responseData = new ResponseData();
             string searchSql = string.Empty;
             if (data["nodeId"].ToString() == "root")
@@ -121,7 +121,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             IList<TreeNodeInfo> list = new List<TreeNodeInfo>();
             if (GetHoldFunctionAuth("aa1060", "List"))
             {
-                IMemberType iService = ServiceFactory.getService() as IMemberType;
+                IMemberType iService = ServiceFactory.getService(typeof(IMemberType)) as IMemberType;
                 string whereSql = "MemberTypeDTO.IsSystem = 0";
                 UFTable ut = iService.FindTable("ID,Name,Code", whereSql);
                 if (ut != null && ut.Count > 0)
@@ -148,7 +148,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             {
                 return;
             }
-            IMemberType gradeService = ServiceFactory.getService() as IMemberType;
+            IMemberType gradeService = ServiceFactory.getService(typeof(IMemberType)) as IMemberType;
             MemberTypeDTO dto = gradeService.FindById(value);
             gradeService.Delete(dto);
         }
@@ -359,7 +359,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxPro.AjaxMethod]
         public bool IsHeadMarketingOrgan(string idMember)
         {
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = (IUserService)ServiceFactory.getService(typeof(IUserService));
             Ufida.T.EAP.Privilege.UserDTO dto = userService.GetCurrentUser();
 
             if (((Ufida.T.EAP.Privilege.DTO.UserDTO)dto).IdMarketingOrgan.ToString().Equals("4AD74463-E871-4DC1-BEB0-6E6EAA0A6386", StringComparison.InvariantCultureIgnoreCase))
@@ -380,7 +380,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxPro.AjaxMethod]
         public bool GetHoldFunctionAuth(string menucode, string functionName)
         {
-            IHoldFunctionAuthService oService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService oService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
 
             bool b = false;
             string userID = this.UserInfo.UserID;
@@ -422,7 +422,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             base.SetState();
 
             string userID = this.UserInfo.UserID;
-            IHoldFunctionAuthService hfoService = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService hfoService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
 
             bool b = hfoService.IsHasHoldFunctionAuth(userID, "ME26", "Add");
             if (!b)
@@ -439,7 +439,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             }
 
             b = hfoService.IsHasHoldFunctionAuth(userID, "AA1060", "ConsumerInfo");
-            IHoldFieldAuthService iHoldFieldAuthService = ServiceFactory.getService() as IHoldFieldAuthService;
+            IHoldFieldAuthService iHoldFieldAuthService = ServiceFactory.getService(typeof(IHoldFieldAuthService)) as IHoldFieldAuthService;
             int r = iHoldFieldAuthService.GetFieldAuthType(userID, "AA1060", "ConsumerFieldInfo");
             if (!b || r < 1)
             {
@@ -511,7 +511,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxPro.AjaxMethod]
         public string GetICCardPassWord()
         {
-            IAccountOptionService iAccountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService iAccountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO iCCardPassWordDto = iAccountOptionService.GetAccountInfo("RE", "ICCardPassword");
 
             if (iCCardPassWordDto != null)

@@ -45,8 +45,8 @@ namespace Ufida.T.AA.DR.LANVAVIA
     {
         #region 字段
 
-        private IEnumService iEnumService = ServiceFactory.getService() as IEnumService;
-        private IMemberType iMemberTypeService = ServiceFactory.getService() as IMemberType;
+        private IEnumService iEnumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
+        private IMemberType iMemberTypeService = ServiceFactory.getService(typeof(IMemberType)) as IMemberType;
 
         #endregion
 
@@ -308,7 +308,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         /// <returns></returns>
         private static AccInformationDTO GetProperty(string sysId, string property)
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO info = null;
             info = service.GetAccountInfo(sysId, property);
             return info;
@@ -739,7 +739,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod]
         public bool GetAccountOfRetail()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO info = service.GetAccountInfo("SM", "Retail");
 
             return info.Value == "1";

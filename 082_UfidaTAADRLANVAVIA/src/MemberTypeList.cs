@@ -37,7 +37,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             base.AddJsFile(@"BaseInfo/DR/MemberType/Js/MemberTypeList.js");
         }
 
-        private IMutex mutexService = ServiceFactory.getService() as IMutex;
+        private IMutex mutexService = ServiceFactory.getService(typeof(IMutex)) as IMutex;
 
         public override Ufida.T.EAP.Data.UFTable FindPage(string selectedFields, string whereOql)
         {

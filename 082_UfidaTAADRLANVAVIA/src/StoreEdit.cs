@@ -200,7 +200,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             base.Init(context);
 
             //【产品功能增强】门店分销路径 开关参数控制
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO aIDto = service.GetAccountInfo("APP", "App_lanmeria_SmartReplenish");
             bool IsMultiCurrencyFlag = false;
             if (aIDto.Value == "1")
@@ -209,12 +209,12 @@ namespace Ufida.T.AA.DR.LANVAVIA
             }
             if (IsMultiCurrencyFlag)
             {
-                IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+                IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IUserService));
                 ServiceFactory.getService();
 
                 Ufida.T.EAP.Privilege.DTO.UserDTO userDto = iUserService.GetCurrentUser();
 
-                IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+                IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 //【门店分销路径】
                 if (userDto.IdMarketingOrgan.ToString().Equals("4AD74463-E871-4DC1-BEB0-6E6EAA0A6386", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -270,7 +270,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
                 VoucherInfo.FindLabelControl("IsDeductionForePost").Visible = true;
             }
 
-            IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+            IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IUserService));
             ServiceFactory.getService();
 
             Ufida.T.EAP.Privilege.DTO.UserDTO userDto = iUserService.GetCurrentUser();
@@ -321,7 +321,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxPro.AjaxMethod]
         public BankAccountDTO GetVirtualPayBankAccountDTO()
         {
-            IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+            IUserService iUserService = (IUserService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IUserService));
             Ufida.T.EAP.Privilege.DTO.UserDTO userDto = iUserService.GetCurrentUser();
 
             // Only enabled virtual-pay accounts of the current user's marketing organisation
@@ -395,7 +395,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxPro.AjaxMethod]
         public bool CashierCheckAccountWay()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO info = service.GetAccountInfo("RE", "CashierCheckAccount");
             // Returns true for any option value other than this fixed ID. The comparison ignores
             // case.
@@ -426,7 +426,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         private IList<RoundStoreDTO> GetVoucherDetailInfo(List<RoundStoreDTO> sendDTOS)
         {
 
-            ICommon iCommon = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICommon;
+            ICommon iCommon = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ICommon)) as ICommon;
             IList<Ufida.T.EAP.Domains.DTO> tempList = new List<Ufida.T.EAP.Domains.DTO>();
 
             foreach (var item in sendDTOS)
@@ -479,7 +479,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
 
         private static Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetProperty(string sysId, string property)
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO result = null;
             result = service.GetAccountInfo(sysId, property);
             return result;
@@ -488,7 +488,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         /// <summary>
         /// These services are fetched once per controller instance, when it is created.
         /// </summary>
-        private IBankAccountService iBankAccountService = ServiceFactory.getService() as IBankAccountService;
-        private ICurrencyService iCurrencyService = ServiceFactory.getService() as ICurrencyService;
+        private IBankAccountService iBankAccountService = ServiceFactory.getService(typeof(IBankAccountService)) as IBankAccountService;
+        private ICurrencyService iCurrencyService = ServiceFactory.getService(typeof(ICurrencyService)) as ICurrencyService;
     }
 }

@@ -25,8 +25,8 @@ namespace Ufida.T.AA.DR.LANVAVIA
     [ClientObject("Ufida.T.AA.DR.Client.StoreList")]
     public class StoreList : BaseInfoListController<IStore, StoreDTO>, ITree
     {
-        IEnumService iEnumService = ServiceFactory.getService() as IEnumService;
-        Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+        IEnumService iEnumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
+        Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
 
         protected override void InitAjaxProcess(Dictionary<string, object> data)
         {
@@ -71,7 +71,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         protected override void Init(ControllerContext context)
         {
             base.Init(context);
-            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accFranchise = accInfoService.GetAccountInfo("APP", "App_lanmeria_SmartReplenish");
             bool blValue = false;
             if (accFranchise.Value == "1")
@@ -80,11 +80,11 @@ namespace Ufida.T.AA.DR.LANVAVIA
             }
             if (blValue)
             {
-                IColumnSetService imp = ServiceFactory.getService() as IColumnSetService;
-                IUserService user = (IUserService)ServiceFactory.getService();
+                IColumnSetService imp = ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
+                IUserService user = (IUserService)ServiceFactory.getService(typeof(IUserService));
                 var serv = ServiceFactory.getService();
                 Ufida.T.EAP.Privilege.UserDTO userDTO = user.GetCurrentUser();
-                ISearchService IS = ServiceFactory.getService() as ISearchService; 
+                ISearchService IS = ServiceFactory.getService(typeof(ISearchService)) as ISearchService; 
                 //智能补充销售门店权限控制
                 if (userDTO.IdMarketingOrgan.ToString().Equals("4AD74463-E871-4DC1-BEB0-6E6EAA0A6386", StringComparison.InvariantCultureIgnoreCase))
                 {
@@ -119,7 +119,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
         [AjaxMethod]
         public bool CashierCheckAccountWay()
         {
-            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accInfoService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO cashierCheckAccount = accInfoService.GetAccountInfo("RE", "CashierCheckAccount");
             if (string.Compare(cashierCheckAccount.Value, "940C7764-5762-45D1-9751-54F08EC463DB", true) != 0)
             {
@@ -210,7 +210,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             {
                 return;
             }
-            IUserDefineArticleService svr = ServiceFactory.getService() as IUserDefineArticleService;
+            IUserDefineArticleService svr = ServiceFactory.getService(typeof(IUserDefineArticleService)) as IUserDefineArticleService;
             Ufida.T.AA.DTO.UserDefineArticle.UserDefineArticleDTO ued = svr.GetInstanceById("MarketingOrganDTO", value) as Ufida.T.AA.DTO.UserDefineArticle.UserDefineArticleDTO;
             svr.Delete("MarketingOrganDTO", ued);
         }
@@ -226,7 +226,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             string whereoql = string.Empty;
             string userMarketingOrganId = GetCurrentMarketingOrganID();
 
-            IMarketingOrganService im = ServiceFactory.getService() as IMarketingOrganService;
+            IMarketingOrganService im = ServiceFactory.getService(typeof(IMarketingOrganService)) as IMarketingOrganService;
 
             if (value.ToString().ToLower().Equals("root"))
             {
@@ -368,7 +368,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
 
         private string GetCurrentMarketingOrganID()
         {
-            IUserService user = (IUserService)ServiceFactory.getService();
+            IUserService user = (IUserService)ServiceFactory.getService(typeof(IUserService));
             Ufida.T.EAP.Privilege.UserDTO userDTO = user.GetCurrentUser();
             MarketingOrganDTO MarketingOrganDTO = userDTO.MarketingOrganDTO;
             if (MarketingOrganDTO == null)

@@ -12,7 +12,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
 {
     public class StoreSearch : VoucherSearchController
     {
-        private IStore iStoreService = ServiceFactory.getService() as IStore;
+        private IStore iStoreService = ServiceFactory.getService(typeof(IStore)) as IStore;
 
         protected override void InitControl()
         {

@@ -18,8 +18,8 @@ namespace Ufida.T.EAP.TPCloudAppHandle
     {
         static string hostWithPort = ClientConstants.nowUseHost + ":" + ServerConstants.UpgradePort;
 
-        static INetJoinIPRecive srv = ServiceFactory.getService(new CallParas(hostWithPort)) as INetJoinIPRecive;
-        static INetJoinChannel channel = ServiceFactory.getService() as INetJoinChannel;
+        static INetJoinIPRecive srv = ServiceFactory.getService(typeof(INetJoinIPRecive), new CallParas(hostWithPort)) as INetJoinIPRecive;
+        static INetJoinChannel channel = ServiceFactory.getService(typeof(INetJoinChannel)) as INetJoinChannel;
         private static ILog logSrv = LogManager.GetLogger(typeof(GetHostHandle));
 
 
@@ -45,7 +45,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
                     {
                         if (null == channel)
                         {
-                            channel = ServiceFactory.getService() as INetJoinChannel;
+                            channel = ServiceFactory.getService(typeof(INetJoinChannel)) as INetJoinChannel;
                         }
                         item = channel.GetConfig();
                     }

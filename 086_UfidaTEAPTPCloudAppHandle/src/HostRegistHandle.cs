@@ -11,7 +11,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
 	public class HostRegistHandle : System.Web.IHttpHandler, System.Web.SessionState.IRequiresSessionState
     {
         private ILog log = LogManager.GetLogger(typeof(HostRegistHandle));
-        static INetJoinIPRecive srv = ServiceFactory.getService() as INetJoinIPRecive;
+        static INetJoinIPRecive srv = ServiceFactory.getService(typeof(INetJoinIPRecive)) as INetJoinIPRecive;
 
 
         #region IHttpHandler 成员

@@ -9,7 +9,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
     {
         static ILog logSrv = LogManager.GetLogger(typeof(GetHostHandle));
 
-        static Ufida.T.EAP.Package.Interface.IPackageService srv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Package.Interface.IPackageService;
+        static Ufida.T.EAP.Package.Interface.IPackageService srv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Package.Interface.IPackageService)) as Ufida.T.EAP.Package.Interface.IPackageService;
 
         public bool IsReusable
         {

@@ -28,8 +28,8 @@ public class ColumnSetHelp
     /// Both services are created once per AppDomain and shared by all requests through these static
     /// fields.
     /// </summary>
-    private static IColumnSetService columnSetService = (IColumnSetService)ServiceFactory.getService();
-    private static IRefSetService refSetService = (IRefSetService)ServiceFactory.getService();
+    private static IColumnSetService columnSetService = (IColumnSetService)ServiceFactory.getService(typeof(IColumnSetService));
+    private static IRefSetService refSetService = (IRefSetService)ServiceFactory.getService(typeof(IRefSetService));
 
     /// <summary>
     /// 得到DropDownGrid中所有列

@@ -10,7 +10,7 @@ using System.Web.UI;
 public static class RSServer
 {
     private static string _rootPath = null;
-    private static IBack back = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService();
+    private static IBack back = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBack));
 
     /// <summary>
     /// 初始化资源server

@@ -10,8 +10,8 @@ public class RefSetHelp
 {
     #region 添加对象构造
 
-    private static IColumnSetService columnSetService = (IColumnSetService)Ufida.T.EAP.Aop.ServiceFactory.getService();
-    private static IRefSetService refSetService = (IRefSetService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+    private static IColumnSetService columnSetService = (IColumnSetService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IColumnSetService));
+    private static IRefSetService refSetService = (IRefSetService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IRefSetService));
     #endregion
 
     /// <summary>

@@ -308,7 +308,7 @@ namespace Ufida.T.IDE.BP
         /// <returns>MenuInfoDTO</returns>
         private MenuInfoDTO GetMenuInfoDtoById(string id)
         {
-            IIDEMenuService menuSvc = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuSvc = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             return menuSvc.FindById(id);
         }
 
@@ -319,7 +319,7 @@ namespace Ufida.T.IDE.BP
         /// <returns>IList</returns>
         private IList GetMenuInfoDtoList(string whereSql)
         {
-            IIDEMenuService menuSvc = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuSvc = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             return menuSvc.FindList("", whereSql);
         }
 
@@ -330,7 +330,7 @@ namespace Ufida.T.IDE.BP
         /// <returns>VoucherInfo</returns>
         private VoucherInfo GetVoucherInfoById(string id)
         {
-            IVoucherService vouSvc = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vouSvc = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             return vouSvc.FindById(id);
         }
 
@@ -341,7 +341,7 @@ namespace Ufida.T.IDE.BP
         /// <returns>IList</returns>
         private IList GetViewSetDtoList(string whereOql)
         {
-            IViewSetService vssvc = ServiceFactory.getService() as IViewSetService;
+            IViewSetService vssvc = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             return vssvc.FindListWithLevel("*", whereOql, 2);
         }
 
@@ -368,7 +368,7 @@ namespace Ufida.T.IDE.BP
         /// <returns>对象信息</returns>
         private DTOObjDTO GetDTOObj(string dtoName)
         {
-            IDTOObjService dtoSvc = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoSvc = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             int m = 0;
             return dtoSvc.FindFirst(ref m, new DTOObjDTO(), "name='" + EscapeQuote(dtoName) + "'", FindOption.FIND_LEVEL3);
         }
@@ -392,8 +392,8 @@ namespace Ufida.T.IDE.BP
         protected VoucherCUDContext _ctx = null;
 
 
-        protected IColumnSetService columnSetSvc = ServiceFactory.getService() as IColumnSetService;
-        protected ISearchInfoService searchSvc = ServiceFactory.getService() as ISearchInfoService;
+        protected IColumnSetService columnSetSvc = ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
+        protected ISearchInfoService searchSvc = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
         #endregion
 
         #region Constructs
@@ -417,7 +417,7 @@ namespace Ufida.T.IDE.BP
         #region Fileds
         private LabelControlInfo _fieldInfo = null;
 
-        private IVoucherFieldService fieldSvc = ServiceFactory.getService() as IVoucherFieldService;
+        private IVoucherFieldService fieldSvc = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
         #endregion
         public VoucherCUDHeadField(VoucherCUDContext ctx, LabelControlInfo fieldInfo)
             : base(ctx)
@@ -429,7 +429,7 @@ namespace Ufida.T.IDE.BP
             : base(ctx)
         {
             _fieldInfo = null;
-            fieldSvc = ServiceFactory.getService() as IVoucherFieldService;
+            fieldSvc = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
             int count = 0;
             string whereSql = "Id='" + VoucherCUDContext.EscapeQuote(fieldId) + "' and VoucherId='" + VoucherCUDContext.EscapeQuote(_ctx.VoucherId) + "'";
             _fieldInfo = fieldSvc.FindFirst(ref count, new LabelControlInfo(), whereSql, FindOption.FIND_SELF);
@@ -474,7 +474,7 @@ namespace Ufida.T.IDE.BP
         #region Fileds
         private TableColumnInfo _columnInfo = null;
 
-        private IVoucherTableColumnService voucherTableColumnSvc = ServiceFactory.getService() as IVoucherTableColumnService;
+        private IVoucherTableColumnService voucherTableColumnSvc = ServiceFactory.getService(typeof(IVoucherTableColumnService)) as IVoucherTableColumnService;
         #endregion
 
         public VoucherCUDDetailField(VoucherCUDContext ctx, TableColumnInfo columnInfo)

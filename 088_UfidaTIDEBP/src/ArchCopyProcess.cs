@@ -143,18 +143,18 @@ namespace Ufida.T.IDE.BP
             string originalMenuno = pc.Menudto.Code;
 
             //复制于的单据档案数据
-            IVoucherService voucherSvr = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherSvr = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo sourceVch = voucherSvr.FindById(pc.CopyOriginal);
             pc.SourceVoucherInfo = sourceVch;
             if (sourceVch == null)
                 throw new Exception("复制于的档案不存在!");
 
-            IDTODictService baseSvr = ServiceFactory.getService() as IDTODictService;
+            IDTODictService baseSvr = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
             // Looks the DTO up by the new entity code, so the DTO must already have been created
             // by the metadata and table step.
             DTOInfo sourceDtoinfo = baseSvr.getDtoByName(pc.EntityCode);
 
-            IDTOObjService dtoObjSvr = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjSvr = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             DTOObjDTO sourceDtoObj = dtoObjSvr.FindById(sourceDtoinfo.Id);
             pc.Dtoobjdto = sourceDtoObj;
 
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.BP
         protected override bool CopyVch(ParamContext pc)
         {
             //复制单据档案
-            IVoucherService sys = ServiceFactory.getService() as IVoucherService;
+            IVoucherService sys = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo vch = sys.Copy(pc);
 
             //在分组中加入模板复制之后的名称
@@ -215,9 +215,9 @@ namespace Ufida.T.IDE.BP
             //查询预设
             if (ProcessHelper.GetAdvanceConfig(pc, "IsSearch"))
             {
-                IColumnSetSolutionService columnsetsolutonSvr = ServiceFactory.getService() as IColumnSetSolutionService;
+                IColumnSetSolutionService columnsetsolutonSvr = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
                 string menuDtoId = pc.CopyOriginalMenuDto.ID.ToString();
-                IViewSetService viewsetService = ServiceFactory.getService() as IViewSetService;
+                IViewSetService viewsetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
                 // Only view sets of the source menu are scanned. The menu id comes from an ID
                 // value and is used unescaped.
                 IList viewsetdtolist =  viewsetService.FindList("", "idMenu='" +  menuDtoId + "'" );
@@ -254,11 +254,11 @@ namespace Ufida.T.IDE.BP
             //查询预设
             if (ProcessHelper.GetAdvanceConfig(pc, "IsSearch"))
             {
-                ISearchInfoService isearchSvr = ServiceFactory.getService() as ISearchInfoService;
+                ISearchInfoService isearchSvr = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
                 SearchInfoAA searchAA = null;
 
                 string menuDtoId = pc.CopyOriginalMenuDto.ID.ToString();
-                IViewSetService viewsetService = ServiceFactory.getService() as IViewSetService;
+                IViewSetService viewsetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
                 IList viewsetdtolist = viewsetService.FindList("", "idMenu='" + menuDtoId + "'");
                 foreach (ViewSetDTO dto in viewsetdtolist)
                 {
@@ -299,7 +299,7 @@ namespace Ufida.T.IDE.BP
            if (!base.CopyRefSet(pc)) return false; 
 
             //复制参照
-            IReferService referSvr = ServiceFactory.getService() as IReferService;
+            IReferService referSvr = ServiceFactory.getService(typeof(IReferService)) as IReferService;
             referSvr.CreateByDtoInfo(pc.Dtoobjdto);
             return true;
         }
@@ -310,7 +310,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         protected override bool CopyViewSet(ParamContext pc)
         {
-            IViewSetService service = ServiceFactory.getService() as IViewSetService;
+            IViewSetService service = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
 
             service.Copy(pc);
 
@@ -325,7 +325,7 @@ namespace Ufida.T.IDE.BP
         {
             if (ProcessHelper.GetAdvanceConfig(pc, "IsToolBar"))
             {
-                IBusOperationMainService service = ServiceFactory.getService() as IBusOperationMainService;
+                IBusOperationMainService service = ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
                 BusOperationMainDTO mdto = service.Copy(pc);
             }
 
@@ -340,7 +340,7 @@ namespace Ufida.T.IDE.BP
         {
             if (ProcessHelper.GetAdvanceConfig(pc, "IsFunctionAuth"))
             {
-                IFunctionAuthService service = ServiceFactory.getService() as IFunctionAuthService;
+                IFunctionAuthService service = ServiceFactory.getService(typeof(IFunctionAuthService)) as IFunctionAuthService;
                 string sourceMenuNo = pc.SourceMenuDto == null ? "" : pc.SourceMenuDto.Code;
                 service.CopyFunctionFieldOP(pc.CopyOriginalMenuDto.Code, pc.Menudto.Code, sourceMenuNo);
             }
@@ -389,8 +389,8 @@ namespace Ufida.T.IDE.BP
             hs = new Hashtable();
             try
             {
-                IDTODictService dictSvr = ServiceFactory.getService() as IDTODictService;
-                IVoucherService vchSvr = ServiceFactory.getService() as IVoucherService;
+                IDTODictService dictSvr = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
+                IVoucherService vchSvr = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 VoucherInfo vch = vchSvr.FindById(copyoriginal);
                 DTOInfo sourceDtoInfo = dictSvr.getDtoByName(vch.DtoName);
                 if (sourceDtoInfo == null)

@@ -80,13 +80,13 @@ namespace Ufida.T.IDE.BP
             string sourcemenucode = pc.SourceMenuDto == null ? "" : pc.SourceMenuDto.Code;
             string leftclassarchdtoname = pc.LeftClassArchDtoName;
             string leftclassentitycode = pc.LeftClassEntityCode;
-            IDTODictService dtoDictService = ServiceFactory.getService() as IDTODictService;
+            IDTODictService dtoDictService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
             DTOInfo entity = dtoDictService.getDtoByName(entityCode);
             if (entity == null)
                 throw new Exception("新创建的实体不存在！");
 
             //同步DTO方案，需要先从服务器端上获取该DTO
-            IDTOObjService dtoObjService = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             DTOObjDTO dtoobjdto = dtoObjService.FindById(entity.Id);
             // Sorting runs before the null check, so the sorting helper receives a null when the
             // DTO is not found on the server.
@@ -101,7 +101,7 @@ namespace Ufida.T.IDE.BP
                 dtoobjdto.TableName = entity.TableName;
                 dtoobjdto.Title = entity.Title;
                 dtoobjdto.IDPackage = entity.IdPackage;
-                IDTOPackageService dtoPackageService = ServiceFactory.getService() as IDTOPackageService;
+                IDTOPackageService dtoPackageService = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
                 dtoobjdto.Package = dtoPackageService.FindById(entity.IdPackage);
             }
 
@@ -148,14 +148,14 @@ namespace Ufida.T.IDE.BP
                 // form. Both store the form name and title for later steps.
                 if (pc.ArchType != null && pc.ArchType.Code == "4")
                 {
-                    IEditTableService service = ServiceFactory.getService() as IEditTableService;
+                    IEditTableService service = ServiceFactory.getService(typeof(IEditTableService)) as IEditTableService;
                     TableInfo vchInfo = service.CreateByDtoInfo(pc.Dtoobjdto);
                     pc.Dtoobjdto.SetDynamicFieldValue("vouchername", vchInfo.Name);
                     pc.Dtoobjdto.SetDynamicFieldValue("vouchertitle", vchInfo.Title);
                 }
                 else
                 {
-                    IVoucherService service = ServiceFactory.getService() as IVoucherService;
+                    IVoucherService service = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                     VoucherInfo vchInfo = service.CreateByDtoInfo(pc.Dtoobjdto);
                     pc.Dtoobjdto.SetDynamicFieldValue("vouchername", vchInfo.Name);
                     pc.Dtoobjdto.SetDynamicFieldValue("vouchertitle", vchInfo.Title);
@@ -174,7 +174,7 @@ namespace Ufida.T.IDE.BP
             // returns nothing, the DTO name is used as the layout name.
             if (ProcessHelper.GetAdvanceConfig(pc, "IsSearch"))
             {
-                IColumnSetSolutionService service = ServiceFactory.getService() as IColumnSetSolutionService;
+                IColumnSetSolutionService service = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
                 ColumnSetSolutionDTO Result = service.CreateByDtoInfo(pc.Dtoobjdto);
                 if (Result != null)
                     pc.Dtoobjdto.SetDynamicFieldValue("columnsetsolution", Result.Name);
@@ -193,7 +193,7 @@ namespace Ufida.T.IDE.BP
         {
             if (ProcessHelper.GetAdvanceConfig(pc, "IsSearch"))
             {
-                ISearchInfoService service = ServiceFactory.getService() as ISearchInfoService;
+                ISearchInfoService service = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
                 SearchInfoAA searchInfo = service.CreateByDtoInfo(pc.Dtoobjdto);
                 pc.Dtoobjdto.SetDynamicFieldValue("searchname", searchInfo.Name);
             }
@@ -210,7 +210,7 @@ namespace Ufida.T.IDE.BP
             base.CreateRefSet(pc);
             if (pc.MDSolutionDTO == null || pc.MDSolutionDTO.HasItems_Refset())
             {
-                IReferService service = ServiceFactory.getService() as IReferService;
+                IReferService service = ServiceFactory.getService(typeof(IReferService)) as IReferService;
                 RefSetDTO refsetdto = service.CreateByDtoInfo(pc.Dtoobjdto);
                 string result = "";
                 // If no reference set is returned, the key falls back to "Ref" plus the DTO name.
@@ -230,7 +230,7 @@ namespace Ufida.T.IDE.BP
         {
             if (pc.MDSolutionDTO == null || pc.MDSolutionDTO.HasItems_ViewSet())
             {
-                IViewSetService service = ServiceFactory.getService() as IViewSetService;
+                IViewSetService service = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
 
                 service.CreateByDtoInfo(pc.Dtoobjdto);
             }
@@ -245,7 +245,7 @@ namespace Ufida.T.IDE.BP
         {
             if (ProcessHelper.GetAdvanceConfig(pc, "IsToolBar"))
             {
-                IBusOperationMainService service = ServiceFactory.getService() as IBusOperationMainService;
+                IBusOperationMainService service = ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
                 List<BusOperationMainDTO> busopmainlists = service.CreateByDtoInfo(pc.Dtoobjdto);
                 //添加字段对应的业务操作列表
                 pc.Dtoobjdto.SetDynamicFieldValue("busopmainlist", busopmainlists);
@@ -272,10 +272,10 @@ namespace Ufida.T.IDE.BP
             if (ProcessHelper.GetAdvanceConfig(pc, "IsFunctionAuth"))
             {
 
-                IDTODictService DTOservice = ServiceFactory.getService() as IDTODictService;
+                IDTODictService DTOservice = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
                 DTOInfo entity = DTOservice.getDtoByName(pc.EntityCode);
 
-                IFunctionAuthService service = ServiceFactory.getService() as IFunctionAuthService;
+                IFunctionAuthService service = ServiceFactory.getService(typeof(IFunctionAuthService)) as IFunctionAuthService;
                 service.CreateByDtoInfo(originalfunctionCode, parentfunctionCode, sourcefunctioncode, entity);
             }
             return true;
@@ -347,7 +347,7 @@ namespace Ufida.T.IDE.BP
 
         private string CreateRelationWithEntityAndLeftClass(string leftTreeDTOName, string entityCode, bool isCreate)
         {
-            IDTODictService ser = ServiceFactory.getService() as IDTODictService;
+            IDTODictService ser = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
             DTOInfo aa = ser.getDtoByName(entityCode);
             if (aa == null) throw new Exception("不存在实体" + entityCode);
             DTOInfo bb = ser.getDtoByName(leftTreeDTOName);
@@ -522,7 +522,7 @@ namespace Ufida.T.IDE.BP
             }
             else
             {
-                IDTOObjService dtoObjservice = ServiceFactory.getService() as IDTOObjService;
+                IDTOObjService dtoObjservice = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
                 int recordCount = 0;
                 // Single quotes are doubled before being put into the name filter.
                 leftTreeInstDto = dtoObjservice.FindFirst(ref recordCount, new DTOObjDTO(), "name='" + pc.LeftClassArchDtoName.Replace("'", "''") + "'");

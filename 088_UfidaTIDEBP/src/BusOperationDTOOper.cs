@@ -81,7 +81,7 @@ namespace Ufida.T.IDE.BP
         private void InitMenuDtoVariable()
         {
             int recordCount = 0;
-            IIDEMenuService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService; 
+            IIDEMenuService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService; 
             // Quotes in the menu code are doubled so the filter string stays a single literal.
             _menuDto = service.FindFirst(ref recordCount, new MenuInfoDTO(), "code='" + SqlText(this._menuCode) + "'");
 
@@ -98,7 +98,7 @@ namespace Ufida.T.IDE.BP
             // The template codes depend on the menu type and arch type; an unknown type yields an
             // empty list, so no templates are loaded.
             List<string> templateNames = GetTemplateNames();
-            IBusOperationMainService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBusOperationMainService;
+            IBusOperationMainService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
             foreach (string code in templateNames)
             {
                 // FindFirst may return null for a missing template code, and the null is added to
@@ -273,7 +273,7 @@ namespace Ufida.T.IDE.BP
         /// </summary>
         private void SaveBusOperationMainDTO()
         {
-            IBusOperationMainService mainService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBusOperationMainService;
+            IBusOperationMainService mainService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
             foreach (BusOperationMainDTO mainDto in this._newBusMainDtoLst)
             {
                 mainService.Create(mainDto);
@@ -281,7 +281,7 @@ namespace Ufida.T.IDE.BP
         }
         private void SaveBusOperationDTOs()
         {
-            IBusOperationService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBusOperationService;
+            IBusOperationService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService)) as IBusOperationService;
             foreach (BusOperationMainDTO mainDto in this._newBusMainDtoLst)
             {
                 foreach (BusOperationDTO dto in mainDto.BusOperationDTOs)

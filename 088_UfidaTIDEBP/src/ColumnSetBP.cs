@@ -126,7 +126,7 @@ namespace Ufida.T.IDE.BP
         #region private function
         private ColumnSetSolutionDTO GetColumnSetSolutionDto(string columnSetName)
         {
-            IColumnSetSolutionService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IColumnSetSolutionService;
+            IColumnSetSolutionService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
             int recordCount = 0;
             // Quotes in the name are doubled, and the first solution with that name is used.
             return service.FindFirst(ref recordCount, new ColumnSetSolutionDTO(), " name='" + SqlText(columnSetName) + "'");

@@ -122,7 +122,7 @@ namespace Ufida.T.IDE.BP
                     return null;
                 }
 
-                IColumnSetSolutionService bussService = ServiceFactory.getService() as IColumnSetSolutionService;
+                IColumnSetSolutionService bussService = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
 
                 //根据原方案名查找出原来对应的列集方案
                 IList list = bussService.FindList("", "name='" + (sourceSolutionName ?? string.Empty).Replace("'", "''") + "'");
@@ -209,7 +209,7 @@ namespace Ufida.T.IDE.BP
                 string oldModuleBPName3 = oldModuleName + "." + oldVchDetailDtoName + ".";
                 string newModuleBPName3 = newVoucherDtoName + "." + newVchDetailDtoName + ".";
 
-                IColumnSetSolutionService bussService = ServiceFactory.getService() as IColumnSetSolutionService;
+                IColumnSetSolutionService bussService = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
 
                 //根据原方案名查找出原来对应的列集方案
                 IList list = bussService.FindList("", "name='" + (sourceSolutionName ?? string.Empty).Replace("'", "''") + "'");

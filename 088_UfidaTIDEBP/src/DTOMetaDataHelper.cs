@@ -82,7 +82,7 @@ namespace Ufida.T.IDE.BP
                 oldExsistCols += "," + oldPropertyDto.FieldName + ",";
             }
 
-            IDTOPropertyService service = ServiceFactory.getService() as IDTOPropertyService;
+            IDTOPropertyService service = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
             foreach (DTOPropertyDTO propertyDto in _dto.DTOPropertyDTOs)
             {
                 if (!oldExsistCols.Contains("," + propertyDto.FieldName + ","))
@@ -103,7 +103,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         private bool CheckHasMetaData(string tableName)
         {
-            IDTOObjService service = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService service = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             return service.FindTotalCount(new DTOObjDTO(),string.Format(" tableName='{0}'",EscapeSql(tableName)))==0?false:true;
         }
 
@@ -114,7 +114,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         private bool CheckHasSameMetaData(string dtoName)
         {
-            IDTOObjService service = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService service = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             return service.FindTotalCount(new DTOObjDTO(), string.Format(" Name='{0}'", EscapeSql(dtoName))) == 0 ? false : true;
         }
 
@@ -170,7 +170,7 @@ namespace Ufida.T.IDE.BP
             if (dtoprop.Type.Contains("uniqueidentifier"))
                 dtoprop.Type = "ID";
 
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             dtoprop.Typeemu = enumService.GetEnumItembyCode("fieldtypeenum", dtoprop.Type);
 
             dtoprop.NotNull = dr["IS_NULLABLE"].Equals("NO") ? true : false;
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.BP
 
         private DTOObjDTO GetDTOObjDTOByTableName(string tableName)
         {
-            IDTOObjService service = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService service = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             int totalCount = 0;
             return service.FindFirst(ref totalCount, new DTOObjDTO(), string.Format(" tableName='{0}'", EscapeSql(tableName)), 3);
         }

@@ -107,7 +107,7 @@ namespace Ufida.T.IDE.BP
             idPropertyDto.Custom_public = 0x00;
 
             //获取属性类型和定义层级枚举值
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             idPropertyDto.Typeemu = enumService.getEnumItem("518E3C9E-BCD2-4CB3-9C0C-AC6326DF7EFB");
             idPropertyDto.DefineLevelEmu = enumService.getEnumItem("25443C6C-2517-4F5D-A47F-C8DB0F2265CB");
 

@@ -15,7 +15,7 @@ namespace Ufida.T.IDE.BP
     public class  EditTableBP : BusinessEntityBpBase<EditTable, TableInfo>, IEditTableService
     {
 
-        ITongGridService gridService = ServiceFactory.getService() as ITongGridService;
+        ITongGridService gridService = ServiceFactory.getService(typeof(ITongGridService)) as ITongGridService;
 
 
         public TableInfo CreateByDtoInfo(DTOObjDTO dto)

@@ -126,7 +126,7 @@ namespace Ufida.T.IDE.BP
 
         public void Init()
         {
-            IViewSetService viewSetService = (IViewSetService)ServiceFactory.getService();
+            IViewSetService viewSetService = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
             int count = 0;
             // The menu code is escaped before being placed in the subquery; the first view set of
             // the menu supplies the module.
@@ -299,7 +299,7 @@ namespace Ufida.T.IDE.BP
             if (param == null)
                 return string.Empty;
             param.Generate();
-            IDTOPersisterHelper service = ServiceFactory.getService() as IDTOPersisterHelper;
+            IDTOPersisterHelper service = ServiceFactory.getService(typeof(IDTOPersisterHelper)) as IDTOPersisterHelper;
             return service.GetExportMetaSql(param.DtoName, param.WhereSql);
         }
     }
@@ -318,7 +318,7 @@ namespace Ufida.T.IDE.BP
             if (param == null)
                 return string.Empty;
             param.Generate();
-            IStdDbService stdDbService = ServiceFactory.getService() as IStdDbService;
+            IStdDbService stdDbService = ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
             return stdDbService.GetExportDiffMetaSql(param.DtoName, param.WhereSql);
         }
     }
@@ -372,7 +372,7 @@ namespace Ufida.T.IDE.BP
             {
                 return _whereSql;
             }
-            IBusOperationService baseServie = ServiceFactory.getService() as IBusOperationService;
+            IBusOperationService baseServie = ServiceFactory.getService(typeof(IBusOperationService)) as IBusOperationService;
             System.Data.DataTable dt = baseServie.FindDataTable(sql);
             if (dt == null || dt.Rows.Count == 0)
             {
@@ -725,7 +725,7 @@ namespace Ufida.T.IDE.BP
 
         private Ufida.T.EAP.Domains.EnumObj GetExportSolution()
         {
-            Ufida.T.EAP.Interface.IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+            Ufida.T.EAP.Interface.IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
             return service.getEnumByName("ExportMetaDataEnum");
         }
 

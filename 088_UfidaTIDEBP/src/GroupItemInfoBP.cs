@@ -31,7 +31,7 @@ namespace Ufida.T.IDE.BP
             // The service is resolved on each call and cast with "as"; if the factory returns
             // something that is not an ISearchService, the next line throws a
             // NullReferenceException.
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
 
             return searchService.GetGroupInfoByID(groupId);
         }
@@ -221,7 +221,7 @@ namespace Ufida.T.IDE.BP
             ReportMatrixItemDTO matrixItem = new ReportMatrixItemDTO();
             matrixItem.ID = (object)ObjectID.NewObjectID().ToString();
             matrixItem.Ideap_reportsolution = dto.Ideap_reportsolution;
-             ISearchService searchService = ServiceFactory.getService() as ISearchService;
+             ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo plan = searchService.GetSearchPlanInfoByID(dto.PlanID);
             // If the plan is not found, SearchName stays unset, and a later delete by search name
             // will not reach this row.

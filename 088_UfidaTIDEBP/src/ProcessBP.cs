@@ -90,7 +90,7 @@ namespace Ufida.T.IDE.BP
             try
             {
                 Ufida.T.IDE.Interface.IReportTemplateService svr =
-                    Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IReportTemplateService;
+                    Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IReportTemplateService)) as Ufida.T.IDE.Interface.IReportTemplateService;
 
                 Ufida.T.EAP.Report.DTO.GenerateReportDataByDTONameContext cont = 
                     new Ufida.T.EAP.Report.DTO.GenerateReportDataByDTONameContext();
@@ -101,7 +101,7 @@ namespace Ufida.T.IDE.BP
                 if (ctx.RptCopyFromType.Code == "1")
                 {
                     Ufida.T.EAP.Interface.IVoucherService voucherSvr =
-                        Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
+                        Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
 
                     Ufida.T.EAP.SystemObject.VoucherInfo vidto = voucherSvr.getVoucherInfo(new Guid(ctx.ReportCopyFrom));
                     // Starts at int.MaxValue so the first table always wins; afterwards the table
@@ -194,13 +194,13 @@ namespace Ufida.T.IDE.BP
                 dtoDto.SetDynamicFieldValue("archtypecode", "");
 
                 Ufida.T.IDE.Interface.IBusOperationMainService bsoptionsvr =
-                    Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IBusOperationMainService;
+                    Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IBusOperationMainService)) as Ufida.T.IDE.Interface.IBusOperationMainService;
 
                 System.Collections.Generic.List<Ufida.T.EAP.MetaInfo.BusOperationMainDTO> dlist =
                     bsoptionsvr.CreateByDtoInfo(dtoDto);
 
                 Ufida.T.EAP.Privilege.Interface.IFunctionAuthService funsvr =
-                    Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IFunctionAuthService;
+                    Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IFunctionAuthService)) as Ufida.T.EAP.Privilege.Interface.IFunctionAuthService;
 
                 // Permissions are created from the menu code only, and the DTOInfo argument is
                 // passed as null.
@@ -222,11 +222,11 @@ namespace Ufida.T.IDE.BP
         public void DeleteDtoAndDropTable(string dtoname)
         {
             Ufida.T.EAP.Interface.IDTODictService svr =
-                Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IDTODictService;
+                Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService)) as Ufida.T.EAP.Interface.IDTODictService;
 
             Ufida.T.EAP.Domains.DTOInfo dtoinfo = svr.getDtoByName(dtoname);
 
-            Ufida.T.IDE.Interface.IDTOObjService sp = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOObjService;
+            Ufida.T.IDE.Interface.IDTOObjService sp = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOObjService)) as Ufida.T.IDE.Interface.IDTOObjService;
 
             // dtoinfo is dereferenced here even though a null check comes later, so an unknown
             // name fails at this line.
@@ -435,7 +435,7 @@ namespace Ufida.T.IDE.BP
         public string FindVoucherNameByMenuCode(string menuCode)
         {
             string strSql = string.Format(" ParameterCode='2459037C-69CC-40EA-8C36-91D3CCA74E78' AND  IDViewSet IN (SELECT ID FROM  Eap_ViewSet WHERE IDMenu IN (SELECT ID FROM EAP_Menu WHERE Code='{0}') AND IDViewModule IN ('3A776A05-C253-4AFE-94D2-600F33D38FB9','B6D7170F-03BA-4F94-8E2D-CA861B8D7673'))",EscapeSqlValue(menuCode));
-            Ufida.T.IDE.Interface.IViewSetItemService svr = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IViewSetItemService;
+            Ufida.T.IDE.Interface.IViewSetItemService svr = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IViewSetItemService)) as Ufida.T.IDE.Interface.IViewSetItemService;
             System.Collections.IList dtoList = svr.FindList("*", strSql);
             if (dtoList == null || dtoList.Count == 0)
                 return string.Empty;

@@ -57,13 +57,13 @@ namespace Ufida.T.IDE.BP
             }
 
             //找到单据名
-            var voucherService = ServiceFactory.getService() as IVoucherService;
+            var voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo voucherinfo = voucherService.FindById(voucherid);
 
 
 
             //在视图集表中查找单据目录对应的目录项--条件为视图ID为单据目录的Id，并且DTOName在视图集表中的视图集内容中的名称会有对应的单据名的
-            var viewSetService = ServiceFactory.getService() as IViewSetService;
+            var viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
 
             // ModuleId can only be one of the three fixed values set in the switch above, so it is
             // put into the filter without escaping.
@@ -94,7 +94,7 @@ namespace Ufida.T.IDE.BP
                         // items and view sets.
                         if (viewsetdto.IDMenu != null)
                         {
-                            var iIDEMenuSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService;
+                            var iIDEMenuSrv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                             MenuInfoDTO _menudto = iIDEMenuSrv.FindById(viewsetdto.IDMenu.ToString());
                             if (_menudto != null)
                                 return _menudto;
@@ -110,7 +110,7 @@ namespace Ufida.T.IDE.BP
             }
 
             //在菜单表中查找名称等于单据名的菜单
-            var iIDEMenuService = ServiceFactory.getService() as IIDEMenuService;
+            var iIDEMenuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             // Only the first menu with this name is returned. If several menus share the name, the
             // one returned depends on the order FindList gives back.
             IList menuList = iIDEMenuService.FindList("", string.Format("name='{0}'", EscapeSqlValue(dtoname)));
@@ -149,7 +149,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static string FindFreeParentFieldByDtoName(string dtoname)
         {
-            IDTODictService dtoSrv = ServiceFactory.getService() as IDTODictService;
+            IDTODictService dtoSrv = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
             DTOInfo dto = dtoSrv.getDtoByName(dtoname);
             if (dto == null)
                 throw new Exception("不存在实体" + dtoname);
@@ -431,7 +431,7 @@ namespace Ufida.T.IDE.BP
 
             //其他内嵌控件
             string strUserControlID;
-            IDTODictService idtoDictService = ServiceFactory.getService() as IDTODictService;
+            IDTODictService idtoDictService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
 
             //单据中如果存在部门，就加植
             strUserControlID = string.Empty;
@@ -623,7 +623,7 @@ namespace Ufida.T.IDE.BP
         public static DTOObjDTO GetDtoObjDto(string id)
         {
             //DTO信息
-            var idtoObjSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOObjService;
+            var idtoObjSrv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOObjService)) as Ufida.T.IDE.Interface.IDTOObjService;
 
             var dtoObj = idtoObjSrv.FindById(id);
 
@@ -647,8 +647,8 @@ namespace Ufida.T.IDE.BP
             baseDto.ClassName = templateDto.Package.Ns + "." + pc.EntityCode;
             baseDto.Status = DTOStatus.New;
             DTODictService dto = new DTODictService();
-            IDTOPropertyService propService = ServiceFactory.getService() as IDTOPropertyService;
-            IDTOObjService dtoService = ServiceFactory.getService() as IDTOObjService;
+            IDTOPropertyService propService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
+            IDTOObjService dtoService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             foreach (var p in baseDto.DTOPropertyDTOs)
             {
                 // Only reference properties are completed. A DTO reference defaults to an
@@ -761,8 +761,8 @@ namespace Ufida.T.IDE.BP
             // template id to the clone id.
             OldDtoId_NewDtoId_DIC.Add(oldDtoId, baseDto.ID.ToString());
             DTODictService dto = new DTODictService();
-            IDTOPropertyService propService = ServiceFactory.getService() as IDTOPropertyService;
-            IDTOObjService dtoService = ServiceFactory.getService() as IDTOObjService;
+            IDTOPropertyService propService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
+            IDTOObjService dtoService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             string oldPropId = string.Empty;
             foreach (var p in baseDto.DTOPropertyDTOs)
             {
@@ -878,7 +878,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static EnumItem GetEnumItem(string enumid, string code)
         {
-            var enumService = ServiceFactory.getService() as IEnumService;
+            var enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             var enumitems = enumService.GetEnumItems(enumid, 0);
             foreach (var item in enumitems)
             {
@@ -984,7 +984,7 @@ namespace Ufida.T.IDE.BP
         /// <param name="dto"></param>
         public static void PersistDtoObjDto(DTOObjDTO dto)
         {
-            IDTOObjService dtoObjService = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             dtoObjService.Create(dto);
         }
 
@@ -1258,7 +1258,7 @@ namespace Ufida.T.IDE.BP
         {
             Hashtable resultHashtable = new Hashtable();
 
-            IDTODictService dtoSrv = ServiceFactory.getService() as IDTODictService;
+            IDTODictService dtoSrv = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
             DTOInfo listDTO = dtoSrv.getDtoByName(listDto);
             if (listDTO == null)
                 throw new Exception("不存在实体" + listDto);
@@ -1306,7 +1306,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static IList FindMenuInfoDtoList(string whereSql)
         {
-            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             return menuService.FindList("", whereSql);
         }
 
@@ -1320,7 +1320,7 @@ namespace Ufida.T.IDE.BP
             // This uses the same module id as menu type 1 in FindMenuDTOByVoucherID, so only
             // voucher-tree view sets are searched.
             string IDViewModule = "3A776A05-C253-4AFE-94D2-600F33D38FB9";
-            var viewSetService = ServiceFactory.getService() as IViewSetService;
+            var viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             IList viewsetlist = viewSetService.FindList("", string.Format("IDViewModule='{0}' and IDMenu='{1}'", IDViewModule, EscapeSqlValue(menuID)));
 
             if (viewsetlist != null && viewsetlist.Count > 0)
@@ -1352,7 +1352,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static VoucherInfo FindVoucherInfo(string id)
         {
-            var voucherService = ServiceFactory.getService() as IVoucherService;
+            var voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo voucherinfo = voucherService.FindById(id);
             return voucherinfo;
         }
@@ -1381,7 +1381,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static IList FindViewSetDtoList(string whereSql)
         {
-            var viewSetService = ServiceFactory.getService() as IViewSetService;
+            var viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             return viewSetService.FindList("", whereSql);
         }
 
@@ -1392,7 +1392,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         public static MenuInfoDTO FindMenuInfoDto(string id)
         {
-            var iIDEMenuSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService;
+            var iIDEMenuSrv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             MenuInfoDTO dto = iIDEMenuSrv.FindById(id);
             return dto;
         }

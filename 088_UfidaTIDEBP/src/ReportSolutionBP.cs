@@ -96,7 +96,7 @@ namespace Ufida.T.IDE.BP {
             string metaId = string.Empty;
             string bustype = string.Empty;
 
-            IReportService reportServer = Ufida.T.EAP.Aop.ServiceFactory.getService() as IReportService;
+            IReportService reportServer = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportService)) as IReportService;
             UFTable reportTempTable = reportServer.GetReportTemplate("name,id", "menucode='" + EscapeQuotes(menuCode) + "'");
             if (reportTempTable != null && reportTempTable.DataTable != null && reportTempTable.DataTable.Rows.Count > 0) {
                 object value=reportTempTable.DataTable.Rows[0][0];
@@ -126,11 +126,11 @@ namespace Ufida.T.IDE.BP {
                 reportServer.DeleteReportRelationEntity(metaId);
               
                 //删除按钮权限
-                IFunctionAuthService functionAuthService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IFunctionAuthService;
+                IFunctionAuthService functionAuthService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IFunctionAuthService)) as IFunctionAuthService;
                 functionAuthService.Delete(menuCode);
              
                 //删除功能设置的操作
-                IBusOperationMainService busOperationMainService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBusOperationMainService;
+                IBusOperationMainService busOperationMainService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
                 System.Collections.IList busOperationlists = busOperationMainService.FindList("", "Code='" + EscapeQuotes(menuCode) + "'");
                 foreach (BusOperationMainDTO item in busOperationlists) {
                     item.Status = DTOStatus.Deleted;
@@ -138,7 +138,7 @@ namespace Ufida.T.IDE.BP {
                 }
 
                 //删除电子文档菜单项
-                IIDEMenuService iDEMenuService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService;
+                IIDEMenuService iDEMenuService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 System.Collections.IList menuInfolists = iDEMenuService.FindList("", "Code='" + EscapeQuotes(menuCode) + "'");
                 foreach (MenuInfoDTO item in menuInfolists) {
                     item.Status = DTOStatus.Deleted;
@@ -146,7 +146,7 @@ namespace Ufida.T.IDE.BP {
                 }
 
                 //删除DTO自定义类型(在dc中新建报表的dto是DyanemicReport,而在门户上生成报表的dto是DynTempReport)
-                IDTOObjService dtoObjService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOObjService;
+                IDTOObjService dtoObjService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
                 string name = "DynTempReport" + menuCode + "DTO";
                 System.Collections.IList dtoObjlists = dtoObjService.FindList("", "Name='" + EscapeQuotes(name) + "'");
                 if(dtoObjlists!=null && dtoObjlists.Count>0){

@@ -18,10 +18,10 @@ namespace Ufida.T.IDE.BP
         : BusinessEntityBpBase<SearchInfoBE, SearchInfoAA>
         , ISearchInfoService
     {
-        IDTOObjService objService = ServiceFactory.getService() as IDTOObjService;
-        ISearchInfoService searchservice = ServiceFactory.getService() as ISearchInfoService;
-        ISearchItemService itemservice = ServiceFactory.getService() as ISearchItemService;
-        ISearchService Queryserver = ServiceFactory.getService() as ISearchService;
+        IDTOObjService objService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        ISearchInfoService searchservice = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
+        ISearchItemService itemservice = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
+        ISearchService Queryserver = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
 
         private int status;
         /// <summary>

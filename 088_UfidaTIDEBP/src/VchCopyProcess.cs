@@ -47,12 +47,12 @@ namespace Ufida.T.IDE.BP
             set { _pC = value; }
         }
         bool allowCustomerDevelop = false;
-        IVoucherService vourcherService = ServiceFactory.getService() as IVoucherService;
-        IDTODictService dtoDictService = ServiceFactory.getService() as IDTODictService;
-        IDTOObjService objService = ServiceFactory.getService() as IDTOObjService;
-        ISearchInfoService searchInfoService = ServiceFactory.getService() as ISearchInfoService;
-        IColumnSetSolutionService columnSolutionService = ServiceFactory.getService() as IColumnSetSolutionService;
-        IAccountOptionService opservice = ServiceFactory.getService() as IAccountOptionService;
+        IVoucherService vourcherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
+        IDTODictService dtoDictService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
+        IDTOObjService objService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        ISearchInfoService searchInfoService = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
+        IColumnSetSolutionService columnSolutionService = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
+        IAccountOptionService opservice = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
 
         
 
@@ -160,7 +160,7 @@ namespace Ufida.T.IDE.BP
             // message type is kept per voucher type, and the "IsExistSMSTemplate" flag below stops
             // repeats in the same context.
             string oldvoucheid = pc.Dtoobjdto.GetDynamicFieldValue("vouchertypeid") as string;
-            ISMSTemplate tempserv = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate tempserv = ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
 
             //查看当前数据表示哪个单据模板...根据模板ID
             IList<SMSTemplateDTO> list = tempserv.FindList(string.Format("MessageObject='{0}' and messagetype is null", oldvoucheid));
@@ -192,7 +192,7 @@ namespace Ufida.T.IDE.BP
         /// <param name="pc">参数上下文</param>
         protected override bool CopyVch(ParamContext pc)
         {
-            IVoucherService vourcherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vourcherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             // 新复制出的单据
             VoucherInfo newVch = vourcherService.Copy(pc);
             VoucherInfo oldVch = pc.SourceVoucherInfo;
@@ -276,7 +276,7 @@ namespace Ufida.T.IDE.BP
         protected override bool CopyColumnSolution(ParamContext pc)
         {
             string menuid = pc.CopyOriginalMenuDto.ID.ToString();
-             IViewSetService vsService = ServiceFactory.getService() as IViewSetService;
+             IViewSetService vsService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             IList list = vsService.FindList("", "idMenu='"+menuid+"'");
 
             foreach (ViewSetDTO vsdto in list)
@@ -310,7 +310,7 @@ namespace Ufida.T.IDE.BP
         protected override bool CopySearch(ParamContext pc)
         {
             string menuid = pc.CopyOriginalMenuDto.ID.ToString();
-            IViewSetService vsService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService vsService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             IList list = vsService.FindList("", "idMenu='" + menuid + "'");
             DTOObjDTO originalVchDto = pc.Dtoobjdto.GetDynamicFieldValue("oldvoucherdto") as DTOObjDTO;
             VoucherInfo originalVch = pc.SourceVoucherInfo;
@@ -346,19 +346,19 @@ namespace Ufida.T.IDE.BP
 
         protected override bool CopyViewSet(ParamContext pc)
         {
-            IViewSetService viewSetService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             return viewSetService.Copy(pc);
             
         }
 
         protected override bool CopyBusOperation(ParamContext pc)
         {
-            IBusOperationMainService service = ServiceFactory.getService() as IBusOperationMainService;
+            IBusOperationMainService service = ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
             return service.Copy(pc);
         }
         protected override bool CopyAuth(ParamContext pc)
         {
-            Ufida.T.EAP.Privilege.Interface.IFunctionAuthService functionAuthService = (Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IFunctionAuthService);
+            Ufida.T.EAP.Privilege.Interface.IFunctionAuthService functionAuthService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IFunctionAuthService)) as Ufida.T.EAP.Privilege.Interface.IFunctionAuthService);
             // A missing source menu or copy-original menu is passed on as an empty code, not as
             // null.
             string basemenuCode = pc.SourceMenuDto == null ? "" : pc.SourceMenuDto.Code;
@@ -389,11 +389,11 @@ namespace Ufida.T.IDE.BP
                 Dictionary<string, string> oldPropId_NewPropId_DIC = new Dictionary<string, string>();//保存 PropId键值对(旧PropId.ID-新PropId.ID)
                 Dictionary<string, string> oldRelId_NewRelId_DIC = new Dictionary<string, string>();//保存 RelationId键值对(旧RelationId-新RelationId)
                 Stack<DTOObjDTO> DTOObjDtos_DIC = new Stack<DTOObjDTO>();//保存 已创建的DTOObj对象 
-                IDTODictService svr = ServiceFactory.getService() as IDTODictService;
-                IDTOPropertyService svr2 = ServiceFactory.getService() as IDTOPropertyService;
+                IDTODictService svr = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
+                IDTOPropertyService svr2 = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
                 DTODictService dtoDictService = new DTODictService();
 
-                IVoucherService vchSvr = ServiceFactory.getService() as IVoucherService;
+                IVoucherService vchSvr = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 VoucherInfo oldVch = vchSvr.FindById(pc.CopyOriginal);
                 DTOInfo baseDtoInfo = svr.getDtoByName(oldVch.DtoName);
                 if (null == baseDtoInfo)

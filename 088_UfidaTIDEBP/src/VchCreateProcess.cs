@@ -34,11 +34,11 @@ namespace Ufida.T.IDE.BP
     class VchCreateProcess : CreateProcess
     {
         // IDE使用的服务
-        IDTODictService dtoDictService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTODictService;
-        IDTOObjService objService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOObjService;
-        IVoucherService voucherService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherService;
-        IColumnSetSolutionService columnSolutionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IColumnSetSolutionService;
-        ISearchInfoService searchInfoService = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISearchInfoService;
+        IDTODictService dtoDictService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
+        IDTOObjService objService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        IVoucherService voucherService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
+        IColumnSetSolutionService columnSolutionService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
+        ISearchInfoService searchInfoService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
 
         protected VchCreateProcess()
             : base()
@@ -259,7 +259,7 @@ namespace Ufida.T.IDE.BP
         /// <returns></returns>
         protected override bool CreateViewSet(ParamContext pc)
         {
-            IViewSetService viewService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             viewService.CreateByDtoInfo(pc.Dtoobjdto);
             return true;
         }
@@ -273,7 +273,7 @@ namespace Ufida.T.IDE.BP
         {
             if (ProcessHelper.GetAdvanceConfig(pc, "IsToolBar"))
             {
-                IBusOperationMainService busOpservice = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBusOperationMainService;
+                IBusOperationMainService busOpservice = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
                 List<BusOperationMainDTO> list = busOpservice.CreateByDtoInfo(pc.Dtoobjdto);
                 pc.Dtoobjdto.SetDynamicFieldValue("busopmainlist", list);
             }
@@ -294,7 +294,7 @@ namespace Ufida.T.IDE.BP
                 // A missing source menu is passed as an empty string, not null.
                 string sourceMenu = pc.SourceMenuDto == null ? "" : pc.SourceMenuDto.Code;
 
-                IFunctionAuthService authservice = Ufida.T.EAP.Aop.ServiceFactory.getService() as IFunctionAuthService;
+                IFunctionAuthService authservice = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IFunctionAuthService)) as IFunctionAuthService;
                 authservice.CreateByDtoInfo(pc.Menudto.Code, "", sourceMenu, objdto);
             }
 
@@ -342,7 +342,7 @@ namespace Ufida.T.IDE.BP
                 DTOPropertyDTO propertyDtoMaster = newObjdtoMaster.DTOPropertyDTOs[i] as DTOPropertyDTO;
                 if (((DTO)propertyDtoMaster).Name.Equals("MarketingOrgan", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IDTOObjService objService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOObjService;
+                    IDTOObjService objService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
                     propertyDtoMaster.ToDTO = objService.FindById("590856A0-6333-47D3-ACD7-474359EAF107");
                     num++;
                     continue;
@@ -406,7 +406,7 @@ namespace Ufida.T.IDE.BP
             ProcessHelper.PersistDtoObjDto(newObjdtoMaster);
             if (relationProperty != null)
             {
-                IDTOPropertyService perator = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOPropertyService;
+                IDTOPropertyService perator = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
                 relationProperty.Status = DTOStatus.New;
                 // The property is created first and then given ToDTO, so that createNewRelation
                 // can link it to the persisted master.
@@ -451,7 +451,7 @@ namespace Ufida.T.IDE.BP
             if (!ProcessHelper.GetAdvanceConfig(pc, "IsMessage")) return;
 
             string vouchertypeid = pc.Dtoobjdto.GetDynamicFieldValue("vouchertypeid") as string;
-            IMessageAssociateInfo messageAssociateInfoSvr = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMessageAssociateInfo;
+            IMessageAssociateInfo messageAssociateInfoSvr = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IMessageAssociateInfo)) as IMessageAssociateInfo;
             string criteria = string.Format("messageobject='{0}'", vouchertypeid);
             IList<MessageAssociateInfoDTO> cList = messageAssociateInfoSvr.FindList(criteria);
             if (cList.Count > 0) return;// 已经存在
@@ -560,7 +560,7 @@ namespace Ufida.T.IDE.BP
             if (!ProcessHelper.GetAdvanceConfig(pc, "IsMessage")) return;
 
             string vouchertypeid = pc.Dtoobjdto.GetDynamicFieldValue("vouchertypeid") as string;
-            ISMSTemplate smstl = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate smstl = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISMSTemplate)) as ISMSTemplate;
 
             // Only a template with no message type is looked for. An existing default template for
             // this voucher type stops a second one from being created.
@@ -593,7 +593,7 @@ namespace Ufida.T.IDE.BP
             ICollection<KeyValuePair<string, string>> notexistKeyValues = new Dictionary<string, string>();
             if (fieldDic == null || fieldDic.Count == 0) return notexistKeyValues;
 
-            IDTOObjService dtoObjSvr = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjSvr = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             // The name is quoted into a criteria string, so single quotes are doubled first.
             IList dtoObjList = dtoObjSvr.FindList("", "Name='" + EscapeQuote(dtoname) + "'");
             if (dtoObjList != null && dtoObjList.Count > 0)

@@ -39,7 +39,7 @@ namespace Ufida.T.IDE.BP
         public void CreateByDtoInfo(DTOObjDTO dtoinfo)
         {
 
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             
             ViewModuleDTO vmDTO=new ViewModuleDTO();
             vmDTO.ID = ObjectID.NewObjectID();

@@ -110,7 +110,7 @@ namespace Ufida.T.IDE.BP
             viewSetDto.ViewController = string.Empty;
 
             //新建视图集对应的视图参数集或者拓展属性集
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             // The view parameters defined for the chosen layout become this set's items. Only the
             // codes handled in the switch receive values.
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
@@ -192,7 +192,7 @@ namespace Ufida.T.IDE.BP
                 // The enum service is fetched lazily, only once a non-empty value needs it.
                 if (enumservice == null)
                 {
-                    enumservice = ServiceFactory.getService() as IEnumService;
+                    enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                 }
                 // The parameter code is resolved by its item name in the "ParameterType" enum.
                 // Keys with no matching item are dropped.
@@ -253,7 +253,7 @@ namespace Ufida.T.IDE.BP
  
             //新建视图集对应的视图参数集或者拓展属性集
             string strmenutype = dtoinfo.GetDynamicFieldValue("menutype") as string;
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
 
             foreach (ViewParameterDTO viewParamDto in plist)
@@ -287,7 +287,7 @@ namespace Ufida.T.IDE.BP
             viewsetItemDto1.Status = DTOStatus.New;
             viewsetItemDto1.Name = "DTOName";
             viewsetItemDto1.ParameterValue = dtoinfo.Name;
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
             viewsetItemDto1.ParameterCode = enumitem;
             viewsetItemDto1.IDViewSet = viewSetDto.ID;
@@ -321,7 +321,7 @@ namespace Ufida.T.IDE.BP
             viewSetDto.ViewController = string.Empty;
 
             //新建视图集对应的视图参数集或者拓展属性集
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
 
             foreach (ViewParameterDTO viewParamDto in plist)
@@ -373,7 +373,7 @@ namespace Ufida.T.IDE.BP
             viewSetDto.ViewController = string.Empty;
 
             //新建视图集对应的视图参数集或者拓展属性集
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
 
             foreach (ViewParameterDTO viewParamDto in plist)
@@ -415,7 +415,7 @@ namespace Ufida.T.IDE.BP
             viewsetItemDto1.Status = DTOStatus.New;
             viewsetItemDto1.Name = "DTOName";
             viewsetItemDto1.ParameterValue = dtoinfo.Name;
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
             viewsetItemDto1.ParameterCode = enumitem;
             viewsetItemDto1.IDViewSet = viewSetDto.ID;
@@ -448,7 +448,7 @@ namespace Ufida.T.IDE.BP
             viewSetDto.ViewController = string.Empty;
 
             //新建视图集对应的视图参数集或者拓展属性集
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
 
             foreach (ViewParameterDTO viewParamDto in plist)
@@ -493,7 +493,7 @@ namespace Ufida.T.IDE.BP
             viewsetItemDto1.Status = DTOStatus.New;
             viewsetItemDto1.Name = "DTOName";
             viewsetItemDto1.ParameterValue = dtoinfo.Name;
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
             viewsetItemDto1.ParameterCode = enumitem;
             viewsetItemDto1.IDViewSet = viewSetDto.ID;
@@ -526,7 +526,7 @@ namespace Ufida.T.IDE.BP
             viewSetDto.ViewController = string.Empty;
 
             //新建视图集对应的视图参数集或者拓展属性集
-            IViewParameterService service = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService service = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
             IList plist = service.FindList(string.Empty, "parentID='" + viewSetDto.IDViewModule + "'");
 
             foreach (ViewParameterDTO viewParamDto in plist)
@@ -592,7 +592,7 @@ namespace Ufida.T.IDE.BP
             if (originalMenuDto == null)
                 throw new Exception("在页面设置的复制中，" + sourceVoucherInfo.Name + "对应的菜单不存在！");
 
-            IViewSetService viewsetService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewsetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             // All view sets of the source menu are copied one by one. An empty result creates
             // nothing and still returns true.
             IList viewSetDTOs = viewsetService.FindList(string.Empty, "idmenu='" + originalMenuDto.ID.ToString() + "'");
@@ -701,7 +701,7 @@ namespace Ufida.T.IDE.BP
             if (originalMenuDto == null)
                 throw new Exception("在页面设置的复制中，" + sourceVoucherInfo.Name + "对应的菜单不存在！");
 
-            IViewSetService viewsetService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewsetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             IList viewSetDTOs = viewsetService.FindList(string.Empty, "idmenu='" + originalMenuDto.ID.ToString() + "'");
 
             for (int i = 0; i < viewSetDTOs.Count; i++)
@@ -779,7 +779,7 @@ namespace Ufida.T.IDE.BP
                     viewsetItemDto1.Status = DTOStatus.New;
                     viewsetItemDto1.Name = "DTOName";
                     viewsetItemDto1.ParameterValue = pc.Dtoobjdto.Name;
-                    IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
                     viewsetItemDto1.ParameterCode = enumitem;
                     viewsetItemDto1.IDViewSet = copydto.ID;
@@ -826,7 +826,7 @@ namespace Ufida.T.IDE.BP
                     viewsetItemDto1.Status = DTOStatus.New;
                     viewsetItemDto1.Name = "DTOName";
                     viewsetItemDto1.ParameterValue = pc.Dtoobjdto.Name;
-                    IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
                     viewsetItemDto1.ParameterCode = enumitem;
                     viewsetItemDto1.IDViewSet = copydto.ID;
@@ -920,7 +920,7 @@ namespace Ufida.T.IDE.BP
                     viewsetItemDto.Name = pkey;
                     viewsetItemDto.ParameterValue = dtoParamItemDTOs[pkey] as string;
 
-                    IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     // Unlike CreateListByDtoInfo, this path has no null check on the looked-up
                     // code. The code is dereferenced only when the value is non-empty.
                     viewsetItemDto.ParameterCode = (EnumItem)enumservice.getEnumItembyEnumNameItemName("ParameterType", pkey);
@@ -955,7 +955,7 @@ namespace Ufida.T.IDE.BP
                     viewsetItemDto1.Status = DTOStatus.New;
                     viewsetItemDto1.Name = "DTOName";
                     viewsetItemDto1.ParameterValue = pc.Dtoobjdto.Name;
-                    IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     EnumItem enumitem = enumservice.getEnumItem("188EA9AF-F1F1-4E41-8BFD-5EED2D978A98");
                     viewsetItemDto1.ParameterCode = enumitem;
                     viewsetItemDto1.IDViewSet = newdto.ID;
@@ -1079,7 +1079,7 @@ namespace Ufida.T.IDE.BP
 
         private EnumItem GetEnumItem(string enumid, string code)
         {
-            IEnumService svr = ServiceFactory.getService() as IEnumService;
+            IEnumService svr = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumItem[] eis = svr.GetEnumItems(enumid, 0);
 
             foreach (EnumItem ei in eis)

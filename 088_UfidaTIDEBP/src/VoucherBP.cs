@@ -27,11 +27,11 @@ namespace Ufida.T.IDE.BP
 {
     public class VoucherBP : BusinessEntityBpBase<Voucher, VoucherInfo>, Ufida.T.IDE.Interface.IVoucherService
     {
-        Ufida.T.EAP.Interface.IVoucherService voucherService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
-        IEnumService enumService = ServiceFactory.getService() as IEnumService;
-        IDTOObjService dtoObjService = ServiceFactory.getService() as IDTOObjService;
-        IDTODictService dtoService = ServiceFactory.getService() as IDTODictService;
-        IDTOPropertyService dtoPropService = ServiceFactory.getService() as IDTOPropertyService;
+        Ufida.T.EAP.Interface.IVoucherService voucherService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
+        IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
+        IDTOObjService dtoObjService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        IDTODictService dtoService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
+        IDTOPropertyService dtoPropService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
         #region 菜单动态查询
         /// <summary>
         /// 根据指定字段动态查询指定父节点下的表
@@ -835,7 +835,7 @@ namespace Ufida.T.IDE.BP
                 // carries the source's values.
                 SetVoucherStyleProperty(v, pc);
                 SetIsAllowUDIProperty(v, pc);
-                Ufida.T.EAP.Interface.IVoucherService iv = ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
+                Ufida.T.EAP.Interface.IVoucherService iv = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
                 bool isOk = iv.NewVoucherInfo(v);
                 if (isOk)
                 {
@@ -1090,7 +1090,7 @@ namespace Ufida.T.IDE.BP
 
                 SetVoucherStyleProperty(v, pc);
                 SetIsAllowUDIProperty(v, pc);
-                Ufida.T.EAP.Interface.IVoucherService iv = ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;
+                Ufida.T.EAP.Interface.IVoucherService iv = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
                 bool isOk = iv.NewVoucherInfo(v);
                 if (isOk)
                 {

@@ -14,11 +14,11 @@ namespace Ufida.T.IDE.BP
 {
 	public class VoucherFieldBP : BusinessEntityBpBase<VoucherField, LabelControlInfo>, IVoucherFieldService
 	{
-        IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+        IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
 
-        IDTODictService dtoService = ServiceFactory.getService() as IDTODictService;
+        IDTODictService dtoService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
 
-        IRefListService reflistService = ServiceFactory.getService() as IRefListService;
+        IRefListService reflistService = ServiceFactory.getService(typeof(IRefListService)) as IRefListService;
 
         public IList<TableInfo> GetVoucherTableInfosByVoucherName(string voucherName)
         {

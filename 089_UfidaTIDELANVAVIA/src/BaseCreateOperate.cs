@@ -115,7 +115,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected EnumItem GetEnumItem(string itemId)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             return enumService.getEnumItem(itemId);
         }
 

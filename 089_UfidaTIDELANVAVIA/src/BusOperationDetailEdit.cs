@@ -64,7 +64,7 @@ namespace Ufida.T.IDE.LANVAVIA
             string sql = "operationName='{0}' and code='{1}' and viewType='{2}'";
             sql = string.Format(sql, EscapeSql(opName), EscapeSql(menuCode), EscapeSql(viewType));
 
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IBusOperationService;
+            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
 
             UFTable tb = serivce.FindTable("id", sql);
 
@@ -127,7 +127,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // The mapped value is a constant from the branches above, so only the menu code needs
             // escaping.
             sql = string.Format(sql, EscapeSql(menuCode), idBusoperationmain);
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IBusOperationService;
+            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
             // FindValue's result is converted with ToString, so a query with no matching row fails
             // here instead of returning an empty string.
             return (serivce.FindValue(sql)).ToString();
@@ -185,7 +185,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
             // An unknown tag leaves strSql empty, and the query below then runs with no SQL text.
             strSql = string.Format(strSql, EscapeSql(menuCode));
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IBusOperationService;
+            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
             DataTable dt = serivce.FindDataTable(strSql);
             if (tag != "refset_multi")
             {
@@ -215,7 +215,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod]
         public string DeleteVoucherSetting(string voucherTypeID)
         {
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IBusOperationService;
+            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
             // Hides coding for the voucher type, then removes its prefix coding rules, as one
             // batch. Both statements use the same escaped id.
             string strSqlDel = @"update SM_VoucherType set isCodingVisible=0 where id='{0}' 

@@ -50,7 +50,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // "root" is the tree's root node and has no menu, so no menu is attached for it.
             if (args != null && args.ToString() != "root")
             {
-                IIDEMenuService service = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IIDEMenuService;
+                IIDEMenuService service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService))) as IIDEMenuService;
                 MenuInfoDTO menu = service.FindById(args.ToString());
                 // Only a leaf menu (EndGrade) is attached to the new operation.
                 if (menu != null && menu.EndGrade == true) dto.Menu = menu;
@@ -68,7 +68,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService accOptionService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IAccountOptionService;
+            IAccountOptionService accOptionService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService))) as IAccountOptionService;
             // When customer development is allowed, records whose TFlag is Default are made
             // read-only.
             if (accOptionService.GetAccValue<bool>("AllowCustomerDevelop") == true && this.GetDTO().TFlag == (int)TFlag.Default)

@@ -128,7 +128,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <returns></returns>
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
-            var service = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IIDEMenuService;
+            var service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService))) as IIDEMenuService;
             // The root is passed as an empty parent to fetch the top-level menus.
             UFTable result = service.FindTableByParent("ID,Code,Name,EndGrade", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> list = new List<TreeNodeInfo>();

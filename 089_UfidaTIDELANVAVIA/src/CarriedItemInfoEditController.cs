@@ -33,9 +33,9 @@ namespace Ufida.T.IDE.LANVAVIA
     [ClientObject("Ufida.T.IDE.Client.CarriedItemInfoEditController")]
     public class CarriedItemInfoEditController : BaseInfoCardController<ICarriedItemInfo, CarriedItemInfo>
     {
-        ICarriedItemInfo carriedItemService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as ICarriedItemInfo;
-        IReportUserCarriedItemService userCarriedItemService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IReportUserCarriedItemService;
-        IReportSolutionService reportSolutionService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IReportSolutionService;
+        ICarriedItemInfo carriedItemService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ICarriedItemInfo))) as ICarriedItemInfo;
+        IReportUserCarriedItemService userCarriedItemService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportUserCarriedItemService))) as IReportUserCarriedItemService;
+        IReportSolutionService reportSolutionService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportSolutionService))) as IReportSolutionService;
         protected override void ImportJsFile()
         {
             base.ImportJsFile();
@@ -181,7 +181,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public string GetColumnNameByID(string SearchItemId)
         {
             string ColumnName = string.Empty;
-            ISearchItemService searchService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as ISearchItemService;
+            ISearchItemService searchService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchItemService))) as ISearchItemService;
 
 
             SearchItemAA dto = searchService.FindById(SearchItemId);

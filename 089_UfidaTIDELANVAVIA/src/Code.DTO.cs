@@ -253,7 +253,7 @@ namespace Ufida.T.IDE.LANVAVIA
             string[] ids = inID.TrimEnd('|').Split('|');
             foreach (string id in ids)
             {
-                IDTOObjService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOObjService;
+                IDTOObjService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOObjService)) as Ufida.T.IDE.Interface.IDTOObjService;
                 DTOObjDTO dto = service.FindById(id);
 
                 path = getCreatePath(dto.Package);
@@ -274,7 +274,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 {
                     if (p.Type == "DTO" || p.Type == "DTOCollection")
                     {
-                        IDTOPackageService sold = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOPackageService;
+                        IDTOPackageService sold = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService)) as Ufida.T.IDE.Interface.IDTOPackageService;
                         DTOPackageDTO sset = sold.FindById(p.ToDTO.IDPackage.ToString());
                         if (!setsu.Contains(sset.Ns))
                         {
@@ -374,7 +374,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             // Clears metadata, every entry in the process-wide default MemoryCache, and the
             // VCache. This affects every user of the application, not just this screen.
-            IProcessService metaDataService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IProcessService;
+            IProcessService metaDataService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IProcessService)) as Ufida.T.IDE.Interface.IProcessService;
             metaDataService.ResetMetaDataCache();
             System.Runtime.Caching.ObjectCache cache = System.Runtime.Caching.MemoryCache.Default;
             // Keys are removed while the cache is being enumerated. MemoryCache enumerates a
@@ -390,7 +390,7 @@ namespace Ufida.T.IDE.LANVAVIA
         protected override void SetVoucherState()
         {
             //设置单据状态
-            IAccountOptionService accOption = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOption = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // Records with TFlag 1 are opened read-only, but only when the account option
             // AllowCustomerDevelop is on.
             if ((bool)accOption.GetAccValue(typeof(bool), "AllowCustomerDevelop"))
@@ -526,7 +526,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public IList<Ufida.T.BAP.Web.Base.TreeNodeInfo> GetData(object value, int level)
         {
-            IIDEMenuService menuService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             string nodeValue = value.ToString();
             // Tree nodes use Code as their value while the filter compares SupMenuID against it,
             // so this relies on SupMenuID holding the parent's code. Below the root only non-leaf
@@ -584,7 +584,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         private void InitDTOProperty(DTOObjDTO dto)
         {
-            Ufida.T.EAP.Interface.IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+            Ufida.T.EAP.Interface.IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
             //id
             DTOPropertyDTO p = new DTOPropertyDTO();
             p.ID = Ufida.T.EAP.Domains.ObjectID.NewObjectID();
@@ -747,7 +747,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // package. For "root" or null the model has no package.
             if (args != null && args.ToString() != "root")
             {
-                IDTOPackageService sv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOPackageService;
+                IDTOPackageService sv = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService)) as Ufida.T.IDE.Interface.IDTOPackageService;
                 DTOPackageDTO pack = sv.FindById(args.ToString());
                 dto.Package = pack;
                 dto.IDPackage = args.ToString();
@@ -771,7 +771,7 @@ namespace Ufida.T.IDE.LANVAVIA
         protected override void SetVoucherState()
         {
             //设置单据状态
-            IAccountOptionService accOption = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOption = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             if ((bool)accOption.GetAccValue(typeof(bool), "AllowCustomerDevelop"))
             {
                 if (this.GetDTO().TFlag == 1)
@@ -800,7 +800,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod]
         public DTOPackageDTO GetDTOPackageById(string id)
         {
-            IDTOPackageService dtopservice = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.IDE.Interface.IDTOPackageService;
+            IDTOPackageService dtopservice = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService)) as Ufida.T.IDE.Interface.IDTOPackageService;
             DTOPackageDTO dtoPackage = dtopservice.FindById(id);
             return dtoPackage;
         }

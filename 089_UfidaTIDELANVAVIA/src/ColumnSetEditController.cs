@@ -68,7 +68,7 @@ namespace Ufida.T.IDE.LANVAVIA
             int total=0;
             // Quotes are doubled so a solution name containing an apostrophe stays inside the SQL
             // literal.
-            DTOObjDTO dTOObjDTO = (((ServiceFactory.getService() as IDTOObjService).FindFirst(ref total,new DTOObjDTO(), string.Concat("Name='", solutionName.Replace("'", "''"), "'"), 1)));
+            DTOObjDTO dTOObjDTO = (((ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService).FindFirst(ref total,new DTOObjDTO(), string.Concat("Name='", solutionName.Replace("'", "''"), "'"), 1)));
             LabelControlInfo field = VoucherInfo.FindLabelControl("Field");
             if (dTOObjDTO != null)
             {
@@ -124,13 +124,13 @@ namespace Ufida.T.IDE.LANVAVIA
         private void Save(EAP.MetaInfo.ColumnSetDTO dto)
         {
             string solutionName = ((Dictionary<string, object>)AjaxActionContext.RequestData)["SolutionName"].ToString();
-             IColumnSetSolutionService solutionService=ServiceFactory.getService() as IColumnSetSolutionService;
+             IColumnSetSolutionService solutionService=ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
              int totalCount = 0;
             ColumnSetSolutionDTO solution=solutionService.FindFirst(ref totalCount, new ColumnSetSolutionDTO(), "Name='" + solutionName.Replace("'", "''") + "'", 2);
 
-             IDTOPropertyService propertyService = ServiceFactory.getService() as IDTOPropertyService;
+             IDTOPropertyService propertyService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
             DTOPropertyDTO dtoPropertyDto= propertyService.FindById(dto.GetDynamicFieldValue("idField"));
-            IColumnSetService service=ServiceFactory.getService() as IColumnSetService;
+            IColumnSetService service=ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
             // The column is generated from the property metadata, and only the user-editable
             // settings below are copied over from the posted form.
             ColumnSetDTO columnSetDto = service.GenerateDTO(dtoPropertyDto);
@@ -167,7 +167,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public DTOPropertyDTO GetDTOPropertyDTO(string id)
         {
-            IDTOPropertyService propertyService=ServiceFactory.getService() as IDTOPropertyService;
+            IDTOPropertyService propertyService=ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
             return propertyService.FindById(id);
         }
 
@@ -186,7 +186,7 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 try
                 {
-                    IColumnSetService columnSetService = ServiceFactory.getService() as IColumnSetService;
+                    IColumnSetService columnSetService = ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
                     columnSetService.Delete(Id);
                 }
                 catch (Exception e)
@@ -208,7 +208,7 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 try
                 {
-                    IColumnSetService columnSetService = ServiceFactory.getService() as IColumnSetService;
+                    IColumnSetService columnSetService = ServiceFactory.getService(typeof(IColumnSetService)) as IColumnSetService;
                     ColumnSetDTO columnSetDto = columnSetService.FindById(columnSetId);
                     return columnSetDto.SolutionID.ToString();
                 }
@@ -235,17 +235,17 @@ namespace Ufida.T.IDE.LANVAVIA
             string voucherDtoName = string.Empty;
             string detailDtoName = string.Empty;
             string parentFieldName = string.Empty;
-            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             IList menuIdList = menuService.FindList("Id", "Code='" + (menuCode ?? string.Empty).Replace("'", "''") + "'");
             if (menuIdList.Count > 0)
             {
                 string menuId = (menuIdList[0] as MenuInfoDTO).ID.ToString();
-                IViewSetService viewSetService = ServiceFactory.getService() as IViewSetService;
+                IViewSetService viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
                 // Only the first view set for this menu in the fixed view module is used, and the
                 // code assumes at least one exists.
                 IList viewSetIdList = viewSetService.FindListWithLevel("", "IDMenu='" + menuId + "' and IDViewModule='3A776A05-C253-4AFE-94D2-600F33D38FB9'", 2);
                 ViewSetDTO viewSetDto = viewSetIdList[0] as ViewSetDTO;
-                IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+                IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 foreach (ViewSetItemDTO viewSetItemDto in viewSetDto.ViewSetItemDTOs)
                 {
                     if (string.Compare(viewSetItemDto.Name, "templateName",true) == 0)
@@ -277,7 +277,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     strb.Append("&VoucherDtoName=" + voucherDtoName);
                     strb.Append("&DetailDTOName=" + detailDtoName);
                     strb.Append("&ParentFieldName=" + parentFieldName);
-                    IDTOObjService dtoService = (ServiceFactory.getService() as IDTOObjService);
+                    IDTOObjService dtoService = (ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService);
                     IList voucherDtoIdList = dtoService.FindList("Id", "name='" + (voucherDtoName ?? string.Empty).Replace("'", "''") + "'");
                     if (voucherDtoIdList.Count > 0)
                     {
@@ -296,7 +296,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         private Ufida.T.EAP.Domains.EnumItem GetEnumItem(string itemId)
         {
-            Ufida.T.EAP.Interface.IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+            Ufida.T.EAP.Interface.IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
             return enumService.getEnumItem(itemId);
         }
     }

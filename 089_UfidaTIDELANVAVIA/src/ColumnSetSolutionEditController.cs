@@ -54,7 +54,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 // instance is returned.
                 try
                 {
-                    var service = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IDTOObjService;
+                    var service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService))) as IDTOObjService;
                     DTOObjDTO temp = service.FindById(args.ToString());
                     dto.DtoName = temp.Name;                   
                     // Title and name are cleared so each new solution is named by the user.
@@ -88,7 +88,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService accOptionService = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IAccountOptionService;
+            IAccountOptionService accOptionService = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService))) as IAccountOptionService;
             if (accOptionService.GetAccValue<bool>("AllowCustomerDevelop") == true && this.GetDTO().TFlag == (int)TFlag.Default)
             {
                 VoucherInfo.SetFieldValue("ReadOnly", true);//切换账套客户化修改的数据不允许编辑
@@ -123,7 +123,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod]
         public DTOPropertyDTO GetDTOPropertyById(string id)
         {
-            var service = (Ufida.T.EAP.Aop.ServiceFactory.getService()) as IDTOPropertyService;
+            var service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOPropertyService))) as IDTOPropertyService;
             DTOPropertyDTO dto = service.FindById(id);
 
             return dto;

@@ -154,7 +154,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IDTOPackageService service = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService service = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             // The tree root is sent to the service as an empty parent id, which lists the
             // top-level packages.
             UFTable temp = service.FindDTOTableByParent("ID,Name,title,IsEndNode", value.ToString() == "root" ? "" : value.ToString());

@@ -38,7 +38,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// Defaults used when neither the Ajax payload nor the query string supplies a system or
         /// menu code.
         /// </summary>
-        IMenuService menuService = ServiceFactory.getService() as IMenuService;
+        IMenuService menuService = ServiceFactory.getService(typeof(IMenuService)) as IMenuService;
 
         string curSysId = "IDE";
         string curMId = "IDE20";
@@ -283,7 +283,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             List<Array> ret = new List<Array>();
             //查找复制来源
-            IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             EAP.Data.UFTable voucherTable = null;
             if (menuTypeCode == "1")//档案
             {
@@ -325,7 +325,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             List<Array> ret = new List<Array>();
             //查找复制来源
-            IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             EAP.Data.UFTable voucherTable = null;
             // Name is aliased from DtoName here, unlike GetCopyOriginals, which reads the voucher
             // Name.
@@ -386,7 +386,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public MenuInfoDTO GetMenuInfoDTOById(string id)
         {
-            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             return menuService.FindById(id);
         }
 
@@ -462,11 +462,11 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public EnumItem GetArchtypeEnumItemByVoucherId(string voucherId)
         {
-            IProcessService processService = ServiceFactory.getService() as IProcessService;
+            IProcessService processService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             MenuInfoDTO dto = processService.FindMenuDTOByVoucherID(voucherId);
             if (dto == null)
                 return null;
-            IViewSetService viewSetService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             int totalcount = 0;
             // Reads the view set for the voucher's menu to find its ArchType parameter value. This
             // assumes a view set exists for that menu.
@@ -480,7 +480,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     break;
                 }
             }
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             // Matches the ArchType code against the items of this fixed enum without regard to
             // case. Returns null when nothing matches.
             EnumObj enumObj = enumService.getEnum("5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40");
@@ -496,9 +496,9 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public string GetReportName(string voucherId, int reportType, string moduleCode)
         {
-            IVoucherService service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService service = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             EAP.SystemObject.VoucherInfo voucherInfo = service.FindById(voucherId);
-            IReportTemplateService reportService = ServiceFactory.getService() as IReportTemplateService;
+            IReportTemplateService reportService = ServiceFactory.getService(typeof(IReportTemplateService)) as IReportTemplateService;
             return reportService.GenerateReportName(reportType, voucherInfo.DtoName, moduleCode);
         }
 
@@ -508,7 +508,7 @@ namespace Ufida.T.IDE.LANVAVIA
             List<Array> tmp = new List<Array>();
             if (string.IsNullOrEmpty(mainDtoName))
                 return tmp;
-            IDTOObjService dtoObjService = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             int totalcount = 0;
             DTOObjDTO dtoDTO = dtoObjService.FindFirst(ref totalcount, new DTOObjDTO(), "name='" + EscapeSqlValue(mainDtoName) + "'", 3);
             if (dtoDTO == null)
@@ -537,7 +537,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public string GetVoucherNameByMenuCode(string menuCode)
         {
-            IProcessService processService = ServiceFactory.getService() as IProcessService;
+            IProcessService processService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             return processService.FindVoucherNameByMenuCode(menuCode);
         }
         #endregion

@@ -146,7 +146,7 @@ namespace Ufida.T.IDE.LANVAVIA
             _context.ModuleCode = _orgSysId;
             if (_orgMenuDto.GetDynamicFieldValue("idexportmdsolutiondto") != null)
             {
-                IExportMDSolutionService mdSolutionService = ServiceFactory.getService() as IExportMDSolutionService;
+                IExportMDSolutionService mdSolutionService = ServiceFactory.getService(typeof(IExportMDSolutionService)) as IExportMDSolutionService;
                 _context.MDSolutionDTO = mdSolutionService.FindById(_orgMenuDto.GetDynamicFieldValue("idexportmdsolutiondto").ToString());
             }
 
@@ -479,7 +479,7 @@ namespace Ufida.T.IDE.LANVAVIA
             if (!string.IsNullOrEmpty(_context.EntityCode))
             {
                 //查询是否存在此实体类
-                IDTODictService dtoDictService = ServiceFactory.getService() as IDTODictService;
+                IDTODictService dtoDictService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
                 DTOInfo dtoInfo = dtoDictService.getDtoByName(_context.EntityCode);
                 if (dtoInfo != null) hadExitDTO = true;
                 else hadExitDTO = false;
@@ -569,12 +569,12 @@ namespace Ufida.T.IDE.LANVAVIA
                         if (!string.IsNullOrEmpty(_context.EntityCode))
                         {
                             //查询是否存在此实体类
-                            IDTODictService dtoDictService = ServiceFactory.getService() as IDTODictService;
+                            IDTODictService dtoDictService = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
                             DTOInfo dtoInfo = dtoDictService.getDtoByName(_context.EntityCode);
 
                             if (dtoInfo != null)
                             {
-                                IProcessService processService = ServiceFactory.getService() as IProcessService;
+                                IProcessService processService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
                                 processService.DeleteDtoAndDropTable(dtoInfo.Name);
                             }
                         }
@@ -592,7 +592,7 @@ namespace Ufida.T.IDE.LANVAVIA
             }
 
             //清理缓存
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             // Caches are cleared only on success. A failed run leaves them as they were.
             pro.ResetMetaDataCache();
             //原始的方法-
@@ -613,7 +613,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <param name="menuId"></param>
         void DeleteViewSet(string menuId)
         {
-            IViewSetService vvset = ServiceFactory.getService() as IViewSetService;
+            IViewSetService vvset = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             // A level of 2 loads view sets with their items, so Delete receives complete objects.
             System.Collections.IList setlist = vvset.FindListWithLevel("*", string.Format("IDMenu='{0}'", EscapeSql(menuId)), 2);
             if (setlist == null || setlist.Count == 0) return;
@@ -645,7 +645,7 @@ namespace Ufida.T.IDE.LANVAVIA
         //所有档案接口参数复制
         void Create_BlankArchive()
         {
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
 
             // The table and metadata must exist before the archive that uses them is built.
             pro.CreateNewDtoAndTable(_context);
@@ -656,7 +656,7 @@ namespace Ufida.T.IDE.LANVAVIA
         //空白单据复制
         void Create_BlankVoucher()
         {
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
 
             pro.CreateNewDtoAndTable(_context);
             pro.CreateNewVoucher(_context);
@@ -665,7 +665,7 @@ namespace Ufida.T.IDE.LANVAVIA
         //复制档案类型
         void Create_CopyArchive()
         {
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             pro.CreateNewDtoAndTable(_context);
             try
             {
@@ -688,7 +688,7 @@ namespace Ufida.T.IDE.LANVAVIA
         //复制单据类型
         void Create_CopyVoucher()
         {
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
 
             pro.CreateNewDtoAndTable(_context);
 
@@ -706,7 +706,7 @@ namespace Ufida.T.IDE.LANVAVIA
         //空白报表复制
         void Create_BlankReport()
         {
-            IProcessService pro = ServiceFactory.getService() as IProcessService;
+            IProcessService pro = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
 
         }
 
@@ -738,7 +738,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <returns></returns>
         EnumItem GetEnumItem(string itemId)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             return enumService.getEnumItem(itemId);
         }
 
@@ -769,7 +769,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // Both are found by the menu code.
             if (archType == "4")
             {
-                IEditTableService editTableSvr = ServiceFactory.getService() as IEditTableService;
+                IEditTableService editTableSvr = ServiceFactory.getService(typeof(IEditTableService)) as IEditTableService;
 
                 int cnt = 0;
                 TableInfo tableSet =
@@ -781,7 +781,7 @@ namespace Ufida.T.IDE.LANVAVIA
             }
             else
             {
-                IVoucherService vouSvr = ServiceFactory.getService() as IVoucherService;
+                IVoucherService vouSvr = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 int cnt = 0;
                 VoucherInfo vouTableSet =
                     vouSvr.FindFirst(
@@ -791,7 +791,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 id = vouTableSet.ID.ToString();
             } 
 
-            IBusOperationService busSvr = ServiceFactory.getService() as IBusOperationService;
+            IBusOperationService busSvr = ServiceFactory.getService(typeof(IBusOperationService)) as IBusOperationService;
 
 
             StringBuilder sb = new StringBuilder(256);
@@ -826,7 +826,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <returns></returns>
         string GetDtoNameByVoucherId(string voucherId)
         { 
-             IVoucherService voucherService = ServiceFactory.getService() as IVoucherService ;
+             IVoucherService voucherService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService ;
              int rowCount = 0;
              VoucherInfo serInfo = voucherService.FindFirst(ref rowCount, new VoucherInfo(), "Id='" + EscapeSql(voucherId) + "'", 0) as VoucherInfo;
              if (serInfo == null) return string.Empty;
@@ -842,7 +842,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             Hashtable table = new Hashtable();
             #region 左侧分类菜单赋值
-            IProcessService proess = ServiceFactory.getService() as IProcessService;
+            IProcessService proess = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             ViewSetDTO viewSetDTO = proess.FindViewSetDTOByVoucherID(voucherId);
             // The view set's IDMenu is inserted into the filter without escaping.
             IList menuList = _menuInfoDtoOperator.FindMenuInfoDtoList("Id='" + viewSetDTO.IDMenu + "'");
@@ -850,7 +850,7 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 table.Add("CopyOriginalMenuDto", menuList[0] as MenuInfoDTO);
             }
-            IViewSetService viewSetService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
 
             // Only the view set of this one view module is read. The first match is used.
             string condition = string.Format("IdMenu='{0}' and IDViewModule='302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D'", viewSetDTO.IDMenu);

@@ -100,7 +100,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         protected override void Create_New()
         {
-            IProcessService service = ServiceFactory.getService() as IProcessService;
+            IProcessService service = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             service.CreateReport(_reportCtx);
         }
 

@@ -30,7 +30,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <param name="dto"></param>
         private void InitDTOProperty(DTOObjDTO dto)
         {
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             DTOPropertyDTO dtoProperty = new DTOPropertyDTO() {
                 ID = ObjectID.NewObjectID(),
                 Status = DTOStatus.New,
@@ -188,7 +188,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
             if (args != null && args.ToString() != "root")
             {
-                IDTOPackageService svce = ServiceFactory.getService() as IDTOPackageService;
+                IDTOPackageService svce = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
                 DTOPackageDTO packageDTO = svce.FindById(args.ToString());
                 objdto.Package = packageDTO;
                 objdto.IDPackage = args.ToString();
@@ -211,7 +211,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             if ((bool)service.GetAccValue(typeof(bool), "AllowCustomerDevelop"))
             {
                 DTOObjDTO dtodto = GetDTO();
@@ -248,7 +248,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod]
         public DTOPackageDTO GetDTOPackageById(string id)
         {
-            IDTOPackageService svce = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService svce = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             DTOPackageDTO pagedto = svce.FindById(id);
             return pagedto;
         }

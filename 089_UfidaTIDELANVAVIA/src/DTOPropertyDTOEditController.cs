@@ -187,7 +187,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // title.
             if(dto.Type=="Enum")
             {
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                 EnumObj enumObj = enumService.getEnum(dto.IdEnum.ToString());
                 dto.EnumDTO = new Eap_EnumDTO();
                 dto.EnumDTO.ID =enumObj.Id;
@@ -226,7 +226,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         private DTOObjDTO FindDtoObj(object id)
         {
-            IDTOObjService dtoObjService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             return dtoObjService.FindByIdNoAuth(id);
         }
         

@@ -11,7 +11,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod()]
         public int DelReportMetaByMenuCode(string menuCode)
         {
-            IReportSolutionService service = ServiceFactory.getService() as IReportSolutionService;
+            IReportSolutionService service = ServiceFactory.getService(typeof(IReportSolutionService)) as IReportSolutionService;
             return service.DelReportMetaByMenuCode(menuCode);
         }
     }

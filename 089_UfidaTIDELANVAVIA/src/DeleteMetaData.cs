@@ -63,13 +63,13 @@ namespace Ufida.T.IDE.LANVAVIA
         private void Init()
         {
             //获取菜单
-            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             int count = 0;
             _menuDto = menuService.FindFirst(ref count, new MenuInfoDTO(), " Code='" + EscapeSql(_menuCode) + "'", 0);
             //获取菜单对应的界面设置值（若没有菜单情况，不能获取界面设置值）
             if (_menuDto != null)
             {
-                IViewSetService iViewSetService = ServiceFactory.getService() as IViewSetService;
+                IViewSetService iViewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
                 _vsDtoLst = iViewSetService.FindListWithLevel("*", " IDMenu='" + _menuDto.ID + "'", 3);
 
             }
@@ -77,14 +77,14 @@ namespace Ufida.T.IDE.LANVAVIA
             string vouTemplateName = GetViewSetItemValue("templateName");
             if (!string.IsNullOrEmpty(vouTemplateName))
             {
-                IVoucherService iVouService = ServiceFactory.getService() as IVoucherService;
+                IVoucherService iVouService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
                 _vouInfo = iVouService.FindFirst(ref count, new VoucherInfo(), "Name='" + EscapeSql(vouTemplateName) + "'", 0) as VoucherInfo;
             }
 
             if (_vouInfo != null)
             {
                 //获取数据实体,默认情况下要获取数据实体
-                IDTOObjService dtoService = ServiceFactory.getService() as IDTOObjService;
+                IDTOObjService dtoService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
                 _entityDto = dtoService.FindFirst(ref count, new DTOObjDTO(), "Name='" + EscapeSql(_vouInfo.DtoName) + "'", 0) as DTOObjDTO;
             }
         }
@@ -160,7 +160,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_menuDto == null)
                 return;
-            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             menuService.Delete(_menuDto);
         }
 
@@ -172,8 +172,8 @@ namespace Ufida.T.IDE.LANVAVIA
             List<string> searchNameLst = GetViewSetItemValues("searchName");
             foreach (string searchName in searchNameLst)
             {
-                ISearchInfoService searchService = ServiceFactory.getService() as ISearchInfoService;
-                ISearchPlanInfoService searchPlanService = ServiceFactory.getService() as ISearchPlanInfoService;
+                ISearchInfoService searchService = ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
+                ISearchPlanInfoService searchPlanService = ServiceFactory.getService(typeof(ISearchPlanInfoService)) as ISearchPlanInfoService;
                 int count = 0;
                 SearchInfoAA searchDTO = searchService.FindFirst(ref count, new SearchInfoAA(), "Name='" + EscapeSql(searchName) + "'", 0);
                 if (searchDTO == null)
@@ -197,7 +197,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_entityDto == null)
                 return;
-            IDTOObjService dtoObjService = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoObjService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             dtoObjService.Delete(_entityDto);
         }
 
@@ -209,7 +209,7 @@ namespace Ufida.T.IDE.LANVAVIA
             string columnSetName = GetViewSetItemValue("columnsetName");
             if (string.IsNullOrEmpty(columnSetName))
                 return;
-            IColumnSetSolutionService columnSetService = ServiceFactory.getService() as IColumnSetSolutionService;
+            IColumnSetSolutionService columnSetService = ServiceFactory.getService(typeof(IColumnSetSolutionService)) as IColumnSetSolutionService;
             int count = 0;
             ColumnSetSolutionDTO columnSetDto = columnSetService.FindFirst(ref count, new ColumnSetSolutionDTO(), "Name='" + EscapeSql(columnSetName) + "'", 0);
             if (columnSetDto == null)
@@ -224,7 +224,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_vouInfo == null)
                 return;
-            IVoucherService vouService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vouService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             vouService.Delete(_vouInfo);
         }
 
@@ -235,7 +235,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_vsDtoLst == null || _vsDtoLst.Count == 0)
                 return;
-            IViewSetService vsService = ServiceFactory.getService() as IViewSetService;
+            IViewSetService vsService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             foreach (ViewSetDTO vsDto in _vsDtoLst)
                 vsService.Delete(vsDto);
         }
@@ -248,7 +248,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_menuDto == null)
                 return;
-            IMenuTreeRelationService mtrService = ServiceFactory.getService() as IMenuTreeRelationService;
+            IMenuTreeRelationService mtrService = ServiceFactory.getService(typeof(IMenuTreeRelationService)) as IMenuTreeRelationService;
             int count = 0;
             MenuTreeRelationDTO mtrDto = mtrService.FindFirst(ref count, new MenuTreeRelationDTO(), " MenuCode='" + EscapeSql(_menuDto.Code) + "'", 2);
             if (mtrDto == null)
@@ -264,7 +264,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (_menuDto == null)
                 return;
-            IBusOperationMainService bomService = ServiceFactory.getService() as IBusOperationMainService;
+            IBusOperationMainService bomService = ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
             System.Collections.IList bomLst = bomService.FindList("*", " idMenu='" + _menuDto.ID + "' and ViewType in ('10CBC494-559A-4C38-97E9-CC8523FB906A','E9E4A568-D220-4860-819F-A467337C0EF2')");
             if (bomLst == null || bomLst.Count == 0)
                 return;

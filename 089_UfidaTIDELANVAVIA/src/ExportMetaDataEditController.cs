@@ -156,14 +156,14 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 CreateNewDTO dto = ctx.RequestData["dto"] as CreateNewDTO;
                 string menucode = ctx.RequestData["menuCode"].ToString();
-                IIDEMenuService ang=ServiceFactory.getService() as IIDEMenuService;
+                IIDEMenuService ang=ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 int count = 0;
                 // Single quotes are doubled before the code goes into the filter, so a code like
                 // O'K becomes O''K and stays one literal. FindFirst's result is used without a
                 // null check, so an unknown menu code fails on the next line.
                 MenuInfoDTO menuDto = ang.FindFirst(ref count,new MenuInfoDTO(),string.Format("code='{0}'",menucode.Replace("'", "''")), 0);
                 //获取元数据导出的服务
-                IExportMetaDataService ss=ServiceFactory.getService() as IExportMetaDataService;
+                IExportMetaDataService ss=ServiceFactory.getService(typeof(IExportMetaDataService)) as IExportMetaDataService;
                 //Key:元数据Key(数据库表名称)，Value:SQL脚本
                 Dictionary<string, string> dicSql=null;
                 if (Action == "ExportMD")
@@ -174,7 +174,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 else if (Action == "ExportDiffMD")
                 {
                     //连接数据库的验证工作
-                    IStdDbService dbService=ServiceFactory.getService() as IStdDbService;
+                    IStdDbService dbService=ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
                     // The diff script compares against the database, so the connection is checked
                     // first. On failure the export stops with a message and no file is written.
                     if (!dbService.IsConnSuccess())//如果失败那么直接抛出异常告诉连接失败

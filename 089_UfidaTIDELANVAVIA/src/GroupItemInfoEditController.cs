@@ -40,9 +40,9 @@ namespace Ufida.T.IDE.LANVAVIA
                 if (o != null)
                 {
                     dto.PlanID = o.ToString();
-                    ISearchPlanInfoService planservice = ServiceFactory.getService() as ISearchPlanInfoService;
+                    ISearchPlanInfoService planservice = ServiceFactory.getService(typeof(ISearchPlanInfoService)) as ISearchPlanInfoService;
                     SearchPlanInfoAA aa = planservice.FindById(dto.PlanID);
-                    IReportSolutionService reportService = ServiceFactory.getService() as IReportSolutionService;
+                    IReportSolutionService reportService = ServiceFactory.getService(typeof(IReportSolutionService)) as IReportSolutionService;
                     // The report solution is looked up by the plan's search name and its owner. A
                     // plan without a user matches only solutions whose idUser is null, so it never
                     // picks up another user's solution.
@@ -114,7 +114,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public ReportTableCol GetGroupItemInfoByID(string colId)
         {
-            IReportService service = ServiceFactory.getService() as IReportService;
+            IReportService service = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             return service.GetTableColById(colId);
         }
         /// <summary>
@@ -125,7 +125,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod()]
         public bool IsLevel(string fieldName)
         {
-            IGetMaxLevelOfBaseInfo baseService = ServiceFactory.getService() as IGetMaxLevelOfBaseInfo;
+            IGetMaxLevelOfBaseInfo baseService = ServiceFactory.getService(typeof(IGetMaxLevelOfBaseInfo)) as IGetMaxLevelOfBaseInfo;
             string tableName = baseService.GetTableNameByFieldName(fieldName);
             // A level-type item is one whose field name maps to a table. A null or empty table
             // name means it is not level-type.
@@ -136,7 +136,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public void Delete(string groupId)
         {
-            IGroupItemService service = ServiceFactory.getService() as IGroupItemService;
+            IGroupItemService service = ServiceFactory.getService(typeof(IGroupItemService)) as IGroupItemService;
             service.DeleteGroupInfo(groupId);
         }
     }

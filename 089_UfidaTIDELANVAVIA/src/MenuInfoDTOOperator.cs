@@ -8,7 +8,7 @@ namespace Ufida.T.IDE.LANVAVIA
 {
     public class MenuInfoDTOOperator
     {
-        private IIDEMenuService svc = Ufida.T.EAP.Aop.ServiceFactory.getService() as IIDEMenuService;
+        private IIDEMenuService svc = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
         public MenuInfoDTO GetMenuInfoDto(string whereSql)
         {
             int count = 0;
@@ -23,7 +23,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public void CreateMenuInfo(MenuInfoDTO dto)
         {
-            IAccountOptionService aos = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService aos = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             bool allowCustomerDevelop = (bool)aos.GetAccValue(typeof(bool), "AllowCustomerDevelop");
             if (allowCustomerDevelop)
                 dto.TFlag = 0;

@@ -84,7 +84,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService lAccountOption = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService lAccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // A record flagged TFlag 1 is shown read-only only while the AllowCustomerDevelop
             // account option is on; the cast throws if the option does not come back as a bool.
             if (((bool)lAccountOption.GetAccValue(typeof(bool), "AllowCustomerDevelop")) && (this.GetDTO().TFlag == 1))

@@ -67,7 +67,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // through the menu tree service.
             if (value.ToString() == "root")
                 return;
-            IMenuTreeService service = ServiceFactory.getService() as IMenuTreeService;
+            IMenuTreeService service = ServiceFactory.getService(typeof(IMenuTreeService)) as IMenuTreeService;
             MenuTreeDTO menu = service.FindById(value);
             service.Delete(menu);
         }
@@ -77,7 +77,7 @@ namespace Ufida.T.IDE.LANVAVIA
         }
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IMenuTreeService service = ServiceFactory.getService() as IMenuTreeService;
+            IMenuTreeService service = ServiceFactory.getService(typeof(IMenuTreeService)) as IMenuTreeService;
             // The root node maps to a null parent, which loads the top-level menu entries.
             string parentID = value.ToString() == "root" ? null : value.ToString();
             UFTable table = service.FindTableByParent("id,Title,isEndNode", parentID);

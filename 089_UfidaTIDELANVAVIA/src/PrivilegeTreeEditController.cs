@@ -58,7 +58,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService lAccountOption = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService lAccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // Nodes with TFlag 1 cannot be edited while the AllowCustomerDevelop account option is
             // on.
             if (((bool)lAccountOption.GetAccValue(typeof(bool), "AllowCustomerDevelop")) && (this.GetDTO().TFlag == 1))

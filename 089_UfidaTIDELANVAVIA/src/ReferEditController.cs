@@ -44,7 +44,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService lAccountOption = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService lAccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // A definition with TFlag 1 is locked read-only when the AllowCustomerDevelop account
             // option is on.
             if (((bool)lAccountOption.GetAccValue(typeof(bool), "AllowCustomerDevelop")) && (this.GetDTO().TFlag == 1))

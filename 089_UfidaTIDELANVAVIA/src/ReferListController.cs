@@ -71,7 +71,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 if(data["isDTO"].ToString().ToUpper() == "TRUE")
                 {
                     string id = "";
-                    IDTOObjService service = ServiceFactory.getService() as IDTOObjService;
+                    IDTOObjService service = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
                     DTOObjDTO dto = service.FindById(tArgument);
                     // The id comes from the stored record, so an unknown node throws here rather
                     // than building a filter.
@@ -83,7 +83,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 else
                 {
                     string id = "";
-                    IDTOPackageService service = ServiceFactory.getService() as IDTOPackageService;
+                    IDTOPackageService service = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
                     DTOPackageDTO dto = service.FindById(tArgument);
                     id = dto.ID.ToString();
                     where = " (RefSetDTO.DisplayTypeEnum.ID = '99E8334A-D032-4F18-8D56-8EE640DA97AF' and RefSetDTO.CategoryDataDTO.Package.ID ='" + id + "') OR ";
@@ -116,7 +116,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public System.Collections.Generic.IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IDTOPackageService service = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService service = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             // The root maps to an empty parent string.
             UFTable table = service.FindDTOTableByParent("ID,Name,title,IsEndNode", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> tnodeInfo = new List<TreeNodeInfo>();

@@ -109,7 +109,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             // Every field of the chosen template is turned into new rows for the three client
             // tables.
-            IReportService reportService = ServiceFactory.getService() as IReportService;
+            IReportService reportService = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             IList reportFields = reportService.GetReportFields(ReportTemplateId);
             //已承接信息
             IList TableColDTOs = new List<ReportTableCol>();
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public IList RefSearchPlanInfoChanged(String SearchPlanInfoId, String ReportTemplateName)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             IList _tempList = searchService.GetSearchPlanItemList(SearchPlanInfoId);
             SearchPlanInfo searchPlanInfo = searchService.GetSearchPlanInfoByID(SearchPlanInfoId);
             IList TableColDTOs = new List<CarriedItemInfo>();

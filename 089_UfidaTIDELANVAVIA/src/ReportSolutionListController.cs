@@ -94,7 +94,7 @@ namespace Ufida.T.IDE.LANVAVIA
             string sql = "(1=1) and isdefault=1";
             if (code != "root")
             {
-                IIDEMenuService idemenuService = ServiceFactory.getService() as IIDEMenuService;
+                IIDEMenuService idemenuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 var list = idemenuService.FindListWhichHasReport() as List<MenuInfoDTO>;
                 var node = list.Find(o => o.ID.ToString().Equals(code.ToString(), StringComparison.CurrentCultureIgnoreCase));
                 // A descendant is a menu whose InID contains the node's Code followed by "_". For
@@ -139,7 +139,7 @@ namespace Ufida.T.IDE.LANVAVIA
         }
         public IList<TreeNodeInfo> GetData_old(object value, int level)
         {
-            IReportTemplateService reportTemplateService = ServiceFactory.getService() as IReportTemplateService;
+            IReportTemplateService reportTemplateService = ServiceFactory.getService(typeof(IReportTemplateService)) as IReportTemplateService;
             // The root node is passed to the service as an empty parent id.
             UFTable table = reportTemplateService.FindTableByParent("ID,Name,title", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> menuList = new List<TreeNodeInfo>();
@@ -164,7 +164,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
             IList<TreeNodeInfo> menuList = new List<TreeNodeInfo>();
-            IIDEMenuService idemenuService = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService idemenuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             var list = idemenuService.FindListWhichHasReport(value, level) as List<MenuInfoDTO>;
             // A null list gives an empty tree rather than an error.
             if (list == null) return menuList;

@@ -101,7 +101,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     // The query follows the solution's SearchName to its search and then to that
                     // search's check-box items.
                     String whereStr = "controlType='CheckBox' and IsSystem=0 and SearchId=(SELECT Id FROM EAP_SearchInfo_Ext WHERE name=(select SearchName from eap_reportsolution where id='" + Request.QueryString["SolutionID"].Replace("'", "''") + "'))";
-                    ISearchItemService service = ServiceFactory.getService() as ISearchItemService;
+                    ISearchItemService service = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
                     // The count only decides visibility. The same where clause then limits the
                     // drop-down and the reference.
                     int count = service.FindTotalCount(new SearchItemAA(), whereStr);

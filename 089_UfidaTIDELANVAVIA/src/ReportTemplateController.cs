@@ -114,7 +114,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IIDEMenuService service = ServiceFactory.getService() as IIDEMenuService;
+            IIDEMenuService service = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             // The tree value "root" maps to an empty parent code. A node's Value is its menu Code,
             // which the click handlers then match against SupMenuID.
             UFTable table = service.FindTableByParent("ID,Code,Name,EndGrade" , value.ToString() == "root" ? "" : value.ToString());

@@ -108,7 +108,7 @@ namespace Ufida.T.IDE.LANVAVIA
             string where = "(1=1)";
             if (code != "root")
             {
-                var menuSer = ServiceFactory.getService() as IIDEMenuService;
+                var menuSer = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 // The result is cast with "as", so if the service returns some other list type,
                 // menuList is null and Find throws. If the ID is not found, node is null and the
                 // next line throws.
@@ -160,7 +160,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // The root node is virtual and has no package behind it, so deleting it does nothing.
             if (value.ToString() == "root")
                 return;
-            IDTOPackageService packageService = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService packageService = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             // Tree values for this path are package IDs, as emitted by GetData_old.
             DTOPackageDTO package = packageService.FindById(value);
             packageService.Delete(package);
@@ -173,7 +173,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public IList<TreeNodeInfo> GetData_old(object value, int level)
         {
-            IDTOPackageService packageService = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService packageService = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             UFTable packageTable = packageService.FindTableByParent("ID,Name,title,IsEndNode", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> list = new List<TreeNodeInfo>();
 
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
             IList<TreeNodeInfo> list = new List<TreeNodeInfo>();
-            var menuSer = ServiceFactory.getService() as IIDEMenuService;
+            var menuSer = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             List<MenuInfoDTO> menuList = menuSer.FindListWithAll(value, level) as List<MenuInfoDTO>;
             // A null list, or one that is not a List<MenuInfoDTO>, gives an empty tree rather than
             // an exception.
@@ -222,7 +222,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public IList<TreeNodeInfo> GetData2(object value, int level)
         {
             IList<TreeNodeInfo> list = new List<TreeNodeInfo>();
-            var menuSer = ServiceFactory.getService() as IIDEMenuService;
+            var menuSer = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             List<MenuInfoDTO> menuList = menuSer.FindListWithAll() as List<MenuInfoDTO>;
             if (menuList == null) return list;
             List<MenuInfoDTO> plist = menuList;

@@ -93,7 +93,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         protected override void SetVoucherState()
         {
-            IAccountOptionService accountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // The record becomes read-only only when the account allows customer development and
             // the record is a baseline (TFlag 1). Otherwise the card keeps its default state.
             if ((bool)accountOptionService.GetAccValue(typeof(bool), "AllowCustomerDevelop") && GetDTO().TFlag == 1)//并且为实施基线

@@ -21,9 +21,9 @@ namespace Ufida.T.IDE.LANVAVIA
     [ClientObject("Ufida.T.IDE.Client.SearchItemEdit")]
     public class SearchItemEditController : BaseInfoCardController<ISearchItemService,SearchItemAA>
     {
-        ISearchService searchInfoService = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
-        IVoucherFieldService voucherService = ServiceFactory.getService() as IVoucherFieldService;
-        ICarriedItemInfo carriedItemInfoService = ServiceFactory.getService() as ICarriedItemInfo;
+        ISearchService searchInfoService = ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService)) as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+        IVoucherFieldService voucherService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
+        ICarriedItemInfo carriedItemInfoService = ServiceFactory.getService(typeof(ICarriedItemInfo)) as ICarriedItemInfo;
         [AjaxPro.AjaxMethod]
         public string GetDtoNameByDtoPropertyId(string DtoPropertyId)
         {
@@ -50,7 +50,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (string.IsNullOrEmpty(searchname))
                 return "";
-            ISearchItemService searchitemservice = ServiceFactory.getService() as ISearchItemService;
+            ISearchItemService searchitemservice = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
             string searchitemid = searchitemservice.GetSearchidBySearchName(searchname);
             return searchitemid;
             
@@ -75,7 +75,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (string.IsNullOrEmpty(refdatasource))
                 return "";
-            ISearchItemService searchservice = ServiceFactory.getService() as ISearchItemService;
+            ISearchItemService searchservice = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
             string dtoname = searchservice.GetVoucherDetailDto(refdatasource, vouchername);
             return dtoname;
         }
@@ -137,7 +137,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (string.IsNullOrEmpty(searchname))
                 return false;
-            ICarriedItemInfo itemservice = ServiceFactory.getService() as ICarriedItemInfo;
+            ICarriedItemInfo itemservice = ServiceFactory.getService(typeof(ICarriedItemInfo)) as ICarriedItemInfo;
             bool IsCarried = itemservice.GetIsSearchCarriedItem(searchname, fieldname, fieldtitle);
             return IsCarried;
         }
@@ -153,7 +153,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (string.IsNullOrEmpty(searchname))
                 return;
-            ICarriedItemInfo itemservice = ServiceFactory.getService() as ICarriedItemInfo;
+            ICarriedItemInfo itemservice = ServiceFactory.getService(typeof(ICarriedItemInfo)) as ICarriedItemInfo;
             bool IsCarried = itemservice.GetIsSearchCarriedItem(searchname, fieldname, fieldtitle);
             if (true != IsCarried)
             {
@@ -172,7 +172,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (string.IsNullOrEmpty(searchname) & string.IsNullOrEmpty(fieldname))
                 return false;
-            ISearchItemService searchitemservice = ServiceFactory.getService() as ISearchItemService;
+            ISearchItemService searchitemservice = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
             bool flage= searchitemservice.GetIsExistSearchItem(searchname, fieldname);
             return flage;
             

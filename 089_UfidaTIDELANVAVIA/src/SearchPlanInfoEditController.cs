@@ -94,7 +94,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         protected override void SetVoucherState()
         {
-            IAccountOptionService accountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // This uses the same read-only rule as the search info card: customer development
             // allowed and the record is a baseline (TFlag 1).
             if ((bool)accountOptionService.GetAccValue(typeof(bool), "AllowCustomerDevelop") && GetDTO().TFlag == 1)//并且为实施基线
@@ -111,7 +111,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public string GetSearchID(string SearchName)
         {
             string Result = "";
-            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISearchPlanInfoService;
+            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchPlanInfoService)) as ISearchPlanInfoService;
             Ufida.T.EAP.Data.UFTable utb = svc.FindIdByName(SearchName);
             if (utb != null)
             {
@@ -129,7 +129,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public string GetBodyId(string strItemName, string strId)
         {
             string Result = "";
-            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISearchPlanInfoService;
+            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchPlanInfoService)) as ISearchPlanInfoService;
             Ufida.T.EAP.Data.UFTable utb = svc.FindBodyIdByName(strItemName,strId);
             if (utb != null)
             {

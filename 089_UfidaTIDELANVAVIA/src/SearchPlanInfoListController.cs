@@ -118,7 +118,7 @@ namespace Ufida.T.IDE.LANVAVIA
             // The tree is one level deep: only the root has children, and every child is a leaf.
             if (value == null || value.ToString() != "root") return lst;
 
-            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISearchPlanInfoService;
+            ISearchPlanInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchPlanInfoService)) as ISearchPlanInfoService;
             Ufida.T.EAP.Data.UFTable dt = svc.FindTableByParent("ID,SearchType,Code,Title,EndGrade", "");
             if (dt == null || dt.Count == 0) return lst;
 

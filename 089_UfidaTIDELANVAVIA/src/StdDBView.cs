@@ -101,7 +101,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected virtual void btnconn_click(object sender, EventArgs e)
         {
-            IStdDbService view = ServiceFactory.getService() as IStdDbService;
+            IStdDbService view = ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
             Hashtable ht = new Hashtable();
             ht["username"] = (Ctls[ControlType.txtusername] as TextBox).Text;
             ht["servername"] = (Ctls[ControlType.txtserver] as TextBox).Text;
@@ -169,7 +169,7 @@ namespace Ufida.T.IDE.LANVAVIA
             }
             ht["dbname"] = (Ctls[ControlType.ddldb] as DropDownList).SelectedValue;
            
-            IStdDbService view = ServiceFactory.getService() as IStdDbService;
+            IStdDbService view = ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
             bool result = view.Save(ht);
             if (result)
             {
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public void DoExportSqlFile(string dtotitle,string dtoname,string wheresql)
         {
 
-            IStdDbService view = ServiceFactory.getService() as IStdDbService;
+            IStdDbService view = ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
             if (!view.IsConnSuccess())
             {
                 (Ctls[ControlType.lblstatus] as Label).Text = "数据库连接失败,请先保存配置信息！";
@@ -258,7 +258,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (!curPage.IsPostBack)
             {
-                IStdDbService view = ServiceFactory.getService() as IStdDbService;
+                IStdDbService view = ServiceFactory.getService(typeof(IStdDbService)) as IStdDbService;
                 Hashtable ht = new Hashtable();
                 ht = view.Load();
                 if (ht == null || ht.Count == 0) return;

@@ -49,7 +49,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService accOpServ = ServiceFactory.getService() as IAccountOptionService; ;
+            IAccountOptionService accOpServ = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService; ;
             // The card is read-only only when customer development is allowed and the record's
             // TFlag is 1.
             if ((bool)accOpServ.GetAccValue(typeof(bool),"AllowCustomerDevelop") && (this.GetDTO().TFlag == 1))

@@ -111,7 +111,7 @@ namespace Ufida.T.IDE.LANVAVIA
             if (value.ToString() == "root")
                 return;
 
-            IViewModuleService viewModuleService = ServiceFactory.getService() as IViewModuleService;
+            IViewModuleService viewModuleService = ServiceFactory.getService(typeof(IViewModuleService)) as IViewModuleService;
 
             ViewModuleDTO viewmodule = viewModuleService.FindById(value);
 

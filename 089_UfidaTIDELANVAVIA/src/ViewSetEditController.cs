@@ -21,7 +21,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod()]
         public IList GetItemList(string id)
         {
-            IViewParameterService ser = ServiceFactory.getService() as IViewParameterService;
+            IViewParameterService ser = ServiceFactory.getService(typeof(IViewParameterService)) as IViewParameterService;
 
             // Quotes are doubled so the id stays inside the string literal.
             IList list = ser.FindList("", "ParentID='" + (id ?? string.Empty).Replace("'", "''") + "'");
@@ -67,14 +67,14 @@ namespace Ufida.T.IDE.LANVAVIA
                 }
                 string subSystemCode = strArgs.Substring(0, idx);
 
-                IIDEMenuService menuSer = ServiceFactory.getService() as IIDEMenuService;
+                IIDEMenuService menuSer = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 // A menu with exactly this code must exist, because menuList[0] is read without a
                 // count check.
                 IList menuList = menuSer.FindList("", "code='" + args.ToString().Replace("'", "''") + "'");
 
                 viewSetDto.Menu = (MenuInfoDTO)menuList[0];
 
-                IEnumService enumSer = ServiceFactory.getService() as IEnumService;
+                IEnumService enumSer = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                 // The subsystem is the SubsystemID enum item named by that prefix.
                 EnumItem enmuItem = enumSer.getEnumItembyEnumNameItemName("SubsystemID", subSystemCode);
                 viewSetDto.SubsystemCode = enmuItem;
@@ -93,7 +93,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService accOpServ = ServiceFactory.getService() as IAccountOptionService; ;
+            IAccountOptionService accOpServ = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService; ;
             if ((bool)accOpServ.GetAccValue(typeof(bool), "AllowCustomerDevelop") && (this.GetDTO().TFlag == 1))
             {
                 this.VoucherInfo.SetFieldValue("ReadOnly", true);

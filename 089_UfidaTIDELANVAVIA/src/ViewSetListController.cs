@@ -124,7 +124,7 @@ namespace Ufida.T.IDE.LANVAVIA
                         {
                             // The root node is passed as an empty parent code, so the service
                             // returns the top-level menus.
-                            IIDEMenuService menuService = ServiceFactory.getService() as IIDEMenuService;
+                            IIDEMenuService menuService = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                             //获取菜单相关数据
                             UFTable childrens = menuService.FindTableByParent("ID,Code,Name,EndGrade", value.ToString() == "root" ? "" : value.ToString());
 

@@ -63,7 +63,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         protected override void SetVoucherState()
         {
-            IAccountOptionService accOpServ = ServiceFactory.getService() as IAccountOptionService; ;
+            IAccountOptionService accOpServ = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService; ;
             if ((bool)accOpServ.GetAccValue(typeof(bool), "AllowCustomerDevelop") && (this.GetDTO().TFlag == 1))
             {
                 this.VoucherInfo.SetFieldValue("ReadOnly", true);
@@ -82,7 +82,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod()]
         public IList GetTableColumns(string dtoId)
         {
-            IDTOObjService dtoSer = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService dtoSer = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
 
             IList columnList = new List<TableColumnInfo>();
 
@@ -139,7 +139,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public EnumItem getEnumItemByName(string enuName, string enuItemName)
         {
             EnumItem result = new EnumItem();
-            IEnumService enuServ = ServiceFactory.getService() as IEnumService;
+            IEnumService enuServ = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
 
             EnumObj enu = enuServ.getEnumByName(enuName);
             foreach (EnumItem item in enu.Items)

@@ -32,10 +32,10 @@ namespace Ufida.T.IDE.LANVAVIA
         private string dtoId = null;
 
 
-        private IDTOPropertyService dtoPropertyService = ServiceFactory.getService() as IDTOPropertyService;
-        private IDTOObjService dtoService = ServiceFactory.getService() as IDTOObjService;
-        private IArchService archService= ServiceFactory.getService() as IArchService;
-        private IVoucherService voucherService= ServiceFactory.getService() as IVoucherService;
+        private IDTOPropertyService dtoPropertyService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
+        private IDTOObjService dtoService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        private IArchService archService= ServiceFactory.getService(typeof(IArchService)) as IArchService;
+        private IVoucherService voucherService= ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
 
         /// <summary>
         /// Must run before Create or Update use voucherName and tabName. Both page render and ajax
@@ -156,7 +156,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
 
             // Metadata changes only show after the process cache is reset.
-            IProcessService pService = ServiceFactory.getService() as IProcessService;
+            IProcessService pService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             pService.ResetMetaDataCache();
             //清空所有缓存
             ObjectCache cache = MemoryCache.Default;
@@ -263,7 +263,7 @@ namespace Ufida.T.IDE.LANVAVIA
             Guid vouId = new Guid(voucherId);
             // Loads the stored row by dto.ID to compare names, so dto.ID must already exist.
             CheckBeforeUpdate(dto, vouId);
-            IArchService ss= ServiceFactory.getService() as IArchService;
+            IArchService ss= ServiceFactory.getService(typeof(IArchService)) as IArchService;
             ss.UpdateVoucherHeadField(voucherId, dto);
         }
 
@@ -357,7 +357,7 @@ namespace Ufida.T.IDE.LANVAVIA
         public String GetEnumNameById(String enumId)
         {
             List<Array> list = new List<Array>();
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             EnumObj enumObj = service.getEnum(enumId);
             if (enumObj != null)
             {

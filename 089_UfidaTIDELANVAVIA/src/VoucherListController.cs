@@ -147,7 +147,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public System.Collections.Generic.IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IDTOPackageService service = ServiceFactory.getService() as IDTOPackageService;
+            IDTOPackageService service = ServiceFactory.getService(typeof(IDTOPackageService)) as IDTOPackageService;
             // The root node asks for top-level packages by passing an empty parent.
             UFTable childTable = service.FindDTOTableByParent("ID,Name,title,IsEndNode", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> treeList = new List<TreeNodeInfo>();

@@ -19,7 +19,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// Set only by ajax requests that carry SourceVoucherName. Create needs it.
         /// </summary>
         private String voucherName = null;
-        private IVoucherFieldService voucherFieldService = ServiceFactory.getService() as IVoucherFieldService;
+        private IVoucherFieldService voucherFieldService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
 
         /// <summary>
         /// 设置工具栏

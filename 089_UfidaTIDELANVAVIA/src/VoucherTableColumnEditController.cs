@@ -40,13 +40,13 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         private static string voucherName = null;
         private static string tableName = null;
-        private IVoucherFieldService voucherFieldService = ServiceFactory.getService() as IVoucherFieldService;
-        private IVoucherTableService voucherTableService = ServiceFactory.getService() as IVoucherTableService;
-        private IReferService refSetService = ServiceFactory.getService() as IReferService;
-        private IDTOPropertyService dtoPropertySerice = ServiceFactory.getService() as IDTOPropertyService;
-        private IDTOObjService dtoService = ServiceFactory.getService() as IDTOObjService;
-        private IArchService archService = ServiceFactory.getService() as IArchService;
-        private IDTOPropertyService dtoPropertyService = ServiceFactory.getService() as IDTOPropertyService;
+        private IVoucherFieldService voucherFieldService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
+        private IVoucherTableService voucherTableService = ServiceFactory.getService(typeof(IVoucherTableService)) as IVoucherTableService;
+        private IReferService refSetService = ServiceFactory.getService(typeof(IReferService)) as IReferService;
+        private IDTOPropertyService dtoPropertySerice = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
+        private IDTOObjService dtoService = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
+        private IArchService archService = ServiceFactory.getService(typeof(IArchService)) as IArchService;
+        private IDTOPropertyService dtoPropertyService = ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
 
         #region InitController
         /// <summary>
@@ -139,9 +139,9 @@ namespace Ufida.T.IDE.LANVAVIA
             // fails, so the column itself is only written after the summary table is in step.
             RefreshDTO(dto);
 
-            IArchService archService = ServiceFactory.getService() as IArchService;
+            IArchService archService = ServiceFactory.getService(typeof(IArchService)) as IArchService;
             archService.AddVoucherDetailField(voucherID.ToString(), tableID, dto);
-            IProcessService processService = ServiceFactory.getService() as IProcessService;
+            IProcessService processService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
             // The metadata cache and the whole default MemoryCache are cleared after the add, so
             // later reads see the new column.
             processService.ResetMetaDataCache();

@@ -19,7 +19,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// from the Ajax data or from the query string.
         /// </summary>
         private string voucherName = null;
-        private IVoucherFieldService voucherFieldService = ServiceFactory.getService() as IVoucherFieldService;
+        private IVoucherFieldService voucherFieldService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
         #region base controller overridings
 
         protected override void SetToolbarState()
@@ -83,7 +83,7 @@ namespace Ufida.T.IDE.LANVAVIA
             if (voucherName == null)
                 InitCardInfo();
 
-            IVoucherFieldService voucherFieldService = ServiceFactory.getService() as IVoucherFieldService;
+            IVoucherFieldService voucherFieldService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
             string dtoId = voucherFieldService.GetVoucherDtoIdByVoucherName(voucherName);
             LabelControlInfo info = base.VoucherInfo.FindLabelControl("DTORef");
             // When the voucher has a DTO, the DTORef choices are limited to DTOCollection

@@ -46,7 +46,7 @@ namespace Ufida.T.PU.Report.Service
             //添加关联查询
             if (sqlContext.ReportSearchType == ReportSearchType.AssociateDetail || sqlContext.ReportSearchType == ReportSearchType.AssociateOver)
             {
-                IReportAssociate bll = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate bll = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 this.queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 // In drill-down mode the rows are limited to the detail ids the source report
                 // resolves, so the normal where clause, the labour-cost filter and the store

@@ -322,7 +322,7 @@ namespace Ufida.T.PU.Report.Service
                 SearchPlanInfo searchPlanInfo;
                 if (reportSearchType == Ufida.T.BAP.Base.ReportSearchType.MenuQuickSearch || reportSearchType == Ufida.T.BAP.Base.ReportSearchType.MenuSearchPlan)
                 {
-                    ISearchService searchService = ServiceFactory.getService() as ISearchService;
+                    ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
                     searchPlanInfo = searchService.GetCurrentSearchPlan(currentSearchName, SearchStyle.SearchPlan, userId.ToString());
                 }
                 else

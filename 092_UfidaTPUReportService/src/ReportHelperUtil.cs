@@ -111,7 +111,7 @@ namespace Ufida.T.PU.Report.Service
         {
             // Reads the current plan of SA_ManageFullViewRPT from the main user arguments. The
             // result of the as cast is used without a null check.
-            ISearchService srv = ServiceFactory.getService() as ISearchService;
+            ISearchService srv = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo searchPlanInfo = srv.GetCurrentSearchPlan("SA_ManageFullViewRPT", SearchStyle.FromMainUserArgu);
             string where = srv.GetSearchPlanSQLWhere(searchPlanInfo);
 
@@ -141,7 +141,7 @@ namespace Ufida.T.PU.Report.Service
         public static string GetAuthSql(params string[] authCodes)
         {
             StringBuilder sb = new StringBuilder();
-            IAuthHelper service = ServiceFactory.getService() as IAuthHelper;
+            IAuthHelper service = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             int index = 0;
             foreach (string e in authCodes)
             {
@@ -184,7 +184,7 @@ namespace Ufida.T.PU.Report.Service
         public static string GetAuthSql(bool isNull, params string[] authCodes)
         {
             StringBuilder sb = new StringBuilder();
-            IAuthHelper service = ServiceFactory.getService() as IAuthHelper;
+            IAuthHelper service = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             int index = 0;
             foreach (string e in authCodes)
             {
@@ -218,7 +218,7 @@ namespace Ufida.T.PU.Report.Service
         /// <param name="dtoName">数据库表</param>
         public static string GetDataAuthSql(string userId,Dictionary<string,string> dtoName)
         {
-            IHoldRowAuthService IAuthHelper = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService IAuthHelper = ServiceFactory.getService(typeof(IHoldRowAuthService)) as IHoldRowAuthService;
             var result = IAuthHelper.GetDataAuth(userId, dtoName);
             return result;
         }
@@ -803,7 +803,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static bool IsInvoiceAccount()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var accountOptionInfo = accountService.GetAccountInfo("", "PUAccount");
             // Only the value "1" counts as enabled. Any other value, including null, returns
             // false.
@@ -819,7 +819,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static bool IsInventoryClass()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var accountOptionInfo = accountService.GetAccountInfo("UA", "IsInventoryClass");
             // These options are treated as enabled unless the value is exactly "0".
             if (accountOptionInfo.Value == "0")
@@ -834,7 +834,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static bool IsPartnerClass()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accountOptionInfo = accountService.GetAccountInfo("UA", "IsPartnerClass");
             if (accountOptionInfo.Value == "0")
             {
@@ -848,7 +848,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static bool IsMultiCurrency()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var accountOptionInfo = accountService.GetAccountInfo("UA", "IsMultiCurrency");
             if (accountOptionInfo.Value == "0")
             {
@@ -859,7 +859,7 @@ namespace Ufida.T.PU.Report.Service
 
         public static bool HaveUsedMultiUnit()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var accountOptionInfo = accountService.GetAccountInfo("UA", "HaveUsedMultiUnit");
             if (accountOptionInfo.Value == "0")
             {
@@ -873,7 +873,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static bool IsPUMerger()
         {
-            var accountService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            var accountService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             var accountOptionInfo = accountService.GetAccountInfo("PU", "PUWorkflow");
             // This is inverted: the value "0" returns true.
             if (accountOptionInfo.Value == "0")
@@ -890,7 +890,7 @@ namespace Ufida.T.PU.Report.Service
 
         public static string GeSystemBeginDate()
         {
-            var accountInfoService = ServiceFactory.getService() as AccountInfo;
+            var accountInfoService = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             // This is a direct cast, so an InvalidCastException is thrown if the returned object
             // is not a PeriodDTO. The result is a date string at midnight.
             var currentBaseAccountBeginDate = (Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)accountInfoService.GetFirstPeriodInfo();
@@ -1054,7 +1054,7 @@ namespace Ufida.T.PU.Report.Service
         /// </summary>
         public static DateTime GetLoginDate()
         { 
-             var loginDate = (ServiceFactory.getService() as IPurchaseOption).GetLoginDate();
+             var loginDate = (ServiceFactory.getService(typeof(IPurchaseOption)) as IPurchaseOption).GetLoginDate();
              return loginDate;
         }
     }

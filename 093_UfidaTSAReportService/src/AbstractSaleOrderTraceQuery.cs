@@ -41,9 +41,9 @@ namespace Ufida.T.SA.Report.Service
             }
         }
 
-        private Ufida.T.SA.Interface.ISaleOptionService saleOptionService = ServiceFactory.getService() as Ufida.T.SA.Interface.ISaleOptionService;
-        private Ufida.T.PU.Interface.IPurchaseOption purchaseOptionService = ServiceFactory.getService() as Ufida.T.PU.Interface.IPurchaseOption;
-        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+        private Ufida.T.SA.Interface.ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(Ufida.T.SA.Interface.ISaleOptionService)) as Ufida.T.SA.Interface.ISaleOptionService;
+        private Ufida.T.PU.Interface.IPurchaseOption purchaseOptionService = ServiceFactory.getService(typeof(Ufida.T.PU.Interface.IPurchaseOption)) as Ufida.T.PU.Interface.IPurchaseOption;
+        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService)) as Ufida.T.EAP.QueryExt.Interface.ISearchService;
 
         protected AbstractSaleOrderTraceQuery()
         {
@@ -290,7 +290,7 @@ select sum (ArapStrikeBalanceSecondDetailDTO.OrigCurrentAmount) as amount from S
         }
         protected virtual string GetUnAuditWhereString(VoucherTypeDTO voucherType, string voucherHeader, Dictionary<string, object> queryParameters)
         {
-            Ufida.T.SA.Interface.ISaleOptionService ooo = ServiceFactory.getService() as Ufida.T.SA.Interface.ISaleOptionService;
+            Ufida.T.SA.Interface.ISaleOptionService ooo = ServiceFactory.getService(typeof(Ufida.T.SA.Interface.ISaleOptionService)) as Ufida.T.SA.Interface.ISaleOptionService;
             if (ooo.NeedAudit(voucherType))
             {
                 if (queryParameters.ContainsKey("ContainsUnAudit"))
@@ -332,7 +332,7 @@ select sum (ArapStrikeBalanceSecondDetailDTO.OrigCurrentAmount) as amount from S
 
         protected bool IsHaveFieldAuth(string businessCode, string fieldCode)
         {
-            IFieldAuthService fas = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService fas = ServiceFactory.getService(typeof(IFieldAuthService)) as IFieldAuthService;
             UserSession us = SessionManager.getSession();
             UserInfo ui = (UserInfo)us["userInfo"];
             string[] fieldCodes = fas.GetFieldAuth(ui.UserID, businessCode);

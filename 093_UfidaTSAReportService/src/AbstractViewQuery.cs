@@ -248,7 +248,7 @@ namespace Ufida.T.SA.Report.Service
         public string GetSysBeginDate()
         {            
             //账套信息
-            var AccInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as EAP.CommonInterface.SystemManagement.AccountInfo;
+            var AccInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(EAP.CommonInterface.SystemManagement.AccountInfo)) as EAP.CommonInterface.SystemManagement.AccountInfo;
             // 获取第一会计期
             var firstPeriod = AccInfo.GetFirstPeriodInfo();
             return ((SM.PeriodSetting.DTO.PeriodDTO)firstPeriod).DBegin.ToString("yyyy-MM-dd 00:00:00");
@@ -274,7 +274,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public string GetFirstNoTerminalProcessedPeriod()
         {
-            var acc = EAP.Aop.ServiceFactory.getService() as EAP.CommonInterface.SystemManagement.AccountInfo;
+            var acc = EAP.Aop.ServiceFactory.getService(typeof(EAP.CommonInterface.SystemManagement.AccountInfo)) as EAP.CommonInterface.SystemManagement.AccountInfo;
             var per = acc.GetFirstNoTerminalProcessedPeriod();
             return ((SM.PeriodSetting.DTO.PeriodDTO)per).DEnd.ToString("yyyy-MM-dd 00:00:00");
         }
@@ -288,7 +288,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public bool IsSAWorkflow()
         {           
-            var service = EAP.Aop.ServiceFactory.getService() as SM.AccountOption.Interface.IAccountOptionService;
+            var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
             var resutl = service.GetAccountInfo("SA", "SAWorkflow");
             if (resutl.Value == "1")
                 return true;
@@ -303,7 +303,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public bool IsSADeliveryAccount()
         {
-            var service = EAP.Aop.ServiceFactory.getService() as SM.AccountOption.Interface.IAccountOptionService;
+            var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
             var resutl = service.GetAccountInfo("SA", "SAAccount");
             if (resutl.Value == "0")
                 return true;
@@ -317,7 +317,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public bool IsPUArrivalAccount()
         {
-            var service = EAP.Aop.ServiceFactory.getService() as SM.AccountOption.Interface.IAccountOptionService;
+            var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
             var resutl = service.GetAccountInfo("PU", "PUAccount");
             if (resutl.Value == "0")
                 return true;

@@ -43,7 +43,7 @@ namespace Ufida.T.SA.Report.Service
             StringBuilder strBuilder = new StringBuilder();//拼接出还中间表
             StringBuilder strBuilderPart = new StringBuilder();
 
-            ISearchService service = ServiceFactory.getService() as ISearchService;
+            ISearchService service = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo currentSearchPlanInfo = service.GetCurrentSearchPlan("SA_CustomerBusinessCentre", SearchStyle.common);
             SearchPlanItemCollection searchPlanCollection = currentSearchPlanInfo.SearchPlanItems;
 

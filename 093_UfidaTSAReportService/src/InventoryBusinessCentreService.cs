@@ -46,7 +46,7 @@ namespace Ufida.T.SA.Report.Service
         /// </summary>
         private MarketingOrganDTO GetCurrentMarketingOrgan()
         {
-            ICommonOfStock scPos = ServiceFactory.getService() as ICommonOfStock;
+            ICommonOfStock scPos = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
             return scPos.GetCurrentMarketingOrgan();
         }
 
@@ -72,10 +72,10 @@ namespace Ufida.T.SA.Report.Service
             string marketingORG = "";
             string whERMarketingORG = "";
             string hERMarketingORG = "";
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo searchPlan = searchService.GetCurrentSearchPlan("SA_InventoryBusinessCentre", SearchStyle.Advanced);
             SearchPlanItemCollection planItems = searchPlan.SearchPlanItems;
-            ICommonOfStock closePos = ServiceFactory.getService() as ICommonOfStock;
+            ICommonOfStock closePos = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
             bool orgManaged = closePos.IsMarketingOrganManaged();
 
             if (orgManaged)

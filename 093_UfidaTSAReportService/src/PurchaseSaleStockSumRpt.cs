@@ -1869,7 +1869,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
             GroupColumnInfoCollection GroupInfos = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(sqlText.ReportSolution);
 
             //期初会计月
-            ISaleOptionService saleOptionService = ServiceFactory.getService() as ISaleOptionService;
+            ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
 
             options.Add("SystemBeginDate", saleOptionService.GetSystemInuseDate().ToString("yyyy-MM-dd HH:mm:ss"));
 
@@ -1915,7 +1915,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
                 options.Add("hasfreeitem" + i + "Group", GroupInfos.IsExistGroupByColuName("freeitem" + i).ToString());
             }
             //手动设置搜索条件的值
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             searchService.GetCurrentSearchPlan(sqlText.ReportName, SearchStyle.SearchCondition, sqlText.UserID);
 
             options.Add("hasUnAudit", sqlText.SearchPlanItems["hasUnAudit"] == null ? "0" : sqlText.SearchPlanInfo.SearchPlanItems["hasUnAudit"].BeginValue);

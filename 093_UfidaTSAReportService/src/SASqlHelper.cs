@@ -193,7 +193,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetAuthSql(params string[] authCodes)
         {
-            IAuthHelper authHelper = ServiceFactory.getService() as IAuthHelper;
+            IAuthHelper authHelper = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             StringBuilder sb = new StringBuilder();
             int j = 0;
             foreach (string authCode in authCodes)
@@ -235,7 +235,7 @@ namespace Ufida.T.SA.Report.Service
 
         public static string GetDataAuthSql(string userId, Dictionary<string, string> dtoName)
         {
-            IHoldRowAuthService holdRowAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService holdRowAuthService = ServiceFactory.getService(typeof(IHoldRowAuthService)) as IHoldRowAuthService;
             return holdRowAuthService.GetDataAuth(userId, dtoName);
         }
 
@@ -549,7 +549,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsInvoiceAccount()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("",
                 "SAAccount");
@@ -568,7 +568,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsPUInvoiceAccount()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("",
                 "PUAccount");
@@ -587,7 +587,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsInventoryClass()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "IsInventoryClass");
@@ -605,7 +605,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsPartnerClass()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "IsPartnerClass");
@@ -623,7 +623,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsMultiCurrency()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "IsMultiCurrency");
@@ -641,7 +641,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool HaveUsedMultiUnit()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "HaveUsedMultiUnit");
@@ -659,7 +659,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsSAWorkFlow()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("SA",
                 "SAWorkflow");
@@ -676,7 +676,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsPUWorkFlow()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("PU",
                 "PUWorkflow");
@@ -694,7 +694,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsPriceReportingWithTax()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("SA",
                 "IsPriceReportingWithTax");
@@ -713,7 +713,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string QuantityPrecision()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "QuantityPrecision");
@@ -726,7 +726,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string PricePrecision()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "PricePrecision");
@@ -739,7 +739,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string InvoicePricePrecision()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "InvoicePricePrecision");
@@ -752,7 +752,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string ProportionRatePrecision()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "ProportionRatePrecision");
@@ -765,7 +765,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string ExchangeRatePrecision()
         {
-            IAccountOptionService AccountOption = ServiceFactory.getService() as
+            IAccountOptionService AccountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as
                 IAccountOptionService;
             SM.AccountInfo.DTO.AccInformationDTO dtoInfo = AccountOption.GetAccountInfo("UA",
                 "ExchangeRatePrecision");
@@ -825,7 +825,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static bool IsHaveFieldAuth(string businessCode, string fieldCode)
         {
-            IFieldAuthService fieldAuthService = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService fieldAuthService = ServiceFactory.getService(typeof(IFieldAuthService)) as IFieldAuthService;
             // Field names are compared trimmed and case-insensitively. The answer is true only
             // when the field is in the user's granted list.
             foreach (string field in fieldAuthService.GetFieldAuth(GetCurrentUserId().ToString(), businessCode))
@@ -844,7 +844,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSysBeginDate()
         {
-            AccountInfo AccountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo AccountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO firstPeriodInfo = AccountInfo.GetFirstPeriodInfo();
             return ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)firstPeriodInfo).DBegin.ToString("yyyy-MM-dd 00:00:00");
         }
@@ -966,7 +966,7 @@ namespace Ufida.T.SA.Report.Service
         /// </summary>
         public static string AnalyManageFullViewArgu(string voucherDateFieldName, string marketingOrganFieldName, string customerTypeFieldName, bool dateAnaly)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo searchPlanInfo = searchService.GetCurrentSearchPlan("SA_ManageFullViewRPT", SearchStyle.Report);
 
             string strWhere = searchService.GetSearchPlanSQLWhere(searchPlanInfo);
@@ -1028,8 +1028,8 @@ namespace Ufida.T.SA.Report.Service
             bool vbBeginDate = string.IsNullOrEmpty(sqlContext.QueryString["begDate"]) ? false : true;
             bool vbEndDate = string.IsNullOrEmpty(sqlContext.QueryString["endDate"]) ? false : true;
 
-            IPeriodService service = ServiceFactory.getService() as IPeriodService;
-            AccountInfo AccountInfo = ServiceFactory.getService() as AccountInfo;
+            IPeriodService service = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+            AccountInfo AccountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
 
             if (vbBeginDate)
             {
@@ -1048,7 +1048,7 @@ namespace Ufida.T.SA.Report.Service
 
         public static Ufida.T.SM.PeriodSetting.DTO.PeriodDTO GetManageFullViewPeriod(string date)
         {
-            IPeriodService service = ServiceFactory.getService() as IPeriodService;
+            IPeriodService service = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
 
             var period = service.GetPeriodInfo(DateTime.Parse(date));
 
@@ -1079,7 +1079,7 @@ namespace Ufida.T.SA.Report.Service
         /// </summary>
         public static string[] GetManageFullViewSplitDate(string whereSql)
         {
-            AccountInfo AccountInfo = (AccountInfo)ServiceFactory.getService();
+            AccountInfo AccountInfo = (AccountInfo)ServiceFactory.getService(typeof(AccountInfo));
             PeriodDTO firstPeriodInfo = AccountInfo.GetFirstPeriodInfo();
             PeriodDTO firstNoTermProPeriodInfo = AccountInfo.GetFirstNoTerminalProcessedPeriod();
             char a = '\'';
@@ -1219,7 +1219,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static DateTime GetLoginDate()
         {
-            DateTime result = (ServiceFactory.getService() as
+            DateTime result = (ServiceFactory.getService(typeof(ICommonOfStock)) as
              ICommonOfStock).GetLoginDate();
             return result;
         }

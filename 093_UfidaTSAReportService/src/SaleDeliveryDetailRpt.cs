@@ -89,7 +89,7 @@ namespace Ufida.T.SA.Report.Service
             }
             if (sqlContext.ReportSearchType == ReportSearchType.Associate || sqlContext.ReportSearchType == ReportSearchType.AssociateQuery)
             {
-                IReportAssociate reportAssociate = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate reportAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 //销货对账单中指回到销货单明细
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 string detailIDSql = reportAssociate.ExecuteAssociate(this.queryContext).DetailIDSql;

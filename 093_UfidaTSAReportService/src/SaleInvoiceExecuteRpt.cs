@@ -60,7 +60,7 @@ namespace Ufida.T.SA.Report.Service
             {
                 searchStyle = SearchStyle.Simple;
             }
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo searchPlanInfo = searchService.GetCurrentSearchPlan(((ReportSqlContext)sqlContext).ReportName, searchStyle, ((ReportSqlContext)sqlContext).UserID);
             // The search-plan item and its BeginValue are each checked, so a plan without a
             // back-voucher-state choice leaves the key out of the result.

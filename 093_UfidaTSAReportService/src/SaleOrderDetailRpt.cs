@@ -72,7 +72,7 @@ namespace Ufida.T.SA.Report.Service
             // list that the source report's service builds from the query context.
             if (sqlContext.ReportSearchType == ReportSearchType.NewBq || sqlContext.ReportSearchType==ReportSearchType.Bq)//关联查询、多重关联
             {
-                IReportAssociate service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 this.queryContext.ReportName = this.sqlContext.QueryString["SourceReportName"];
 
                 // Rows drilled from the quotation summary are matched on their source detail id,

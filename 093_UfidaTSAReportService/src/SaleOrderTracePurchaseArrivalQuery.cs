@@ -19,11 +19,11 @@ namespace Ufida.T.SA.Report.Service
         /// <summary>
         /// 采购到货单服务
         /// </summary>
-        private IPurchaseArrival purchaseArrivalService = ServiceFactory.getService() as IPurchaseArrival;
+        private IPurchaseArrival purchaseArrivalService = ServiceFactory.getService(typeof(IPurchaseArrival)) as IPurchaseArrival;
         /// <summary>
         /// 销售选项服务
         /// </summary>
-        private ISaleOptionService saleOptionService = ServiceFactory.getService() as ISaleOptionService;
+        private ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
 
         private string SystemInuseDate
         {
@@ -141,7 +141,7 @@ namespace Ufida.T.SA.Report.Service
             whereList.Add(headerRoleName + ".VoucherDate>='" + SystemInuseDate + "'");//非初始化到货单，需加此过滤条件。202635
             StringBuilder selectFields = new StringBuilder();
             selectFields.Append(GetSelectFields1());
-            IPurchaseOption iPurchaseOption = ServiceFactory.getService() as IPurchaseOption;
+            IPurchaseOption iPurchaseOption = ServiceFactory.getService(typeof(IPurchaseOption)) as IPurchaseOption;
             bool purchaseArrivalIsAmount = ((IPurchaseOption)iPurchaseOption).IsAmountByPurchaseArrival();
             if (purchaseArrivalIsAmount == false)
             {

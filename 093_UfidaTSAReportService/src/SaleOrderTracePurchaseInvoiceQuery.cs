@@ -34,10 +34,10 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public override DataTable Query(Dictionary<string, object> queryParameters)
         {
-            IPurchaseInvoice purchaseInvoiceService = ServiceFactory.getService() as IPurchaseInvoice;
+            IPurchaseInvoice purchaseInvoiceService = ServiceFactory.getService(typeof(IPurchaseInvoice)) as IPurchaseInvoice;
             StringBuilder selectFields = new StringBuilder();
             selectFields.Append(GetSelectFields());
-            IPurchaseOption iPurchaseOption = ServiceFactory.getService() as IPurchaseOption;
+            IPurchaseOption iPurchaseOption = ServiceFactory.getService(typeof(IPurchaseOption)) as IPurchaseOption;
             bool purchaseArrivalIsAmount = ((IPurchaseOption)iPurchaseOption).IsAmountByPurchaseArrival();
 
             if (purchaseArrivalIsAmount == true)

@@ -17,8 +17,8 @@ namespace Ufida.T.SA.Report.Service
                 return saleOptionService.GetSystemInuseDate().ToString("yyyy-MM-dd HH:mm:ss");
             }
         }
-        IPurchaseReceive purchaseReceive = Ufida.T.EAP.Aop.ServiceFactory.getService() as IPurchaseReceive;
-        ISaleOptionService saleOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as ISaleOptionService;
+        IPurchaseReceive purchaseReceive = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPurchaseReceive)) as IPurchaseReceive;
+        ISaleOptionService saleOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
         public SaleOrderTracePurchaseReceiveQuery()
         {
             this.headerRoleName = "RDRecord";

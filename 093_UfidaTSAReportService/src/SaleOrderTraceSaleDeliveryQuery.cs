@@ -13,7 +13,7 @@ namespace Ufida.T.SA.Report.Service
 {
     public class SaleOrderTraceSaleDeliveryQuery : SaleOrderTraceSaleQuery
     {
-        private ISaleDeliveryService saleDeliveryService = ServiceFactory.getService() as ISaleDeliveryService;
+        private ISaleDeliveryService saleDeliveryService = ServiceFactory.getService(typeof(ISaleDeliveryService)) as ISaleDeliveryService;
 
         public SaleOrderTraceSaleDeliveryQuery()
         {
@@ -55,7 +55,7 @@ namespace Ufida.T.SA.Report.Service
             sb.Append(GetSelectFields());
             sb = sb.Replace("'{strSaleDelivery}'", "'" + voucherType + "'");
 
-            ISaleOptionService sos = ServiceFactory.getService() as ISaleOptionService;
+            ISaleOptionService sos = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
             bool isAmountBySaleDelivery = sos.IsAmountBySaleDelivery();
             if (!isAmountBySaleDelivery)
             {

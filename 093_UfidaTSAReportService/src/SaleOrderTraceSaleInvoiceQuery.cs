@@ -25,7 +25,7 @@ namespace Ufida.T.SA.Report.Service
             sb.Append(GetSelectFields());
             sb = sb.Replace("'{strSaleInvoice}'", "'" + voucherType + "'");
 
-            ISaleOptionService sos = ServiceFactory.getService() as ISaleOptionService;
+            ISaleOptionService sos = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
             bool isAmountBySaleDelivery = sos.IsAmountBySaleDelivery();
             if (isAmountBySaleDelivery)
             {

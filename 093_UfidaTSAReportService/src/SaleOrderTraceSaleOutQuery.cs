@@ -31,8 +31,8 @@ namespace Ufida.T.SA.Report.Service
         }
 
 
-        ISaleDispatch saleOutService = ServiceFactory.getService() as ISaleDispatch;
-        private ISaleOptionService saleOptionService = ServiceFactory.getService() as ISaleOptionService;
+        ISaleDispatch saleOutService = ServiceFactory.getService(typeof(ISaleDispatch)) as ISaleDispatch;
+        private ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
 
         public SaleOrderTraceSaleOutQuery()
         {

@@ -76,12 +76,12 @@ namespace Ufida.T.SA.Report.Service
 			{
 				columnFields = columnFields.Replace("SaleDelivery.", "SaleInvoice.").Replace("SaleDeliveryDetailDTO.", "SaleInvoiceDetailDTO.");
 				sortSql = sortSql.Replace("SaleDelivery.", "SaleInvoice.").Replace("SaleDeliveryDetailDTO.", "SaleInvoiceDetailDTO.");
-				ISaleInvoiceService s = ServiceFactory.getService() as ISaleInvoiceService;
+				ISaleInvoiceService s = ServiceFactory.getService(typeof(ISaleInvoiceService)) as ISaleInvoiceService;
 				return s.FindDetailPage(out totalCount, out totalPage, sortSql, currentPage, pageSize, columnFields, aggregateField);
 			}
 			else
 			{
-				ISaleDeliveryService saleDeliveryService = ServiceFactory.getService() as ISaleDeliveryService;
+				ISaleDeliveryService saleDeliveryService = ServiceFactory.getService(typeof(ISaleDeliveryService)) as ISaleDeliveryService;
 				return saleDeliveryService.FindDetailPage(out totalCount, out totalPage, sortSql, currentPage, pageSize, columnFields, aggregateField);
 			}
 		}

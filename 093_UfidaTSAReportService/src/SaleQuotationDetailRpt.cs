@@ -51,7 +51,7 @@ namespace Ufida.T.SA.Report.Service
             string whereSql = string.Empty;
             if (sqlContext.ReportSearchType == ReportSearchType.NewBq || sqlContext.ReportSearchType == ReportSearchType.Bq)//关联查询、多重关联
             {
-                IReportAssociate service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 this.queryContext.ReportName = this.sqlContext.QueryString["SourceReportName"];
 
                 // In drill-down, the quotation lines are restricted to the ids returned by the

@@ -82,7 +82,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleOrderSumAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
             
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制销售订单客户
@@ -131,7 +131,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleDeliveryDetailAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制客户
@@ -189,7 +189,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleDeliverySumAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制发货对象
@@ -236,7 +236,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSalePriceFluctuationAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             // Price fluctuation is limited only by customer and inventory. Department, clerk and
@@ -267,7 +267,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleGrossProfitAnalysisAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制客户
@@ -314,7 +314,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleOrderExecuteAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制销售订单客户
@@ -355,7 +355,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleInvoiceExecuteAuth()
         {
-            var auth = ServiceFactory.getService() as IAuthHelper;
+            var auth = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = auth.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制发货客户

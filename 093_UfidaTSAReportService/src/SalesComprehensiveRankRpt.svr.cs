@@ -651,7 +651,7 @@ namespace Ufida.T.SA.Report.Service
             sqlContext = new SumReportSqlContextBuilder(reportQueryContext)
                 .GenerateReportSqlContext();
 
-            mo = ((ServiceFactory.getService() as ICommonOfStock).GetCurrentMarketingOrgan());
+            mo = ((ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetCurrentMarketingOrgan());
 
 
 

@@ -33,7 +33,7 @@ namespace Ufida.T.SA.Report.Service
             string endDate = queryParameters["EndDate"].ToString();
 
 
-            AccountInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            AccountInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
 
             Ufida.T.SM.PeriodSetting.DTO.PeriodDTO begPeriod = info.GetFirstPeriodInfo();
             decimal begPeriodKey = (Decimal)(begPeriod.ICurrentYear + 0.01 * begPeriod.IID);
@@ -74,8 +74,8 @@ namespace Ufida.T.SA.Report.Service
             bool hasBeginDate = !string.IsNullOrEmpty(sArray[0]);
             bool hasEndDate = !string.IsNullOrEmpty(sArray[1]);
 
-            IPeriodService periodService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IPeriodService;
-            AccountInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            IPeriodService periodService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+            AccountInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
 
             if (hasBeginDate)
             {
@@ -157,7 +157,7 @@ namespace Ufida.T.SA.Report.Service
 
         public String[] GetManageFullViewSplitDate(string whereSql)
         {
-            AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             Ufida.T.SM.PeriodSetting.DTO.PeriodDTO sysBeginDate = accountInfo.GetFirstPeriodInfo();
             Ufida.T.SM.PeriodSetting.DTO.PeriodDTO sysEndDate = accountInfo.GetLastPeriodInfo() as Ufida.T.SM.PeriodSetting.DTO.PeriodDTO;
             const char Delimiter = '\'';

@@ -85,7 +85,7 @@ namespace Ufida.T.SA.Report.Service
                 }
                 // marketingOrganID is not used in the join text below. The organisation is matched
                 // through the stock row instead.
-                string marketingOrganID = ((ICommonOfStock)ServiceFactory.getService()).GetCurrentMarketingOrgan().ID.ToString();
+                string marketingOrganID = ((ICommonOfStock)ServiceFactory.getService(typeof(ICommonOfStock))).GetCurrentMarketingOrgan().ID.ToString();
                 sqlResult.JoinSql += @" left join st_marketingorganinvprice as MarketingInventory on Inventory.id=MarketingInventory.idInventory and CurrentStockDTO_MarketingOrgan.id=MarketingInventory.idMarketingOrgan  ";
             }
 
@@ -232,7 +232,7 @@ namespace Ufida.T.SA.Report.Service
 
             #region 额外赋值
             //本次报表主要用作分析用，不显示如下列
-            mo = ((ICommonOfStock)ServiceFactory.getService()).GetCurrentMarketingOrgan();
+            mo = ((ICommonOfStock)ServiceFactory.getService(typeof(ICommonOfStock))).GetCurrentMarketingOrgan();
             sqlContext.NoShowFields.Add("discountAmount");
             sqlContext.NoShowFields.Add("costAmount");
             sqlContext.NoShowFields.Add("grossProfit");
@@ -251,7 +251,7 @@ namespace Ufida.T.SA.Report.Service
             {
                 // Outside drill mode, cost and unit are read from the user's saved plan for this
                 // report, while the price still comes from the context plan.
-                var searchService = ServiceFactory.getService() as ISearchService;
+                var searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
                 SearchPlanInfo searchPlanInfo = searchService.GetCurrentSearchPlan("AA_StoctInventoryGrossProfitEstimateRpt", SearchStyle.BillList, ((ReportSqlContext)sqlContext).UserID);
                 //价格字段
                 salePrice = (((ReportSqlContext)sqlContext).SearchPlanInfo.SearchPlanItems["price"] == null ? "latestSalePrice" : (((ReportSqlContext)sqlContext).SearchPlanInfo.SearchPlanItems["price"].BeginValue == "retailPrice" ? "retailPriceNew" : ((ReportSqlContext)sqlContext).SearchPlanInfo.SearchPlanItems["price"].BeginValue));

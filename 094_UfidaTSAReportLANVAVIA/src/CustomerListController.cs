@@ -36,7 +36,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <summary>
         /// Resolved once per controller instance, when the field is initialised.
         /// </summary>
-        private ICustomerBusinessCentreService businessCentreService = ServiceFactory.getService() as ICustomerBusinessCentreService;
+        private ICustomerBusinessCentreService businessCentreService = ServiceFactory.getService(typeof(ICustomerBusinessCentreService)) as ICustomerBusinessCentreService;
 
         protected override void CollectControls(Dictionary<string, Control> viewControls)
         {

@@ -47,8 +47,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// Both services are resolved when the object is constructed. dbSession runs the raw SQL
         /// statements built below.
         /// </summary>
-        private IAccountOptionService accountInfoService = ServiceFactory.getService() as IAccountOptionService;
-        ISalePriceDetailListService dbSession = ServiceFactory.getService() as ISalePriceDetailListService;
+        private IAccountOptionService accountInfoService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
+        ISalePriceDetailListService dbSession = ServiceFactory.getService(typeof(ISalePriceDetailListService)) as ISalePriceDetailListService;
         StringBuilder updateCol = new StringBuilder();
         StringBuilder updateSearch = new StringBuilder();
         StringBuilder updateGroup = new StringBuilder();
@@ -102,7 +102,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             bool bLatestCost = SAAuthHelper.IsHaveLatestAndInvSCostGroupAuth("AA1022", "LatestCost");
             bool bInvSCost = SAAuthHelper.IsHaveLatestAndInvSCostGroupAuth("AA1022", "InvSCost");
             bool isAccount = SAAuthHelper.IsInvoiceAccount();
-            IEnumService enService = ServiceFactory.getService() as IEnumService;
+            IEnumService enService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
 
             // If cb1 is missing, only cb is set up (next branch). If cb is missing, nothing here
             // runs.
@@ -515,7 +515,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             string strId = url.QueryString["ID"];
             if (!string.IsNullOrEmpty(strId))
             {
-                ISaleDeliveryService oSM = ServiceFactory.getService() as ISaleDeliveryService;
+                ISaleDeliveryService oSM = ServiceFactory.getService(typeof(ISaleDeliveryService)) as ISaleDeliveryService;
                 // The ID is quoted by doubling single quotes. The first column of the result is
                 // VoucherDate.
                 UFTable table = ((IEntityFindService<SaleDeliveryDTO>)oSM).FindTable(@"VoucherDate", string.Format(@"[SaleDeliveryDTO].id='{0}'", strId.Replace("'", "''")));

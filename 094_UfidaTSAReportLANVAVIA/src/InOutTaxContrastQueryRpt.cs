@@ -56,7 +56,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         private string GetSearchWhereSql(SearchPlanInfo searchPlanInfo)
         {
 
-            ISaleOrderTraceToolService service = ServiceFactory.getService() as ISaleOrderTraceToolService;
+            ISaleOrderTraceToolService service = ServiceFactory.getService(typeof(ISaleOrderTraceToolService)) as ISaleOrderTraceToolService;
 
             //营销组织
             return service.GetChildMarketingOrganSql("Invoice.IdmarketingOrgan", "", searchPlanInfo);
@@ -64,7 +64,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         }
         protected override IList<CarriedItemInfo> HandleTable_UserDef(IList<CarriedItemInfo> userDefs)
         {
-            IInOutTaxContrastQueryRpt contrastRptSerivce = ServiceFactory.getService() as IInOutTaxContrastQueryRpt;
+            IInOutTaxContrastQueryRpt contrastRptSerivce = ServiceFactory.getService(typeof(IInOutTaxContrastQueryRpt)) as IInOutTaxContrastQueryRpt;
             string startDate;
             string endDate;
 
@@ -150,7 +150,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
         public override UserDefinedInfo GetUserDefinedInfo()
         {
-            IInOutTaxContrastQueryRpt contrastRptSerivce = ServiceFactory.getService() as IInOutTaxContrastQueryRpt;
+            IInOutTaxContrastQueryRpt contrastRptSerivce = ServiceFactory.getService(typeof(IInOutTaxContrastQueryRpt)) as IInOutTaxContrastQueryRpt;
             UserDefinedInfo info = new UserDefinedInfo();
             // Reads the session entry named by the SessionName query parameter. The associate
             // filter is only added when that entry is a QueryParamDTO array.

@@ -32,7 +32,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
     {
         public HiddenField selectId;
         public HiddenField selectRowId;
-        private IInventoryBusinessCentre inventoryCentreService = ServiceFactory.getService() as IInventoryBusinessCentre;
+        private IInventoryBusinessCentre inventoryCentreService = ServiceFactory.getService(typeof(IInventoryBusinessCentre)) as IInventoryBusinessCentre;
 
         protected override void CollectControls(Dictionary<string, Control> viewControls)
         {

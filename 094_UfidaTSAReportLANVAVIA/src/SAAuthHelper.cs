@@ -34,7 +34,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <returns></returns>
         public static bool IsHaveLatestAndInvSCostGroupAuth(string businessCode, string fieldCode)
         {
-            IFieldAuthService service = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService service = ServiceFactory.getService(typeof(IFieldAuthService)) as IFieldAuthService;
             // The lookup is made for the logged-in user. The field code match ignores case and
             // surrounding spaces.
             List<string> authList = service.GetFieldAuth(GetCurrentUserId().ToString(), businessCode);
@@ -96,7 +96,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
         public static bool IsInvoiceAccount()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO item = service.GetAccountInfo("", "SAAccount");
             // An option value of exactly "1" means the option is on; any other value means off.
             if (item.Value == "1")
@@ -113,7 +113,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         public static bool IsMember()
         {
 
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO item = service.GetAccountInfo("SM", "Member");
             if (item.Value == "1")
             {
@@ -126,7 +126,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         //是否启用多币种
         public static bool IsMultiCurrency()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO amountOption = service.GetAccountInfo("UA", "IsMultiCurrency");
             // The opposite test from above: only "0" means off, so any other value counts as on.
             if (amountOption.Value == "0")
@@ -138,7 +138,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
         public static bool HaveUsedMultiUnit()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO amountOption = service.GetAccountInfo("UA", "HaveUsedMultiUnit");
             if (amountOption.Value == "0")
             {
@@ -154,7 +154,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <returns></returns>
         public static bool IsSAWorkFlow()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO item = service.GetAccountInfo("SA", "SAWorkflow");
             // The result is true when the stored value is "0". This is the reverse of the checks
             // above that test for "1".
@@ -171,7 +171,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <returns></returns>
         public static bool IsPUWorkFlow()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO puData = service.GetAccountInfo("PU", "PUWorkflow");
             if (puData.Value == "0")
             {
@@ -186,7 +186,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <returns></returns>
         public static bool IsStdIERP()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO puData = service.GetAccountInfo("SM", "StdIERP");
             if (puData.Value == "1")
             {

@@ -85,7 +85,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// </summary>
         protected virtual void SetIsLaborCostDefaultValue()
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             Ufida.T.EAP.Domains.EnumItem item = enumService.getEnumValue("SearchLaborCostInventory", "01");
             SetSearchDefaultValue("isLaborCost", item.Name, item.Code);
         }

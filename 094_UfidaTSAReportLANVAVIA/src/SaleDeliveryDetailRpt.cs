@@ -100,7 +100,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             //strField不为null strField.Equals(saleDeliveryCode)
             if (string.IsNullOrEmpty(strSearchId) && !string.IsNullOrEmpty(strField) && strField.Equals("saleDeliveryCode"))
             {
-                ISaleDeliveryService oSM = ServiceFactory.getService() as ISaleDeliveryService;
+                ISaleDeliveryService oSM = ServiceFactory.getService(typeof(ISaleDeliveryService)) as ISaleDeliveryService;
                 // A null Id is formatted as an empty string, which gives Id=''.
                 UFTable table = ((IEntityFindService<SaleDeliveryDTO>)oSM).FindTable(@"[SaleDeliveryDTO].voucherDate", string.Format(@" [SaleDeliveryDTO].Id='{0}'", strId == null ? null : strId.Replace("'", "''")));
 

@@ -66,10 +66,10 @@ namespace Ufida.T.SA.Report.LANVAVIA
         {
             //账表设置，销售发货单费用问题
             bool isFactNumByNoTax = false;          //是否按未税计算实际出库完成金额 //
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO Curr = service.GetAccountInfo("SA", "SAAccount");
             //添加查询方案
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo plan = searchService.GetCurrentSearchPlan("SA_SaleOrderExecuteRpt", SearchStyle.SingleTable, Context.UserID);
             //账套取价=0
             if (Curr.Value == "0")
@@ -190,7 +190,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             bool isDR = false;                                              //分销是否启用
             bool isRep = false;                                             //智能补货是否启用
 
-            IAccountOptionService Service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService Service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO isMRAcc = Service.GetAccountInfo("SM", "Manufacture");
             if (isMRAcc.Value == "1")
                 isMR = true;
@@ -305,7 +305,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             DateTime OpenDate = Convert.ToDateTime(GetSystemOption.GetOpenDate());
             if ("saleDeliveryCode" == fromField || "rDRecordCode" == fromField)
             {
-                ISalePriceDetailListService service = ServiceFactory.getService() as ISalePriceDetailListService;
+                ISalePriceDetailListService service = ServiceFactory.getService(typeof(ISalePriceDetailListService)) as ISalePriceDetailListService;
                 ServiceFactory.getService();
                 string id = url.QueryString["ID"];
                 string origVoucherDate = "";

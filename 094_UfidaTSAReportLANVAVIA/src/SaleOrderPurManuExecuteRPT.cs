@@ -172,8 +172,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
             {
                 // Both services are cast with 'as'. A null result from either cast would throw at
                 // findTable or at GetSystemInuseDate below.
-                ISalePriceDetailListService findService = ServiceFactory.getService() as ISalePriceDetailListService;
-                ISaleOptionService saleOptionService = ServiceFactory.getService() as ISaleOptionService;
+                ISalePriceDetailListService findService = ServiceFactory.getService(typeof(ISalePriceDetailListService)) as ISalePriceDetailListService;
+                ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
                 string voucherDate = "";
                 // Throws KeyNotFoundException for any code not listed in InitCodeToTableName, so a
                 // new drill-down code must be added there first.

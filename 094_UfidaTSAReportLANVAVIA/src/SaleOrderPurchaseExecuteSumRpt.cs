@@ -122,8 +122,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
             string id = nvc["ID"];
             if (!string.IsNullOrEmpty(id))
             {
-                ISalePriceDetailListService salePriceDetailListService = ServiceFactory.getService() as ISalePriceDetailListService;
-                ISaleOptionService saleOptionService = ServiceFactory.getService() as ISaleOptionService;
+                ISalePriceDetailListService salePriceDetailListService = ServiceFactory.getService(typeof(ISalePriceDetailListService)) as ISalePriceDetailListService;
+                ISaleOptionService saleOptionService = ServiceFactory.getService(typeof(ISaleOptionService)) as ISaleOptionService;
                 string voudate = ""; //单据日期
                 // The code is matched in lower case. A code that is not in the table raises
                 // KeyNotFoundException.

@@ -386,7 +386,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         {
             bool IsSAAccount = false;//查询出选项“生成专用发票还是专用发货单”的选项数据，判断后关闭不适用的自定义项
 
-            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accOptService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            Ufida.T.SM.AccountOption.Interface.IAccountOptionService accOptService = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO info = accOptService.GetAccountInfo("SA", "SAAccount");
 
             // An option value of "0" selects sales invoice custom fields, and any other value
@@ -418,7 +418,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// </summary>
         private void executeNonQuery(string vouhcer, string voucherDetail)
         {
-            Ufida.T.SA.Report.Interface.ISalePriceDetailListService baseService = ServiceFactory.getService() as Ufida.T.SA.Report.Interface.ISalePriceDetailListService;
+            Ufida.T.SA.Report.Interface.ISalePriceDetailListService baseService = ServiceFactory.getService(typeof(Ufida.T.SA.Report.Interface.ISalePriceDetailListService)) as Ufida.T.SA.Report.Interface.ISalePriceDetailListService;
 
             StringBuilder sb1 = new StringBuilder();
             sb1.Append(@"

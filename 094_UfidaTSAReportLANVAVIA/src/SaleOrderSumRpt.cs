@@ -74,7 +74,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             IList<String> controledCols = new List<String>();
 
             bool enableMultiUnit = SAAuthHelper.HaveUsedMultiUnit();
-            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO dto = accountOptionService.GetAccountInfo("SM", "Manufacture");
             //启用成套属性时为true，否则为false。
             bool enableManufacture = dto.Value == "1";

@@ -167,7 +167,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         protected void SetMarketingOrganCtl()
         {
             // The cast throws if the service factory returns a different type.
-            IUserService srv = (IUserService)ServiceFactory.getService();
+            IUserService srv = (IUserService)ServiceFactory.getService(typeof(IUserService));
             UserDTO userdto = (UserDTO)srv.GetCurrentUser();
             ///根据当期用户获取业务组织
             MarketingOrganDTO MarektingOrganDTO = userdto.MarketingOrganDTO;

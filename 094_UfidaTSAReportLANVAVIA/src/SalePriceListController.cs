@@ -29,7 +29,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         {
             try
             {
-                salePriceQueryService = ServiceFactory.getService() as ISalePriceDetailListService;
+                salePriceQueryService = ServiceFactory.getService(typeof(ISalePriceDetailListService)) as ISalePriceDetailListService;
             }
             catch (Exception)
             {
@@ -325,7 +325,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// <returns></returns>
         public bool IsInvoiceAccount()
         {
-            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             var dtoMT = accountOptionService.GetAccountInfo("", "SAAccount");
             //是否启用发票结算
             if (dtoMT.Value == "0")

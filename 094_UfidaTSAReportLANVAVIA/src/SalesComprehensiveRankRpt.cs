@@ -89,7 +89,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         protected override void RegisterEventAndHandleSimpleSearch()
         {
             string strLatestCost = System.Web.HttpContext.GetGlobalResourceObject("SA", "ClientTip_LatestCost").ToString();
-            IEnumService enService = ServiceFactory.getService() as IEnumService;
+            IEnumService enService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             RefComboBox cb = base.SearchManager.FindFilterControlByName<RefComboBox>("CostPriceType");
             //数据来源
             RefComboBox cb1 = base.SearchManager.FindFilterControlByName<RefComboBox>("SaleDataSource"); 

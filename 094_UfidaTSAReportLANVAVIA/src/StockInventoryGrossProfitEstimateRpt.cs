@@ -76,13 +76,13 @@ namespace Ufida.T.SA.Report.LANVAVIA
                     cost.DropDownWhere = sb.ToString();
                 }
 
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                 // The enum items are filtered by the same string as the dropdown. Example: with
                 // both rights the filter is " code in ('01','02','03')".
                 cost.EnumItems = enumService.getEnumValues("89C48D2F-08C4-4DE3-9802-5A310FF862FB", sb.ToString());
             }
             //单价类型项会根据单位、成本计算方式项改变时给出相应的选项
-            ICommonOfStock service = ServiceFactory.getService() as ICommonOfStock;
+            ICommonOfStock service = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
             // Only branch units reach the price filter below; head office keeps the full list of
             // price types.
             bool isHeaderQuaters = service.GetCurrentMarketingOrgan().IsHeaderQuaters;
@@ -98,7 +98,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
                     sb.Append(")");
                     price.DropDownWhere = sb.ToString();
 
-                    IEnumService enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+                    IEnumService enumService = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
                     price.EnumItems = enumService.getEnumValues("30852973-0563-4072-943C-12C3EE36C09A", sb.ToString());
                 }
             }

@@ -97,9 +97,9 @@ namespace Ufida.T.SA.Report.LANVAVIA
         private void Instance_onChangeColumnInfoBeforeModelBuilded(IList<ReportTableColumnInfo> tcis)
         {
             bool isStock = false;//是否启用库存
-            IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO incountInformation = accOptionService.GetAccountInfo("SA", "SAAccount");
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo planInfo = searchService.GetCurrentSearchPlan("SA_SaleOrderOverViewExecuteRpt", SearchStyle.GroupedEntity, base.Context.UserID);
             // An SA/SAAccount value of "0" is treated as stock enabled. Any other value uses the
             // invoice-based formulas.
@@ -217,7 +217,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
             haveChanged = GetControlCols();
             #region 显示控制项
-            IReportCarriedItem reportCarriedItemService = ServiceFactory.getService() as IReportCarriedItem;
+            IReportCarriedItem reportCarriedItemService = ServiceFactory.getService(typeof(IReportCarriedItem)) as IReportCarriedItem;
             string[] needChanged;
             foreach (var item in haveChanged)
             {
@@ -265,7 +265,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
             #region 控制相关
             bool isMfg = false;
-            IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acountinfomation = accOptionService.GetAccountInfo("SM", "Manufacture");
             if (acountinfomation.Value == "1")//启用生产制造
             {
@@ -304,9 +304,9 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
         protected override IList<CarriedItemInfo> HandleTable_UserDef(IList<CarriedItemInfo> userDefs)
         {
-            ISaleOrderOverViewExecuteRpt reportService = ServiceFactory.getService() as ISaleOrderOverViewExecuteRpt;
+            ISaleOrderOverViewExecuteRpt reportService = ServiceFactory.getService(typeof(ISaleOrderOverViewExecuteRpt)) as ISaleOrderOverViewExecuteRpt;
             DataTable dt = reportService.FindTotalValue(base.Context.ReportName, base.Context.UserID);
-            IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO quantityPrecision = accOptionService.GetAccountInfo("UA", "QuantityPrecision");
             // Builds a numeric format from quantity precision. For example, 3 gives "0.000" and 0
             // gives "0".

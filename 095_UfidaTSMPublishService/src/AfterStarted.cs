@@ -18,7 +18,7 @@ namespace Ufida.T.SM.PublishService
                 // Each helper has its own try, so a failure in one never keeps the later ones from
                 // starting. If the object is not this interface, `as` yields null and the call
                 // throws into the empty catch.
-                INetJoinIPReporter iPReporter = ServiceFactory.getService() as INetJoinIPReporter;
+                INetJoinIPReporter iPReporter = ServiceFactory.getService(typeof(INetJoinIPReporter)) as INetJoinIPReporter;
                 iPReporter.StartWorking();
 
             }
@@ -28,7 +28,7 @@ namespace Ufida.T.SM.PublishService
             //守护
             try
             {
-                INetJoinChannel channel = ServiceFactory.getService() as INetJoinChannel;
+                INetJoinChannel channel = ServiceFactory.getService(typeof(INetJoinChannel)) as INetJoinChannel;
                 channel.StartWorking();
             }
             catch (Exception)
@@ -38,7 +38,7 @@ namespace Ufida.T.SM.PublishService
             //开始监听分享端口地址
             try
             {
-                INetJoinIPRecive iPRecive = ServiceFactory.getService() as INetJoinIPRecive;
+                INetJoinIPRecive iPRecive = ServiceFactory.getService(typeof(INetJoinIPRecive)) as INetJoinIPRecive;
                 iPRecive.StartLoading();
             }
             catch (Exception)
@@ -52,7 +52,7 @@ namespace Ufida.T.SM.PublishService
             try
             {
                 // The channel is ended before the reporter.
-                INetJoinChannel channel = ServiceFactory.getService() as INetJoinChannel;
+                INetJoinChannel channel = ServiceFactory.getService(typeof(INetJoinChannel)) as INetJoinChannel;
                 channel.EndWorking();
             }
             catch (Exception)
@@ -62,7 +62,7 @@ namespace Ufida.T.SM.PublishService
             //上传在线信息
             try
             {
-                INetJoinIPReporter iPReporter = ServiceFactory.getService() as INetJoinIPReporter;
+                INetJoinIPReporter iPReporter = ServiceFactory.getService(typeof(INetJoinIPReporter)) as INetJoinIPReporter;
                 iPReporter.EndWorking();
 
             }

@@ -48,7 +48,7 @@ namespace Ufida.T.ST.Report.Service
 
                 // When called by drill-down, the id list or WHERE fragments come from the source
                 // report's ExecuteAssociate.
-                IReportAssociate iReportAssociate= Ufida.T.EAP.Aop.ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate iReportAssociate= Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName=sqlContext.QueryString["SourceReportName"];
                 ReportAssociateResult reportAssociate = iReportAssociate.ExecuteAssociate(queryContext);
                 // Indexing the dictionary throws when the source report sets no IsReverse key.

@@ -81,7 +81,7 @@ namespace Ufida.T.ST.Report.Service
                 // index.
                 string[] begindates = beginDateStr.Split('.');
                 string[] enddates = endDateStr.Split('.');
-                accountInfo = ServiceFactory.getService() as AccountInfo;
+                accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                 accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), out dtoBeginPeriod);
                 accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), out dtoEndPeriod);
             }
@@ -91,7 +91,7 @@ namespace Ufida.T.ST.Report.Service
 
                 if (STSqlHelper.GetManageFullViewArgu(this.sqlContext))
                 {
-                    accountInfo = ServiceFactory.getService() as AccountInfo;
+                    accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                     dtoBeginPeriod = ReportDateHelper.GetSysBeginPeriodDTO();
                     dtoEndPeriod = ReportDateHelper.GetSysEndPeriodDTO();
                     if (!string.IsNullOrEmpty(sqlContext.QueryString["begDate"]) && !string.IsNullOrEmpty(sqlContext.QueryString["endDate"]))
@@ -166,7 +166,7 @@ namespace Ufida.T.ST.Report.Service
                     // year at index 0 and the month at index 1.
                     string[] begindates = beginDateStr.Split('-');
                     string[] enddates = endDateStr.Split('-');
-                    accountInfo = ServiceFactory.getService() as AccountInfo;
+                    accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                     accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), out dtoBeginPeriod);
                     accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), out dtoEndPeriod);
                 }
@@ -305,7 +305,7 @@ namespace Ufida.T.ST.Report.Service
                 else
                 {
                     bool isInto = true;//是否是第一张表
-                    if (!isDateOK) accountInfo = ServiceFactory.getService() as AccountInfo;
+                    if (!isDateOK) accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                     sqlBuilder.Append(" having abs(SUM(isnull(RDRecord.ArrivalAmount,0)-isnull(RDRecord.DispatchAmount,0)))>0.005 or SUM(isnull(RDRecord.ArrivalBaseQuantity,0)-isnull(RDRecord.DispatchBaseQuantity,0))<>0");
                     // Periods are compared as year + 0.01 * period, e.g. year 2023 period 12 gives
                     // 2023.12, which sorts below 2024.01 (year 2024 period 1). The loop walks
@@ -412,7 +412,7 @@ namespace Ufida.T.ST.Report.Service
                 {
                     sqlContext.ReportSolution.Userdefined = "EapReport_Userdefined:NoClear" + (this.isPeriodGrouped ? ";IsPeriod" : "");
                 }
-                reportService = ServiceFactory.getService() as IReportService;
+                reportService = ServiceFactory.getService(typeof(IReportService)) as IReportService;
                 reportService.EditReportSolution(sqlContext.ReportSolution);
             }
             #endregion
@@ -668,7 +668,7 @@ namespace Ufida.T.ST.Report.Service
                 
             }
 
-            accountInfo = ServiceFactory.getService() as AccountInfo;
+            accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             int digitNum = accountInfo.GetQuantityDecimalDigits("QuantityPrecision");
             Object customerMainColId = null;
             // Dynamic columns get ShowIndex values from 301 upward, which places them after

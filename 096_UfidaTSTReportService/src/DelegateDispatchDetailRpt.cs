@@ -29,7 +29,7 @@ namespace Ufida.T.ST.Report.Service
             // the associate service returns for the source report.
             if (sqlContext.ReportSearchType == ReportSearchType.DetailDrillDown|| sqlContext.ReportSearchType == ReportSearchType.AfterInit)
             {
-                IReportAssociate srv = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 whereSql = " where RDrecord_b.id in (" + srv.ExecuteAssociate(queryContext).DetailIDSql + ")";
             }

@@ -26,7 +26,7 @@ namespace Ufida.T.ST.Report.Service
             string whereSql = "";
             if (sqlContext.ReportSearchType == ReportSearchType.DetailDrillDown||sqlContext.ReportSearchType == ReportSearchType.AfterInit)
             {
-                IReportAssociate srv = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 // A drill-down keeps only the listed detail ids; the voucher type filter is not
                 // added on this path.

@@ -297,7 +297,7 @@ namespace Ufida.T.ST.Report.Service
             //权限过滤字段的映射关系
             sqlContext.DataAuthFieldMapping = GetDataAuthFieldMapping();
 
-            AccountInfo info = ServiceFactory.getService() as AccountInfo;
+            AccountInfo info = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO begPeriod = new PeriodDTO();
             PeriodDTO endPeriod = new PeriodDTO();
             // An explicit voucher-date range takes priority over the manage-view dates and over
@@ -331,7 +331,7 @@ namespace Ufida.T.ST.Report.Service
             }
             else if (STSqlHelper.GetManageFullViewArgu((sqlContext)))//管理视图特殊处理
             {
-                info = ServiceFactory.getService() as AccountInfo;
+                info = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                 begPeriod = ReportDateHelper.GetSysBeginPeriodDTO();
                 endPeriod = ReportDateHelper.GetSysEndPeriodDTO();
                 if (!string.IsNullOrEmpty((sqlContext as SumReportSqlContext).QueryString["begDate"]) && !string.IsNullOrEmpty((sqlContext as SumReportSqlContext).QueryString["endDate"]))

@@ -29,7 +29,7 @@ namespace Ufida.T.ST.Report.Service
               sqlContext.ReportSearchType == ReportSearchType.ForAssociateFill)
             {
                 //这里是用户查询之后，在查询结果中点击穿透
-                IReportAssociate otherDispatchAssociate = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate otherDispatchAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 // On drill-through the source report's associate logic supplies the detail ids;

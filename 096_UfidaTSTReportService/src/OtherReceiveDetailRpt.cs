@@ -29,7 +29,7 @@ namespace Ufida.T.ST.Report.Service
               sqlContext.ReportSearchType == ReportSearchType.ForAssociateFill)
             {
                 //这里是用户查询之后，在查询结果中点击穿透
-                IReportAssociate otherReceiveAssociate = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate otherReceiveAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 whereSql = " where RDrecord_b.id  in(" + otherReceiveAssociate.ExecuteAssociate(queryContext).DetailIDSql + ")";
             }

@@ -29,7 +29,7 @@ namespace Ufida.T.ST.Report.Service
 			//联查
 			if (sqlContext.ReportSearchType == ReportSearchType.Detail || sqlContext.ReportSearchType == ReportSearchType.Associate)
 			{
-				IReportAssociate er = ServiceFactory.getService() as IReportAssociate;
+				IReportAssociate er = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 				queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
 				whereSql = " where RDRecord_b.id in (" + er.ExecuteAssociate(queryContext).DetailIDSql + ")";
 				//由于生产工单执行情况表联查产成品出入库单时报 TP13420_00000025: 日期参数数据类型必须是DateTime或者DateTimeOffset  的错误，所以在这里需要做些处理

@@ -46,7 +46,7 @@ namespace Ufida.T.ST.Report.Service
                 || ((ReportSqlContext)this.sqlContext).ReportSearchType == ReportSearchType.AssociateDetailDynamicPaging)
             {
                 ///条件的联查在这里面查询并拼接查询条件
-                IReportAssociate ss = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate ss = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 string sourceName = ((ReportSqlContext)this.sqlContext).QueryString["SourceReportName"];
                 // The associate service reads ReportName from queryContext, so it must be set to
                 // the source report before ExecuteAssociate is called.

@@ -61,20 +61,20 @@ namespace Ufida.T.ST.Report.Service
             StringBuilder selectBuilder = new StringBuilder();
 
             //开启多业务往来功能时，以收方组织过滤数据
-            AccountInfo accInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             var secBodyIsMultiMarketing = accInfo.GetAccountInfo("APP", "IsMultiMarketing");
             var secBodyIsLogwide = accInfo.GetAccountInfo("APP", "APP_Chanjet_Franchise");  
 
             var isMultiMarketing = (((AccInformationDTO)secBodyIsMultiMarketing).Value == "1" || ((AccInformationDTO)secBodyIsLogwide).Value == "1") ? true : false;
 
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService; 
+            IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService; 
             PeriodDTO firstPeriod = new PeriodDTO(); 
 
             bool IndRecord = false;
             string IndWhereSql = "";
 
             //需跟据存货核算启用期间取期初数据
-            IFunctionEnable fun = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable fun = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
             var isUsedIERP = accInfo.GetAccountInfo("SM", "StdIERP");
             var isUsedIM = accInfo.GetAccountInfo("SM", "Stock");
 
@@ -111,7 +111,7 @@ namespace Ufida.T.ST.Report.Service
                 else
                 {
 
-                    IReportAssociate _reportAssociate = ServiceFactory.getService() as IReportAssociate;
+                    IReportAssociate _reportAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 
 
                     this.queryContext.ReportName = ((ReportSqlContext)this.sqlContext).QueryString["SourceReportName"];
@@ -461,7 +461,7 @@ namespace Ufida.T.ST.Report.Service
                 }
                 else if (this.sqlContext.ReportSearchType == ReportSearchType.drill || this.sqlContext.ReportSearchType == ReportSearchType.DrillDetail)
                 {
-                    var _reportAssociate = ServiceFactory.getService() as IReportAssociate;
+                    var _reportAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                     this.queryContext.ReportName = ((ReportSqlContext)this.sqlContext).QueryString["SourceReportName"];
                     var sqlDict = _reportAssociate.ExecuteAssociate(this.queryContext).DetailIDSqlOfDict;
 
@@ -1348,7 +1348,7 @@ namespace Ufida.T.ST.Report.Service
             {
                 if (((ReportSqlContext)this.sqlContext).QueryString["SourceReportName"] != "InventoryCentre")
                 {
-                    IReportAssociate _reportAssociate = ServiceFactory.getService() as IReportAssociate;
+                    IReportAssociate _reportAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 
                     this.queryContext.ReportName = ((ReportSqlContext)sqlContext).QueryString["SourceReportName"];
 
@@ -1378,7 +1378,7 @@ namespace Ufida.T.ST.Report.Service
             {
                 if (((ReportSqlContext)this.sqlContext).QueryString["SourceReportName"] == "InventoryCentre")
                 {
-                    AccountInfo accInfo = ServiceFactory.getService() as AccountInfo;
+                    AccountInfo accInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
                     UserSession session = SessionManager.getSession();
                     UserInfo userInfo = (UserInfo)session["userInfo"];
                     PeriodDTO firstPeriod = accInfo.GetFirstPeriodInfo() as PeriodDTO;
@@ -1393,7 +1393,7 @@ namespace Ufida.T.ST.Report.Service
                 else
                 {
 
-                    IReportAssociate _reportAssociate = ServiceFactory.getService() as IReportAssociate;
+                    IReportAssociate _reportAssociate = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 
 
                     this.queryContext.ReportName = ((ReportSqlContext)sqlContext).QueryString["SourceReportName"];
@@ -1451,7 +1451,7 @@ namespace Ufida.T.ST.Report.Service
 
         public static DateTime GetBeginDate(SearchPlanItemCollection info)
         {
-            AccountInfo accInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO firstPeriod = accInfo.GetFirstPeriodInfo() as PeriodDTO;
 
             DateTime ret;
@@ -1518,7 +1518,7 @@ namespace Ufida.T.ST.Report.Service
 
         private DateTime GetEndDate(SearchPlanItemCollection info)
         {
-            AccountInfo accInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO lastPeriod = accInfo.GetLastPeriodInfo() as PeriodDTO;
             DateTime ret;
 
@@ -1845,7 +1845,7 @@ namespace Ufida.T.ST.Report.Service
 
         private string GetPriceMode()
         {
-            var accOptionService = ServiceFactory.getService() as IAccountOptionService;
+            var accOptionService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO curPriceModeDTO = accOptionService.GetAccountInfo("ST", "PriceMode");
             return curPriceModeDTO.Value;
         }
@@ -1874,7 +1874,7 @@ namespace Ufida.T.ST.Report.Service
                 }
                 if (IsNotbillCard)
                 {
-                    IReportCarriedItem reportService = ServiceFactory.getService() as IReportCarriedItem;
+                    IReportCarriedItem reportService = ServiceFactory.getService(typeof(IReportCarriedItem)) as IReportCarriedItem;
 
                     carriedItems = reportService.GetShowedDefinedCarriedItems(queryContext.ReportName, ((ReportSqlContext)sqlContext).UserID);
                     carriedItems = this.HandleTable_UserDef(carriedItems, queryContext.FilterContext.FilterInfo);
@@ -1993,7 +1993,7 @@ namespace Ufida.T.ST.Report.Service
         {
             if (id != "")
             {
-                IInventoryService service = ServiceFactory.getService() as IInventoryService;
+                IInventoryService service = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
                 IList list = service.FindList("InventoryDTO.id = '" + EscapeSql(id) + "'");
                 if (list.Count > 0)
                 {

@@ -70,7 +70,7 @@ namespace Ufida.T.ST.Report.Service
             }
 
             //对启用了多市场或加盟商的账套不显示固定市场或加盟商的信息
-            accountInfo = ServiceFactory.getService() as AccountInfo;
+            accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             AccountInfoDTO multiMarketing = accountInfo.GetAccountInfo("APP", "IsMultiMarketing");
             AccountInfoDTO IdFranchisor = accountInfo.GetAccountInfo("APP", "APP_Chanjet_Franchise");
             bool IsAccSpecialized = (multiMarketing.Value == "1" || IdFranchisor.Value == "1") ? true : false;
@@ -86,7 +86,7 @@ namespace Ufida.T.ST.Report.Service
             // full-view query would pick up the period range left by an earlier full-view query.
             session.removeAttribute("ST_RDSInventoryTotalRpt");
 
-            IFunctionEnable adjustPriceConfig = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable adjustPriceConfig = ServiceFactory.getService(typeof(IFunctionEnable)) as IFunctionEnable;
             AccountInfoDTO StdIERPConfig = accountInfo.GetAccountInfo("SM", "StdIERP");//标准进销存
             AccountInfoDTO stockConfig = accountInfo.GetAccountInfo("SM", "Stock");//销售库存启用
             AccInformationDTO adjustPriceConfigDTO = new AccInformationDTO();
@@ -634,7 +634,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns>月初日期</returns>
         private DateTime GetBeginDate(SearchPlanItemCollection info)
         {
-            accountInfo = ServiceFactory.getService() as AccountInfo;
+            accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO firstPeriodDto = accountInfo.GetFirstPeriodInfo();
             DateTime beginDate = firstPeriodDto.DBegin;
             if (info["VoucherDate"] != null && info["VoucherDate"].BeginValue.Length != 0
@@ -665,7 +665,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns>月末日期</returns>
         private DateTime GetEndDate(SearchPlanItemCollection info)
         {
-            AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO lastPeriodDto = accountInfo.GetLastPeriodInfo();
             // The end is pushed to 23:59:59 so vouchers throughout the last day are included.
             DateTime endDate = Convert.ToDateTime(lastPeriodDto.EndDate.ToString("yyyy-MM-dd 23:59:59"));
@@ -744,7 +744,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns></returns>
         private string GetPriceMode()
         {
-            IAccountOptionService accountOption = ServiceFactory.getService() as IAccountOptionService;//获取启用账套选项类
+            IAccountOptionService accountOption = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;//获取启用账套选项类
             AccInformationDTO priceMode = accountOption.GetAccountInfo("ST", "PriceMode");
             return priceMode.Value;
         }
@@ -782,7 +782,7 @@ namespace Ufida.T.ST.Report.Service
         {
             ReportSqlContext psqlContext = new ReportSqlContextBuilder<ReportSqlContext>(queryContext).GenerateReportSqlContext();
 
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
 
 
             SearchPlanInfo searchPlanInfo = searchService.GetCurrentSearchPlan("ST_RDSInventoryTotalRpt", psqlContext.ReportSearchType == ReportSearchType.MastSubsidiaryBook ? SearchStyle.Basic : SearchStyle.Energy, psqlContext.UserID.ToString());
@@ -793,7 +793,7 @@ namespace Ufida.T.ST.Report.Service
             result.DetailIDSqlOfDict = new SerializableDictionary<string, string>();
 
 
-            AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             AccountInfoDTO multiMarketing = accountInfo.GetAccountInfo("APP", "IsMultiMarketing");
             AccountInfoDTO IdFranchisor = accountInfo.GetAccountInfo("APP", "APP_Chanjet_Franchise");
             bool IsAccSpecialized = (multiMarketing.Value == "1" || IdFranchisor.Value == "1") ? true : false;

@@ -190,7 +190,7 @@ namespace Ufida.T.ST.Report.Service
             #region 查询期初库存数[期初数]：
             DateTime beginDate = DateTime.MinValue;
             DateTime endDate = DateTime.MinValue;
-            AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO firstPeriod = new PeriodDTO();
             PeriodDTO lastPeriod = new PeriodDTO();
             accountInfo.GetFirstPeriodInfo();
@@ -895,7 +895,7 @@ namespace Ufida.T.ST.Report.Service
             #region 查询期初库存数[期初数]：
             DateTime beginDate = DateTime.MinValue;
             DateTime endDate = DateTime.MinValue;
-            AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             PeriodDTO firstPeriod = new PeriodDTO();
             PeriodDTO lastPeriod = new PeriodDTO();
             accountInfo.GetFirstPeriodInfo();
@@ -1191,7 +1191,7 @@ namespace Ufida.T.ST.Report.Service
             ReportSqlContext sqlContext = new ReportSqlContextBuilder<ReportSqlContext>(qc).GenerateReportSqlContext();
 
             //从数据库中重新读取方案的形式的上下文
-            ISearchService serviceForQueryTemplat = ServiceFactory.getService() as ISearchService;
+            ISearchService serviceForQueryTemplat = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             // Reloads the saved search plan for this report. For a related query it uses the
             // Associate style, otherwise the Query style.
             SearchStyle style = sqlContext.ReportSearchType == ReportSearchType.RelationQuery ? SearchStyle.Associate : SearchStyle.Query;
@@ -1202,7 +1202,7 @@ namespace Ufida.T.ST.Report.Service
             result.DetailIDSqlOfDict = new SerializableDictionary<string, string>();
 
             bool isMutliMarketing = false;
-            AccountInfo Accountinfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as AccountInfo;
+            AccountInfo Accountinfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             // An account with either setting equal to "1" is treated as multi-marketing, and only
             // then is the marketing organization condition added.
             if (Accountinfo.GetAccountInfo("APP", "IsMultiMarketing").Value == "1"

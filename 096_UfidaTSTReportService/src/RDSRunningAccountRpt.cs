@@ -350,7 +350,7 @@ namespace Ufida.T.ST.Report.Service
             dbSession = DBSessionFactory.getUserCtrlTranSession();
             dbSession.execute(selectSQlbefore1.ToString());
 
-            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO current = new Ufida.T.EAP.DataStruct.Context.PeriodDTO();
             accountInfo.GetPeriodInfo(beginDate, ref current);
             accountInfo.GetFirstPeriodInfo();
@@ -1201,7 +1201,7 @@ namespace Ufida.T.ST.Report.Service
 
         private string GetPriceMode()
         {
-            Ufida.T.SM.AccountOption.Interface.IAccountOptionService stAcc = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            Ufida.T.SM.AccountOption.Interface.IAccountOptionService stAcc = ServiceFactory.getService(typeof(Ufida.T.SM.AccountOption.Interface.IAccountOptionService)) as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO dto = stAcc.GetAccountInfo("ST", "PriceMode");
             return dto.Value;
         }
@@ -1244,11 +1244,11 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         private DateTime GetBeginDate(SearchPlanItemCollection info)
         {
-            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO curFirstPeriodInfo = accountInfo.GetFirstPeriodInfo(); 
 
             DateTime beginDate;
-            Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable functionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable;
+            Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable functionService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable)) as Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable;
             Ufida.T.EAP.DataStruct.Context.AccountInfoDTO iErpInfor = accountInfo.GetAccountInfo("SM", "StdIERP");
             Ufida.T.EAP.DataStruct.Context.AccountInfoDTO stock_info = accountInfo.GetAccountInfo("SM", "Stock");
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO info2 = new Ufida.T.SM.AccountInfo.DTO.AccInformationDTO();
@@ -1315,7 +1315,7 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         private DateTime GetEndDate(SearchPlanItemCollection info)
         {
-            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO curEndPeriodInfo = accountInfo.GetLastPeriodInfo();
 
             DateTime endDate;
@@ -1390,7 +1390,7 @@ namespace Ufida.T.ST.Report.Service
                 }
                 if (isForFilterPrint)
                 {
-                    IReportCarriedItem userDefinedService = ServiceFactory.getService() as IReportCarriedItem;
+                    IReportCarriedItem userDefinedService = ServiceFactory.getService(typeof(IReportCarriedItem)) as IReportCarriedItem;
                     carriedItems = userDefinedService.GetShowedDefinedCarriedItems(queryContext.ReportName, sqlContext.UserID);
                     carriedItems = HandleTable_UserDef(carriedItems, queryContext.FilterContext.FilterInfo);
                 }
@@ -1454,7 +1454,7 @@ namespace Ufida.T.ST.Report.Service
                         if (inventory.UnitGroup != null)
                         {
                             object unitGroupID = (inventory.UnitGroup as Ufida.T.AA.DTO.UnitGroupDTO).ID;
-                            IUnitService service = ServiceFactory.getService() as IUnitService;
+                            IUnitService service = ServiceFactory.getService(typeof(IUnitService)) as IUnitService;
                             // The sub unit is the non-main unit with the lowest change rate. Under
                             // the one change type named here, the item's stock unit is used in its
                             // place. listUnit[0] assumes the group has at least one non-main unit.
@@ -1490,7 +1490,7 @@ namespace Ufida.T.ST.Report.Service
         {
             if (id != "")
             {
-                IInventoryService iService = ServiceFactory.getService() as IInventoryService;
+                IInventoryService iService = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
                 IList listInventory = iService.FindList("InventoryDTO.id = '" + EscapeSqlValue(id) + "'");
                 if (listInventory.Count > 0)
                 {

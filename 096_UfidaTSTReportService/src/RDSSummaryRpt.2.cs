@@ -120,7 +120,7 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         private DateTime GetBeginDate(SearchPlanItemCollection info)
         {
-            AccountInfo account = ServiceFactory.getService() as AccountInfo;
+            AccountInfo account = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO firstPeriodInfo = account.GetFirstPeriodInfo();
             DateTime dBegin = ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)firstPeriodInfo).DBegin;
 
@@ -151,7 +151,7 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         private DateTime GetEndDate(SearchPlanItemCollection info)
         {
-            AccountInfo account = ServiceFactory.getService() as AccountInfo;
+            AccountInfo account = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             Ufida.T.EAP.DataStruct.Context.PeriodDTO lastPeriodInfo = new Ufida.T.EAP.DataStruct.Context.PeriodDTO();
             lastPeriodInfo = account.GetLastPeriodInfo();
             DateTime endDate = ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)lastPeriodInfo).EndDate;

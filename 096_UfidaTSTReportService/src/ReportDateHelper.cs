@@ -18,7 +18,7 @@ public class ReportDateHelper
     {
         // The start of the first accounting period is the floor. Later checks can only move the
         // begin date later, never earlier.
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstPeriodInfo();
         DateTime BeginDate = ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO).DBegin;
 
@@ -58,7 +58,7 @@ public class ReportDateHelper
     {
         // Now is only the default when the collection has an item whose EndValue is empty.
         DateTime EndDate = DateTime.Now;
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = new Ufida.T.EAP.DataStruct.Context.PeriodDTO();
         if (info["VoucherDate"] != null && info["VoucherDate"].EndValue != "")
         {
@@ -127,7 +127,7 @@ public class ReportDateHelper
     /// <returns></returns>
     public static string GetSysBeginDate()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstPeriodInfo();
         return ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO).DBegin.ToString("yyyy-MM-dd 00:00:00");
     }
@@ -138,7 +138,7 @@ public class ReportDateHelper
     /// <returns></returns>
     public static string GetSysEndDate()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetLastPeriodInfo();
         string returnResult = ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO).DEnd.ToString("yyyy-MM-dd 23:59:59");
         return returnResult;
@@ -153,7 +153,7 @@ public class ReportDateHelper
     /// <returns></returns>
     public static string GetSysBeginPeriod()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstPeriodInfo();
         Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period = (Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO;
         // This encodes the period as year plus period/100. IID 3 gives "<year>.03", and the
@@ -168,7 +168,7 @@ public class ReportDateHelper
     /// <returns></returns>
     public static string GetSysEndPeriod()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
         // This advances at most two periods past the first unclosed one. It stops early at the
         // last period because GetNextPeriodInfo then returns null.
@@ -190,7 +190,7 @@ public class ReportDateHelper
     /// <returns></returns>
     public static string GetSysFirstNoTerminalPeriod()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
         Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period = (Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO;
         // With no format string, IID 10 prints as "<year>.1", not "<year>.10". This text does not
@@ -200,14 +200,14 @@ public class ReportDateHelper
 
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysBeginPeriodDTO()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstPeriodInfo();
         return objPeriodDTO;
     }
 
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysEndPeriodDTO()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetLastPeriodInfo();
         // This starts from the last period, so the loop moves forward only when GetNextPeriodInfo
         // finds a later period. Each step calls it twice.
@@ -224,7 +224,7 @@ public class ReportDateHelper
 
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysFirstNoTerminalPeriodDTO()
     {
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
         return objPeriodDTO;
     }
@@ -236,7 +236,7 @@ public class ReportDateHelper
     public static System.DateTime GetLoginDate()
     {
         // The login date comes from the stock service, not the system clock.
-        Ufida.T.ST.Interface.ICommonOfStock iCommonData = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.ST.Interface.ICommonOfStock;
+        Ufida.T.ST.Interface.ICommonOfStock iCommonData = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.ST.Interface.ICommonOfStock)) as Ufida.T.ST.Interface.ICommonOfStock;
         DateTime dt = iCommonData.GetLoginDate();
         return dt;
     }

@@ -28,7 +28,7 @@ namespace Ufida.T.ST.Report.Service
 			//联查
 			if (sqlContext.ReportSearchType == ReportSearchType.Detail || sqlContext.ReportSearchType == ReportSearchType.Associate)
 			{
-				IReportAssociate er = ServiceFactory.getService() as IReportAssociate;
+				IReportAssociate er = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
 				queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
 				if (queryContext.ReportName == "RE_StoreRunSumRpt")
 				{

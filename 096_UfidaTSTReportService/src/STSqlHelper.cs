@@ -193,7 +193,7 @@ namespace Ufida.T.ST.Report.Service
         public static bool IsHaveUsedMultiUnit()
         {
             // The option is on only when stored as the string "1". A missing option counts as off.
-            AccountInfo ainfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo ainfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             var temp = ainfo.GetAccountInfo("UA", "HaveUsedMultiUnit");
             if (temp != null && ((AccInformationDTO)temp).Value == "1")
                 return true;
@@ -657,7 +657,7 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         public static string GetManageFullViewArgu(string voucherDateFieldName, string marketingOrganFieldName, string customerTypeFieldName, bool dateAnaly)
         {
-            ISearchService isrv = ServiceFactory.getService() as ISearchService;
+            ISearchService isrv = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo searchPlanInfo = isrv.GetCurrentSearchPlan("SA_ManageFullViewRPT", SearchStyle.UserSearch);
             string strWhereSql = isrv.GetSearchPlanSQLWhere(searchPlanInfo);
 
@@ -691,8 +691,8 @@ namespace Ufida.T.ST.Report.Service
             // A date with no matching accounting period leaves the passed-in period unchanged.
             bool isExistBeginDate = !string.IsNullOrEmpty(sqlContext.QueryString["begDate"]);
             bool isExistEndDate = !string.IsNullOrEmpty(sqlContext.QueryString["endDate"]);
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-            AccountInfo acoinfo = ServiceFactory.getService() as AccountInfo;
+            IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
+            AccountInfo acoinfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             if (isExistBeginDate)
             {
                 Ufida.T.SM.PeriodSetting.DTO.PeriodDTO dto = periodService.GetPeriodInfo(DateTime.Parse(sqlContext.QueryString["begDate"]));
@@ -718,14 +718,14 @@ namespace Ufida.T.ST.Report.Service
         /// <returns>会计月的第一天-最后一天</returns>
         public static Ufida.T.SM.PeriodSetting.DTO.PeriodDTO GetManageFullViewPeriod(string date)
         {
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             // Returns null when the date falls in no period. An unparsable date throws.
             Ufida.T.SM.PeriodSetting.DTO.PeriodDTO dto = periodService.GetPeriodInfo(DateTime.Parse(date));
             return dto;
         }
         public static void GetManageFullViewPeriod(string date,ref Ufida.T.EAP.DataStruct.Context.PeriodDTO queryBeginPeriodDTO)
         {
-            AccountInfo acoinfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo acoinfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             DateTime parsedDate = DateTime.Parse(date);
             acoinfo.GetPeriodInfo(parsedDate, ref queryBeginPeriodDTO);
         }
@@ -740,7 +740,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns></returns>
         public static bool IsSAWorkFlow()
         {
-            IAccountOptionService options = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService options = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = options.GetAccountInfo("SA", "SAWorkflow");
             // True means "0", i.e. not merged. A missing option record leads to a null reference.
             if (acc.Value == "0")
@@ -755,7 +755,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns></returns>
         public static bool IsSaDeliveryAccount()
         {
-            IAccountOptionService options = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService options = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = options.GetAccountInfo("SA", "SAAccount");
             // True means "0": delivery notes are kept as a separate account.
             if (acc.Value == "0")
@@ -770,7 +770,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns></returns>
         public static bool IsPUMerger()
         {
-            IAccountOptionService options = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService options = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = options.GetAccountInfo("PU", "PUWorkflow");
             // True means "0": the purchase workflow is not merged.
             if (acc.Value == "0")

@@ -34,7 +34,7 @@ namespace Ufida.T.ST.Report.Service
             string whereSql = "";
             if (sqlContext.ReportSearchType == ReportSearchType.DetailDrillDown || sqlContext.ReportSearchType == ReportSearchType.AfterInit)
             {
-                IReportAssociate srv = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 ReportAssociateResult associateResult = srv.ExecuteAssociate(queryContext);
                 // The associate result can switch on reverse mode even when the search plan did

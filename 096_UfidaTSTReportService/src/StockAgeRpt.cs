@@ -612,7 +612,7 @@ namespace Ufida.T.ST.Report.Service
             sqlContext.NoShowFields.Add("Amount");
             sqlContext.NoShowFields.Add("LastDispatchDate");
             sqlContext.SpecialFields.Add("VoucherCode", "VoucherCode");
-            IAccountOptionService aoService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService aoService = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             // When multiple units have never been used, the secondary-quantity column is hidden.
             if (aoService.GetAccountInfo("UA", "HaveUsedMultiUnit").Value == "0")
             {
@@ -1063,7 +1063,7 @@ namespace Ufida.T.ST.Report.Service
             object colID;
             //避免与其他行的序号重叠。与固定列保持间隔，所有列之间保持间隔。
             int showIndex = 300 + 4 * index;
-            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+            Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accountInfo = ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
             int QuantityDigits = accountInfo.GetQuantityDecimalDigits("QuantityPrecision");
             IList<ReportTableCol> cols = new List<ReportTableCol>();
             //上级节点
@@ -1509,7 +1509,7 @@ namespace Ufida.T.ST.Report.Service
         /// <param name="userId"></param>
         private void GenerateColumn(string userId, ArrayList daysList)
         {
-            IReportService reportService = ServiceFactory.getService() as IReportService;
+            IReportService reportService = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             string strWhere = "(fieldname like '%BeginColumn%' or fieldname like '%Quantity%' or fieldname like '%Amount%' or fieldname like '%Total%')";
             // Deletes every earlier bracket, quantity, amount and total column for the user before
             // the new set is added, so a shorter bracket list leaves no stale columns.

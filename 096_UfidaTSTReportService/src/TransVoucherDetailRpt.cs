@@ -29,7 +29,7 @@ namespace Ufida.T.ST.Report.Service
             string whereSql = "";
             if (sqlContext.ReportSearchType == ReportSearchType.DetailDrillDown || sqlContext.ReportSearchType == ReportSearchType.AfterInit)
             {
-                IReportAssociate srv = ServiceFactory.getService() as IReportAssociate;
+                IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 // Drill-down keeps only the returned detail ids and skips both the voucher type
                 // and the organisation filters.

@@ -27,7 +27,7 @@ namespace Ufida.T.ST.Report.Service
         {
             // The service is fetched with "as", so a host that does not supply IAuthHelper leaves
             // authHelper null, and the first GetRowAuth call throws.
-            IAuthHelper authHelper = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAuthHelper;
+            IAuthHelper authHelper = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> filters = new List<string>();
             string returnValue;
 
@@ -411,7 +411,7 @@ namespace Ufida.T.ST.Report.Service
             // This builds the same six conditions on the same aliases as
             // GetDelegateDispatchDetailAuth. The stock age query must expose RDRecord and
             // RDRecord_b, and the two methods must be kept in step if a dimension changes.
-            IAuthHelper authHelper = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAuthHelper;
+            IAuthHelper authHelper = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> filters = new List<string>();
             string returnValue;
 

@@ -28,13 +28,13 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// <summary>
         /// Both services are resolved once per page instance, when the field initialisers run.
         /// </summary>
-        IGetCurrentStockWhereSql currentStockService = ServiceFactory.getService() as IGetCurrentStockWhereSql;
+        IGetCurrentStockWhereSql currentStockService = ServiceFactory.getService(typeof(IGetCurrentStockWhereSql)) as IGetCurrentStockWhereSql;
         private string marketingOrgan = "";
         /// <summary>
         /// Read at construction time, so the marketing-organisation rule is fixed for the life of
         /// the page.
         /// </summary>
-        private bool isHaveMarketingOrgan = (ServiceFactory.getService() as ICommonOfStock).IsMarketingOrganManaged();
+        private bool isHaveMarketingOrgan = (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).IsMarketingOrganManaged();
         /// <summary>
         /// Always reports the solution as changed.
         /// </summary>
@@ -251,7 +251,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             string solutionCode = "ST_CurrentStockRpt";
             object userId = Ufida.T.BAP.Util.LoginInfoHelper.GetUserID();
-            IReportService ircBackServices = ServiceFactory.getService() as IReportService;
+            IReportService ircBackServices = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution rs = TReportControler.GetReportSolutionFromName(solutionCode, userId);
             this.Context.ReportSolution.Userdefined = "";
             ircBackServices.EditReportSolution(rs);
@@ -264,7 +264,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             string solutionCode = "ST_CurrentStockRpt";
             object userId = Ufida.T.BAP.Util.LoginInfoHelper.GetUserID();
-            IReportService ircBackServices = ServiceFactory.getService() as IReportService;
+            IReportService ircBackServices = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution rs = TReportControler.GetReportSolutionFromName(solutionCode, userId);
             rs.Userdefined = "EapReport_Userdefined:NoClear;ReportColumnClick";
             ircBackServices.EditReportSolution(rs);

@@ -52,7 +52,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
 
                 AccInformationDTO psAccInfo = ReprotHelper.GetAccountInfo("SM", "PS");
                 AccInformationDTO isAccInfo = ReprotHelper.GetAccountInfo("SM", "StdIERP");
-                ICommonOfStock commonOfStock = ServiceFactory.getService() as ICommonOfStock;
+                ICommonOfStock commonOfStock = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
                 string marketingOrgan = commonOfStock.GetCurrentMarketingOrgan().ID.ToString().ToUpper();
 
                 // Amount-based sources need one of the two SM options set to "1" and the Amount
@@ -102,7 +102,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
                 {
                     enumdataqname = enumdataqname.Remove(enumdataqname.LastIndexOf(','));
                     string whereClause = " id in (" + enumdataqname + ")";
-                    IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     // Loads only the allowed items of the StockInventoryCostExpired enum, passing
                     // 14 as the service's third argument.
                     cmbPriceSource.EnumItems = (IList<Ufida.T.EAP.Domains.EnumItem>)enumService.getEnumValuesByName("StockInventoryCostExpired", whereClause, 14);

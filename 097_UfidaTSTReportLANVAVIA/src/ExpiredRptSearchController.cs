@@ -85,7 +85,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
                 //库存是否设置了计价，未设置时不显示成本类价格来源
                 AccInformationDTO PSVisible = ReprotHelper.GetAccountInfo("SM", "PS");
                 AccInformationDTO PSVisible2 = ReprotHelper.GetAccountInfo("SM", "StdIERP");
-                ICommonOfStock commonService = ServiceFactory.getService() as ICommonOfStock;
+                ICommonOfStock commonService = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
                 string tempCurrentMarketingOrganId = commonService.GetCurrentMarketingOrgan().ID.ToString().ToUpper();
                     // Cost-type sources are offered only when either account setting is "1"; with
                     // both off, only the purchase/sales price below can appear.
@@ -153,7 +153,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
                     strID = strID.Remove(strID.LastIndexOf(','));
                     string strWhere = " id in (" + strID + ")";
 
-                    IEnumService _svc = ServiceFactory.getService() as IEnumService;
+                    IEnumService _svc = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     PriceSourceRef1.EnumItems = _svc.getEnumValuesByName("StockInventoryCostExpired", strWhere, 14);
                 }
             }

@@ -41,9 +41,9 @@ namespace Ufida.T.ST.Report.LANVAVIA
 
             // These option values are sent to the client script, which uses them to decide what it
             // shows.
-            param.Add("SAAccount", (ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("SA", "SAAccount").Value);
-            param.Add("SAcount", (ServiceFactory.getService() as ICommonOfStock).GetProperty("SM", "PS").Value);
-            param.Add("StdIERPInfo", (ServiceFactory.getService() as ICommonOfStock).GetProperty("SM", "StdIERP").Value);
+            param.Add("SAAccount", (ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService).GetAccountInfo("SA", "SAAccount").Value);
+            param.Add("SAcount", (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetProperty("SM", "PS").Value);
+            param.Add("StdIERPInfo", (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetProperty("SM", "StdIERP").Value);
         }
 
         #region ITree Members
@@ -105,8 +105,8 @@ namespace Ufida.T.ST.Report.LANVAVIA
             string rowData = base.PrivilegeManager.GetRowAuthSql("InventoryDTO");
 
 
-            IInventoryService InventoryService = (IInventoryService)ServiceFactory.getService();
-            IInventoryClassService InventoryClassService = (IInventoryClassService)ServiceFactory.getService();
+            IInventoryService InventoryService = (IInventoryService)ServiceFactory.getService(typeof(IInventoryService));
+            IInventoryClassService InventoryClassService = (IInventoryClassService)ServiceFactory.getService(typeof(IInventoryClassService));
             if (value.ToString().ToLower().Equals("root"))
             {
                 // At the root, top-level classes (depth 1) are listed in code order.
@@ -219,14 +219,14 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// </summary>
         private MarketingOrganDTO GetCurrentMarketingOrgan()
         {
-           return (ServiceFactory.getService() as ICommonOfStock).GetCurrentMarketingOrgan();
+           return (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetCurrentMarketingOrgan();
         }
 
         private DataTable GetCostData(string idInventory,string idMarketingOrgan)
         {
             // Latest and average cost per item for one marketing organisation; only the item ID
             // has its quotes escaped.
-            return (ServiceFactory.getService() as ICommonOfStock).FindTable
+            return (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).FindTable
                                       (" select latestCost,avagCost from st_marketingorganinvprice where idinventory='" + idInventory.Replace("'", "''") + "' and idMarketingOrgan='" + idMarketingOrgan + "'");
         }
 
@@ -237,7 +237,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             InventoryDTO inventoryDTO = InventoryService.FindById(id);
             //获取是否有市场组织管理去控制存货平均成本和现行成本的维护
-            bool IsMainMarketingOrgan = (ServiceFactory.getService() as ICommonOfStock).IsMarketingOrganManaged();
+            bool IsMainMarketingOrgan = (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).IsMarketingOrganManaged();
             if (IsMainMarketingOrgan)
             {
                 string idMarketingOrgan = "";
@@ -340,7 +340,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// Field initialisers run before the constructor, so this service is ready before any Ajax
         /// call.
         /// </summary>
-        IInventoryService InventoryService = (IInventoryService)ServiceFactory.getService();
+        IInventoryService InventoryService = (IInventoryService)ServiceFactory.getService(typeof(IInventoryService));
 
         protected override void InitStaticVoucherTemplate()
         {
@@ -411,7 +411,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             if (tableInvClassId.DataTable.Rows.Count > 0)
             {
                 string idInvClass = tableInvClassId.DataTable.Rows[0][0].ToString();
-                IInventoryClassService InventoryClassService = (IInventoryClassService)ServiceFactory.getService();
+                IInventoryClassService InventoryClassService = (IInventoryClassService)ServiceFactory.getService(typeof(IInventoryClassService));
                 UFTable tableInInvClass = InventoryClassService.FindTable("inId", "id = '" + idInvClass + "'");
                 if (tableInInvClass.DataTable.Rows.Count > 0)
                 {
@@ -435,8 +435,8 @@ namespace Ufida.T.ST.Report.LANVAVIA
             IList<string> list = new List<string>();
 
             //省基准查询启用业务模块（供应商采购价和客户销售价显示控制）
-            AccInformationDTO acc = (ServiceFactory.getService() as ICommonOfStock).GetProperty("SM", "PS");
-            AccInformationDTO accInfo = (ServiceFactory.getService() as ICommonOfStock).GetProperty("SM", "StdIERP");
+            AccInformationDTO acc = (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetProperty("SM", "PS");
+            AccInformationDTO accInfo = (ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock).GetProperty("SM", "StdIERP");
 
             list.Add("存货库龄分析");
             list.Add("库存周转率分析");

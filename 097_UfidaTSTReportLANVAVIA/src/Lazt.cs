@@ -38,7 +38,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             DataTable returnTable = new DataTable();
 			// The service call supplies the data; the empty table created above is always replaced
 			// before conversion.
-			returnTable = (ServiceFactory.getService() as ICapitalOccupancyRpt).GetOccupayData();
+			returnTable = (ServiceFactory.getService(typeof(ICapitalOccupancyRpt)) as ICapitalOccupancyRpt).GetOccupayData();
             return this.ConvertDataTableToChartTable(returnTable);
         }
         
@@ -266,7 +266,7 @@ namespace Ufida.T.ST.Report.LANVAVIA {
         [AjaxPro.AjaxMethod]
         public static string GetSystemBeginFormatDate()
         {
-            ICommonOfStock service = ServiceFactory.getService() as ICommonOfStock;
+            ICommonOfStock service = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
             // Returns the stock system start date as yyyy-MM-dd for the page script. The date uses
             // a fixed format so the client can parse it independently of server culture.
             return service.GetSystemBeginDateTime(service.GetStockFunction()).ToString("yyyy-MM-dd");
@@ -290,7 +290,7 @@ namespace Ufida.T.ST.Report.LANVAVIA {
         {
             string reportName = "ST_RDSSummaryRpt";
             object userID = LoginInfoHelper.GetUserID();
-            IReportService service = ServiceFactory.getService() as IReportService;
+            IReportService service = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution solution = TReportControler.GetReportSolutionFromName(reportName, userID);
             solution.Userdefined = "";
             service.EditReportSolution(solution);
@@ -376,7 +376,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         public static bool IsWarehouseShow()
         {
             // 库存发出计价方式为【从明细库存中领用】时，Rpt中增加参数（仓库）；计价方式为其他，则不需要这个参数。
-            AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+            AccountInfo accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
             AccInformationDTO accountDTO = (AccInformationDTO)accountInfo.GetAccountInfo("ST", "PriceMode");
 
             // A PriceMode account option value of "0" means the warehouse parameter is shown; any
@@ -394,7 +394,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
 		[AjaxPro.AjaxMethod]
         public static string GetSystemBeginFormatDate()
         {
-			ICommonOfStock service = ServiceFactory.getService() as ICommonOfStock;  
+			ICommonOfStock service = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;  
             return service.GetSystemBeginDateTime(service.GetStockFunction()).ToString("yyyy-MM-dd");
         }       
         public RDSTraceRptSearch()
@@ -666,7 +666,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// </summary>
         public static bool IsInvoiceAccount()
         {
-            IAccountOptionService accountInfo = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountInfo = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO accountDTO = accountInfo.GetAccountInfo("", "SAAccount");
 
             if (accountDTO.Value == "0")
@@ -908,7 +908,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             string reportName = "ST_CurrentStockRpt";
             object userID = LoginInfoHelper.GetUserID();
-            IReportService service = ServiceFactory.getService() as IReportService;
+            IReportService service = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution solution = TReportControler.GetReportSolutionFromName(reportName, userID);
             // The user-defined part is cleared on the context's report solution, while the
             // solution that is saved is the one fetched by name.

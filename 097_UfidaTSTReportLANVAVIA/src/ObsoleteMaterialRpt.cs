@@ -64,7 +64,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         }
         protected override IList<CarriedItemInfo> HandleTable_UserDef(IList<CarriedItemInfo> userDefs)
         {
-            IHoldFieldAuthService s = ServiceFactory.getService() as IHoldFieldAuthService;
+            IHoldFieldAuthService s = ServiceFactory.getService(typeof(IHoldFieldAuthService)) as IHoldFieldAuthService;
 
             // The formatted total appears only for users with the Cost field right on ST6063;
             // otherwise the item keeps its existing value.
@@ -116,7 +116,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         [AjaxPro.AjaxMethodAttribute]
         public static string GetSystemBeginFormatDate()
         {
-            ICommonOfStock srv = ServiceFactory.getService() as ICommonOfStock;
+            ICommonOfStock srv = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
             // Returns the stock system's start date formatted as yyyy-MM-dd for browser-side
             // scripts.
             return srv.GetSystemBeginDateTime(srv.GetStockFunction()).ToString("yyyy-MM-dd");

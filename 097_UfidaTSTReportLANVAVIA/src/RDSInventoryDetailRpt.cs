@@ -40,7 +40,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             // Stays null unless the filter layout below asks for defined header and footer items;
             // null means the report gets no user-defined header or footer items at all.
             IList<CarriedItemInfo> definedCarriedItems = null;
-            IReportCarriedItem iCarriedItem = Ufida.T.EAP.Aop.ServiceFactory.getService() as IReportCarriedItem;
+            IReportCarriedItem iCarriedItem = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IReportCarriedItem)) as IReportCarriedItem;
             //货位收发存明细表时，收发存明细表中未定义显示字段或者发生异常
             //现在只处理单一过滤器为货位过滤器的情况
             if (this.ReportControl.FilterControls.Count > 0)
@@ -181,7 +181,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             // An empty id skips the query and returns null.
             if (id != "")
             {
-                IInventoryService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IInventoryService;
+                IInventoryService service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
                 // Single quotes are doubled so the id stays one string literal in the query; a
                 // null id is treated as an empty string.
                 IList list = service.FindList("InventoryDTO.id = '" + (id ?? "").Replace("'", "''") + "'");

@@ -197,7 +197,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// </summary>
         private bool IsFloatUnit(string idunitGroup)
         {
-            IUnitService unitservice = ServiceFactory.getService() as IUnitService;
+            IUnitService unitservice = ServiceFactory.getService(typeof(IUnitService)) as IUnitService;
             // Quotes in the id are doubled before it goes into the filter text. Index 0 throws if
             // the group has no non-main unit.
             UnitDTO udto = (UnitDTO)unitservice.FindList("isMainUnit=0 and idUnitGroup = '" + (idunitGroup ?? "").Replace("'", "''") + "'")[0];
@@ -220,7 +220,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             // without a lookup.
             if (id != "")
             {
-                IInventoryService invservice = ServiceFactory.getService() as IInventoryService;
+                IInventoryService invservice = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
                 System.Collections.IList res = invservice.FindList("InventoryDTO.id = '" + (id ?? "").Replace("'", "''") + "'");
                 if (res.Count > 0)
                     return res[0] as InventoryDTO;

@@ -236,7 +236,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             string repName = "ST_RDSSummaryRpt";
             object userid = Ufida.T.BAP.Util.LoginInfoHelper.GetUserID();
-            Ufida.T.EAP.Report.Interface.IReportService rs = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Report.Interface.IReportService;
+            Ufida.T.EAP.Report.Interface.IReportService rs = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Report.Interface.IReportService)) as Ufida.T.EAP.Report.Interface.IReportService;
             ReportSolution rsol = TReportControler.GetReportSolutionFromName(repName, userid);
             rsol.Userdefined = "";
             rs.EditReportSolution(rsol);

@@ -150,7 +150,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             // The option counts as on only when its value is exactly "1"; any other value means
             // single currency.
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = service.GetAccountInfo("", "IsMultiCurrency");
             if (acc.Value == "1")
                 return true;
@@ -162,7 +162,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         public static bool HaveUsedMultiUnit()
         {
             // Same rule as the currency check: only the value "1" counts as on.
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = service.GetAccountInfo("", "HaveUsedMultiUnit");
             if (acc.Value == "1")
                 return true;
@@ -205,7 +205,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
                 // voucher ID needed by the voucher view page.
                 System.Collections.Specialized.NameValueCollection urlQueryString = System.Web.HttpUtility.ParseQueryString(url.ToString());
                 String paymentVoucherCode = urlQueryString["paymentVoucherCode"].ToString();
-                Ufida.T.ARAP.Interface.IArapReceivePayment openReceivePaymentService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.ARAP.Interface.IArapReceivePayment;
+                Ufida.T.ARAP.Interface.IArapReceivePayment openReceivePaymentService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.ARAP.Interface.IArapReceivePayment)) as Ufida.T.ARAP.Interface.IArapReceivePayment;
                 // Single quotes are doubled because the code is placed inside a quoted SQL
                 // literal.
                 System.Collections.IList list = openReceivePaymentService.FindList(" ArapReceivePaymentDTO.ID ", " ArapReceivePaymentDTO.Code='" + paymentVoucherCode.Replace("'", "''") + "'");

@@ -54,7 +54,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         /// <returns>true 是发票核算；false 是发货单核算</returns>
         public static bool IsInvoiceAccount()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO acc = service.GetAccountInfo("", "SAAccount");
             // A SAAccount value of "0" means invoice accounting; every other value is treated as
             // shipment accounting.

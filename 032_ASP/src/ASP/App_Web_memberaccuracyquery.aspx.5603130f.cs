@@ -93,7 +93,7 @@ namespace ASP {
         public System.Collections.Generic.List<MemberAccuracyQueryRes> GetMemberRes(string codeno, string cardno, string cellphone) {
             System.Collections.Generic.List<MemberAccuracyQueryRes> lstRes = new System.Collections.Generic.List<MemberAccuracyQueryRes>();
             System.Collections.Generic.List<string> lst = new System.Collections.Generic.List<string>();
-            IMember ser = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMember;
+            IMember ser = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IMember)) as IMember;
             if (!string.IsNullOrEmpty(codeno)) { lst.Add(" code='" + codeno.Replace("'", "''") + "' "); }
             if (!string.IsNullOrEmpty(cardno)) { lst.Add(" cardcode='" + cardno.Replace("'", "''") + "' "); }
             if (!string.IsNullOrEmpty(cellphone)) { lst.Add(" mobilephone='" + cellphone.Replace("'", "''") + "' "); }
@@ -133,7 +133,7 @@ namespace ASP {
         [global::AjaxPro.AjaxMethodAttribute()]
         public bool GetHoldFunctionAuth(string menucode,string functionName)
         {
-            IHoldFunctionAuthService ser = Ufida.T.EAP.Aop.ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService ser = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
             bool flag = false;
             string userId = BusinessContext.Current.UserInfo.UserID;
             if (!string.IsNullOrEmpty(userId))
@@ -146,7 +146,7 @@ namespace ASP {
         [global::AjaxPro.AjaxMethodAttribute()]
         public string GetICAccinformation(string sysID, string name)
         {
-            IAccountOptionService ser = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService ser = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO MDTO=ser.GetAccountInfo(sysID,name);
             if ( MDTO!= null) 
             {

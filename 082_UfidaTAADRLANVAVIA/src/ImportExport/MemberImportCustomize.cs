@@ -21,11 +21,11 @@ namespace Ufida.T.AA.DR.LANVAVIA.ImportExport
     /// </summary>
     public class MemberImportCustomize : BaseIOData, IAlterTemplateInRunTime
     {
-        IMember iMemberService = ServiceFactory.getService() as IMember;
-        IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        IMember iMemberService = ServiceFactory.getService(typeof(IMember)) as IMember;
+        IEnumService enumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
         public VoucherInfo AlterTemplate(string voucherName)
         {
-            IVoucherService service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService service = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo info = service.getVoucherInfo(voucherName);
             foreach (LabelControlInfo labelInfo in info.LabelControls)
             {

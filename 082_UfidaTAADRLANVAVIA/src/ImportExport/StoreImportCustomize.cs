@@ -23,8 +23,8 @@ namespace Ufida.T.AA.DR.LANVAVIA.ImportExport
     /// </summary>
     public class StoreImportCustomize : BaseIOData, IAlterTemplateInRunTime
     {
-        IEnumService iEnumService = ServiceFactory.getService() as IEnumService;
-        IStore iStoreService = ServiceFactory.getService() as IStore;
+        IEnumService iEnumService = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
+        IStore iStoreService = ServiceFactory.getService(typeof(IStore)) as IStore;
 
         #region IAlterTemplateInRunTime接口实现
 
@@ -35,7 +35,7 @@ namespace Ufida.T.AA.DR.LANVAVIA.ImportExport
         /// <returns></returns>
         public VoucherInfo AlterTemplate(string voucherName)
         {
-            IVoucherService vService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService vService = ServiceFactory.getService(typeof(IVoucherService)) as IVoucherService;
             VoucherInfo voucherInfo = vService.getVoucherInfo(voucherName);
             LabelControlInfo labelControlInfoTemp = new LabelControlInfo();
 
@@ -140,7 +140,7 @@ namespace Ufida.T.AA.DR.LANVAVIA.ImportExport
         /// <returns>是否按月统一结账bool</returns>
         public bool CashierCheckAccountWay()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             AccInformationDTO dtoWay = service.GetAccountInfo("RE", "CashierCheckAccount");
             if (string.Compare(dtoWay.Value, "940C7764-5762-45D1-9751-54F08EC463DB", true) != 0)
             {

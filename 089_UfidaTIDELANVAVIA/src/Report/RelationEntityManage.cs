@@ -25,7 +25,7 @@ namespace Ufida.T.IDE.LANVAVIA.Report
         }
 
         private ReportRelationEntityDTO _orgDto = null;
-        private IReportRelationEntityService svc = ServiceFactory.getService() as IReportRelationEntityService;
+        private IReportRelationEntityService svc = ServiceFactory.getService(typeof(IReportRelationEntityService)) as IReportRelationEntityService;
 
         private IList _lst = null;
         #region 构造函数
@@ -50,7 +50,7 @@ namespace Ufida.T.IDE.LANVAVIA.Report
         public void Save()
         {
             // 按照当前报表模板的内容， 再重新保存一次，以保证 模板的及时更新 [特别是在 旧的报表方案的情况下]
-            IReportSolutionService isvc = ServiceFactory.getService() as IReportSolutionService;
+            IReportSolutionService isvc = ServiceFactory.getService(typeof(IReportSolutionService)) as IReportSolutionService;
             int total=0;
             // The saved solution's template is copied onto the DTO before saving, so each stored
             // row carries the report's current template.
@@ -164,7 +164,7 @@ namespace Ufida.T.IDE.LANVAVIA.Report
         /// <returns></returns>
         private EnumItem GetEnumItem(string itemId)
         {
-            IEnumService svc = ServiceFactory.getService() as IEnumService;
+            IEnumService svc = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
             return svc.getEnumItem(itemId);
         }
         /// <summary>

@@ -144,7 +144,7 @@ namespace Ufida.T.IDE.LANVAVIA.Report
         [AjaxMethod]
         public DTOObjDTO GetDTOObj(string id)
         {
-            IDTOObjService service = ServiceFactory.getService() as IDTOObjService;
+            IDTOObjService service = ServiceFactory.getService(typeof(IDTOObjService)) as IDTOObjService;
             return service.FindById(id);
         }
 

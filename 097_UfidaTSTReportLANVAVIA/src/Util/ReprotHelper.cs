@@ -11,7 +11,7 @@ namespace Ufida.T.ST.Report.LANVAVIA.Util
     {
         public static bool IsHaveFieldAuth(string businessCode, string fieldCode)
         {
-            IFieldAuthService fieldauthService = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService fieldauthService = ServiceFactory.getService(typeof(IFieldAuthService)) as IFieldAuthService;
             // The call receives the user id as a string and the business code as given; a null
             // array from the service would throw in the loop below.
             string[] fileAuths = fieldauthService.GetFieldAuth(GetCurrentUserId().ToString(), businessCode);
@@ -35,7 +35,7 @@ namespace Ufida.T.ST.Report.LANVAVIA.Util
 
         public static AccInformationDTO GetAccountInfo(string sysId, string name)
         {
-            IAccountOptionService aos = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService aos = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
             var d = aos.GetAccountInfo(sysId, name);
             return d;
         }

@@ -120,7 +120,7 @@ namespace Ufida.T.TUFO.BP
         /// <returns></returns>
         public bool VerifyFormula(string formulaStr)
         {
-            IReportFormulaEngine formulaEngine = ServiceFactory.getService() as IReportFormulaEngine;
+            IReportFormulaEngine formulaEngine = ServiceFactory.getService(typeof(IReportFormulaEngine)) as IReportFormulaEngine;
             List<Dictionary<string, string[]>> formulaGroups = new List<Dictionary<string, string[]>>();
             if (ParamerUtil.StrIsInt(formulaStr))
             {

@@ -58,7 +58,7 @@ namespace Ufida.T.CodeBehind
             LoginManager login = new LoginManager();
             bool HasDog = login.HasDog(ctx.VersionType);
             //获取摘要栏显示过期，未激活，免费版等信息
-            IPortalSet PortalSetDogIDServ = ServiceFactory.getService() as IPortalSet;
+            IPortalSet PortalSetDogIDServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
             System.Data.DataTable dt = PortalSetDogIDServ.GetSystemIsShow();
             string strFreeVersionChinese = "SysManage3142";
             if (dt.Rows.Count == 1)
@@ -73,7 +73,7 @@ namespace Ufida.T.CodeBehind
             strFreeVersionChinese = ResourceHelper.GetResourceValue("SysManage", strFreeVersionChinese);
             string VersionValue = ResourceHelper.GetResourceValue("SysManage", "SysManage2344");
             string CompanyName = login.GetCompanyNameFromDog();
-            ISkin skin = ServiceFactory.getService() as ISkin;
+            ISkin skin = ServiceFactory.getService(typeof(ISkin)) as ISkin;
             UFTable skinuft = skin.GetUserSkin();
             System.Data.DataTable skindata = skinuft.DataTable;
             if (skindata.Rows.Count != 0)
@@ -96,7 +96,7 @@ namespace Ufida.T.CodeBehind
                 List<MenuView> menuList = new List<MenuView>();
                 menuList = InitMenu(ctx);
                 //设置所有带*菜单的权限
-                IPortalSet getSetMenuPurviewItem = ServiceFactory.getService() as IPortalSet;
+                IPortalSet getSetMenuPurviewItem = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
                 getSetMenuPurviewItem.SetMenuPurviewItem();
                 return menuList;
             }
@@ -110,7 +110,7 @@ namespace Ufida.T.CodeBehind
         public List<string> GetSysIds()
         {
             List<string> sysIds = new List<string>();
-            Ufida.T.EAP.Interface.IEnumService e = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+            Ufida.T.EAP.Interface.IEnumService e = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService)) as Ufida.T.EAP.Interface.IEnumService;
             EnumItem[] items = e.GetEnumItems("078E6AF3-105B-476D-8E08-8B8114EF3524", 0);
             if (items != null && items.Length > 0)
             {
@@ -125,7 +125,7 @@ namespace Ufida.T.CodeBehind
         [AjaxMethod]
         public List<Array> GetOftenUseTable()
         {
-            IOftenUsingFunc PortalSetServ = ServiceFactory.getService() as IOftenUsingFunc;
+            IOftenUsingFunc PortalSetServ = ServiceFactory.getService(typeof(IOftenUsingFunc)) as IOftenUsingFunc;
             UFTable tab = PortalSetServ.GetOftenUsingFuncByUser();
             List<Array> OftenUse = new List<Array>();
             //收到硬编码的菜单，若去掉后又没有加上，暂时又会出现未授权的问题。
@@ -134,7 +134,7 @@ namespace Ufida.T.CodeBehind
             OftenUse.Add(ss);
             OftenUse.Add(ay);
 
-            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService() as IDogWrapper;
+            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService(typeof(IDogWrapper)) as IDogWrapper;
             string strThreeSeriesDogID = PortalSetDogIDServ.GetMyDogIDString();
             foreach (DataRow dr in tab.DataTable.Rows)
             {
@@ -165,7 +165,7 @@ namespace Ufida.T.CodeBehind
             bool blnCallSucceed = true;
             try
             {
-                IPortalSet PortalSetServ = ServiceFactory.getService() as IPortalSet;
+                IPortalSet PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
                 blnCallSucceed = PortalSetServ.InsertHistory(code.Trim(), text.Trim(), url.Trim());
             }
             catch (Exception)
@@ -179,7 +179,7 @@ namespace Ufida.T.CodeBehind
         public List<Array> GetHistroyTable()
         {
             List<Array> a = new List<Array>();
-            IPortalSet PortalSetServ = ServiceFactory.getService() as IPortalSet;
+            IPortalSet PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
             DataSet ds = PortalSetServ.GetHistoryTable();
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
@@ -199,7 +199,7 @@ namespace Ufida.T.CodeBehind
         [AjaxMethod]
         public void ChangePortalPage()
         {
-            var PortalSetServ = ServiceFactory.getService() as IPortalSet;
+            var PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
             var dInt = PortalSetServ.GetSystemIsShow();
             if (dInt.Rows.Count == 1)
             {
@@ -253,23 +253,23 @@ namespace Ufida.T.CodeBehind
                 //清理用户在线状态
                 UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(sessionID);
 
-                IMutex mutexServ = ServiceFactory.getService() as IMutex;
+                IMutex mutexServ = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                 mutexServ.ClearApplyAsUserBySession(sessionID);
                 UserInfo ctx = (UserInfo)(HttpContext.Current.Session["UserInfo"]);
 
                 if (ctx != null)
                 {
-                    IHoldFunctionAuthService HFAuthServ = ServiceFactory.getService() as IHoldFunctionAuthService;
+                    IHoldFunctionAuthService HFAuthServ = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
                     HFAuthServ.ClearAuthCache(ctx.UserID);
                 }
                 
                 HttpContext.Current.Session["Skin"] = null; //清理用户当前皮肤的Session
                 //通知登陆日志管理接口，清除Session相关数据
-                ILogin logService = ServiceFactory.getService() as ILogin;
+                ILogin logService = ServiceFactory.getService(typeof(ILogin)) as ILogin;
                 logService.UnRegister();//记录退出登陆日志
 
                 //记录操作日志
-                IOperationLogService _service = (IOperationLogService)ServiceFactory.getService();
+                IOperationLogService _service = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
                 _service.AddLog(BringType.Normal, "SYS", "SYS00", ResourceHelper.GetResourceValue("SysManage", "SysManage2166"), Status.Success, "", "");
 
                 //退出登陆
@@ -312,7 +312,7 @@ namespace Ufida.T.CodeBehind
                     throw new SessionException();
 
                 List<string> functionCodes = new List<string>();
-                IMutex MutexServ = ServiceFactory.getService() as IMutex;
+                IMutex MutexServ = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                 if (MutexServ != null)
                     functionCodes = MutexServ.GetFunctionCodes(munCode);
 
@@ -333,7 +333,7 @@ namespace Ufida.T.CodeBehind
                     MutexServ.CheckUserFunction(ctx.AccountID);
                 }
 
-                IPagePreConditionService service = ServiceFactory.getService() as IPagePreConditionService;
+                IPagePreConditionService service = ServiceFactory.getService(typeof(IPagePreConditionService)) as IPagePreConditionService;
                 service.Validate(requestUrl, munCode, fcodes);
             }
             catch (BusinessException business)
@@ -405,7 +405,7 @@ namespace Ufida.T.CodeBehind
 
             try
             {
-                IPagePreConditionService service = ServiceFactory.getService() as IPagePreConditionService;
+                IPagePreConditionService service = ServiceFactory.getService(typeof(IPagePreConditionService)) as IPagePreConditionService;
                 string[] code = new string[0];
                 service.Validate(requestUrl, munCode, code);
             }
@@ -446,7 +446,7 @@ namespace Ufida.T.CodeBehind
                     throw new SessionException();
 
                 List<string> functionCodes = new List<string>();
-                IMutex MutexServ = ServiceFactory.getService() as IMutex;
+                IMutex MutexServ = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                 if (MutexServ != null)
                     functionCodes = MutexServ.GetFunctionCodes(mnuCode);
 
@@ -482,7 +482,7 @@ namespace Ufida.T.CodeBehind
                 UserInfo ctx = HttpContext.Current.Session["UserInfo"] as UserInfo;
                 if (ctx != null)
                 {
-                    IMutex MutexServ = ServiceFactory.getService() as IMutex;
+                    IMutex MutexServ = ServiceFactory.getService(typeof(IMutex)) as IMutex;
                     MutexServ.ClearApplyAsRefresh(HttpContext.Current.Session.SessionID);
                 }
             }
@@ -499,7 +499,7 @@ namespace Ufida.T.CodeBehind
         {
             List<MenuView> tabList = new List<MenuView>();
 
-            IPortalSet tt = ServiceFactory.getService() as IPortalSet;
+            IPortalSet tt = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
             var dInt = tt.GetSystemIsShow();
             UserInfo ctx = HttpContext.Current.Session["UserInfo"] as UserInfo;
             //第一个tab--首页
@@ -545,7 +545,7 @@ namespace Ufida.T.CodeBehind
             {
                 EsnCallerParam param = HttpContext.Current.Session["SSO_EsnCallerParam"] as EsnCallerParam;
                 UserInfo user = HttpContext.Current.Session["UserInfo"] as UserInfo;
-                IUserService ISrv = ServiceFactory.getService() as IUserService;
+                IUserService ISrv = ServiceFactory.getService(typeof(IUserService)) as IUserService;
                 MenuView externAppTab = new MenuView();
                 if (param.ActionType == MelriLinActionTypeEnum.GoPTNew)
                 {
@@ -565,7 +565,7 @@ namespace Ufida.T.CodeBehind
                     }
                     if (param.MenuCode.ToUpper() == "DI25")
                     {
-                        IEsn esnService = ServiceFactory.getService() as IEsn;
+                        IEsn esnService = ServiceFactory.getService(typeof(IEsn)) as IEsn;
                         PartnerDTO pdto = esnService.FindPartnerByUserID(user.UserID);
                         if (pdto != null)
                         {
@@ -609,10 +609,10 @@ namespace Ufida.T.CodeBehind
         {
             try
             {
-                var PortalSetServ = ServiceFactory.getService() as IPortalSet;
+                var PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
                 if (PortalSetServ == null)
                 {
-                    PortalSetServ = ServiceFactory.getService() as IPortalSet;
+                    PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
                 }
                 return PortalSetServ.CheckMenuVisibilityByCode(Code);
             }
@@ -632,7 +632,7 @@ namespace Ufida.T.CodeBehind
             UserInfo userInfo = HttpContext.Current.Session["UserInfo"] as UserInfo;
 
             string strWhere = string.Format("EAP_MessageBox.[IsUnread]=1 and EAP_MessageBox.[Direction]=1 and EAP_MessageBox.[UserId]='{0}'", userInfo.UserID);
-            Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService MessageCenter = ServiceFactory.getService() as Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService;
+            Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService MessageCenter = ServiceFactory.getService(typeof(Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService)) as Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService;
             int c = MessageCenter.GetMessageCount(strWhere);
 
             if (c == 0)
@@ -648,7 +648,7 @@ namespace Ufida.T.CodeBehind
         [AjaxMethod]
         public int GetUnReadMsgCount()
         {
-            Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService MessageCenter = ServiceFactory.getService() as Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService;
+            Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService MessageCenter = ServiceFactory.getService(typeof(Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService)) as Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService;
             UserInfo user = HttpContext.Current.Session["UserInfo"] as UserInfo;
             string strWhere = string.Format("EAP_MessageBox.[IsUnread]=1 and EAP_MessageBox.[Direction]=1 and EAP_MessageBox.[UserId]='{0}'", user.UserID);
             int c = MessageCenter.GetMessageCount(strWhere);
@@ -688,7 +688,7 @@ namespace Ufida.T.CodeBehind
         [AjaxMethod]
         public string GetSupportUrlParams()
         {
-            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService() as IDogWrapper;
+            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService(typeof(IDogWrapper)) as IDogWrapper;
             var dtDogSvrDue = PortalSetDogIDServ.MyServiceTime(); //过期时间
             var intDogSvrType = PortalSetDogIDServ.MyServiceType(); //服务类型
             //ED=过期日期；V=版本号；T=ESV程度（01，标准版，02专业版，03集团版）
@@ -732,7 +732,7 @@ namespace Ufida.T.CodeBehind
         /// <returns></returns>
         private ExternalAccountBindingDTO GetOriginalDTO()
         {
-            IExternalAccount ServiceSvc = ServiceFactory.getService() as IExternalAccount;
+            IExternalAccount ServiceSvc = ServiceFactory.getService(typeof(IExternalAccount)) as IExternalAccount;
             string lanmeriaPay = "lanmeriaPay";
             List<ExternalAccountBindingDTO> list = ServiceSvc.GetAccountBindingBySource(lanmeriaPay);
             if (list == null || list.Count == 0)
@@ -773,8 +773,8 @@ namespace Ufida.T.CodeBehind
         /// <returns>List<MenuInfo>菜单</returns>
         private List<MenuView> InitMenu(UserInfo ctx)
         {
-            IUserService IU = ServiceFactory.getService() as IUserService;
-            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService() as IDogWrapper;
+            IUserService IU = ServiceFactory.getService(typeof(IUserService)) as IUserService;
+            IDogWrapper PortalSetDogIDServ = ServiceFactory.getService(typeof(IDogWrapper)) as IDogWrapper;
             List<MenuView> rootItem = new List<MenuView>();
 
             ufData = IU.GetUserMenu(ctx.UserID, AccountCharacterEnum.BusinessUser);

@@ -69,7 +69,7 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
 
             string keyMonthStr = string.Empty;
 
-            IPeriodService vService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService vService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
 
             // Only keyword forms such as "月", "月+2" or "月-1" are resolved here; a plain number or
             // an empty code is kept exactly as given.
@@ -171,7 +171,7 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
 
             string keyMonthStr = string.Empty;
 
-            IPeriodService vService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService vService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
 
             if (!string.IsNullOrEmpty(_periodcode) && !ParamerUtil.StrIsInt(_periodcode))
             {
@@ -285,7 +285,7 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
             string accountyear = yearcount.AccountYear;
             string keyMonthStr = string.Empty;
 
-            IPeriodService vService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService vService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
 
             if (!string.IsNullOrEmpty(_periodcode) && !ParamerUtil.StrIsInt(_periodcode))
             {

@@ -11,7 +11,7 @@ namespace Ufida.T.EAP.Login
 	public class Account
 	{
 	    private const string ACCOUNT_PATH = "~/UFControls/Xml/Account.xml";
-        private AccountInfo accountInfoService = (AccountInfo)ServiceFactory.getService();
+        private AccountInfo accountInfoService = (AccountInfo)ServiceFactory.getService(typeof(AccountInfo));
 
         public SortedList GetAccountInfo()
         {

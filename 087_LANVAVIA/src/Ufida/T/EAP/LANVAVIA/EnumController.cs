@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.LANVAVIA
     public class EnumController : BaseIOData, IAlterTemplateInRunTime
     {
 
-        private IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService;
+        private IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
         static EnumController enumInstance = null;
         /// <summary>
         /// EnumController类的实例

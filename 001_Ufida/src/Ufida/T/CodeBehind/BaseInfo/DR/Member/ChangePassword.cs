@@ -11,14 +11,14 @@ namespace Ufida.T.CodeBehind.BaseInfo.DR.Member
         [AjaxMethod]
         public bool CheckPwd(MemberDTO memberDTO)
         {
-            IMember iMember = ServiceFactory.getService() as IMember;
+            IMember iMember = ServiceFactory.getService(typeof(IMember)) as IMember;
             return iMember.CheckPwd(memberDTO);
         }
         [AjaxMethod]
         public MemberDTO ChangePwd(MemberDTO memberDTO)
         {
 
-            IMember iMember = ServiceFactory.getService() as IMember;
+            IMember iMember = ServiceFactory.getService(typeof(IMember)) as IMember;
             return iMember.ChangePwd(memberDTO);
         }
     }

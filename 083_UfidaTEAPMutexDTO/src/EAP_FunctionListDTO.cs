@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.Mutex.DTO
     /// 后台功能清单
     /// </summary>
      [Serializable]
-    public class Eap_FunctionListDTO:DTO
+    public class Eap_FunctionListDTO:Ufida.T.EAP.Domains.DTO
     {
         /// <summary>
         /// 功能ID

@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.Mutex.DTO
     /// 互斥内容DTO
     /// </summary>
     [Serializable]
-    public class EAP_MutexContentDTO : DTO
+    public class EAP_MutexContentDTO : Ufida.T.EAP.Domains.DTO
     {
        
         /// <summary>

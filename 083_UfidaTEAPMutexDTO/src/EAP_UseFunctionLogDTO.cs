@@ -8,7 +8,7 @@ namespace Ufida.T.EAP.Mutex.DTO
     /// 功能使用日志表
     /// </summary>
     [Serializable]
-    public class EAP_UseFunctionLogDTO : DTO
+    public class EAP_UseFunctionLogDTO : Ufida.T.EAP.Domains.DTO
     {
         #region 功能使用日志表
 

@@ -10,7 +10,7 @@ namespace Ufida.T.ME.DTO {
     /// changed.
     /// </summary>
     [Serializable]
-    public class IntegralForStorageDTO : DTO {
+    public class IntegralForStorageDTO : Ufida.T.EAP.Domains.DTO {
         private EnumItem postState;
 
         public EnumItem PostState {

@@ -8,7 +8,7 @@ namespace Ufida.T.ME.DTO {
     /// upper scale and a date range. Setters record changes through ToChanged.
     /// </summary>
     [Serializable]
-    public class IntegralSteadCashSettingDTO : DTO {
+    public class IntegralSteadCashSettingDTO : Ufida.T.EAP.Domains.DTO {
         /// <summary>
         /// This is read together with SteadNYuan as a points-to-money pair. No check in this class
         /// enforces a non-zero value.

@@ -8,7 +8,7 @@ namespace Ufida.T.ME.DTO {
     /// and the related objects, each tracked separately by ToChanged.
     /// </summary>
     [Serializable]
-    public class IntegralSteadCashSettingMemberTypeDTO : DTO {
+    public class IntegralSteadCashSettingMemberTypeDTO : Ufida.T.EAP.Domains.DTO {
         private DateTime createdTime;
 
         public DateTime CreatedTime {

@@ -7,7 +7,7 @@ namespace Ufida.T.ME.DTO {
     /// One stored-value top-up row for a member. Setters record changes through ToChanged.
     /// </summary>
     [Serializable]
-    public class MemberStorageDetailDTO : DTO {
+    public class MemberStorageDetailDTO : Ufida.T.EAP.Domains.DTO {
         //decimal? 可为空类型
         private decimal? totalStorageAmount = null;
 
@@ -254,6 +254,9 @@ namespace Ufida.T.ME.DTO {
             {
                 v.memberType = (MemberTypeDTO)this.memberType.Clone();
             }
+            v.storageType = this.storageType;
+            v.idmemberTypeBefore = this.idmemberTypeBefore;
+            if (null != this.memberTypeBefore) v.memberTypeBefore = (MemberTypeDTO)this.memberTypeBefore.Clone();
 
             // The pending changed-field names carry over to the copy.
             v.ChangedProperty.AddRange(this.ChangedProperty);

@@ -5,7 +5,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization.Formatters.Binary;
 
 namespace Ufida.T.EAP.Aop
 {
@@ -17,7 +21,86 @@ namespace Ufida.T.EAP.Aop
         public static object getService(Type serviceType)
         {
             Type impl = FindImplementation(serviceType);
-            return impl == null ? null : Activator.CreateInstance(impl);
+            if (impl == null)
+                return null;
+            object service = Activator.CreateInstance(impl);
+            // While someone watches the calls (BeforeInvoke/AfterInvoke), an interface is served through a proxy that tells them.
+            if (serviceType.IsInterface && (BeforeInvoke != null || AfterInvoke != null))
+                return new InvokeProxy(serviceType, service).GetTransparentProxy();
+            return service;
+        }
+
+        public delegate void BeforeInvokeHandler(IMethodCallMessage message);
+
+        public delegate void AfterInvokeHandler(IMethodCallMessage message, object returnValue);
+
+        /// <summary>Raised before each call of a service method made by getService, with the call.</summary>
+        public static event BeforeInvokeHandler BeforeInvoke;
+
+        /// <summary>Raised after each call of a service method made by getService, with the call and its result.</summary>
+        public static event AfterInvokeHandler AfterInvoke;
+
+        /// <summary>The id of the caller of this call: what the call context holds under "c_u_i_d".</summary>
+        public static string Cuid
+        {
+            get { return CallContext.GetData("c_u_i_d") + ""; }
+        }
+
+        /// <summary>Calls a service method named by type, method name and parameter types (assembly-qualified names).</summary>
+        public interface ICallService
+        {
+            object CallService(string typeName, string methodName, string[] methodSignature, object[] args);
+        }
+
+        /// <summary>The local ICallService: its transparent proxy calls the method on the service getService gives.</summary>
+        public class DynamicCallLocalProxyImpl : RealProxy
+        {
+            public DynamicCallLocalProxyImpl() : base(typeof(ICallService))
+            {
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type type = Type.GetType((string)call.Args[0], true);
+                Type[] signature = ((string[])call.Args[2]).Select(t => Type.GetType(t, true)).ToArray();
+                MethodInfo method = type.GetMethod((string)call.Args[1], signature);
+                try
+                {
+                    return new ReturnMessage(method.Invoke(getService(type), (object[])call.Args[3]), null, 0, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException e)
+                {
+                    return new ReturnMessage(e.InnerException, call);
+                }
+            }
+        }
+
+        private class InvokeProxy : RealProxy
+        {
+            private readonly object service;
+
+            public InvokeProxy(Type serviceType, object service) : base(serviceType)
+            {
+                this.service = service;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                BeforeInvoke?.Invoke(call);
+                object[] args = call.Args;
+                try
+                {
+                    object result = call.MethodBase.Invoke(service, args);
+                    AfterInvoke?.Invoke(call, result);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException e)
+                {
+                    return new ReturnMessage(e.InnerException, call);
+                }
+            }
         }
 
         public static object getService(Type serviceType, string sessionID)
@@ -25,9 +108,66 @@ namespace Ufida.T.EAP.Aop
             return getService(serviceType);
         }
 
+        /// <summary>
+        /// A service of the server at the host and port given: while a server listens there (ServiceServer), an interface
+        /// is served through a proxy that sends each call to it; else the service is made here.
+        /// </summary>
         public static object getService(Type serviceType, CallParas callParas)
         {
+            string host = callParas.HostWithPort.Substring(0, Math.Max(0, callParas.HostWithPort.LastIndexOf(':')));
+            int port;
+            if (serviceType.IsInterface && int.TryParse(callParas.HostWithPort.Substring(host.Length + 1), out port) && ServerListens(host, port))
+                return new RemoteProxy(serviceType, host, port).GetTransparentProxy();
             return getService(serviceType);
+        }
+
+        private static bool ServerListens(string host, int port)
+        {
+            try
+            {
+                using (new TcpClient(host, port))
+                    return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Sends a call { interface type, method token, arguments } to ServiceServer and gives back its answer.</summary>
+        private class RemoteProxy : RealProxy
+        {
+            private readonly string host;
+            private readonly int port;
+
+            public RemoteProxy(Type serviceType, string host, int port) : base(serviceType)
+            {
+                this.host = host;
+                this.port = port;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                try
+                {
+                    object[] answer;
+                    using (var client = new TcpClient(host, port))
+                    {
+                        var formatter = new BinaryFormatter();
+                        formatter.Serialize(client.GetStream(), new object[] { call.MethodBase.DeclaringType.AssemblyQualifiedName, call.MethodBase.MetadataToken, call.Args });
+                        answer = (object[])formatter.Deserialize(client.GetStream());
+                    }
+                    if (answer[0] != null)
+                        return new ReturnMessage((Exception)answer[0], call);
+                    var args = (object[])answer[2];
+                    return new ReturnMessage(answer[1], args, args.Length, call.LogicalCallContext, call);
+                }
+                catch (Exception e)
+                {
+                    return new ReturnMessage(e, call);
+                }
+            }
         }
 
         public static T getService<T>()

@@ -1,0 +1,44 @@
+#!/usr/bin/env bash
+# The data stand-in: a PostgreSQL 15 cluster of the project's own, on 127.0.0.1, with the SQL Server functions
+# (stubs/db/sqlserver_functions.sql) and the schema (db/schema.sql) loaded.
+#   bash scripts/db.sh start   create (first time) and start it, load both scripts (idempotent)
+#   bash scripts/db.sh stop    stop it
+# Settings: UFIDAT_DB_DIR (cluster folder, default /tmp/ufidat-pg), UFIDAT_DB_PORT (default 5433),
+# UFIDAT_DB_NAME (default ufidat). The programs connect with the same settings (or UFIDAT_DB, a whole
+# Npgsql connection string).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+DIR=${UFIDAT_DB_DIR:-/tmp/ufidat-pg}
+PORT=${UFIDAT_DB_PORT:-5433}
+NAME=${UFIDAT_DB_NAME:-ufidat}
+BIN=/usr/lib/postgresql/15/bin
+# postgres won't run as root: the cluster belongs to the user postgres (made by Debian's postgresql package)
+as_pg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
+export PGOPTIONS="-c client_min_messages=warning"
+PSQL=(psql -h 127.0.0.1 -p "$PORT" -U postgres -X -q -v ON_ERROR_STOP=1)
+
+case "${1:-}" in
+start)
+  if [ ! -f "$DIR/PG_VERSION" ]; then
+    mkdir -p "$DIR"
+    [ "$(id -u)" = 0 ] && chown postgres "$DIR"
+    as_pg "$BIN/initdb" -D "$DIR" -U postgres -A trust -E UTF8 --locale=C.UTF-8 >/dev/null
+  fi
+  if ! as_pg "$BIN/pg_ctl" -D "$DIR" status >/dev/null 2>&1; then
+    as_pg "$BIN/pg_ctl" -D "$DIR" -w -l "$DIR/server.log" \
+      -o "-c listen_addresses=127.0.0.1 -p $PORT -c unix_socket_directories=$DIR" start >/dev/null
+  fi
+  if [ -z "$("${PSQL[@]}" -d postgres -tAc "select 1 from pg_database where datname='$NAME'")" ]; then
+    "${PSQL[@]}" -d postgres -c "create database \"$NAME\""
+  fi
+  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql
+  echo "PostgreSQL on 127.0.0.1:$PORT, database $NAME"
+  ;;
+stop)
+  if [ -f "$DIR/PG_VERSION" ] && as_pg "$BIN/pg_ctl" -D "$DIR" status >/dev/null 2>&1; then
+    as_pg "$BIN/pg_ctl" -D "$DIR" -w stop -m fast >/dev/null
+  fi
+  ;;
+*)
+  echo "usage: $0 start|stop" >&2; exit 2 ;;
+esac

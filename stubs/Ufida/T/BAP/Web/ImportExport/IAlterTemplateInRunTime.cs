@@ -1,0 +1,11 @@
+// Stand-in for the platform's hook that gives an import/export template at run time (Ufida.T.BAP.Web.ImportExport.IAlterTemplateInRunTime).
+using Ufida.T.EAP.SystemObject;
+
+namespace Ufida.T.BAP.Web.ImportExport
+{
+    public interface IAlterTemplateInRunTime
+    {
+        VoucherInfo AlterTemplate(string voucherName);
+        TableInfo AlterTemplateMetaData(string name);
+    }
+}

@@ -1,0 +1,258 @@
+// Part of the data stand-in (no platform type): turns the SQL Server syntax that the given SQL uses into PostgreSQL's,
+// just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
+// N'..' -> '..', with (nolock) -> nothing, select top n -> ... limit n, dateadd(day, ..) -> dateadd('day', ..),
+// convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types.
+// The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace Ufida.T.EAP.Dal.Common
+{
+    public static class SqlRewriter
+    {
+        private enum Kind { Space, Word, Str, Ident, Other }
+
+        private class Tok
+        {
+            public Kind Kind;
+            public string Text;
+            public Tok(Kind kind, string text) { Kind = kind; Text = text; }
+        }
+
+        private static readonly Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "nvarchar", "varchar" }, { "nchar", "char" }, { "ntext", "text" }, { "datetime", "timestamp" },
+            { "smalldatetime", "timestamp" }, { "datetime2", "timestamp" }, { "uniqueidentifier", "uuid" },
+            { "money", "numeric" }, { "tinyint", "smallint" }, { "image", "bytea" }, { "varbinary", "bytea" }
+        };
+
+        private static readonly Dictionary<string, string> dateStyles = new Dictionary<string, string>
+        {
+            { "120", "YYYY-MM-DD HH24:MI:SS" }, { "20", "YYYY-MM-DD HH24:MI:SS" }, { "121", "YYYY-MM-DD HH24:MI:SS.MS" },
+            { "23", "YYYY-MM-DD" }, { "111", "YYYY/MM/DD" }, { "112", "YYYYMMDD" }, { "108", "HH24:MI:SS" },
+            { "102", "YYYY.MM.DD" }, { "101", "MM/DD/YYYY" }
+        };
+
+        public static string Rewrite(string sql)
+        {
+            if (string.IsNullOrEmpty(sql))
+                return sql;
+            List<Tok> toks = Tokenize(sql);
+            var limits = new Dictionary<int, string>();
+            int depth = 0;
+            for (int i = 0; i < toks.Count; i++)
+            {
+                Tok t = toks[i];
+                if (t.Kind == Kind.Other && t.Text == "(")
+                {
+                    int close = Next(toks, i);
+                    if (IsWord(toks, close, "nolock") && IsOther(toks, Next(toks, close), ")"))
+                    {
+                        int end = Next(toks, close), start = i;
+                        int prev = Prev(toks, i);
+                        if (IsWord(toks, prev, "with"))
+                            start = prev;
+                        toks.RemoveRange(start, end - start + 1);
+                        toks.Insert(start, new Tok(Kind.Space, " "));
+                        i = start;
+                        continue;
+                    }
+                    depth++;
+                }
+                else if (t.Kind == Kind.Other && t.Text == ")")
+                {
+                    string n;
+                    if (limits.TryGetValue(depth, out n))
+                    {
+                        toks.Insert(i, new Tok(Kind.Space, " limit " + n + " "));
+                        limits.Remove(depth);
+                        i++;
+                    }
+                    depth--;
+                }
+                else if (t.Kind == Kind.Word)
+                {
+                    string word = t.Text.ToLowerInvariant();
+                    string type;
+                    if (word == "top" && (IsWord(toks, Prev(toks, i), "select") || IsWord(toks, Prev(toks, i), "distinct")))
+                    {
+                        int n = Next(toks, i), end = n;
+                        string count = n < toks.Count ? toks[n].Text : "";
+                        if (count == "(")
+                        {
+                            end = Next(toks, Next(toks, n));
+                            count = toks[Next(toks, n)].Text;
+                        }
+                        limits[depth] = count;
+                        toks.RemoveRange(i, end - i + 1);
+                        toks.Insert(i, new Tok(Kind.Space, " "));
+                    }
+                    else if ((word == "dateadd" || word == "datediff" || word == "datepart") && IsOther(toks, Next(toks, i), "("))
+                    {
+                        int part = Next(toks, Next(toks, i));
+                        if (part < toks.Count && toks[part].Kind == Kind.Word && IsOther(toks, Next(toks, part), ","))
+                            toks[part] = new Tok(Kind.Str, "'" + toks[part].Text + "'");
+                    }
+                    else if (word == "convert" && IsOther(toks, Next(toks, i), "("))
+                    {
+                        Convert(toks, i);
+                    }
+                    else if (types.TryGetValue(word, out type))
+                    {
+                        t.Text = type;
+                    }
+                }
+            }
+            var sb = new StringBuilder();
+            foreach (Tok t in toks)
+                sb.Append(t.Text);
+            string n0;
+            if (limits.TryGetValue(0, out n0))
+            {
+                string s = sb.ToString().TrimEnd();
+                bool semicolon = s.EndsWith(";");
+                return (semicolon ? s.Substring(0, s.Length - 1) : s) + " limit " + n0 + (semicolon ? ";" : "");
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>convert(type, x) -> cast(x as type); convert(char type, x, style) -> to_char(x, format).</summary>
+        private static void Convert(List<Tok> toks, int at)
+        {
+            int open = Next(toks, at), level = 0, close = -1;
+            var commas = new List<int>();
+            for (int j = open; j < toks.Count && close < 0; j++)
+            {
+                if (toks[j].Kind != Kind.Other) continue;
+                if (toks[j].Text == "(") level++;
+                else if (toks[j].Text == ")" && --level == 0) close = j;
+                else if (toks[j].Text == "," && level == 1) commas.Add(j);
+            }
+            if (close < 0 || commas.Count == 0)
+                return;
+            List<Tok> type = toks.GetRange(open + 1, commas[0] - open - 1);
+            int exprEnd = commas.Count > 1 ? commas[1] : close;
+            List<Tok> expr = toks.GetRange(commas[0] + 1, exprEnd - commas[0] - 1);
+            string style = commas.Count > 1 ? string.Concat(toks.GetRange(commas[1] + 1, close - commas[1] - 1).Select(x => x.Text)).Trim() : null;
+            string format;
+            var result = new List<Tok>();
+            if (style != null && dateStyles.TryGetValue(style, out format)
+                && type.Any(x => x.Kind == Kind.Word && x.Text.ToLowerInvariant().Contains("char")))
+            {
+                result.Add(new Tok(Kind.Word, "to_char"));
+                result.Add(new Tok(Kind.Other, "("));
+                result.AddRange(expr);
+                result.Add(new Tok(Kind.Other, ","));
+                result.Add(new Tok(Kind.Str, "'" + format + "'"));
+                result.Add(new Tok(Kind.Other, ")"));
+            }
+            else
+            {
+                result.Add(new Tok(Kind.Word, "cast"));
+                result.Add(new Tok(Kind.Other, "("));
+                result.AddRange(expr);
+                result.Add(new Tok(Kind.Space, " "));
+                result.Add(new Tok(Kind.Word, "as"));
+                result.Add(new Tok(Kind.Space, " "));
+                result.AddRange(type);
+                result.Add(new Tok(Kind.Other, ")"));
+            }
+            toks.RemoveRange(at, close - at + 1);
+            toks.InsertRange(at, result);
+        }
+
+        private static int Next(List<Tok> toks, int i)
+        {
+            i++;
+            while (i < toks.Count && toks[i].Kind == Kind.Space) i++;
+            return i;
+        }
+
+        private static int Prev(List<Tok> toks, int i)
+        {
+            i--;
+            while (i >= 0 && toks[i].Kind == Kind.Space) i--;
+            return i;
+        }
+
+        private static bool IsWord(List<Tok> toks, int i, string word)
+        {
+            return i >= 0 && i < toks.Count && toks[i].Kind == Kind.Word && string.Equals(toks[i].Text, word, StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static bool IsOther(List<Tok> toks, int i, string text)
+        {
+            return i >= 0 && i < toks.Count && toks[i].Kind == Kind.Other && toks[i].Text == text;
+        }
+
+        private static List<Tok> Tokenize(string sql)
+        {
+            var toks = new List<Tok>();
+            int i = 0;
+            while (i < sql.Length)
+            {
+                char c = sql[i];
+                int start = i;
+                if ((c == 'N' || c == 'n') && i + 1 < sql.Length && sql[i + 1] == '\'' && (i == 0 || !IsWordChar(sql[i - 1])))
+                {
+                    i++;
+                    continue;
+                }
+                if (c == '\'')
+                {
+                    i++;
+                    while (i < sql.Length && !(sql[i] == '\'' && !(i + 1 < sql.Length && sql[i + 1] == '\'')))
+                        i += sql[i] == '\'' ? 2 : 1;
+                    i = Math.Min(i + 1, sql.Length);
+                    toks.Add(new Tok(Kind.Str, sql.Substring(start, i - start)));
+                }
+                else if (c == '[' || c == '"')
+                {
+                    int end = sql.IndexOf(c == '[' ? ']' : '"', i + 1);
+                    i = end < 0 ? sql.Length : end + 1;
+                    string name = sql.Substring(start + 1, Math.Max(0, i - start - 2));
+                    toks.Add(new Tok(Kind.Ident, c == '[' ? "\"" + name.ToLowerInvariant() + "\"" : sql.Substring(start, i - start)));
+                }
+                else if (c == '-' && i + 1 < sql.Length && sql[i + 1] == '-')
+                {
+                    while (i < sql.Length && sql[i] != '\n') i++;
+                    toks.Add(new Tok(Kind.Space, sql.Substring(start, i - start)));
+                }
+                else if (c == '/' && i + 1 < sql.Length && sql[i + 1] == '*')
+                {
+                    int end = sql.IndexOf("*/", i + 2, StringComparison.Ordinal);
+                    i = end < 0 ? sql.Length : end + 2;
+                    toks.Add(new Tok(Kind.Space, sql.Substring(start, i - start)));
+                }
+                else if (char.IsWhiteSpace(c))
+                {
+                    while (i < sql.Length && char.IsWhiteSpace(sql[i])) i++;
+                    toks.Add(new Tok(Kind.Space, sql.Substring(start, i - start)));
+                }
+                else if (IsWordChar(c) && !char.IsDigit(c))
+                {
+                    while (i < sql.Length && IsWordChar(sql[i])) i++;
+                    toks.Add(new Tok(Kind.Word, sql.Substring(start, i - start)));
+                }
+                else if (char.IsDigit(c))
+                {
+                    while (i < sql.Length && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
+                    toks.Add(new Tok(Kind.Other, sql.Substring(start, i - start)));
+                }
+                else
+                {
+                    i++;
+                    toks.Add(new Tok(Kind.Other, c.ToString()));
+                }
+            }
+            return toks;
+        }
+
+        private static bool IsWordChar(char c)
+        {
+            return char.IsLetterOrDigit(c) || c == '_' || c == '@' || c == '#' || c == '$';
+        }
+    }
+}

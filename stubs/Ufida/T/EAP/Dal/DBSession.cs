@@ -1,0 +1,170 @@
+// Stand-in for the platform's database session (Ufida.T.EAP.Dal.DBSession): runs the given SQL on PostgreSQL
+// (Npgsql), rewritten just before it runs by SqlRewriter. Outside a transaction each statement takes a pooled
+// connection of its own; between beginTransaction and commit/endTransaction/rollback they share one.
+// Parameters added with addParamenter go with the next statement (write them @name in the SQL).
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using Npgsql;
+using Ufida.T.EAP.Dal.Common;
+
+namespace Ufida.T.EAP.Dal
+{
+    public class DBSession
+    {
+        private readonly string connectionString;
+        private NpgsqlConnection connection;
+        private NpgsqlTransaction transaction;
+        private readonly List<DbParameter> parameters = new List<DbParameter>();
+
+        public DBSession(string connectionString)
+        {
+            this.connectionString = connectionString;
+        }
+
+        public void addParamenter(DbParameter parameter)
+        {
+            parameters.Add(parameter);
+        }
+
+        public void addParamenter(string name, object value)
+        {
+            parameters.Add(new NpgsqlParameter(name, value ?? DBNull.Value));
+        }
+
+        public DbDataReader getReader(string sql)
+        {
+            NpgsqlCommand command = Command(sql);
+            try
+            {
+                return command.ExecuteReader(transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+            }
+            catch (Exception)
+            {
+                Done(command);
+                throw;
+            }
+        }
+
+        public DataTable findDataTable(string sql)
+        {
+            NpgsqlCommand command = Command(sql);
+            try
+            {
+                using (NpgsqlDataReader reader = command.ExecuteReader())
+                    return Fill(reader);
+            }
+            finally { Done(command); }
+        }
+
+        public object findValue(string sql)
+        {
+            NpgsqlCommand command = Command(sql);
+            try { return command.ExecuteScalar(); }
+            finally { Done(command); }
+        }
+
+        public int executeNonQuery(string sql)
+        {
+            NpgsqlCommand command = Command(sql);
+            try { return command.ExecuteNonQuery(); }
+            finally { Done(command); }
+        }
+
+        public int execute(string sql)
+        {
+            return executeNonQuery(sql);
+        }
+
+        public int getCount(string tableName, string where)
+        {
+            return Convert.ToInt32(findValue("select count(*) from " + tableName + (string.IsNullOrEmpty(where) ? "" : " where " + where)));
+        }
+
+        public void beginTransaction()
+        {
+            if (transaction != null)
+                return;
+            connection = new NpgsqlConnection(connectionString);
+            connection.Open();
+            transaction = connection.BeginTransaction();
+        }
+
+        public void commit()
+        {
+            if (transaction != null)
+                transaction.Commit();
+            EndConnection();
+        }
+
+        public void endTransaction()
+        {
+            commit();
+        }
+
+        public void rollback()
+        {
+            if (transaction != null)
+                transaction.Rollback();
+            EndConnection();
+        }
+
+        /// <summary>Ends the session; a transaction still open is rolled back.</summary>
+        public void close()
+        {
+            rollback();
+        }
+
+        private void EndConnection()
+        {
+            transaction = null;
+            if (connection != null)
+                connection.Dispose();
+            connection = null;
+        }
+
+        private NpgsqlCommand Command(string sql)
+        {
+            NpgsqlConnection conn = connection;
+            if (conn == null)
+            {
+                conn = new NpgsqlConnection(connectionString);
+                conn.Open();
+            }
+            var command = new NpgsqlCommand(SqlRewriter.Rewrite(sql), conn, transaction);
+            command.Parameters.AddRange(parameters.ToArray());
+            parameters.Clear();
+            return command;
+        }
+
+        private void Done(NpgsqlCommand command)
+        {
+            if (transaction == null)
+                command.Connection.Dispose();
+            command.Dispose();
+        }
+
+        /// <summary>The rows as a DataTable; a repeated column name gets a number, as SqlDataAdapter does.</summary>
+        private static DataTable Fill(DbDataReader reader)
+        {
+            var table = new DataTable();
+            for (int i = 0; i < reader.FieldCount; i++)
+            {
+                string name = reader.GetName(i), unique = name;
+                for (int n = 1; table.Columns.Contains(unique); n++)
+                    unique = name + n;
+                table.Columns.Add(unique, reader.GetFieldType(i));
+            }
+            var values = new object[reader.FieldCount];
+            table.BeginLoadData();
+            while (reader.Read())
+            {
+                reader.GetValues(values);
+                table.Rows.Add(values);
+            }
+            table.EndLoadData();
+            return table;
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for the platform's session factory (Ufida.T.EAP.Dal.DBSessionFactory): sessions on the data stand-in,
+// PostgreSQL through Npgsql. The connection is a setting: the environment variable UFIDAT_DB or the appSetting
+// "UfidaT.DB" (an Npgsql connection string); else 127.0.0.1, port UFIDAT_DB_PORT (5433), database UFIDAT_DB_NAME
+// (ufidat), user postgres: the cluster that scripts/db.sh starts. The account and the control database are one.
+using System;
+using System.Configuration;
+using Npgsql;
+
+namespace Ufida.T.EAP.Dal
+{
+    public static class DBSessionFactory
+    {
+        public static string ConnectionString
+        {
+            get
+            {
+                string cs = Environment.GetEnvironmentVariable("UFIDAT_DB");
+                if (string.IsNullOrEmpty(cs))
+                    cs = ConfigurationManager.AppSettings["UfidaT.DB"];
+                if (string.IsNullOrEmpty(cs))
+                    cs = "Host=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_PORT") ?? "5433")
+                        + ";Database=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_NAME") ?? "ufidat") + ";Username=postgres";
+                return cs;
+            }
+        }
+
+        /// <summary>The database the connection string names (what a data source left empty means).</summary>
+        public static string DefaultDataBase
+        {
+            get { return new NpgsqlConnectionStringBuilder(ConnectionString).Database; }
+        }
+
+        public static DBSession getDBSession()
+        {
+            return new DBSession(ConnectionString);
+        }
+
+        /// <summary>A session on the named database of the same server.</summary>
+        public static DBSession getDBSession(string dataSource)
+        {
+            var builder = new NpgsqlConnectionStringBuilder(ConnectionString);
+            if (!string.IsNullOrEmpty(dataSource))
+                builder.Database = dataSource;
+            return new DBSession(builder.ConnectionString);
+        }
+
+        public static DBSession getUserCtrlTranSession()
+        {
+            return getDBSession();
+        }
+
+        public static DBSession getUserCtrlTranSession(string dataSource)
+        {
+            return getDBSession(dataSource);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for the platform's product edition / client kind (Ufida.T.EAP.DataStruct.Context.VersionTypeEnum): the names the parts use.
+namespace Ufida.T.EAP.DataStruct.Context
+{
+    public enum VersionTypeEnum
+    {
+        AIO,
+        CLOUD,
+        Cloud,
+        Ent,
+        Enterprise,
+        FromDotNetChannelClient,
+        Industry,
+        MOLE,
+        Newlogic,
+        PRINOVIKCLOUDWORK,
+        Pla,
+        Prof,
+        SAAS,
+        Standard,
+        Std,
+        TONGCAIGOU,
+        TONGCAIWU,
+        TONGCONGWEI,
+        TONGGUANLI,
+        TONGYINGWU,
+        V3,
+        VERSION_BASIC,
+        VERSION_PRIME,
+        VERSION_PRO,
+        VERSION_PU,
+        VERSION_SULTN,
+        VERSION_T11600,
+        VERSION_TPO,
+        VersionB,
+        VersionE,
+        VersionJ,
+        VersionJY,
+        VersionP,
+        VersionType_DataAnalyze,
+        VersionType_DataCollector,
+        VersionType_Developer,
+        VersionType_EARP,
+        VersionType_ProductB
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the platform's business-rule exception (Ufida.T.EAP.ErrorInfo.BusinessException): a resource code and the object it is about.
+using System;
+
+namespace Ufida.T.EAP.ErrorInfo
+{
+    [Serializable]
+    public class BusinessException : Exception
+    {
+        public BusinessException(string errorCode, string operatingValue, string message) : base(message)
+        {
+            ErrorCode = errorCode;
+            OperatingValue = operatingValue;
+        }
+
+        public string ErrorCode { get; set; }
+
+        public string OperatingValue { get; set; }
+    }
+}

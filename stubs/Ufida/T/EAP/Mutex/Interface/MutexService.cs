@@ -1,0 +1,96 @@
+// Stand-in for the platform's function-lock service. A session that opens a function holds it (a row of eap_usefunctionlog, with the
+// task id of the page); a function that eap_mutexcontent pairs with one held by another session can't be opened meanwhile. The
+// functions of a menu are the rows of eap_functionlist. Closing the page, refreshing or signing out lets the locks go.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Web;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+
+namespace Ufida.T.EAP.Mutex.Interface
+{
+    public class MutexService : IMutex
+    {
+        public List<string> GetFunctionCodes(string menuCode)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@menucode", menuCode);
+            return session.findDataTable("select functiontag from eap_functionlist where menucode = @menucode order by functiontag")
+                .Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+        }
+
+        public void ApplyFunctions(string[] functionTags, string url, string taskId)
+        {
+            var user = (UserInfo)HttpContext.Current.Session["UserInfo"];
+            string sessionId = HttpContext.Current.Session.SessionID;
+            foreach (string tag in functionTags)
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("@tag", tag);
+                session.addParamenter("@sessionid", sessionId);
+                DataTable held = session.findDataTable("select l.functiontag, l.username from eap_usefunctionlog l join eap_mutexcontent m"
+                    + " on (m.functiontag = @tag and m.mutexfunction = l.functiontag) or (m.mutexfunction = @tag and m.functiontag = l.functiontag)"
+                    + " where l.sessionid <> @sessionid");
+                if (held.Rows.Count > 0)
+                    throw new MutexException(new MutexMsg { FunctionTag = tag, HeldFunction = Convert.ToString(held.Rows[0][0]), HeldBy = Convert.ToString(held.Rows[0][1]) });
+            }
+            foreach (string tag in functionTags)
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("@uselogid", Guid.NewGuid().ToString());
+                session.addParamenter("@acaa_num", user.AccountID);
+                session.addParamenter("@userid", user.UserID);
+                session.addParamenter("@username", user.UserName);
+                session.addParamenter("@sessionid", sessionId);
+                session.addParamenter("@url", url);
+                session.addParamenter("@functiontag", tag);
+                session.addParamenter("@taskid", taskId);
+                session.addParamenter("@begintime", DateTime.Now);
+                session.executeNonQuery("insert into eap_usefunctionlog (uselogid, acaa_num, userid, username, sessionid, url, functiontag, taskid, begintime)"
+                    + " values (@uselogid, @acaa_num, @userid, @username, @sessionid, @url, @functiontag, @taskid, @begintime)");
+            }
+        }
+
+        /// <summary>The account-management functions need the account to themselves: refused while another session is signed in to it.</summary>
+        public void CheckUserFunction(string accountId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@accountid", accountId);
+            session.addParamenter("@sessionid", HttpContext.Current.Session.SessionID);
+            DataTable others = session.findDataTable("select u.name from eap_useronline o join eap_user u on u.id = o.userid where o.accountid = @accountid and o.sessionid <> @sessionid");
+            if (others.Rows.Count > 0)
+                throw new MutexException(new MutexMsg { FunctionTag = "SYS0104", HeldFunction = "SYS", HeldBy = Convert.ToString(others.Rows[0][0]) });
+        }
+
+        public void ClearMutex(string taskId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@taskid", taskId);
+            session.addParamenter("@sessionid", HttpContext.Current.Session.SessionID);
+            session.executeNonQuery("delete from eap_usefunctionlog where taskid = @taskid and sessionid = @sessionid");
+        }
+
+        public void ClearApplyAsRefresh(string sessionId)
+        {
+            ClearApplyAsUserBySession(sessionId);
+        }
+
+        public void ClearApplyAsUserBySession(string sessionId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@sessionid", sessionId);
+            session.executeNonQuery("delete from eap_usefunctionlog where sessionid = @sessionid");
+        }
+
+        /// <summary>Lets go every lock held in the current user's account.</summary>
+        public void ClearApplyAsUser()
+        {
+            var user = (UserInfo)HttpContext.Current.Session["UserInfo"];
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@acaa_num", user.AccountID);
+            session.executeNonQuery("delete from eap_usefunctionlog where acaa_num = @acaa_num");
+        }
+    }
+}

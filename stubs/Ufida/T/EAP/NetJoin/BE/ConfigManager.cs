@@ -1,0 +1,36 @@
+// Stand-in for the cloud link's configuration manager (Ufida.T.EAP.NetJoin.BE.ConfigManager). The values are settings:
+// an environment variable or an appSetting, else this machine: DataHttp (UFIDAT_DATAHTTP, "NetJoin.DataHttp",
+// http://127.0.0.1:8080), LightAppHost (UFIDAT_LIGHTAPPHOST, "NetJoin.LightAppHost", 127.0.0.1:8080) and the cloud
+// database (UFIDAT_CLOUD_DB, "NetJoin.DataBase", the data stand-in's database).
+using System;
+using System.Configuration;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.NetJoin.DTO;
+
+namespace Ufida.T.EAP.NetJoin.BE
+{
+    public class ConfigManager
+    {
+        private static readonly ConfigManager instance = new ConfigManager();
+
+        public static ConfigManager GetInstance()
+        {
+            return instance;
+        }
+
+        public ConfigItem GetConfig()
+        {
+            var item = new ConfigItem();
+            item.DataHttp = Setting("UFIDAT_DATAHTTP", "NetJoin.DataHttp") ?? "http://127.0.0.1:8080";
+            item.LightAppHost = Setting("UFIDAT_LIGHTAPPHOST", "NetJoin.LightAppHost") ?? "127.0.0.1:8080";
+            item.CldServer.DataBase = Setting("UFIDAT_CLOUD_DB", "NetJoin.DataBase") ?? DBSessionFactory.DefaultDataBase;
+            return item;
+        }
+
+        private static string Setting(string variable, string appSetting)
+        {
+            string value = Environment.GetEnvironmentVariable(variable);
+            return string.IsNullOrEmpty(value) ? ConfigurationManager.AppSettings[appSetting] : value;
+        }
+    }
+}

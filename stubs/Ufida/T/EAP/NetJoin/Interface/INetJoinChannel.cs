@@ -1,0 +1,10 @@
+// Stand-in for the cloud link's channel service (Ufida.T.EAP.NetJoin.Interface.INetJoinChannel).
+using Ufida.T.EAP.NetJoin.DTO;
+
+namespace Ufida.T.EAP.NetJoin.Interface
+{
+    public interface INetJoinChannel
+    {
+        ConfigItem GetConfig();
+    }
+}

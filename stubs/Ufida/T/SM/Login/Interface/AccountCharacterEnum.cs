@@ -1,0 +1,8 @@
+// Stand-in for the platform's kind of account a menu is asked for (Ufida.T.SM.Login.Interface.AccountCharacterEnum).
+namespace Ufida.T.SM.Login.Interface
+{
+    public enum AccountCharacterEnum
+    {
+        PERSONNAMECHAR
+    }
+}

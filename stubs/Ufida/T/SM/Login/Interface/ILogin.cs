@@ -1,0 +1,10 @@
+// Stand-in for the platform's login service (Ufida.T.SM.Login.Interface.ILogin).
+namespace Ufida.T.SM.Login.Interface
+{
+    public interface ILogin
+    {
+        void UnRegister();
+
+        int GetDogState();
+    }
+}

@@ -1,0 +1,21 @@
+// Stand-in for the platform's login service: unregisters the current session's sign-in (its eap_useronline row). The key's state
+// is the device's: this machine has no key, so none was ever there and none was pulled (state 0; 2 would mean pulled).
+using System.Web;
+using Ufida.T.SM.LANVAVIA;
+
+namespace Ufida.T.SM.Login.Interface
+{
+    public class LoginService : ILogin
+    {
+        public void UnRegister()
+        {
+            if (HttpContext.Current != null && HttpContext.Current.Session != null)
+                UserOnlineStatusHelp.DeleteUserOnlineInfBySessionId(HttpContext.Current.Session.SessionID);
+        }
+
+        public int GetDogState()
+        {
+            return 0;
+        }
+    }
+}

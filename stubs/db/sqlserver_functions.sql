@@ -1,0 +1,67 @@
+-- Stand-in for the SQL Server built-ins that the parts' SQL uses, defined in PostgreSQL for the data stand-in
+-- (the syntax PostgreSQL lacks is rewritten by Ufida.T.EAP.Dal.Common.SqlRewriter). Loaded by scripts/db.sh on
+-- every start: every definition may run again.
+
+create or replace function isnull(a anycompatible, b anycompatible) returns anycompatible
+  language sql immutable as 'select coalesce(a, b)';
+
+create or replace function getdate() returns timestamp
+  language sql stable as 'select localtimestamp';
+
+-- len ignores trailing blanks
+create or replace function len(s text) returns int
+  language sql immutable as 'select length(rtrim(s))';
+
+create or replace function charindex(find text, s text) returns int
+  language sql immutable as 'select strpos(s, find)';
+create or replace function charindex(find text, s text, start int) returns int
+  language sql immutable as
+  'select case when strpos(substr(s, greatest(start, 1)), find) = 0 then 0
+               else strpos(substr(s, greatest(start, 1)), find) + greatest(start, 1) - 1 end';
+
+create or replace function newid() returns uuid
+  language sql volatile as 'select gen_random_uuid()';
+
+-- the date part comes quoted: the rewriter turns dateadd(day, ...) into dateadd('day', ...)
+create or replace function sqlserver_datepart_unit(part text) returns text
+  language sql immutable as
+  $$select case lower(part) when 'yy' then 'year' when 'yyyy' then 'year' when 'qq' then 'quarter'
+      when 'q' then 'quarter' when 'mm' then 'month' when 'm' then 'month' when 'dd' then 'day' when 'd' then 'day'
+      when 'wk' then 'week' when 'ww' then 'week' when 'hh' then 'hour' when 'mi' then 'minute' when 'n' then 'minute'
+      when 'ss' then 'second' when 's' then 'second' when 'dy' then 'doy' when 'dayofyear' then 'doy'
+      when 'dw' then 'dow' when 'weekday' then 'dow' else lower(part) end$$;
+
+create or replace function dateadd(part text, n int, d timestamp) returns timestamp
+  language sql immutable as
+  $$select case sqlserver_datepart_unit(part) when 'quarter' then d + make_interval(months => 3 * n)
+      when 'week' then d + make_interval(weeks => n)
+      else d + (n || ' ' || sqlserver_datepart_unit(part))::interval end$$;
+
+-- datediff counts the boundaries crossed, as SQL Server does
+create or replace function datediff(part text, a timestamp, b timestamp) returns int
+  language sql immutable as
+  $$select case sqlserver_datepart_unit(part)
+      when 'year' then (extract(year from b) - extract(year from a))::int
+      when 'quarter' then ((extract(year from b) - extract(year from a)) * 4 + extract(quarter from b) - extract(quarter from a))::int
+      when 'month' then ((extract(year from b) - extract(year from a)) * 12 + extract(month from b) - extract(month from a))::int
+      when 'week' then ((b::date - extract(dow from b)::int) - (a::date - extract(dow from a)::int)) / 7
+      when 'day' then b::date - a::date
+      when 'hour' then (extract(epoch from date_trunc('hour', b) - date_trunc('hour', a)) / 3600)::int
+      when 'minute' then (extract(epoch from date_trunc('minute', b) - date_trunc('minute', a)) / 60)::int
+      else extract(epoch from date_trunc('second', b) - date_trunc('second', a))::int end$$;
+
+create or replace function datepart(part text, d timestamp) returns int
+  language sql immutable as
+  $$select case sqlserver_datepart_unit(part) when 'dow' then extract(dow from d)::int + 1
+      else date_part(sqlserver_datepart_unit(part), d)::int end$$;
+
+create or replace function year(d timestamp) returns int language sql immutable as 'select extract(year from d)::int';
+create or replace function month(d timestamp) returns int language sql immutable as 'select extract(month from d)::int';
+create or replace function day(d timestamp) returns int language sql immutable as 'select extract(day from d)::int';
+
+-- + between strings joins them
+do $$begin
+  if not exists (select 1 from pg_operator where oprname = '+' and oprleft = 'text'::regtype and oprright = 'text'::regtype) then
+    create operator + (leftarg = text, rightarg = text, function = textcat);
+  end if;
+end$$;

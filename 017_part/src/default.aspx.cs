@@ -50,6 +50,7 @@ using System.Security.Cryptography;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.SM.Login.LANVAVIA;
 using Ufida.T.SM.ExternalAccount.DTO;
+using Ufida.T.EAP.CommonDTO;
 using ServiceFactory = Ufida.T.EAP.Aop.ServiceFactory;
 
 

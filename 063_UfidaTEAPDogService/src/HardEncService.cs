@@ -16,7 +16,7 @@ namespace Ufida.T.EAP.Dog.Service
     /// <summary>
     /// 加密锁服务类
     /// </summary>
-    public class HardEncService : IDogService
+    public partial class HardEncService : IDogService
     {
 #pragma warning disable
         /// <summary>

@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.Dog.Service
         /// Null in a default-initialized struct, so check it before use.
         /// </summary>
         public List<string> ModuleList;
-        public Int64 ResultCode;
+        public Int64 RC;
 
     }
 }

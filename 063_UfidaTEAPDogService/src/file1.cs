@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.Dog.Service
         public string Rights;        //锁中 所有权限
         public bool HasDog;    //是否有锁
         public bool bIsNewDog;    //是否新锁
-        public long ResultCode;
+        public long RC;
         /// <summary>
         /// Null in a default-initialized struct, so check it before iterating.
         /// </summary>

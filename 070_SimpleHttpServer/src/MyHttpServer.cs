@@ -193,6 +193,11 @@ namespace SimpleHttpServer
                 byte[] pwd = System.Text.Encoding.Default.GetBytes(password);
                 tag = LoadKey(icdev, sbError, pwd);
                 tag = CheckKey(icdev, sbError, 13);
+                if (tag == false)
+                {
+                    returnvalue = 4;
+                    throw new Exception();
+                }
 
                 tag = Read(icdev, sbError, 52, ref cardcode);
 

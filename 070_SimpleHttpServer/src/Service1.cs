@@ -17,6 +17,7 @@ namespace SimpleHttpServer
         {
             HttpServer server = new MyHttpServer(5332);
             Thread thread = new Thread(new ThreadStart(server.listen));
+            thread.IsBackground = true;
             thread.Start();
         }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ufida.T.EAP.MDD.Interface;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Domains.DTO;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Dal.Common;
 using Ufida.T.EAP.Logging;

@@ -19,7 +19,7 @@ namespace Ufida.T.EAP.Package.BE
         public const string Beat_KEY = "41CD3C29-E2E5-41B0-849B-E6193D7326A1";
 
         public const string Release_KEY = "1EBBEA20-52C9-4D4B-A656-DF277E226809";
-        public const string Force_KEY = "1EBBEA20-52C9-4D4B-A656-DF277E226809";
+        public const string Force_KEY = "8D0F3B52-6A47-4C1E-9B2D-5E7A1C93F604";
         public const string PackageSubKey = "60A350D9-6115-4E38-B719-D274DA27FADE";
         private const string RELEASE = "F6E617A3-C420-4324-B8A6-A33A00BF721A";
         private const string BEAT = "64FBB4B4-7122-4710-8FA4-A3380114D2C3";
@@ -87,15 +87,13 @@ namespace Ufida.T.EAP.Package.BE
                 }
                 else if (string.Compare(publishstatus, RELEASE, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    // Released common installs are also stored under Beat_KEY, so beta and release
-                    // share one slot and the last one written wins.
-                    if (hs.ContainsKey(Beat_KEY))
+                    if (hs.ContainsKey(Release_KEY))
                     {
-                        hs[Beat_KEY] = data;
+                        hs[Release_KEY] = data;
                     }
                     else
                     {
-                        hs.Add(Beat_KEY, data);
+                        hs.Add(Release_KEY, data);
                     }
                 }
             }
@@ -113,15 +111,15 @@ namespace Ufida.T.EAP.Package.BE
                     return;
                 }
                 Hashtable htsub=new Hashtable();
-                if (hs.ContainsKey(Release_KEY))
+                if (hs.ContainsKey(Force_KEY))
                 {
-                    htsub = hs[Release_KEY] as Hashtable;
+                    htsub = hs[Force_KEY] as Hashtable;
                 }
                 else
                 {
-                    hs.Add(Release_KEY,htsub);
+                    hs.Add(Force_KEY,htsub);
                 }
-               htsub= hs[Release_KEY] as Hashtable;
+               htsub= hs[Force_KEY] as Hashtable;
                 if (htsub.ContainsKey(topic))
                 {
                     htsub[topic] = data;
@@ -132,7 +130,7 @@ namespace Ufida.T.EAP.Package.BE
                 }
                 // The shallow Clone shares this nested topic table with the cached copy, so adding
                 // a topic changes the cache before the write-back.
-                hs[Release_KEY] = htsub;
+                hs[Force_KEY] = htsub;
             }
             //更新缓存
              memoryCache[key]=hs;
@@ -271,8 +269,6 @@ namespace Ufida.T.EAP.Package.BE
             }
             if (hs.ContainsKey(key))
             {
-                // The as cast yields null when the slot holds a Hashtable, which is the case when
-                // Release_KEY was filled by a forced install.
                 appDto = hs[key] as ApplicationDTO;
             }
             return appDto;
@@ -301,9 +297,9 @@ namespace Ufida.T.EAP.Package.BE
                 hs = memoryCache[packagekey].Clone() as Hashtable;
             }
             Hashtable htSub = new Hashtable();
-            if (hs.ContainsKey(Release_KEY))
+            if (hs.ContainsKey(Force_KEY))
             {
-                htSub = hs[Release_KEY] as Hashtable;
+                htSub = hs[Force_KEY] as Hashtable;
             }
             if (htSub.ContainsKey(topic))
             {

@@ -10,17 +10,22 @@ namespace Ufida.T.EAP.Dal
 {
     public static class DBSessionFactory
     {
+        private static string connectionString;
+
+        /// <summary>The connection string, read from the settings once.</summary>
         public static string ConnectionString
         {
             get
             {
+                if (connectionString != null)
+                    return connectionString;
                 string cs = Environment.GetEnvironmentVariable("UFIDAT_DB");
                 if (string.IsNullOrEmpty(cs))
                     cs = ConfigurationManager.AppSettings["UfidaT.DB"];
                 if (string.IsNullOrEmpty(cs))
                     cs = "Host=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_PORT") ?? "5433")
                         + ";Database=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_NAME") ?? "ufidat") + ";Username=postgres";
-                return cs;
+                return connectionString = cs;
             }
         }
 

@@ -6,5 +6,6 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class MemberDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Password { get; set; }
     }
 }

@@ -5,5 +5,11 @@ namespace Ufida.T.EAP.Aop.Util
     public static class Constants
     {
         public static string ServiceConfigFile;
+
+        /// <summary>The path of a file given relative to the program's folder (the site root for the web program).</summary>
+        public static string getAbsolutePath(string path)
+        {
+            return System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/', '\\'));
+        }
     }
 }

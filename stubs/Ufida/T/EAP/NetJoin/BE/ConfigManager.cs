@@ -12,6 +12,15 @@ namespace Ufida.T.EAP.NetJoin.BE
     public class ConfigManager
     {
         private static readonly ConfigManager instance = new ConfigManager();
+        private readonly string dataHttp, lightAppHost, dataBase;
+
+        /// <summary>Reads the settings once.</summary>
+        private ConfigManager()
+        {
+            dataHttp = Setting("UFIDAT_DATAHTTP", "NetJoin.DataHttp") ?? "http://127.0.0.1:8080";
+            lightAppHost = Setting("UFIDAT_LIGHTAPPHOST", "NetJoin.LightAppHost") ?? "127.0.0.1:8080";
+            dataBase = Setting("UFIDAT_CLOUD_DB", "NetJoin.DataBase") ?? DBSessionFactory.DefaultDataBase;
+        }
 
         public static ConfigManager GetInstance()
         {
@@ -21,9 +30,9 @@ namespace Ufida.T.EAP.NetJoin.BE
         public ConfigItem GetConfig()
         {
             var item = new ConfigItem();
-            item.DataHttp = Setting("UFIDAT_DATAHTTP", "NetJoin.DataHttp") ?? "http://127.0.0.1:8080";
-            item.LightAppHost = Setting("UFIDAT_LIGHTAPPHOST", "NetJoin.LightAppHost") ?? "127.0.0.1:8080";
-            item.CldServer.DataBase = Setting("UFIDAT_CLOUD_DB", "NetJoin.DataBase") ?? DBSessionFactory.DefaultDataBase;
+            item.DataHttp = dataHttp;
+            item.LightAppHost = lightAppHost;
+            item.CldServer.DataBase = dataBase;
             return item;
         }
 

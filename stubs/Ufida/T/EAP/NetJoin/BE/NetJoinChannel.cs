@@ -10,5 +10,14 @@ namespace Ufida.T.EAP.NetJoin.BE
         {
             return ConfigManager.GetInstance().GetConfig();
         }
+
+        /// <summary>No cloud proxy is bound to this machine: there is no channel to keep alive.</summary>
+        public void StartWorking()
+        {
+        }
+
+        public void EndWorking()
+        {
+        }
     }
 }

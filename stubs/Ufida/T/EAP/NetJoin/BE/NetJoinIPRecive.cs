@@ -29,5 +29,10 @@ namespace Ufida.T.EAP.NetJoin.BE
             string port = table.Rows[0]["port"] as string;
             return "http://" + table.Rows[0]["host"] + (string.IsNullOrEmpty(port) ? "" : ":" + port);
         }
+
+        /// <summary>The addresses are kept in the database as they register: nothing to load ahead.</summary>
+        public void StartLoading()
+        {
+        }
     }
 }

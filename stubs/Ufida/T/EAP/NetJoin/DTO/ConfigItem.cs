@@ -1,6 +1,7 @@
 // Stand-in for the cloud link's configuration (Ufida.T.EAP.NetJoin.DTO.ConfigItem).
 namespace Ufida.T.EAP.NetJoin.DTO
 {
+    [System.Serializable]
     public class ConfigItem
     {
         public ConfigItem()

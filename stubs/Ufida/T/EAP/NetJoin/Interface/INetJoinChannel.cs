@@ -6,5 +6,10 @@ namespace Ufida.T.EAP.NetJoin.Interface
     public interface INetJoinChannel
     {
         ConfigItem GetConfig();
+
+        /// <summary>Starts keeping the channel to the cloud alive (095's AfterStarted).</summary>
+        void StartWorking();
+
+        void EndWorking();
     }
 }

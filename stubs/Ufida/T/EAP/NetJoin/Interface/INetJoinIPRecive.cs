@@ -8,5 +8,8 @@ namespace Ufida.T.EAP.NetJoin.Interface
 
         /// <summary>The URL of the enterprise's server.</summary>
         string GetMelrilinHost(string orgId);
+
+        /// <summary>Starts receiving the addresses that servers share (095's AfterStarted).</summary>
+        void StartLoading();
     }
 }

@@ -3,6 +3,8 @@ namespace Ufida.T.SM.Login.Interface
 {
     public enum AccountCharacterEnum
     {
-        PERSONNAMECHAR
+        PERSONNAMECHAR,
+        // 001's name of the same kind
+        BusinessUser = PERSONNAMECHAR
     }
 }

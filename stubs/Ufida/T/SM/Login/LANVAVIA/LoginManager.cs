@@ -62,6 +62,12 @@ namespace Ufida.T.SM.Login.LANVAVIA
             return new CSPDogInfo();
         }
 
+        /// <summary>The company name held by the hardware key, as GetCompanyInfor gives it.</summary>
+        public string GetCompanyNameFromDog()
+        {
+            return GetCompanyInfor().CompanyName;
+        }
+
         /// <summary>No single-sign-on partner is bound here: no address.</summary>
         public string SSOGetAutoLoginUrl(string fromApp)
         {

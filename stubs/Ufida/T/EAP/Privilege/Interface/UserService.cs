@@ -1,0 +1,51 @@
+// Stand-in for the platform's user service: users are the rows of eap_user, menus the rows of eap_menu. Like the platform's services,
+// an instance belongs to the caller's session: it takes the signed-in user when it is made.
+using System;
+using System.Data;
+using System.Web;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.Login.Interface;
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    public class UserService : IUserService
+    {
+        private readonly UserInfo user;
+
+        public UserService()
+        {
+            if (HttpContext.Current != null && HttpContext.Current.Session != null)
+                user = HttpContext.Current.Session["UserInfo"] as UserInfo;
+        }
+
+        /// <summary>The menu rows (columns SupMenuID, Order, IsItemGroup, EndGrade, Code, Name, RequestUrl, ShortCut).</summary>
+        public UFTable GetUserMenu(string userId, AccountCharacterEnum accountCharacter)
+        {
+            return new UFTable(DBSessionFactory.getDBSession().findDataTable("select supmenuid as \"SupMenuID\", sortno as \"Order\", isitemgroup as \"IsItemGroup\","
+                + " endgrade as \"EndGrade\", code as \"Code\", name as \"Name\", requesturl as \"RequestUrl\", shortcut as \"ShortCut\" from eap_menu"));
+        }
+
+        public UserDTO GetCurrentUser()
+        {
+            if (user == null)
+                throw new Ufida.T.EAP.ErrorInfo.SessionException();
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", user.UserID);
+            DataTable rows = session.findDataTable("select id, name, shownewfuncintro from eap_user where id = @id");
+            if (rows.Rows.Count == 0)
+                return null;
+            return new UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
+        }
+
+        public void UpdateShowNewFuncIntro(Guid userId, int value)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId.ToString());
+            session.addParamenter("@value", value);
+            session.executeNonQuery("update eap_user set shownewfuncintro = @value where id = @id");
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the system-management account option (Ufida.T.SM.AccountInfo.DTO.AccInformationDTO): an account option with its value.
+using System;
+using Ufida.T.EAP.DataStruct.Context;
+
+namespace Ufida.T.SM.AccountInfo.DTO
+{
+    [Serializable]
+    public class AccInformationDTO : AccountInfoDTO
+    {
+        public string Value { get; set; }
+    }
+}

@@ -163,3 +163,18 @@ create table if not exists eap_voucherwebcontrols (id int primary key, voucherid
 create table if not exists eap_vouchertable (id int primary key, voucherid int, name varchar(100));
 create table if not exists eap_vouchertablecolumn (id int primary key, tableid int, name varchar(100));
 create table if not exists eap_vouchertablecolumngroup (id int primary key, tableid int, name varchar(100));
+
+-- Print settings, e.g. the resource server (087 RSServer.GetRSURL through IBack)
+create table if not exists eap_printadditionalinfo (
+  code varchar(50) primary key,
+  value varchar(200),
+  state int default 0
+);
+
+-- Items of the user enumerations (IEnumService.GetEnumItems: 001/017 GetSysIds)
+create table if not exists eap_enumitem (
+  id varchar(36) primary key,
+  idenum varchar(36),
+  code varchar(50),
+  name varchar(100)
+);

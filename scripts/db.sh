@@ -11,9 +11,9 @@ cd "$(dirname "$0")/.."
 DIR=${UFIDAT_DB_DIR:-/tmp/ufidat-pg}
 PORT=${UFIDAT_DB_PORT:-5433}
 NAME=${UFIDAT_DB_NAME:-ufidat}
-BIN=/usr/lib/postgresql/15/bin
+BIN=${UFIDAT_PG_BIN:-$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -1)}
 # postgres won't run as root: the cluster belongs to the user postgres (made by Debian's postgresql package)
-as_pg() { if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi; }
+as_pg() { if [ "$(id -u)" = 0 ]; then (cd / && runuser -u postgres -- "$@"); else "$@"; fi; }
 export PGOPTIONS="-c client_min_messages=warning"
 PSQL=(psql -h 127.0.0.1 -p "$PORT" -U postgres -X -q -v ON_ERROR_STOP=1)
 
@@ -25,6 +25,8 @@ start)
     as_pg "$BIN/initdb" -D "$DIR" -U postgres -A trust -E UTF8 --locale=C.UTF-8 >/dev/null
   fi
   if ! as_pg "$BIN/pg_ctl" -D "$DIR" status >/dev/null 2>&1; then
+    # what a server killed before could leave (its pid may live on as a zombie and block the start)
+    rm -f "$DIR/postmaster.pid" "$DIR"/.s.PGSQL.*
     as_pg "$BIN/pg_ctl" -D "$DIR" -w -l "$DIR/server.log" \
       -o "-c listen_addresses=127.0.0.1 -p $PORT -c unix_socket_directories=$DIR" start >/dev/null
   fi

@@ -24,11 +24,15 @@ public class global_asax : System.Web.HttpApplication
     {
         IOperationLogService logService = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IOperationLogService));
         PropertyInfo p = typeof(System.Web.HttpRuntime).GetProperty("FileChangesMonitor", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static);
+        // Mono's HttpRuntime has no FileChangesMonitor: it watches no sub-directories, so there is none to stop there
+        if (p != null)
+        {
         object o = p.GetValue(null, null);
         FieldInfo f = o.GetType().GetField("_dirMonSubdirs", BindingFlags.Instance | BindingFlags.IgnoreCase | BindingFlags.NonPublic);
         object monitor = f.GetValue(o);
         MethodInfo m = monitor.GetType().GetMethod("StopMonitoring", BindingFlags.Instance | BindingFlags.NonPublic);
         m.Invoke(monitor, new object[] { });
+        }
         RegisterRoutes(System.Web.Routing.RouteTable.Routes);
 
         //应用商店初始化
@@ -248,6 +252,7 @@ public class global_asax : System.Web.HttpApplication
     /// </summary>
     private string tickUserJs(string path)
     {
+        path = path.TrimEnd('/'); // the site at the root: ApplicationPath "/" would give "//login.aspx"
         StringBuilder tickUserJs = new StringBuilder();
 
         tickUserJs.Append("if(window.opener==undefined && window.dialogArguments==undefined){");

@@ -57,6 +57,7 @@ namespace Data.Tests
         }
 
         public override string GetHttpVerbName() { return verb; }
+        public override string MapPath(string virtualPath) { return Path.Combine(Path.GetTempPath(), virtualPath.TrimStart('/')); }
         public override string GetServerName() { return "127.0.0.1"; }
         public override byte[] GetPreloadedEntityBody() { return body; }
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }

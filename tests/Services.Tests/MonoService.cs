@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net.NetworkInformation;
 using System.Threading;
 
 namespace Services.Tests
@@ -28,9 +27,11 @@ namespace Services.Tests
             Until(() => Listens(port));
         }
 
-        public static bool Listens(int port)
+        /// <summary>Whether a socket listens on the port (read from /proc, so that no connection is made to the service).</summary>
+        private static bool Listens(int port)
         {
-            return IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Any(e => e.Port == port);
+            return File.ReadAllLines("/proc/net/tcp").Skip(1).Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                .Any(f => f[3] == "0A" && f[1].EndsWith(":" + port.ToString("X4")));
         }
 
         public bool Running

@@ -24,7 +24,7 @@ namespace Services.Tests
             {
                 service.Dispose();
             }
-            Assert.False(MonoService.Listens(20611));
+            Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", 20611));
         }
     }
 }

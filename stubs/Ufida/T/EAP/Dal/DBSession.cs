@@ -28,9 +28,14 @@ namespace Ufida.T.EAP.Dal
             parameters.Add(parameter);
         }
 
+        /// <summary>A parameter for the next statement; a string goes untyped, so PostgreSQL takes it as a literal
+        /// of the type the SQL needs there (as SQL Server converts it).</summary>
         public void addParamenter(string name, object value)
         {
-            parameters.Add(new NpgsqlParameter(name, value ?? DBNull.Value));
+            var parameter = new NpgsqlParameter(name, value ?? DBNull.Value);
+            if (value is string)
+                parameter.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
+            parameters.Add(parameter);
         }
 
         public DbDataReader getReader(string sql)

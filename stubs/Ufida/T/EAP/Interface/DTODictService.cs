@@ -14,13 +14,20 @@ namespace Ufida.T.EAP.Interface
         public string ExportTableDataSQL(TableExportSQLInfo table)
         {
             var script = new StringBuilder();
-            Export(table, table.Where, script);
+            Export(table, table.Where, new object[0], script);
             return script.ToString();
         }
 
-        private static void Export(TableExportSQLInfo table, string where, StringBuilder script)
+        /// <summary>The rows of the table that the filter picks: its {n} are the values given, passed as parameters.</summary>
+        private static void Export(TableExportSQLInfo table, string where, object[] values, StringBuilder script)
         {
-            DataTable rows = DBSessionFactory.getDBSession().findDataTable("select * from " + table.TableName + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where));
+            DBSession session = DBSessionFactory.getDBSession();
+            for (int i = 0; i < values.Length; i++)
+            {
+                where = where.Replace("'{" + i + "}'", "@p" + i).Replace("{" + i + "}", "@p" + i);
+                session.addParamenter("@p" + i, values[i]);
+            }
+            DataTable rows = session.findDataTable("select * from " + table.TableName + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where));
             if (!string.IsNullOrEmpty(table.Memo))
                 script.AppendLine(table.Memo);
             string columns = string.Join(",", rows.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
@@ -30,10 +37,7 @@ namespace Ufida.T.EAP.Interface
                 if (table.SubTabls == null)
                     continue;
                 foreach (TableExportSQLInfo child in table.SubTabls)
-                {
-                    object[] parent = (child.RelatedParentFields ?? "").Split(',').Select(f => (object)Convert.ToString(row[f.Trim()], CultureInfo.InvariantCulture).Replace("'", "''")).ToArray();
-                    Export(child, string.Format(child.Where, parent), script);
-                }
+                    Export(child, child.Where, (child.RelatedParentFields ?? "").Split(',').Select(f => row[f.Trim()]).ToArray(), script);
             }
         }
 

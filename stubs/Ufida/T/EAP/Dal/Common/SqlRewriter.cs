@@ -24,8 +24,13 @@ namespace Ufida.T.EAP.Dal.Common
         private static readonly Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "nvarchar", "varchar" }, { "nchar", "char" }, { "ntext", "text" }, { "datetime", "timestamp" },
-            { "smalldatetime", "timestamp" }, { "datetime2", "timestamp" }, { "uniqueidentifier", "uuid" },
-            { "money", "numeric" }, { "tinyint", "smallint" }, { "image", "bytea" }, { "varbinary", "bytea" }
+            { "smalldatetime", "timestamp" }, { "datetime2", "timestamp" }, { "uniqueidentifier", "uuid" }, { "tinyint", "smallint" }
+        };
+
+        /// <summary>Type names that may also name a column: changed only after "as" (cast, convert).</summary>
+        private static readonly Dictionary<string, string> castTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "money", "numeric" }, { "image", "bytea" }, { "varbinary", "bytea" }, { "bit", "smallint" }
         };
 
         private static readonly Dictionary<string, string> dateStyles = new Dictionary<string, string>
@@ -99,7 +104,7 @@ namespace Ufida.T.EAP.Dal.Common
                     {
                         Convert(toks, i);
                     }
-                    else if (types.TryGetValue(word, out type))
+                    else if (types.TryGetValue(word, out type) || (IsWord(toks, Prev(toks, i), "as") && castTypes.TryGetValue(word, out type)))
                     {
                         t.Text = type;
                     }

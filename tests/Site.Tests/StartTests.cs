@@ -1,0 +1,36 @@
+using System.Linq;
+using System.Net;
+using Xunit;
+
+namespace Site.Tests
+{
+    [Collection("site")]
+    public class StartTests
+    {
+        [Fact]
+        public void GateRefusesThePortalBeforeSignInAndLetsTheCaptchaThrough()
+        {
+            var browser = new Browser();
+            Assert.Contains("alert('没有登录，请登录。')", browser.Text("default.aspx"));
+            Assert.Contains("top.location.href = '/login.aspx'", browser.Text("default.aspx"));
+
+            using (HttpWebResponse captcha = browser.Send("checkcode.aspx"))
+            {
+                Assert.Equal(HttpStatusCode.OK, captcha.StatusCode);
+                Assert.Equal("image/Gif", captcha.ContentType);
+                Assert.Matches("^[0-9A-Z]{5}$", captcha.Cookies["CheckCode"].Value);
+            }
+        }
+
+        [Fact]
+        public void LoginQrCodeIsAPngUnderUserFiles()
+        {
+            var browser = new Browser();
+            string url = browser.Text("checkcode.aspx?loginqrcode=1", referer: SiteFixture.Root + "login.aspx");
+
+            Assert.Matches("^/UserFiles/[0-9A-F]{32}\\.png$", url);
+            byte[] png = browser.Bytes(url);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
+        }
+    }
+}

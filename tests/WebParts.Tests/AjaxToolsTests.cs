@@ -1,0 +1,68 @@
+using System;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace WebParts.Tests
+{
+    public class AjaxToolsTests
+    {
+        private const string ChangePassword = "Ufida.T.CodeBehind.BaseInfo.DR.Member.ChangePassword,App_Code";
+        private const string Export = "Ufida.T.EAP.LANVAVIA.Tools.ExportTableDataToSQL,Ufida.T.EAP.LANVAVIA";
+        private const string Watch = "Ufida.T.EAP.LANVAVIA.Tools.ServiceWatch,Ufida.T.EAP.LANVAVIA";
+
+        [Fact]
+        public void MemberPasswordIsCheckedAndChanged()
+        {
+            string id = Guid.NewGuid().ToString();
+            Site.Sql("insert into aa_member (id, code, name, password) values (@p0, 'M1', 'Member', 'old')", id);
+            Func<string, string> check = pwd => Site.Ajax(ChangePassword, "CheckPwd", new JObject { { "memberDTO", new JObject { { "ID", id }, { "Password", pwd } } } }.ToString());
+
+            Assert.Equal("false", check("new"));
+            Assert.Equal("true", check("old"));
+            JObject changed = JObject.Parse(Site.Ajax(ChangePassword, "ChangePwd", new JObject { { "memberDTO", new JObject { { "ID", id }, { "Password", "new" } } } }.ToString()));
+            Assert.Equal("M1", (string)changed["Code"]);
+            Assert.Equal("true", check("new"));
+            Assert.Equal("false", check("old"));
+        }
+
+        private static string VoucherWithParts()
+        {
+            int id = new Random().Next(1, int.MaxValue / 4);
+            string name = "V" + id;
+            Site.Sql("insert into eap_voucher (id, name, vouchername) values (@p0, @p1, @p1)", id, name);
+            Site.Sql("insert into eap_vouchertab (id, voucherid, name) values (@p0, @p0, 'tab''s')", id);
+            Site.Sql("insert into eap_vouchertable (id, voucherid, name) values (@p0, @p0, 'detail')", id);
+            Site.Sql("insert into eap_vouchertablecolumn (id, tableid, name) values (@p0, @p0, 'qty')", id);
+            return name;
+        }
+
+        [Fact]
+        public void ExportsAVoucherAndItsPartsAsInserts()
+        {
+            string name = VoucherWithParts();
+            string sql = JToken.Parse(Site.Ajax(Export, "ExportVoucherSQL", new JObject { { "voucherName", name } }.ToString())).Value<string>();
+
+            int id = int.Parse(name.Substring(1));
+            Assert.Contains("insert into EAP_Voucher (id,name,vouchername) values (" + id + ",'" + name + "','" + name + "');", sql);
+            Assert.Contains("insert into EAP_VoucherTab (id,voucherid,name) values (" + id + "," + id + ",'tab''s');", sql);
+            Assert.Contains("insert into EAP_VoucherTableColumn (id,tableid,name) values (" + id + "," + id + ",'qty');", sql);
+            Assert.True(sql.IndexOf("EAP_VoucherTable ") < sql.IndexOf("EAP_VoucherTableColumn "));
+        }
+
+        [Fact]
+        public void ServiceWatchRecordsAServiceCallAndRunsItAgain()
+        {
+            string name = VoucherWithParts();
+            Site.Ajax(Watch, "Clear", "{}");
+            Site.Ajax(Watch, "Record", "{}");
+            string sql = JToken.Parse(Site.Ajax(Export, "ExportVoucherSQL", new JObject { { "voucherName", name } }.ToString())).Value<string>();
+            Site.Ajax(Watch, "Run", "{}");
+
+            JArray calls = JArray.Parse(Site.Ajax(Watch, "GetRecordAll", "{}"));
+            JToken call = Assert.Single(calls, c => (string)c["MethodName"] == "ExportTableDataSQL");
+            Assert.Equal(sql, JToken.Parse((string)call["ReturnValueJSON"]).Value<string>());
+            Assert.Equal(call["ReturnValueJSON"], call["RunReturnVaueJSON"]);
+            Assert.True((bool)call["RunPassed"]);
+        }
+    }
+}

@@ -178,3 +178,55 @@ create table if not exists eap_enumitem (
   code varchar(50),
   name varchar(100)
 );
+
+-- 098 TUFO formulas (QC, QM, FS ... over the ledger): accounts, their parents (each account is its own parent too),
+-- the journal, the periods, the ledger keywords, currencies, enable dates (IFunctionEnable)
+create table if not exists aa_account (
+  id int primary key,
+  code varchar(50),
+  name varchar(200),
+  dcdirection varchar(36),
+  isendnode smallint default 1
+);
+create table if not exists aa_parentaccount (
+  idparent int,
+  idson int
+);
+create table if not exists gl_journal (
+  id serial primary key, code varchar(50), name varchar(200), docid int, entryid int, auxiliaryinfoid int, docno varchar(50),
+  docbusinesstype int, rowno int, summary varchar(200), maker varchar(50), madedate timestamp, auditorname varchar(50),
+  auditdate timestamp, supervisorname varchar(50), supervisorauditdate timestamp, cashiername varchar(50),
+  cashierauditdate timestamp, bookkeepername varchar(50), postdate timestamp, istaxed smallint, seqno int,
+  direction varchar(36), exchangerate numeric, price numeric, createdtime timestamp, sequencenumber int,
+  ispost smallint default 0, year int, currentperiod int, ts varchar(50), updated timestamp, updatedby varchar(50),
+  idclerk int, idcurrency int, idaccount int, idsettlestyle int, quantitydr numeric, idaccountingperiod int,
+  quantitycr numeric, amountdr numeric, amountcr numeric, origamountdr numeric, iddoctype int, origamountcr numeric,
+  periodbeginorigamountdr numeric, periodbeginorigamountcr numeric, periodbeginamountdr numeric,
+  periodbeginamountcr numeric, periodbeginquantitydr numeric, periodbeginquantitycr numeric,
+  isperiodbegin smallint default 0, bizno varchar(50), bizdate timestamp, billno varchar(50), billdate timestamp,
+  duedate timestamp
+);
+create table if not exists sm_period (
+  id serial primary key,
+  currentyear int,
+  currentperiod int,
+  begindate timestamp,
+  enddate timestamp
+);
+create table if not exists gl_keyword (
+  id serial primary key,
+  code varchar(50),
+  word varchar(50),
+  isused smallint default 1,
+  isauxacc smallint default 0
+);
+create table if not exists aa_currency (
+  id serial primary key,
+  code varchar(20),
+  name varchar(50)
+);
+create table if not exists sm_accinformation (
+  sysid varchar(50),
+  name varchar(100),
+  value varchar(200)
+);

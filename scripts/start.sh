@@ -19,8 +19,11 @@ stop() {
   for name in nginx fastcgi; do
     if [ -f "$RUN/$name.pid" ]; then
       pid=$(cat "$RUN/$name.pid")
-      kill "$pid" 2>/dev/null || true
-      for _ in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+      # only the process this script started (a stale pid file may name another process by now)
+      if grep -qaE "nginx|mono" "/proc/$pid/cmdline" 2>/dev/null; then
+        kill "$pid" 2>/dev/null || true
+        for _ in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
+      fi
       rm -f "$RUN/$name.pid"
     fi
   done
@@ -32,9 +35,6 @@ stop) stop; exit 0 ;;
 "") dotnet build UfidaT.slnx -nologo -v q ;;
 *) echo "usage: $0 [--no-build|stop]" >&2; exit 2 ;;
 esac
-
-# 012's captcha page is built beside its project: the site takes it from there
-if [ -f 012_part/bin/Debug/net48/App_Code.CheckCode.dll ]; then cp 012_part/bin/Debug/net48/App_Code.CheckCode.dll site/bin/; fi
 
 stop
 if [ -f scripts/db.sh ]; then bash scripts/db.sh start; fi
@@ -74,12 +74,13 @@ http {
   }
 }
 CONF
-nginx -c "$RUN/nginx.conf" -p "$RUN/" -g "daemon on;"
+nginx -e "$RUN/nginx-error.log" -c "$RUN/nginx.conf" -p "$RUN/" -g "daemon on;"
 
 # ready when the ASP.NET server answers through nginx (the first request compiles the application)
 for _ in $(seq 120); do
   code=$(curl -s -o /dev/null -w '%{http_code}' "http://127.0.0.1:$PORT/checkcode.aspx" || true)
-  case "$code" in 200|302|500) break ;; esac
+  case "$code" in 200|302|500) echo "http://127.0.0.1:$PORT/"; exit 0 ;; esac
   sleep 1
 done
-echo "http://127.0.0.1:$PORT/"
+echo "the site did not answer: see $RUN/fastcgi.log and $RUN/nginx-error.log" >&2
+exit 1

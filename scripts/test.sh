@@ -4,6 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build UfidaT.slnx -nologo -v q
-# the data stand-in (PostgreSQL with the schema) where the tests need it
-[ -f scripts/db.sh ] && bash scripts/db.sh start
+# the web program (and with it the data stand-in, PostgreSQL with the schema) for the tests that go over HTTP
+bash scripts/start.sh --no-build
+trap 'bash scripts/start.sh stop' EXIT
 dotnet test UfidaT.slnx --no-build -nologo

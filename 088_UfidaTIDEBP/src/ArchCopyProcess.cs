@@ -19,6 +19,7 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Interface.Impl;
 using Ufida.T.BAP.Impl;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 
 namespace Ufida.T.IDE.BP
 {

@@ -9,6 +9,7 @@ using Ufida.T.EAP.SystemObject.TongGrid;
 using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.Base;
 using Ufida.T.IDE.Interface;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 
 namespace Ufida.T.IDE.BP
 {

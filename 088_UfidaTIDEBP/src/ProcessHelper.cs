@@ -12,6 +12,7 @@ using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.Interface;
 using Ufida.T.EAP.SystemObject;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 
 namespace Ufida.T.IDE.BP
 {

@@ -19,6 +19,7 @@ using Ufida.T.IDE.BE.Enumerations;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.DBServerOperator.Util;
 using System.Collections;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 
 namespace Ufida.T.IDE.BP
 {

@@ -25,6 +25,7 @@ using Ufida.T.EAP.SystemObject;
 using Ufida.T.DistAn.IntegrationFrame.BP;
 using Ufida.T.EAP.Utils.Factory;
 using Ufida.T.IDE.BP.IDD.AddinMenuCore;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 
 namespace Ufida.T.IDE.BP
 {

@@ -9,6 +9,7 @@ using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.MetaInfo;
 using Ufida.T.EAP.Domains;
+using IVoucherService = Ufida.T.EAP.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the platform one
 
 namespace Ufida.T.IDE.BP
 {

@@ -65,3 +65,20 @@ do $$begin
     create operator + (leftarg = text, rightarg = text, function = textcat);
   end if;
 end$$;
+
+-- A parameter beside another type in a CASE (case when @p is null or @p = '' then 99 else @p end): SQL Server converts
+-- the text to the other branch's type; SqlRewriter writes the branch as sqlserver_as(other, cast(@p as text)).
+create or replace function sqlserver_as(template anyelement, value text) returns anyelement
+  language plpgsql stable as
+  $$begin
+    execute format('select %L::%s', value, pg_typeof(template)) into template;
+    return template;
+  end$$;
+
+-- LIKE over a number compares its text, as SQL Server converts it (ispost like @ispost, isPeriodBegin like '%')
+create or replace function sqlserver_like(a bigint, b text) returns boolean language sql immutable as 'select a::text like b';
+do $$begin
+  if not exists (select 1 from pg_operator where oprname = '~~' and oprleft = 'bigint'::regtype and oprright = 'text'::regtype) then
+    create operator ~~ (leftarg = bigint, rightarg = text, function = sqlserver_like);
+  end if;
+end$$;

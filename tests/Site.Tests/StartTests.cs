@@ -1,5 +1,10 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Net;
+using Ufida.T.EAP.AppStore.LANVAVIA;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MessageCenter.Interface;
 using Xunit;
 
 namespace Site.Tests
@@ -7,6 +12,16 @@ namespace Site.Tests
     [Collection("site")]
     public class StartTests
     {
+        [Fact]
+        public void ApplicationStartRunsToItsEnd()
+        {
+            typeof(global_asax).GetMethod("Application_Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new global_asax(), new object[] { null, EventArgs.Empty });
+
+            Assert.True(InitWebAppManager.Initialized);
+            Assert.Equal(typeof(string), AjaxPro.DTOConverter.DtoFieldTypeProvider(typeof(EnumItem), "Name"));
+            Assert.True(MessageCenterService.HostStarted);
+        }
+
         [Fact]
         public void GateRefusesThePortalBeforeSignInAndLetsTheCaptchaThrough()
         {

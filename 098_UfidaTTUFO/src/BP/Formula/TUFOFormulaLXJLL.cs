@@ -65,7 +65,7 @@ namespace Ufida.T.TUFO.BP.Formula
             List<IParameter> listParams = new List<IParameter>();
             AccountYearBase accYear = new AccountYearBase(args[0], keyWordsList);
             listParams.Add(accYear);
-            PeriodBase period = new PeriodBase(args[1], keyWordsList, accYear);
+            PeriodBase period = new PeriodBase(args[1], keyWordsList, accYear, false);
             listParams.Add(period);
 
             string value = args[2];

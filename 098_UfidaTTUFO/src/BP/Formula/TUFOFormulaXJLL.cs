@@ -70,7 +70,7 @@ namespace Ufida.T.TUFO.BP.Formula
             List<IParameter> listParams = new List<IParameter>();
             AccountYearBase accYear = new AccountYearBase(args[0], keyWordsList);
             listParams.Add(accYear);
-            PeriodBase period = new PeriodBase(args[1], keyWordsList, accYear);
+            PeriodBase period = new PeriodBase(args[1], keyWordsList, accYear, false);
             listParams.Add(period);
             string value = args[2];
             DateTime begindate;
@@ -133,7 +133,7 @@ namespace Ufida.T.TUFO.BP.Formula
         public override UFTable Result()
         {   
             string mysql = string.Empty;
-            ServiceFactory.getService();
+            ServiceFactory.getService(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService));
             PeriodDTO period = new PeriodDTO();
 
             AccountYearBase accountyear = Argslists[0] as AccountYearBase;

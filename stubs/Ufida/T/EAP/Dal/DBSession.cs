@@ -25,6 +25,10 @@ namespace Ufida.T.EAP.Dal
 
         public void addParamenter(DbParameter parameter)
         {
+            // a string goes untyped, as with addParamenter(name, value) below
+            var npgsql = parameter as NpgsqlParameter;
+            if (npgsql != null && npgsql.Value is string)
+                npgsql.NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Unknown;
             parameters.Add(parameter);
         }
 
@@ -40,7 +44,7 @@ namespace Ufida.T.EAP.Dal
 
         public DbDataReader getReader(string sql)
         {
-            NpgsqlCommand command = Command(sql);
+            NpgsqlCommand command = NewCommand(sql);
             try
             {
                 return command.ExecuteReader(transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
@@ -52,9 +56,20 @@ namespace Ufida.T.EAP.Dal
             }
         }
 
+        /// <summary>A command to make parameters with (CreateParameter); the statement itself runs by the methods here.</summary>
+        public DbCommand Command
+        {
+            get { return new NpgsqlCommand(); }
+        }
+
+        public Ufida.T.EAP.Data.UFTable findTable(string sql)
+        {
+            return new Ufida.T.EAP.Data.UFTable(findDataTable(sql));
+        }
+
         public DataTable findDataTable(string sql)
         {
-            NpgsqlCommand command = Command(sql);
+            NpgsqlCommand command = NewCommand(sql);
             try
             {
                 using (NpgsqlDataReader reader = command.ExecuteReader())
@@ -65,14 +80,14 @@ namespace Ufida.T.EAP.Dal
 
         public object findValue(string sql)
         {
-            NpgsqlCommand command = Command(sql);
+            NpgsqlCommand command = NewCommand(sql);
             try { return command.ExecuteScalar(); }
             finally { Done(command); }
         }
 
         public int executeNonQuery(string sql)
         {
-            NpgsqlCommand command = Command(sql);
+            NpgsqlCommand command = NewCommand(sql);
             try { return command.ExecuteNonQuery(); }
             finally { Done(command); }
         }
@@ -129,7 +144,7 @@ namespace Ufida.T.EAP.Dal
             connection = null;
         }
 
-        private NpgsqlCommand Command(string sql)
+        private NpgsqlCommand NewCommand(string sql)
         {
             NpgsqlConnection conn = connection;
             if (conn == null)

@@ -18,6 +18,9 @@ namespace Ufida.T.EAP.Data
 
         public DataTable DataTable { get; set; }
 
+        /// <summary>Where the table is one page of a longer result: the size of the whole.</summary>
+        public PagePara PagePara { get; set; }
+
         public int Count
         {
             get { return DataTable == null ? 0 : DataTable.Rows.Count; }

@@ -12,6 +12,14 @@ namespace Ufida.T.EAP.ErrorInfo
             OperatingValue = operatingValue;
         }
 
+        public BusinessException(string message) : base(message)
+        {
+        }
+
+        public BusinessException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
+
         public string ErrorCode { get; set; }
 
         public string OperatingValue { get; set; }

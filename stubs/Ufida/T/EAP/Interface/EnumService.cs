@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.SystemObject;
 
 namespace Ufida.T.EAP.Interface
 {
@@ -23,7 +22,7 @@ namespace Ufida.T.EAP.Interface
 
         public IList ConcreteExportData(string voucherName, string condition) { throw NotStoodIn(); }
         public void ConcreteImportData(string voucherName, Domains.DTO dto) { throw NotStoodIn(); }
-        public TableInfo GetEnumMetaData(string name) { throw NotStoodIn(); }
+        public SystemObject.TongGrid.TableInfo GetEnumMetaData(string name) { throw NotStoodIn(); }
 
         private static NotSupportedException NotStoodIn()
         {

@@ -1,10 +1,10 @@
-// Stand-in for the platform's table metadata (Ufida.T.EAP.SystemObject.TableInfo) that import/export templates are built from.
+// Stand-in for the platform's table metadata (Ufida.T.EAP.SystemObject.TableInfo): a table of a voucher template.
 using System;
 
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
-    public class TableInfo
+    public class TableInfo : Ufida.T.EAP.Domains.DTO
     {
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
-    public class VoucherInfo
+    public class VoucherInfo : Ufida.T.EAP.Domains.DTO
     {
     }
 }

@@ -11,6 +11,7 @@ using Ufida.T.EAP.RefSet.Interface;
 using Ufida.T.EAP.SystemObject;
 using Ufida.T.BAP.Web.ImportExport;
 using Ufida.T.EAP.SystemObject.TongGrid;
+using TableInfo = Ufida.T.EAP.SystemObject.TongGrid.TableInfo;
 
 namespace Ufida.T.EAP.LANVAVIA
 {

@@ -6,6 +6,6 @@ namespace Ufida.T.BAP.Web.ImportExport
     public interface IAlterTemplateInRunTime
     {
         VoucherInfo AlterTemplate(string voucherName);
-        TableInfo AlterTemplateMetaData(string name);
+        Ufida.T.EAP.SystemObject.TongGrid.TableInfo AlterTemplateMetaData(string name);
     }
 }

@@ -100,6 +100,10 @@ namespace Ufida.T.EAP.Dal.Common
                         if (part < toks.Count && toks[part].Kind == Kind.Word && IsOther(toks, Next(toks, part), ","))
                             toks[part] = new Tok(Kind.Str, "'" + toks[part].Text + "'");
                     }
+                    else if (word == "then")
+                    {
+                        CaseParameter(toks, i);
+                    }
                     else if (word == "convert" && IsOther(toks, Next(toks, i), "("))
                     {
                         Convert(toks, i);
@@ -121,6 +125,45 @@ namespace Ufida.T.EAP.Dal.Common
                 return (semicolon ? s.Substring(0, s.Length - 1) : s) + " limit " + n0 + (semicolon ? ";" : "");
             }
             return sb.ToString();
+        }
+
+        /// <summary>then X else @p end / then @p else X end (X no string) -> the @p branch as sqlserver_as(X, cast(@p as text)): a parameter
+        /// takes the other branch's type, as SQL Server converts it.</summary>
+        private static void CaseParameter(List<Tok> toks, int then)
+        {
+            int els = Branch(toks, then, "else");
+            int end = els < 0 ? -1 : Branch(toks, els, "end");
+            if (end < 0)
+                return;
+            int first = Next(toks, then), last = Next(toks, els);
+            bool paramFirst = IsParameter(toks, first) && Next(toks, first) == els;
+            bool paramLast = IsParameter(toks, last) && Next(toks, last) == end;
+            if (paramFirst == paramLast)
+                return;
+            int from = paramFirst ? last : first, to = paramFirst ? end : els, at = paramFirst ? first : last;
+            string other = string.Concat(toks.GetRange(from, to - from).Select(x => x.Text)).Trim();
+            toks[at] = new Tok(Kind.Other, "sqlserver_as(" + other + ", cast(" + toks[at].Text + " as text))");
+        }
+
+        /// <summary>The next token that is the word at the same level, or -1 when a string, case, when or end comes first.</summary>
+        private static int Branch(List<Tok> toks, int from, string word)
+        {
+            int level = 0;
+            for (int i = Next(toks, from); i < toks.Count; i = Next(toks, i))
+            {
+                if (level == 0 && IsWord(toks, i, word))
+                    return i;
+                if (toks[i].Kind == Kind.Str || IsWord(toks, i, "case") || IsWord(toks, i, "when") || IsWord(toks, i, "end") || IsWord(toks, i, "else"))
+                    return -1;
+                if (IsOther(toks, i, "(")) level++;
+                if (IsOther(toks, i, ")") && --level < 0) return -1;
+            }
+            return -1;
+        }
+
+        private static bool IsParameter(List<Tok> toks, int i)
+        {
+            return i < toks.Count && toks[i].Kind == Kind.Word && toks[i].Text.StartsWith("@");
         }
 
         /// <summary>convert(type, x) -> cast(x as type); convert(char type, x, style) -> to_char(x, format).</summary>

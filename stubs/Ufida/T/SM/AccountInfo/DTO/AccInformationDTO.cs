@@ -8,5 +8,8 @@ namespace Ufida.T.SM.AccountInfo.DTO
     public class AccInformationDTO : AccountInfoDTO
     {
         public string Value { get; set; }
+
+        /// <summary>The period in which the function was enabled.</summary>
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
     }
 }

@@ -1,0 +1,7 @@
+// Namespace that 088 imports and that holds none of the types it uses: it holds no public type.
+namespace Ufida.T.IDE.Impl
+{
+    internal static class NamespaceNote
+    {
+    }
+}

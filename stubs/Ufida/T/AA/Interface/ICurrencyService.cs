@@ -1,0 +1,10 @@
+// Stand-in for the currency archive service interface (Ufida.T.AA.Interface.ICurrencyService).
+using System.Collections;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface ICurrencyService
+    {
+        IList FindList(string whereOql);
+    }
+}

@@ -1,0 +1,133 @@
+// Stand-in for the platform's report SQL interpreter (the work behind ReportSqlInterpreterFactory<T>): builds the select list
+// from the report columns (a column is a report field with an expression in SpecialFields, or an "Alias.Column"), the WHERE
+// clause from the search plan ("Alias.Column" items with a value or a range), and the joins those pieces need from the
+// report's join map. Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Ufida.T.EAP.Report.Model;
+using Ufida.T.EAP.ReportModel;
+using Ufida.T.EAP.QueryExt.DTO;
+using Builder = Ufida.T.BAP.Util.ReportSqlBuilder;
+
+namespace Ufida.T.BAP.BusinessApplication.Report
+{
+    public static class ReportSqlInterpreter
+    {
+        public static ReportSqlResult Interpret(ReportSqlContext context, bool summed)
+        {
+            var select = new List<string>();
+            var groupBy = new List<string>();
+            foreach (ReportTableColumnInfo column in context.ColumnsInfoList)
+            {
+                string field = column.FieldName;
+                if (string.IsNullOrEmpty(field) || context.NoShowFields.Contains(field))
+                    continue;
+                string expression;
+                if (!context.SpecialFields.TryGetValue(field, out expression))
+                    expression = field;
+                string name = field.Substring(field.LastIndexOf('.') + 1);
+                if (summed && column.CanSum == AggregateType.Sum)
+                    select.Add("sum(" + expression + ") as " + name);
+                else
+                {
+                    select.Add(expression + " as " + name);
+                    if (summed)
+                        groupBy.Add(expression);
+                }
+            }
+            var result = new ReportSqlResult
+            {
+                SelectSql = " " + string.Join(",", select.ToArray()) + " ",
+                WhereSql = GetWhereSql(context),
+                GroupBySql = string.Join(",", groupBy.ToArray()),
+                DataAuthSql = string.Empty,
+                OrderBySql = GetOrderBySql(context)
+            };
+            result.JoinSql = GetJoinSql(context, result.SelectSql + result.WhereSql + result.GroupBySql + result.OrderBySql);
+            return result;
+        }
+
+        public static string GetWhereSql(ReportSqlContext context)
+        {
+            var where = new StringBuilder(" where 1=1 ");
+            foreach (SearchPlanItem item in context.SearchPlanItems)
+            {
+                if (item.FieldName == null || !item.FieldName.Contains(".") || !IsAlias(context, item.FieldName.Substring(0, item.FieldName.IndexOf('.'))))
+                    continue;
+                bool hasBegin = !string.IsNullOrEmpty(item.BeginValue), hasEnd = !string.IsNullOrEmpty(item.EndValue);
+                if (hasBegin && hasEnd)
+                    where.Append(" and " + item.FieldName + " between " + Quote(item.BeginValue) + " and " + Quote(item.EndValue));
+                else if (hasBegin)
+                    where.Append(" and " + item.FieldName + " = " + Quote(item.BeginValue));
+                else if (hasEnd)
+                    where.Append(" and " + item.FieldName + " <= " + Quote(item.EndValue));
+            }
+            return where.ToString();
+        }
+
+        private static string GetOrderBySql(ReportSqlContext context)
+        {
+            if (context.SortColumnDict == null || context.SortColumnDict.Count == 0)
+                return string.Empty;
+            return " order by " + string.Join(",", context.SortColumnDict.Select(p => p.Key + " " + p.Value).ToArray());
+        }
+
+        /// <summary>" from root" and, parents first, the joins of every alias the given SQL names.</summary>
+        private static string GetJoinSql(ReportSqlContext context, string sql)
+        {
+            var map = context.FieldsAndLeftTablesMappingInfo;
+            var needed = new List<string>();
+            foreach (Match m in Regex.Matches(sql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
+                Need(map, AliasOf(map, m.Groups[1].Value), needed);
+            string root = map.Keys.FirstOrDefault(k => string.Equals(Value(map[k], Builder.RootKey), "true", StringComparison.OrdinalIgnoreCase));
+            var join = new StringBuilder();
+            if (root != null)
+            {
+                join.Append(" from " + Value(map[root], Builder.TableKey) + " as " + root);
+                context.CurrentLeftTablesCollection[root] = string.Empty;
+            }
+            foreach (string alias in map.Keys.Where(needed.Contains))
+            {
+                if (alias == root)
+                    continue;
+                var entry = map[alias];
+                join.Append(" " + Value(entry, Builder.JoinKey) + " " + Value(entry, Builder.TableKey) + " as " + alias + " on " + Value(entry, Builder.OnKey));
+                context.CurrentLeftTablesCollection[alias] = string.Empty;
+            }
+            return join.ToString() + " ";
+        }
+
+        private static void Need(Dictionary<string, Dictionary<string, string>> map, string alias, List<string> needed)
+        {
+            if (alias == null || needed.Contains(alias))
+                return;
+            needed.Add(alias);
+            foreach (string parent in Value(map[alias], Builder.ParentKey).Split(','))
+                Need(map, AliasOf(map, parent.Trim()), needed);
+        }
+
+        private static bool IsAlias(ReportSqlContext context, string name)
+        {
+            return AliasOf(context.FieldsAndLeftTablesMappingInfo, name) != null;
+        }
+
+        private static string AliasOf(Dictionary<string, Dictionary<string, string>> map, string name)
+        {
+            return map.Keys.FirstOrDefault(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static string Value(Dictionary<string, string> entry, string key)
+        {
+            string value;
+            return entry != null && entry.TryGetValue(key, out value) ? value ?? string.Empty : string.Empty;
+        }
+
+        private static string Quote(string value)
+        {
+            return "'" + value.Replace("'", "''") + "'";
+        }
+    }
+}

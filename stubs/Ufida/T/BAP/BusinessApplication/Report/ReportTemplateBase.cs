@@ -1,0 +1,73 @@
+// Stand-in for the platform's report template pipeline shared by DetailReportTemplateBase, SumReportTemplateBase and
+// ExecutionReportTemplateBase (Ufida.T.BAP.BusinessApplication.Report): InitReportSqlContext -> the interpreter's SQL
+// pieces -> GetReportSql -> CreateDataBaseTableByReportSql (the rows into the work table DbTempTableName, numbered by
+// rowIndex) -> HandleReportQueryResult. In "filter table" mode the pick-list SQL of GetFilterSqlDic fills FilterInfo.
+using System.Collections.Generic;
+using Ufida.T.BAP.Base.Report;
+using Ufida.T.EAP.Dal;
+
+namespace Ufida.T.BAP.BusinessApplication.Report
+{
+    public abstract class ReportTemplateBase<TContext> where TContext : ReportSqlContext, new()
+    {
+        protected TContext sqlContext;
+        protected ReportQueryContext queryContext;
+        protected ReportSqlResult sqlResult;
+
+        public virtual ReportQueryResult Execute(ReportQueryContext c)
+        {
+            queryContext = c;
+            sqlContext = InitReportSqlContext(c);
+            sqlResult = ReportSqlInterpreterFactory<TContext>.GetReportSqlResult(sqlContext);
+            if (c.FilterContext != null && c.FilterContext.IsFilterSearch)
+            {
+                if (c.FilterContext.FilterInfo == null)
+                    c.FilterContext.FilterInfo = new FilterInfo();
+                foreach (KeyValuePair<string, string> pair in GetFilterSqlDic(c.FilterContext, sqlResult))
+                    c.FilterContext.FilterInfo[pair.Key] = DBSessionFactory.getDBSession().findDataTable(pair.Value);
+            }
+            string reportSql = GetReportSql(sqlResult);
+            CreateDataBaseTableByReportSql(reportSql);
+            CreateReportModel();
+            ReportQueryResult result = new ReportQueryResult { DbTempTableName = sqlContext.DbTempTableName };
+            result.RowCount = DBSessionFactory.getDBSession().getCount(sqlContext.DbTempTableName, null);
+            return HandleReportQueryResult(result);
+        }
+
+        protected virtual TContext InitReportSqlContext(ReportQueryContext c)
+        {
+            sqlContext = new ReportSqlContextBuilder<TContext>(c).GenerateReportSqlContext();
+            return sqlContext;
+        }
+
+        protected virtual string GetReportSql(ReportSqlResult sqlResult)
+        {
+            string sql = "select " + sqlResult.SelectSql + sqlResult.JoinSql + sqlResult.WhereSql + sqlResult.DataAuthSql;
+            if (!string.IsNullOrEmpty(sqlResult.GroupBySql))
+                sql += " group by " + sqlResult.GroupBySql;
+            return sql + sqlResult.OrderBySql;
+        }
+
+        /// <summary>Puts the rows of the report SQL into the work table, numbered from 1 by rowIndex.</summary>
+        protected virtual void CreateDataBaseTableByReportSql(string reportSql)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.execute("drop table if exists " + sqlContext.DbTempTableName);
+            session.execute("create table " + sqlContext.DbTempTableName + " as select row_number() over () as rowIndex, reportrows.* from (" + reportSql + ") reportrows");
+        }
+
+        protected virtual Dictionary<string, string> GetFilterSqlDic(FilterContext filterContext, ReportSqlResult sqlResult)
+        {
+            return new Dictionary<string, string>();
+        }
+
+        protected virtual void CreateReportModel()
+        {
+        }
+
+        protected virtual ReportQueryResult HandleReportQueryResult(ReportQueryResult result)
+        {
+            return result;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the platform's data table wrapper (Ufida.T.EAP.Data.UFDataTable): the rows of a search.
+using System;
+using System.Data;
+
+namespace Ufida.T.EAP.Data
+{
+    [Serializable]
+    public class UFDataTable
+    {
+        public UFDataTable(DataTable dataTable)
+        {
+            DataTable = dataTable;
+        }
+
+        public DataTable DataTable { get; set; }
+    }
+}

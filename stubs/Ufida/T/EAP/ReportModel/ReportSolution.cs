@@ -1,0 +1,36 @@
+// Stand-in for the platform's saved report solution (Ufida.T.EAP.ReportModel.ReportSolution): the columns, groupings and search plan of a report as a user saved it.
+using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.QueryExt.DTO;
+
+namespace Ufida.T.EAP.ReportModel
+{
+    [Serializable]
+    public class ReportSolution
+    {
+        private List<ReportTableColumnInfo> columns = new List<ReportTableColumnInfo>();
+        private List<GroupColumnInfo> groupColumnInfos = new List<GroupColumnInfo>();
+
+        public string ID { get; set; }
+        public string Name { get; set; }
+        public string ReportName { get; set; }
+        public string Userdefined { get; set; }
+        public bool IsSum { get; set; }
+        public bool IsGroupSum { get; set; }
+        public bool IsUseUrl { get; set; }
+        public SearchPlanInfo SearchPlanInfo { get; set; }
+
+        /// <summary>The report's columns; a column's FieldName is the report field or an "Alias.Column" of its tables.</summary>
+        public List<ReportTableColumnInfo> Columns
+        {
+            get { return columns; }
+            set { columns = value ?? new List<ReportTableColumnInfo>(); }
+        }
+
+        public List<GroupColumnInfo> GroupColumnInfos
+        {
+            get { return groupColumnInfos; }
+            set { groupColumnInfos = value ?? new List<GroupColumnInfo>(); }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the ledger formula keyword DTO (Ufida.T.GL.DTO.AccessDataFunc.KeyWordDTO): a word of GL_KeyWord (借, 贷, 原币, ...) and its code.
+using System;
+
+namespace Ufida.T.GL.DTO.AccessDataFunc
+{
+    [Serializable]
+    public class KeyWordDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string Word { get; set; }
+    }
+}

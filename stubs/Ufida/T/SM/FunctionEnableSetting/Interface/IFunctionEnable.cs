@@ -1,0 +1,10 @@
+// Stand-in for the function-enable service interface (Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable): when a module's function was enabled.
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.SM.FunctionEnableSetting.Interface
+{
+    public interface IFunctionEnable
+    {
+        AccInformationDTO GetAccountInfo(string moduleName, string functionName);
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the period service interface (Ufida.T.SM.PeriodSetting.Interface.IPeriodService): the periods of the account.
+using System;
+using Ufida.T.SM.PeriodSetting.DTO;
+
+namespace Ufida.T.SM.PeriodSetting.Interface
+{
+    public interface IPeriodService
+    {
+        PeriodDTO GetPeriodInfo(DateTime date);
+        void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
+        PeriodDTO GetFirstPeriodInfo(int year);
+    }
+}

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.FormReport.DTO;
+using Ufida.T.TUFO.BP;
+using Xunit;
+
+namespace Formula.Tests
+{
+    public class LedgerFormulaTests
+    {
+        internal static void Sql(string sql, params object[] values)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            for (int i = 0; i < values.Length; i++)
+                session.addParamenter("p" + i, values[i]);
+            session.executeNonQuery(sql);
+        }
+
+        const string Debit = "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12";
+
+        /// <summary>The year 2031 of a ledger: 6601 (leaves 660101, 660102) and 6602, periods, an opening balance and vouchers.</summary>
+        internal static void Ledger()
+        {
+            Sql("delete from gl_journal where year=2031; delete from aa_account where id between 9001 and 9004; delete from aa_parentaccount where idparent between 9001 and 9004;"
+                + "delete from sm_period where currentyear=2031; delete from sm_accinformation where sysid='SM'");
+            Sql("insert into aa_account(id,code,name,dcdirection,isendnode) values(9001,'6601','A',@p0,0),(9002,'660101','A1',@p0,1),(9003,'660102','A2',@p0,1),(9004,'6602','B','C',1)", Debit);
+            Sql("insert into aa_parentaccount(idparent,idson) values(9001,9002),(9001,9003),(9002,9002),(9003,9003),(9004,9004)");
+            for (int month = 1; month <= 12; month++)
+                Sql("insert into sm_period(currentyear,currentperiod,begindate,enddate) values(2031,@p0,make_date(2031,@p0,1),make_date(2031,@p0,1) + interval '1 month' - interval '1 day')", month);
+            Sql("insert into sm_accinformation(sysid,name,value) values('SM','StdAccount','2031-01-01')");
+            Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,ispost,isperiodbegin,periodbeginamountdr) values(9002,2031,1,'2031-01-01',1,1,100)");
+            foreach (var row in new[] { new[] { 9002, 1, 50, 0, 1 }, new[] { 9003, 2, 0, 20, 1 }, new[] { 9002, 3, 7, 0, 1 }, new[] { 9002, 3, 1000, 0, 0 }, new[] { 9002, 4, 300, 0, 1 }, new[] { 9004, 2, 0, 5, 1 } })
+                Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(@p0,2031,@p1,make_date(2031,@p1,15),@p2,@p3,@p4,0)", row[0], row[1], row[2], row[3], row[4]);
+        }
+
+        static string[] Call(string text, params string[] args)
+        {
+            var list = new List<string>(args) { text.Substring(0, text.IndexOf('(')), text };
+            return list.ToArray();
+        }
+
+        [Fact]
+        public void ReportFormulasOfAnAccountAndPeriodComeFromItsLedgerRows()
+        {
+            Ledger();
+            var keywords = new List<ReportKeyWordsDataDTO>
+            {
+                new ReportKeyWordsDataDTO { KeyName = "keyyear", KeyValue = "2031" },
+                new ReportKeyWordsDataDTO { KeyName = "keymonth", KeyValue = "3" },
+                new ReportKeyWordsDataDTO { KeyName = "keyproof", KeyValue = "" }
+            };
+            var calls = new Dictionary<string, string[]>();
+            foreach (string[] call in new[] { Call("QM(\"6601\",,年,月)", "6601", "", "年", "月"), Call("QM(\"6602\",,年,月)", "6602", "", "年", "月"),
+                Call("QC(\"6601\",,年,月)", "6601", "", "年", "月"), Call("FS(\"6601\",,年,月)", "6601", "", "年", "月"), Call("XYZ(\"6601\")", "6601") })
+                calls.Add(call[call.Length - 1], call);
+
+            Dictionary<string, string> values = new ReportFormulaBP().Invoke(calls, keywords);
+
+            // posted rows only (keyproof), periods up to March (QM), before March (QC), in March (FS)
+            Assert.Equal(137m, decimal.Parse(values["QM(\"6601\",,年,月)"]));
+            Assert.Equal(5m, decimal.Parse(values["QM(\"6602\",,年,月)"]));
+            Assert.Equal(130m, decimal.Parse(values["QC(\"6601\",,年,月)"]));
+            Assert.Equal(7m, decimal.Parse(values["FS(\"6601\",,年,月)"]));
+            Assert.Equal("", values["XYZ(\"6601\")"]);
+        }
+    }
+}

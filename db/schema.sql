@@ -208,6 +208,7 @@ create table if not exists gl_journal (
 );
 create table if not exists sm_period (
   id serial primary key,
+  code varchar(20),
   currentyear int,
   currentperiod int,
   begindate timestamp,
@@ -230,3 +231,256 @@ create table if not exists sm_accinformation (
   name varchar(100),
   value varchar(200)
 );
+-- the cash flow items of vouchers (XJLL, LXJLL)
+create table if not exists gl_doc (
+  id int primary key,
+  idperiod int,
+  voucherdate timestamp,
+  ispost smallint default 0,
+  isinvalidate smallint default 0
+);
+create table if not exists gl_cashflowinfo (
+  iddocdto int,
+  idcashflowitem int,
+  amount numeric
+);
+create table if not exists aa_cashflowitem (
+  id int primary key,
+  code varchar(50),
+  name varchar(200)
+);
+create table if not exists gl_cashflowperiodbegin (
+  idcashflowitem int,
+  periodbeginamount numeric
+);
+
+-- Pages and controls 021-045 (G2): members' card and mobile (032 MemberAccuracyQuery), users' function rights (IHoldFunctionAuthService.IsHasAuth)
+alter table aa_member add column if not exists cardcode varchar(50);
+alter table aa_member add column if not exists mobilephone varchar(50);
+create table if not exists eap_functionauth (
+  userid varchar(36),
+  menucode varchar(50),
+  operation varchar(50)
+);
+-- (021-045) vouchers made after fixed-asset vouchers (026 frm_DeleteAlert); AR/AP opening balances and partners (033 OAResult)
+create table if not exists am_voucherafter (idvoucher varchar(36), vouchertype varchar(50), aftertype varchar(100), aftercode varchar(50));
+create table if not exists aa_partner (id varchar(36) primary key, code varchar(50), name varchar(200));
+create table if not exists arap_originalamount (id varchar(36) primary key);
+create table if not exists arap_originalamount_ardetail (id varchar(36), code varchar(50), idaraporiginalamountdto varchar(36), idpartner varchar(36));
+create table if not exists arap_originalamount_apdetail (id varchar(36), code varchar(50), idaraporiginalamountdto varchar(36), idpartner varchar(36));
+
+-- 052 formula guide: the report function catalog (IReportFormula, IReportFormulaType, IReportFormulaExtend) and the reference
+-- drop-down column settings (VoucherHelper.InitDropDownGridColumns); 028 report import: the template keywords (SetKeyList)
+create table if not exists eap_reportformulatype (
+  typeid varchar(100) primary key,
+  idparent varchar(100),
+  typename varchar(200),
+  isendnode int default 0,
+  typelevel int default 1,
+  subsysid int
+);
+create table if not exists eap_reportformula (
+  formulaid varchar(36) primary key,
+  typeid varchar(100),
+  formulacode varchar(50),
+  formulaname varchar(50),
+  formulatitle varchar(200),
+  formulaformat varchar(1000),
+  formuladescription varchar(1000),
+  formulahelp varchar(1000),
+  example varchar(1000),
+  ishasreference smallint default 0,
+  referenceurl varchar(500),
+  showindex int default 0
+);
+create table if not exists eap_reportformulaextend (
+  subsysid int,
+  extendtype int,
+  pointid varchar(100)
+);
+create table if not exists eap_dropdowncolumnset (
+  refkey varchar(100) primary key,
+  columns varchar(1000),
+  matchmode varchar(10),
+  sortfield varchar(100)
+);
+create table if not exists eap_reportkeywords (
+  templateid varchar(36),
+  keyname varchar(50),
+  keyvalue varchar(200)
+);
+-- (021-045) enumeration items chosen for an inventory's free item (025 FreeitemsEnum, IInventoryService)
+create table if not exists aa_freeitemsavailable (idinventory varchar(36), enumname varchar(100), idenumitem varchar(36));
+
+-- Metadata IDE 059/068/088 (G5): entity definitions and their tables, menus, column-set solutions, enumerations
+create table if not exists eap_dto (
+  id varchar(36) primary key,
+  name varchar(100),
+  title varchar(100),
+  tablename varchar(100),
+  classname varchar(200),
+  idpackage varchar(36),
+  tflag int
+);
+create table if not exists eap_dtoproperty (
+  id varchar(36) primary key,
+  iddto varchar(36),
+  name varchar(100),
+  title varchar(100),
+  type varchar(50),
+  fieldname varchar(100),
+  fieldlength int,
+  definelevel int,
+  "notnull" smallint,
+  sortno int,
+  idtodto varchar(36)
+);
+create table if not exists eap_designtable (id varchar(36) primary key, tablename varchar(100), flag int);
+create table if not exists eap_designdtolog (
+  id varchar(36) primary key,
+  iddto varchar(36),
+  dtoname varchar(100),
+  tablename varchar(100),
+  sqltext text,
+  createtime timestamp
+);
+create table if not exists eap_enum (id varchar(36) primary key, name varchar(100));
+alter table eap_menu add column if not exists id varchar(36);
+alter table eap_menu add column if not exists grade int;
+alter table eap_menu add column if not exists inid varchar(500);
+alter table eap_menu add column if not exists "order" int;
+create table if not exists eap_columnsetsolution (
+  id varchar(36) primary key,
+  name varchar(100),
+  title varchar(100),
+  dtoname varchar(100),
+  tflag int
+);
+create table if not exists eap_columnset (
+  id varchar(36) primary key,
+  solutionid varchar(36),
+  colpos int,
+  field varchar(200),
+  caption varchar(100),
+  fieldtype varchar(50),
+  display smallint,
+  issystem smallint,
+  width int
+);
+
+-- Pages 046-082 (G3): user-enumeration items added on 078 RefFreeEnumItemEdit, free items' name lengths, users' mobile numbers (048)
+alter table eap_enumitem add column if not exists position int default 0;
+alter table eap_enumitem add column if not exists isextend int default 0;
+alter table eap_enumitem add column if not exists isdelete int default 0;
+alter table eap_enum add column if not exists title varchar(100);
+alter table eap_enum add column if not exists isfreevalue int default 0;
+create table if not exists eap_freeitem (name varchar(100) primary key, maxlength int);
+alter table eap_user add column if not exists mobile varchar(20);
+-- 093/094 sales reports: the tables and columns the jobs' SQL reads (input/output VAT report, sales-order trace).
+create table if not exists aa_inventory (id varchar(36) primary key);
+alter table aa_inventory add column if not exists code varchar(50);
+alter table aa_inventory add column if not exists name varchar(200);
+alter table aa_inventory add column if not exists specification varchar(200);
+alter table aa_inventory add column if not exists idunit varchar(36);
+alter table aa_inventory add column if not exists idunitbysale varchar(36);
+alter table aa_inventory add column if not exists islaborcost int default 0;
+create table if not exists aa_inventoryunitprice (idinventory varchar(36), idunit varchar(36), rateofexchange numeric(28,8), changerate numeric(28,8));
+create table if not exists aa_unit (id varchar(36) primary key, name varchar(100));
+create table if not exists aa_marketingorgan (id varchar(36) primary key, code varchar(50), name varchar(200), idparent varchar(36));
+alter table aa_partner add column if not exists customertype varchar(36);
+create table if not exists sm_vouchertype (id varchar(36) primary key, name varchar(100), menucode varchar(20), isneedaudit int);
+create table if not exists eap_fieldauth (userid varchar(36), businesscode varchar(50), fieldcode varchar(100));
+create table if not exists sa_saleinvoice (id varchar(36) primary key, code varchar(50), voucherdate timestamp, idcustomer varchar(36), idmarketingorgan varchar(36), voucherstate varchar(36));
+create table if not exists sa_saleinvoice_b (id varchar(36) primary key, idsaleinvoicedto varchar(36), idinventory varchar(36), basequantity numeric(28,8), taxamount numeric(28,8), batch varchar(50),
+  freeitem0 varchar(100), freeitem1 varchar(100), freeitem2 varchar(100), freeitem3 varchar(100), freeitem4 varchar(100), freeitem5 varchar(100), freeitem6 varchar(100), freeitem7 varchar(100), freeitem8 varchar(100), freeitem9 varchar(100));
+create table if not exists pu_purchaseinvoice (id varchar(36) primary key, code varchar(50), voucherdate timestamp, idpartner varchar(36), idmarketingorgan varchar(36), voucherstate varchar(36));
+create table if not exists pu_purchaseinvoice_b (id varchar(36) primary key, idpurchaseinvoicedto varchar(36), idinventory varchar(36), basequantity numeric(28,8), taxamount numeric(28,8), batch varchar(50),
+  freeitem0 varchar(100), freeitem1 varchar(100), freeitem2 varchar(100), freeitem3 varchar(100), freeitem4 varchar(100), freeitem5 varchar(100), freeitem6 varchar(100), freeitem7 varchar(100), freeitem8 varchar(100), freeitem9 varchar(100));
+create table if not exists sa_saleorder (id varchar(36) primary key, code varchar(50), voucherdate timestamp, idcustomer varchar(36), idmarketingorgan varchar(36), voucherstate varchar(36));
+create table if not exists sa_saleorder_b (id varchar(36) primary key, idsaleorderdto varchar(36), idinventory varchar(36));
+create table if not exists pu_purchaseorder (id varchar(36) primary key, code varchar(50), voucherdate timestamp, idpartner varchar(36), idmarketingorgan varchar(36), voucherstate varchar(36));
+create table if not exists pu_purchaseorder_b (id varchar(36) primary key, idpurchaseorderdto varchar(36), idinventory varchar(36), idbaseunit varchar(36), basequantity numeric(28,8), origtaxamount numeric(28,8), saleorderdetailid varchar(36));
+create table if not exists pu_purchaseorder_trace (idpurchaseorderdetaildto varchar(36), sourcevoucherdetailid varchar(36));
+create table if not exists pu_purchaseorder_sourcerelation (idpurchaseorderdetaildto varchar(36), sourcevoucherdetailid varchar(36));
+create table if not exists eap_searchinfo_ext (
+  id varchar(36) primary key,
+  name varchar(100),
+  code varchar(100),
+  title varchar(100),
+  searchtype int,
+  tflag int
+);
+create table if not exists eap_searchitem_ext (
+  id varchar(36) primary key,
+  searchid varchar(36),
+  fieldname varchar(200),
+  fieldtitle varchar(100),
+  ordernum int
+);
+create table if not exists eap_searchitemctrlinfo_ext (id varchar(36) primary key, itemid varchar(36), idsearchinfo varchar(36), status1 int);
+create table if not exists eap_searchplaninfo_ext (id varchar(36) primary key, searchid varchar(36), planname varchar(100), searchstyle int);
+create table if not exists eap_searchplanitem_ext (id varchar(36) primary key, planid varchar(36), searchitemid varchar(36), ordernum int);
+
+-- Pages 003-020 (Pages1): the member's card (011 ChangeCard)
+alter table aa_member add column if not exists cardcode varchar(50);
+-- 092/096/097 stock and purchase reports: the tables and columns the reports' SQL reads (purchase-invoice execution with
+-- its payments, opening stock).
+alter table pu_purchaseinvoice_b add column if not exists origtaxamount numeric(28,8);
+create table if not exists aa_marketingorgan_ext (id varchar(36) primary key);
+create table if not exists arap_receivepayment (id varchar(36) primary key, code varchar(50), voucherstate varchar(36));
+create table if not exists arap_receivepayment_b (id varchar(36) primary key, idarapreceivepaymentdto varchar(36), voucherdetailid varchar(36));
+create table if not exists arap_detail (id varchar(36) primary key, voucherdetailid varchar(36), origcashamount numeric(28,8),
+  origsettleamount numeric(28,8), cashamount numeric(28,8), settleamount numeric(28,8), auditflag int);
+create table if not exists st_rdrecord (id varchar(36) primary key, code varchar(50), idvouchertype varchar(36), voucherstate varchar(36));
+create table if not exists st_rdrecord_b (id varchar(36) primary key, idrdrecorddto varchar(36), idinventory varchar(36),
+  idbaseunit varchar(36), idsubunit varchar(36), basequantity numeric(28,8));
+create table if not exists eap_package (
+  id varchar(36) primary key,
+  name varchar(100),
+  title varchar(100),
+  ns varchar(100),
+  idparent varchar(36),
+  inid varchar(500),
+  isendnode smallint,
+  tflag int
+);
+create table if not exists eap_viewset (
+  id varchar(36) primary key,
+  idmenu varchar(36),
+  subsystemcode varchar(36),
+  title varchar(100),
+  tflag int
+);
+create table if not exists eap_refset (
+  id varchar(36) primary key,
+  datasourcekey varchar(200),
+  datasourcename varchar(200),
+  datasourcecode varchar(100),
+  solutionid varchar(36),
+  categorydataid varchar(36),
+  returnfieldnames varchar(200),
+  displaytype int,
+  basearchiveurl varchar(500),
+  tflag int
+);
+create table if not exists eap_busoperationmain (
+  id varchar(36) primary key,
+  code varchar(100),
+  name varchar(100),
+  idmenu varchar(36),
+  viewtype varchar(36),
+  tflag int
+);
+create table if not exists eap_busoperation (
+  id varchar(36) primary key,
+  idbusoperationmain varchar(36),
+  code varchar(100),
+  name varchar(100),
+  parentid varchar(36),
+  sourcekey varchar(100),
+  tflag int
+);
+-- (021-045) print template directories and templates (031 LeftDesign, 037 PrintDesign: IPrintService)
+create table if not exists eap_printdir (id varchar(36) primary key, name varchar(100), title varchar(100), menucode varchar(50), modulename varchar(50));
+create table if not exists eap_printtemplate (id varchar(36) primary key, vouchername varchar(100), title varchar(200), isdefault int default 0, isbackup int default 0,
+  isselect int default 1, templatetype int default 0, ts varchar(30));

@@ -59,7 +59,7 @@ public partial class BaiduMarketApp : BaiduMarketAppPageBase
         bool isLogon = false;
         // isLogon is set only by GetPageUrl; the initial false is there because C# requires a
         // value before it is read.
-        string url = GetPageUrl(rootUrl, out isLogon);
+        string url = GetPageUrl(rootUrl, ref isLogon);
         return new Tuple<string, bool>(url, isLogon);
     }
     #endregion

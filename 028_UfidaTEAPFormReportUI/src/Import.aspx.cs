@@ -131,7 +131,7 @@ namespace Ufida.T.EAP.FormReport.UI
             }
             try
             {
-                Utility.RegisterTypeForAjax(typeof(FormReport_Import));
+                AjaxPro.Utility.RegisterTypeForAjax(typeof(FormReport_Import));
             }
             catch (System.Exception ex)
             {

@@ -96,7 +96,7 @@ namespace Ufida.T.SM.UI
         private void ShowTask()
         {
             IMutex Service = (IMutex)ServiceFactory.getService(typeof(IMutex));
-            DataTable dataTable = Service.GetTasks(true, null, null, TaskState.ANY, null, true).DataTable;
+            DataTable dataTable = Service.GetTasks(true, null, null, TaskState.All, null, true).DataTable;
 
             // A null or empty table skips filtering and is bound as it is.
             if (dataTable != null && dataTable.Rows.Count != 0)

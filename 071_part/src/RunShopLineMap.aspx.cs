@@ -14,6 +14,6 @@ public partial class RunShopLineMap : System.Web.UI.Page
         string _appPath = HttpContext.Current.Request.ApplicationPath;
         // ApplicationPath prefixes the path so the include resolves when the site runs under a
         // virtual directory.
-        ScriptManager.RegisterClientScriptInclude(this, GetType(), "RunShopLineMap", _appPath + aa);
+        ScriptManager.RegisterClientScriptInclude(this, GetType(), "RunShopLineMap", _appPath.TrimEnd('/') + aa);
     }
 }

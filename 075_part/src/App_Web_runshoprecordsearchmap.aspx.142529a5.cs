@@ -18,7 +18,7 @@ public class RunShopRecordSearchMap : System.Web.UI.Page, System.Web.SessionStat
         string applicationPath = System.Web.HttpContext.Current.Request.ApplicationPath;
         // ApplicationPath is prepended so the script resolves under a virtual directory; the fixed
         // key registers the include once per page.
-        System.Web.UI.ScriptManager.RegisterClientScriptInclude((System.Web.UI.Page)this, this.GetType(), "RunShopRecordSearchMap", applicationPath + scriptPath);
+        System.Web.UI.ScriptManager.RegisterClientScriptInclude((System.Web.UI.Page)this, this.GetType(), "RunShopRecordSearchMap", applicationPath.TrimEnd('/') + scriptPath);
     }
     public RunShopRecordSearchMap() {
     }

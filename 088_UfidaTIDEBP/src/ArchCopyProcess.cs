@@ -327,7 +327,7 @@ namespace Ufida.T.IDE.BP
             if (ProcessHelper.GetAdvanceConfig(pc, "IsToolBar"))
             {
                 IBusOperationMainService service = ServiceFactory.getService(typeof(IBusOperationMainService)) as IBusOperationMainService;
-                BusOperationMainDTO mdto = service.Copy(pc);
+                service.Copy(pc);
             }
 
             return true;

@@ -10,6 +10,7 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.Base;
 using Ufida.T.IDE.Interface;
 using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
+using TableInfo = Ufida.T.EAP.SystemObject.TongGrid.TableInfo; // both namespaces imported have a TableInfo: this file means the editable grid one
 
 namespace Ufida.T.IDE.BP
 {

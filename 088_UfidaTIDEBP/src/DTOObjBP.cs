@@ -159,7 +159,7 @@ namespace Ufida.T.IDE.BP
             System.Collections.Generic.Dictionary<string, string> dicField = new System.Collections.Generic.Dictionary<string, string>();
             foreach (DTOPropertyDTO d in dto.DTOPropertyDTOs)
             {
-                if (d.Status != Domains.DTOStatus.Deleted)
+                if (d.Status != Ufida.T.EAP.Domains.DTOStatus.Deleted)
                 {
                     if (d.Type.ToLower() == "string" && d.FieldLength == 0)
                     {
@@ -223,7 +223,7 @@ namespace Ufida.T.IDE.BP
                 foreach(DTOPropertyDTO propertydto in dtooBJDTO.DTOPropertyDTOs)
                 {
                     propertydto.ID= Guid.NewGuid();
-                    propertydto.Status = Domains.DTOStatus.New;
+                    propertydto.Status = Ufida.T.EAP.Domains.DTOStatus.New;
                     propertydto.Ts = null;
                 }
             }

@@ -8,6 +8,7 @@ namespace Ufida.T.IDE.BP {
     using Ufida.T.EAP.DTO.Interface;
     using Ufida.T.EAP.MetaInfo;
     using Ufida.T.EAP.Domains;
+    using Ufida.T.EAP.Data; // the UFTable of the persister's SearchTable
 
     public class ReportTableColBP : BusinessEntityBpBase<ReportTableColBE, ReportTableCol>, IReportTableColService {
         public System.Collections.IList FindExportList() {

@@ -16,6 +16,7 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.DataStruct.Context;
+using DBType = Ufida.T.EAP.Dict.DBType; // both namespaces imported have a DBType: this file means the platform one
 
 namespace Ufida.T.IDE.BP
 {

@@ -444,7 +444,7 @@ namespace Ufida.T.IDE.BP
         /// 保存单据和消息的关联信息
         /// </summary>
         /// <param name="pc"></param>
-        private static void SaveVchAssociateInfo(ParamContext pc)
+        internal static void SaveVchAssociateInfo(ParamContext pc)
         {
             // Associations are written only when messaging is enabled. If any association already
             // exists for this voucher type, nothing is added, so a rerun does not duplicate the

@@ -21,6 +21,7 @@ using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Execution;
 using Ufida.T.BAP.Base.BusinessService;
 using Ufida.T.BAP.Base.Common;
+using ReportSolution = Ufida.T.EAP.ReportModel.ReportSolution;
 
 namespace Ufida.T.PU.Report.Service
 {

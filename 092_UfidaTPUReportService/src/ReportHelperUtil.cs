@@ -19,6 +19,7 @@ using System.Data;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.CommonInterface.SystemManagement;
 using Ufida.T.PU.DTO;
+using Ufida.T.PU.Interface;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Privilege.Interface;

@@ -10,6 +10,7 @@ using Ufida.T.BAP.Base.Util;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.BAP.Util;
+using LoginInfoHelper = Ufida.T.BAP.Base.Util.LoginInfoHelper;
 using Ufida.T.Debug;
 using Ufida.T.EAP.DataStruct.QueryExt;
 using Ufida.T.EAP.Dal;

@@ -20,6 +20,7 @@ using Ufida.T.EAP.Query.UI;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.Report.DTO;
 using Ufida.T.EAP.ReportModel;
+using ReportSolution = Ufida.T.EAP.ReportModel.ReportSolution;
 namespace Ufida.T.SA.Report.Service
 {
     /// <summary>

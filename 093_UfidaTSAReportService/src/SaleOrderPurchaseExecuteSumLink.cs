@@ -1,5 +1,7 @@
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.BAP.Util;
+using ReportSearchType = Ufida.T.BAP.Base.ReportSearchType;
+using ReportSqlBuilder = Ufida.T.BAP.BusinessApplication.Report.Util.ReportSqlBuilder;
 using Ufida.T.Business.ReportAop;
 using Ufida.T.EAP.DataStruct.Common;
 using Ufida.T.EAP.DBLayer;

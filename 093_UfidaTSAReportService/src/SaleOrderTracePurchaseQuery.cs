@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Ufida.T.SA.DTO;
 
@@ -19,6 +20,14 @@ namespace Ufida.T.SA.Report.Service
         /// 表体金额字段 (默认是TaxAmount)
         /// </summary>
         protected string origTaxAmountName;
+
+        /// <summary>
+        /// 采购单据的销售订单in条件 (trace table column, no customer restriction)
+        /// </summary>
+        protected string GetSaleOrderInWhereStringForPu(Dictionary<string, object> queryParameters)
+        {
+            return GetSaleOrderInWhereStringForPu(queryParameters, "");
+        }
 
         protected virtual string GetSelectFields()
         {

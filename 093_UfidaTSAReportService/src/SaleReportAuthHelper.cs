@@ -24,7 +24,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public static string GetSaleOrderDetailAuth()
         {
-            ServiceFactory.getService();
+            IAuthHelper SaleAuthHelper = ServiceFactory.getService(typeof(IAuthHelper)) as IAuthHelper;
             List<string> result = new List<string>();
 
             string ret = SaleAuthHelper.GetRowAuth("8af4c088-d60d-4223-b57b-63d7cc935c19"); //限制销售订单客户

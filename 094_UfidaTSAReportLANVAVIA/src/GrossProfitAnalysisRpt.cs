@@ -30,6 +30,7 @@ using Ufida.T.EAP.Report.Business;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.QueryExt.Constants;
 using Ufida.T.BAP.Web.Util;
+using GetSystemOption = Ufida.T.LANVAVIA.Util.GetSystemOption;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.EAP.WebControls;

@@ -19,7 +19,7 @@ using Ufida.T.BAP.Web.Base;
 using Ufida.T.EAP.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SA.Report.Interface;
-using Smart.Web.UI.WebControls.SmartGrid;
+using SmartGrid = Smart.Web.UI.WebControls.SmartGrid;
 using Ufida.T.SA.Interface;
 
 namespace Ufida.T.SA.Report.LANVAVIA
@@ -110,7 +110,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             UFTable table = null;        
             if (searchStyle != "Advanced")
             {
-                table = this.inventoryCentreService.FindPage(ref this.TotalCount, ref this.TotalPage, PageIndex, PageSize, this.searchStyle);
+                table = this.inventoryCentreService.FindPage(out this.TotalCount, out this.TotalPage, PageIndex, PageSize, this.searchStyle);
                 if (table == null)
                 {
                     table = new UFTable();

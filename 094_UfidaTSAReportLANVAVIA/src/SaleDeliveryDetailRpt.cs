@@ -20,6 +20,7 @@ using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.BAP.Constant;
 using Ufida.T.EAP.Report.Model;
 using Ufida.T.SA.Report.Interface;
+using ISaleDeliveryService = Ufida.T.SA.Interface.ISaleDeliveryService;
 using Ufida.T.BAP.Web.Report.UITemplate;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Report.Business;

@@ -19,6 +19,7 @@ using Ufida.T.BAP.Web.Report;
 using Ufida.T.SA.Report.Interface;
 using Ufida.T.BAP.Web.Util;
 using Ufida.T.LANVAVIA.Util;
+using UrlInfo = Ufida.T.BAP.Web.Util.UrlInfo;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SA.Interface;
 using Ufida.T.EAP.Data;

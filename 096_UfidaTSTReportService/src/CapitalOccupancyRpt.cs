@@ -82,8 +82,8 @@ namespace Ufida.T.ST.Report.Service
                 string[] begindates = beginDateStr.Split('.');
                 string[] enddates = endDateStr.Split('.');
                 accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
-                accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), out dtoBeginPeriod);
-                accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), out dtoEndPeriod);
+                accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), ref dtoBeginPeriod);
+                accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), ref dtoEndPeriod);
             }
             else
             {
@@ -107,7 +107,7 @@ namespace Ufida.T.ST.Report.Service
                         }
                         else if ((Convert.ToDateTime(sqlContext.QueryString["begDate"].ToString()) > dtoBeginPeriod.DBegin && Convert.ToDateTime(sqlContext.QueryString["begDate"].ToString()) < dtoEndPeriod.DEnd))
                         {
-                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["begDate"].ToString(), out dtoBeginPeriod);
+                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["begDate"].ToString(), ref dtoBeginPeriod);
                         }
                         // If the requested end date is on or before the start of the system's
                         // first period, the range is collapsed to the same year-1000 placeholder.
@@ -119,7 +119,7 @@ namespace Ufida.T.ST.Report.Service
                         }
                         else if ((Convert.ToDateTime(sqlContext.QueryString["endDate"]) < dtoEndPeriod.DEnd && Convert.ToDateTime(sqlContext.QueryString["endDate"]) > dtoBeginPeriod.DBegin))
                         {
-                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["endDate"].ToString(), out dtoEndPeriod);
+                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["endDate"].ToString(), ref dtoEndPeriod);
                         }
                     }
                     else if (!string.IsNullOrEmpty(sqlContext.QueryString["begDate"]) && string.IsNullOrEmpty(sqlContext.QueryString["endDate"]))
@@ -132,7 +132,7 @@ namespace Ufida.T.ST.Report.Service
                         }
                         else if ((Convert.ToDateTime(sqlContext.QueryString["begDate"].ToString()) > dtoBeginPeriod.DBegin && Convert.ToDateTime(sqlContext.QueryString["begDate"].ToString()) < dtoEndPeriod.DEnd))
                         {
-                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["begDate"].ToString(), out dtoBeginPeriod);
+                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["begDate"].ToString(), ref dtoBeginPeriod);
                         }
                     }
                     else if (string.IsNullOrEmpty(sqlContext.QueryString["begDate"]) && !string.IsNullOrEmpty(sqlContext.QueryString["endDate"]))
@@ -145,7 +145,7 @@ namespace Ufida.T.ST.Report.Service
                         }
                         else if ((Convert.ToDateTime(sqlContext.QueryString["endDate"]) < dtoEndPeriod.DEnd && Convert.ToDateTime(sqlContext.QueryString["endDate"]) > dtoBeginPeriod.DBegin))
                         {
-                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["endDate"].ToString(), out dtoEndPeriod);
+                            STSqlHelper.GetManageFullViewPeriod(sqlContext.QueryString["endDate"].ToString(), ref dtoEndPeriod);
                         }
                     }
                     sqlResult.WhereSql += STSqlHelper.GetManageFullViewArgu("RDRecord.VoucherDate", "RDRecord.IdmarketingOrgan", "IdCustomerType", false);
@@ -167,8 +167,8 @@ namespace Ufida.T.ST.Report.Service
                     string[] begindates = beginDateStr.Split('-');
                     string[] enddates = endDateStr.Split('-');
                     accountInfo = ServiceFactory.getService(typeof(AccountInfo)) as AccountInfo;
-                    accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), out dtoBeginPeriod);
-                    accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), out dtoEndPeriod);
+                    accountInfo.GetPeriodInfo(Convert.ToInt32(begindates[0]), Convert.ToInt32(begindates[1]), ref dtoBeginPeriod);
+                    accountInfo.GetPeriodInfo(Convert.ToInt32(enddates[0]), Convert.ToInt32(enddates[1]), ref dtoEndPeriod);
                 }
                 else
                 {

@@ -228,7 +228,7 @@ namespace Ufida.T.ST.Report.Service
             bool isGroup = false;
             // When grouping by marketing organization, the level columns are stripped from the
             // first query further down.
-            GroupColInfo groupCol1 = sqlContext.GroupColInfoCollection.GetGroupInfo("marketingOrganID");
+            GroupColumnInfo groupCol1 = sqlContext.GroupColInfoCollection.GetGroupInfo("marketingOrganID");
             if (groupCol1 != null)
             {
                 isGroup = true;

@@ -30,17 +30,8 @@ namespace Ufida.T.ST.Report.Service
     ///<summary>
     ///汇总统计表
     ///</summary>
-    public class RDSSummaryRpt : SumReportTemplateBase
+    public partial class RDSSummaryRpt : SumReportTemplateBase
     {
-        private bool isHWareHouse = false;
-        private bool isHInventoryClass = false;
-        private bool isHPartnerClass = false;
-        private bool isHDepartment = false;
-        private bool isHRDStyle = false;
-        private bool isHVoucherType = false;
-        private bool isHBusinessType = false;
-        private bool isHMarketingOrgan = false;
-        private IList<GroupColumnInfo> groupColumnInfo;
         //选择的业务状态
         private string GetBusinessStateSQL(string businessStateCode, DateTime begionDate, DateTime endDate,bool isAudit)
         {
@@ -292,7 +283,6 @@ namespace Ufida.T.ST.Report.Service
 
 
         private string DefaultUnit = "idUnitByStock";
-        private string idUnit;
         private int QuantityPrecision = BusinessContext.Current.AccountInfo.QuantityPrecision;
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Text;
 using System.Data;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.EAP.DataStruct.Entity;
 using Ufida.T.BAP.Base.Report.FieldDescriptors.ReferenceDescriptors;
 using Ufida.T.BAP.Base.Report.DataAuthFilterStrategy;
@@ -108,7 +109,7 @@ namespace Ufida.T.ST.Report.Service
             }
             #endregion
 
-            string whereAdd = Ufida.T.ScmPub.STSqlHelper.GetChildMarketingOrganSql("RRecord.IdmarketingOrgan", "", sqlContext.SearchPlanInfo);
+            string whereAdd = STSqlHelper.GetChildMarketingOrganSql("RRecord.IdmarketingOrgan", "", sqlContext.SearchPlanInfo);
             sqlResult.WhereSql += whereAdd;
 
             #endregion

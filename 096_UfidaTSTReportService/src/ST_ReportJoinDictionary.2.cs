@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Ufida.T.BAP.Util;
+namespace Ufida.T.ST.Report.Service
+{
 
 
 
@@ -258,4 +260,5 @@ using Ufida.T.BAP.Util;
         #endregion
 
     
+}
 }

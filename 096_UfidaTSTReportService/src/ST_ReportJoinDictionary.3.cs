@@ -2,6 +2,8 @@ using Ufida.T.BAP.Util;
 using Ufida.T.EAP.DataStruct.Entity;
 using System;
 using System.Collections.Generic;
+namespace Ufida.T.ST.Report.Service
+{
 
 public partial class ST_ReportJoinDictionary
 {
@@ -214,4 +216,5 @@ public partial class ST_ReportJoinDictionary
 		dictionary["Brand"] = ReportSqlBuilder.GetLeftTableMapping("(select * from eap_EnumItem where idEnum='EF52800F-15D8-4154-9434-3E749B00FD37' )   ", " left join ", "Inventory", "Brand.ID=Inventory.productInfo", "false");
 		return dictionary;
 	}
+}
 }

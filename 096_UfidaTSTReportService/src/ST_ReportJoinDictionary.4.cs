@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Ufida.T.BAP.Util;
+namespace Ufida.T.ST.Report.Service
+{
 
 /// <summary>
 /// 存放报表LeftJoin配置的静态类
@@ -251,4 +253,5 @@ public partial class ST_ReportJoinDictionary
         return leftJoinDictionary;
     }
     #endregion
+}
 }

@@ -7,7 +7,7 @@ namespace Ufida.T.ST.Report.Service
     /// <summary>
     /// 报表左连接关系
     /// </summary>
-    public class ST_ReportJoinDictionary
+    public partial class ST_ReportJoinDictionary
     {
         #region 获取不同报表的左连接关系
 

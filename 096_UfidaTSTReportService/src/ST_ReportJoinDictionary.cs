@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Ufida.T.BAP.Util;
+namespace Ufida.T.ST.Report.Service
+{
 
 public partial class ST_ReportJoinDictionary {
     #region 销售出库单
@@ -497,4 +499,5 @@ public partial class ST_ReportJoinDictionary {
         return GetBaseRDSumLeftJoinDictionary();
     }
     #endregion
+}
 }

@@ -280,7 +280,7 @@ namespace Ufida.T.ST.Report.Service
                 // re-dated to the day before the first period starts. That places them in the
                 // oldest bracket.
                 VoucherDateExp = "(CASE WHEN ( rddirectionflag = 0 AND BaseQuantity < 0) THEN '{0}' ELSE voucherdate END)";
-                firstPeriodBeginTime = Ufida.T.BAP.BusinessApplication.Report.ReportDateHelper.GetSysBeginPeriodDTO().BeginDate;
+                firstPeriodBeginTime = ReportDateHelper.GetSysBeginPeriodDTO().BeginDate;
                 firstPeriodEndTime = firstPeriodBeginTime.AddDays(-1);
                 // Example: a first period starting on the 1st of a month yields the last day of
                 // the previous month at midnight.

@@ -7,6 +7,7 @@ using Ufida.T.EAP.ReportModel;
 using Ufida.T.ST.DTO;
 using Ufida.T.EAP.Report.Interface;
 using Ufida.T.EAP.Report.DTO;
+using ReportSolution = Ufida.T.EAP.ReportModel.ReportSolution;
 using Ufida.T.EAP.Aop;
 using AjaxPro;
 using System.Web;

@@ -133,6 +133,16 @@ namespace Ufida.T.ST.Report.LANVAVIA
     }
 }
 namespace Ufida.T.ST.Report.LANVAVIA {
+    using System;
+    using Ufida.T.BAP.Web.Report;
+    using Ufida.T.EAP.Report.Interface;
+    using Ufida.T.EAP.SearchControl;
+    using Ufida.T.EAP.WebControls;
+    using Ufida.T.BAP.Util;
+    using Ufida.T.EAP.Aop;
+    using Ufida.T.EAP.ReportModel;
+    using Ufida.T.SCM.Base;
+    using Ufida.T.ST.Interface;
     internal class CapitalOccupancyRptSearch : TReportSearchViewBase
     {
         public override void InitPage()
@@ -887,6 +897,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
     using Ufida.T.CBO.Financial.DTO;
     using Ufida.T.ST.DTO;
     using Ufida.T.ST.Report.DTO;
+    using ReportSolution = Ufida.T.EAP.ReportModel.ReportSolution;
 
     internal class CurrentStockRptSearch : ReportWithSimpleSearch
     {

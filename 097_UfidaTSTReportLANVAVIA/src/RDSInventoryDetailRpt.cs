@@ -21,6 +21,7 @@ using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.Udf;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.WebControls;
+using Ufida.T.EAP.SearchControl;
 using Ufida.T.EAP.Report.Control;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;

@@ -4,6 +4,7 @@ using Ufida.T.EAP.Report.Model;
 using Ufida.T.EAP.Report.DTO;
 using Ufida.T.EAP.Report.Control;
 using Ufida.T.BAP.Web.Report;
+using Ufida.T.EAP.SearchControl;
 using Ufida.T.ST.Report.BP;
 using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.QueryExt.DTO;

@@ -7,6 +7,7 @@ using Ufida.T.EAP.Report.Model;
 using Ufida.T.BAP.WCFServiceTest.CommonService;
 using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.Report.DTO;
+using ReportSolution = Ufida.T.EAP.ReportModel.ReportSolution;
 using System.Collections;
 using Ufida.T.ST.Report.LANVAVIA.Util;
 

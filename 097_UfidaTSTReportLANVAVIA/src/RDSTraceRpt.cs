@@ -28,6 +28,7 @@ using Ufida.T.EAP.Aop;
 using AjaxPro;
 using Ufida.T.BAP.Web;
 using Ufida.T.BAP.Web.Util;
+using UrlInfo = Ufida.T.BAP.Web.Util.UrlInfo;
 namespace Ufida.T.ST.Report.LANVAVIA
 {
     /// <summary>
@@ -431,7 +432,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         // <returns></returns>
         private bool IsFloatUnit(string idunitGroup)
         {
-            IUnitService unitService = ServiceFactory.getService("Ufida.T.AA.Interface.IUnitService") as IUnitService;
+            IUnitService unitService = ServiceFactory.getService(typeof(IUnitService)) as IUnitService;
             // Single quotes are doubled so the group ID cannot end the string literal early; null
             // becomes an empty ID.
             IList idList = unitService.FindList("isMainUnit=0 and idUnitGroup = '" + (idunitGroup ?? string.Empty).Replace("'", "''") + "'");
@@ -454,7 +455,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         // <returns></returns>
         private InventoryDTO GetInventoryDTOByCode(string code)
         {
-            IInventoryService service = ServiceFactory.getService("Ufida.T.AA.Interface.IInventoryService") as IInventoryService;
+            IInventoryService service = ServiceFactory.getService(typeof(IInventoryService)) as IInventoryService;
             // Quotes are doubled as in IsFloatUnit, and only the first match is returned.
             IList idList = service.FindList("InventoryDTO.Code = '" + (code ?? string.Empty).Replace("'", "''") + "'");
             if (idList != null && idList.Count > 0)

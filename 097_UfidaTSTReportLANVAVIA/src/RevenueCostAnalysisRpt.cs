@@ -8,6 +8,7 @@ using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.Web.Util;
 using Ufida.T.LANVAVIA.UA;
+using Ufida.T.EAP.ReportModel;
 
 namespace Ufida.T.ST.Report.LANVAVIA
 {

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using Ufida.T.BAP.Base;
+using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.FormReport.DTO;
 using Ufida.T.TUFO.BP;
@@ -6,8 +9,16 @@ using Xunit;
 
 namespace Formula.Tests
 {
+    [Collection("periods")]
     public class LedgerFormulaTests
     {
+        static LedgerFormulaTests()
+        {
+            // the web application a page runs in, as a host sets it (Mono's configuration reads it when a page is made)
+            AppDomain.CurrentDomain.SetData(".appPath", System.IO.Path.GetTempPath());
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+
         internal static void Sql(string sql, params object[] values)
         {
             DBSession session = DBSessionFactory.getDBSession();
@@ -19,7 +30,7 @@ namespace Formula.Tests
         const string Debit = "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12";
 
         /// <summary>The year 2031 of a ledger: 6601 (leaves 660101, 660102) and 6602, periods, an opening balance and vouchers.</summary>
-        internal static void Ledger()
+        static void Ledger()
         {
             Sql("delete from gl_journal where year=2031; delete from aa_account where id between 9001 and 9004; delete from aa_parentaccount where idparent between 9001 and 9004;"
                 + "delete from sm_period where currentyear=2031; delete from sm_accinformation where sysid='SM'");
@@ -28,9 +39,15 @@ namespace Formula.Tests
             for (int month = 1; month <= 12; month++)
                 Sql("insert into sm_period(currentyear,currentperiod,begindate,enddate) values(2031,@p0,make_date(2031,@p0,1),make_date(2031,@p0,1) + interval '1 month' - interval '1 day')", month);
             Sql("insert into sm_accinformation(sysid,name,value) values('SM','StdAccount','2031-01-01')");
+            Sql("delete from gl_cashflowinfo where iddocdto between 9001 and 9003; delete from gl_doc where id between 9001 and 9003; delete from aa_cashflowitem where id=9001;"
+                + "insert into aa_cashflowitem(id,code,name) values(9001,'901','sales receipts');"
+                + "insert into gl_doc(id,idperiod,voucherdate,ispost) select 9000 + p, id, make_date(2031,3,p*5), case when p=3 then 0 else 1 end from sm_period, generate_series(1,3) p where currentyear=2031 and currentperiod=3;"
+                + "insert into gl_cashflowinfo(iddocdto,idcashflowitem,amount) values(9001,9001,40),(9002,9001,2),(9003,9001,500)");
+            Sql("delete from gl_keyword where word in ('借','贷'); insert into gl_keyword(code,word) values('debit','借'),('credit','贷')");
             Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,ispost,isperiodbegin,periodbeginamountdr) values(9002,2031,1,'2031-01-01',1,1,100)");
             foreach (var row in new[] { new[] { 9002, 1, 50, 0, 1 }, new[] { 9003, 2, 0, 20, 1 }, new[] { 9002, 3, 7, 0, 1 }, new[] { 9002, 3, 1000, 0, 0 }, new[] { 9002, 4, 300, 0, 1 }, new[] { 9004, 2, 0, 5, 1 } })
                 Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(@p0,2031,@p1,make_date(2031,@p1,15),@p2,@p3,@p4,0)", row[0], row[1], row[2], row[3], row[4]);
+            Sql("delete from aa_currency where id=9001; insert into aa_currency(id,code,name) values(9001,'USD','US dollar'); update gl_journal set idcurrency=9001 where idaccount=9004");
         }
 
         static string[] Call(string text, params string[] args)
@@ -43,6 +60,7 @@ namespace Formula.Tests
         public void ReportFormulasOfAnAccountAndPeriodComeFromItsLedgerRows()
         {
             Ledger();
+            BusinessContext.Current.UserInfo = new UserInfo { AccountantYear = 2031, LoginDate = new DateTime(2031, 3, 10) };
             var keywords = new List<ReportKeyWordsDataDTO>
             {
                 new ReportKeyWordsDataDTO { KeyName = "keyyear", KeyValue = "2031" },
@@ -51,16 +69,24 @@ namespace Formula.Tests
             };
             var calls = new Dictionary<string, string[]>();
             foreach (string[] call in new[] { Call("QM(\"6601\",,年,月)", "6601", "", "年", "月"), Call("QM(\"6602\",,年,月)", "6602", "", "年", "月"),
-                Call("QC(\"6601\",,年,月)", "6601", "", "年", "月"), Call("FS(\"6601\",,年,月)", "6601", "", "年", "月"), Call("XYZ(\"6601\")", "6601") })
+                Call("QM(\"6601\",\"USD\",年,月)", "6601", "USD", "年", "月"), Call("QM(\"6602\",\"USD\",年,月)", "6602", "USD", "年", "月"),
+                Call("QC(\"6601\",,年,月)", "6601", "", "年", "月"), Call("FS(\"6601\",,年,月)", "6601", "", "年", "月"),
+                Call("FS(\"6601\",,年,2,贷)", "6601", "", "年", "2", "贷"),
+                Call("XJLL(年,月,,,\"901\")", "年", "月", "", "", "901"), Call("XYZ(\"6601\")", "6601") })
                 calls.Add(call[call.Length - 1], call);
 
             Dictionary<string, string> values = new ReportFormulaBP().Invoke(calls, keywords);
 
-            // posted rows only (keyproof), periods up to March (QM), before March (QC), in March (FS)
+            // posted rows only (keyproof), periods up to March (QM), before March (QC), in March (FS), the credit side (贷) in February,
+            // the cash flow item in March (XJLL), in US dollars
             Assert.Equal(137m, decimal.Parse(values["QM(\"6601\",,年,月)"]));
             Assert.Equal(5m, decimal.Parse(values["QM(\"6602\",,年,月)"]));
+            Assert.Equal(0m, decimal.Parse(values["QM(\"6601\",\"USD\",年,月)"]));
+            Assert.Equal(5m, decimal.Parse(values["QM(\"6602\",\"USD\",年,月)"]));
             Assert.Equal(130m, decimal.Parse(values["QC(\"6601\",,年,月)"]));
             Assert.Equal(7m, decimal.Parse(values["FS(\"6601\",,年,月)"]));
+            Assert.Equal(20m, decimal.Parse(values["FS(\"6601\",,年,2,贷)"]));
+            Assert.Equal(42m, decimal.Parse(values["XJLL(年,月,,,\"901\")"]));
             Assert.Equal("", values["XYZ(\"6601\")"]);
         }
     }

@@ -133,7 +133,7 @@ namespace Ufida.T.TUFO.BP.Formula
         public override UFTable Result()
         {   
             string mysql = string.Empty;
-            ServiceFactory.getService(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService));
+            ServiceFactory.getService();
             PeriodDTO period = new PeriodDTO();
 
             AccountYearBase accountyear = Argslists[0] as AccountYearBase;

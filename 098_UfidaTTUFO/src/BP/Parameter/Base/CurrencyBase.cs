@@ -14,18 +14,20 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
     public class CurrencyBase : IParameter
     {
         /// <summary>
-        /// Holds either the currency code as entered or, once resolved, its id. Each read of
-        /// CurrencyCode passes the current value through GetCurrencyIdByCode again.
+        /// Holds either the currency code as entered or, once resolved, its id. The code is
+        /// passed through GetCurrencyIdByCode once.
         /// </summary>
         private string _currencycode;
+        private bool _resolved;
         public string CurrencyCode
         {
             get
             {
                 // An empty value means no currency filter and skips the lookup.
-                if (!string.IsNullOrEmpty(_currencycode))
+                if (!string.IsNullOrEmpty(_currencycode) && !_resolved)
                 {
                     _currencycode = Ufida.T.TUFO.BP.Common.FormulaUtil.GetCurrencyIdByCode(_currencycode);
+                    _resolved = true;
                     if (string.IsNullOrEmpty(_currencycode))
                     {
                         throw new Exception("程序员查看：找不到币种");
@@ -55,10 +57,11 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
         /// <returns></returns>
         public virtual bool Verify()
         {
-            // Verify resolves in place, so a later read looks up the already-resolved id.
-            if (!string.IsNullOrEmpty(_currencycode))
+            // Verify resolves in place, so a later read returns the already-resolved id.
+            if (!string.IsNullOrEmpty(_currencycode) && !_resolved)
             {
                 _currencycode = Ufida.T.TUFO.BP.Common.FormulaUtil.GetCurrencyIdByCode(_currencycode);
+                _resolved = true;
                 if (string.IsNullOrEmpty(_currencycode))
                 {
                     return false;

@@ -1,5 +1,7 @@
 // Stand-in for the third-party grid control (Smart.Web.UI.WebControls.SmartGrid, not served by a registry): its column lists.
 using System.Collections.Generic;
+using System.Data;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace Smart.Web.UI.WebControls
@@ -11,5 +13,29 @@ namespace Smart.Web.UI.WebControls
 
         public List<SmartGridColumn> Columns { get { return columns; } }
         public List<SmartGridColumn> FrozenColumns { get { return frozenColumns; } }
+        public bool ColumnSizeable { get; set; }
+        public object DataSource { get; set; }
+
+        /// <summary>The bound DataTable's rows, one cell a column (all the table's columns when none is set).</summary>
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            DataTable table = DataSource as DataTable ?? (DataSource as DataView)?.ToTable();
+            if (table == null)
+                return;
+            var fields = new List<string>();
+            foreach (SmartGridColumn column in frozenColumns) fields.Add(column.DataField);
+            foreach (SmartGridColumn column in columns) fields.Add(column.DataField);
+            if (fields.Count == 0)
+                foreach (DataColumn column in table.Columns) fields.Add(column.ColumnName);
+            writer.Write("<table>");
+            foreach (DataRow row in table.Rows)
+            {
+                writer.Write("<tr>");
+                foreach (string field in fields)
+                    writer.Write("<td>" + System.Web.HttpUtility.HtmlEncode(table.Columns.Contains(field) ? row[field].ToString() : "") + "</td>");
+                writer.Write("</tr>");
+            }
+            writer.Write("</table>");
+        }
     }
 }

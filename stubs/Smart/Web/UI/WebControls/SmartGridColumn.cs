@@ -25,5 +25,8 @@ namespace Smart.Web.UI.WebControls
         public string BooleanText { get; set; }
         public string ColumnType { get; set; }
         public bool ReadOnly { get; set; }
+        public string ColumnName { get; set; }
+        /// <summary>The id of the definition behind the column (a designer's delete target).</summary>
+        public string DelID { get; set; }
     }
 }

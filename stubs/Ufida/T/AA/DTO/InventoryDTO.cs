@@ -6,5 +6,23 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Shorthand { get; set; }
+        public string InventoryDescript { get; set; }
+        public decimal LatestCost { get; set; }
+        public decimal AvagCost { get; set; }
+        public bool IsSale { get; set; }
+        public bool IsMadeSelf { get; set; }
+        public bool IsMadeRequest { get; set; }
+        public bool IsPurchase { get; set; }
+        public bool IsMaterial { get; set; }
+        public bool IsSuite { get; set; }
+        public bool IsLaborCost { get; set; }
+        public bool Disabled { get; set; }
+        public string Code { get; set; }
+        public string Name { get; set; }
+        public string Specification { get; set; }
+        public UnitDTO Unit { get; set; }
+        public UnitGroupDTO UnitGroup { get; set; }
+        public object IdUnitByStock { get; set; }
     }
 }

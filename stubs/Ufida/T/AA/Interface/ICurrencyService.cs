@@ -5,6 +5,7 @@ namespace Ufida.T.AA.Interface
 {
     public interface ICurrencyService
     {
+        Ufida.T.AA.DTO.CurrencyDTO FindById(object id);
         IList FindList(string whereOql);
     }
 }

@@ -34,5 +34,11 @@ namespace Ufida.T.BAP.Base
                     threadUser = value;
             }
         }
+
+        /// <summary>The account-information service of the signed-in account.</summary>
+        public Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo AccountInfo
+        {
+            get { return (Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)); }
+        }
     }
 }

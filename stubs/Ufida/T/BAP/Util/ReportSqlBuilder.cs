@@ -11,18 +11,33 @@ namespace Ufida.T.BAP.Util
         public const string OnKey = "On";
         public const string RootKey = "IsRoot";
 
+        public static Dictionary<string, string> GetLeftTableMapping(string table, string join, string parents, string on)
+        {
+            return GetLeftTableMapping(table, join, parents, on, "false");
+        }
+
         /// <summary>table: a table name or "(subquery)"; join: " from" for the root, else the join keyword;
         /// parents: the aliases (comma separated) the join condition needs; isRoot: "true" for the root.</summary>
         public static Dictionary<string, string> GetLeftTableMapping(string table, string join, string parents, string on, string isRoot)
         {
             return new Dictionary<string, string>
             {
-                { TableKey, table == null ? string.Empty : table.Trim() },
+                { TableKey, table ?? string.Empty },
                 { JoinKey, join == null ? string.Empty : join.Trim() },
                 { ParentKey, parents ?? string.Empty },
                 { OnKey, on ?? string.Empty },
                 { RootKey, isRoot ?? "false" }
             };
+        }
+
+        /// <summary>A drill-down to one node of a class tree: " and column in (...)" of the node and the nodes under it,
+        /// from the tree's parent table (rows id, idparent).</summary>
+        public static string GetLevelSql(string levelKey, string parentTable, string column)
+        {
+            if (string.IsNullOrEmpty(levelKey))
+                return string.Empty;
+            string key = "'" + levelKey.Replace("'", "''") + "'";
+            return " and (" + column + "=" + key + " or " + column + " in (select id from " + parentTable + " where idparent=" + key + "))";
         }
     }
 }

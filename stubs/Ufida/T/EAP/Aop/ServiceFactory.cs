@@ -18,12 +18,24 @@ namespace Ufida.T.EAP.Aop
         private static readonly Dictionary<Type, Type> implementations = new Dictionary<Type, Type>();
         private static List<Type> classes;
 
+        [ThreadStatic]
+        private static HashSet<Type> making;
+
         public static object getService(Type serviceType)
         {
             Type impl = FindImplementation(serviceType);
             if (impl == null)
                 return null;
-            object service = Activator.CreateInstance(impl);
+            // A service whose making asks for its own service (a field set from getService of its own interface) gets a proxy
+            // that makes the service at its first call, instead of making itself again without end.
+            if (making == null)
+                making = new HashSet<Type>();
+            if (serviceType.IsInterface && making.Contains(impl))
+                return new LazyProxy(serviceType).GetTransparentProxy();
+            object service;
+            making.Add(impl);
+            try { service = Activator.CreateInstance(impl); }
+            finally { making.Remove(impl); }
             // While someone watches the calls (BeforeInvoke/AfterInvoke), an interface is served through a proxy that tells them.
             if (serviceType.IsInterface && (BeforeInvoke != null || AfterInvoke != null))
                 return new InvokeProxy(serviceType, service).GetTransparentProxy();
@@ -68,6 +80,34 @@ namespace Ufida.T.EAP.Aop
                 try
                 {
                     return new ReturnMessage(method.Invoke(getService(type), (object[])call.Args[3]), null, 0, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException e)
+                {
+                    return new ReturnMessage(e.InnerException, call);
+                }
+            }
+        }
+
+        private class LazyProxy : RealProxy
+        {
+            private readonly Type serviceType;
+            private object service;
+
+            public LazyProxy(Type serviceType) : base(serviceType)
+            {
+                this.serviceType = serviceType;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (service == null)
+                    service = getService(serviceType);
+                object[] args = call.Args;
+                try
+                {
+                    object result = call.MethodBase.Invoke(service, args);
+                    return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
                 }
                 catch (TargetInvocationException e)
                 {

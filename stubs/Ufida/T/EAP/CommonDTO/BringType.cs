@@ -4,6 +4,8 @@ namespace Ufida.T.EAP.CommonDTO
     public enum BringType
     {
         Normal,
-        PAGE
+        PAGE,
+        ProcessData,
+        GeneralBringType
     }
 }

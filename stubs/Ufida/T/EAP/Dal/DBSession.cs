@@ -8,6 +8,7 @@ using System.Data;
 using System.Data.Common;
 using Npgsql;
 using Ufida.T.EAP.Dal.Common;
+using Ufida.T.EAP.Data;
 
 namespace Ufida.T.EAP.Dal
 {
@@ -47,7 +48,7 @@ namespace Ufida.T.EAP.Dal
             NpgsqlCommand command = NewCommand(sql);
             try
             {
-                return command.ExecuteReader(transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default);
+                return Run(command, () => command.ExecuteReader(transaction == null ? CommandBehavior.CloseConnection : CommandBehavior.Default));
             }
             catch (Exception)
             {
@@ -62,17 +63,12 @@ namespace Ufida.T.EAP.Dal
             get { return new NpgsqlCommand(); }
         }
 
-        public Ufida.T.EAP.Data.UFTable findTable(string sql)
-        {
-            return new Ufida.T.EAP.Data.UFTable(findDataTable(sql));
-        }
-
         public DataTable findDataTable(string sql)
         {
             NpgsqlCommand command = NewCommand(sql);
             try
             {
-                using (NpgsqlDataReader reader = command.ExecuteReader())
+                using (NpgsqlDataReader reader = Run(command, () => command.ExecuteReader()))
                     return Fill(reader);
             }
             finally { Done(command); }
@@ -81,20 +77,65 @@ namespace Ufida.T.EAP.Dal
         public object findValue(string sql)
         {
             NpgsqlCommand command = NewCommand(sql);
-            try { return command.ExecuteScalar(); }
+            try { return Run(command, () => command.ExecuteScalar()); }
             finally { Done(command); }
         }
 
         public int executeNonQuery(string sql)
         {
             NpgsqlCommand command = NewCommand(sql);
-            try { return command.ExecuteNonQuery(); }
+            try { return Run(command, () => command.ExecuteNonQuery()); }
             finally { Done(command); }
         }
 
         public int execute(string sql)
         {
             return executeNonQuery(sql);
+        }
+
+        public UFTable findTable(string sql)
+        {
+            return new UFTable(findDataTable(sql));
+        }
+
+        /// <summary>The statement with the parameters given (named @name in the SQL).</summary>
+        public int executeNonQuery(string sql, IDataParameter[] parameters)
+        {
+            foreach (IDataParameter parameter in parameters ?? new IDataParameter[0])
+                addParamenter(parameter.ParameterName, parameter.Value == DBNull.Value ? null : parameter.Value);
+            return executeNonQuery(sql);
+        }
+
+        public int executeNonQuery(SqlBranch sql)
+        {
+            return executeNonQuery(sql.SqlServer);
+        }
+
+        /// <summary>The rows as a list, each an object[] of its values.</summary>
+        public System.Collections.IList find(string sql)
+        {
+            var rows = new System.Collections.ArrayList();
+            foreach (DataRow row in findDataTable(sql).Rows)
+                rows.Add(row.ItemArray);
+            return rows;
+        }
+
+        public UFDataTable search(string sql)
+        {
+            return new UFDataTable(findDataTable(sql));
+        }
+
+        public UFDataTable search(SqlBranch sql)
+        {
+            return search(sql.SqlServer);
+        }
+
+        /// <summary>The columns of a table: columnname, typename, length, isnullable (one row each, in order).</summary>
+        public DataTable TableFieldInfo(string tableName)
+        {
+            addParamenter("tablename", tableName.ToLowerInvariant());
+            return findDataTable("select column_name as columnname, data_type as typename, character_maximum_length as length, is_nullable as isnullable"
+                + " from information_schema.columns where table_schema = current_schema() and table_name = @tablename order by ordinal_position");
         }
 
         public int getCount(string tableName, string where)
@@ -156,6 +197,32 @@ namespace Ufida.T.EAP.Dal
             command.Parameters.AddRange(parameters.ToArray());
             parameters.Clear();
             return command;
+        }
+
+        /// <summary>Runs the command; a parameter whose type the statement leaves open (@p is null or @p = '') goes again as
+        /// text, as SQL Server takes it (not inside a transaction, which the failed statement ends).</summary>
+        private T Run<T>(NpgsqlCommand command, Func<T> run)
+        {
+            for (int tries = 0; ; tries++)
+            {
+                try { return run(); }
+                catch (PostgresException e) when (e.SqlState == "42P08" && transaction == null && tries < command.Parameters.Count && AsText(command, e.MessageText)) { }
+            }
+        }
+
+        private static bool AsText(NpgsqlCommand command, string message)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(message, @"\$(\d+)");
+            int n = match.Success ? int.Parse(match.Groups[1].Value) - 1 : -1;
+            foreach (NpgsqlStatement statement in command.Statements)
+            {
+                if (n >= 0 && n < statement.InputParameters.Count && statement.InputParameters[n].NpgsqlDbType != NpgsqlTypes.NpgsqlDbType.Text)
+                {
+                    statement.InputParameters[n].NpgsqlDbType = NpgsqlTypes.NpgsqlDbType.Text;
+                    return true;
+                }
+            }
+            return false;
         }
 
         private void Done(NpgsqlCommand command)

@@ -19,12 +19,12 @@ namespace Ufida.T.EAP.Dal
             {
                 if (connectionString != null)
                     return connectionString;
-                string cs = Environment.GetEnvironmentVariable("UFIDAT_DB");
+                string cs = System.Environment.GetEnvironmentVariable("UFIDAT_DB");
                 if (string.IsNullOrEmpty(cs))
                     cs = ConfigurationManager.AppSettings["UfidaT.DB"];
                 if (string.IsNullOrEmpty(cs))
-                    cs = "Host=127.0.0.1;Port=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_PORT") ?? "5433")
-                        + ";Database=" + (Environment.GetEnvironmentVariable("UFIDAT_DB_NAME") ?? "ufidat") + ";Username=postgres";
+                    cs = "Host=127.0.0.1;Port=" + (System.Environment.GetEnvironmentVariable("UFIDAT_DB_PORT") ?? "5433")
+                        + ";Database=" + (System.Environment.GetEnvironmentVariable("UFIDAT_DB_NAME") ?? "ufidat") + ";Username=postgres";
                 return connectionString = cs;
             }
         }
@@ -57,6 +57,13 @@ namespace Ufida.T.EAP.Dal
         public static DBSession getUserCtrlTranSession(string dataSource)
         {
             return getDBSession(dataSource);
+        }
+
+        /// <summary>A session on the named database of the data stand-in's own server: the server and account named
+        /// are not reached (the program reaches no other address).</summary>
+        public static DBSession getDBSession(Ufida.T.EAP.Dict.DBType dbType, string server, string dataBase, string user, string password)
+        {
+            return getDBSession(dataBase);
         }
     }
 }

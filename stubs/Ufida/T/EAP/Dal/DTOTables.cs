@@ -1,7 +1,7 @@
 // Part of the data stand-in (no platform type): where the persister stand-in keeps each DTO type, i.e. the platform's
 // object-relational metadata for the DTOs the parts save: the table of a type, the key by which a child collection's
 // rows point at their parent, the references that forbid a delete, and the columns a type maps to (those of its
-// table that have a public scalar property of the same name).
+// table that have a public scalar property of the same name; an enumeration item is kept by its id).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -22,19 +22,59 @@ namespace Ufida.T.EAP.Dal
             // 098 formulas (periods, ledger keywords, currencies, auxiliary items and the archives they name)
             { "PeriodDTO", "sm_period" }, { "KeyWordDTO", "gl_keyword" }, { "CurrencyDTO", "aa_currency" },
             { "AuxiliaryAccountingDTO", "eap_auxiliaryaccounting" }, { "DepartmentDTO", "aa_department" }, { "PersonDTO", "aa_person" },
+            // 052 formula guide (the report function catalog)
+            { "ReportFormulaDTO", "eap_reportformula" }, { "ReportFormulaTypeDTO", "eap_reportformulatype" }, { "ReportFormulaExtendDTO", "eap_reportformulaextend" },
+            // 068/088 the metadata IDE (entities, menus, rights, column sets, lookups, views, toolbars, query schemes, vouchers, reports)
+            { "DTOObjDTO", "eap_dto" }, { "DTOPropertyDTO", "eap_dtoproperty" }, { "DTOPackageDTO", "eap_package" },
+            { "DTORelationDTO", "eap_dtorelation" }, { "DTOLogDTO", "eap_designdtolog" }, { "MenuInfoDTO", "eap_menu" },
+            { "MenuTreeDTO", "eap_menutree" }, { "MenuTreeRelationDTO", "eap_menutreerelation" },
+            { "FunctionAuthDTO", "eap_functionauth" }, { "FieldAuthDTO", "eap_fieldauth" },
+            { "ColumnSetSolutionDTO", "eap_columnsetsolution" }, { "ColumnSetDTO", "eap_columnset" }, { "RefSetDTO", "eap_refset" },
+            { "ViewSetDTO", "eap_viewset" }, { "ViewSetItemDTO", "eap_viewsetitem" }, { "ViewModuleDTO", "eap_viewmodule" },
+            { "ViewParameterDTO", "eap_viewparameter" }, { "BusOperationMainDTO", "eap_busoperationmain" },
+            { "BusOperationDTO", "eap_busoperation" }, { "SearchInfoAA", "eap_searchinfo_ext" }, { "SearchItemAA", "eap_searchitem_ext" },
+            { "SearchItemCtrlInfoAA", "eap_searchitemctrlinfo_ext" }, { "SearchPlanInfoAA", "eap_searchplaninfo_ext" },
+            { "SearchPlanItemAA", "eap_searchplanitem_ext" }, { "VoucherInfo", "eap_voucher" }, { "TabInfo", "eap_vouchertab" },
+            { "TableInfo", "eap_vouchertable" }, { "TableColumnInfo", "eap_vouchertablecolumn" },
+            { "LabelControlInfo", "eap_vouchercontrols" }, { "WebControlInfo", "eap_voucherwebcontrols" },
+            { "ReportTemplate", "eap_reporttemplate" }, { "ReportSolution", "eap_reportsolution" }, { "ReportTableCol", "eap_reporttablecol" },
+            { "CarriedItemInfo", "eap_reportcarrieditem" }, { "ReportUserCarriedItemDTO", "eap_reportusercarrieditem" },
+            { "ReportRelationEntityDTO", "eap_reportrelationentity" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>
         private static readonly Dictionary<string, string> childKeys = new Dictionary<string, string>
         {
+            { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
+            { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },
+            { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },
+            { "MenuTreeRelationDTO.FieldAuthDTOs", "IdEap_MenuTreeRelation" }, { "SearchInfoAA.SearchItemAAs", "SearchId" },
+            { "SearchInfoAA.SearchItemCtrlInfoAAs", "IdSearchInfo" }, { "SearchInfoAA.SearchPlanInfoAAs", "SearchId" },
+            { "SearchPlanInfoAA.PlanItemAAs", "PlanId" }
         };
 
         /// <summary>Table -> (table, column) pairs whose rows point at it.</summary>
         private static readonly Dictionary<string, KeyValuePair<string, string>[]> references = new Dictionary<string, KeyValuePair<string, string>[]>
         {
+            { "eap_package", new[] { new KeyValuePair<string, string>("eap_dto", "idpackage") } }
         };
 
         private static readonly ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]> columns = new ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]>();
+        private static readonly ConcurrentDictionary<string, Type> columnTypes = new ConcurrentDictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Forgets the column lists read so far (a table may have changed).</summary>
+        public static void Reset()
+        {
+            columns.Clear();
+            columnTypes.Clear();
+        }
+
+        /// <summary>The table of the DTO type of that name (what the metadata names a DTO by), null if none is known.</summary>
+        public static string TableOfName(string dtoName)
+        {
+            string table;
+            return dtoName != null && tables.TryGetValue(dtoName, out table) ? table : null;
+        }
 
         public static string TableOf(Type type)
         {
@@ -56,13 +96,20 @@ namespace Ufida.T.EAP.Dal
             return references.TryGetValue(table, out list) ? list : new KeyValuePair<string, string>[0];
         }
 
-        /// <summary>The DTO type of a collection's items (List&lt;X&gt; or a typed list), or null when it holds no DTOs.</summary>
+        /// <summary>The DTO type of a collection's items (List&lt;X&gt;, IList&lt;X&gt; or a typed list), or null when it holds no DTOs.</summary>
         public static Type ItemType(Type collection)
         {
-            if (!typeof(IList).IsAssignableFrom(collection))
-                return null;
-            Type item = collection.IsGenericType ? collection.GetGenericArguments()[0]
-                : collection.GetProperties().Where(p => p.Name == "Item" && p.GetIndexParameters().Length == 1).Select(p => p.PropertyType).FirstOrDefault();
+            Type item = null;
+            if (collection.IsGenericType)
+            {
+                Type definition = collection.GetGenericTypeDefinition();
+                if (definition == typeof(List<>) || definition == typeof(IList<>) || definition == typeof(ICollection<>))
+                    item = collection.GetGenericArguments()[0];
+            }
+            else if (typeof(IList).IsAssignableFrom(collection))
+            {
+                item = collection.GetProperties().Where(p => p.Name == "Item" && p.GetIndexParameters().Length == 1).Select(p => p.PropertyType).FirstOrDefault();
+            }
             return item != null && typeof(DTO).IsAssignableFrom(item) ? item : null;
         }
 
@@ -70,6 +117,19 @@ namespace Ufida.T.EAP.Dal
         {
             Type t = Nullable.GetUnderlyingType(type) ?? type;
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(object) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(Guid);
+        }
+
+        /// <summary>The value as the column takes it: a bool in a number column as 1 / 0, a number in a bool column as true / false.</summary>
+        public static object ForColumn(Type type, string column, object value)
+        {
+            Type columnType;
+            if (value == null || value == DBNull.Value || !columnTypes.TryGetValue(TableOf(type) + "." + column, out columnType))
+                return value;
+            if (value is bool && columnType != typeof(bool))
+                return (bool)value ? 1 : 0;
+            if (columnType == typeof(bool) && !(value is bool) && !(value is string))
+                return Convert.ToInt32(value) != 0;
+            return value;
         }
 
         /// <summary>The table's columns (lower case) that the type has a scalar property for.</summary>
@@ -82,8 +142,11 @@ namespace Ufida.T.EAP.Dal
                 foreach (DataColumn column in table.Columns)
                 {
                     PropertyInfo property = t.GetProperty(column.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                    if (property != null && property.CanRead && property.GetIndexParameters().Length == 0 && IsScalar(property.PropertyType))
+                    if (property != null && property.CanRead && property.GetIndexParameters().Length == 0 && (IsScalar(property.PropertyType) || property.PropertyType == typeof(EnumItem)))
+                    {
                         result.Add(new KeyValuePair<string, PropertyInfo>(column.ColumnName.ToLowerInvariant(), property));
+                        columnTypes[TableOf(t) + "." + column.ColumnName] = column.DataType;
+                    }
                 }
                 return result.ToArray();
             });

@@ -7,6 +7,8 @@ namespace Ufida.T.EAP.Data
     public class PagePara
     {
         public int TotalCount { get; set; }
+        public int CurrentPageNum { get; set; }
+        public int PerPageSize { get; set; }
         public int TotalPageNum { get; set; }
     }
 }

@@ -13,5 +13,15 @@ namespace Ufida.T.EAP.Data
         }
 
         public DataTable DataTable { get; set; }
+
+        public int Count
+        {
+            get { return DataTable == null ? 0 : DataTable.Rows.Count; }
+        }
+
+        public UFDataRow this[int index]
+        {
+            get { return new UFDataRow(DataTable.Rows[index]); }
+        }
     }
 }

@@ -10,5 +10,9 @@ namespace Ufida.T.EAP.Domains
         public string EnumId { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
+        public int IsExtend { get; set; }
+        public int Position { get; set; }
+        public bool CustomUse { get; set; }
+        public int IsDelete { get; set; }
     }
 }

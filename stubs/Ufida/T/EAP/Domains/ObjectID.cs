@@ -3,7 +3,7 @@ using System;
 
 namespace Ufida.T.EAP.Domains
 {
-    public static class ObjectID
+    public class ObjectID
     {
         public static Guid NewObjectID()
         {

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.Domains
         public string OrderOql { get; set; }
         public string OPathStr { get; set; }
         public bool CheckExist { get; set; }
+        public bool Distinct { get; set; }
         public int StandardLevel { get; set; }
         public bool IncludeAssociation { get; set; }
     }

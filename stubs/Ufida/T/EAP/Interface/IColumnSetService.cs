@@ -24,5 +24,6 @@ namespace Ufida.T.EAP.Interface
         bool SetColumnSetFieldSystemValue(string solutionName, string fieldName, bool isSystem);
         bool SetColumnSetFieldPrecisionValue(string solutionName, string fieldName, int precision);
         NameValueCollection GetColumnSetPrecisionFields(string solutionName);
+        UFTable GetRefCurrentSearchColumnsTable(string categoryData, string columnSetKey, string userId, string dbAccount, string bussCode, string screenSearchFields);
     }
 }

@@ -3,10 +3,17 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.Interface
 {
     public interface ITongGridService
     {
+        void SaveTableInfo(Ufida.T.EAP.SystemObject.TongGrid.TableInfo tableInfo);
     }
 }

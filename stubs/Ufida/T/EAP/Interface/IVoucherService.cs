@@ -3,10 +3,20 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.Interface
 {
     public interface IVoucherService
     {
+        bool NewVoucherInfo(Ufida.T.EAP.SystemObject.VoucherInfo voucherInfo);
+        void SaveVoucherInfo(Ufida.T.EAP.SystemObject.VoucherInfo voucherInfo);
+        Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(string voucherName);
+        Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(Guid voucherId);
     }
 }

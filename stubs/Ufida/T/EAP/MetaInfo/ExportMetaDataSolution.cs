@@ -3,11 +3,18 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.MetaInfo
 {
     [Serializable]
     public class ExportMetaDataSolution : Ufida.T.EAP.Domains.DTO
     {
+        public List<EnumItem> EnumItemLst { get; set; }
+        public string Items { get; set; }
     }
 }

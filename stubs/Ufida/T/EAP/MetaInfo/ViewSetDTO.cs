@@ -3,11 +3,24 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.MetaInfo
 {
     [Serializable]
     public class ViewSetDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IDDTOPackage { get; set; }
+        public object IDMenu { get; set; }
+        public string IDViewModule { get; set; }
+        public EnumItem SubsystemCode { get; set; }
+        public string Title { get; set; }
+        public string ViewController { get; set; }
+        public List<ViewSetItemDTO> ViewSetItemDTOs { get; set; } = new List<ViewSetItemDTO>();
+        public string ViewURL { get; set; }
     }
 }

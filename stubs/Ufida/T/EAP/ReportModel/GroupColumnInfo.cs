@@ -6,7 +6,9 @@ namespace Ufida.T.EAP.ReportModel
     [Serializable]
     public class GroupColumnInfo
     {
+        public System.Collections.Generic.IList<GroupSort> GroupSortBys { get; set; }
         public string FieldName { get; set; }
+        public DateFieldGroupStyle DateFieldGrpStyle { get; set; }
         public string ColumnName { get; set; }
         /// <summary>Rows are summed per value of this column.</summary>
         public bool Gather { get; set; }

@@ -7,6 +7,10 @@ namespace Ufida.T.EAP.ReportModel
     [Serializable]
     public class GroupColumnInfoCollection
     {
+        public bool IsExistGroup(string fieldName)
+        {
+            return GetGroupInfo(fieldName) != null;
+        }
         private List<GroupColumnInfo> groupColumnInfos = new List<GroupColumnInfo>();
 
         public GroupColumnInfoCollection()
@@ -17,6 +21,15 @@ namespace Ufida.T.EAP.ReportModel
         {
             if (infos != null)
                 groupColumnInfos.AddRange(infos);
+        }
+
+        /// <summary>The groupings by field name, as the reports that read them as a dictionary take them.</summary>
+        public static implicit operator Dictionary<string, Ufida.T.BAP.BusinessApplication.Report.GroupColInfoWithMetaData>(GroupColumnInfoCollection collection)
+        {
+            var dict = new Dictionary<string, Ufida.T.BAP.BusinessApplication.Report.GroupColInfoWithMetaData>(StringComparer.OrdinalIgnoreCase);
+            foreach (GroupColumnInfo info in collection.groupColumnInfos)
+                dict[info.FieldName] = new Ufida.T.BAP.BusinessApplication.Report.GroupColInfoWithMetaData { GroupColumnInfo = info };
+            return dict;
         }
 
         public List<GroupColumnInfo> GroupColumnInfos

@@ -6,13 +6,14 @@ using Ufida.T.EAP.QueryExt.DTO;
 namespace Ufida.T.EAP.ReportModel
 {
     [Serializable]
-    public class ReportSolution
+    public class ReportSolution : Ufida.T.EAP.Domains.DTO
     {
         private List<ReportTableColumnInfo> columns = new List<ReportTableColumnInfo>();
         private List<GroupColumnInfo> groupColumnInfos = new List<GroupColumnInfo>();
 
-        public string ID { get; set; }
-        public string Name { get; set; }
+        /// <summary>The solution's id (the DTO's ID, as text).</summary>
+        public new string ID { get { return base.ID == null ? null : base.ID.ToString(); } set { base.ID = value; } }
+        public new string Name { get { return base.Name; } set { base.Name = value; } }
         public string ReportName { get; set; }
         public string Userdefined { get; set; }
         public bool IsSum { get; set; }

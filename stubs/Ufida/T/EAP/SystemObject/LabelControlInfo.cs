@@ -3,11 +3,55 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
     public class LabelControlInfo : Ufida.T.EAP.Domains.DTO
     {
+        /// <summary>The id of the definition a designer deletes through this part: its own.</summary>
+        public object DeleteID { get { return ID; } }
+        public bool AddReadOnly { get; set; }
+        public bool AllowNone { get; set; }
+        public bool AllowZero { get; set; }
+        public object ControlID { get; set; }
+        public string ControlType { get; set; }
+        public EnumItem ControlTypeEnu { get; set; }
+        public int CtlIndex { get; set; }
+        public string DefaultValue { get; set; }
+        public string DropDownPanelID { get; set; }
+        public bool EditReadOnly { get; set; }
+        public string EnumName { get; set; }
+        public string Expression { get; set; }
+        public string FieldName { get; set; }
+        public string FieldType { get; set; }
+        public EnumItem FieldTypeEnu { get; set; }
+        public string Format { get; set; }
+        public int Height { get; set; }
+        public object LabelID { get; set; }
+        public int Left { get; set; }
+        public int MaxLength { get; set; }
+        public string OriginalTitle { get; set; }
+        public int Precision { get; set; }
+        public string RefDTOName { get; set; }
+        public string RefDataSource { get; set; }
+        public string RefLinkField { get; set; }
+        public string RefPage { get; set; }
+        public bool ShowSysField { get; set; }
+        public string SysPropValue { get; set; }
+        public object TabID { get; set; }
+        public int TabIndex { get; set; }
+        public string TabPageName { get; set; }
+        public string Title { get; set; }
+        public int Top { get; set; }
+        public string UserCheck { get; set; }
+        public bool Visible { get; set; }
+        public object VoucherID { get; set; }
+        public int Width { get; set; }
     }
 }

@@ -1,10 +1,39 @@
 // Stand-in for the platform's table metadata (Ufida.T.EAP.SystemObject.TableInfo): a table of a voucher template.
 using System;
+using System.Collections.Generic;
 
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
     public class TableInfo : Ufida.T.EAP.Domains.DTO
     {
+        public bool AllowAdd { get; set; }
+        public bool AllowDelete { get; set; }
+        public bool AllowSorting { get; set; }
+        public string ChildFieldName { get; set; }
+        public bool ColumnMoveable { get; set; }
+        public bool ColumnSizeable { get; set; }
+        public List<TableColumnInfo> Columns { get; set; } = new List<TableColumnInfo>();
+        public string DtoName { get; set; }
+        public string DynPropertyString { get; set; }
+        public string OriginalTitle { get; set; }
+        public string ParentFieldName { get; set; }
+        public string ParentTable { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool RowHeaderVisible { get; set; }
+        public bool StatusBarVisible { get; set; }
+        public int TabIndex { get; set; }
+        public string TableType { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem TableTypeEnu { get; set; }
+        public string Title { get; set; }
+        public bool TotalRowVisible { get; set; }
+        public bool Visible { get; set; }
+        public object VoucherID { get; set; }
+
+        /// <summary>Keeps the dynamic fields in the named string property, as XML (&lt;Item Key=".." Value=".."/&gt; each).</summary>
+        public void SaveDynPropertyToField(string field)
+        {
+            SetFieldValue(field, DynamicFieldsXml.ToXml(this));
+        }
     }
 }

@@ -1,10 +1,27 @@
 // Stand-in for the platform's voucher template (Ufida.T.EAP.SystemObject.VoucherInfo).
 using System;
+using System.Collections.Generic;
 
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
     public class VoucherInfo : Ufida.T.EAP.Domains.DTO
     {
+        public List<Ufida.T.EAP.Domains.DTO> WebControls { get; set; } = new List<Ufida.T.EAP.Domains.DTO>();
+        public int ColCount { get; set; }
+        public string DtoName { get; set; }
+        public bool IsAllowUDI { get; set; }
+        public List<LabelControlInfo> LabelControls { get; set; } = new List<LabelControlInfo>();
+        public int TFlag { get; set; }
+        public List<TableInfo> Tables { get; set; } = new List<TableInfo>();
+        public List<TabInfo> Tabs { get; set; } = new List<TabInfo>();
+        public string Title { get; set; }
+        public int VoucherStyle { get; set; }
+
+        /// <summary>The head field whose name (or id) is the one given, null if none.</summary>
+        public LabelControlInfo FindLabelControl(string id)
+        {
+            return LabelControls.Find(l => string.Equals(l.Name, id, StringComparison.OrdinalIgnoreCase) || (l.ID != null && string.Equals(l.ID.ToString(), id, StringComparison.OrdinalIgnoreCase)));
+        }
     }
 }

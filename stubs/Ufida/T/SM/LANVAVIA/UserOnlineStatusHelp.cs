@@ -40,5 +40,41 @@ namespace Ufida.T.SM.LANVAVIA
             session.addParamenter("@accountid", user == null ? null : user.AccountID);
             session.executeNonQuery("delete from eap_useronline where accountid = @accountid");
         }
-    }
+    
+
+        /// <summary>The licence's period of validity: this machine has no licence (no key, and the licence server refuses), so none.</summary>
+        public static string GetVersionValidPeriod()
+        {
+            return "";
+        }
+
+        /// <summary>The number of licensed sites: none without a licence.</summary>
+        public static int GetSites()
+        {
+            return 0;
+        }
+
+        public static int GetCurrentOnlineUserCount()
+        {
+            return System.Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from eap_useronline"));
+        }
+
+        /// <summary>The signed-in sessions (columns AccountNum, SessionID, UserID, AccountName, UserName, MachineName, LoginSysTime).</summary>
+        public static System.Data.DataTable GetAllUserOnlineInf()
+        {
+            return DBSessionFactory.getDBSession().findDataTable("select a.code as \"AccountNum\", o.sessionid as \"SessionID\", o.userid as \"UserID\","
+                + " a.name as \"AccountName\", u.name as \"UserName\", '' as \"MachineName\", o.logintime as \"LoginSysTime\""
+                + " from eap_useronline o left join eap_user u on u.id = o.userid left join eap_account a on a.id = o.accountid order by o.logintime");
+        }
+
+        public static UserOnlineStatusInfo GetUserOnlineInfoBySession(string sessionId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@sessionid", sessionId);
+            System.Data.DataTable rows = session.findDataTable("select accountid, userid from eap_useronline where sessionid = @sessionid");
+            if (rows.Rows.Count == 0)
+                return null;
+            return new UserOnlineStatusInfo { AccountNum = rows.Rows[0][0].ToString(), UserID = rows.Rows[0][1].ToString() };
+        }
+}
 }

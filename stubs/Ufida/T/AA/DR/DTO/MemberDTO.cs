@@ -7,5 +7,6 @@ namespace Ufida.T.AA.DR.DTO
     public class MemberDTO : Ufida.T.EAP.Domains.DTO
     {
         public string Password { get; set; }
+        public string CardCode { get; set; }
     }
 }

@@ -10,5 +10,8 @@ namespace Ufida.T.AA.DR.Interface
 
         /// <summary>Stores the password the DTO carries as the member's; gives the member back with its new Ts.</summary>
         MemberDTO ChangePwd(MemberDTO member);
+
+        /// <summary>The members (only the fields named) that the where clause selects.</summary>
+        System.Collections.IList FindList(string fields, string where);
     }
 }

@@ -30,5 +30,19 @@ namespace Ufida.T.AA.DR.Interface
             member.Ts = (string)row.Rows[0]["ts"];
             return member;
         }
+
+        public System.Collections.IList FindList(string fields, string where)
+        {
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select " + fields + " from aa_member where " + where);
+            var list = new System.Collections.ArrayList();
+            foreach (DataRow row in table.Rows)
+            {
+                var member = new MemberDTO();
+                foreach (DataColumn column in table.Columns)
+                    member.SetFieldValue(column.ColumnName, row[column] == DBNull.Value ? null : row[column]);
+                list.Add(member);
+            }
+            return list;
+        }
     }
 }

@@ -8,6 +8,7 @@ namespace Ufida.T.BAP.Base.Report
     [Serializable]
     public class PrintContext
     {
+        public List<Ufida.T.EAP.Report.DTO.ReportDataItem> CarriedItems_User_Def { get; set; }
         public bool IsFilterPrint { get; set; }
         public IList<CarriedItemInfo> CarriedItems { get; set; }
     }

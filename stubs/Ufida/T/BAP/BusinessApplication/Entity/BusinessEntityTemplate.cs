@@ -14,10 +14,11 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
     {
         public T DTO { get; set; }
 
-        /// <summary>A new DTO with the entity's default values.</summary>
+        /// <summary>A new DTO, with a new id, and the entity's default values.</summary>
         public virtual T GetInstance(object args)
         {
             DTO = new T();
+            DTO.ID = ObjectID.NewObjectID().ToString();
             OnSetDefaultValue();
             return DTO;
         }

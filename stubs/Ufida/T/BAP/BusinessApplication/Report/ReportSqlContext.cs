@@ -28,6 +28,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             QueryString = new NameValueCollection();
             ColumnsInfoList = new List<ReportTableColumnInfo>();
             GroupColInfoCollection = new GroupColumnInfoCollection();
+            AliasNameAndSelectFieldNameMapping = new Dictionary<string, string>();
         }
 
         public string ReportName { get; set; }
@@ -73,5 +74,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public Dictionary<string, List<string>> NameCollectionDictionary { get; set; }
         public DictionaryWithInsert<string, string> SortColumnDict { get; set; }
         public bool IsCustomizeOrder { get; set; }
+        /// <summary>Column alias -> its select expression.</summary>
+        public Dictionary<string, string> AliasNameAndSelectFieldNameMapping { get; set; }
     }
 }

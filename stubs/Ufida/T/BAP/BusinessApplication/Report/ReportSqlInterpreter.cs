@@ -1,7 +1,7 @@
 // Stand-in for the platform's report SQL interpreter (the work behind ReportSqlInterpreterFactory<T>): builds the select list
 // from the report columns (a column is a report field with an expression in SpecialFields, or an "Alias.Column"), the WHERE
 // clause from the search plan ("Alias.Column" items with a value or a range), and the joins those pieces need from the
-// report's join map. Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
+// report's join map, each written " <join>  <table> as <alias> on <condition>". Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,7 +86,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             var join = new StringBuilder();
             if (root != null)
             {
-                join.Append(" from " + Value(map[root], Builder.TableKey) + " as " + root);
+                join.Append(" from " + Value(map[root], Builder.TableKey).Trim() + " as " + root);
                 context.CurrentLeftTablesCollection[root] = string.Empty;
             }
             foreach (string alias in map.Keys.Where(needed.Contains))
@@ -94,7 +94,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 if (alias == root)
                     continue;
                 var entry = map[alias];
-                join.Append(" " + Value(entry, Builder.JoinKey) + " " + Value(entry, Builder.TableKey) + " as " + alias + " on " + Value(entry, Builder.OnKey));
+                join.Append(" " + Value(entry, Builder.JoinKey).Trim().ToLower() + "  " + Value(entry, Builder.TableKey).TrimStart() + " as " + alias + " on " + Value(entry, Builder.OnKey));
                 context.CurrentLeftTablesCollection[alias] = string.Empty;
             }
             return join.ToString() + " ";

@@ -13,6 +13,12 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         protected TContext sqlContext;
         protected ReportQueryContext queryContext;
         protected ReportSqlResult sqlResult;
+        /// <summary>The header/footer items of the report being printed.</summary>
+        protected IList<Ufida.T.EAP.Report.DTO.CarriedItemInfo> carriedItems;
+        /// <summary>Whether the "filter table" rows come from a work table of the report.</summary>
+        protected bool isUseFilterTemp;
+        /// <summary>The "select id ..." of the detail rows this report stands for, kept for drill-down.</summary>
+        protected string AssociateDetailIDSQL;
 
         public virtual ReportQueryResult Execute(ReportQueryContext c)
         {
@@ -68,6 +74,13 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         protected virtual ReportQueryResult HandleReportQueryResult(ReportQueryResult result)
         {
             return result;
+        }
+
+        /// <summary>Drops the work table once the report host has read it.</summary>
+        public virtual void Dispose()
+        {
+            if (sqlContext != null && !string.IsNullOrEmpty(sqlContext.DbTempTableName))
+                DBSessionFactory.getDBSession().execute("drop table if exists " + sqlContext.DbTempTableName);
         }
     }
 }

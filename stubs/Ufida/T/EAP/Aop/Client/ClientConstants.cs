@@ -7,7 +7,10 @@ namespace Ufida.T.EAP.Aop.Client
 {
     public static class ClientConstants
     {
-        public static string nowUseHost = Environment.GetEnvironmentVariable("UFIDAT_SERVICE_HOST")
+        public static string nowUseHost = System.Environment.GetEnvironmentVariable("UFIDAT_SERVICE_HOST")
             ?? ConfigurationManager.AppSettings["nowUseHost"] ?? "127.0.0.1";
+
+        /// <summary>The port of the product's service host: the one service host of this machine (ServerConstants.UpgradePort).</summary>
+        public static int YYTPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
     }
 }

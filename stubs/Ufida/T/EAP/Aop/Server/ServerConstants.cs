@@ -7,7 +7,10 @@ namespace Ufida.T.EAP.Aop.Server
 {
     public class ServerConstants
     {
-        public static int UpgradePort = int.Parse(Environment.GetEnvironmentVariable("UFIDAT_UPGRADE_PORT")
+        /// <summary>The Cell control in the browser is the unicode build (setting UFIDAT_CELL_UNICODE=1).</summary>
+        public static bool isaddnop = System.Environment.GetEnvironmentVariable("UFIDAT_CELL_UNICODE") == "1";
+
+        public static int UpgradePort = int.Parse(System.Environment.GetEnvironmentVariable("UFIDAT_UPGRADE_PORT")
             ?? ConfigurationManager.AppSettings["UpgradePort"] ?? "20600");
 
         /// <summary>The ports this server process hosts services on (095 sets the first).</summary>

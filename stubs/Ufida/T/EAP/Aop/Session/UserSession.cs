@@ -7,6 +7,11 @@ namespace Ufida.T.EAP.Aop.Session
     [Serializable]
     public class UserSession
     {
+        public void removeAttribute(string key)
+        {
+            if (key != null)
+                values.Remove(key);
+        }
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         /// <summary>A missing key reads as null.</summary>

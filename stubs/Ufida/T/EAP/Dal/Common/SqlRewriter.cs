@@ -1,7 +1,8 @@
 // Part of the data stand-in (no platform type): turns the SQL Server syntax that the given SQL uses into PostgreSQL's,
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
-// N'..' -> '..', with (nolock) -> nothing, select top n -> ... limit n, dateadd(day, ..) -> dateadd('day', ..),
-// convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types.
+// N'..' -> '..', with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
+// convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... .
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -45,6 +46,7 @@ namespace Ufida.T.EAP.Dal.Common
             if (string.IsNullOrEmpty(sql))
                 return sql;
             List<Tok> toks = Tokenize(sql);
+            SelectAliases(toks);
             var limits = new Dictionary<int, string>();
             int depth = 0;
             for (int i = 0; i < toks.Count; i++)
@@ -104,6 +106,12 @@ namespace Ufida.T.EAP.Dal.Common
                     {
                         CaseParameter(toks, i);
                     }
+                    else if (word == "on" && Next(toks, i) < toks.Count && toks[Next(toks, i)].Kind == Kind.Ident && toks[Next(toks, i)].Text == "\"primary\"")
+                    {
+                        // CREATE TABLE ... ON [PRIMARY]: the filegroup, which PostgreSQL has not
+                        toks.RemoveRange(i, Next(toks, i) - i + 1);
+                        toks.Insert(i, new Tok(Kind.Space, " "));
+                    }
                     else if (word == "convert" && IsOther(toks, Next(toks, i), "("))
                     {
                         Convert(toks, i);
@@ -125,6 +133,37 @@ namespace Ufida.T.EAP.Dal.Common
                 return (semicolon ? s.Substring(0, s.Length - 1) : s) + " limit " + n0 + (semicolon ? ";" : "");
             }
             return sb.ToString();
+        }
+
+        /// <summary>In a select list, an item alias = 'literal' (SQL Server's alias form) -> 'literal' as alias.</summary>
+        private static void SelectAliases(List<Tok> toks)
+        {
+            var inSelect = new Stack<bool>();
+            inSelect.Push(false);
+            for (int i = 0; i < toks.Count; i++)
+            {
+                Tok t = toks[i];
+                if (IsOther(toks, i, "(")) { inSelect.Push(false); continue; }
+                if (IsOther(toks, i, ")")) { if (inSelect.Count > 1) inSelect.Pop(); continue; }
+                if (t.Kind != Kind.Word)
+                    continue;
+                string word = t.Text.ToLowerInvariant();
+                if (word == "select") { inSelect.Pop(); inSelect.Push(true); continue; }
+                if (word == "from" || word == "into" || word == "where" || word == "union") { inSelect.Pop(); inSelect.Push(false); continue; }
+                int prev = Prev(toks, i), eq = Next(toks, i), value = Next(toks, eq);
+                if (inSelect.Peek() && (IsOther(toks, prev, ",") || IsWord(toks, prev, "select") || IsWord(toks, prev, "distinct"))
+                    && IsOther(toks, eq, "=") && value < toks.Count && toks[value].Kind == Kind.Str
+                    && (IsOther(toks, Next(toks, value), ",") || IsWord(toks, Next(toks, value), "from") || Next(toks, value) >= toks.Count))
+                {
+                    Tok alias = toks[i];
+                    toks.RemoveRange(i, value - i);
+                    toks.Insert(i + 1, new Tok(Kind.Space, " "));
+                    toks.Insert(i + 2, new Tok(Kind.Word, "as"));
+                    toks.Insert(i + 3, new Tok(Kind.Space, " "));
+                    toks.Insert(i + 4, alias);
+                    i += 4;
+                }
+            }
         }
 
         /// <summary>then X else @p end / then @p else X end (X no string) -> the @p branch as sqlserver_as(X, cast(@p as text)): a parameter

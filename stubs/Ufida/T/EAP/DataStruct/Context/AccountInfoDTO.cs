@@ -8,5 +8,7 @@ namespace Ufida.T.EAP.DataStruct.Context
     {
         public string SysID { get; set; }
         public string Name { get; set; }
+        /// <summary>The option's value; null when the account has none.</summary>
+        public string Value { get; set; }
     }
 }

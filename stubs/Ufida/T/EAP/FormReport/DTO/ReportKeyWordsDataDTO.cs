@@ -8,5 +8,7 @@ namespace Ufida.T.EAP.FormReport.DTO
     {
         public string KeyName { get; set; }
         public string KeyValue { get; set; }
+        public ReportKeyWordsDataTypeDTO KeyDataType { get; set; }
+        public int SortId { get; set; }
     }
 }

@@ -15,5 +15,11 @@ namespace Ufida.T.EAP.GZQ.LANVAVIA
         {
             return new[] { "", "" };
         }
+
+        /// <summary>The cloud platform's organisation-registration page: none can be reached from here.</summary>
+        public string GetRegOrgPageRedirectUrl()
+        {
+            return "";
+        }
     }
 }

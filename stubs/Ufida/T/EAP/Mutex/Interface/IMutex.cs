@@ -1,5 +1,6 @@
 // Stand-in for the platform's function-lock ("mutex") service (Ufida.T.EAP.Mutex.Interface.IMutex).
 using System.Collections.Generic;
+using Ufida.T.EAP.Data;
 
 namespace Ufida.T.EAP.Mutex.Interface
 {
@@ -13,10 +14,17 @@ namespace Ufida.T.EAP.Mutex.Interface
 
         void ClearMutex(string taskId);
 
+        void ClearApplyAsFunctions(string url, List<string> functionTags, string taskId);
+
         void ClearApplyAsRefresh(string sessionId);
 
         void ClearApplyAsUserBySession(string sessionId);
 
         void ClearApplyAsUser();
+
+        void ClearApplyAsUser(string accountNum, string userId);
+
+        /// <summary>The tasks holding locks (state: a Ufida.T.EAP.Mutex.DTO.TaskState, whose part the platform can't reference here).</summary>
+        UFTable GetTasks(bool allAccounts, string accountId, string userId, System.Enum state, string functionTag, bool allUsers);
     }
 }

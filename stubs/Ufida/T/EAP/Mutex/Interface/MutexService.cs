@@ -7,6 +7,7 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
 
 namespace Ufida.T.EAP.Mutex.Interface
@@ -72,6 +73,18 @@ namespace Ufida.T.EAP.Mutex.Interface
             session.executeNonQuery("delete from eap_usefunctionlog where taskid = @taskid and sessionid = @sessionid");
         }
 
+        /// <summary>Lets go of the session's locks of these functions (the page at url closing its task).</summary>
+        public void ClearApplyAsFunctions(string url, List<string> functionTags, string taskId)
+        {
+            foreach (string functionTag in functionTags)
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("@functiontag", functionTag);
+                session.addParamenter("@sessionid", HttpContext.Current.Session.SessionID);
+                session.executeNonQuery("delete from eap_usefunctionlog where functiontag = @functiontag and sessionid = @sessionid");
+            }
+        }
+
         public void ClearApplyAsRefresh(string sessionId)
         {
             ClearApplyAsUserBySession(sessionId);
@@ -84,6 +97,15 @@ namespace Ufida.T.EAP.Mutex.Interface
             session.executeNonQuery("delete from eap_usefunctionlog where sessionid = @sessionid");
         }
 
+        /// <summary>Lets go every lock that user holds in that account.</summary>
+        public void ClearApplyAsUser(string accountNum, string userId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@acaa_num", accountNum);
+            session.addParamenter("@userid", userId);
+            session.executeNonQuery("delete from eap_usefunctionlog where acaa_num = @acaa_num and userid = @userid");
+        }
+
         /// <summary>Lets go every lock held in the current user's account.</summary>
         public void ClearApplyAsUser()
         {
@@ -92,5 +114,21 @@ namespace Ufida.T.EAP.Mutex.Interface
             session.addParamenter("@acaa_num", user.AccountID);
             session.executeNonQuery("delete from eap_usefunctionlog where acaa_num = @acaa_num");
         }
-    }
+    
+
+        /// <summary>The locks held (rows of eap_usefunctionlog), of one account and user when given. A held lock is a task in the
+        /// state Normal (1); the states Lock and Exception hold none here; All (4) takes every state.</summary>
+        public UFTable GetTasks(bool allAccounts, string accountId, string userId, Enum state, string functionTag, bool allUsers)
+        {
+            int wanted = Convert.ToInt32(state);
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@acaa_num", allAccounts ? null : accountId);
+            session.addParamenter("@userid", allUsers ? null : userId);
+            session.addParamenter("@functiontag", functionTag);
+            string sql = "select taskid as \"TaskID\", username as \"UserName\", functiontag as \"FunctionTag\", url as \"Url\", begintime as \"BeginTime\""
+                + " from eap_usefunctionlog where (cast(@acaa_num as varchar) is null or acaa_num = @acaa_num) and (cast(@userid as varchar) is null or userid = @userid)"
+                + " and (cast(@functiontag as varchar) is null or functiontag = @functiontag)" + (wanted == 1 || wanted == 4 ? "" : " and 1 = 0") + " order by begintime";
+            return new UFTable(session.findDataTable(sql));
+        }
+}
 }

@@ -38,7 +38,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private static string Setting(string variable, string appSetting)
         {
-            string value = Environment.GetEnvironmentVariable(variable);
+            string value = System.Environment.GetEnvironmentVariable(variable);
             return string.IsNullOrEmpty(value) ? ConfigurationManager.AppSettings[appSetting] : value;
         }
     }

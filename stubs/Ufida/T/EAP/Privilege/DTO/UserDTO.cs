@@ -4,8 +4,11 @@ using System;
 namespace Ufida.T.EAP.Privilege.DTO
 {
     [Serializable]
-    public class UserDTO : Ufida.T.EAP.Domains.DTO
+    public class UserDTO : Ufida.T.EAP.Privilege.UserDTO
     {
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
         public int ShowNewFuncIntro { get; set; }
+
+        public string Mobile { get; set; }
     }
 }

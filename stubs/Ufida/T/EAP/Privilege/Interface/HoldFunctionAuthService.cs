@@ -6,5 +6,15 @@ namespace Ufida.T.EAP.Privilege.Interface
         public void ClearAuthCache(string userId)
         {
         }
+
+        /// <summary>A right is a row of eap_functionauth (user, menu code, operation), menu code and operation in any case.</summary>
+        public bool IsHasAuth(object userId, string menuCode, string operation)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@userid", System.Convert.ToString(userId));
+            session.addParamenter("@menucode", (menuCode ?? "").ToLower());
+            session.addParamenter("@operation", (operation ?? "").ToLower());
+            return session.getCount("eap_functionauth", "userid = @userid and lower(menucode) = @menucode and lower(operation) = @operation") > 0;
+        }
     }
 }

@@ -4,5 +4,8 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IHoldFunctionAuthService
     {
         void ClearAuthCache(string userId);
+
+        /// <summary>Whether the user holds the right to the operation of the menu.</summary>
+        bool IsHasAuth(object userId, string menuCode, string operation);
     }
 }

@@ -10,8 +10,14 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         UFTable GetUserMenu(string userId, AccountCharacterEnum accountCharacter);
 
-        UserDTO GetCurrentUser();
+        Ufida.T.EAP.Privilege.DTO.UserDTO GetCurrentUser();
 
         void UpdateShowNewFuncIntro(Guid userId, int value);
+
+        bool ChangeSystemPassWord(string userName, string oldPassword, string newPassword);
+
+        UFTable GetUserByName(string dsName, string userName, int flag);
+
+        bool ChangePassWord(string dsName, string userId, string oldPassword, string newPassword);
     }
 }

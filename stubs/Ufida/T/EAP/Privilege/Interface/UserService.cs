@@ -28,7 +28,7 @@ namespace Ufida.T.EAP.Privilege.Interface
                 + " endgrade as \"EndGrade\", code as \"Code\", name as \"Name\", requesturl as \"RequestUrl\", shortcut as \"ShortCut\" from eap_menu"));
         }
 
-        public UserDTO GetCurrentUser()
+        public Ufida.T.EAP.Privilege.DTO.UserDTO GetCurrentUser()
         {
             if (user == null)
                 throw new Ufida.T.EAP.ErrorInfo.SessionException();
@@ -37,7 +37,7 @@ namespace Ufida.T.EAP.Privilege.Interface
             DataTable rows = session.findDataTable("select id, name, shownewfuncintro from eap_user where id = @id");
             if (rows.Rows.Count == 0)
                 return null;
-            return new UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
+            return new Ufida.T.EAP.Privilege.DTO.UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
         }
 
         public void UpdateShowNewFuncIntro(Guid userId, int value)
@@ -47,5 +47,32 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("@value", value);
             session.executeNonQuery("update eap_user set shownewfuncintro = @value where id = @id");
         }
-    }
+
+        /// <summary>Changes the password of the user of that name when the old one (encrypted) matches.</summary>
+        public bool ChangeSystemPassWord(string userName, string oldPassword, string newPassword)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@name", userName);
+            session.addParamenter("@old", oldPassword);
+            session.addParamenter("@new", newPassword);
+            return session.executeNonQuery("update eap_user set password = @new where name = @name and password = @old") > 0;
+        }
+
+        /// <summary>The user of that name (columns id, name); one database holds every account's users here.</summary>
+        public UFTable GetUserByName(string dsName, string userName, int flag)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@name", userName);
+            return new UFTable(session.findDataTable("select id, name from eap_user where name = @name"));
+        }
+
+        public bool ChangePassWord(string dsName, string userId, string oldPassword, string newPassword)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId);
+            session.addParamenter("@old", oldPassword);
+            session.addParamenter("@new", newPassword);
+            return session.executeNonQuery("update eap_user set password = @new where id = @id and password = @old") > 0;
+        }
+}
 }

@@ -6,6 +6,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class SearchPlanItem
     {
+        /// <summary>The stored value behind BeginValue (a code where BeginValue shows text).</summary>
+        public string RealValue { get; set; }
         /// <summary>The field, as "Alias.Column" for a column of the report's tables.</summary>
         public string FieldName { get; set; }
         public string BeginValue { get; set; }
@@ -13,5 +15,9 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public string BeginText { get; set; }
         public string EndText { get; set; }
         public bool Selected { get; set; }
+        /// <summary>The position of the item in its plan.</summary>
+        public int OrderNum { get; set; }
+        /// <summary>The search item (field) the plan item fills.</summary>
+        public SearchItem SearchItem { get; set; }
     }
 }

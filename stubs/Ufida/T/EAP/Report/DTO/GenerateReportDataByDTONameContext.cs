@@ -3,11 +3,23 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.Report.DTO
 {
     [Serializable]
     public class GenerateReportDataByDTONameContext
     {
+        public string DtoName { get; set; }
+        public Dictionary<string, string> DynamicPropertys { get; set; } = new Dictionary<string, string>();
+        public string MenuCode { get; set; }
+        public string ModuleCode { get; set; }
+        public string ReportTitle { get; set; }
+        public int ReportType { get; set; }
+        public string VoucherName { get; set; }
     }
 }

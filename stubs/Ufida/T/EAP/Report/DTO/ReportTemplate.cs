@@ -3,11 +3,18 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.EAP.Report.DTO
 {
     [Serializable]
     public class ReportTemplate : Ufida.T.EAP.Domains.DTO
     {
+        public byte ReportType { get; set; }
+        public string Title { get; set; }
     }
 }

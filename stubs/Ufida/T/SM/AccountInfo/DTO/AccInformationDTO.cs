@@ -7,7 +7,7 @@ namespace Ufida.T.SM.AccountInfo.DTO
     [Serializable]
     public class AccInformationDTO : AccountInfoDTO
     {
-        public string Value { get; set; }
+        // Value: from AccountInfoDTO.
 
         /// <summary>The period in which the function was enabled.</summary>
         public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }

@@ -3,10 +3,20 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
 
 namespace Ufida.T.SM.AccountOption.Interface
 {
     public interface IAccountOptionService
     {
+        bool IsPasswordValid(string optionName, string password);
+
+        public Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string moduleName, string name);
+        object GetAccValue(Type valueType, string optionName);
     }
 }

@@ -6,5 +6,9 @@ namespace Ufida.T.SM.Login.Interface
         void UnRegister();
 
         int GetDogState();
+
+        System.Data.DataTable GetSiteTable();
+
+        bool IsBizFiPack();
     }
 }

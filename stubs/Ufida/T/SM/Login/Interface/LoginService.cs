@@ -17,5 +17,20 @@ namespace Ufida.T.SM.Login.Interface
         {
             return 0;
         }
+
+        /// <summary>The licensed sites per module (columns ModelType, ModelTitle, Sites, Comment): none, this machine having no licence.</summary>
+        public System.Data.DataTable GetSiteTable()
+        {
+            var table = new System.Data.DataTable();
+            foreach (string column in new[] { "ModelType", "ModelTitle", "Sites", "Comment" })
+                table.Columns.Add(column);
+            return table;
+        }
+
+        /// <summary>The licence is the finance-business bundle: there is no licence here.</summary>
+        public bool IsBizFiPack()
+        {
+            return false;
+        }
     }
 }

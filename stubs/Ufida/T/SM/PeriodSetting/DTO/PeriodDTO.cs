@@ -4,11 +4,8 @@ using System;
 namespace Ufida.T.SM.PeriodSetting.DTO
 {
     [Serializable]
-    public class PeriodDTO : Ufida.T.EAP.Domains.DTO
+    public class PeriodDTO : Ufida.T.EAP.DataStruct.Context.PeriodDTO
     {
-        public int CurrentYear { get; set; }
-        public int CurrentPeriod { get; set; }
-        public DateTime BeginDate { get; set; }
-        public DateTime EndDate { get; set; }
+        // CurrentYear, CurrentPeriod, BeginDate, EndDate (and DBegin, DEnd): from the context period it extends.
     }
 }

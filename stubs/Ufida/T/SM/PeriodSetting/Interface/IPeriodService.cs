@@ -9,5 +9,9 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         PeriodDTO GetPeriodInfo(DateTime date);
         void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
         PeriodDTO GetFirstPeriodInfo(int year);
+        string GetEnableYearAndPeriod();
+        System.Collections.Generic.IList<PeriodDTO> GetPeriodOnlyList(int year);
+        Ufida.T.EAP.Data.UFTable GetYears();
+        int GetPeriod(DateTime date);
     }
 }

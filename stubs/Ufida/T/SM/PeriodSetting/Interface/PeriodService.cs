@@ -1,6 +1,11 @@
 // Stand-in for the platform's period service (implements Ufida.T.SM.PeriodSetting.Interface.IPeriodService): reads the periods from SM_Period.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Ufida.T.EAP.Data;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.FunctionEnableSetting.Interface;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.PeriodSetting.DTO;
@@ -24,6 +29,33 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         public PeriodDTO GetFirstPeriodInfo(int year)
         {
             return First("currentyear = " + year, "currentperiod");
+        }
+
+        /// <summary>"year.period" of the ledger's enable date (the SM/StdAccount option), else of the account's first period.</summary>
+        public string GetEnableYearAndPeriod()
+        {
+            AccInformationDTO info = new FunctionEnableService().GetAccountInfo("SM", "StdAccount");
+            PeriodDTO period = info != null && info.EnablePeriod != null ? info.EnablePeriod : First("1=1", "begindate");
+            return period == null ? "" : period.CurrentYear + "." + period.CurrentPeriod;
+        }
+
+        public IList<PeriodDTO> GetPeriodOnlyList(int year)
+        {
+            var cmd = new OqlCommand { WhereOql = "currentyear = " + year + " order by currentperiod" };
+            return new NewDTOPersister().Search(new PeriodDTO(), cmd).Cast<PeriodDTO>().ToList();
+        }
+
+        /// <summary>The years of the account (column year).</summary>
+        public UFTable GetYears()
+        {
+            return new UFTable(DBSessionFactory.getDBSession().findDataTable("select distinct currentyear as year from sm_period order by currentyear"));
+        }
+
+        /// <summary>The number of the period the date falls in (0 if none).</summary>
+        public int GetPeriod(DateTime date)
+        {
+            PeriodDTO period = GetPeriodInfo(date);
+            return period == null ? 0 : period.CurrentPeriod;
         }
 
         private static PeriodDTO First(string where, string order)

@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="GZQIntroduce" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title></title></head>
+<body>
+<form id="form1" runat="server">
+
+</form>
+</body>
+</html>

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="StartOrg" %>
+<!DOCTYPE html>
+<html>
+<head><title></title></head>
+<body>
+<form id="form1" runat="server"></form>
+</body>
+</html>

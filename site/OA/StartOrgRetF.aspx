@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="OA.StartOrgRetF" %>
+<!DOCTYPE html>
+<html>
+<head><title></title></head>
+<body>
+<form id="form1" runat="server">
+<div id="divErrorDes" runat="server"></div>
+</form>
+</body>
+</html>

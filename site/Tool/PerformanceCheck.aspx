@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="Tool_PerformanceCheck" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title></title></head>
+<body>
+<form id="form1" runat="server"></form>
+</body>
+</html>

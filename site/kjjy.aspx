@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="KJJY" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title></title></head>
+<body>
+<form id="form1" runat="server"></form>
+</body>
+</html>

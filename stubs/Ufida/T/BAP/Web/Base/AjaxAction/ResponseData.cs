@@ -1,0 +1,8 @@
+// Stand-in for the platform's ajax answer of a controller (Ufida.T.BAP.Web.Base.AjaxAction.ResponseData): the data the script gets back.
+namespace Ufida.T.BAP.Web.Base.AjaxAction
+{
+    public class ResponseData
+    {
+        public object Data { get; set; }
+    }
+}

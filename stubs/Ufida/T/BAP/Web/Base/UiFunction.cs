@@ -1,0 +1,12 @@
+// Stand-in for the platform's toolbar functions of a voucher page (Ufida.T.BAP.Web.Base.UiFunction).
+namespace Ufida.T.BAP.Web.Base
+{
+    public class UiFunction
+    {
+        /// <summary>The page has a toolbar of voucher functions (new, save, delete, ...).</summary>
+        public virtual bool HasFunctions
+        {
+            get { return true; }
+        }
+    }
+}

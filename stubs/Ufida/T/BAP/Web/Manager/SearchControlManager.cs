@@ -1,0 +1,22 @@
+// Stand-in for the platform's search panel manager (Ufida.T.BAP.Web.Manager.SearchControlManager): binds a search panel to the
+// signed-in user's current plan of a search (ISearchService) and gives the panel the plan's filter.
+using Ufida.T.BAP.Base;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
+using Ufida.T.EAP.SearchControl;
+
+namespace Ufida.T.BAP.Web.Manager
+{
+    public class SearchControlManager
+    {
+        public SearchControlManager(SimpleSearchControl control, string searchName, SearchStyle style)
+        {
+            ISearchService service = (ISearchService)ServiceFactory.getService(typeof(ISearchService));
+            CurrentSearchPlan = service.GetCurrentSearchPlan(searchName, style, BusinessContext.Current.UserInfo.UserID);
+            control.SearchPlanSQLWhere = "1=1" + service.GetSearchPlanSQLWhere(CurrentSearchPlan);
+        }
+
+        public SearchPlanInfo CurrentSearchPlan { get; private set; }
+    }
+}

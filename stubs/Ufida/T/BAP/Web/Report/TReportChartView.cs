@@ -1,0 +1,31 @@
+// Stand-in for the platform's report chart page (Ufida.T.BAP.Web.Report.TReportChartView).
+using System.Web.UI;
+
+namespace Ufida.T.BAP.Web.Report
+{
+    public class TReportChartView : Page
+    {
+        /// <summary>The chart's table: the report's rows as they come (the chart draws their columns).</summary>
+        public System.Data.DataTable ConvertDataTableToChartTable(System.Data.DataTable table)
+        {
+            return table;
+        }
+        public TReportControllerContext Context { get; set; }
+
+        public Ufida.T.BAP.Base.Report.ReportQueryResult QueryResult { get; set; }
+
+        /// <summary>The rows the chart draws; the host reads them from the report's work table.</summary>
+        public virtual System.Data.DataTable GetChartData()
+        {
+            return null;
+        }
+
+        protected virtual void AddDelegateMethodToReportHelper()
+        {
+        }
+
+        protected virtual void AddAndSetReportParameterDefine()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the platform's account service interface (Ufida.T.EAP.CommonInterface.SystemManagement.IAccount).
+namespace Ufida.T.EAP.CommonInterface.SystemManagement
+{
+    public interface IAccount
+    {
+        /// <summary>The signed-in account (column CompanyName ...).</summary>
+        Ufida.T.EAP.Data.UFTable GetModifyAccount();
+    }
+}

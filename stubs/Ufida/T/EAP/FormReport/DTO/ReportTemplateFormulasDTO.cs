@@ -1,0 +1,16 @@
+// Stand-in for the form-report template sheet formulas DTO (Ufida.T.EAP.FormReport.DTO.ReportTemplateFormulasDTO).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.FormReport.DTO
+{
+    [Serializable]
+    public class ReportTemplateFormulasDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string TemplateID { get; set; }
+        public int Sheet { get; set; }
+        public string SheetName { get; set; }
+        public string FormulaText { get; set; }
+        public string UpdateID { get; set; }
+    }
+}

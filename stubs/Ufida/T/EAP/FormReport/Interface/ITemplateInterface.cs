@@ -1,0 +1,15 @@
+// Stand-in for the form-report template service interface (Ufida.T.EAP.FormReport.Interface.ITemplateInterface).
+using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.FormReport.DTO;
+
+namespace Ufida.T.EAP.FormReport.Interface
+{
+    public interface ITemplateInterface
+    {
+        List<ReportTemplateBasicDTO> GetTemplateBasicByTable(ReportSubSysDTO subSys);
+        ReportTemplateBasicDTO GetTemplateBasicByID(Guid templateId);
+        bool ImportTemplate(ReportTemplateBasicDTO basic, List<ReportTemplateModelDTO> models, ReportTemplateFormatDTO format, TemplateFlagDTO flag);
+        bool CreateTemplateFormulas(List<ReportTemplateFormulasDTO> formulas);
+    }
+}

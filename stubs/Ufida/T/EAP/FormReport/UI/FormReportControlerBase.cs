@@ -1,0 +1,103 @@
+// Stand-in for the base page of the form-report pages (Ufida.T.EAP.FormReport.UI.FormReportControlerBase): the signed-in user
+// (Session["UserInfo"]), what the page works on (query OperatorType: template, report data, ...), the subsystem (query SubSysId),
+// resource texts of App_GlobalResources/FormReport, and the folder where uploads are unpacked.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Web.UI;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.FormReport.DTO;
+
+namespace Ufida.T.EAP.FormReport.UI
+{
+    public class FormReportControlerBase : Page
+    {
+        public enum OperatorType
+        {
+            Design,
+            Report,
+            ReportData,
+            Template
+        }
+
+        /// <summary>The query parameter that says what the page works on.</summary>
+        protected string OperateTypeParaName = "OperatorType";
+
+        private ReportSubSysDTO? subSys;
+
+        protected virtual void InitForm()
+        {
+        }
+
+        public UserInfo CurrentUser
+        {
+            get { return Session == null ? null : Session["UserInfo"] as UserInfo; }
+        }
+
+        public OperatorType CurrentOperatorType
+        {
+            get
+            {
+                OperatorType type;
+                return Enum.TryParse(Request.QueryString[OperateTypeParaName], true, out type) ? type : OperatorType.Design;
+            }
+        }
+
+        public ReportSubSysDTO CurrentSubSys
+        {
+            get
+            {
+                ReportSubSysDTO value;
+                if (subSys == null)
+                    subSys = Enum.TryParse(Request.QueryString["SubSysId"], true, out value) ? value : ReportSubSysDTO.SYSTEM;
+                return subSys.Value;
+            }
+        }
+
+        public void SetSubSys(string subSysId)
+        {
+            ReportSubSysDTO value;
+            if (Enum.TryParse(subSysId, true, out value))
+                subSys = value;
+        }
+
+        /// <summary>Adds to the report's keywords those of the template that the list lacks (keyword rows of eap_reportkeywords).</summary>
+        public void SetKeyList(List<ReportKeyWordsDataDTO> keyList, string templateId)
+        {
+            Dal.DBSession session = Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("templateid", templateId ?? "");
+            foreach (System.Data.DataRow row in session.findDataTable("select keyname, keyvalue from eap_reportkeywords where templateid = @templateid").Rows)
+            {
+                string name = row["keyname"].ToString();
+                if (!keyList.Exists(k => string.Equals(k.KeyName, name, StringComparison.OrdinalIgnoreCase)))
+                    keyList.Add(new ReportKeyWordsDataDTO { KeyName = name, KeyValue = row["keyvalue"] as string, KeyDataType = ReportKeyWordsDataTypeDTO.KeyVariable });
+            }
+        }
+
+        /// <summary>The text of the FormReport resources; the key itself where there is none.</summary>
+        protected string GetResourceName(string key)
+        {
+            try
+            {
+                object text = GetGlobalResourceObject("FormReport", key);
+                return text == null ? key : text.ToString();
+            }
+            catch (Exception)
+            {
+                return key;
+            }
+        }
+
+        /// <summary>No user signed in: to the sign-in page.</summary>
+        protected void HandleException()
+        {
+            Response.Redirect("~/login.aspx", false);
+        }
+
+        /// <summary>Where uploaded templates and reports are unpacked (the system's temporary folder).</summary>
+        protected string templeFileRoot
+        {
+            get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "FormReport")).FullName; }
+        }
+    }
+}

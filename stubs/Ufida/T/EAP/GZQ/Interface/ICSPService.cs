@@ -1,0 +1,8 @@
+// Stand-in for the cloud platform's service interface (Ufida.T.EAP.GZQ.Interface.ICSPService).
+namespace Ufida.T.EAP.GZQ.Interface
+{
+    public interface ICSPService
+    {
+        bool CheckAppConnection();
+    }
+}

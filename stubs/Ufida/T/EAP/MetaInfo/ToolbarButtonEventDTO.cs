@@ -1,0 +1,19 @@
+// Stand-in for the platform's event of a toolbar button (Ufida.T.EAP.MetaInfo.ToolbarButtonEventDTO).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
+
+namespace Ufida.T.EAP.MetaInfo
+{
+    [Serializable]
+    public class ToolbarButtonEventDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object Idbusoperation { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the print module's print template (Ufida.T.EAP.Print.DTO.PrintTemplateDTO).
+using System;
+
+namespace Ufida.T.EAP.Print.DTO
+{
+    [Serializable]
+    public class PrintTemplateDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string Title { get; set; }
+        public bool IsDefault { get; set; }
+        public bool IsBackup { get; set; }
+        public bool IsSelect { get; set; }
+        public int TemplateType { get; set; }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the print module's template service (Ufida.T.EAP.Print.Interface.IPrintService).
+using System.Collections.Generic;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Print.DTO;
+
+namespace Ufida.T.EAP.Print.Interface
+{
+    public interface IPrintService
+    {
+        /// <summary>The template directories (columns id, name, title), all or the voucher's.</summary>
+        UFTable GetDirs();
+        UFTable GetDirs(string voucherName);
+        /// <summary>The templates of the directory (voucher name) shown for choosing.</summary>
+        IList<PrintTemplateDTO> GetSelectTemplateList(string voucherName);
+        /// <summary>Makes the template its voucher's one default.</summary>
+        void SetDefaultTemplateChangeSys(string templateId);
+        void SetDefaultTemplate(string templateId);
+        void DeleteTemplate(string templateId, string voucherName);
+        bool HasTheTemplateByTitle(string voucherName, string title);
+        void UpdateTemplateTitle(string templateId, string title);
+        string GetMenuCodeByVoucherName(string voucherName);
+        string GetModuleNameByVoucherName(string voucherName);
+    }
+}

@@ -1,0 +1,81 @@
+// Stand-in implementation of the print template service: directories are rows of eap_printdir (one a voucher: name, title, menu code,
+// module), templates rows of eap_printtemplate (vouchername, title, isdefault, isbackup, isselect, templatetype, ts).
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Print.DTO;
+
+namespace Ufida.T.EAP.Print.Interface
+{
+    public class PrintService : IPrintService
+    {
+        public UFTable GetDirs()
+        {
+            return new UFTable(DBSessionFactory.getDBSession().findDataTable("select id, name, title from eap_printdir order by name"));
+        }
+
+        public UFTable GetDirs(string voucherName)
+        {
+            DBSession session = Session("@name", voucherName);
+            return new UFTable(session.findDataTable("select id, name, title from eap_printdir where lower(name) = lower(@name)"));
+        }
+
+        public IList<PrintTemplateDTO> GetSelectTemplateList(string voucherName)
+        {
+            DBSession session = Session("@name", voucherName);
+            var list = new List<PrintTemplateDTO>();
+            foreach (DataRow row in session.findDataTable("select id, title, isdefault, isbackup, isselect, templatetype, ts from eap_printtemplate where lower(vouchername) = lower(@name) order by isbackup desc, title").Rows)
+                list.Add(new PrintTemplateDTO { ID = row["id"], Title = row["title"] as string, IsDefault = (int)row["isdefault"] == 1, IsBackup = (int)row["isbackup"] == 1,
+                    IsSelect = (int)row["isselect"] == 1, TemplateType = (int)row["templatetype"], Ts = row["ts"] as string });
+            return list;
+        }
+
+        public void SetDefaultTemplateChangeSys(string templateId)
+        {
+            Session("@id", templateId).executeNonQuery("update eap_printtemplate set isdefault = case when id = @id then 1 else 0 end"
+                + " where vouchername = (select vouchername from eap_printtemplate where id = @id)");
+        }
+
+        public void SetDefaultTemplate(string templateId)
+        {
+            SetDefaultTemplateChangeSys(templateId);
+        }
+
+        public void DeleteTemplate(string templateId, string voucherName)
+        {
+            Session("@id", templateId).executeNonQuery("delete from eap_printtemplate where id = @id");
+        }
+
+        public bool HasTheTemplateByTitle(string voucherName, string title)
+        {
+            DBSession session = Session("@name", voucherName);
+            session.addParamenter("@title", title);
+            return session.getCount("eap_printtemplate", "lower(vouchername) = lower(@name) and title = @title") > 0;
+        }
+
+        public void UpdateTemplateTitle(string templateId, string title)
+        {
+            DBSession session = Session("@id", templateId);
+            session.addParamenter("@title", title);
+            session.executeNonQuery("update eap_printtemplate set title = @title where id = @id");
+        }
+
+        public string GetMenuCodeByVoucherName(string voucherName)
+        {
+            return Session("@name", voucherName).findValue("select menucode from eap_printdir where lower(name) = lower(@name)") as string;
+        }
+
+        public string GetModuleNameByVoucherName(string voucherName)
+        {
+            return Session("@name", voucherName).findValue("select modulename from eap_printdir where lower(name) = lower(@name)") as string;
+        }
+
+        private static DBSession Session(string name, object value)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter(name, value ?? "");
+            return session;
+        }
+    }
+}

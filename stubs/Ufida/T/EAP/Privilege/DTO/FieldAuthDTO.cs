@@ -1,0 +1,22 @@
+// Stand-in for the platform's field right of a menu (Ufida.T.EAP.Privilege.DTO.FieldAuthDTO).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
+
+namespace Ufida.T.EAP.Privilege.DTO
+{
+    [Serializable]
+    public class FieldAuthDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public EnumItem FieldAuthType { get; set; }
+        public object IdEap_MenuTreeRelation { get; set; }
+        public string MenuCode { get; set; }
+        public string Title { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the platform's row-permission service (implements Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService): no
+// row-permission rule is kept for any user here, so there is no condition to add.
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    public class HoldRowAuthService : IHoldRowAuthService
+    {
+        public string GetDataAuth(string userId, Dictionary<string, string> dtoColumns)
+        {
+            return string.Empty;
+        }
+    }
+}

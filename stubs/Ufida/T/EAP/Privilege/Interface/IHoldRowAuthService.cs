@@ -1,0 +1,11 @@
+// Stand-in for the platform's row-permission service (Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService).
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    public interface IHoldRowAuthService
+    {
+        /// <summary>The " and ..." permission conditions of the user over the given DTO -> column map.</summary>
+        string GetDataAuth(string userId, Dictionary<string, string> dtoColumns);
+    }
+}

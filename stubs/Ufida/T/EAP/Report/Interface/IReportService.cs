@@ -1,0 +1,25 @@
+// Stand-in for the platform's report metadata service (Ufida.T.EAP.Report.Interface.IReportService).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.EAP.SystemObject;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Privilege.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
+
+namespace Ufida.T.EAP.Report.Interface
+{
+    public interface IReportService
+    {
+        public void EditReportSolution(Ufida.T.EAP.ReportModel.ReportSolution solution);
+        public void AddCustomerTableCols(string reportName, bool isSystem, object userId, System.Collections.Generic.IList<Ufida.T.EAP.Report.DTO.ReportTableCol> cols, bool isDefault);
+        public void DeleteCustomerTableColsByWhere(string reportName, bool isSystem, object userId, string where);
+        void DeleteReportMeta(string reportName);
+        void DeleteReportRelationEntity(string reportName);
+        ReportSolution GetDefaultReportSolution(string templateId);
+        Ufida.T.EAP.Data.UFTable GetReportTemplate(string selectFields, string whereSql);
+    }
+}

@@ -1,0 +1,92 @@
+// Stand-in for the platform's voucher helper (Ufida.T.EAP.WebController.VoucherHelper): InitDropDownGridColumns loads the reference
+// drop-down column settings (eap_dropdowncolumnset: refkey, columns, matchmode, sortfield) into DropDownColumnSetCache, once.
+// An instance lays a voucher (form) out in a container: a text box a head field (eap_vouchercontrols of the voucher named in
+// eap_voucher.vouchername; a field "A_B" is the property B of the DTO's property A), filled from the DTO set on it in the request, which
+// GetDTO hands back with the posted values.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.DataCache;
+
+namespace Ufida.T.EAP.WebController
+{
+    public class VoucherHelper
+    {
+        private readonly System.Web.UI.Control container;
+        private readonly string voucherName;
+
+        public VoucherHelper(System.Web.UI.Control container, string voucherName)
+        {
+            this.container = container;
+            this.voucherName = voucherName;
+        }
+
+        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher { get; private set; }
+
+        public void LoadVoucher()
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@name", voucherName);
+            Voucher = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            foreach (DataRow row in session.findDataTable("select c.name from eap_vouchercontrols c join eap_voucher v on v.id = c.voucherid where v.vouchername = @name order by c.id").Rows)
+            {
+                var label = new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true };
+                Voucher.LabelControls.Add(label);
+                container.Controls.Add(new System.Web.UI.WebControls.TextBox { ID = label.Name });
+            }
+        }
+
+        public void SetDTO(Ufida.T.EAP.Domains.DTO dto)
+        {
+            System.Web.HttpContext.Current.Items["VoucherHelper." + voucherName] = dto;
+            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in Voucher.LabelControls)
+            {
+                var box = (System.Web.UI.WebControls.TextBox)container.FindControl(label.Name);
+                object value = dto;
+                foreach (string part in label.FieldName.Split('_'))
+                    value = value is Ufida.T.EAP.Domains.DTO ? ((Ufida.T.EAP.Domains.DTO)value).GetFieldValue(part) : null;
+                box.Text = Convert.ToString(value);
+                box.ReadOnly = label.AddReadOnly;
+            }
+        }
+
+        public Ufida.T.EAP.Domains.DTO GetDTO()
+        {
+            var dto = (Ufida.T.EAP.Domains.DTO)System.Web.HttpContext.Current.Items["VoucherHelper." + voucherName];
+            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in Voucher.LabelControls)
+            {
+                if (label.AddReadOnly)
+                    continue;
+                string[] parts = label.FieldName.Split('_');
+                Ufida.T.EAP.Domains.DTO owner = dto;
+                for (int i = 0; i < parts.Length - 1 && owner != null; i++)
+                    owner = owner.GetFieldValue(parts[i]) as Ufida.T.EAP.Domains.DTO;
+                if (owner != null)
+                    owner.SetFieldValue(parts[parts.Length - 1], ((System.Web.UI.WebControls.TextBox)container.FindControl(label.Name)).Text);
+            }
+            return dto;
+        }
+
+        public static void InitDropDownGridColumns()
+        {
+            if (DropDownColumnSetCache.RefDropDownColumns != null)
+                return;
+            var columns = new Dictionary<string, string>();
+            var modes = new Dictionary<string, string>();
+            var sorts = new Dictionary<string, string>();
+            foreach (DataRow row in DBSessionFactory.getDBSession().findDataTable("select refkey, columns, matchmode, sortfield from eap_dropdowncolumnset").Rows)
+            {
+                string key = row["refkey"].ToString().ToLower();
+                columns[key] = row["columns"].ToString();
+                if (row["matchmode"] != DBNull.Value)
+                    modes[key] = row["matchmode"].ToString();
+                if (row["sortfield"] != DBNull.Value)
+                    sorts[key] = row["sortfield"].ToString();
+            }
+            DropDownColumnSetCache.RefDropDownMatchModes = modes;
+            DropDownColumnSetCache.RefSortFields = sorts;
+            DropDownColumnSetCache.RefDropDownColumns = columns;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the platform's multi-page control (Ufida.T.EAP.WebControls.MultiPage): the container of the PageViews a tab strip switches.
+namespace Ufida.T.EAP.WebControls
+{
+    public class MultiPage : System.Web.UI.WebControls.Panel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the platform's text combo box (Ufida.T.EAP.WebControls.TextComboBox).
+namespace Ufida.T.EAP.WebControls
+{
+    public class TextComboBox : EditControl
+    {
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the platform's account option service (implements Ufida.T.SM.AccountOption.Interface.IAccountOptionService):
+// an option of a module is a row of sm_accinformation (sysid = module, name, value); an option never set has no value.
+using Ufida.T.EAP.Dal;
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.SM.AccountOption.Interface
+{
+    public class AccountOptionService : IAccountOptionService
+    {
+        public AccInformationDTO GetAccountInfo(string moduleName, string name)
+        {
+            return new AccInformationDTO { SysID = moduleName, Name = name, Value = Read(moduleName, name) };
+        }
+
+        /// <summary>The option's value, or null when it was never set.</summary>
+        public static string Read(string moduleName, string name)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("sysid", moduleName ?? "");
+            session.addParamenter("name", name);
+            object value = session.findValue("select value from sm_accinformation where sysid=@sysid and name=@name");
+            return value == null || value == System.DBNull.Value ? null : value.ToString();
+        }
+
+        /// <summary>An option by name (whatever module set it), converted to the type asked; an option never set gives the
+        /// type's default (false, 0, null).</summary>
+        public object GetAccValue(System.Type valueType, string optionName)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("name", optionName);
+            object value = session.findValue("select value from sm_accinformation where name=@name");
+            if (value == null || value == System.DBNull.Value)
+                return valueType.IsValueType ? System.Activator.CreateInstance(valueType) : null;
+            if (valueType == typeof(bool))
+                return value.ToString() == "1" || string.Equals(value.ToString(), "true", System.StringComparison.OrdinalIgnoreCase);
+            return System.Convert.ChangeType(value, valueType);
+        }
+
+        /// <summary>Whether the password is the one kept in the option (sm_accinformation, any module); an option never set lets no password pass.</summary>
+        public bool IsPasswordValid(string optionName, string password)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("name", optionName);
+            object value = session.findValue("select value from sm_accinformation where name=@name");
+            return value is string && (string)value == (password ?? "");
+        }
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the platform's voucher type service (implements Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService): whether a
+// voucher type is audited is SM_VoucherType.isneedaudit (1/0) of the row with the menu code; a type with no row is audited.
+using System;
+using Ufida.T.EAP.Dal;
+
+namespace Ufida.T.SM.VoucherSetting.Interface
+{
+    public class VoucherTypeService : IVoucherTypeService
+    {
+        public bool IsNeedAudit(string menuCode)
+        {
+            return NeedAudit("menucode", menuCode);
+        }
+
+        /// <summary>isneedaudit of the SM_VoucherType row whose column has the value; true when there is none.</summary>
+        public static bool NeedAudit(string column, string value)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("value", value ?? "");
+            object flag = session.findValue("select isneedaudit from sm_vouchertype where " + column + "=@value");
+            return flag == null || flag == DBNull.Value || Convert.ToInt32(flag) == 1;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ufida.T.BAP.Web.Report;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Report.DTO;
+using Xunit;
+
+namespace SalesReports.Tests
+{
+    public class ReportPageTests
+    {
+        /// <summary>The VAT report page, with its header step open to the test.</summary>
+        private class InOutTaxPage : Ufida.T.SA.Report.LANVAVIA.InOutTaxContrastQueryRpt
+        {
+            public IList<CarriedItemInfo> Header(IList<CarriedItemInfo> items)
+            {
+                return HandleTable_UserDef(items);
+            }
+        }
+
+        [Fact]
+        public void VatReportPageShowsThePeriodTotalsTheServiceSums()
+        {
+            // the page sums every invoice of the period: only this test's may be in it
+            foreach (var table in new[] { "pu_purchaseinvoice|idpurchaseinvoicedto", "sa_saleinvoice|idsaleinvoicedto" })
+            {
+                string[] t = table.Split('|');
+                SalesReportTests.Sql("delete from " + t[0] + "_b where " + t[1] + " in (select id from " + t[0] + " where voucherdate >= cast(@p0 as timestamp))", "2033-05-01");
+                SalesReportTests.Sql("delete from " + t[0] + " where voucherdate >= cast(@p0 as timestamp)", "2033-05-01");
+            }
+            SalesReportTests.Invoices("P" + Guid.NewGuid().ToString("N").Substring(0, 10), 700m, "2033-05-03", 250m, "2033-05-20");
+            var context = new TReportControllerContext { ReportName = "SA_InOutTaxContrastQueryRpt", UserID = "u1" };
+            context.QueryString["IsSearched"] = "1";
+            context.SearchPlanInfo.SearchPlanItems.Add(new SearchPlanItem { FieldName = "VoucherDate", BeginValue = "2033-05-01", EndValue = "2033-05-31" });
+            var page = new InOutTaxPage { Context = context };
+            var keys = new[] { "TotalRetainedAmount", "TotalCurInInvoiceAmount", "TotalCurOutInvoiceAmount", "TotalBalanceAmount" };
+
+            var shown = page.Header(keys.Select(k => new CarriedItemInfo { ItemKey = k }).ToList()).ToDictionary(i => i.ItemKey, i => i.ShowedValue);
+
+            Assert.Equal("700.00", shown["TotalCurInInvoiceAmount"]);
+            Assert.Equal("250.00", shown["TotalCurOutInvoiceAmount"]);
+            Assert.Equal(decimal.Parse(shown["TotalRetainedAmount"]) + 450m, decimal.Parse(shown["TotalBalanceAmount"]));
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.BAP.Base.Report;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Report.Model;
+using Ufida.T.EAP.ReportModel;
+using Ufida.T.SA.DTO;
+using Ufida.T.SA.Report.Service;
+using Xunit;
+
+namespace SalesReports.Tests
+{
+    public class SalesReportTests
+    {
+        internal static void Sql(string sql, params object[] values)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            for (int i = 0; i < values.Length; i++)
+                session.addParamenter("p" + i, values[i]);
+            session.executeNonQuery(sql);
+        }
+
+        internal static string Id()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        /// <summary>An inventory item, with a purchase invoice line and a sales invoice line of it on the given dates.</summary>
+        internal static string Invoices(string inventoryCode, decimal bought, string boughtOn, decimal sold, string soldOn)
+        {
+            string inv = Id(), pu = Id(), sa = Id();
+            Sql("insert into aa_inventory(id,code,name) values(@p0,@p1,'item')", inv, inventoryCode);
+            Sql("insert into pu_purchaseinvoice(id,voucherdate,voucherstate) values(@p0,cast(@p1 as timestamp),'')", pu, boughtOn);
+            Sql("insert into pu_purchaseinvoice_b(id,idpurchaseinvoicedto,idinventory,basequantity,taxamount) values(@p0,@p1,@p2,1,@p3)", Id(), pu, inv, bought);
+            Sql("insert into sa_saleinvoice(id,voucherdate,voucherstate) values(@p0,cast(@p1 as timestamp),'')", sa, soldOn);
+            Sql("insert into sa_saleinvoice_b(id,idsaleinvoicedto,idinventory,basequantity,taxamount) values(@p0,@p1,@p2,1,@p3)", Id(), sa, inv, sold);
+            return inv;
+        }
+
+        [Fact]
+        public void FactoryRunsTheInOutTaxReportOverTheInvoices()
+        {
+            string code = "T" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Invoices(code, 500m, "2031-02-10", 120m, "2031-03-05");
+            var plan = new SearchPlanInfo();
+            plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = "VoucherDate", BeginValue = "2031-03-01", EndValue = "2031-03-31" });
+            plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = "Inventory.code", BeginValue = code });
+            var solution = new ReportSolution { ReportName = "SA_InOutTaxContrastQueryRpt", SearchPlanInfo = plan };
+            solution.Columns.Add(new ReportTableColumnInfo { FieldName = "Inventory.code" });
+            solution.Columns.Add(new ReportTableColumnInfo { FieldName = "RetainedAmount", CanSum = AggregateType.Sum });
+            solution.Columns.Add(new ReportTableColumnInfo { FieldName = "MainTable.CurOutInvoiceAmount", CanSum = AggregateType.Sum });
+            solution.Columns.Add(new ReportTableColumnInfo { FieldName = "BalanceAmount", CanSum = AggregateType.Sum });
+            var context = new ReportQueryContext { ReportName = "SA_InOutTaxContrastQueryRpt", UserID = "u" + code, SearchPlanInfo = plan, ReportSolution = solution };
+
+            ReportQueryResult result = new NewSaleReportFactory().Execute(context);
+
+            DataTable rows = DBSessionFactory.getDBSession().findDataTable("select * from " + result.DbTempTableName);
+            Assert.Equal(1, result.RowCount);
+            Assert.Equal(code, rows.Rows[0]["code"]);
+            Assert.Equal(500m, Convert.ToDecimal(rows.Rows[0]["RetainedAmount"]));
+            Assert.Equal(120m, Convert.ToDecimal(rows.Rows[0]["CurOutInvoiceAmount"]));
+            Assert.Equal(380m, Convert.ToDecimal(rows.Rows[0]["BalanceAmount"]));
+        }
+
+        [Fact]
+        public void FactoryRefusesAnUnknownReportName()
+        {
+            var error = Assert.ThrowsAny<Exception>(() => new NewSaleReportFactory().Execute(new ReportQueryContext { ReportName = "SA_SaleOrderDetailRPT" }));
+            Assert.Contains("SA0001000", error.Message);
+        }
+
+        [Fact]
+        public void TraceFindsThePurchaseOrdersOfASaleOrder()
+        {
+            string order = Id(), line = Id(), otherLine = Id(), po = Id(), poLine = Id(), otherPoLine = Id();
+            Sql("insert into sa_saleorder(id,code,voucherstate) values(@p0,'SO1',@p1)", order, VoucherState.Effective.Id);
+            Sql("insert into sa_saleorder_b(id,idsaleorderdto) values(@p0,@p1)", line, order);
+            Sql("insert into pu_purchaseorder(id,code,voucherdate,voucherstate) values(@p0,'PO1','2031-04-01',@p1)", po, VoucherState.Effective.Id);
+            Sql("insert into pu_purchaseorder_b(id,idpurchaseorderdto,basequantity,origtaxamount) values(@p0,@p1,3,90)", poLine, po);
+            Sql("insert into pu_purchaseorder_b(id,idpurchaseorderdto,basequantity,origtaxamount) values(@p0,@p1,4,80)", otherPoLine, po);
+            Sql("insert into pu_purchaseorder_trace(idpurchaseorderdetaildto,sourcevoucherdetailid) values(@p0,@p1)", poLine, line);
+            Sql("insert into pu_purchaseorder_trace(idpurchaseorderdetaildto,sourcevoucherdetailid) values(@p0,@p1)", otherPoLine, otherLine);
+            var parameters = new Dictionary<string, object> { { "TreeNodeType", "SaleOrder" }, { "ID", order }, { "TreeWhereOql", "1=1" }, { "IsLaborCost", "01" } };
+            int pageCount, totalCount;
+
+            DataTable rows = new SaleOrderTraceToolService().FindPurchaseVoucher(VoucherType.PurchaseOrder.ID, parameters, 10, 1, out pageCount, out totalCount, "");
+
+            Assert.Equal(1, totalCount);
+            Assert.Equal("PO1", rows.Rows[0]["Code"]);
+            Assert.Equal("PU02", rows.Rows[0]["MenuCode"]);
+            Assert.Equal(90m, Convert.ToDecimal(rows.Rows[0]["Amount"]));
+        }
+    }
+}

@@ -484,3 +484,10 @@ create table if not exists eap_busoperation (
 create table if not exists eap_printdir (id varchar(36) primary key, name varchar(100), title varchar(100), menucode varchar(50), modulename varchar(50));
 create table if not exists eap_printtemplate (id varchar(36) primary key, vouchername varchar(100), title varchar(200), isdefault int default 0, isbackup int default 0,
   isselect int default 1, templatetype int default 0, ts varchar(30));
+create table if not exists eap_printdesignfield (vouchername varchar(100), fieldname varchar(100), mustshow int);
+-- (021-045) roles and their users (022 First: IGroupService, IUserService.ConstructUserMenu), users stopped, account masters, workflow tasks
+create table if not exists eap_group (id varchar(36) primary key, name varchar(100));
+create table if not exists eap_usergroup (userid varchar(36), groupid varchar(36));
+alter table eap_user add column if not exists isstop int default 0;
+alter table eap_account add column if not exists masterid varchar(36);
+create table if not exists eap_wftask (id varchar(36) primary key, userid varchar(36), handled int default 0);

@@ -1,5 +1,6 @@
 using Ufida.T.BAP.Web.BaseInfo.Card;
 using Ufida.T.IDE.Interface;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 using Ufida.T.EAP.MetaInfo;
 using Ufida.T.BAP.Web.Base.Attribute;
 using Ufida.T.EAP.Aop;

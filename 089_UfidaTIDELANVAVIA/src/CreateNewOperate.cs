@@ -10,10 +10,12 @@ using Ufida.T.EAP.AppBase;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.IDE.Interface;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 using Ufida.T.EAP.VCache;
 using System.Runtime.Caching;
 using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.SystemObject.TongGrid;
+using TableInfo = Ufida.T.EAP.SystemObject.TongGrid.TableInfo; // both namespaces imported have a TableInfo: the edit table (IEditTableService) is the TongGrid one
 using Ufida.T.BAP.Base;
 
 namespace Ufida.T.IDE.LANVAVIA

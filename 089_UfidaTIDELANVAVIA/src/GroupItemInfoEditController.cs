@@ -145,7 +145,7 @@ namespace Ufida.T.IDE.LANVAVIA
     /// 数据库表定义类
     /// </summary>
     [Serializable]
-    public class TableInfo
+    public class DbTableInfo
     {
         /// <summary>
         /// 表名
@@ -155,13 +155,13 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <summary>
         /// 列集合
         /// </summary>
-        public IList<TableColumnInfo> Columns;
+        public IList<DbTableColumnInfo> Columns;
     }
     /// <summary>
     /// 数据库表键定义类
     /// </summary>
     [Serializable]
-    public class TableColumnInfo
+    public class DbTableColumnInfo
     {
         /// <summary>
         /// 列名称

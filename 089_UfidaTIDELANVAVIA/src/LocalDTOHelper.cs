@@ -24,7 +24,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         /// <param name="column"></param>
         /// <returns></returns>
-        public static DTOPropertyDTO getDtoPropertiesByTableColumn(TableColumnInfo column)
+        public static DTOPropertyDTO getDtoPropertiesByTableColumn(DbTableColumnInfo column)
         {
             DTOPropertyDTO dpinfo = new DTOPropertyDTO();
             dpinfo.Name = column.Name;

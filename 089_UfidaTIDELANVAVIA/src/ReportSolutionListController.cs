@@ -72,7 +72,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 return "";
             }
         }
-        public AjaxAction.ResponseData AjaxClickEvent_old(Dictionary<string, object> data)
+        public ResponseData AjaxClickEvent_old(Dictionary<string, object> data)
         {
             string nodeValue = data["NodeValue"].ToString();
             string sql = nodeValue == "root" ? "ReportSolution.ReportTemplate.id IS NULL " : "ReportTemplate.id ='" + nodeValue.Replace("'", "''") + "'";
@@ -82,13 +82,13 @@ namespace Ufida.T.IDE.LANVAVIA
             PageSize = Convert.ToInt32(data["PageSize"]);
             UpdatePageSize();
             UFTable datatable = base.FindPage(columns, sql);
-            return new AjaxAction.ResponseData() { Data = datatable };
+            return new ResponseData() { Data = datatable };
         }
         /// <summary>
         /// The root node lists every default solution. Any other node also lists solutions whose
         /// template sits under that menu node or one of its descendants.
         /// </summary>
-        public AjaxAction.ResponseData AjaxClickEvent(Dictionary<string, object> data)
+        public ResponseData AjaxClickEvent(Dictionary<string, object> data)
         {
             string code = data["NodeValue"].ToString();
             string sql = "(1=1) and isdefault=1";
@@ -123,7 +123,7 @@ namespace Ufida.T.IDE.LANVAVIA
             PageSize = Convert.ToInt32(data["PageSize"]);
             UpdatePageSize();
             UFTable datatable = base.FindPage(columns, sql);
-            return new AjaxAction.ResponseData() { Data = datatable };
+            return new ResponseData() { Data = datatable };
         }
         public void Delete(object value, int level)
         {

@@ -7,6 +7,7 @@ using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.MetaInfo;
 using Ufida.T.EAP.SystemObject;
 using Ufida.T.IDE.Interface;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.BAP.Web.Base.Action;
 using Ufida.T.BAP.Web.Base.AjaxAction;

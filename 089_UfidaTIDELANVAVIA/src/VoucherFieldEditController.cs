@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Ufida.T.BAP.Web.Base.Attribute;
 using Ufida.T.IDE.Interface;
+using IVoucherService = Ufida.T.IDE.Interface.IVoucherService; // both namespaces imported have an IVoucherService: this file means the IDE one
 using Ufida.T.EAP.SystemObject;
 using Ufida.T.BAP.Web.BaseInfo.Card;
 using Ufida.T.EAP.Aop;

@@ -34,5 +34,11 @@ namespace Pages2.Tests
             Assert.Equal("backupnode", (string)nodes[0]["Attributes"]["Category"]);
             Assert.Equal("default_usernode", (string)nodes[1]["Attributes"]["Category"]);
         }
+
+        [Fact]
+        public void DesignerIsRefusedTheCellControlAsTheDemoEdition()
+        {
+            Assert.Equal("\"SysManage_DemoEdition\"", Pages.SignedIn().Ajax("PrintDesign,App_Web_printdesign", "CheckQualifyingPeriod", "{\"ActiveXName\":\"CellWeb5\"}"));
+        }
     }
 }

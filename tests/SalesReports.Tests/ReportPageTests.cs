@@ -19,6 +19,26 @@ namespace SalesReports.Tests
             }
         }
 
+        private class LabourCostPage : Ufida.T.SA.Report.LANVAVIA.SAReportWithSimpleSearchBase
+        {
+            public void RegisterSimpleSearch()
+            {
+                RegisterEventAndHandleSimpleSearch();
+            }
+        }
+
+        [Fact]
+        public void SalesReportPagesPresetTheLabourCostFilterFromItsEnumeration()
+        {
+            SalesReportTests.Sql("insert into eap_enum(id,name) values('SearchLaborCostInventory','SearchLaborCostInventory') on conflict do nothing");
+            SalesReportTests.Sql("insert into eap_enumitem(id,idenum,code,name) values('SearchLaborCostInventory01','SearchLaborCostInventory','01','All') on conflict do nothing");
+            var page = new LabourCostPage { UIPage = new System.Web.UI.Page() };
+
+            page.RegisterSimpleSearch();
+
+            Assert.True(page.UIPage.ClientScript.IsClientScriptBlockRegistered(typeof(LabourCostPage), "SetisLaborCostSearchValue"));
+        }
+
         [Fact]
         public void VatReportPageShowsThePeriodTotalsTheServiceSums()
         {

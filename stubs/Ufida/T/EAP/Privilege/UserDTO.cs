@@ -8,5 +8,6 @@ namespace Ufida.T.EAP.Privilege
     public class UserDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
+        public bool IsStoped { get; set; }
     }
 }

@@ -12,5 +12,10 @@ namespace Ufida.T.EAP.WebController
             Page page = HttpContext.Current.Handler as Page;
             page.ClientScript.RegisterClientScriptInclude(typeof(AjaxPro.Utility), "ajaxpro/core", HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/ajaxpro/core.ashx");
         }
+
+        public static void Register(Page page)
+        {
+            page.ClientScript.RegisterClientScriptInclude(typeof(AjaxPro.Utility), "ajaxpro/core", HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/ajaxpro/core.ashx");
+        }
     }
 }

@@ -76,5 +76,14 @@ namespace Ufida.T.SM.LANVAVIA
                 return null;
             return new UserOnlineStatusInfo { AccountNum = rows.Rows[0][0].ToString(), UserID = rows.Rows[0][1].ToString() };
         }
-}
+
+        /// <summary>Whether the user is signed in (a row of eap_useronline) to the account.</summary>
+        public static bool ExistUserOnlineInf(string userId, string accountId)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@userid", userId ?? "");
+            session.addParamenter("@accountid", accountId ?? "");
+            return session.findValue("select 1 from eap_useronline where lower(userid) = lower(@userid) and accountid = @accountid") != null;
+        }
+    }
 }

@@ -13,5 +13,10 @@ namespace Ufida.T.BAP.Web.ClientComponent
         public string Text { get; set; }
         public string ID { get; set; }
         public bool Visible { get; set; }
+        /// <summary>The button stays pressed once chosen (a toggle).</summary>
+        public bool EnableSelect { get; set; }
+
+        /// <summary>The button's id, as the page's lists of buttons name it.</summary>
+        public string Value { get { return ID; } }
     }
 }

@@ -17,5 +17,10 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             session.addParamenter("id", user == null ? "" : user.AccountID);
             return new UFTable(session.findDataTable("select id, code, name, name as companyname from eap_account where id = @id"));
         }
+
+        public UFTable GetAccounts()
+        {
+            return new UFTable(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select code as \"cAcc_Num\", name as \"cAcc_Name\", masterid as \"cAcc_MasterID\" from eap_account order by code"));
+        }
     }
 }

@@ -8,5 +8,16 @@ namespace Ufida.T.EAP.GZQ.Interface
         {
             return false;
         }
+
+        /// <summary>No user is bound to a cloud organisation here.</summary>
+        public bool CheckJoinOrg(string userId)
+        {
+            return false;
+        }
+
+        public void QuitOrg(string userId)
+        {
+            throw new System.InvalidOperationException("no cloud service can be reached");
+        }
     }
 }

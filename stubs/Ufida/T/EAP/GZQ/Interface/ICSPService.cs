@@ -3,6 +3,8 @@ namespace Ufida.T.EAP.GZQ.Interface
 {
     public interface ICSPService
     {
+        bool CheckJoinOrg(string userId);
+        void QuitOrg(string userId);
         bool CheckAppConnection();
     }
 }

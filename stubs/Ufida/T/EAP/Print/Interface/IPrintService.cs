@@ -20,5 +20,13 @@ namespace Ufida.T.EAP.Print.Interface
         void UpdateTemplateTitle(string templateId, string title);
         string GetMenuCodeByVoucherName(string voucherName);
         string GetModuleNameByVoucherName(string voucherName);
+        string GetVoucherNameByTemplateID(string templateId);
+        PrintTemplateDTO GetPrintTemplateInfoByID(string templateId);
+        PrintTemplateDTO GetTemplateByID(string templateId);
+        /// <summary>The voucher's default template, null when it has none.</summary>
+        PrintTemplateDTO GetDefaultTemplateByName(string voucherName);
+        /// <summary>Drops the field from, or keeps it in, the directory's fields a template must show.</summary>
+        void DeleteDesignField(string voucherName, string fieldName);
+        void UpdateDesignField(string voucherName, string fieldName, bool mustShow);
     }
 }

@@ -71,6 +71,52 @@ namespace Ufida.T.EAP.Print.Interface
             return Session("@name", voucherName).findValue("select modulename from eap_printdir where lower(name) = lower(@name)") as string;
         }
 
+        public string GetVoucherNameByTemplateID(string templateId)
+        {
+            return Session("@id", templateId).findValue("select vouchername from eap_printtemplate where id = @id") as string;
+        }
+
+        public PrintTemplateDTO GetPrintTemplateInfoByID(string templateId)
+        {
+            return GetTemplateByID(templateId);
+        }
+
+        public PrintTemplateDTO GetTemplateByID(string templateId)
+        {
+            return Template(Session("@id", templateId), "id = @id");
+        }
+
+        public PrintTemplateDTO GetDefaultTemplateByName(string voucherName)
+        {
+            return Template(Session("@name", voucherName), "lower(vouchername) = lower(@name) and isdefault = 1");
+        }
+
+        public void DeleteDesignField(string voucherName, string fieldName)
+        {
+            DBSession session = Session("@name", voucherName);
+            session.addParamenter("@field", fieldName);
+            session.executeNonQuery("delete from eap_printdesignfield where vouchername = @name and fieldname = @field");
+        }
+
+        public void UpdateDesignField(string voucherName, string fieldName, bool mustShow)
+        {
+            DeleteDesignField(voucherName, fieldName);
+            DBSession session = Session("@name", voucherName);
+            session.addParamenter("@field", fieldName);
+            session.addParamenter("@mustshow", mustShow ? 1 : 0);
+            session.executeNonQuery("insert into eap_printdesignfield (vouchername, fieldname, mustshow) values (@name, @field, @mustshow)");
+        }
+
+        private static PrintTemplateDTO Template(DBSession session, string where)
+        {
+            DataTable rows = session.findDataTable("select id, title, isdefault, isbackup, isselect, templatetype, ts from eap_printtemplate where " + where);
+            if (rows.Rows.Count == 0)
+                return null;
+            DataRow row = rows.Rows[0];
+            return new PrintTemplateDTO { ID = row["id"], Title = row["title"] as string, IsDefault = (int)row["isdefault"] == 1, IsBackup = (int)row["isbackup"] == 1,
+                IsSelect = (int)row["isselect"] == 1, TemplateType = (int)row["templatetype"], Ts = row["ts"] as string };
+        }
+
         private static DBSession Session(string name, object value)
         {
             DBSession session = DBSessionFactory.getDBSession();

@@ -14,6 +14,8 @@ namespace Ufida.T.EAP.Privilege.Interface
 {
     public interface IFunctionAuthService
     {
+        /// <summary>Whether the account keeps data by marketing organisation.</summary>
+        bool IsSetupMarketOrgan();
         bool CopyFunctionFieldOP(string copyMenuCode, string newMenuCode, string baseMenuCode);
         void CreateByDtoInfo(string functionCode, string parentCode, string sourceCode, DTOInfo entity);
         void Delete(string menuCode);

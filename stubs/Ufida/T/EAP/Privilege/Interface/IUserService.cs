@@ -8,6 +8,13 @@ namespace Ufida.T.EAP.Privilege.Interface
 {
     public interface IUserService
     {
+        /// <summary>The user of that id; a DTO with no name when there is none.</summary>
+        UserDTO FindById(Guid id);
+        bool Delete(Ufida.T.EAP.Privilege.UserDTO user);
+        /// <summary>The roles (groups) the user belongs to.</summary>
+        System.Collections.Generic.List<Ufida.T.EAP.Privilege.GroupDTO> FindGroupObjects(string userId);
+        /// <summary>The user tree: roles (ParentID null) and their users (columns Id, ParentID, Name, RealName, MarketingName, isStop, Category).</summary>
+        UFTable ConstructUserMenu();
         UFTable GetUserMenu(string userId, AccountCharacterEnum accountCharacter);
 
         Ufida.T.EAP.Privilege.DTO.UserDTO GetCurrentUser();

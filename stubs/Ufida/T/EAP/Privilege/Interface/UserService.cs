@@ -74,5 +74,41 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("@new", newPassword);
             return session.executeNonQuery("update eap_user set password = @new where id = @id and password = @old") > 0;
         }
-}
+
+        public UserDTO FindById(Guid id)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", id.ToString());
+            DataTable rows = session.findDataTable("select id, name, personname, isstop from eap_user where lower(id) = lower(@id)");
+            if (rows.Rows.Count == 0)
+                return new UserDTO { ID = id };
+            DataRow row = rows.Rows[0];
+            return new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["id"] as string, IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
+        }
+
+        /// <summary>Deletes the user and its role memberships; false when there was no such user.</summary>
+        public bool Delete(Ufida.T.EAP.Privilege.UserDTO user)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", Convert.ToString(user.ID));
+            return session.executeNonQuery("delete from eap_usergroup where lower(userid) = lower(@id); delete from eap_user where lower(id) = lower(@id)") > 0;
+        }
+
+        public System.Collections.Generic.List<Ufida.T.EAP.Privilege.GroupDTO> FindGroupObjects(string userId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId ?? "");
+            var groups = new System.Collections.Generic.List<Ufida.T.EAP.Privilege.GroupDTO>();
+            foreach (DataRow row in session.findDataTable("select g.id, g.name from eap_group g join eap_usergroup u on lower(u.groupid) = lower(g.id) where lower(u.userid) = lower(@id) order by g.name").Rows)
+                groups.Add(new Ufida.T.EAP.Privilege.GroupDTO { ID = row["id"], Name = row["name"] as string });
+            return groups;
+        }
+
+        public UFTable ConstructUserMenu()
+        {
+            return new UFTable(DBSessionFactory.getDBSession().findDataTable(
+                "select g.id as \"Id\", cast(null as varchar) as \"ParentID\", g.name as \"Name\", cast(null as varchar) as \"RealName\", cast(null as varchar) as \"MarketingName\", 'False' as \"isStop\", 'group' as \"Category\" from eap_group g"
+                + " union all select u.id, ug.groupid, u.name, u.personname, null, case when u.isstop = 1 then 'True' else 'False' end, 'user' from eap_user u join eap_usergroup ug on lower(ug.userid) = lower(u.id)"));
+        }
+    }
 }

@@ -13,5 +13,6 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         System.Collections.Generic.IList<PeriodDTO> GetPeriodOnlyList(int year);
         Ufida.T.EAP.Data.UFTable GetYears();
         int GetPeriod(DateTime date);
+        int GetYear(DateTime date);
     }
 }

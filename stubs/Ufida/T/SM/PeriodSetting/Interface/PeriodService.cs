@@ -51,6 +51,13 @@ namespace Ufida.T.SM.PeriodSetting.Interface
             return new UFTable(DBSessionFactory.getDBSession().findDataTable("select distinct currentyear as year from sm_period order by currentyear"));
         }
 
+        /// <summary>The accounting year the date falls in (the calendar year where no period holds it).</summary>
+        public int GetYear(DateTime date)
+        {
+            PeriodDTO period = GetPeriodInfo(date);
+            return period == null ? date.Year : period.CurrentYear;
+        }
+
         /// <summary>The number of the period the date falls in (0 if none).</summary>
         public int GetPeriod(DateTime date)
         {

@@ -1,0 +1,132 @@
+// Stand-in for the platform's base of the archive (base info) card and list controllers (Ufida.T.BAP.Web.BaseInfo): the entity
+// service (the TService ServiceFactory hands out), the script files, the ajax call the page's script sends (Action + RequestData,
+// the card's "dto" given as the TDTO), the steps the host runs and the voucher template the card or list shows.
+using System;
+using System.Collections.Generic;
+using System.Web.UI;
+using Newtonsoft.Json.Linq;
+using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.SystemObject;
+
+namespace Ufida.T.BAP.Web.BaseInfo
+{
+    public class BaseInfoController<TService, TDTO> : Page where TService : class where TDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public BaseInfoController()
+        {
+            JsFiles = new List<string>();
+            VoucherInfo = new VoucherInfo();
+            AjaxActionContext = new AjaxActionContext();
+            ControllerConfigFolder = "~/IDE/Controller/";
+        }
+
+        public List<string> JsFiles { get; private set; }
+        public VoucherInfo VoucherInfo { get; set; }
+        public AjaxActionContext AjaxActionContext { get; set; }
+        public string Action { get; set; }
+        public string ControllerConfigFolder { get; set; }
+        public object InitArgument { get; set; }
+        public string BusinessCode { get; set; }
+
+        /// <summary>The entity service, as ServiceFactory hands it out.</summary>
+        public TService CurrentService
+        {
+            get { return ServiceFactory.getService(typeof(TService)) as TService; }
+        }
+
+        protected IEntityService<TDTO> EntityService { get { return (IEntityService<TDTO>)CurrentService; } }
+        protected IEntityFindService<TDTO> FindService { get { return (IEntityFindService<TDTO>)CurrentService; } }
+
+        protected void AddJsFile(string path)
+        {
+            JsFiles.Add(path);
+        }
+
+        protected string GetQueryString(string name)
+        {
+            return System.Web.HttpContext.Current == null ? null : System.Web.HttpContext.Current.Request.QueryString[name];
+        }
+
+        protected virtual void ImportJsFile()
+        {
+        }
+
+        protected virtual void InitTemplateInfo()
+        {
+        }
+
+        protected virtual void RegisterClientEvent()
+        {
+        }
+
+        protected virtual void InitStaticVoucherTemplate()
+        {
+        }
+
+        protected virtual void InitCulture()
+        {
+        }
+
+        protected virtual void InitAjaxProcess(Dictionary<string, object> data)
+        {
+        }
+
+        protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
+        {
+        }
+
+        /// <summary>The ajax call of the page's script: sets Action and the request data (a posted "dto" becomes the TDTO), runs
+        /// InitAjaxProcess, then the action (the card's and list's own ones in RunAction, else ExecuteAjaxAction).</summary>
+        [AjaxPro.AjaxMethod]
+        public virtual ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
+        {
+            data = data ?? new Dictionary<string, object>();
+            foreach (string key in new List<string>(data.Keys))
+            {
+                if (data[key] is JObject && string.Equals(key, "dto", StringComparison.OrdinalIgnoreCase))
+                    data[key] = ((JObject)data[key]).ToObject<TDTO>();
+                else if (data[key] is JToken)
+                    data[key] = ((JToken)data[key]).ToObject<object>();
+            }
+            Action = action;
+            data["Action"] = action;
+            AjaxActionContext = new AjaxActionContext { RequestData = data };
+            InitAjaxProcess(data);
+            if (!RunAction(action, AjaxActionContext))
+                ExecuteAjaxAction(AjaxActionContext);
+            return AjaxActionContext.ResponseData;
+        }
+
+        protected virtual bool RunAction(string action, AjaxActionContext ctx)
+        {
+            return false;
+        }
+
+        public virtual TDTO FindById(object id)
+        {
+            return FindService.FindById(id);
+        }
+
+        public virtual TDTO GetInstance(object args)
+        {
+            return EntityService.GetInstance(args);
+        }
+
+        public virtual void Create(TDTO dto)
+        {
+            EntityService.Create(dto);
+        }
+
+        public virtual void Update(TDTO dto)
+        {
+            EntityService.Update(dto);
+        }
+
+        public virtual void Delete(TDTO dto)
+        {
+            EntityService.Delete(dto);
+        }
+    }
+}

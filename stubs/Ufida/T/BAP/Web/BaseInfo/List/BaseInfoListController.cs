@@ -1,0 +1,55 @@
+// Stand-in for the platform's archive list controller (Ufida.T.BAP.Web.BaseInfo.List.BaseInfoListController<TService,TDTO>): the
+// list's filter (DefaultWhereSql, SearchSql, OrderSql), its paging (PageIndex, PageSize) and the page of rows FindPage reads through
+// the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql).
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.BAP.Web.BaseInfo.List
+{
+    public class BaseInfoListController<TService, TDTO> : BaseInfoController<TService, TDTO> where TService : class where TDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public BaseInfoListController()
+        {
+            PageIndex = 1;
+            PageSize = 20;
+            OrderSql = "";
+        }
+
+        public string DefaultWhereSql { get; set; }
+        public string SearchSql { get; set; }
+        public string OrderSql { get; set; }
+        public string ColumnSetOrderSql { get; set; }
+        public int PageIndex { get; set; }
+        public int PageSize { get; set; }
+        public int TotalCount { get; private set; }
+        protected virtual string PageTitle { get { return ""; } }
+
+        protected virtual void InitSearchSql()
+        {
+        }
+
+        protected void UpdatePageSize()
+        {
+            if (PageSize <= 0)
+                PageSize = 20;
+            if (PageIndex <= 0)
+                PageIndex = 1;
+        }
+
+        public virtual UFTable FindPage(string selectedFields, string whereOql)
+        {
+            int total, pages;
+            UFTable table = FindService.FindPage(out total, out pages, whereOql, PageIndex, PageSize, selectedFields, null);
+            TotalCount = total;
+            return table;
+        }
+
+        protected override bool RunAction(string action, AjaxActionContext ctx)
+        {
+            if (action != "Search")
+                return false;
+            ctx.ResponseData.Data = FindPage("*", string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the platform's role (group) DTO (Ufida.T.EAP.Privilege.GroupDTO).
+using System;
+
+namespace Ufida.T.EAP.Privilege
+{
+    [Serializable]
+    public class GroupDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the report module's print service (Ufida.T.EAP.Report.Interface.IReportPrint), which 037 fetches and does not call.
+namespace Ufida.T.EAP.Report.Interface
+{
+    public interface IReportPrint
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the platform's workflow audit service (Ufida.T.EAP.WF.Interface.IWFAuditService).
+namespace Ufida.T.EAP.WF.Interface
+{
+    public interface IWFAuditService
+    {
+        /// <summary>Whether workflow tasks wait on the user.</summary>
+        bool CheckHasUnHandledWFTasksByUserID(string userId);
+    }
+}

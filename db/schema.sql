@@ -491,3 +491,29 @@ create table if not exists eap_usergroup (userid varchar(36), groupid varchar(36
 alter table eap_user add column if not exists isstop int default 0;
 alter table eap_account add column if not exists masterid varchar(36);
 create table if not exists eap_wftask (id varchar(36) primary key, userid varchar(36), handled int default 0);
+-- (021-045) account sets' state and version (035 CarryForward), backup settings and backups (035, 045: IBack), closed periods
+alter table eap_account add column if not exists state varchar(10);
+alter table eap_account add column if not exists versionno varchar(50);
+create table if not exists eap_backupconfig (islocal boolean, databaseserver varchar(100));
+create table if not exists eap_backup (dsname varchar(100), backdate timestamp, accname varchar(200), backname varchar(200), backpath varchar(500), remark varchar(200));
+alter table sm_period add column if not exists bizclosed int default 0;
+alter table sm_period add column if not exists finclosed int default 0;
+-- (G3) approval-workflow schemes and tasks of a document type (056 wfmanage)
+create table if not exists eap_wfsolution (bizcode varchar(50) primary key, xml text);
+alter table eap_wftask add column if not exists bizcode varchar(50);
+-- (Pages1) inventory barcodes and partners' inventory codes (015 ConfirmPromotionPresent)
+create table if not exists aa_invbarcode (id varchar(36) primary key, barcode varchar(100), idinventorydto varchar(36), idunit varchar(36));
+create table if not exists aa_inventorymuticode (id varchar(36) primary key, idpartner varchar(36), idinventory varchar(36), idunit varchar(36), code varchar(50), name varchar(200));
+-- (G3) the keywords form reports are looked up by (079 SearchCreate_Step2, 046 search: IKeyWords.GetAllKeyWords)
+create table if not exists eap_keyworddef (id int primary key, keyname varchar(50), keytext varchar(100));
+-- (021-045) formula categories shown in the formula wizard (023 FormulaGuide)
+alter table eap_reportformulatype add column if not exists isvisible int default 1;
+-- (Pages1) the report-type tree of the form reports (IReportType stand-in; 018, 043, 046)
+create table if not exists eap_reporttype (id varchar(36) primary key, idparent varchar(36), name varchar(200), issystem int default 0, subsysid int default 0);
+-- (G3) the voucher a voucher type belongs to (064 SMSTemplate: IVoucherTypeService.FindById)
+alter table sm_vouchertype add column if not exists vouchername varchar(100);
+-- (G3) the system print parameters of voucher (kind 'voucher') and report (kind 'report') templates (049 SetDataSource:
+-- PrintHelper.SysParameters / ReportSysParameters); fields of other vouchers a voucher's template can print (GetPrintOtherVouchers)
+create table if not exists eap_printsysparameter (kind varchar(10), sortno int, name varchar(100), title varchar(100));
+create table if not exists eap_printotherfield (vouchername varchar(100), name varchar(100), visible int default 1, detailname varchar(100),
+  isdetailfield int default 0, sourcefieldattr varchar(100), sourcefieldname varchar(100), sourcefieldtitle varchar(100));

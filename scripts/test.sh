@@ -7,4 +7,5 @@ dotnet build UfidaT.slnx -nologo -v q
 # the web program (and with it the data stand-in, PostgreSQL with the schema) for the tests that go over HTTP
 bash scripts/start.sh --no-build
 trap 'bash scripts/start.sh stop' EXIT
-dotnet test UfidaT.slnx --no-build -nologo
+# one test project at a time: they share one database and one site
+dotnet test UfidaT.slnx --no-build -nologo -m:1

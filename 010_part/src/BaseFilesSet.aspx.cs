@@ -857,7 +857,7 @@ public class DragDesign_BaseFilesSet : BasePage
 
         IOperationLogService lvService = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
         string dd = ResourceHelper.GetResourceValue("Voucher", "Voucher8009") + voucherInfo.Title;
-        lvService.AddLog(Ufida.T.EAP.CommonDTO.BringType.NormalType, "SYS", "SYS0803",dd , Ufida.T.EAP.CommonDTO.Status.Success, "", "");
+        lvService.AddLog(Ufida.T.EAP.CommonDTO.BringType.Normal, "SYS", "SYS0803",dd , Ufida.T.EAP.CommonDTO.Status.Success, "", "");
 
         this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), null, getScript(), true);
         

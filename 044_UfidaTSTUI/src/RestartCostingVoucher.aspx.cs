@@ -110,8 +110,8 @@ namespace Ufida.T.ST.UI
                 this.MenuCode = "ST3001";
                 this.RequestUrl = "Stock/StockTools/RestartCostingVoucher.aspx#480:450";
                 AjaxHelper.Register();
-                Utility.RegisterTypeForAjax(typeof(AjaxSearchHelp));
-                Utility.RegisterTypeForAjax(typeof(Stock_StockTools_RestartCostingVoucher));
+                AjaxPro.Utility.RegisterTypeForAjax(typeof(AjaxSearchHelp));
+                AjaxPro.Utility.RegisterTypeForAjax(typeof(Stock_StockTools_RestartCostingVoucher));
 
                 this.btnSave.Text = GetGlobalResourceObject("ST", "ClientTip_Common_Start").ToString();
                 this.btnCancle.Text = GetGlobalResourceObject("UA", "btnCancel").ToString();

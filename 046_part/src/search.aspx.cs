@@ -216,10 +216,10 @@ public class FormReport_search : FormReportControlerBase
 
         // KeyList is ordered by ID and Datalist by SortId. Datalist order decides the order of the
         // search items and of the keys arrays built from it.
-        Reverser<ReportKeyWordsDTO> keysReserver = new Reverser<ReportKeyWordsDTO>(new ReportKeyWordsDTO(), "ID", ReverserInfo.Direction.asc);
+        Reverser<ReportKeyWordsDTO> keysReserver = new Reverser<ReportKeyWordsDTO>(new ReportKeyWordsDTO(), "ID", ReverserInfo.Direction.ASC);
         KeyList.Sort(keysReserver);
 
-        Reverser<ReportKeyWordsDataDTO> datasReserver = new Reverser<ReportKeyWordsDataDTO>(new ReportKeyWordsDataDTO(), "SortId", ReverserInfo.Direction.asc);
+        Reverser<ReportKeyWordsDataDTO> datasReserver = new Reverser<ReportKeyWordsDataDTO>(new ReportKeyWordsDataDTO(), "SortId", ReverserInfo.Direction.ASC);
         Datalist.Sort(datasReserver);
 
         this.Tab1.Attributes.Add("onclick", "HandleTab1Click()");

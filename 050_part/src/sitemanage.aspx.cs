@@ -242,7 +242,7 @@ public class RuntimeView : BasePage, IRequiresSessionState
                 row["MachineName"] = "";
             }
             TimeSpan ts = DateTime.Now - Convert.ToDateTime(UserTable.Rows[i]["LoginSysTime"]);
-            row["LoginedTime"] = DateTime.Parse(ts.ToString()).ToLongTimeString();
+            row["LoginedTime"] = new DateTime(ts.Ticks % TimeSpan.TicksPerDay).ToLongTimeString();
             row["LoginSysTime"] = UserTable.Rows[i]["LoginSysTime"];
             newUserTable.Rows.Add(row);
         }

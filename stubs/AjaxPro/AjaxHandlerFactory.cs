@@ -36,7 +36,8 @@ namespace AjaxPro
             if (method == null)
                 throw new HttpException(404, "ajaxpro: no AjaxMethod " + methodName + " on " + type.FullName);
             var requirement = ((AjaxMethodAttribute)method.GetCustomAttributes(typeof(AjaxMethodAttribute), true)[0]).RequireSessionState;
-            if (requirement == HttpSessionStateRequirement.None && typeof(IRequiresSessionState).IsAssignableFrom(type))
+            // a plain [AjaxMethod] gets AjaxPro's default, a read-write session (read-only on a read-only session type)
+            if (requirement == HttpSessionStateRequirement.None)
                 requirement = typeof(IReadOnlySessionState).IsAssignableFrom(type) ? HttpSessionStateRequirement.Read : HttpSessionStateRequirement.ReadWrite;
             if (requirement == HttpSessionStateRequirement.ReadWrite)
                 return new SessionHandler(type, method);

@@ -52,5 +52,36 @@ namespace Ufida.T
         {
             return Of(service).GetSearchPlanSQLWhere(searchPlanInfo);
         }
+
+        // The IDE designer's calls (089).
+        public static string GetDTONameByRefDataSource(this ISearchService service, string refDataSource)
+        {
+            return Of(service).GetDTONameByRefDataSource(refDataSource);
+        }
+
+        public static string GetSearchItemIdByPlandItemId(this ISearchService service, string planItemId)
+        {
+            return Of(service).GetSearchItemIdByPlandItemId(planItemId);
+        }
+
+        public static int GetSearchItemMaxOrderBySearchName(this ISearchService service, string searchName)
+        {
+            return Of(service).GetSearchItemMaxOrderBySearchName(searchName);
+        }
+
+        public static System.Collections.IList GetSearchPlanItemList(this ISearchService service, string searchPlanInfoId)
+        {
+            return Of(service).GetSearchPlanItemList(searchPlanInfoId);
+        }
+
+        public static bool IsExistPlandItem(this ISearchService service, string searchName, string searchItemId)
+        {
+            return Of(service).IsExistPlandItem(searchName, searchItemId);
+        }
+
+        public static void SearchPlanInfoDeleteByID(this ISearchService service, string id)
+        {
+            Of(service).SearchPlanInfoDeleteByID(id);
+        }
     }
 }

@@ -6,11 +6,13 @@ using System.Web.UI.WebControls;
 
 namespace Smart.Web.UI.WebControls
 {
+    [ParseChildren(true), PersistChildren(false)]
     public class SmartGrid : WebControl
     {
         private readonly List<SmartGridColumn> columns = new List<SmartGridColumn>();
         private readonly List<SmartGridColumn> frozenColumns = new List<SmartGridColumn>();
 
+        [PersistenceMode(PersistenceMode.InnerProperty)]
         public List<SmartGridColumn> Columns { get { return columns; } }
         public List<SmartGridColumn> FrozenColumns { get { return frozenColumns; } }
         public bool ColumnSizeable { get; set; }

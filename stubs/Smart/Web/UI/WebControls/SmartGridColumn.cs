@@ -5,6 +5,12 @@ namespace Smart.Web.UI.WebControls
 {
     public class SmartGridColumn
     {
+        /// <summary>A column declared in a page's markup (Columns of the grid).</summary>
+        public SmartGridColumn()
+        {
+            Visible = true;
+        }
+
         public SmartGridColumn(string dataField, string caption)
         {
             DataField = dataField;
@@ -13,6 +19,7 @@ namespace Smart.Web.UI.WebControls
 
         public string DataField { get; set; }
         public string Caption { get; set; }
+        public string HeaderText { get { return Caption; } set { Caption = value; } }
         public Unit Width { get; set; }
         public HorizontalAlign HorizontalAlign { get; set; }
         public string DataType { get; set; }

@@ -7,6 +7,11 @@ namespace Ufida.T.AA.DTO
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
         public string Shorthand { get; set; }
+        public bool IsSingleUnit { get; set; }
+        public System.Collections.Generic.List<InvBarCodeDTO> InvBarCodeDTOs { get; set; }
+        public object IdunitGroup { get; set; }
+        public System.Collections.Generic.List<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; }
+        public System.Collections.Generic.List<PriceStrategy.InventoryPriceDTO> InventoryPriceDTOs { get; set; }
         public string InventoryDescript { get; set; }
         public decimal LatestCost { get; set; }
         public decimal AvagCost { get; set; }

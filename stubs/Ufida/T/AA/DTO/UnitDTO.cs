@@ -10,5 +10,7 @@ namespace Ufida.T.AA.DTO
         public string Name { get; set; }
         public Ufida.T.EAP.Domains.EnumItem ChangeType { get; set; }
         public decimal ChangeRate { get; set; }
+        public bool IsMainUnit { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem ChangeType1 { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace Ufida.T.AA.Interface
     {
         public Ufida.T.EAP.Data.UFTable FindTable(string fields, string where);
         public Ufida.T.AA.DTO.InventoryDTO FindById(object id);
+        /// <summary>The inventories that meet the condition, with the fields named (and their references to that level).</summary>
+        System.Collections.IList FindListWithLevel(string fields, string where, int level);
         public Ufida.T.AA.DTO.InventoryDTO FindFirst(out int count, Ufida.T.AA.DTO.InventoryDTO dto, string whereOql, int level);
         public System.Collections.IList FindList(string whereOql);
         /// <summary>The items of the free-item enumeration (eap_enum.name = codeFrom) not chosen for the inventory.</summary>

@@ -7,5 +7,7 @@ namespace Ufida.T.AA.Interface
     {
         /// <summary>The unit DTOs that meet the OQL condition.</summary>
         IList FindList(string whereOql);
+        /// <summary>The unit DTOs that meet the condition, with the fields named (and their references to that level).</summary>
+        IList FindListWithLevel(string fields, string where, int level);
     }
 }

@@ -26,6 +26,11 @@ namespace Ufida.T.AA.Interface
             count = list.Count;
             return count == 0 ? null : (Ufida.T.AA.DTO.InventoryDTO)list[0];
         }
+        /// <summary>The items that meet the condition (the persister reads their own fields and references).</summary>
+        public System.Collections.IList FindListWithLevel(string fields, string where, int level)
+        {
+            return FindList(where);
+        }
         public System.Collections.IList FindList(string whereOql)
         {
             return new Ufida.T.EAP.Domains.NewDTOPersister().Search(new Ufida.T.AA.DTO.InventoryDTO(), new Ufida.T.EAP.Domains.OqlCommand { WhereOql = whereOql });

@@ -14,5 +14,11 @@ namespace Ufida.T.BAP.Util
         {
             return Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID();
         }
+
+        /// <summary>The signed-in account's year has been carried forward (the SM option "IsCurrentAccountTransfer" is 1).</summary>
+        public static bool IsCarriedForward()
+        {
+            return Ufida.T.SM.AccountOption.Interface.AccountOptionService.Read("SM", "IsCurrentAccountTransfer") == "1";
+        }
     }
 }

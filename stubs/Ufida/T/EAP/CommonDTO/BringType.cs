@@ -6,6 +6,7 @@ namespace Ufida.T.EAP.CommonDTO
         Normal,
         PAGE,
         ProcessData,
+        SingleTarget,
         GeneralBringType
     }
 }

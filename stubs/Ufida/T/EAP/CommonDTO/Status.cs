@@ -5,6 +5,7 @@ namespace Ufida.T.EAP.CommonDTO
     {
         Normal,
         Success,
+        FAIL,
         NORMAL = Normal
     }
 }

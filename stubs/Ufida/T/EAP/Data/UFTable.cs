@@ -7,6 +7,26 @@ namespace Ufida.T.EAP.Data
     [Serializable]
     public class UFTable
     {
+        /// <summary>Fills the table with the DTOs given: a column for each of their public fields, a row for each DTO.</summary>
+        public void setDTOsWithType(System.Collections.IList dtos)
+        {
+            DataTable = new DataTable();
+            foreach (object dto in dtos)
+            {
+                foreach (var p in dto.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+                    if (p.GetIndexParameters().Length == 0 && !DataTable.Columns.Contains(p.Name) && (p.PropertyType.IsValueType || p.PropertyType == typeof(string)))
+                        DataTable.Columns.Add(p.Name, Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType);
+                DataRow row = DataTable.NewRow();
+                foreach (DataColumn column in DataTable.Columns)
+                {
+                    var p = dto.GetType().GetProperty(column.ColumnName);
+                    object value = p == null ? null : p.GetValue(dto, null);
+                    row[column] = value ?? DBNull.Value;
+                }
+                DataTable.Rows.Add(row);
+            }
+        }
+
         public UFTable()
         {
         }
@@ -46,6 +66,12 @@ namespace Ufida.T.EAP.Data
                 dto.SetFieldValue(column.ColumnName, value == DBNull.Value ? null : value);
             }
             return dto;
+        }
+
+        /// <summary>The DTO given, filled from the row as getDTO does.</summary>
+        public Ufida.T.EAP.Domains.DTO getDTO_Ext(Ufida.T.EAP.Domains.DTO dto, int row)
+        {
+            return getDTO(dto, row, 0);
         }
 
         public void Clear()

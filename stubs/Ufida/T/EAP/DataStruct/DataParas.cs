@@ -23,5 +23,13 @@ namespace Ufida.T.EAP.DataStruct
         public string DBAccount { get; set; }
         public string Search { get; set; }
         public string Mode { get; set; }
+        public string menuCode { get; set; }
+        /// <summary>A query of the caller's that the reference data comes from instead of the reference's own.</summary>
+        public string CustomDefined { get; set; }
+        public string BussCode { get; set; }
+        public bool OnlyDisplayEndNode { get; set; }
+        public bool IncludeDisabled { get; set; }
+        public bool MidNodeAsOpe { get; set; }
+        public string EndCodeValues { get; set; }
     }
 }

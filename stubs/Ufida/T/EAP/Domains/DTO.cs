@@ -21,6 +21,8 @@ namespace Ufida.T.EAP.Domains
         public string Name { get; set; }
         public string Code { get; set; }
         public string Ts { get; set; }
+        /// <summary>The DTO's class name (namespace and name).</summary>
+        public string DtoClassName { get { return GetType().FullName; } }
         public DateTime? Updated { get; set; }
         public string UpdatedBy { get; set; }
         public DTOStatus Status { get; set; }

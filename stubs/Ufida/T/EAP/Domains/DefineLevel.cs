@@ -4,6 +4,9 @@ namespace Ufida.T.EAP.Domains
 {
     public enum DefineLevel
     {
+        Default = Global,
+        Predefine = System,
+        Manual = Custom,
         Global = 0,
         System = 1,
         Custom = 2,

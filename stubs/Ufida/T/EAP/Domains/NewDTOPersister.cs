@@ -238,7 +238,10 @@ namespace Ufida.T.EAP.Domains
 
         internal static DataTable Table(Type type, string selectFields, string whereOql)
         {
-            return DBSessionFactory.getDBSession().findDataTable("select " + Select(selectFields) + " from " + DTOTables.TableOf(type) + Where(whereOql));
+            // OQL names the entity's own fields "<DTO name>.<field>" (MenuInfoDTO.SupMenuID): the table's columns
+            var own = new System.Text.RegularExpressions.Regex(@"\b" + type.Name + @"\.(?=\w)");
+            return DBSessionFactory.getDBSession().findDataTable("select " + Select(selectFields == null ? null : own.Replace(selectFields, ""))
+                + " from " + DTOTables.TableOf(type) + Where(whereOql == null ? null : own.Replace(whereOql, "")));
         }
 
         internal static string Select(string selectFields)

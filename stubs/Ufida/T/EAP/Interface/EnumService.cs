@@ -53,7 +53,7 @@ namespace Ufida.T.EAP.Interface
             return GetEnumItembyCode(enumName, code);
         }
 
-        public object getEnumItembyEnumNameItemName(string enumName, string itemName)
+        public EnumItem getEnumItembyEnumNameItemName(string enumName, string itemName)
         {
             return Items("upper(e.name) = upper(@v1) and i.name = @v2", enumName, itemName).FirstOrDefault();
         }

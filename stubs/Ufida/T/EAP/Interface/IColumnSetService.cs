@@ -8,6 +8,7 @@ namespace Ufida.T.EAP.Interface
     public interface IColumnSetService
     {
         Dictionary<string, string> GetDropDownGridAllColumns();
+        UFTable GetColumnSetTable(string solutionName, string fields, bool all);
         Dictionary<string, string> GetDropDownGridAllMatchModes();
         UFTable GetGridValidFieldsInfor(string categoryData, string userId, string solutionName, string mustShowField, string dbAccount, string bussCode, bool all);
         string GetSumFieldsByColumnSet(string dtoName, string solutionName, string bussCode);

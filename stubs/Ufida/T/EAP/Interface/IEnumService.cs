@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumItem(string id);
         EnumItem GetEnumItembyCode(string enumName, string code);
         EnumItem getEnumValue(string enumName, string code);
-        object getEnumItembyEnumNameItemName(string enumName, string itemName);
+        Ufida.T.EAP.Domains.EnumItem getEnumItembyEnumNameItemName(string enumName, string itemName);
         EnumObj getEnumByName(string enumName);
         EnumObj getEnumByEnumName(string enumName);
         EnumObj getEnum(string enumId);

@@ -6,5 +6,8 @@ namespace Ufida.T.EAP.Interface
     public interface IVoucherDesignService
     {
         FreeItemInfo GetFreeItemInfoByName(string name);
+        void UpdateVoucherInfo(TabInfo tabInfo, System.Collections.Generic.List<LabelControlInfo> labelControls);
+        void UpdateVoucherInfo(TableInfo tableInfo, System.Collections.Generic.List<TableColumnInfo> columns);
+        void AllUpdateTitleAndVisable(string dtoProp, string dtoName, string voucherName, string title);
     }
 }

@@ -18,5 +18,7 @@ namespace Ufida.T.EAP.Interface
         void SaveVoucherInfo(Ufida.T.EAP.SystemObject.VoucherInfo voucherInfo);
         Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(string voucherName);
         Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(Guid voucherId);
+        /// <summary>The vouchers (cards) of a kind (6: base-file cards), of a module when one is named.</summary>
+        System.Collections.Generic.IList<Ufida.T.EAP.SystemObject.VoucherInfo> getAllVoucher(int voucherType, string module);
     }
 }

@@ -19,5 +19,37 @@ namespace Ufida.T.EAP.Login
             session.addParamenter("@num", accountNum);
             return session.findValue("select datasource from eap_account where ltrim(code, '0') = @num") as string;
         }
+
+        /// <summary>The folder backups are kept in (setting UFIDAT_BACKUP_PATH, else the system temp folder's ufidat-backup).</summary>
+        public static string GPath = System.Environment.GetEnvironmentVariable("UFIDAT_BACKUP_PATH")
+            ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ufidat-backup");
+
+        /// <summary>The host and port of the account services: this machine's.</summary>
+        public static string GetHostAndPort()
+        {
+            return "127.0.0.1:" + Ufida.T.EAP.Aop.Server.ServerConstants.ports[0];
+        }
+
+        /// <summary>The data source of a new account set of that number (the first account's is "ufidat": every set shares the database here).</summary>
+        public string GetDsName()
+        {
+            return "ufidat";
+        }
+
+        public string GetNewDsName(string accountNum)
+        {
+            return "ufidat";
+        }
+
+        /// <summary>The product version of the installation (setting UFIDAT_PRODUCT_VERSION, else the web program's assembly version), and of its last patch.</summary>
+        public static string GetSetupVersionNum()
+        {
+            return System.Environment.GetEnvironmentVariable("UFIDAT_PRODUCT_VERSION") ?? typeof(AccountManager).Assembly.GetName().Version.ToString();
+        }
+
+        public static string GetPatchVersionNum()
+        {
+            return GetSetupVersionNum();
+        }
     }
 }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class BusOperationMainDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public List<BusOperationDTO> BusOperationDTOs { get; set; } = new List<BusOperationDTO>();
         public object IdMenu { get; set; }
         public MenuInfoDTO Menu { get; set; }

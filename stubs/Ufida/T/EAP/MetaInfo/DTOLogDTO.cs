@@ -14,5 +14,6 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class DTOLogDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Sqltext { get; set; }
     }
 }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class DTOPackageDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Vsproj { get; set; }
         public object IdParent { get; set; }
         public object InID { get; set; }
         public bool IsEndNode { get; set; }

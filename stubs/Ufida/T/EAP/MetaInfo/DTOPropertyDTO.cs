@@ -14,6 +14,9 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class DTOPropertyDTO : Ufida.T.EAP.Domains.DTO
     {
+        public System.DateTime? CreatedTime { get; set; }
+        public int Custom_use { get; set; }
+        public bool Precision { get; set; }
         public int Custom_public { get; set; }
         public string DefaultValue { get; set; }
         public int DefineLevel { get; set; }

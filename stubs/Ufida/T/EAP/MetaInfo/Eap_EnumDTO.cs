@@ -14,5 +14,6 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class Eap_EnumDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Title { get; set; }
     }
 }

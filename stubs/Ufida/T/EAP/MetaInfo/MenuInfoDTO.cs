@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class MenuInfoDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public int AccountType { get; set; }
         public int AutoID { get; set; }
         public bool EndGrade { get; set; }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class MenuTreeDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public object ParentID { get; set; }
         public string Title { get; set; }
     }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class MenuTreeRelationDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public string Eap_MenuTree { get; set; }
         public List<FieldAuthDTO> FieldAuthDTOs { get; set; } = new List<FieldAuthDTO>();
         public List<FunctionAuthDTO> FunctionAuthDTOs { get; set; } = new List<FunctionAuthDTO>();

@@ -14,6 +14,10 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class ParamContext : Ufida.T.EAP.Domains.DTO
     {
+        public string CopyOriginalLeftClassArchDtoName { get; set; }
+        public string DefinePageUrl { get; set; }
+        public string ReportName { get; set; }
+        public EnumItem ReportType { get; set; }
         public EnumItem ArchType { get; set; }
         public string CopyOriginal { get; set; }
         public string CopyOriginalLeftClassEntityCode { get; set; }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class RefSetDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public string BaseArchiveUrl { get; set; }
         public string CategoryData { get; set; }
         public DTOObjDTO CategoryDataDTO { get; set; }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class SearchInfoAA : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public List<SearchItemAA> SearchItemAAs { get; set; } = new List<SearchItemAA>();
         public List<SearchItemCtrlInfoAA> SearchItemCtrlInfoAAs { get; set; } = new List<SearchItemCtrlInfoAA>();
         public List<SearchPlanInfoAA> SearchPlanInfoAAs { get; set; } = new List<SearchPlanInfoAA>();

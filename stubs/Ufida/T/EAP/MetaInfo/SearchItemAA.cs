@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class SearchItemAA : Ufida.T.EAP.Domains.DTO
     {
+        public string RepelGroup { get; set; }
         public bool AllowEdit { get; set; }
         public string BeginDefault { get; set; }
         public string BeginDefaultText { get; set; }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class SearchPlanInfoAA : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public object IdSearchInfo { get; set; }
         public bool IsDefault { get; set; }
         public bool IsDirectSearch { get; set; }

@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class ViewModuleDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int TFlag { get; set; }
         public List<ViewParameterDTO> ViewParameterDTOs { get; set; } = new List<ViewParameterDTO>();
     }
 }

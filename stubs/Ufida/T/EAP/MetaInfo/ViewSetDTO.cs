@@ -14,6 +14,8 @@ namespace Ufida.T.EAP.MetaInfo
     [Serializable]
     public class ViewSetDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MenuInfoDTO Menu { get; set; }
+        public int TFlag { get; set; }
         public object IDDTOPackage { get; set; }
         public object IDMenu { get; set; }
         public string IDViewModule { get; set; }

@@ -14,12 +14,26 @@ namespace Ufida.T.EAP.SystemObject
     [Serializable]
     public class LabelControlInfo : Ufida.T.EAP.Domains.DTO
     {
+        public string DropDownWhere { get; set; }
+        public string RefWhere { get; set; }
+        public string RefShowField { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem FormatEnu { get; set; }
         /// <summary>The id of the definition a designer deletes through this part: its own.</summary>
         public object DeleteID { get { return ID; } }
         public bool AddReadOnly { get; set; }
+        public bool AllowUserDef { get; set; }
+        public bool RecordValue { get; set; }
+        public bool Enable { get; set; }
+        public string DtoProp { get; set; }
+        /// <summary>Whether the user may change the property (Visible, AllowNone, ...): the definition's "AllowDefine.&lt;prop&gt;" field, true when unset.</summary>
+        public bool getAllowDefineProp(string prop)
+        {
+            object value = GetDynamicFieldValue("AllowDefine." + prop);
+            return value == null || System.Convert.ToBoolean(value);
+        }
         public bool AllowNone { get; set; }
         public bool AllowZero { get; set; }
-        public object ControlID { get; set; }
+        public string ControlID { get; set; }
         public string ControlType { get; set; }
         public EnumItem ControlTypeEnu { get; set; }
         public int CtlIndex { get; set; }

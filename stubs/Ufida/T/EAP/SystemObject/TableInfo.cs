@@ -7,6 +7,20 @@ namespace Ufida.T.EAP.SystemObject
     [Serializable]
     public class TableInfo : Ufida.T.EAP.Domains.DTO
     {
+        public string OnRowAdded { get; set; }
+        public bool IsSumDetail { get; set; }
+        /// <summary>The detail table a sum table sums ("" for none).</summary>
+        public string SumFrom { get; set; }
+        public int EmptyRowCount { get; set; }
+        public string TableFixedHeight { get; set; }
+        public int ProviderType { get; set; }
+        public bool Enable { get; set; }
+
+        /// <summary>The column of the table by name (any case), or null.</summary>
+        public TableColumnInfo FindColumn(string name)
+        {
+            return Columns.Find(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
         public bool AllowAdd { get; set; }
         public bool AllowDelete { get; set; }
         public bool AllowSorting { get; set; }

@@ -7,6 +7,17 @@ namespace Ufida.T.EAP.SystemObject
     [Serializable]
     public class VoucherInfo : Ufida.T.EAP.Domains.DTO
     {
+        public string OnRefChanged { get; set; }
+        public string OnRefClick { get; set; }
+        public string OnRefClicked { get; set; }
+        public string OnValueChange { get; set; }
+        public bool ShowFoot { get; set; }
+
+        /// <summary>The table of the voucher by name (any case), or null.</summary>
+        public TableInfo FindTable(string name)
+        {
+            return Tables.Find(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
         public List<Ufida.T.EAP.Domains.DTO> WebControls { get; set; } = new List<Ufida.T.EAP.Domains.DTO>();
         public int ColCount { get; set; }
         public string DtoName { get; set; }

@@ -22,7 +22,11 @@ namespace Ufida.T.EAP.WebController
             this.voucherName = voucherName;
         }
 
-        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher { get; private set; }
+        public VoucherHelper(System.Web.UI.Control container, string voucherName, bool loadNow) : this(container, voucherName)
+        {
+        }
+
+        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher { get; set; }
 
         public void LoadVoucher()
         {
@@ -68,6 +72,17 @@ namespace Ufida.T.EAP.WebController
             return dto;
         }
 
+        /// <summary>The voucher template of that name (IVoucherService); the second argument names no cache here.</summary>
+        public static Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(string voucherName, string cacheKey = null)
+        {
+            return ((Ufida.T.EAP.Interface.IVoucherService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService))).getVoucherInfo(voucherName);
+        }
+
+        /// <summary>Drops the cached template of the voucher: no template is cached here.</summary>
+        public static void ResetVoucher(string voucherName)
+        {
+        }
+
         public static void InitDropDownGridColumns()
         {
             if (DropDownColumnSetCache.RefDropDownColumns != null)
@@ -87,6 +102,44 @@ namespace Ufida.T.EAP.WebController
             DropDownColumnSetCache.RefDropDownMatchModes = modes;
             DropDownColumnSetCache.RefSortFields = sorts;
             DropDownColumnSetCache.RefDropDownColumns = columns;
+        }
+
+        private readonly Ufida.T.EAP.Voucher.WebComponent.WebVoucher webVoucher;
+        private readonly Type dtoType;
+
+        /// <summary>A helper that lays vouchers out in the voucher control, for DTOs of the type.</summary>
+        public VoucherHelper(Ufida.T.EAP.Voucher.WebComponent.WebVoucher webVoucher, Type dtoType) : this((System.Web.UI.Control)webVoucher, (string)null)
+        {
+            this.webVoucher = webVoucher;
+            this.dtoType = dtoType;
+        }
+
+        /// <summary>Lays the voucher of that name out in the voucher control: an edit box a head field (eap_vouchercontrols), a grid a
+        /// table (eap_vouchertable) with a column a table column (eap_vouchertablecolumn).</summary>
+        public void LoadVoucher(string voucherName)
+        {
+            Voucher = webVoucher.Voucher = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@name", voucherName);
+            foreach (DataRow row in session.findDataTable("select c.name from eap_vouchercontrols c join eap_voucher v on v.id = c.voucherid where v.vouchername = @name order by c.id").Rows)
+            {
+                Voucher.LabelControls.Add(new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true });
+                var box = new Ufida.T.EAP.WebControls.EditControl { ID = (string)row["name"] };
+                webVoucher.LabelControls.Add(new Ufida.T.EAP.WebControls.LabelControl { ID = (string)row["name"], ctlControl = box });
+                webVoucher.Controls.Add(box);
+            }
+            session = DBSessionFactory.getDBSession();
+            session.addParamenter("@name", voucherName);
+            foreach (DataRow table in session.findDataTable("select t.id, t.name from eap_vouchertable t join eap_voucher v on v.id = t.voucherid where v.vouchername = @name order by t.id").Rows)
+            {
+                var grid = new Ufida.T.EAP.WebControls.Grid.TongGrid { ID = (string)table["name"] };
+                DBSession columns = DBSessionFactory.getDBSession();
+                columns.addParamenter("@tableid", table["id"]);
+                foreach (DataRow column in columns.findDataTable("select name from eap_vouchertablecolumn where tableid = @tableid order by id").Rows)
+                    grid.Columns.Add(new Ufida.T.EAP.WebControls.Grid.TongColumn((string)column["name"], (string)column["name"]) { ColumnName = (string)column["name"] });
+                webVoucher.Grids.Add(grid);
+                webVoucher.Controls.Add(grid);
+            }
         }
     }
 }

@@ -10,5 +10,30 @@ namespace Ufida.T.EAP.WebControls
         public DropDownComboList() : base(HtmlTextWriterTag.Select)
         {
         }
+
+        /// <summary>The items offered (value: Id, text: Name), and the chosen item's Id (posted back) and text.</summary>
+        public System.Collections.Generic.List<Ufida.T.EAP.Domains.EnumItem> EnumItems { get; set; }
+        public string Value
+        {
+            get { return Page != null && Page.IsPostBack && Page.Request.Form[UniqueID] != null ? Page.Request.Form[UniqueID] : value; }
+            set { this.value = value; }
+        }
+        private string value;
+        public string Text { get; set; }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (EnumItems == null)
+                return;
+            foreach (Ufida.T.EAP.Domains.EnumItem item in EnumItems)
+                writer.Write("<option value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(item.Id) + "\"" + (item.Id == Value ? " selected=\"selected\"" : "") + ">"
+                    + System.Web.HttpUtility.HtmlEncode(item.Name) + "</option>");
+        }
     }
 }

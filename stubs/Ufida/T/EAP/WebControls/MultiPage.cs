@@ -3,5 +3,8 @@ namespace Ufida.T.EAP.WebControls
 {
     public class MultiPage : System.Web.UI.WebControls.Panel
     {
+        private readonly System.Collections.Generic.List<PageView> pageViews = new System.Collections.Generic.List<PageView>();
+        public System.Collections.Generic.List<PageView> PageViews { get { return pageViews; } }
+        public int SelectedIndex { get; set; }
     }
 }

@@ -3,6 +3,8 @@ namespace Ufida.T.EAP.WebControls
 {
     public class MultiRefTextBox : EditControl
     {
+        /// <summary>The text box that shows the chosen items.</summary>
+        public System.Web.UI.WebControls.TextBox TextBox { get; } = new System.Web.UI.WebControls.TextBox();
         public string RefWhere { get; set; }
         public string OnRefClick { get; set; }
         public string OnRefClicked { get; set; }

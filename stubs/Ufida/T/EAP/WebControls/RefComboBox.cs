@@ -47,9 +47,19 @@ namespace Ufida.T.EAP.WebControls
         public string DropDownPanelID { get; set; }
         public EnumDropDownStyle DropDownStyle { get; set; }
         public string RefDropDownFields { get; set; }
+        public string RefAddPageWidth { get; set; }
+        public string RefAddPageHeight { get; set; }
+        public bool AllowFilterSet { get; set; }
+        public bool ShowEmptyRow { get; set; }
+        public bool RefContinuumSelectButtonVisible { get; set; }
+        public bool AllowEdit { get; set; }
+        /// <summary>The client function called when the chosen value changes.</summary>
+        public string OnRefChanged { get; set; }
         public string RefAddPage { get; set; }
         public bool AllowColumnSet { get; set; }
         public string EnumName { get; set; }
+        /// <summary>The client function called when the combo's button is clicked.</summary>
+        public string OnComboClick { get; set; }
         public bool RefAddButtonVisible { get; set; }
         public bool RefCategoryTreeVisible { get; set; }
         public string RefPage { get; set; }

@@ -8,5 +8,6 @@ namespace Ufida.T.EAP.WebControls
         private readonly List<Tab> tabs = new List<Tab>();
 
         public List<Tab> Tabs { get { return tabs; } }
+        public int SelectedIndex { get; set; }
     }
 }

@@ -3,5 +3,7 @@ namespace Ufida.T.EAP.WebControls
 {
     public class TextComboBox : EditControl
     {
+        /// <summary>The query whose first column gives the combo's choices.</summary>
+        public string RefSql { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Ufida.T.AA.DTO.PriceStrategy
     [Serializable]
     public class InventoryPriceDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idunit { get; set; }
+        public decimal? RetailPriceNew { get; set; }
     }
 }

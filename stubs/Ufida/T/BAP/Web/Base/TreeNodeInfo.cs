@@ -11,6 +11,9 @@ namespace Ufida.T.BAP.Web.Base
         public bool IsLeaf { get; set; }
         public string ImageUrl { get; set; }
 
+        /// <summary>The child nodes.</summary>
+        public System.Collections.Generic.List<TreeNodeInfo> Items { get; set; } = new System.Collections.Generic.List<TreeNodeInfo>();
+
         private readonly System.Collections.Generic.Dictionary<string, object> attributes = new System.Collections.Generic.Dictionary<string, object>();
 
         /// <summary>Further values the client tree reads from the node, by name.</summary>

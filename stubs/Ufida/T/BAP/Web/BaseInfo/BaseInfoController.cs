@@ -29,6 +29,45 @@ namespace Ufida.T.BAP.Web.BaseInfo
         public string ControllerConfigFolder { get; set; }
         public object InitArgument { get; set; }
         public string BusinessCode { get; set; }
+        public string SearchSql { get; set; }
+        public List<string> JsRender { get; private set; } = new List<string>();
+        public bool IsModalDialog { get; set; }
+        public bool HasHelpLink { get; set; }
+
+        /// <summary>The page the controller drives.</summary>
+        public Page View
+        {
+            get { return this; }
+        }
+
+        public string RawUrl
+        {
+            get { return System.Web.HttpContext.Current == null ? "" : System.Web.HttpContext.Current.Request.RawUrl; }
+        }
+
+        /// <summary>The signed-in user.</summary>
+        public Ufida.T.EAP.DataStruct.Context.UserInfo UserInfo
+        {
+            get { return BusinessContext.Current.UserInfo; }
+        }
+
+        /// <summary>The voucher template of the page: its name in the query string ("name"), else the client object's name.</summary>
+        protected string GetTemplateId()
+        {
+            string name = GetQueryString("name");
+            if (!string.IsNullOrEmpty(name))
+                return name;
+            var client = (Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute));
+            return client == null ? GetType().Name : client.ClientObjectName.Substring(client.ClientObjectName.LastIndexOf('.') + 1);
+        }
+
+        protected Guid[] GetNewGuid(int count)
+        {
+            var ids = new Guid[count];
+            for (int i = 0; i < count; i++)
+                ids[i] = Guid.NewGuid();
+            return ids;
+        }
 
         /// <summary>The entity service, as ServiceFactory hands it out.</summary>
         public TService CurrentService

@@ -8,6 +8,11 @@ namespace Ufida.T.BAP.Web.MVC
     {
         public Page UIPage { get; set; }
 
+        public System.Web.SessionState.HttpSessionState Session
+        {
+            get { return UIPage.Session; }
+        }
+
         public ClientScriptManager ClientScript
         {
             get { return UIPage.ClientScript; }

@@ -4,6 +4,10 @@ namespace Ufida.T.BAP.Web.Manager
 {
     public class PrivilegeManager
     {
+        public PrivilegeManager()
+        {
+        }
+
         public PrivilegeManager(string functionCode)
         {
             FunctionCode = functionCode;
@@ -12,6 +16,12 @@ namespace Ufida.T.BAP.Web.Manager
         public string FunctionCode { get; private set; }
 
         public string GetAuthString(string documentId)
+        {
+            return "1=1";
+        }
+
+        /// <summary>The signed-in user's row rights on the DTO as a condition: every row (no row rights are kept).</summary>
+        public string GetRowAuthSql(string dtoName)
         {
             return "1=1";
         }

@@ -18,5 +18,13 @@ namespace Ufida.T.BAP.Web.Manager
         }
 
         public SearchPlanInfo CurrentSearchPlan { get; private set; }
+
+        /// <summary>The filter of the signed-in user's current plan of the search.</summary>
+        public static string GetSeachSql(string searchName, SearchStyle style)
+        {
+            ISearchService service = (ISearchService)ServiceFactory.getService(typeof(ISearchService));
+            var user = BusinessContext.Current.UserInfo;
+            return "1=1" + service.GetSearchPlanSQLWhere(service.GetCurrentSearchPlan(searchName, style, user == null ? null : user.UserID));
+        }
     }
 }

@@ -13,5 +13,11 @@ namespace Ufida.T.BAP.Web.Util
             image.Attributes["title"] = pageUrl;
             container.Controls.Add(image);
         }
+
+        public static void PutContainer(Control container, string pageUrl, int right)
+        {
+            PutContainer(container, pageUrl);
+            ((HtmlImage)container.Controls[container.Controls.Count - 1]).Style["right"] = right + "px";
+        }
     }
 }

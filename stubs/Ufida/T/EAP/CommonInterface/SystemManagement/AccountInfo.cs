@@ -5,6 +5,9 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
 {
     public interface AccountInfo
     {
+        /// <summary>The context period of an SM period (the same year, number and dates).</summary>
+        Ufida.T.EAP.DataStruct.Context.PeriodDTO getChildDto(Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period);
+
         /// <summary>The option of the module (sysID) by name; its Value is null when the account has none.</summary>
         AccountInfoDTO GetAccountInfo(string sysID, string name);
 

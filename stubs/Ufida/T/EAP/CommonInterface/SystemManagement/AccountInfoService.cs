@@ -77,5 +77,11 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
                 EndDate = System.Convert.ToDateTime(row["enddate"])
             };
         }
+
+        public Ufida.T.EAP.DataStruct.Context.PeriodDTO getChildDto(Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period)
+        {
+            return period == null ? null : new Ufida.T.EAP.DataStruct.Context.PeriodDTO { ID = period.ID, CurrentYear = period.CurrentYear, CurrentPeriod = period.CurrentPeriod,
+                BeginDate = period.BeginDate, EndDate = period.EndDate };
+        }
     }
 }

@@ -22,5 +22,103 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         {
             return new UFTable(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select code as \"cAcc_Num\", name as \"cAcc_Name\", masterid as \"cAcc_MasterID\" from eap_account order by code"));
         }
+
+        /// <summary>Account numbers have three digits.</summary>
+        public int GetAccountCodeLength()
+        {
+            return 3;
+        }
+
+        public UFTable GetAccount(string accountNum)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@num", accountNum ?? "");
+            return new UFTable(session.findDataTable("select code as \"cAcc_Num\", name as \"cAcc_Name\", datasource as \"dsName\", versionno as \"VersionNo\" from eap_account where code = @num"));
+        }
+
+        public void UpdateAccountStatus(string dsName, string versionNo)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@ds", dsName ?? "");
+            session.addParamenter("@version", versionNo ?? "");
+            session.executeNonQuery("update eap_account set versionno = @version where datasource = @ds");
+        }
+
+        /// <summary>The version of the database server (PostgreSQL here).</summary>
+        public string GetDBServerVersion()
+        {
+            return System.Convert.ToString(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("show server_version"));
+        }
+
+        public UFTable GetVersionAllAccount(string versionType, string productVersion)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@type", versionType ?? "");
+            return new UFTable(session.findDataTable("select code as \"cAcc_Num\", name as \"cAcc_Name\", id as \"ID\", datasource as \"dsName\", coalesce(state, '0') as \"cState\" from eap_account where versiontype = @type order by code"));
+        }
+
+        /// <summary>The database server's data folder: the server is this machine's.</summary>
+        public string GetRemoteDBDataPath(string serverName)
+        {
+            return System.Convert.ToString(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("show data_directory"));
+        }
+
+        public bool CheckIfExistAccount(string accountNum, string versionType)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@num", accountNum ?? "");
+            return session.getCount("eap_account", "code = @num") > 0;
+        }
+
+        /// <summary>Whether the account set has been carried forward into a new one (state 1).</summary>
+        public bool IsCarryPerioded(string versionType, int accountNum)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@num", accountNum);
+            return session.getCount("eap_account", "cast(ltrim(code, '0') as int) = @num and state = '1'") > 0;
+        }
+
+        public bool CheckIfExistAccount(string accountNum)
+        {
+            return CheckIfExistAccount(accountNum, null);
+        }
+
+        public UFTable GetExistAccount()
+        {
+            return new UFTable(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select code as \"cAcc_Num\", name as \"cAcc_Name\" from eap_account order by code"));
+        }
+
+        /// <summary>Records the restored account set in the catalogue (eap_account).</summary>
+        public void CreateAccount(Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo account)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@id", account.AccountId.ToString());
+            session.addParamenter("@code", account.AccountNum);
+            session.addParamenter("@name", account.AccountName);
+            session.addParamenter("@ds", account.DsName);
+            session.addParamenter("@type", account.Version);
+            session.executeNonQuery("insert into eap_account (id, code, name, datasource, versiontype) values (@id, @code, @name, @ds, @type)");
+        }
+
+        public void UpdateAccount(string accountNum, Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo account)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@code", accountNum);
+            session.addParamenter("@name", account.AccountName);
+            session.executeNonQuery("update eap_account set name = @name where code = @code");
+        }
+
+        public void DeleteAccountInAccount(string accountId, string dsName)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@id", accountId);
+            session.executeNonQuery("delete from eap_account where lower(id) = lower(@id)");
+        }
+
+        /// <summary>An account set's own SQL Server database is not to be had here: every account shares the PostgreSQL database.</summary>
+        public void DeleteAccountDB(string dsName)
+        {
+            throw new System.NotSupportedException("account databases are SQL Server databases, not available here");
+        }
     }
 }

@@ -12,6 +12,8 @@ namespace Ufida.T.EAP.DataStruct.Context
         public int CurrentPeriod { get; set; }
         public DateTime BeginDate { get; set; }
         public DateTime EndDate { get; set; }
+        /// <summary>The id of the account the period belongs to.</summary>
+        public string CAccID { get; set; }
         /// <summary>The year of the period.</summary>
         public int ICurrentYear { get { return CurrentYear; } set { CurrentYear = value; } }
         public int IYear { get { return CurrentYear; } set { CurrentYear = value; } }

@@ -16,5 +16,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public int AccountantYear { get; set; }
         public DateTime LoginDate { get; set; }
         public VersionTypeEnum VersionType { get; set; }
+        /// <summary>The kind of the signed-in account set.</summary>
+        public string AccountType { get; set; }
     }
 }

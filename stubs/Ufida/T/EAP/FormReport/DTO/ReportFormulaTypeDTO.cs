@@ -11,6 +11,8 @@ namespace Ufida.T.EAP.FormReport.DTO
         public string TypeName { get; set; }
         public int IsEndNode { get; set; }
         public int TypeLevel { get; set; }
+        /// <summary>Whether the category is shown in the formula wizard.</summary>
+        public bool IsVisible { get; set; }
 
         /// <summary>The same category (its TypeID), as the list checks of the callers compare them.</summary>
         public override bool Equals(object obj)

@@ -7,5 +7,9 @@ namespace Ufida.T.EAP.FormReport.Interface
     public interface IKeyWords
     {
         bool CreateTemplateKeyWords(List<ReportKeyWordsDataDTO> keyWords);
+
+        List<ReportKeyWordsDTO> GetAllKeyWords();
+
+        List<ReportKeyWordsDataDTO> GetTemplateKeyWords(System.Guid templateId);
     }
 }

@@ -7,6 +7,10 @@ namespace Ufida.T.EAP.FormReport.Interface
 {
     public interface IReportFormula
     {
+        /// <summary>The functions whose name or title holds the text.</summary>
+        List<ReportFormulaDTO> GetFormulaByKey(string nameOrTitle);
+        /// <summary>The functions of the category.</summary>
+        List<ReportFormulaDTO> GetFormulaByTypeID(Guid typeId);
         List<ReportFormulaDTO> GetAllFormula();
         ReportFormulaDTO GetFormulaByID(Guid formulaId);
     }

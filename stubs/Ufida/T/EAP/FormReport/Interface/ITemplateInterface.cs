@@ -9,6 +9,7 @@ namespace Ufida.T.EAP.FormReport.Interface
     {
         List<ReportTemplateBasicDTO> GetTemplateBasicByTable(ReportSubSysDTO subSys);
         ReportTemplateBasicDTO GetTemplateBasicByID(Guid templateId);
+        List<ReportTemplateBasicDTO> GetTemplateBasicByTypeID(ReportSubSysDTO subSys, Guid typeId);
         bool ImportTemplate(ReportTemplateBasicDTO basic, List<ReportTemplateModelDTO> models, ReportTemplateFormatDTO format, TemplateFlagDTO flag);
         bool CreateTemplateFormulas(List<ReportTemplateFormulasDTO> formulas);
     }

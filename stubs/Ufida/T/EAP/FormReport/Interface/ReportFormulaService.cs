@@ -51,5 +51,16 @@ namespace Ufida.T.EAP.FormReport.Interface
         {
             return new NewDTOPersister().Search(new T(), new OqlCommand { WhereOql = where }).Cast<T>().ToList();
         }
+
+        public List<ReportFormulaDTO> GetFormulaByKey(string nameOrTitle)
+        {
+            string key = (nameOrTitle ?? "").ToLower().Replace("'", "''");
+            return Find<ReportFormulaDTO>("lower(formulaname) like '%" + key + "%' or lower(formulatitle) like '%" + key + "%' order by showindex");
+        }
+
+        public List<ReportFormulaDTO> GetFormulaByTypeID(Guid typeId)
+        {
+            return Find<ReportFormulaDTO>("lower(typeid) = '" + typeId.ToString().ToLower() + "' order by showindex");
+        }
     }
 }

@@ -88,6 +88,20 @@ namespace Ufida.T.EAP.FormReport.UI
             }
         }
 
+        /// <summary>Checks a cell formula of a sheet (cols x rows): empty when every function it calls is in the function catalog
+        /// (IReportFormula), else the name of the first function that is not.</summary>
+        public string VeryFormula(string formula, int cols, int rows)
+        {
+            var engine = (Interface.IReportFormulaEngine)Aop.ServiceFactory.getService(typeof(Interface.IReportFormulaEngine));
+            var catalog = (Interface.IReportFormula)Aop.ServiceFactory.getService(typeof(Interface.IReportFormula));
+            var known = new HashSet<string>(catalog.GetAllFormula().ConvertAll(f => f.FormulaName ?? ""), StringComparer.OrdinalIgnoreCase);
+            foreach (Dictionary<string, string[]> call in engine.AnalyseFormula(formula ?? ""))
+                foreach (string[] value in call.Values)
+                    if (!known.Contains(value[value.Length - 2]))
+                        return value[value.Length - 2];
+            return "";
+        }
+
         /// <summary>No user signed in: to the sign-in page.</summary>
         protected void HandleException()
         {

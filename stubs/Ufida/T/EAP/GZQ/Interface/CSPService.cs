@@ -19,5 +19,15 @@ namespace Ufida.T.EAP.GZQ.Interface
         {
             throw new System.InvalidOperationException("no cloud service can be reached");
         }
+
+        /// <summary>No account set is bound to a cloud organisation here.</summary>
+        public bool CheckAccountHasOrg(string dsName)
+        {
+            return false;
+        }
+
+        public void StopRestoredOrgByDsName(string dsName)
+        {
+        }
     }
 }

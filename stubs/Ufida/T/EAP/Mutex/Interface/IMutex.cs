@@ -6,6 +6,13 @@ namespace Ufida.T.EAP.Mutex.Interface
 {
     public interface IMutex
     {
+        /// <summary>Takes the function (menu code) of the account for this session; a MutexException when another session holds a function locked against it.</summary>
+        void RegisterFunction(string url, string accountNum, string functionTag);
+        void RegisterFunction(string url, string menuCode);
+        /// <summary>Releases the function this session took.</summary>
+        void LogoutFunction(string url, string accountNum, string functionTag);
+        void LogoutFunction(string url, string menuCode);
+
         List<string> GetFunctionCodes(string menuCode);
 
         void ApplyFunctions(string[] functionTags, string url, string taskId);

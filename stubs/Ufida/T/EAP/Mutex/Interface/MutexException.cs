@@ -12,5 +12,8 @@ namespace Ufida.T.EAP.Mutex.Interface
         }
 
         public MutexMsg MutexMsg { get; private set; }
+
+        /// <summary>The text telling who holds which function.</summary>
+        public string MutexMessage { get { return Message; } }
     }
 }

@@ -14,6 +14,27 @@ namespace Ufida.T.EAP.Mutex.Interface
 {
     public class MutexService : IMutex
     {
+        /// <summary>The session of the request: its state where the handler has one, else its cookie (an [AjaxMethod] asking for no session).</summary>
+        private static string SessionId()
+        {
+            HttpContext context = HttpContext.Current;
+            if (context.Session != null)
+                return context.Session.SessionID;
+            HttpCookie cookie = context.Request.Cookies["ASP.NET_SessionId"];
+            return cookie == null ? null : cookie.Value;
+        }
+
+        /// <summary>The user signed in on that session (eap_useronline).</summary>
+        private static UserInfo OnlineUser(string sessionId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@sessionid", sessionId ?? "");
+            DataTable rows = session.findDataTable("select o.userid, o.accountid, u.name from eap_useronline o join eap_user u on u.id = o.userid where o.sessionid = @sessionid");
+            if (rows.Rows.Count == 0)
+                throw new Ufida.T.EAP.ErrorInfo.SessionException();
+            return new UserInfo { UserID = Convert.ToString(rows.Rows[0]["userid"]), AccountID = Convert.ToString(rows.Rows[0]["accountid"]), UserName = Convert.ToString(rows.Rows[0]["name"]) };
+        }
+
         public List<string> GetFunctionCodes(string menuCode)
         {
             DBSession session = DBSessionFactory.getDBSession();
@@ -24,8 +45,8 @@ namespace Ufida.T.EAP.Mutex.Interface
 
         public void ApplyFunctions(string[] functionTags, string url, string taskId)
         {
-            var user = (UserInfo)HttpContext.Current.Session["UserInfo"];
-            string sessionId = HttpContext.Current.Session.SessionID;
+            string sessionId = SessionId();
+            UserInfo user = HttpContext.Current.Session != null ? (UserInfo)HttpContext.Current.Session["UserInfo"] : OnlineUser(sessionId);
             foreach (string tag in functionTags)
             {
                 DBSession session = DBSessionFactory.getDBSession();
@@ -80,7 +101,7 @@ namespace Ufida.T.EAP.Mutex.Interface
             {
                 DBSession session = DBSessionFactory.getDBSession();
                 session.addParamenter("@functiontag", functionTag);
-                session.addParamenter("@sessionid", HttpContext.Current.Session.SessionID);
+                session.addParamenter("@sessionid", SessionId());
                 session.executeNonQuery("delete from eap_usefunctionlog where functiontag = @functiontag and sessionid = @sessionid");
             }
         }
@@ -130,5 +151,25 @@ namespace Ufida.T.EAP.Mutex.Interface
                 + " and (cast(@functiontag as varchar) is null or functiontag = @functiontag)" + (wanted == 1 || wanted == 4 ? "" : " and 1 = 0") + " order by begintime";
             return new UFTable(session.findDataTable(sql));
         }
-}
+
+        public void RegisterFunction(string url, string accountNum, string functionTag)
+        {
+            ApplyFunctions(new[] { functionTag }, url, null);
+        }
+
+        public void RegisterFunction(string url, string menuCode)
+        {
+            ApplyFunctions(GetFunctionCodes(menuCode).ToArray(), url, null);
+        }
+
+        public void LogoutFunction(string url, string accountNum, string functionTag)
+        {
+            ClearApplyAsFunctions(url, new List<string> { functionTag }, null);
+        }
+
+        public void LogoutFunction(string url, string menuCode)
+        {
+            ClearApplyAsFunctions(url, GetFunctionCodes(menuCode), null);
+        }
+    }
 }

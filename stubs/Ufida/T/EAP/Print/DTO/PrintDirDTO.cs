@@ -7,5 +7,6 @@ namespace Ufida.T.EAP.Print.DTO
     public class PrintDirDTO : Ufida.T.EAP.Domains.DTO
     {
         public string Title { get; set; }
+        public System.Collections.Generic.IList<PrintTemplateDTO> PrintTemplates { get; set; } = new System.Collections.Generic.List<PrintTemplateDTO>();
     }
 }

@@ -23,10 +23,15 @@ namespace Ufida.T.EAP.Print.Interface
         string GetVoucherNameByTemplateID(string templateId);
         PrintTemplateDTO GetPrintTemplateInfoByID(string templateId);
         PrintTemplateDTO GetTemplateByID(string templateId);
+        /// <summary>The id of the voucher's template of that title (null when none); the third argument names the detail it prints.</summary>
+        string GetTemplateIdByName(string voucherName, string title, string detailName);
+        /// <summary>The voucher's directory with its templates.</summary>
+        PrintDirDTO GetTemplatesByName(string voucherName);
         /// <summary>The voucher's default template, null when it has none.</summary>
         PrintTemplateDTO GetDefaultTemplateByName(string voucherName);
         /// <summary>Drops the field from, or keeps it in, the directory's fields a template must show.</summary>
         void DeleteDesignField(string voucherName, string fieldName);
         void UpdateDesignField(string voucherName, string fieldName, bool mustShow);
+        IList<PrintDesignFieldDTO> GetPrintOtherVouchers(string voucherName);
     }
 }

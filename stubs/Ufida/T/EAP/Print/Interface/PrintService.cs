@@ -81,6 +81,21 @@ namespace Ufida.T.EAP.Print.Interface
             return GetTemplateByID(templateId);
         }
 
+        public string GetTemplateIdByName(string voucherName, string title, string detailName)
+        {
+            DBSession session = Session("@name", voucherName);
+            session.addParamenter("@title", title);
+            return session.findValue("select id from eap_printtemplate where lower(vouchername) = lower(@name) and title = @title") as string;
+        }
+
+        public PrintDirDTO GetTemplatesByName(string voucherName)
+        {
+            var dir = new PrintDirDTO { Name = voucherName };
+            foreach (PrintTemplateDTO template in GetSelectTemplateList(voucherName))
+                dir.PrintTemplates.Add(template);
+            return dir;
+        }
+
         public PrintTemplateDTO GetTemplateByID(string templateId)
         {
             return Template(Session("@id", templateId), "id = @id");
@@ -105,6 +120,17 @@ namespace Ufida.T.EAP.Print.Interface
             session.addParamenter("@field", fieldName);
             session.addParamenter("@mustshow", mustShow ? 1 : 0);
             session.executeNonQuery("insert into eap_printdesignfield (vouchername, fieldname, mustshow) values (@name, @field, @mustshow)");
+        }
+
+        /// <summary>The fields of other vouchers the voucher's templates can print (rows of eap_printotherfield).</summary>
+        public IList<PrintDesignFieldDTO> GetPrintOtherVouchers(string voucherName)
+        {
+            var list = new List<PrintDesignFieldDTO>();
+            foreach (DataRow row in Session("@name", voucherName).findDataTable("select * from eap_printotherfield where vouchername = @name").Rows)
+                list.Add(new PrintDesignFieldDTO { Name = row["name"] as string, Visible = System.Convert.ToInt32(row["visible"]) == 1, DetailName = row["detailname"] as string,
+                    IsDetailField = System.Convert.ToInt32(row["isdetailfield"]) == 1, SourceFieldAttr = row["sourcefieldattr"] as string,
+                    SourceFieldName = row["sourcefieldname"] as string, SourceFieldTtitle = row["sourcefieldtitle"] as string });
+            return list;
         }
 
         private static PrintTemplateDTO Template(DBSession session, string where)

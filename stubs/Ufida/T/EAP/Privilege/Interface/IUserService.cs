@@ -8,6 +8,8 @@ namespace Ufida.T.EAP.Privilege.Interface
 {
     public interface IUserService
     {
+        /// <summary>Whether the user is in the account managers' role.</summary>
+        bool IsAccountManager(string userId);
         /// <summary>The user of that id; a DTO with no name when there is none.</summary>
         UserDTO FindById(Guid id);
         bool Delete(Ufida.T.EAP.Privilege.UserDTO user);
@@ -20,6 +22,8 @@ namespace Ufida.T.EAP.Privilege.Interface
         Ufida.T.EAP.Privilege.DTO.UserDTO GetCurrentUser();
 
         void UpdateShowNewFuncIntro(Guid userId, int value);
+
+        bool IsHeadMarketingOrgan(string userId);
 
         bool ChangeSystemPassWord(string userName, string oldPassword, string newPassword);
 

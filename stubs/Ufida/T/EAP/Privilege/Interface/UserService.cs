@@ -40,6 +40,12 @@ namespace Ufida.T.EAP.Privilege.Interface
             return new Ufida.T.EAP.Privilege.DTO.UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
         }
 
+        /// <summary>Whether the user works at the head organisation: users are not placed in marketing organisations in the stand-in, so all do.</summary>
+        public bool IsHeadMarketingOrgan(string userId)
+        {
+            return true;
+        }
+
         public void UpdateShowNewFuncIntro(Guid userId, int value)
         {
             DBSession session = DBSessionFactory.getDBSession();
@@ -109,6 +115,13 @@ namespace Ufida.T.EAP.Privilege.Interface
             return new UFTable(DBSessionFactory.getDBSession().findDataTable(
                 "select g.id as \"Id\", cast(null as varchar) as \"ParentID\", g.name as \"Name\", cast(null as varchar) as \"RealName\", cast(null as varchar) as \"MarketingName\", 'False' as \"isStop\", 'group' as \"Category\" from eap_group g"
                 + " union all select u.id, ug.groupid, u.name, u.personname, null, case when u.isstop = 1 then 'True' else 'False' end, 'user' from eap_user u join eap_usergroup ug on lower(ug.userid) = lower(u.id)"));
+        }
+
+        public bool IsAccountManager(string userId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId ?? "");
+            return session.getCount("eap_usergroup", "lower(userid) = lower(@id) and lower(groupid) = 'f4cd8148-6b07-4e49-97da-bc3c97049ca2'") > 0;
         }
     }
 }

@@ -4,6 +4,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public enum ControlType
     {
         TextControl, ViewControl, Select, FixedCondition, Bool, Combo, DatePicker, DateTime, DateTimeWithTime, EnumComboBox,
-        MaskEdit, NumberEdit, Reference, ReferenceGrid, SearchBox
+        MaskEdit, NumberEdit, Reference, ReferenceGrid, SearchBox, TextBox, CheckBox, ComboBox, ComboBoxList,
+        DateRangeDropDown, MultiRefTextBox, PersonNameTextBox
     }
 }

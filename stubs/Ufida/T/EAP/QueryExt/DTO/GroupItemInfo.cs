@@ -14,6 +14,13 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class GroupItemInfo : Ufida.T.EAP.Domains.DTO
     {
+        public bool CanColumnGroup { get; set; }
+        public bool CanRowGroup { get; set; }
+        public bool ColumnGroup { get; set; }
+        public bool RowGroup { get; set; }
+        public bool IsFixed { get; set; }
+        public string DTOProp { get; set; }
+        public string RefDTOProp { get; set; }
         public int BeginGroupLevel { get; set; }
         public string ColumnName { get; set; }
         public int DateFieldGrpStyle { get; set; }

@@ -20,5 +20,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public SearchItemCtrlInfo CtrlInfo { get; set; } = new SearchItemCtrlInfo();
         public string FieldTitle { get; set; }
         public string FieldName { get; set; }
+        public bool IsSystem { get; set; }
+        public bool CanFilterSearch { get; set; }
     }
 }

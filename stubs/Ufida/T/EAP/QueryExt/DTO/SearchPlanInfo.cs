@@ -7,6 +7,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchPlanInfo : Ufida.T.EAP.Domains.DTO
     {
         public string UserID { get; set; }
+        public string PlanName { get; set; }
         public bool IsSystem { get; set; }
         public bool IsPublicPlan { get; set; }
         public SearchStyle SearchStyle { get; set; }

@@ -17,6 +17,8 @@ namespace Ufida.T.EAP.QueryExt.Interface
         public Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetCurrentSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style);
         public Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetCurrentSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style, string userId);
         public string GetSearchPlanSQLWhere(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo);
+        /// <summary>The filter of the user's current plan of the search.</summary>
+        string GetCurrentSearchPlanSQLWhere(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style);
         public Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo FormatSearchPlan(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo);
         void CopySearchInfo(string oldSearchName, string newSearchName);
         Ufida.T.EAP.QueryExt.DTO.SearchInfo GetSearchInfoByName(string searchName);
@@ -24,5 +26,7 @@ namespace Ufida.T.EAP.QueryExt.Interface
         void UpdateSearchItem(Ufida.T.EAP.QueryExt.DTO.SearchItem searchItem);
         Ufida.T.EAP.QueryExt.DTO.GroupItemInfo GetGroupInfoByID(string groupId);
         Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetSearchPlanInfoByID(string planId);
+        void UpdateSearchPlanInfo(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo, bool isCheck);
+        void DeleteSearchPlanInfo(string planId);
     }
 }

@@ -57,6 +57,20 @@ namespace Ufida.T.EAP.QueryExt.Interface
             SetCurrentSearchPlan(searchPlanInfo);
         }
 
+        public void UpdateSearchPlanInfo(SearchPlanInfo searchPlanInfo, bool isCheck)
+        {
+            SetCurrentSearchPlan(searchPlanInfo);
+        }
+
+        /// <summary>Forgets the plans of that id.</summary>
+        public void DeleteSearchPlanInfo(string planId)
+        {
+            lock (plans)
+                foreach (var entry in new List<KeyValuePair<string, SearchPlanInfo>>(plans))
+                    if (string.Equals(System.Convert.ToString(entry.Value.ID), planId, System.StringComparison.OrdinalIgnoreCase))
+                        plans.Remove(entry.Key);
+        }
+
         /// <summary>The group items live in the plan the caller holds; nothing else keeps them here.</summary>
         public void UpdateGroupItemInfo(GroupItemInfo groupItemInfo)
         {
@@ -91,6 +105,45 @@ namespace Ufida.T.EAP.QueryExt.Interface
         public GroupItemInfo GetGroupInfoByID(string groupId) { throw NotKept("GetGroupInfoByID"); }
         public SearchPlanInfo GetSearchPlanInfoByID(string planId) { throw NotKept("GetSearchPlanInfoByID"); }
 
+        // The IDE designer's calls (089) on the query schemes it keeps (eap_search*_ext).
+        /// <summary>The DTO name of a full DTO type name (the part after the last dot).</summary>
+        public string GetDTONameByRefDataSource(string refDataSource)
+        {
+            return refDataSource.Substring(refDataSource.LastIndexOf('.') + 1);
+        }
+
+        public string GetSearchItemIdByPlandItemId(string planItemId)
+        {
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("id", planItemId);
+            return System.Convert.ToString(session.findValue("select searchitemid from eap_searchplanitem_ext where id=@id"));
+        }
+
+        public int GetSearchItemMaxOrderBySearchName(string searchName)
+        {
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("name", searchName);
+            object max = session.findValue("select max(i.ordernum) from eap_searchitem_ext i join eap_searchinfo_ext s on s.id=i.searchid where s.name=@name");
+            return max == null || max == System.DBNull.Value ? 0 : System.Convert.ToInt32(max);
+        }
+
+        public bool IsExistPlandItem(string searchName, string searchItemId)
+        {
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("name", searchName);
+            session.addParamenter("item", searchItemId);
+            return System.Convert.ToInt32(session.findValue("select count(*) from eap_searchplanitem_ext pi join eap_searchplaninfo_ext p on p.id=pi.planid join eap_searchinfo_ext s on s.id=p.searchid where s.name=@name and pi.searchitemid=@item")) > 0;
+        }
+
+        public void SearchPlanInfoDeleteByID(string id)
+        {
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("id", id);
+            session.executeNonQuery("delete from eap_searchplanitem_ext where id=@id or searchitemid=@id");
+        }
+
+        public System.Collections.IList GetSearchPlanItemList(string searchPlanInfoId) { throw NotKept("GetSearchPlanItemList"); }
+
         private static System.NotSupportedException NotKept(string member)
         {
             return new System.NotSupportedException("ISearchService." + member + " is not in the stand-in");
@@ -100,6 +153,12 @@ namespace Ufida.T.EAP.QueryExt.Interface
         public SearchPlanInfo FormatSearchPlan(SearchPlanInfo searchPlanInfo)
         {
             return searchPlanInfo;
+        }
+
+        public string GetCurrentSearchPlanSQLWhere(string searchName, SearchStyle style)
+        {
+            SearchPlanInfo plan = GetCurrentSearchPlan(searchName, style, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
+            return plan == null ? "" : GetSearchPlanSQLWhere(plan);
         }
     }
 }

@@ -14,6 +14,13 @@ namespace Ufida.T.EAP.Report.DTO
     [Serializable]
     public class ReportFilterItemDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Display { get; set; }
+        public string DisplayName { get; set; }
+        public string FieldName { get; set; }
+        public bool IsSystem { get; set; }
+        public int ItemType { get; set; }
+        public bool MustDisplay { get; set; }
+        public string SearchName { get; set; }
         public SearchInfo SearchInfo { get; set; }
         public object Ideap_reportsolution { get; set; }
     }

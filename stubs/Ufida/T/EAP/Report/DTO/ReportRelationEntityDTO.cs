@@ -14,5 +14,15 @@ namespace Ufida.T.EAP.Report.DTO
     [Serializable]
     public class ReportRelationEntityDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string DTOName { get; set; }
+        public string EntityName { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem EntityType { get; set; }
+        public string Ideap_reporttemplate { get; set; }
+        public bool IsMainEntity { get; set; }
+        public string JoinType { get; set; }
+        public string JoinWhere { get; set; }
+        public string RelationEntity { get; set; }
+        public string ReportName { get; set; }
+        public int UnionSection { get; set; }
     }
 }

@@ -14,6 +14,9 @@ namespace Ufida.T.EAP.Report.DTO
     [Serializable]
     public class ReportTableCol : Ufida.T.EAP.Domains.DTO
     {
+        public string BundleField { get; set; }
+        public bool Isbundle { get; set; }
+        public string SelectFieldName { get; set; }
         public string FieldName { get; set; }
         public object Ideap_reportsolution { get; set; }
         public string Title { get; set; }

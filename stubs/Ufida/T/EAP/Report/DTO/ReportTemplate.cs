@@ -14,6 +14,7 @@ namespace Ufida.T.EAP.Report.DTO
     [Serializable]
     public class ReportTemplate : Ufida.T.EAP.Domains.DTO
     {
+        public System.Collections.Generic.List<ReportField> BundleFields { get; set; } = new System.Collections.Generic.List<ReportField>();
         public byte ReportType { get; set; }
         public string Title { get; set; }
     }

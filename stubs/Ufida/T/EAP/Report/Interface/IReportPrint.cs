@@ -3,5 +3,6 @@ namespace Ufida.T.EAP.Report.Interface
 {
     public interface IReportPrint
     {
+        Ufida.T.EAP.Report.DTO.ReportPrintTemplate GetReportTemplateInfo(string reportName);
     }
 }

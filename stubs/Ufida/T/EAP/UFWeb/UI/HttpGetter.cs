@@ -30,5 +30,19 @@ namespace Ufida.T.EAP.UFWeb.UI
             int value;
             return int.TryParse(GetString(name), out value) ? value : 0;
         }
+
+        /// <summary>The query value as a number (defaultValue when absent or not a number).</summary>
+        public static int GetInt(string name, int defaultValue)
+        {
+            int value;
+            return int.TryParse(GetString(name), out value) ? value : defaultValue;
+        }
+
+        /// <summary>The value of the query (Get) or form (Post) as a number (0 when absent or not a number).</summary>
+        public static int GetInt(string name, HttpMethod method)
+        {
+            int value;
+            return int.TryParse(GetString(name, method), out value) ? value : 0;
+        }
     }
 }

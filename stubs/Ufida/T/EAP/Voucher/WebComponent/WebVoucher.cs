@@ -17,5 +17,26 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         public TabStrip HeadTabs { get { return headTabs; } }
         public TabStrip BodyTabs { get { return bodyTabs; } }
         public List<TongGrid> Grids { get { return grids; } }
+
+        /// <summary>The client function called once the voucher is laid out.</summary>
+        public string AfterLoadVoucherClientEvent { get; set; }
+
+        /// <summary>The edit control of the head field of that name (any case), null when the voucher has none.</summary>
+        public Ufida.T.EAP.WebControls.EditControl getLabelControl(string name)
+        {
+            LabelControl label = labelControls.Find(l => string.Equals(l.ID, name, System.StringComparison.OrdinalIgnoreCase));
+            return label == null ? null : label.ctlControl as Ufida.T.EAP.WebControls.EditControl;
+        }
+
+        /// <summary>The voucher template laid out in the control.</summary>
+        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher { get; set; }
+
+        /// <summary>The client function called when a reference field's value changes.</summary>
+        public string OnRefChanged { get; set; }
+
+        public Ufida.T.EAP.WebControls.EditControl getLabelControlByID(string name)
+        {
+            return getLabelControl(name);
+        }
     }
 }

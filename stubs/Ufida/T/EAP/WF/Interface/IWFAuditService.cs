@@ -5,5 +5,13 @@ namespace Ufida.T.EAP.WF.Interface
     {
         /// <summary>Whether workflow tasks wait on the user.</summary>
         bool CheckHasUnHandledWFTasksByUserID(string userId);
+
+        bool CheckHasUnHandledWFTasksByBizCode(string bizCode);
+
+        string GetConditionDescription(string planID);
+
+        bool CheckHasInProcess(string bizCode);
+
+        bool ClearUnHandledTaskAndSubmitLogs(string bizCode);
     }
 }

@@ -9,5 +9,34 @@ namespace Ufida.T.EAP.WF.Interface
             session.addParamenter("@userid", userId ?? "");
             return session.getCount("eap_wftask", "lower(userid) = lower(@userid) and handled = 0") > 0;
         }
+
+        /// <summary>Whether tasks of the document type (eap_wftask.bizcode) are not handled yet.</summary>
+        public bool CheckHasUnHandledWFTasksByBizCode(string bizCode)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@bizcode", bizCode ?? "");
+            return session.getCount("eap_wftask", "bizcode = @bizcode and handled = 0") > 0;
+        }
+
+        /// <summary>A document type has a process under way while one of its tasks is not handled.</summary>
+        public bool CheckHasInProcess(string bizCode)
+        {
+            return CheckHasUnHandledWFTasksByBizCode(bizCode);
+        }
+
+        /// <summary>Removes the tasks of the document type not handled (and with them what was submitted to approval).</summary>
+        public bool ClearUnHandledTaskAndSubmitLogs(string bizCode)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@bizcode", bizCode ?? "");
+            session.executeNonQuery("delete from eap_wftask where bizcode = @bizcode and handled = 0");
+            return true;
+        }
+
+        /// <summary>The text of a condition plan: the search plans the conditions are kept in are not kept by id in the stand-in.</summary>
+        public string GetConditionDescription(string planID)
+        {
+            throw new System.NotSupportedException("IWFAuditService.GetConditionDescription: search plans are not kept by id in the stand-in");
+        }
     }
 }

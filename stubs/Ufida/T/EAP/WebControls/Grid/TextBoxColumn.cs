@@ -8,5 +8,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
 
         public string UserPrompt { get; set; }
+        public int MaxLength { get; set; }
+        public bool AllowNull { get; set; }
     }
 }

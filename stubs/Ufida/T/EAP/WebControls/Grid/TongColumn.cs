@@ -10,6 +10,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
 
         public string EditType { get; set; }
+        public bool AllowSorting { get; set; }
 
         public static TongColumn CreateColumn(string dataField, string caption, string editType)
         {

@@ -12,6 +12,14 @@ namespace Ufida.T.SM.AccountOption.Interface
             return new AccInformationDTO { SysID = moduleName, Name = name, Value = Read(moduleName, name) };
         }
 
+        public AccInformationDTO GetAccountInfo(string name)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("name", name);
+            System.Data.DataTable rows = session.findDataTable("select sysid, value from sm_accinformation where name=@name");
+            return rows.Rows.Count == 0 ? null : new AccInformationDTO { SysID = rows.Rows[0]["sysid"] as string, Name = name, Value = rows.Rows[0]["value"] as string };
+        }
+
         /// <summary>The option's value, or null when it was never set.</summary>
         public static string Read(string moduleName, string name)
         {
@@ -43,6 +51,11 @@ namespace Ufida.T.SM.AccountOption.Interface
             session.addParamenter("name", optionName);
             object value = session.findValue("select value from sm_accinformation where name=@name");
             return value is string && (string)value == (password ?? "");
+        }
+
+        /// <summary>Options are read from sm_accinformation each time: no cache to clear.</summary>
+        public void ClearAccountInfoCache(string dsName)
+        {
         }
     }
 }

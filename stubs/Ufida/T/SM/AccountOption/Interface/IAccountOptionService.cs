@@ -14,9 +14,13 @@ namespace Ufida.T.SM.AccountOption.Interface
 {
     public interface IAccountOptionService
     {
+        void ClearAccountInfoCache(string dsName);
+
         bool IsPasswordValid(string optionName, string password);
 
         public Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string moduleName, string name);
+        /// <summary>The option of that name in whichever module holds it.</summary>
+        public Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string name);
         object GetAccValue(Type valueType, string optionName);
     }
 }

@@ -24,5 +24,13 @@ namespace Ufida.T.SM.FunctionEnableSetting.Interface
                 info.EnablePeriod = new PeriodService().GetPeriodInfo(date);
             return info;
         }
+
+        /// <summary>The function is enabled in any module (it has an enable date).</summary>
+        public bool IsEnable(string functionName)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("name", functionName);
+            return session.getCount("sm_accinformation", "name=@name and value is not null") > 0;
+        }
     }
 }

@@ -5,6 +5,8 @@ namespace Ufida.T.SM.FunctionEnableSetting.Interface
 {
     public interface IFunctionEnable
     {
+        /// <summary>Whether the module's function is enabled.</summary>
+        bool IsEnable(string functionName);
         AccInformationDTO GetAccountInfo(string moduleName, string functionName);
     }
 }

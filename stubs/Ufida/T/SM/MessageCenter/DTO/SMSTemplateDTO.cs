@@ -18,5 +18,9 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public string SelectFields { get; set; }
         public string SubjectTitle { get; set; }
         public string SubjectValue { get; set; }
+        public string BodyTitle { get; set; }
+        /// <summary>How many detail rows a message sends (-1: all).</summary>
+        public int SendNum { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
     }
 }

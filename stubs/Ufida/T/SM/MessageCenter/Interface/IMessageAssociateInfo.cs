@@ -15,5 +15,7 @@ namespace Ufida.T.SM.MessageCenter.Interface
     public interface IMessageAssociateInfo
     {
         IList<MessageAssociateInfoDTO> FindList(string whereSql);
+        MessageAssociateInfoDTO FindDTO(string whereSql);
+        Ufida.T.EAP.Data.UFTable FindTable(string fields, string whereSql);
     }
 }

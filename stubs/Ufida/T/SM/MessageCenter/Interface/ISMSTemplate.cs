@@ -16,5 +16,9 @@ namespace Ufida.T.SM.MessageCenter.Interface
     {
         void Create(SMSTemplateDTO dto);
         IList<SMSTemplateDTO> FindList(string whereSql);
+        SMSTemplateDTO FindByID(string id);
+        SMSTemplateDTO FindDtoByObject(string messageObject);
+        /// <summary>The fields of the DTO that development set up for messages (lower case).</summary>
+        IList<string> getDTODevelopFields(string dtoName);
     }
 }

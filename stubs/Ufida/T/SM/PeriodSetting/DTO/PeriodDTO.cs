@@ -7,5 +7,8 @@ namespace Ufida.T.SM.PeriodSetting.DTO
     public class PeriodDTO : Ufida.T.EAP.DataStruct.Context.PeriodDTO
     {
         // CurrentYear, CurrentPeriod, BeginDate, EndDate (and DBegin, DEnd): from the context period it extends.
+
+        /// <summary>The period's year has been closed (carried forward) for business.</summary>
+        public bool IsBizTerminalClosing { get; set; }
     }
 }

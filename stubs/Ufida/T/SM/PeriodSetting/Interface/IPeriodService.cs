@@ -6,6 +6,10 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 {
     public interface IPeriodService
     {
+        PeriodDTO FindDTOByID(string dsName, string periodId);
+        PeriodDTO GetNextPeriodInfo(string dsName, Ufida.T.EAP.DataStruct.Context.PeriodDTO period);
+        /// <summary>The periods whose month-end is done (of the kind: Biz or Fin).</summary>
+        System.Collections.Generic.IList<PeriodDTO> GetTerminalProcessedPeriods(string dsName, string periodType);
         PeriodDTO GetPeriodInfo(DateTime date);
         void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
         PeriodDTO GetFirstPeriodInfo(int year);

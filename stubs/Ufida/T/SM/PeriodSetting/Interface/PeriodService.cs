@@ -71,5 +71,35 @@ namespace Ufida.T.SM.PeriodSetting.Interface
             IList list = new NewDTOPersister().Search(new PeriodDTO(), cmd);
             return list.Count == 0 ? null : (PeriodDTO)list[0];
         }
+
+        public PeriodDTO FindDTOByID(string dsName, string periodId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", periodId ?? "");
+            return Periods(session, "cast(id as varchar) = @id").FirstOrDefault();
+        }
+
+        public PeriodDTO GetNextPeriodInfo(string dsName, Ufida.T.EAP.DataStruct.Context.PeriodDTO period)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@y", period.CurrentYear);
+            session.addParamenter("@p", period.CurrentPeriod);
+            return Periods(session, "currentyear * 100 + currentperiod > @y * 100 + @p").FirstOrDefault();
+        }
+
+        /// <summary>The periods closed for that kind: rows of sm_period with bizclosed (Biz) or finclosed set.</summary>
+        public IList<PeriodDTO> GetTerminalProcessedPeriods(string dsName, string periodType)
+        {
+            return Periods(DBSessionFactory.getDBSession(), (periodType == "Biz" ? "bizclosed" : "finclosed") + " = 1");
+        }
+
+        private static List<PeriodDTO> Periods(DBSession session, string where)
+        {
+            var periods = new List<PeriodDTO>();
+            foreach (System.Data.DataRow row in session.findDataTable("select id, currentyear, currentperiod, begindate, enddate from sm_period where " + where + " order by currentyear, currentperiod").Rows)
+                periods.Add(new PeriodDTO { ID = row["id"], CurrentYear = System.Convert.ToInt32(row["currentyear"]), CurrentPeriod = System.Convert.ToInt32(row["currentperiod"]),
+                    BeginDate = System.Convert.ToDateTime(row["begindate"]), EndDate = System.Convert.ToDateTime(row["enddate"]) });
+            return periods;
+        }
     }
 }

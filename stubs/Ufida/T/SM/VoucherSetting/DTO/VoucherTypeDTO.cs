@@ -19,6 +19,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         /// <summary>The SM_VoucherType id as text.</summary>
         public string ID { get; set; }
         public string Name { get; set; }
+        public string VoucherName { get; set; }
 
         public override string ToString()
         {

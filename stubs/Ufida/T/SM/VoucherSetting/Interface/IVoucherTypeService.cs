@@ -5,5 +5,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     {
         /// <summary>Vouchers of the menu's voucher type go through audit.</summary>
         bool IsNeedAudit(string menuCode);
+
+        Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO FindById(string id);
     }
 }

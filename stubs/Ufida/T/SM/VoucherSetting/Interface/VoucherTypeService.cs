@@ -12,6 +12,17 @@ namespace Ufida.T.SM.VoucherSetting.Interface
             return NeedAudit("menucode", menuCode);
         }
 
+        /// <summary>The voucher type of that id (SM_VoucherType), null when there is none.</summary>
+        public Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO FindById(string id)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("id", id ?? "");
+            System.Data.DataTable rows = session.findDataTable("select id, name, vouchername from sm_vouchertype where lower(id) = lower(@id)");
+            if (rows.Rows.Count == 0)
+                return null;
+            return new Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO(rows.Rows[0]["id"].ToString(), rows.Rows[0]["name"] as string) { VoucherName = rows.Rows[0]["vouchername"] as string };
+        }
+
         /// <summary>isneedaudit of the SM_VoucherType row whose column has the value; true when there is none.</summary>
         public static bool NeedAudit(string column, string value)
         {

@@ -3,6 +3,7 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
 {
     public class ResponseData
     {
+        public System.Collections.Generic.List<string> Script { get; } = new System.Collections.Generic.List<string>();
         public object Data { get; set; }
     }
 }

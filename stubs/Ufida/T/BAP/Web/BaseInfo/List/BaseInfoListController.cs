@@ -16,7 +16,6 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
         }
 
         public string DefaultWhereSql { get; set; }
-        public string SearchSql { get; set; }
         public string OrderSql { get; set; }
         public string ColumnSetOrderSql { get; set; }
         public int PageIndex { get; set; }

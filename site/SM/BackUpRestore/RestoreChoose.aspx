@@ -1,0 +1,16 @@
+<%@ Page Language="C#" Inherits="RestoreChoose" %>
+<%@ Register Assembly="Stubs" Namespace="Ufida.T.EAP.WebControls.Grid" TagPrefix="ufgrid" %>
+<%@ Register Assembly="Stubs" Namespace="Ufida.T.EAP.WebControls" TagPrefix="ufweb" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server"><title></title></head>
+<body>
+<form id="form1" runat="server">
+<asp:Label ID="Label4" runat="server" /><ufweb:DropDownComboList ID="ddlAccount" runat="server" />
+<asp:RadioButton ID="RButtNew" runat="server" GroupName="restore" /><asp:RadioButton ID="rdoCoverAccount" runat="server" GroupName="restore" />
+<asp:Panel ID="PanelRestoreNew" runat="server"><asp:TextBox ID="TxtBoxCode" runat="server" /><asp:TextBox ID="TxtBoxName" runat="server" /></asp:Panel>
+<asp:FileUpload ID="RadUpload1" runat="server" /><asp:FileUpload ID="fuFile" runat="server" /><asp:HiddenField ID="HiddenFileName" runat="server" /><asp:HiddenField ID="txtValue" runat="server" />
+<ufgrid:TongGrid ID="RestorePlanGrid" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,15 @@
+// Stand-in for the form-report report type (Ufida.T.EAP.FormReport.DTO.ReportTypeDTO): a node of the report-type tree.
+using System;
+
+namespace Ufida.T.EAP.FormReport.DTO
+{
+    [Serializable]
+    public class ReportTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string TypeID { get { return Convert.ToString(ID); } set { ID = value; } }
+        public string TypeName { get; set; }
+        public string ParentID { get; set; }
+        public bool IsSystem { get; set; }
+        public string SubSysId { get; set; }
+    }
+}

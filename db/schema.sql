@@ -517,3 +517,32 @@ alter table sm_vouchertype add column if not exists vouchername varchar(100);
 create table if not exists eap_printsysparameter (kind varchar(10), sortno int, name varchar(100), title varchar(100));
 create table if not exists eap_printotherfield (vouchername varchar(100), name varchar(100), visible int default 1, detailname varchar(100),
   isdetailfield int default 0, sourcefieldattr varchar(100), sourcefieldname varchar(100), sourcefieldtitle varchar(100));
+-- (G3 047/053/054/055) message channel settings of the account (055 vouchermanualsendrule: IMessageCenterService.GetSettings/
+-- CheckSettings: kind is SMSettings or EmailSettings); the voucher type's code (IVoucherTypeService.FindList " code='...'")
+create table if not exists eap_messagesettings (kind varchar(50) primary key, servicetype int);
+alter table sm_vouchertype add column if not exists code varchar(50);
+-- (G1 018 / G2 043 form reports) the keyword values of each report (id: the report's id; IKeyWords.GetAllReportKeyValue), and the
+-- client scripts subsystems hook into the form-report pages (FormReportControlerBase.GetExtendScript)
+create table if not exists eap_reportkeywordsdata (id varchar(36), keyname varchar(50), keyvalue varchar(200));
+create table if not exists eap_reportclientextend (subsysid int, pageid varchar(100), extendtype int, scripturl varchar(200));
+create table if not exists eap_reportserviceextend (extendtype int, filename varchar(200));
+-- (054 VersionUpgrade) the default backup folder of the backup settings (IAccount.GetDefaultBackUpPath)
+alter table eap_backupconfig add column if not exists backuppath varchar(500);
+-- (082 retail member and store archives) the documents a member's card links to, found by their code (GetVoucherID)
+create table if not exists re_retail (id varchar(36) primary key, code varchar(50));
+create table if not exists sa_saledelivery (id varchar(36) primary key, code varchar(50));
+create table if not exists me_memberstorage (id varchar(36) primary key, code varchar(50));
+create table if not exists me_integralforstorage (id varchar(36) primary key, code varchar(50));
+create table if not exists me_integralforgift (id varchar(36) primary key, code varchar(50));
+-- (053 UserCard) the head-office flag of a marketing organisation (IMarketingOrganService.FindList "IsHeaderQuaters = 1")
+alter table aa_marketingorgan add column if not exists isheaderquaters int default 0;
+-- (082) member levels and their stored-value and points-to-stored-value rules (MemberTypeEdit.StorageCheck, CheckMemberTypeHasMember)
+create table if not exists aa_dr_membertype (id varchar(36) primary key, code varchar(50), name varchar(200), issystem int default 0);
+alter table aa_member add column if not exists idmembertype varchar(36);
+create table if not exists aa_dr_membertype_storagerule (id varchar(36) primary key, idmembertypedto varchar(36), fullamount numeric(28,8),
+  effectivedate timestamp, expirationdate timestamp, storagetype varchar(36));
+create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(36) primary key, idmembertypedto varchar(36), fullintegral numeric(28,8),
+  effectivedate timestamp, expirationdate timestamp);
+-- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
+create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
+  operationname varchar(50), title varchar(100), visibility int default 1, sortno int);

@@ -19,7 +19,6 @@ using System.Net;
 using System.IO;
 using Ufida.T.EAP.AppStore.DTO;
 using Ufida.T.EAP.Data;
-using Ufida.T.EAP.AppBase.AppManager;
 using Ufida.T.EAP.MessageCenter.Interface;
 using Ufida.T.EAP.MessageCenter.DTO;
 using Ufida.T.EAP.Aop.Util;

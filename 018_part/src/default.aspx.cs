@@ -412,11 +412,11 @@ using Ufida.T.EAP.Domains;
         private void GetAccountState()
         {
 
-            if (accountOptionService.GetAccValue(null, "StdAccount"))
+            if ((bool)accountOptionService.GetAccValue(typeof(bool), "StdAccount"))
             {
                 accountType = AccountType.Standard;
             }
-            if (accountOptionService.GetAccValue(null, "Ledger"))
+            if ((bool)accountOptionService.GetAccValue(typeof(bool), "Ledger"))
             {
                 accountType = AccountType.Ledger;
             }
@@ -1479,7 +1479,7 @@ using Ufida.T.EAP.Domains;
             int j = 0;
             foreach (ReportKeyWordsDataDTO dto in keyList)
             {
-                if (string.Compare(dto.ID, reportId, StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(Convert.ToString(dto.ID), reportId, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     if (string.Compare(dto.KeyName, "keyyear", StringComparison.OrdinalIgnoreCase) == 0)
                     {

@@ -1021,7 +1021,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
         }
 
 
-        if ((bool)accountOptionService.GetAccValue((Type)null, "StdAccount"))
+        if ((bool)accountOptionService.GetAccValue(typeof(bool), "StdAccount"))
         {
             #region variables
             ToolButtonInfo rejctionreport = new ToolButtonInfo();

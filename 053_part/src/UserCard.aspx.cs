@@ -21,6 +21,7 @@ using Ufida.T.EAP.CommonDTO;
 using Ufida.T.EAP.WebController;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.BAP.Web;
+using Ufida.T.BAP.Web.ClientComponent;
 using Ufida.T.AA.Interface;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface.UserDefineArticle; 

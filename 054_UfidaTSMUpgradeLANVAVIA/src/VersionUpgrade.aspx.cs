@@ -211,7 +211,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
 
             if (CurrentUserInfo == null)
             {
-                ExceptionHandler.ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).Handle((System.Web.UI.Page)Page);
+                Ufida.T.LANVAVIA.Base.ExceptionHandler.ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).Handle((System.Web.UI.Page)Page);
             }
             //如果是回到此页面，目录和恢复账套都不可选
             if (!String.IsNullOrEmpty(Request.QueryString["isUpdate"]))

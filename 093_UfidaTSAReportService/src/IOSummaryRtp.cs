@@ -8,7 +8,6 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.QueryExt.DTO;
 using System.Data;
-using Ufida.T.EAP.Domains.ORM;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Aop;
 namespace Ufida.T.SA.Report.Service

@@ -50,13 +50,13 @@ namespace Ufida.T.AA.DR.LANVAVIA.ImportExport
             return info;
         }
 
-        public TableInfo AlterTemplateMetaData(string name)
+        public EAP.SystemObject.TongGrid.TableInfo AlterTemplateMetaData(string name)
         {
             // Returning null leaves the template metadata unchanged.
             return null;
         }
 
-        public override void ConcreteImportData(string voucherName, DTO dto)
+        public override void ConcreteImportData(string voucherName, EAP.Domains.DTO dto)
         {
             MemberDTO memberDto = dto as MemberDTO;
             // A member without a status gets neither the enabled nor the imported flag.

@@ -6,5 +6,7 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idcurrency { get; set; }
+        public CurrencyDTO Currency { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
+        /// <summary>The partner is a retail (walk-in) customer.</summary>
+        public bool SellCustomer { get; set; }
     }
 }

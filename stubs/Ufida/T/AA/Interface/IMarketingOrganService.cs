@@ -3,5 +3,9 @@ namespace Ufida.T.AA.Interface
 {
     public interface IMarketingOrganService
     {
+        /// <summary>The organisations matching the where-fragment (fields written "MarketingOrganDTO.X").</summary>
+        System.Collections.IList FindList(string selectFields, string where);
+        Ufida.T.EAP.Domains.DTO FindById(System.Guid id);
+        Ufida.T.EAP.Data.UFTable FindTable(string selectFields, string where);
     }
 }

@@ -4,9 +4,12 @@ namespace Ufida.T.EAP.CommonDTO
     public enum BringType
     {
         Normal,
+        Self,
         PAGE,
         ProcessData,
         SingleTarget,
-        GeneralBringType
+        GeneralBringType,
+        Right,
+        UI
     }
 }

@@ -6,6 +6,7 @@ namespace Ufida.T.EAP.CommonDTO
         Normal,
         Success,
         FAIL,
+        SUCESS = Success,
         NORMAL = Normal
     }
 }

@@ -22,6 +22,8 @@ namespace Ufida.T.EAP.Dal
             // 098 formulas (periods, ledger keywords, currencies, auxiliary items and the archives they name)
             { "PeriodDTO", "sm_period" }, { "KeyWordDTO", "gl_keyword" }, { "CurrencyDTO", "aa_currency" },
             { "AuxiliaryAccountingDTO", "eap_auxiliaryaccounting" }, { "DepartmentDTO", "aa_department" }, { "PersonDTO", "aa_person" },
+            // 053 user card (the marketing organisations a user belongs to)
+            { "MarketingOrganDTO", "aa_marketingorgan" },
             // 052 formula guide (the report function catalog)
             { "ReportFormulaDTO", "eap_reportformula" }, { "ReportFormulaTypeDTO", "eap_reportformulatype" }, { "ReportFormulaExtendDTO", "eap_reportformulaextend" },
             // 068/088 the metadata IDE (entities, menus, rights, column sets, lookups, views, toolbars, query schemes, vouchers, reports)

@@ -31,6 +31,12 @@ namespace Ufida.T.EAP.Data
         {
         }
 
+        /// <summary>A table of the DTOs given (see setDTOsWithType).</summary>
+        public UFTable(System.Collections.IList dtos)
+        {
+            setDTOsWithType(dtos);
+        }
+
         public UFTable(DataTable dataTable)
         {
             DataTable = dataTable;

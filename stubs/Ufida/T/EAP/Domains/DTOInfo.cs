@@ -20,5 +20,9 @@ namespace Ufida.T.EAP.Domains
         public List<DTOPropertyInfo> Properties { get; set; } = new List<DTOPropertyInfo>();
         public string TableName { get; set; }
         public string Title { get; set; }
+        public DTOPropertyInfo FindPropertyByName(string name)
+        {
+            return Properties.Find(p => string.Equals(p.FieldName, name, System.StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

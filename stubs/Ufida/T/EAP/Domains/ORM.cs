@@ -19,5 +19,11 @@ namespace Ufida.T.EAP.Domains
             object value = session.findValue("select tablename from eap_dto where name=@name");
             return value == null || value == System.DBNull.Value ? null : value.ToString();
         }
+
+        /// <summary>The table of the DTO's type: as eap_dto records it, else where the persister keeps that type.</summary>
+        public static string getTableName(DTO dto)
+        {
+            return getTableName(dto.GetType().Name) ?? DTOTables.TableOfName(dto.GetType().Name);
+        }
     }
 }

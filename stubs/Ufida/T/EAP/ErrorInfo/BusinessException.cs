@@ -12,6 +12,10 @@ namespace Ufida.T.EAP.ErrorInfo
             OperatingValue = operatingValue;
         }
 
+        public BusinessException()
+        {
+        }
+
         public BusinessException(string message) : base(message)
         {
         }

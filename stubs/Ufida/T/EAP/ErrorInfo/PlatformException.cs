@@ -11,6 +11,11 @@ namespace Ufida.T.EAP.ErrorInfo
             ErrorCode = errorCode;
         }
 
+        public PlatformException()
+        {
+        }
+
         public string ErrorCode { get; set; }
+        public string OperatingValue { get; set; }
     }
 }

@@ -20,5 +20,7 @@ namespace Ufida.T.EAP.Interface
         Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(Guid voucherId);
         /// <summary>The vouchers (cards) of a kind (6: base-file cards), of a module when one is named.</summary>
         System.Collections.Generic.IList<Ufida.T.EAP.SystemObject.VoucherInfo> getAllVoucher(int voucherType, string module);
+        /// <summary>Shows or hides a system field of the voucher template.</summary>
+        void SetShowSysField(string voucherName, string fieldName, bool show);
     }
 }

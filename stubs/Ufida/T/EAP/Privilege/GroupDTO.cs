@@ -6,5 +6,7 @@ namespace Ufida.T.EAP.Privilege
     [Serializable]
     public class GroupDTO : Ufida.T.EAP.Domains.DTO
     {
+        /// <summary>The role's users work at the head office.</summary>
+        public bool IsHeadQuarters { get; set; }
     }
 }

@@ -26,5 +26,6 @@ namespace Ufida.T.EAP.SystemObject
         public string Title { get; set; }
         public bool Visible { get; set; }
         public object VoucherID { get; set; }
+        public bool IsAllowUDI { get; set; }
     }
 }

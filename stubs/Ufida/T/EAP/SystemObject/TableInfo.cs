@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
-    public class TableInfo : Ufida.T.EAP.Domains.DTO
+    public class TableInfo : Ufida.T.EAP.SystemObject.TongGrid.TableInfo
     {
         public string OnRowAdded { get; set; }
         public bool IsSumDetail { get; set; }

@@ -34,5 +34,19 @@ namespace Ufida.T.EAP.SystemObject
         {
             return LabelControls.Find(l => string.Equals(l.Name, id, StringComparison.OrdinalIgnoreCase) || (l.ID != null && string.Equals(l.ID.ToString(), id, StringComparison.OrdinalIgnoreCase)));
         }
+        public bool IsAllowUDIForMultiTabs { get; set; }
+
+        /// <summary>Each element under the root of the XML held in the field becomes a dynamic field of that name (the element itself).</summary>
+        public void LoadDynPropertyFromField(string fieldName, bool overwrite)
+        {
+            string xml = GetFieldValue(fieldName) as string;
+            if (string.IsNullOrEmpty(xml))
+                return;
+            var doc = new System.Xml.XmlDocument();
+            doc.LoadXml(xml);
+            foreach (System.Xml.XmlNode node in doc.DocumentElement.ChildNodes)
+                if (node is System.Xml.XmlElement && (overwrite || GetFieldValue(node.Name) == null))
+                    SetFieldValue(node.Name, node);
+        }
     }
 }

@@ -26,19 +26,44 @@ namespace Ufida.T.EAP.WebController
         {
         }
 
-        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher { get; set; }
+        private Ufida.T.EAP.SystemObject.VoucherInfo voucher;
+        private bool voucherRead;
 
-        public void LoadVoucher()
+        /// <summary>The voucher's layout, read when first asked for (a page adjusts its fields before LoadVoucher lays them out).</summary>
+        public Ufida.T.EAP.SystemObject.VoucherInfo Voucher
+        {
+            get
+            {
+                if (voucher == null)
+                {
+                    voucher = ReadVoucher();
+                    voucherRead = true;
+                }
+                return voucher;
+            }
+            set
+            {
+                voucher = value;
+                voucherRead = false;
+            }
+        }
+
+        private Ufida.T.EAP.SystemObject.VoucherInfo ReadVoucher()
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@name", voucherName);
-            Voucher = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            var read = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
             foreach (DataRow row in session.findDataTable("select c.name from eap_vouchercontrols c join eap_voucher v on v.id = c.voucherid where v.vouchername = @name order by c.id").Rows)
-            {
-                var label = new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true };
-                Voucher.LabelControls.Add(label);
+                read.LabelControls.Add(new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true });
+            return read;
+        }
+
+        public void LoadVoucher()
+        {
+            if (!voucherRead)
+                Voucher = ReadVoucher();
+            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in voucher.LabelControls)
                 container.Controls.Add(new System.Web.UI.WebControls.TextBox { ID = label.Name });
-            }
         }
 
         public void SetDTO(Ufida.T.EAP.Domains.DTO dto)
@@ -140,6 +165,10 @@ namespace Ufida.T.EAP.WebController
                 webVoucher.Grids.Add(grid);
                 webVoucher.Controls.Add(grid);
             }
+        }
+        /// <summary>Drops all cached voucher templates: no template is cached here.</summary>
+        public static void Refresh()
+        {
         }
     }
 }

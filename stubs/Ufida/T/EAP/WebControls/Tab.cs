@@ -17,5 +17,6 @@ namespace Ufida.T.EAP.WebControls
         /// <summary>The page of the multi-page control the tab shows.</summary>
         public PageView PageView { get; set; }
         public bool Selected { get; set; }
+        public string Value { get; set; }
     }
 }

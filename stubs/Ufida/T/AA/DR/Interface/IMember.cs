@@ -13,5 +13,26 @@ namespace Ufida.T.AA.DR.Interface
 
         /// <summary>The members (only the fields named) that the where clause selects.</summary>
         System.Collections.IList FindList(string fields, string where);
+
+        MemberDTO FindById(object id);
+        /// <summary>The member with only the fields named.</summary>
+        MemberDTO FindById(string fields, object id);
+        MemberDTO FindByIdNoAuth(object id);
+        void Create(MemberDTO member);
+        MemberDTO Enabled(MemberDTO member);
+        void Enabled(System.Collections.IList ids);
+        MemberDTO RecordLoss(MemberDTO member);
+        MemberDTO UnRecordLoss(MemberDTO member);
+        MemberDTO Logout(MemberDTO member);
+        MemberDTO LogoutBalanceStorage(MemberDTO member, string incomeItemId);
+        string GetMemberCode(string memberTypeCode, string storeCode, string districtCode);
+        string GetMemberTS(string id);
+        bool CheckMemberCardType(string cardCode);
+        void UpdateIsWritedCard(string cardCode);
+        void IsMemberFromEs(string ids);
+        string DecryptString(string text);
+        Ufida.T.EAP.Data.UFTable FindByRelation(string sourceVoucherId, string sourceVoucherType, string fields, string whereOql, int relationPosition);
+        /// <summary>The rows the SQL selects.</summary>
+        Ufida.T.EAP.Data.UFDataTable search(string sql);
     }
 }

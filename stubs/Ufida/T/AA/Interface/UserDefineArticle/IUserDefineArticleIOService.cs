@@ -3,5 +3,6 @@ namespace Ufida.T.AA.Interface.UserDefineArticle
 {
     public interface IUserDefineArticleIOService
     {
+        bool IsUserDefineArticleUsed();
     }
 }

@@ -3,5 +3,8 @@ namespace Ufida.T.AA.Interface.UserDefineArticle
 {
     public interface IUserDefineArticleService
     {
+        /// <summary>The archive entry of that DTO type (by name) and id; null when there is none.</summary>
+        Ufida.T.EAP.Domains.DTO GetInstanceById(string dtoName, object id);
+        void Delete(string dtoName, Ufida.T.EAP.Domains.DTO dto);
     }
 }

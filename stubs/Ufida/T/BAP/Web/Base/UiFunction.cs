@@ -8,5 +8,13 @@ namespace Ufida.T.BAP.Web.Base
         {
             get { return true; }
         }
+
+        /// <summary>The state each toolbar function was given, by name.</summary>
+        public System.Collections.Generic.Dictionary<string, FunctionState> States { get; } = new System.Collections.Generic.Dictionary<string, FunctionState>();
+
+        public void SetFunction(string name, FunctionState state)
+        {
+            States[name] = state;
+        }
     }
 }

@@ -167,5 +167,36 @@ namespace Ufida.T.BAP.Web.BaseInfo
         {
             EntityService.Delete(dto);
         }
+
+        public Ufida.T.BAP.Web.Base.UiFunction UiFunction { get; set; } = new Ufida.T.BAP.Web.Base.UiFunction();
+        public Ufida.T.BAP.Web.Base.ControllerContext ControllerContext { get; private set; }
+
+        /// <summary>Gives each of the comma-separated toolbar functions the state.</summary>
+        protected void SetFunctionState(string names, Ufida.T.BAP.Web.Base.FunctionState state)
+        {
+            foreach (string name in names.Split(','))
+                UiFunction.SetFunction(name.Trim(), state);
+        }
+
+        protected virtual void Init(Ufida.T.BAP.Web.Base.ControllerContext context)
+        {
+            ControllerContext = context;
+        }
+
+        protected virtual void InitFunction()
+        {
+        }
+
+        protected virtual void LoadRef()
+        {
+        }
+
+        protected virtual void SetState()
+        {
+        }
+
+        protected virtual void RegisterAjaxMethod()
+        {
+        }
     }
 }

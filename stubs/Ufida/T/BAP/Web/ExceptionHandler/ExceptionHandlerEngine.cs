@@ -11,5 +11,11 @@ namespace Ufida.T.BAP.Web.ExceptionHandler
         {
             Ufida.T.LANVAVIA.Base.ExceptionHandler.ExceptionHandlerFactory.GetExceptionHandler(ex).Handle(page);
         }
+
+        /// <summary>The message a page shows for the exception.</summary>
+        public static string GetMessage(Exception ex)
+        {
+            return ex.Message;
+        }
     }
 }

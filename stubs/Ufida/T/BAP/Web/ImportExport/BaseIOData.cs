@@ -9,5 +9,24 @@ namespace Ufida.T.BAP.Web.ImportExport
         public abstract IList ConcreteExportData(string voucherName, string condition);
 
         public abstract void ConcreteImportData(string voucherName, DTO dto);
+
+        /// <summary>Imports each DTO through ConcreteImportData: counts those that went in, keeps the message of each that failed.</summary>
+        public virtual Ufida.T.EAP.DTS.DTO.OperateLogs ImportData(string voucherName, IList dtos)
+        {
+            var logs = new Ufida.T.EAP.DTS.DTO.OperateLogs();
+            foreach (DTO dto in dtos)
+            {
+                try
+                {
+                    ConcreteImportData(voucherName, dto);
+                    logs.SuccessCount++;
+                }
+                catch (System.Exception ex)
+                {
+                    logs.Errors.Add(ex.Message);
+                }
+            }
+            return logs;
+        }
     }
 }

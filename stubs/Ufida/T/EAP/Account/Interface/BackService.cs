@@ -20,7 +20,7 @@ namespace Ufida.T.EAP.Account.Interface
         }
 
         /// <summary>SQL Server's backup (under a Windows identity) is not to be had here: the database server is PostgreSQL.</summary>
-        public void BackupDatabaseWithImpersonation(string dsName, string path, string name)
+        public System.Collections.Generic.List<string> BackupDatabaseWithImpersonation(string dsName, string path, string name)
         {
             throw new System.NotSupportedException("SQL Server database backup is not available: the database server is PostgreSQL");
         }

@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.Account.Interface
         void RestoreDatabaseForCreate(string dsName, System.IO.Stream file, string name, string accountNum, string accountName, bool asNew);
         /// <summary>The backup settings (columns IsLocal, DatabaseServer).</summary>
         System.Data.DataTable GetConfigTable();
-        void BackupDatabaseWithImpersonation(string dsName, string path, string name);
+        System.Collections.Generic.List<string> BackupDatabaseWithImpersonation(string dsName, string path, string name);
         void InsertBackup(string dsName, System.DateTime backupDate, string accountName, string name, string path, string remark);
         UFTable GetPrintAdditionalInfo(string code);
     }

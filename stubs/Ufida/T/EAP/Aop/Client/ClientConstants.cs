@@ -12,5 +12,10 @@ namespace Ufida.T.EAP.Aop.Client
 
         /// <summary>The port of the product's service host: the one service host of this machine (ServerConstants.UpgradePort).</summary>
         public static int YYTPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
+        public static int CGTPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
+        public static int GMTPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
+        public static int YWTPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
+        public static int CWTPopPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
+        public static int CWTProPort = Ufida.T.EAP.Aop.Server.ServerConstants.UpgradePort;
     }
 }

@@ -120,5 +120,65 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         {
             throw new System.NotSupportedException("account databases are SQL Server databases, not available here");
         }
+
+        /// <summary>The cloud services are not had here: no account is bound.</summary>
+        public bool CheckHasBindEns(string accountId)
+        {
+            return false;
+        }
+
+        /// <summary>The cloud services are not had here: no account is bound.</summary>
+        public bool CheckHasBindPartnerSpace(string accountId)
+        {
+            return false;
+        }
+
+        /// <summary>The backup folder of the backup settings (eap_backupconfig.backuppath).</summary>
+        public Ufida.T.EAP.DataStruct.Account.DefaultBackUpPathInfo GetDefaultBackUpPath()
+        {
+            object path = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select backuppath from eap_backupconfig");
+            return new Ufida.T.EAP.DataStruct.Account.DefaultBackUpPathInfo { BackUpPath = path as string };
+        }
+
+        /// <summary>Null when the folder exists and can be written to, else the message.</summary>
+        public string CheckDBDataPath(string path)
+        {
+            try
+            {
+                string probe = System.IO.Path.Combine(path, System.Guid.NewGuid().ToString("N"));
+                System.IO.File.WriteAllText(probe, "");
+                System.IO.File.Delete(probe);
+                return null;
+            }
+            catch (System.Exception err)
+            {
+                return err.Message;
+            }
+        }
+
+        /// <summary>A remote database server's folder can't be reached from here: only this machine's.</summary>
+        public string CheckRemotePath(string path, string serverName)
+        {
+            return CheckDBDataPath(path);
+        }
+
+        public void UpdateAccountNo(string versionNo, string dsName)
+        {
+            UpdateAccountStatus(dsName, versionNo);
+        }
+
+        /// <summary>eap_account.state: "uninstall" or empty.</summary>
+        public void SetAccountIsUninstall(string dsName, bool isUninstall)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@ds", dsName ?? "");
+            session.addParamenter("@state", isUninstall ? "uninstall" : "");
+            session.executeNonQuery("update eap_account set state = @state where datasource = @ds");
+        }
+
+        /// <summary>eap_account keeps its master user by id (masterid), not by name: nothing to change.</summary>
+        public void UpdateUserName(string userId, string userName)
+        {
+        }
     }
 }

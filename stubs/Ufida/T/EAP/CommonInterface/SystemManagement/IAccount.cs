@@ -24,5 +24,19 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         Ufida.T.EAP.Data.UFTable GetAccounts();
         /// <summary>The signed-in account (column CompanyName ...).</summary>
         Ufida.T.EAP.Data.UFTable GetModifyAccount();
+        /// <summary>Whether the account is bound to the cloud space (ESN).</summary>
+        bool CheckHasBindEns(string accountId);
+        /// <summary>Whether the account is bound to a partner space.</summary>
+        bool CheckHasBindPartnerSpace(string accountId);
+        /// <summary>The backup folder set for the account sets (BackUpPath empty when none is set).</summary>
+        Ufida.T.EAP.DataStruct.Account.DefaultBackUpPathInfo GetDefaultBackUpPath();
+        /// <summary>Null when the folder can take a backup, else the message.</summary>
+        string CheckDBDataPath(string path);
+        string CheckRemotePath(string path, string serverName);
+        /// <summary>Stamps the account set's version.</summary>
+        void UpdateAccountNo(string versionNo, string dsName);
+        void SetAccountIsUninstall(string dsName, bool isUninstall);
+        /// <summary>The account sets' record of a user's name (the account master's).</summary>
+        void UpdateUserName(string userId, string userName);
     }
 }

@@ -11,5 +11,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public Guid AccountID { get; set; }
         public string DsName { get; set; }
         public string VersionNum { get; set; }
+        /// <summary>The product the account set belongs to.</summary>
+        public string Version { get; set; }
     }
 }

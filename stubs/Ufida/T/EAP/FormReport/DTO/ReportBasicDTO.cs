@@ -19,5 +19,6 @@ namespace Ufida.T.EAP.FormReport.DTO
         public string Updater { get; set; }
         public string UpdateID { get; set; }
         public string Memo { get; set; }
+        public string ReportCode { get; set; }
     }
 }

@@ -14,5 +14,7 @@ namespace Ufida.T.EAP.FormReport.DTO
         public int Rows { get; set; }
         public int Cols { get; set; }
         public string UpdateID { get; set; }
+        public int Sheet { get; set; }
+        public string SheetName { get; set; }
     }
 }

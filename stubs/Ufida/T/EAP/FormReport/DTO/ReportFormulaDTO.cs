@@ -18,5 +18,7 @@ namespace Ufida.T.EAP.FormReport.DTO
         public bool IsHasReference { get; set; }
         public string ReferenceUrl { get; set; }
         public int ShowIndex { get; set; }
+        /// <summary>The page a value of the function drills through to.</summary>
+        public string LinkUrl { get; set; }
     }
 }

@@ -7,6 +7,7 @@ namespace Ufida.T.EAP.FormReport.DTO
         QT = 1,
         ZQT = 2,
         U = 3,
-        Voucher = 4
+        Voucher = 4,
+        U9 = 5
     }
 }

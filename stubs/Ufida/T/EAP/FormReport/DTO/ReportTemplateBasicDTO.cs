@@ -18,5 +18,8 @@ namespace Ufida.T.EAP.FormReport.DTO
         public DateTime UpdateDate { get; set; }
         public string Updater { get; set; }
         public string UpdateID { get; set; }
+        public string Code { get; set; }
+        /// <summary>The menu code the template's rights are kept under (empty: the subsystem's).</summary>
+        public string MenuCode { get; set; }
     }
 }

@@ -12,5 +12,13 @@ namespace Ufida.T.EAP.FormReport.DTO
         public string SheetName { get; set; }
         public string FormulaText { get; set; }
         public string UpdateID { get; set; }
+        /// <summary>Whether the formula is computed (Calc) or kept as it is.</summary>
+        public FormulaState UpdateFlag { get; set; }
+
+        public enum FormulaState
+        {
+            NoCalc,
+            Calc
+        }
     }
 }

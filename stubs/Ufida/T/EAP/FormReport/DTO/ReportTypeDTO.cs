@@ -9,7 +9,11 @@ namespace Ufida.T.EAP.FormReport.DTO
         public string TypeID { get { return Convert.ToString(ID); } set { ID = value; } }
         public string TypeName { get; set; }
         public string ParentID { get; set; }
-        public bool IsSystem { get; set; }
+        public int IsSystem { get; set; }
+        /// <summary>Depth in the tree (0: a root), 1 when the type has sub-types, and the order the tree is sorted by.</summary>
+        public int TypeLevel { get; set; }
+        public int HasChild { get; set; }
+        public int NumbID { get; set; }
         public string SubSysId { get; set; }
     }
 }

@@ -11,5 +11,11 @@ namespace Ufida.T.EAP.FormReport.Interface
         List<ReportKeyWordsDTO> GetAllKeyWords();
 
         List<ReportKeyWordsDataDTO> GetTemplateKeyWords(System.Guid templateId);
+
+        /// <summary>The keyword values of every report (ID: the report's id).</summary>
+        List<ReportKeyWordsDataDTO> GetAllReportKeyValue();
+        List<ReportKeyWordsDataDTO> GetReportKeyValue(System.Guid reportId);
+        void DelReportKeyWords(System.Guid reportId);
+        bool CreateReportKeyValue(List<ReportKeyWordsDataDTO> keyWords);
     }
 }

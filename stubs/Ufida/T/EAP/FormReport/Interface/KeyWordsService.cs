@@ -32,6 +32,46 @@ namespace Ufida.T.EAP.FormReport.Interface
             return list;
         }
 
+        /// <summary>The keyword values of every report: the rows of eap_reportkeywordsdata.</summary>
+        public List<ReportKeyWordsDataDTO> GetAllReportKeyValue()
+        {
+            var list = new List<ReportKeyWordsDataDTO>();
+            foreach (DataRow row in DBSessionFactory.getDBSession().findDataTable("select id, keyname, keyvalue from eap_reportkeywordsdata order by id, keyname").Rows)
+                list.Add(new ReportKeyWordsDataDTO { ID = row["id"] as string, KeyName = row["keyname"] as string, KeyValue = row["keyvalue"] as string });
+            return list;
+        }
+
+        public List<ReportKeyWordsDataDTO> GetReportKeyValue(Guid reportId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", reportId.ToString());
+            var list = new List<ReportKeyWordsDataDTO>();
+            foreach (DataRow row in session.findDataTable("select id, keyname, keyvalue from eap_reportkeywordsdata where lower(id) = lower(@id) order by keyname").Rows)
+                list.Add(new ReportKeyWordsDataDTO { ID = row["id"] as string, KeyName = row["keyname"] as string, KeyValue = row["keyvalue"] as string });
+            return list;
+        }
+
+        public void DelReportKeyWords(Guid reportId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", reportId.ToString());
+            session.executeNonQuery("delete from eap_reportkeywordsdata where lower(id) = lower(@id)");
+        }
+
+        /// <summary>Keeps the reports' keyword values (each keyword's ID holds its report's id).</summary>
+        public bool CreateReportKeyValue(List<ReportKeyWordsDataDTO> keyWords)
+        {
+            foreach (ReportKeyWordsDataDTO key in keyWords)
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("@id", Convert.ToString(key.ID));
+                session.addParamenter("@keyname", key.KeyName);
+                session.addParamenter("@keyvalue", key.KeyValue);
+                session.executeNonQuery("insert into eap_reportkeywordsdata (id, keyname, keyvalue) values (@id, @keyname, @keyvalue)");
+            }
+            return true;
+        }
+
         /// <summary>The template's keywords, in the order of the keyword definitions (SortId 1, 2, ...).</summary>
         public List<ReportKeyWordsDataDTO> GetTemplateKeyWords(Guid templateId)
         {

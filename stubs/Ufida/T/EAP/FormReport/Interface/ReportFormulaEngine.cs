@@ -8,6 +8,25 @@ namespace Ufida.T.EAP.FormReport.Interface
 {
     public class ReportFormulaEngine : IReportFormulaEngine
     {
+        /// <summary>Arithmetic (+ - * / and brackets) through DataTable.Compute; the text itself where it is no expression.</summary>
+        public string CalculateFormula(string formula)
+        {
+            try
+            {
+                return System.Convert.ToString(new System.Data.DataTable().Compute(formula, ""), System.Globalization.CultureInfo.InvariantCulture);
+            }
+            catch (System.Exception)
+            {
+                return formula;
+            }
+        }
+
+        /// <summary>Computing a whole sheet needs the template store of the form-report module, which is not stood in.</summary>
+        public string CalculateReport(System.Guid templateId, List<Ufida.T.EAP.FormReport.DTO.ReportKeyWordsDataDTO> keyWords, int sheet, ref Dictionary<string, string> formulaValues)
+        {
+            throw new System.NotSupportedException("The form-report template store is not part of the stand-in.");
+        }
+
         public List<Dictionary<string, string[]>> AnalyseFormula(string formula)
         {
             var result = new List<Dictionary<string, string[]>>();

@@ -45,7 +45,15 @@ namespace Ufida.T.EAP.FormReport.Interface
                 session.addParamenter("@value", value);
             var types = new List<ReportTypeDTO>();
             foreach (DataRow row in session.findDataTable("select id, idparent, name, issystem, subsysid from eap_reporttype where " + where + " order by id").Rows)
-                types.Add(new ReportTypeDTO { ID = row["id"], ParentID = row["idparent"] as string, TypeName = row["name"] as string, IsSystem = Convert.ToInt32(row["issystem"]) == 1, SubSysId = ((ReportSubSysDTO)Convert.ToInt32(row["subsysid"])).ToString() });
+                types.Add(new ReportTypeDTO { ID = row["id"], ParentID = row["idparent"] as string, TypeName = row["name"] as string, IsSystem = Convert.ToInt32(row["issystem"]), SubSysId = ((ReportSubSysDTO)Convert.ToInt32(row["subsysid"])).ToString() });
+            List<ReportTypeDTO> all = where == "1=1" ? types : Find("1=1", null);
+            foreach (ReportTypeDTO type in types)
+            {
+                type.HasChild = all.Exists(t => t.ParentID == type.TypeID) ? 1 : 0;
+                for (ReportTypeDTO parent = type; parent != null && !string.IsNullOrEmpty(parent.ParentID) && type.TypeLevel < all.Count; type.TypeLevel++)
+                    parent = all.Find(t => t.TypeID == parent.ParentID);
+                type.NumbID = all.IndexOf(all.Find(t => t.TypeID == type.TypeID));
+            }
             return types;
         }
     }

@@ -11,6 +11,22 @@ namespace Ufida.T.EAP.FormReport.UI
             this.name = name;
         }
 
+        /// <summary>Sets the rows, the columns of a sheet, and a cell's text (col, row of the current sheet).</summary>
+        public string SetRows(int rows, int sheet)
+        {
+            return name + ".SetRows(" + rows + "," + sheet + ");";
+        }
+
+        public string SetCols(int cols, int sheet)
+        {
+            return name + ".SetCols(" + cols + "," + sheet + ");";
+        }
+
+        public string S(int col, int row, string value)
+        {
+            return name + ".S(" + col + "," + row + "," + new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(value ?? "") + ");";
+        }
+
         /// <summary>Signs in to the control (without a registration code).</summary>
         public string Login()
         {

@@ -12,6 +12,17 @@ namespace Ufida.T.EAP.FormReport.UI
 {
     public class FormReportControlerBase : Page
     {
+        /// <summary>The kind of account the report manager works in (which menus and rights it offers).</summary>
+        public enum AccountType
+        {
+            Unknown,
+            Other,
+            Ledger,
+            Standard,
+            TUIIAccount,
+            SystemAccount
+        }
+
         public enum OperatorType
         {
             Design,
@@ -34,13 +45,18 @@ namespace Ufida.T.EAP.FormReport.UI
             get { return Session == null ? null : Session["UserInfo"] as UserInfo; }
         }
 
+        private OperatorType? operatorType;
+
         public OperatorType CurrentOperatorType
         {
             get
             {
                 OperatorType type;
+                if (operatorType != null)
+                    return operatorType.Value;
                 return Enum.TryParse(Request.QueryString[OperateTypeParaName], true, out type) ? type : OperatorType.Design;
             }
+            set { operatorType = value; }
         }
 
         public ReportSubSysDTO CurrentSubSys
@@ -100,6 +116,49 @@ namespace Ufida.T.EAP.FormReport.UI
                     if (!known.Contains(value[value.Length - 2]))
                         return value[value.Length - 2];
             return "";
+        }
+
+        /// <summary>The help layers of the page (declared by its view).</summary>
+        protected System.Web.UI.HtmlControls.HtmlGenericControl DivHelp;
+        protected System.Web.UI.HtmlControls.HtmlGenericControl DivHelp2;
+
+        /// <summary>The subsystem of that name (any case); SYSTEM for a name that is none.</summary>
+        protected ReportSubSysDTO SubSysConvert(string subSysId)
+        {
+            ReportSubSysDTO value;
+            return Enum.TryParse(subSysId, true, out value) ? value : ReportSubSysDTO.SYSTEM;
+        }
+
+        /// <summary>The subsystem's name from the FormReport resources (key "SubSys" + code), the code where there is none.</summary>
+        protected string GetSubSysName(string subSys)
+        {
+            string name = GetResourceName("SubSys" + subSys);
+            return name == "SubSys" + subSys ? subSys : name;
+        }
+
+        /// <summary>Hooks in the client scripts that subsystems register for the page (rows of eap_reportclientextend: subsysid, pageid,
+        /// extendtype, scripturl).</summary>
+        protected void GetExtendScript(ReportSubSysDTO subSys, string pageId, Report_ClientExtendDTO.ReportExtendType extendType)
+        {
+            Dal.DBSession session = Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("subsysid", (int)subSys);
+            session.addParamenter("pageid", pageId ?? "");
+            session.addParamenter("extendtype", (int)extendType);
+            foreach (System.Data.DataRow row in session.findDataTable("select scripturl from eap_reportclientextend where subsysid = @subsysid and pageid = @pageid and extendtype = @extendtype").Rows)
+                ClientScript.RegisterClientScriptInclude(GetType(), "extend" + row["scripturl"], ResolveUrl(row["scripturl"].ToString()));
+        }
+
+        /// <summary>Whether the signed-in user is the account's manager.</summary>
+        protected bool IsAccountManager()
+        {
+            var users = (Privilege.Interface.IUserService)Aop.ServiceFactory.getService(typeof(Privilege.Interface.IUserService));
+            return CurrentUser != null && users.IsAccountManager(CurrentUser.UserID);
+        }
+
+        /// <summary>A formula checked as VeryFormula(formula, cols, rows) does, for any sheet size.</summary>
+        public string VeryFormula(string formula)
+        {
+            return VeryFormula(formula, 0, 0);
         }
 
         /// <summary>No user signed in: to the sign-in page.</summary>

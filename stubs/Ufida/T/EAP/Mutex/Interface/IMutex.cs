@@ -21,6 +21,9 @@ namespace Ufida.T.EAP.Mutex.Interface
 
         void ClearMutex(string taskId);
 
+        /// <summary>Takes the functions of the menu for the page's task.</summary>
+        void RegisterFunctionByTask(string url, string menuCode, string taskId);
+
         void ClearApplyAsFunctions(string url, List<string> functionTags, string taskId);
 
         void ClearApplyAsRefresh(string sessionId);
@@ -33,5 +36,9 @@ namespace Ufida.T.EAP.Mutex.Interface
 
         /// <summary>The tasks holding locks (state: a Ufida.T.EAP.Mutex.DTO.TaskState, whose part the platform can't reference here).</summary>
         UFTable GetTasks(bool allAccounts, string accountId, string userId, System.Enum state, string functionTag, bool allUsers);
+
+        void ClearMutex(string taskId, string functionTag);
+        string GetTaskID(string url, string title, string functionTag);
+        void IsMutex(string taskId, string functionTag, out bool mutexState);
     }
 }

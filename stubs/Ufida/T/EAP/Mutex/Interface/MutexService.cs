@@ -43,6 +43,11 @@ namespace Ufida.T.EAP.Mutex.Interface
                 .Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
         }
 
+        public void RegisterFunctionByTask(string url, string menuCode, string taskId)
+        {
+            ApplyFunctions(GetFunctionCodes(menuCode).ToArray(), url, taskId);
+        }
+
         public void ApplyFunctions(string[] functionTags, string url, string taskId)
         {
             string sessionId = SessionId();
@@ -170,6 +175,33 @@ namespace Ufida.T.EAP.Mutex.Interface
         public void LogoutFunction(string url, string menuCode)
         {
             ClearApplyAsFunctions(url, GetFunctionCodes(menuCode), null);
+        }
+
+        /// <summary>Lets go of the session's lock of the function for the task.</summary>
+        public void ClearMutex(string taskId, string functionTag)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@taskid", taskId);
+            session.addParamenter("@functiontag", functionTag);
+            session.addParamenter("@sessionid", SessionId());
+            session.executeNonQuery("delete from eap_usefunctionlog where taskid = @taskid and functiontag = @functiontag and sessionid = @sessionid");
+        }
+
+        /// <summary>The task the session holds the page's function under, else a new one.</summary>
+        public string GetTaskID(string url, string title, string functionTag)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@url", url);
+            session.addParamenter("@sessionid", SessionId());
+            object taskId = session.findValue("select taskid from eap_usefunctionlog where url = @url and sessionid = @sessionid");
+            return taskId == null || taskId == DBNull.Value ? Guid.NewGuid().ToString() : taskId.ToString();
+        }
+
+        /// <summary>Takes the function for the task (a MutexException when another session holds a function it excludes).</summary>
+        public void IsMutex(string taskId, string functionTag, out bool mutexState)
+        {
+            ApplyFunctions(new[] { functionTag }, HttpContext.Current.Request.Url.PathAndQuery, taskId);
+            mutexState = true;
         }
     }
 }

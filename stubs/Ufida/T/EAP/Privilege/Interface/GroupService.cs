@@ -22,6 +22,12 @@ namespace Ufida.T.EAP.Privilege.Interface
             return Session(groupId).getCount("eap_usergroup", "lower(groupid) = lower(@id)") > 0;
         }
 
+        public Ufida.T.EAP.Privilege.GroupDTO FindById(System.Guid id)
+        {
+            System.Data.DataTable rows = Session(id.ToString()).findDataTable("select id, name from eap_group where lower(id) = lower(@id)");
+            return rows.Rows.Count == 0 ? null : new Ufida.T.EAP.Privilege.GroupDTO { ID = rows.Rows[0]["id"], Name = rows.Rows[0]["name"] as string };
+        }
+
         public UFTable FindAll()
         {
             return new UFTable(DBSessionFactory.getDBSession().findDataTable("select id, name from eap_group order by name"));

@@ -7,6 +7,11 @@ namespace Ufida.T.EAP.Privilege.Interface
         {
         }
 
+        public bool IsHasHoldFunctionAuth(object userId, string menuCode, string functionName)
+        {
+            return IsHasAuth(userId, menuCode, functionName);
+        }
+
         /// <summary>A right is a row of eap_functionauth (user, menu code, operation), menu code and operation in any case.</summary>
         public bool IsHasAuth(object userId, string menuCode, string operation)
         {

@@ -10,5 +10,11 @@ namespace Ufida.T.EAP.Privilege.Interface
         {
             return string.Empty;
         }
+
+        /// <summary>No rule is kept, so every partner class may be seen.</summary>
+        public string GetUserPartnerClassAuth()
+        {
+            return " 1=1 ";
+        }
     }
 }

@@ -12,5 +12,7 @@ namespace Ufida.T.EAP.Privilege.Interface
         bool CheckUser(string groupId);
         /// <summary>The roles (columns id, name).</summary>
         UFTable FindAll();
+        /// <summary>The role of that id; null when there is none.</summary>
+        Ufida.T.EAP.Privilege.GroupDTO FindById(System.Guid id);
     }
 }

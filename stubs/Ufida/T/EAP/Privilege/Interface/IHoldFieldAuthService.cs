@@ -4,5 +4,6 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IHoldFieldAuthService
     {
         public bool IsHasFieldAuth(object userId, string businessCode, string fieldName);
+        int GetFieldAuthType(object userId, string businessCode, string fieldCode);
     }
 }

@@ -7,5 +7,8 @@ namespace Ufida.T.EAP.Privilege.Interface
 
         /// <summary>Whether the user holds the right to the operation of the menu.</summary>
         bool IsHasAuth(object userId, string menuCode, string operation);
+
+        /// <summary>Whether the user holds the right to the function (operation) of the menu.</summary>
+        bool IsHasHoldFunctionAuth(object userId, string menuCode, string functionName);
     }
 }

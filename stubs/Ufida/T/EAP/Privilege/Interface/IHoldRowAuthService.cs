@@ -7,5 +7,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         /// <summary>The " and ..." permission conditions of the user over the given DTO -> column map.</summary>
         string GetDataAuth(string userId, Dictionary<string, string> dtoColumns);
+        /// <summary>The condition on the partner classes the signed-in user may see.</summary>
+        string GetUserPartnerClassAuth();
     }
 }

@@ -12,6 +12,19 @@ namespace Ufida.T.EAP.Privilege.Interface
         bool IsAccountManager(string userId);
         /// <summary>The user of that id; a DTO with no name when there is none.</summary>
         UserDTO FindById(Guid id);
+        /// <summary>The user's roles (column GroupId).</summary>
+        UFTable FindUserGroup(string userId);
+        /// <summary>The user of that name (columns id, name).</summary>
+        UFTable GetUserByName(string userName);
+        /// <summary>Whether other data still refers to the user (pending workflow tasks).</summary>
+        bool CheckUserRefed(string userId, string[] errors);
+        bool Create(Ufida.T.EAP.Privilege.UserDTO user);
+        bool Update(Ufida.T.EAP.Privilege.UserDTO user);
+        /// <summary>Makes the roles given the user's roles.</summary>
+        void AssignUserToGroup(Ufida.T.EAP.Privilege.UserDTO user, System.Collections.Generic.IList<Ufida.T.EAP.Privilege.GroupDTO> groups);
+        /// <summary>The same for a user leaving the independent users.</summary>
+        void AssignDLUserToGroup(Ufida.T.EAP.Privilege.UserDTO user, System.Collections.Generic.IList<Ufida.T.EAP.Privilege.GroupDTO> groups);
+        void ClearUserSessionCache(string userId);
         bool Delete(Ufida.T.EAP.Privilege.UserDTO user);
         /// <summary>The roles (groups) the user belongs to.</summary>
         System.Collections.Generic.List<Ufida.T.EAP.Privilege.GroupDTO> FindGroupObjects(string userId);

@@ -123,5 +123,69 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("@id", userId ?? "");
             return session.getCount("eap_usergroup", "lower(userid) = lower(@id) and lower(groupid) = 'f4cd8148-6b07-4e49-97da-bc3c97049ca2'") > 0;
         }
+
+        public UFTable FindUserGroup(string userId)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId ?? "");
+            return new UFTable(session.findDataTable("select groupid as \"GroupId\" from eap_usergroup where lower(userid) = lower(@id)"));
+        }
+
+        public UFTable GetUserByName(string userName)
+        {
+            return GetUserByName(null, userName, 0);
+        }
+
+        public bool CheckUserRefed(string userId, string[] errors)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId ?? "");
+            return session.getCount("eap_wftask", "lower(userid) = lower(@id) and handled = 0") > 0;
+        }
+
+        public bool Create(Ufida.T.EAP.Privilege.UserDTO user)
+        {
+            return Save(user, "insert into eap_user (id, name, personname, password, isstop) values (@id, @name, @personname, @password, @isstop)");
+        }
+
+        public bool Update(Ufida.T.EAP.Privilege.UserDTO user)
+        {
+            return Save(user, "update eap_user set name = @name, personname = @personname, password = coalesce(@password, password), isstop = @isstop where lower(id) = lower(@id)");
+        }
+
+        private static bool Save(Ufida.T.EAP.Privilege.UserDTO user, string sql)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", Convert.ToString(user.ID));
+            session.addParamenter("@name", user.Name);
+            session.addParamenter("@personname", user.PersonName ?? user.PersionName);
+            session.addParamenter("@password", (object)user.Password ?? DBNull.Value);
+            session.addParamenter("@isstop", user.IsStoped ? 1 : 0);
+            return session.executeNonQuery(sql) > 0;
+        }
+
+        public void AssignUserToGroup(Ufida.T.EAP.Privilege.UserDTO user, System.Collections.Generic.IList<Ufida.T.EAP.Privilege.GroupDTO> groups)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", Convert.ToString(user.ID));
+            session.executeNonQuery("delete from eap_usergroup where lower(userid) = lower(@id)");
+            foreach (Ufida.T.EAP.Privilege.GroupDTO group in groups)
+            {
+                DBSession insert = DBSessionFactory.getDBSession();
+                insert.addParamenter("@id", Convert.ToString(user.ID));
+                insert.addParamenter("@group", Convert.ToString(group.ID));
+                insert.executeNonQuery("insert into eap_usergroup (userid, groupid) values (@id, @group)");
+            }
+        }
+
+        public void AssignDLUserToGroup(Ufida.T.EAP.Privilege.UserDTO user, System.Collections.Generic.IList<Ufida.T.EAP.Privilege.GroupDTO> groups)
+        {
+            AssignUserToGroup(user, groups);
+        }
+
+        /// <summary>A user's sign-in data is read from eap_user each time: no cache to clear.</summary>
+        public void ClearUserSessionCache(string userId)
+        {
+        }
     }
 }

@@ -28,5 +28,6 @@ namespace Ufida.T.EAP.QueryExt.Interface
         Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetSearchPlanInfoByID(string planId);
         void UpdateSearchPlanInfo(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo, bool isCheck);
         void DeleteSearchPlanInfo(string planId);
+        void SetConditionFieldVisibility(string searchName, string fieldName, bool visible);
     }
 }

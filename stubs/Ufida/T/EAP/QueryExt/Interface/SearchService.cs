@@ -160,5 +160,13 @@ namespace Ufida.T.EAP.QueryExt.Interface
             SearchPlanInfo plan = GetCurrentSearchPlan(searchName, style, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
             return plan == null ? "" : GetSearchPlanSQLWhere(plan);
         }
+
+        /// <summary>Whether each condition field of each search is shown, as last set.</summary>
+        public static readonly System.Collections.Concurrent.ConcurrentDictionary<string, bool> ConditionFieldVisibility = new System.Collections.Concurrent.ConcurrentDictionary<string, bool>();
+
+        public void SetConditionFieldVisibility(string searchName, string fieldName, bool visible)
+        {
+            ConditionFieldVisibility[searchName + "/" + fieldName] = visible;
+        }
     }
 }

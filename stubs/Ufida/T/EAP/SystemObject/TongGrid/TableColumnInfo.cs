@@ -61,5 +61,7 @@ namespace Ufida.T.EAP.SystemObject.TongGrid
         public bool Visible { get; set; }
         public object VoucherID { get; set; }
         public int Width { get; set; }
+        public string RefWhere { get; set; }
+        public string DropDownWhere { get; set; }
     }
 }

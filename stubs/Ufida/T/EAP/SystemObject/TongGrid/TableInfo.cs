@@ -39,5 +39,7 @@ namespace Ufida.T.EAP.SystemObject.TongGrid
         public bool TotalRowVisible { get; set; }
         public bool Visible { get; set; }
         public object VoucherID { get; set; }
+        public string OnEnterRow { get; set; }
+        public bool AllowCopyNew { get; set; }
     }
 }

@@ -14,5 +14,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public string OnClientClick { get; set; }
         public string Title { get { return Caption; } set { Caption = value; } }
         public string Name { get { return DataField; } set { DataField = value; } }
+        public bool Disabled { get; set; }
     }
 }

@@ -4,6 +4,13 @@ namespace Ufida.T.EAP.WebControls.Grid
     public class TongGrid : Smart.Web.UI.WebControls.SmartGrid
     {
         public bool RowHeaderVisible { get; set; }
+        /// <summary>The page asks for one page of rows at a time; Clear drops the columns and the data.</summary>
+        public bool AllowCustomPaging { get; set; }
+        public void Clear()
+        {
+            Columns.Clear();
+            DataSource = null;
+        }
         public string OnEnterRow { get; set; }
         public bool ShowPopToolBar { get; set; }
         public string OnRowDeleting { get; set; }
@@ -105,5 +112,10 @@ namespace Ufida.T.EAP.WebControls.Grid
         {
             get { return Columns.FindAll(c => c is TongColumn).ConvertAll(c => (TongColumn)c); }
         }
+        public string TableID { get; set; }
+        public string OnRowDataCheck { get; set; }
+        public string OnRefClick { get; set; }
+        public string OnComboClick { get; set; }
+        public string BeforeCellEdit { get; set; }
     }
 }

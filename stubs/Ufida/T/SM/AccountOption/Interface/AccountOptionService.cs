@@ -57,5 +57,20 @@ namespace Ufida.T.SM.AccountOption.Interface
         public void ClearAccountInfoCache(string dsName)
         {
         }
+
+        /// <summary>Options are plain rows of sm_accinformation: nothing is derived from them to redo.</summary>
+        public void DoAllAccOperator(string dsName)
+        {
+        }
+
+        public System.Collections.Generic.IList<AccInformationDTO> GetAccountInfoList(string moduleName)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("sysid", moduleName ?? "");
+            var list = new System.Collections.Generic.List<AccInformationDTO>();
+            foreach (System.Data.DataRow row in session.findDataTable("select sysid, name, value from sm_accinformation where @sysid = '' or sysid = @sysid").Rows)
+                list.Add(new AccInformationDTO { SysID = row["sysid"] as string, Name = row["name"] as string, Value = row["value"] as string });
+            return list;
+        }
     }
 }

@@ -22,5 +22,9 @@ namespace Ufida.T.SM.AccountOption.Interface
         /// <summary>The option of that name in whichever module holds it.</summary>
         public Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string name);
         object GetAccValue(Type valueType, string optionName);
+        /// <summary>Applies the account's closing options to the account database (after an upgrade).</summary>
+        void DoAllAccOperator(string dsName);
+        /// <summary>The options of a module (every option for "").</summary>
+        System.Collections.Generic.IList<Ufida.T.SM.AccountInfo.DTO.AccInformationDTO> GetAccountInfoList(string moduleName);
     }
 }

@@ -32,5 +32,31 @@ namespace Ufida.T.SM.FunctionEnableSetting.Interface
             session.addParamenter("name", functionName);
             return session.getCount("sm_accinformation", "name=@name and value is not null") > 0;
         }
+
+        /// <summary>The enabled functions of the account: the rows of sm_accinformation.</summary>
+        public System.Collections.Generic.IList<AccInformationDTO> FindList()
+        {
+            var list = new System.Collections.Generic.List<AccInformationDTO>();
+            System.Data.DataTable table = DBSessionFactory.getDBSession().findDataTable("select sysid, name, value from sm_accinformation");
+            foreach (System.Data.DataRow row in table.Rows)
+                list.Add(new AccInformationDTO { SysID = row["sysid"].ToString(), Name = row["name"].ToString(), Value = row["value"].ToString() });
+            return list;
+        }
+
+        /// <summary>The enable dates are plain rows of sm_accinformation: nothing is derived from them to redo.</summary>
+        public void DoAllFunctionOperator(string dsName)
+        {
+        }
+
+        public System.Collections.Generic.IList<AccInformationDTO> FindAllFunList(string dsName)
+        {
+            return FindList();
+        }
+
+        /// <summary>By enable date (the value), earliest first.</summary>
+        public System.Collections.Generic.IList<AccInformationDTO> OrderFunList(System.Collections.Generic.IList<AccInformationDTO> funList)
+        {
+            return System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(funList, f => f.Value, StringComparer.Ordinal));
+        }
     }
 }

@@ -10,5 +10,8 @@ namespace Ufida.T.SM.Login.Interface
         System.Data.DataTable GetSiteTable();
 
         bool IsBizFiPack();
+
+        /// <summary>Removes the user's single sign-on link to the cloud space (ESN).</summary>
+        bool SSORemoveAssociateForEsn(string userId);
     }
 }

@@ -32,5 +32,11 @@ namespace Ufida.T.SM.Login.Interface
         {
             return false;
         }
+
+        /// <summary>The cloud space is not to be had: no user is linked to it, so there is no link to remove.</summary>
+        public bool SSORemoveAssociateForEsn(string userId)
+        {
+            return false;
+        }
     }
 }

@@ -11,7 +11,8 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         /// <summary>The periods whose month-end is done (of the kind: Biz or Fin).</summary>
         System.Collections.Generic.IList<PeriodDTO> GetTerminalProcessedPeriods(string dsName, string periodType);
         PeriodDTO GetPeriodInfo(DateTime date);
-        void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
+        /// <summary>0 when the period is found (periodDTO: it), -1 when there is none.</summary>
+        int GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
         PeriodDTO GetFirstPeriodInfo(int year);
         string GetEnableYearAndPeriod();
         System.Collections.Generic.IList<PeriodDTO> GetPeriodOnlyList(int year);

@@ -21,9 +21,10 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         }
 
         /// <summary>The period of the year with that number; null if there is none.</summary>
-        public void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO)
+        public int GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO)
         {
             periodDTO = First("currentyear = " + year + " and currentperiod = " + period, null);
+            return periodDTO == null ? -1 : 0;
         }
 
         public PeriodDTO GetFirstPeriodInfo(int year)

@@ -20,6 +20,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public string ID { get; set; }
         public string Name { get; set; }
         public string VoucherName { get; set; }
+        public bool IsNeedAudit { get; set; }
 
         public override string ToString()
         {

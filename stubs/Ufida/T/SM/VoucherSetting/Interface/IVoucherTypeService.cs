@@ -7,5 +7,14 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         bool IsNeedAudit(string menuCode);
 
         Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO FindById(string id);
+
+        /// <summary>The voucher types matching the where-fragment.</summary>
+        System.Collections.IList FindList(string where);
+        /// <summary>Applies every voucher type's audit setting to the account database (after an upgrade).</summary>
+        void DoAllAuditOperate(string dsName);
+        /// <summary>The voucher type with its code rule.</summary>
+        Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO GetCodeRule(string menuCode);
+        bool IsAutoEncoding(string menuCode);
+        bool IsEditable(string menuCode);
     }
 }

@@ -23,6 +23,21 @@ namespace Ufida.T.SM.VoucherSetting.Interface
             return new Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO(rows.Rows[0]["id"].ToString(), rows.Rows[0]["name"] as string) { VoucherName = rows.Rows[0]["vouchername"] as string };
         }
 
+        /// <summary>The SM_VoucherType rows matching the where-fragment (given SQL, run as written).</summary>
+        public System.Collections.IList FindList(string where)
+        {
+            var list = new System.Collections.ArrayList();
+            foreach (System.Data.DataRow row in DBSessionFactory.getDBSession().findDataTable("select id, name, vouchername, isneedaudit from sm_vouchertype where " + where).Rows)
+                list.Add(new Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO(row["id"].ToString(), row["name"] as string)
+                    { VoucherName = row["vouchername"] as string, IsNeedAudit = row["isneedaudit"] == DBNull.Value || Convert.ToInt32(row["isneedaudit"]) == 1 });
+            return list;
+        }
+
+        /// <summary>The audit setting is read from SM_VoucherType each time: nothing is derived from it to redo.</summary>
+        public void DoAllAuditOperate(string dsName)
+        {
+        }
+
         /// <summary>isneedaudit of the SM_VoucherType row whose column has the value; true when there is none.</summary>
         public static bool NeedAudit(string column, string value)
         {
@@ -30,6 +45,25 @@ namespace Ufida.T.SM.VoucherSetting.Interface
             session.addParamenter("value", value ?? "");
             object flag = session.findValue("select isneedaudit from sm_vouchertype where " + column + "=@value");
             return flag == null || flag == DBNull.Value || Convert.ToInt32(flag) == 1;
+        }
+
+        public Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO GetCodeRule(string menuCode)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("menucode", menuCode);
+            System.Data.DataTable rows = session.findDataTable("select id, name from sm_vouchertype where menucode = @menucode");
+            return rows.Rows.Count == 0 ? null : new Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO(rows.Rows[0]["id"].ToString(), rows.Rows[0]["name"] as string);
+        }
+
+        // No code rule is kept with a voucher type here: codes are typed in by hand and may be edited.
+        public bool IsAutoEncoding(string menuCode)
+        {
+            return false;
+        }
+
+        public bool IsEditable(string menuCode)
+        {
+            return true;
         }
     }
 }

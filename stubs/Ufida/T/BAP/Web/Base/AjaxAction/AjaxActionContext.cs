@@ -13,5 +13,7 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
 
         public Dictionary<string, object> RequestData { get; set; }
         public ResponseData ResponseData { get; set; }
+        /// <summary>The messages of the rows an action on a list failed for.</summary>
+        public List<ListMessageInfo> Message { get; } = new List<ListMessageInfo>();
     }
 }

@@ -90,5 +90,55 @@ namespace Ufida.T.BAP.Web.BaseInfo.Card
             ctx.ResponseData.Data = ViewDto;
             return true;
         }
+
+        /// <summary>The DTO the card shows.</summary>
+        public TDTO CurrentDTO
+        {
+            get { return GetDTO(); }
+            set { SetDTO(value); }
+        }
+
+        /// <summary>The state of the card (browsed, edited, ...).</summary>
+        public Ufida.T.BAP.Web.Base.CommonVoucherState State { get; set; }
+        public Ufida.T.BAP.Web.Base.CommonVoucherState CardState { get { return State; } set { State = value; } }
+
+        /// <summary>The message the page shows when the action is done.</summary>
+        public string ActionFinishTip { get; set; }
+
+        /// <summary>The state given to each control of the card, by id.</summary>
+        public System.Collections.Generic.Dictionary<string, Ufida.T.BAP.Web.Base.ControlState> ControlStates { get; } = new System.Collections.Generic.Dictionary<string, Ufida.T.BAP.Web.Base.ControlState>();
+
+        protected void SetControlState(string controlId, Ufida.T.BAP.Web.Base.ControlState state)
+        {
+            ControlStates[controlId] = state;
+        }
+
+        public virtual TDTO FindFirst(TDTO dto)
+        {
+            int total = 0;
+            return FindService.FindFirst(ref total, dto, "1=1");
+        }
+
+        public virtual TDTO FindPrev(TDTO dto)
+        {
+            return FindBeside(dto, "code < @code", "desc");
+        }
+
+        public virtual TDTO FindNext(TDTO dto)
+        {
+            return FindBeside(dto, "code > @code", "asc");
+        }
+
+        public virtual TDTO FindLast(TDTO dto)
+        {
+            System.Collections.IList list = FindService.FindList("*", "1=1 order by code desc");
+            return list.Count == 0 ? dto : (TDTO)list[0];
+        }
+
+        private TDTO FindBeside(TDTO dto, string where, string order)
+        {
+            System.Collections.IList list = FindService.FindList("*", where.Replace("@code", "'" + (dto.Code ?? "").Replace("'", "''") + "'") + " order by code " + order);
+            return list.Count == 0 ? dto : (TDTO)list[0];
+        }
     }
 }

@@ -50,5 +50,20 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             ctx.ResponseData.Data = FindPage("*", string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql);
             return true;
         }
+
+        /// <summary>The service of the list's search (its search plans).</summary>
+        public object ServiceObj
+        {
+            get { return Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService)); }
+        }
+
+        /// <summary>The name of the list's search: the page's template id unless set.</summary>
+        public string SearchName
+        {
+            get { return searchName ?? GetTemplateId(); }
+            set { searchName = value; }
+        }
+
+        private string searchName;
     }
 }

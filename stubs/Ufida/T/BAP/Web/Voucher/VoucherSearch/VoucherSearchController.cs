@@ -50,5 +50,8 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
         protected virtual void Search()
         {
         }
+
+        /// <summary>The search control the dialog shows.</summary>
+        public System.Web.UI.WebControls.WebControl SearchControl { get; set; }
     }
 }

@@ -1,0 +1,12 @@
+// Stand-in for the store (retail shop) DTO of the platform's retail archives (Ufida.T.AA.DR.DTO.StoreDTO).
+using System;
+
+namespace Ufida.T.AA.DR.DTO
+{
+    [Serializable]
+    public class StoreDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public Ufida.T.EAP.Domains.EnumItem StoreType { get; set; }
+        public Ufida.T.AA.DTO.PartnerDTO Customer { get; set; }
+    }
+}

@@ -1,0 +1,38 @@
+using Site.Tests;
+using Xunit;
+
+namespace Pages4.Tests
+{
+    /// <summary>082's member controllers: a document found by its code among the retail, sales and member vouchers; a member
+    /// level's stored-value rule that overlaps a saved one (same amount and kind, dates crossing).</summary>
+    [Collection("site")]
+    public class MemberArchiveTests
+    {
+        private const string Page = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberDefaultAssociateTrackingController,Ufida.T.AA.DR.LANVAVIA.ashx";
+        private const string Edit = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberTypeEdit,Ufida.T.AA.DR.LANVAVIA.ashx";
+
+        [Fact]
+        public void DocumentIsFoundByItsCode()
+        {
+            SiteFixture.Sql("delete from sa_saledelivery where id = '5e000000-0000-0000-0000-000000000821'; insert into sa_saledelivery (id, code) values ('5e000000-0000-0000-0000-000000000821', 'TST-082')");
+            var browser = new Browser();
+
+            Assert.Equal("{\"ID\":\"5e000000-0000-0000-0000-000000000821\",\"MId\":\"SA04\",\"voucher\":\"销货单\",\"SysId\":\"SA\"}",
+                browser.Text(Page, "{\"voucherCode\":\"TST-082\"}", "GetVoucherID"));
+            Assert.Equal("null", browser.Text(Page, "{\"voucherCode\":\"TST-082-none\"}", "GetVoucherID"));
+        }
+
+        [Fact]
+        public void OverlappingStorageRuleIsCounted()
+        {
+            SiteFixture.Sql("delete from aa_dr_membertype_storagerule where id = '5e000000-0000-0000-0000-000000000822'; insert into aa_dr_membertype_storagerule values"
+                + " ('5e000000-0000-0000-0000-000000000822', '5e000000-0000-0000-0000-000000000823', 100, '2026-01-01', '2026-06-30', '9B68B274-2010-43B9-BFE9-13CD5527ED8A')");
+            const string rule = "{\"dto\":{\"ID\":\"5e000000-0000-0000-0000-000000000823\",\"StorageRuleDetails\":[{\"ID\":\"r1\",\"Status\":0,\"FullAmount\":AMOUNT,"
+                + "\"EffectiveDate\":\"2026-03-01T00:00:00\",\"ExpirationDate\":\"2026-09-30T00:00:00\",\"StorageType\":{\"Id\":\"9B68B274-2010-43B9-BFE9-13CD5527ED8A\"}}]}}";
+            var browser = new Browser();
+
+            Assert.Equal("{\"Disposable\":1}", browser.Text(Edit, rule.Replace("AMOUNT", "100"), "StorageCheck"));
+            Assert.Equal("{}", browser.Text(Edit, rule.Replace("AMOUNT", "200"), "StorageCheck"));
+        }
+    }
+}

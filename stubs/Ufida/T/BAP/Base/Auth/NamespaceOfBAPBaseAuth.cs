@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.BAP.Base.Auth, which 093/094 import without taking a type from it here: this class only lets the import resolve.
-namespace Ufida.T.BAP.Base.Auth
-{
-    public static class NamespaceOfBAPBaseAuth
-    {
-    }
-}

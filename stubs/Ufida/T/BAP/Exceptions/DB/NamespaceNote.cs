@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.BAP.Exceptions.DB, which the IDE parts (059/068/088/090) import but none of whose types they call: it holds no public type.
-namespace Ufida.T.BAP.Exceptions.DB
-{
-    internal static class NamespaceNote
-    {
-    }
-}

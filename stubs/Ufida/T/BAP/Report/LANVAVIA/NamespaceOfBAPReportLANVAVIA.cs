@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.BAP.Report.LANVAVIA, which 093/094 import without taking a type from it here: this class only lets the import resolve.
-namespace Ufida.T.BAP.Report.LANVAVIA
-{
-    public static class NamespaceOfBAPReportLANVAVIA
-    {
-    }
-}

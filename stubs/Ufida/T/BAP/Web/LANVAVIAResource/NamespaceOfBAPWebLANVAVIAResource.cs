@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.BAP.Web.LANVAVIAResource, which the parts import without taking a type from it: this class only lets the import resolve.
-namespace Ufida.T.BAP.Web.LANVAVIAResource
-{
-    public static class NamespaceOfBAPWebLANVAVIAResource
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.CBO.BaseData.RefModelDTO.VendorRef, which the parts import without taking a type from it: this class only lets the import resolve.
-namespace Ufida.T.CBO.BaseData.RefModelDTO.VendorRef
-{
-    public static class NamespaceOfCBOBaseDataRefModelDTOVendorRef
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.CodeRule.Interface, which 005 import without taking a type from it: it holds no public type.
-namespace Ufida.T.CodeRule.Interface
-{
-    internal static class NamespaceNote
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.DataStruct.Query, which 098 import(s) but none of whose types they call: it holds no public type.
-namespace Ufida.T.EAP.DataStruct.Query
-{
-    internal static class NamespaceNote
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Interface.ImportExcel, which 062 imports but none of whose types it calls: it holds no public type.
-namespace Ufida.T.EAP.Interface.ImportExcel
-{
-    internal static class NamespaceNote
-    {
-    }
-}

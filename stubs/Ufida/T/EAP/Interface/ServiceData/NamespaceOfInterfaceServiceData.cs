@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Interface.ServiceData, which 087 imports without taking a type from it: this class only lets the import resolve.
-namespace Ufida.T.EAP.Interface.ServiceData
-{
-    public static class NamespaceOfInterfaceServiceData
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.LANVAVIA.UiView, which 089 imports without taking a type from it: it holds no public type.
-namespace Ufida.T.EAP.LANVAVIA.UiView
-{
-    internal static class NamespaceNote
-    {
-    }
-}

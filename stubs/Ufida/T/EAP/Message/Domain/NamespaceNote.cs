@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Message.Domain, which 036 imports but none of whose types it calls: it holds no public type.
-namespace Ufida.T.EAP.Message.Domain
-{
-    internal static class NamespaceNote
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Privilege.Dal, which the IDE parts (059/068/088/090) import but none of whose types they call: it holds no public type.
-namespace Ufida.T.EAP.Privilege.Dal
-{
-    internal static class NamespaceNote
-    {
-    }
-}

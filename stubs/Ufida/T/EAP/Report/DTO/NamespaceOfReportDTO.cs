@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Report.DTO, which 087 imports without taking a type from it: this class only lets the import resolve.
-namespace Ufida.T.EAP.Report.DTO
-{
-    public static class NamespaceOfReportDTO
-    {
-    }
-}

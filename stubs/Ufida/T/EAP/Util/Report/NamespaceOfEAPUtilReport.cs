@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Util.Report, which the parts import without taking a type from it: this class only lets the import resolve.
-namespace Ufida.T.EAP.Util.Report
-{
-    public static class NamespaceOfEAPUtilReport
-    {
-    }
-}

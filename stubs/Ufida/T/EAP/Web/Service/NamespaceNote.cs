@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.EAP.Web.Service, which 005 import without taking a type from it: it holds no public type.
-namespace Ufida.T.EAP.Web.Service
-{
-    internal static class NamespaceNote
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the platform namespace Ufida.T.IDE.MetaInfo, which 089 imports without taking a type from it: it holds no public type.
-namespace Ufida.T.IDE.MetaInfo
-{
-    internal static class NamespaceNote
-    {
-    }
-}

@@ -11,6 +11,17 @@ namespace Ufida.T.EAP.Interface
 {
     public class EnumService : IEnumService
     {
+        public EnumItem[] getEnumValues(string enumId, string where)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("idenum", enumId);
+            var items = new System.Collections.Generic.List<EnumItem>();
+            foreach (DataRow row in session.findDataTable("select id, code, name from eap_enumitem where idenum=@idenum"
+                + (string.IsNullOrEmpty(where) ? "" : " and (" + where + ")") + " order by code").Rows)
+                items.Add(new EnumItem { Id = row["id"] as string, EnumId = enumId, Code = row["code"] as string, Name = row["name"] as string });
+            return items.ToArray();
+        }
+
         /// <summary>The items of the enumeration by name (eap_enum.name) that meet the condition on eap_enumitem, at most count.</summary>
         public System.Collections.Generic.IList<EnumItem> getEnumValuesByName(string enumName, string where, int count)
         {

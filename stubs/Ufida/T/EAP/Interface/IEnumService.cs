@@ -6,6 +6,8 @@ namespace Ufida.T.EAP.Interface
 {
     public interface IEnumService
     {
+        /// <summary>The items of the enumeration (eap_EnumItem.idEnum) that meet the condition (SQL over the item's columns), by code.</summary>
+        EnumItem[] getEnumValues(string enumId, string where);
         public System.Collections.Generic.IList<EnumItem> getEnumValuesByName(string enumName, string where, int count);
         EnumItem[] GetEnumItems(string enumId, int kind);
         IList ConcreteExportData(string voucherName, string condition);

@@ -29,5 +29,17 @@ namespace Ufida.T.EAP.QueryExt.Interface
         void UpdateSearchPlanInfo(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo, bool isCheck);
         void DeleteSearchPlanInfo(string planId);
         void SetConditionFieldVisibility(string searchName, string fieldName, bool visible);
+        Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetCurrentSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style, object userId);
+        Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo GetDefaultSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style, object userId);
+        void SetCurrentSearchPlan(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo);
+        void SetCurrentSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style, Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo, object userId);
+        void AddSearchPlanInfo(Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo searchPlanInfo);
+        void UpdateGroupItemInfo(Ufida.T.EAP.QueryExt.DTO.GroupItemInfo groupItemInfo);
+        string GetDTONameByRefDataSource(string refDataSource);
+        string GetSearchItemIdByPlandItemId(string planItemId);
+        int GetSearchItemMaxOrderBySearchName(string searchName);
+        System.Collections.IList GetSearchPlanItemList(string searchPlanInfoId);
+        bool IsExistPlandItem(string searchName, string searchItemId);
+        void SearchPlanInfoDeleteByID(string id);
     }
 }

@@ -5,7 +5,6 @@ namespace Ufida.T.Security.Principal.Interface { }
 namespace Ufida.T.Security.Principal.Service { }
 namespace Ufida.T.Security.Core { }
 namespace Ufida.T.UAP.SM { }
-namespace Ufida.T.LANVAVIA.ExceptionHandler { }
 namespace Ufida.T.BAP.Base.Entity { }
 namespace Ufida.T.SM.Login.Interface.Data { }
 namespace Ufida.T.BAP.Share { }

@@ -546,3 +546,36 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- TEMPORARY (issue 8, until the IDE issue's report metadata tables land on main): copies of their definitions
+create table if not exists eap_reportsolution (id varchar(36) primary key, code varchar(100), name varchar(100), ideap_reporttemplate varchar(36),
+  reporttitle varchar(200), originalreporttitle varchar(200), searchname varchar(100), ideap_search varchar(36), ispublic smallint default 1,
+  isdefault smallint default 1, tflag int);
+create table if not exists eap_reporttablecol (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), selectfieldname varchar(500), bundlefield varchar(100), isbundle smallint, title varchar(200),
+  originaltitle varchar(200), candisplay smallint default 1, display smallint default 1, mustdisplay smallint, fixedheader smallint,
+  isheader smallint, format varchar(100), outputvalue varchar(500), groupoutputvalue varchar(500), footoutputvalue varchar(500),
+  style varchar(200), datatype int, cansum int, totalsum smallint, usersort smallint, sqlsort int, width int, showindex int,
+  idparent varchar(36), hidezerovalue smallint, isshowchart smallint, dtoprop varchar(200), refdtoprop varchar(200), tflag int);
+create table if not exists eap_reportcarrieditem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  reportname varchar(100), columnname varchar(100), itemkey varchar(100), itemtype int, displayname varchar(200), displayvalue varchar(500),
+  showedname varchar(200), showedvalue varchar(500), display smallint, mustdisplay smallint, issystem smallint, position int, showindex int,
+  filteritemid varchar(36));
+create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) primary key, planid varchar(36), ideap_reportsolution varchar(36),
+  code varchar(100), name varchar(100), columnname varchar(100), fieldname varchar(100), grouptitle varchar(200), dtoprop varchar(200),
+  refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
+  begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
+  ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
+alter table eap_viewset add column if not exists name varchar(100);
+alter table eap_viewset add column if not exists viewcontroller varchar(500);
+alter table eap_viewset add column if not exists viewurl varchar(500);
+-- END TEMPORARY
+-- (issue 8, the report page) a report column's drill-down link (the report model's link expression) and the settings a report
+-- page keeps in its solution
+alter table eap_reporttablecol add column if not exists linkurl varchar(1000);
+alter table eap_reportsolution add column if not exists userdefined varchar(1000);
+-- the labour-cost filter the sales report pages preset (SAReportWithSimpleSearchBase): all items, items that are not labour
+-- costs, labour costs only
+insert into eap_enum (id, name) values ('SearchLaborCostInventory', 'SearchLaborCostInventory') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values ('SearchLaborCostInventory01', 'SearchLaborCostInventory', '01', '全部'),
+  ('SearchLaborCostInventory02', 'SearchLaborCostInventory', '02', '非劳务'), ('SearchLaborCostInventory03', 'SearchLaborCostInventory', '03', '劳务')
+  on conflict do nothing;

@@ -115,7 +115,9 @@ namespace AjaxPro
                     object[] args = method.GetParameters().Select(p => json[p.Name] == null || json[p.Name].Type == JTokenType.Null
                         ? (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null)
                         : json[p.Name].ToObject(p.ParameterType)).ToArray();
-                    object target = method.IsStatic ? null : Activator.CreateInstance(type);
+                    // A page that left its controller in the session (under the type's name) has its ajax calls answered by it.
+                    object kept = context.Session == null ? null : context.Session[type.FullName];
+                    object target = method.IsStatic ? null : type.IsInstanceOfType(kept) ? kept : Activator.CreateInstance(type);
                     object result = method.Invoke(target, args);
                     context.Response.Write(JsonConvert.SerializeObject(result));
                 }

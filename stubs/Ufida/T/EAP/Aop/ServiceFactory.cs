@@ -234,14 +234,19 @@ namespace Ufida.T.EAP.Aop
                 if (implementations.TryGetValue(serviceType, out found))
                     return found;
                 var candidates = Classes().Where(t => serviceType.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-                    .OrderBy(t => t.Assembly == typeof(ServiceFactory).Assembly ? 1 : 0).ThenBy(t => t.FullName, StringComparer.Ordinal);
+                    .OrderBy(t => t.Assembly == typeof(ServiceFactory).Assembly ? 1 : 0).ThenBy(t => t.FullName, StringComparer.Ordinal).ToList();
                 found = candidates.FirstOrDefault();
+                // Where several of the parts' classes implement the service (each report its own drill-down), the stand-in's own
+                // (the platform's service that hands each call to the right one) serves it.
+                if (candidates.Count(t => t.Assembly != typeof(ServiceFactory).Assembly) > 1 && candidates.Last().Assembly == typeof(ServiceFactory).Assembly)
+                    found = candidates.Last();
                 implementations[serviceType] = found;
                 return found;
             }
         }
 
-        private static List<Type> Classes()
+        /// <summary>The classes of the assemblies beside the program.</summary>
+        internal static List<Type> Classes()
         {
             if (classes != null)
                 return classes;

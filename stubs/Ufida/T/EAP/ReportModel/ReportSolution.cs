@@ -16,6 +16,8 @@ namespace Ufida.T.EAP.ReportModel
         public new string Name { get { return base.Name; } set { base.Name = value; } }
         public string ReportName { get; set; }
         public string Userdefined { get; set; }
+        /// <summary>The search whose plan filters the report (the report's name when the solution names none).</summary>
+        public string SearchName { get; set; }
         public bool IsSum { get; set; }
         public bool IsGroupSum { get; set; }
         public bool IsUseUrl { get; set; }

@@ -1,6 +1,14 @@
-// Stand-in for the platform's report solution helper (Ufida.T.EAP.ReportModel.TReportControler): a report with no saved solution or search plan gets an empty one.
+// Stand-in for the platform's report solution helper (Ufida.T.EAP.ReportModel.TReportControler): a report's solution as the
+// metadata IDE's report cards keep it (the solution named after the report in eap_reportsolution, its columns in
+// eap_reporttablecol, its group items in eap_searchplanitemgroupinfo_ext) with the user's current plan of its search; a report
+// with no solution gets a new empty one.
+using System;
 using System.Collections.Generic;
+using System.Data;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
+using Ufida.T.EAP.Report.Model;
 
 namespace Ufida.T.EAP.ReportModel
 {
@@ -8,17 +16,59 @@ namespace Ufida.T.EAP.ReportModel
     {
         public static ReportSolution GetReportSolutionFromName(string reportName, object userId)
         {
-            return new ReportSolution { ReportName = reportName, SearchPlanInfo = new SearchPlanInfo() };
+            var solution = new ReportSolution { ID = Guid.NewGuid().ToString(), ReportName = reportName, Name = reportName, Userdefined = string.Empty };
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("name", reportName ?? string.Empty);
+            DataTable found = session.findDataTable("select id, searchname, userdefined from eap_reportsolution where lower(name) = lower(@name)"
+                + " order by coalesce(isdefault, 0) desc, coalesce(ispublic, 0) desc limit 1");
+            var groups = new List<GroupItemInfo>();
+            if (found.Rows.Count > 0)
+            {
+                solution.ID = found.Rows[0]["id"].ToString();
+                solution.SearchName = Text(found.Rows[0]["searchname"]);
+                solution.Userdefined = Text(found.Rows[0]["userdefined"]) ?? string.Empty;
+                session.addParamenter("id", solution.ID);
+                foreach (DataRow row in session.findDataTable("select * from eap_reporttablecol where ideap_reportsolution = @id order by showindex, fieldname").Rows)
+                    solution.Columns.Add(new ReportTableColumnInfo
+                    {
+                        id = row["id"].ToString(), ID = row["id"].ToString(), FieldName = Text(row["fieldname"]), SelectFieldName = Text(row["selectfieldname"]),
+                        Title = Text(row["title"]) ?? Text(row["fieldname"]), CanDisplay = Flag(row["candisplay"]), Display = Flag(row["display"]),
+                        Format = Text(row["format"]), DataType = Number(row["datatype"]), CanSum = (AggregateType)Number(row["cansum"]),
+                        TotalSum = Flag(row["totalsum"]), SqlSort = Number(row["sqlsort"]), Width = Number(row["width"]), ShowIndex = Number(row["showindex"]),
+                        Linkurl = Text(row["linkurl"])
+                    });
+                session.addParamenter("id", solution.ID);
+                foreach (DataRow row in session.findDataTable("select * from eap_searchplanitemgroupinfo_ext where ideap_reportsolution = @id order by begingrouplevel, fieldname").Rows)
+                    groups.Add(new GroupItemInfo
+                    {
+                        ID = row["id"].ToString(), FieldName = Text(row["fieldname"]), ColumnName = Text(row["columnname"]), GroupTitle = Text(row["grouptitle"]),
+                        IsGroup = Flag(row["isgroup"]), IsSum = Flag(row["issum"]), Ideap_reportsolution = solution.ID
+                    });
+            }
+            solution.SearchPlanInfo = GetSearchSolutionFromName(solution.SearchName ?? reportName, userId);
+            if (solution.SearchPlanInfo.GroupItemInfos.Count == 0)
+                solution.SearchPlanInfo.GroupItemInfos.AddRange(groups);
+            return solution;
         }
 
+        /// <summary>The solution's groupings: the group items of its plan that group, else those it holds.</summary>
         public static GroupColumnInfoCollection GetGroupColumnInfoCollectionFromReportSolution(ReportSolution solution)
         {
-            return new GroupColumnInfoCollection(solution == null ? null : solution.GroupColumnInfos);
+            if (solution == null)
+                return new GroupColumnInfoCollection();
+            IList<GroupColumnInfo> fromPlan = GetGroupColumnInfoFromSearchSolution(solution.SearchPlanInfo);
+            return new GroupColumnInfoCollection(fromPlan.Count > 0 ? fromPlan : solution.GroupColumnInfos);
         }
 
+        /// <summary>The plan's group items that group, as summed groupings.</summary>
         public static IList<GroupColumnInfo> GetGroupColumnInfoFromSearchSolution(SearchPlanInfo searchPlanInfo)
         {
-            return new List<GroupColumnInfo>();
+            var groups = new List<GroupColumnInfo>();
+            if (searchPlanInfo != null)
+                foreach (GroupItemInfo item in searchPlanInfo.GroupItemInfos)
+                    if (item.IsGroup)
+                        groups.Add(new GroupColumnInfo { FieldName = item.FieldName, ColumnName = item.ColumnName, Gather = true, GroupSum = item.IsSum, IsMutiLevelGroup = item.IsMutiLevelGroup });
+            return groups;
         }
 
         /// <summary>A report with a summed grouping is a grouped report, else a plain list.</summary>
@@ -36,20 +86,41 @@ namespace Ufida.T.EAP.ReportModel
             return groupColumnInfos ?? new List<GroupColumnInfo>();
         }
 
-        /// <summary>The solution's sort as " order by ..." (empty: the solution keeps no sort).</summary>
+        /// <summary>The solution's sort as " order by ...": its columns sorted up or down (SqlSort), in column order; empty when none is.</summary>
         public static string GetReportColumnOrderBySQL(ReportSolution solution)
         {
-            return string.Empty;
+            var sorts = new List<string>();
+            if (solution != null)
+                foreach (ReportTableColumnInfo column in solution.Columns)
+                    if (column.SqlSort == (int)SortType.RPT_ASC || column.SqlSort == (int)SortType.RPT_DESC)
+                        sorts.Add(column.FieldName + (column.SqlSort == (int)SortType.RPT_DESC ? " desc" : " asc"));
+            return sorts.Count == 0 ? string.Empty : " order by " + string.Join(",", sorts.ToArray());
         }
 
+        /// <summary>The user's current plan of the search (the search service's).</summary>
         public static SearchPlanInfo GetSearchSolutionFromName(string reportName, object userId)
         {
-            return new SearchPlanInfo { Name = reportName };
+            return ((ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchService))).GetCurrentSearchPlan(reportName, SearchStyle.Report, userId);
         }
 
         public static SearchPlanInfo GetSimpleSearchSolutionFromName(string reportName, object userId)
         {
-            return new SearchPlanInfo { Name = reportName };
+            return ((ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchService))).GetCurrentSearchPlan(reportName, SearchStyle.Simple, userId);
+        }
+
+        private static string Text(object value)
+        {
+            return value == null || value == DBNull.Value ? null : value.ToString();
+        }
+
+        private static int Number(object value)
+        {
+            return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
+        }
+
+        private static bool Flag(object value)
+        {
+            return Number(value) != 0;
         }
     }
 }

@@ -1,10 +1,14 @@
 // Stand-in for the platform's report page controller with a simple search (Ufida.T.BAP.Web.Report.ReportWithSimpleSearch):
 // the page's report context, its search manager and controls, and the steps the report host runs in order (Init, InitPage,
-// InitColumn, the simple-search events, Render); a page overrides the steps it changes. The steps' own work (the
-// platform's page model) is absent, so the base steps do nothing.
+// InitColumn, the simple-search events, the report through its factory, Render); a page overrides the steps it changes. The base
+// Init reads the report's solution and the user's current plan of its search; the base Render builds the page's model: the rows of
+// the report's work table, its columns as the model-building hooks leave them, and the header and footer items the user shows.
+using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Web;
 using System.Web.UI;
+using Ufida.T.BAP.Base;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Report.DTO;
@@ -56,9 +60,24 @@ namespace Ufida.T.BAP.Web.Report
             get { return HttpContext.Current == null ? null : HttpContext.Current.Request; }
         }
 
+        /// <summary>Takes the page's context; a context without a solution or plan gets the report's solution and the user's current
+        /// plan of its search, one plan object for both.</summary>
         public virtual void Init(TReportControllerContext reportContext)
         {
             Context = reportContext;
+            if (Context.ReportSolution == null)
+                Context.ReportSolution = Ufida.T.EAP.ReportModel.TReportControler.GetReportSolutionFromName(Context.ReportName, Context.UserID);
+            if (string.IsNullOrEmpty(Context.SearchName))
+                Context.SearchName = Context.ReportSolution.SearchName ?? Context.ReportName;
+            SearchManager.SearchName = Context.SearchName;
+            if (Context.SearchPlanInfo == null || Context.SearchPlanInfo.SearchPlanItems.Count == 0)
+            {
+                SearchPlanInfo plan = Context.SearchService.GetCurrentSearchPlan(Context.SearchName, SearchStyle.Report, Context.UserID);
+                if (plan.GroupItemInfos.Count == 0 && Context.ReportSolution.SearchPlanInfo != null)
+                    plan.GroupItemInfos = Context.ReportSolution.SearchPlanInfo.GroupItemInfos;
+                Context.SearchPlanInfo = plan;
+            }
+            Context.ReportSolution.SearchPlanInfo = Context.SearchPlanInfo;
         }
 
         public virtual void InitPage()
@@ -77,8 +96,10 @@ namespace Ufida.T.BAP.Web.Report
         {
         }
 
+        /// <summary>Builds the page's model (CreateReportModel) from the report's rows.</summary>
         public virtual void Render()
         {
+            CreateReportModel();
         }
 
         public virtual FilterContext GetFilterContext()
@@ -127,12 +148,117 @@ namespace Ufida.T.BAP.Web.Report
         {
         }
 
+        /// <summary>The rows of the report's work table, its columns (hooked pages change them first) and its header and footer items.</summary>
         public virtual void CreateReportModel()
         {
+            ReportColumns = new List<Ufida.T.EAP.ReportModel.ReportTableColumnInfo>();
+            foreach (Ufida.T.EAP.ReportModel.ReportTableColumnInfo column in Context.ReportSolution.Columns)
+                ReportColumns.Add(column.Clone());
+            var groups = Ufida.T.EAP.ReportModel.TReportControler.GetGroupColumnInfoCollectionFromReportSolution(Context.ReportSolution).GroupColumnInfos;
+            Context.ReportHelper.Instance.BeforeModelBuilded(groups, ReportColumns);
+            ReportData = QueryResult == null || string.IsNullOrEmpty(QueryResult.DbTempTableName) ? new DataTable()
+                : Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select * from " + QueryResult.DbTempTableName + " order by rowindex");
+            BuildTable_UserDef();
         }
 
+        /// <summary>The rows the report gave, as the page shows them.</summary>
+        public DataTable ReportData { get; private set; }
+        /// <summary>The report's columns, as the page shows them.</summary>
+        public List<Ufida.T.EAP.ReportModel.ReportTableColumnInfo> ReportColumns { get; private set; }
+
+        /// <summary>The user's header and footer items of the report, with the values the page gives them.</summary>
         protected virtual void BuildTable_UserDef()
         {
+            var service = (Ufida.T.EAP.Report.Interface.IReportCarriedItem)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Report.Interface.IReportCarriedItem));
+            IList<CarriedItemInfo> items = service.GetShowedDefinedCarriedItems(Context.ReportName, Context.UserID);
+            foreach (CarriedItemInfo item in items)
+                HandleAssociateSearch(item);
+            items = HandleTable_UserDef(items);
+            if (items == null)
+                return;
+            foreach (CarriedItemInfo item in items)
+            {
+                if (item.Position == (int)Ufida.T.EAP.Report.Model.ReportPosition.Footer)
+                    Context.ReportHelper.Instance.TableFooter_UserDef.Add(ConvertToReportDataItem(item));
+                else
+                    Context.ReportHelper.Instance.TableHeader_UserDef.Add(ConvertToReportDataItem(item));
+                InsertReportUserDef(item);
+            }
+        }
+
+        /// <summary>
+        /// Runs the report page the way the platform's report page does: PreLoad, Init, the view's states, the search steps, InitPage
+        /// and InitColumn, the report through its factory (with the page's filter context and user-defined info), the report
+        /// parameters and model hooks, Render; a changed solution is saved. The controller stays in the session for the page's
+        /// ajax calls.
+        /// </summary>
+        public void Execute(TReportControllerContext context, IReportQuery factory, ReportSearchType searchType)
+        {
+            if (this is ReportBasic)
+                ((ReportBasic)this).PreLoad();
+            Init(context);
+            SetCtxStateWhenViewInit(Context.CtxState);
+            InitSearchInfo();
+            foreach (SearchPlanItem item in Context.SearchPlanInfo.SearchPlanItems)
+                SearchControl.FilterControls.Add(FilterOf(item));
+            InitPage();
+            RegisterEventAndHandleSimpleSearch();
+            if (CurrentSearchStyle != SearchStyle.Simple)
+                ClearSimpleSearchValueWhenAdvancedSearchClick();
+            SetState();
+            InitColumn();
+            var query = new ReportQueryContext
+            {
+                ReportName = Context.ReportName, UserID = Context.UserID, SearchPlanInfo = Context.SearchPlanInfo, ReportSolution = Context.ReportSolution,
+                UrlString = ToQueryString(Context.QueryString), ReportSearchType = searchType, FilterContext = GetFilterContext(), UserDefinedInfo = GetUserDefinedInfo()
+            };
+            if (Context.CtxState["CanShowReportData"])
+                QueryResult = factory.Execute(query);
+            AddAndSetReportParameterDefine();
+            AddDelegateMethodToReportHelper();
+            InitReportControl();
+            Render();
+            if (ReportSolutionChange)
+                Context.ReportService.EditReportSolution(Context.ReportSolution);
+            if (Session != null)
+                Session[GetType().FullName] = this;
+        }
+
+        /// <summary>The filter of a plan item, edited by the control its search item names.</summary>
+        private static Ufida.T.EAP.SearchControl.FilterControl FilterOf(SearchPlanItem item)
+        {
+            ControlType type = item.SearchItem == null ? ControlType.TextBox : item.SearchItem.CtrlInfo.ControlType;
+            Func<Control> editor;
+            switch (type)
+            {
+                case ControlType.Reference: case ControlType.ReferenceGrid: case ControlType.Combo: case ControlType.ComboBox: case ControlType.ComboBoxList:
+                case ControlType.EnumComboBox: case ControlType.Select:
+                    editor = () => new Ufida.T.EAP.WebControls.RefComboBox { Value = item.BeginValue, Text = item.BeginText }; break;
+                case ControlType.MultiRefTextBox:
+                    editor = () => new Ufida.T.EAP.WebControls.MultiRefTextBox { Value = item.BeginValue, Text = item.BeginText }; break;
+                case ControlType.CheckBox: case ControlType.Bool:
+                    editor = () => new System.Web.UI.WebControls.CheckBox { Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase) }; break;
+                case ControlType.NumberEdit:
+                    editor = () => new Ufida.T.EAP.WebControls.NumTextBox { Value = item.BeginValue }; break;
+                case ControlType.DateTime: case ControlType.DatePicker: case ControlType.DateTimeWithTime: case ControlType.DateRangeDropDown:
+                    editor = () => new Ufida.T.EAP.WebControls.DateSelectDropDown { Value = item.BeginValue, Value2 = item.EndValue }; break;
+                default:
+                    editor = () => new System.Web.UI.WebControls.TextBox { Text = item.BeginValue }; break;
+            }
+            bool between = item.SearchItem != null && item.SearchItem.IsBetween;
+            var filter = new Ufida.T.EAP.SearchControl.FilterControl { ID = item.FieldName, FieldName = item.FieldName, PlanItem = item, BeginControl = editor() };
+            if (between)
+                filter.EndControl = editor();
+            return filter;
+        }
+
+        private static string ToQueryString(System.Collections.Specialized.NameValueCollection values)
+        {
+            var parts = new List<string>();
+            foreach (string key in values.AllKeys)
+                if (key != null)
+                    parts.Add(HttpUtility.UrlEncode(key) + "=" + HttpUtility.UrlEncode(values[key]));
+            return string.Join("&", parts.ToArray());
         }
 
         protected virtual void OperateEntry(object sender, ActionEventArgs args)

@@ -14,7 +14,7 @@ namespace Ufida.T.BAP.Web.Report
         {
             QueryString = new NameValueCollection();
             SearchPlanInfo = new SearchPlanInfo();
-            CtxState = new Dictionary<string, bool>();
+            CtxState = new Dictionary<string, bool> { { "CanShowReportData", true }, { "IsReportAssociate", false }, { "IsReportSearchClicked", false }, { "UseDefaultUserSolution", true } };
             ReportService = new TReportService();
             ReportHelper = new TReportHelper();
             SearchService = new SearchService();
@@ -26,7 +26,8 @@ namespace Ufida.T.BAP.Web.Report
         public NameValueCollection QueryString { get; set; }
         public SearchPlanInfo SearchPlanInfo { get; set; }
         public ReportSolution ReportSolution { get; set; }
-        /// <summary>Page states by name (CanShowReportData, IsReportAssociate, ...); a state never set reads false.</summary>
+        /// <summary>Page states by name: the report's rows are shown, the page was opened by a drill-down, the user clicked search,
+        /// the user's default solution is used.</summary>
         public Dictionary<string, bool> CtxState { get; set; }
         public TReportService ReportService { get; set; }
         public TReportHelper ReportHelper { get; set; }

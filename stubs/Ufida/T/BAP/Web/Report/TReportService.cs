@@ -1,5 +1,6 @@
 // Stand-in for the platform's report solution service as a report page uses it (Ufida.T.BAP.Web.Report.TReportService):
-// which columns show, per solution or per user, kept in memory with the solution.
+// which columns show, per solution or per user, kept in memory with the page's context; a solution the page changed is saved
+// where the report metadata keeps it (eap_reportsolution, eap_reporttablecol, eap_searchplanitemgroupinfo_ext).
 using System.Collections.Generic;
 using Ufida.T.EAP.ReportModel;
 
@@ -40,8 +41,38 @@ namespace Ufida.T.BAP.Web.Report
                 shown[column] = canDisplay;
         }
 
+        /// <summary>Saves the solution: its user-defined settings (a new solution row for a report that had none), its columns'
+        /// titles, shown and summed flags, order and links, and which of its plan's group items group.</summary>
         public void EditReportSolution(ReportSolution solution)
         {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            if (string.IsNullOrEmpty(solution.ID))
+                solution.ID = System.Guid.NewGuid().ToString();
+            session.addParamenter("id", solution.ID);
+            session.addParamenter("name", solution.ReportName);
+            session.addParamenter("search", solution.SearchName);
+            session.addParamenter("userdefined", solution.Userdefined);
+            session.executeNonQuery("update eap_reportsolution set userdefined = @userdefined where id = @id; insert into eap_reportsolution (id, code, name, searchname,"
+                + " userdefined, ispublic, isdefault) select @id, @name, @name, @search, @userdefined, 1, 1 where not exists (select 1 from eap_reportsolution where id = @id)");
+            foreach (ReportTableColumnInfo column in solution.Columns)
+            {
+                session.addParamenter("id", column.id ?? string.Empty);
+                session.addParamenter("title", column.Title);
+                session.addParamenter("display", column.Display ? 1 : 0);
+                session.addParamenter("candisplay", column.CanDisplay ? 1 : 0);
+                session.addParamenter("totalsum", column.TotalSum ? 1 : 0);
+                session.addParamenter("showindex", column.ShowIndex);
+                session.addParamenter("linkurl", column.Linkurl);
+                session.executeNonQuery("update eap_reporttablecol set title = @title, display = @display, candisplay = @candisplay, totalsum = @totalsum,"
+                    + " showindex = @showindex, linkurl = @linkurl where id = @id");
+            }
+            if (solution.SearchPlanInfo != null)
+                foreach (Ufida.T.EAP.QueryExt.DTO.GroupItemInfo group in solution.SearchPlanInfo.GroupItemInfos)
+                {
+                    session.addParamenter("id", System.Convert.ToString(group.ID) ?? string.Empty);
+                    session.addParamenter("isgroup", group.IsGroup ? 1 : 0);
+                    session.executeNonQuery("update eap_searchplanitemgroupinfo_ext set isgroup = @isgroup where id = @id");
+                }
         }
     }
 }

@@ -1,0 +1,222 @@
+// Stand-in for the platform's report page (the page behind BAPView/ReportBasic.aspx and BAPView/ReportWithSimpleSearch.aspx):
+// it takes ReportName and the drill-down's link parameters, finds the report's page controller and the factory that runs it
+// (ReportClasses), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
+// panel of the report's plan, the header items, the rows with their drill-down links, a total row and the footer items. A search
+// posted from the panel becomes the user's current plan of the report's search.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Base.Report;
+using Ufida.T.BAP.Base.Util;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Report.Model;
+using Ufida.T.EAP.ReportModel;
+using UrlInfo = Ufida.T.BAP.Web.Util.UrlInfo;
+
+namespace Ufida.T.BAP.Web.Report
+{
+    public class ReportPage : Page
+    {
+        protected PlaceHolder report;
+
+        /// <summary>The controller that ran the report.</summary>
+        public ReportWithSimpleSearch Controller { get; private set; }
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            string reportName = Request.QueryString["ReportName"];
+            IReportQuery factory = ReportClasses.FindFactory(reportName);
+            if (factory == null)
+                throw new HttpException(404, "No report is named " + reportName);
+            Type controllerType = ReportClasses.Find(reportName, t => typeof(ReportWithSimpleSearch).IsAssignableFrom(t)) ?? typeof(ReportBasic);
+            Controller = (ReportWithSimpleSearch)Activator.CreateInstance(controllerType, true);
+            Controller.UIPage = this;
+
+            var context = new TReportControllerContext { ReportName = reportName, UserID = Convert.ToString(LoginInfoHelper.GetUserID()) };
+            context.QueryString.Add(Request.QueryString);
+            context.ReportSolution = TReportControler.GetReportSolutionFromName(reportName, context.UserID);
+            context.SearchName = context.ReportSolution.SearchName ?? reportName;
+            string source = Request.QueryString["SourceReportName"];
+            ReportSearchType searchType = ReportSearchType.QuickSearch;
+            if (!string.IsNullOrEmpty(source))
+            {
+                context.CtxState["IsReportAssociate"] = true;
+                searchType = Enum.TryParse(Request.QueryString["ReportSearchType"], true, out searchType) ? searchType : ReportSearchType.Associate;
+                context.SearchPlanInfo = LinkPlan(source, context.UserID);
+            }
+            if (Request.Form["__SEARCH"] != null)
+                Search(context);
+            SearchStyle style;
+            Controller.CurrentSearchStyle = Enum.TryParse(Request.Params["SearchStyle"], true, out style) ? style : SearchStyle.Simple;
+
+            Controller.Execute(context, factory, searchType);
+            Show();
+        }
+
+        /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value").</summary>
+        private SearchPlanInfo LinkPlan(string source, string userId)
+        {
+            ReportSolution sourceSolution = TReportControler.GetReportSolutionFromName(source, userId);
+            var plan = new SearchPlanInfo { Name = sourceSolution.SearchName ?? source };
+            foreach (SearchPlanItem item in sourceSolution.SearchPlanInfo.SearchPlanItems)
+                if (!string.IsNullOrEmpty(item.BeginValue) || !string.IsNullOrEmpty(item.EndValue))
+                    plan.SearchPlanItems.Add(item);
+            foreach (string key in Request.QueryString.AllKeys)
+                if (key != null && key.Contains(".") && !key.StartsWith("["))
+                {
+                    plan.SearchPlanItems.RemoveAll(i => string.Equals(i.FieldName, key, StringComparison.OrdinalIgnoreCase));
+                    plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = key, BeginValue = Request.QueryString[key], BeginText = Request.QueryString[key], Selected = true });
+                }
+            return plan;
+        }
+
+        /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search.</summary>
+        private void Search(TReportControllerContext context)
+        {
+            SearchPlanInfo plan = context.SearchService.GetCurrentSearchPlan(context.SearchName, SearchStyle.Report, context.UserID);
+            foreach (SearchPlanItem item in plan.SearchPlanItems)
+            {
+                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName);
+                item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end");
+                item.Selected = item.BeginValue != null || item.EndValue != null;
+            }
+            context.SearchService.SetCurrentSearchPlan(context.SearchName, SearchStyle.Report, plan, context.UserID);
+            context.QueryString["IsSearched"] = "1";
+            context.CtxState["IsReportSearchClicked"] = true;
+        }
+
+        private string Posted(string name)
+        {
+            string value = Request.Form[name];
+            return string.IsNullOrEmpty(value) ? null : value;
+        }
+
+        private void Show()
+        {
+            TReportControllerContext context = Controller.Context;
+            report.Controls.Add(new LiteralControl("<h2>" + Encode(context.ReportName) + "</h2>"));
+            Controller.SearchControl.Controls.Add(new LiteralControl(SearchPanel(context.SearchPlanInfo)));
+            report.Controls.Add(Controller.SearchControl);
+            var html = new StringBuilder();
+            foreach (var item in context.ReportHelper.Instance.TableHeader_UserDef)
+                html.Append("<div class=\"header\">" + Encode(item.ShowedName) + ": " + Encode(item.ShowedValue) + "</div>");
+            List<ReportTableColumnInfo> columns = Controller.ReportColumns.Where(c => Shown(context, c)).ToList();
+            DataTable rows = Controller.ReportData;
+            html.Append("<table id=\"reportTable\" border=\"1\"><tr>");
+            foreach (ReportTableColumnInfo column in columns)
+                html.Append("<th>" + Encode(column.Title ?? column.FieldName) + "</th>");
+            html.Append("</tr>");
+            var totals = new decimal?[columns.Count];
+            foreach (DataRow row in rows.Rows)
+            {
+                html.Append("<tr>");
+                for (int i = 0; i < columns.Count; i++)
+                {
+                    object value = ValueOf(row, columns[i].FieldName);
+                    if ((columns[i].TotalSum || columns[i].CanSum == AggregateType.Sum) && value is IConvertible && value != DBNull.Value && !(value is string))
+                        totals[i] = (totals[i] ?? 0m) + Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+                    string text = Format(value, columns[i].Format), link = string.IsNullOrEmpty(columns[i].Linkurl) ? null : Link(row, columns[i]);
+                    html.Append("<td>" + (link == null ? text : "<a href=\"" + Encode(link) + "\">" + text + "</a>") + "</td>");
+                }
+                html.Append("</tr>");
+            }
+            if (totals.Any(t => t != null))
+            {
+                html.Append("<tr class=\"total\">");
+                for (int i = 0; i < columns.Count; i++)
+                    html.Append("<td>" + (totals[i] != null ? Format(totals[i], columns[i].Format) : i == 0 ? "合计" : "") + "</td>");
+                html.Append("</tr>");
+            }
+            html.Append("</table>");
+            foreach (var item in context.ReportHelper.Instance.TableFooter_UserDef)
+                html.Append("<div class=\"footer\">" + Encode(item.ShowedName) + ": " + Encode(item.ShowedValue) + "</div>");
+            report.Controls.Add(new LiteralControl(html.ToString()));
+        }
+
+        /// <summary>The plan's items, each with its title and value (and the end of a range), and the search button.</summary>
+        private static string SearchPanel(SearchPlanInfo plan)
+        {
+            var html = new StringBuilder("<div id=\"searchPanel\">");
+            foreach (SearchPlanItem item in plan.SearchPlanItems)
+            {
+                string title = item.SearchItem == null ? item.FieldName : item.SearchItem.FieldTitle ?? item.FieldName;
+                html.Append("<label>" + Encode(title) + " <input name=\"sp:" + Encode(item.FieldName) + "\" value=\"" + Encode(item.BeginValue) + "\" />");
+                if (item.SearchItem != null && item.SearchItem.IsBetween)
+                    html.Append(" - <input name=\"sp:" + Encode(item.FieldName) + ":end\" value=\"" + Encode(item.EndValue) + "\" />");
+                html.Append("</label> ");
+            }
+            return html.Append("<input type=\"submit\" name=\"__SEARCH\" value=\"查询\" /></div>").ToString();
+        }
+
+        /// <summary>Whether the column shows: as the page set it for the user or the solution, else as the solution keeps it.</summary>
+        private static bool Shown(TReportControllerContext context, ReportTableColumnInfo column)
+        {
+            Dictionary<string, bool> set;
+            bool shown;
+            if (context.ReportService.UserColumns.TryGetValue(context.ReportName + "|" + context.UserID, out set) && set.TryGetValue(column.FieldName, out shown))
+                return shown;
+            if (context.ReportSolution.ID != null && context.ReportService.SolutionColumns.TryGetValue(context.ReportSolution.ID, out set) && set.TryGetValue(column.FieldName, out shown))
+                return shown;
+            return column.Display;
+        }
+
+        /// <summary>The row's value of a column (the field's name after its alias).</summary>
+        private static object ValueOf(DataRow row, string fieldName)
+        {
+            string name = fieldName.Substring(fieldName.LastIndexOf('.') + 1);
+            return row.Table.Columns.Contains(name) ? row[name] : null;
+        }
+
+        private static string Format(object value, string format)
+        {
+            if (value == null || value == DBNull.Value)
+                return string.Empty;
+            if (value is decimal || value is double || value is float)
+                return Convert.ToDecimal(value).ToString(string.IsNullOrEmpty(format) ? "0.00" : format, CultureInfo.InvariantCulture);
+            if (value is DateTime)
+                return ((DateTime)value).ToString("yyyy-MM-dd");
+            return Encode(value.ToString());
+        }
+
+        /// <summary>
+        /// The row's link: the column's link expression ("=" then quoted texts and Fields!Name.Value joined by &amp;, as the report
+        /// model writes them) over the row, handed to the page's drill-down hook (its BeforeAssociate, else SetBeforeAssociateSpecialInfo)
+        /// with the voucher type or menu the link names and the column's title; null when the hook refuses the row.
+        /// </summary>
+        private string Link(DataRow row, ReportTableColumnInfo column)
+        {
+            string url = column.Linkurl;
+            if (url.StartsWith("="))
+                url = string.Concat(Regex.Matches(url.Substring(1), "\"((?:[^\"]|\"\")*)\"|Fields!(\\w+)\\.Value").Cast<Match>()
+                    .Select(m => m.Groups[1].Success ? m.Groups[1].Value.Replace("\"\"", "\"") : Convert.ToString(ValueOf(row, m.Groups[2].Value), CultureInfo.InvariantCulture)));
+            var info = new UrlInfo(url);
+            string code = info.QueryString["VoucherTypeCode"] ?? info.QueryString["mId"];
+            try
+            {
+                MethodInfo hook = Controller.GetType().GetMethods().FirstOrDefault(m => m.Name == "BeforeAssociate" && m.GetParameters().Length == 3);
+                string[] answer = hook == null ? Controller.SetBeforeAssociateSpecialInfo(info, code, column.Title)
+                    : (string[])hook.Invoke(Controller, new[] { Activator.CreateInstance(hook.GetParameters()[0].ParameterType, url), code, column.Title });
+                url = answer[0];
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            return url == null || url.StartsWith("/") || url.Contains("://") ? url : UrlInfo.GetRelationPath() + url;
+        }
+
+        private static string Encode(string text)
+        {
+            return HttpUtility.HtmlEncode(text);
+        }
+    }
+}

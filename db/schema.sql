@@ -155,14 +155,48 @@ create table if not exists re_poskey (
   posnum varchar(50)
 );
 
--- Voucher templates and their parts, as 087's ExportTableDataToSQL scripts them
-create table if not exists eap_voucher (id int primary key, name varchar(100), vouchername varchar(100));
-create table if not exists eap_vouchertab (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchercontrols (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_voucherwebcontrols (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchertable (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchertablecolumn (id int primary key, tableid int, name varchar(100));
-create table if not exists eap_vouchertablecolumngroup (id int primary key, tableid int, name varchar(100));
+-- Voucher templates and their parts (the voucher DTOs VoucherInfo, TabInfo, LabelControlInfo, WebControlInfo, TableInfo,
+-- TableColumnInfo of the voucher service and the IDE's VoucherBP; VoucherHelper reads them, 087's ExportTableDataToSQL scripts them).
+-- Tables of the first, int-keyed shape (with a vouchername column) are replaced.
+do $$ begin
+  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'vouchername') then
+    drop table eap_voucher, eap_vouchertab, eap_vouchercontrols, eap_voucherwebcontrols, eap_vouchertable, eap_vouchertablecolumn, eap_vouchertablecolumngroup;
+  end if;
+end $$;
+create table if not exists eap_voucher (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200), dtoname varchar(100),
+  voucherstyle int, colcount int, tflag int, isallowudi smallint, isallowudiformultitabs smallint, showfoot smallint, onrefchanged varchar(500),
+  onrefclick varchar(500), onrefclicked varchar(500), onvaluechange varchar(500), dynpropertystring text);
+create table if not exists eap_vouchertab (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100), title varchar(200),
+  originaltitle varchar(200), visible smallint default 1, enable smallint default 1, foottab smallint default 0, autoredeploy smallint, isallowudi smallint);
+create table if not exists eap_vouchercontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), labelid varchar(36),
+  code varchar(100), name varchar(100), title varchar(200), originaltitle varchar(200), tabpagename varchar(100), dtoprop varchar(200),
+  fieldname varchar(100), fieldtype varchar(50), controlid varchar(100), controltype varchar(50), ctlindex int, tabindex int, "top" int,
+  "left" int, width int, height int, visible smallint default 1, enable smallint default 1, allownone smallint default 1, allowzero smallint default 1,
+  addreadonly smallint default 0, editreadonly smallint default 0, allowuserdef smallint, recordvalue smallint, showsysfield smallint,
+  maxlength int, precision int, format varchar(100), defaultvalue varchar(200), expression varchar(500), enumname varchar(100),
+  refdtoname varchar(100), refdatasource varchar(200), reflinkfield varchar(100), refpage varchar(200), refshowfield varchar(100),
+  refwhere varchar(500), dropdownwhere varchar(500), dropdownpanelid varchar(100), syspropvalue varchar(200), usercheck varchar(500));
+create table if not exists eap_voucherwebcontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), code varchar(100),
+  name varchar(100), parent varchar(100));
+create table if not exists eap_vouchertable (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100),
+  title varchar(200), originaltitle varchar(200), dtoname varchar(100), tabletype varchar(50), parentfieldname varchar(100),
+  childfieldname varchar(100), parenttable varchar(100), tabindex int, visible smallint default 1, readonly smallint default 0,
+  enable smallint default 1, allowadd smallint, allowdelete smallint, allowsorting smallint, allowcopynew smallint, columnmoveable smallint,
+  columnsizeable smallint, rowheadervisible smallint, statusbarvisible smallint, totalrowvisible smallint, issumdetail smallint,
+  sumfrom varchar(100), emptyrowcount int, tablefixedheight varchar(50), providertype int, onrowadded varchar(500), onenterrow varchar(500),
+  dynpropertystring text);
+create table if not exists eap_vouchertablecolumn (id varchar(36) primary key, tableid varchar(36), voucherid varchar(36), code varchar(100),
+  name varchar(100), title varchar(200), originaltitle varchar(200), dtoprop varchar(200), fieldname varchar(100), fieldtype varchar(50),
+  columntype varchar(50), colindex int, width int, visible smallint default 1, readonly smallint default 0, allownull smallint default 1,
+  allowzero smallint default 1, allowtotal smallint, allowsorting smallint, sortdirection int, sizeable smallint, addcopydata smallint,
+  allowuserdef smallint, allowuserdelete smallint, isuserdef smallint, definelevel int, isi18nfield smallint, monetaryamountinwords smallint,
+  mustshow int default 0, mustrender smallint, maxlength int, precision int, format varchar(100), expression varchar(500),
+  defaultvalue varchar(200), fixedvalue varchar(200), enumname varchar(100), refpage varchar(200), refdtoname varchar(100),
+  refshowfield varchar(100), reflinkfield varchar(100), refdatasource varchar(200), refwhere varchar(500), dropdownwhere varchar(500),
+  dropdownstyle varchar(50), dropdownpanelid varchar(100), syspropvalue varchar(200), showsysfield smallint, usercheck varchar(500),
+  userprompt varchar(500), allowcolumnpaste smallint, islinkfield smallint, sumorder varchar(50), dynpropertystring text);
+create table if not exists eap_vouchertablecolumngroup (id varchar(36) primary key, tableid varchar(36), code varchar(100), name varchar(100),
+  title varchar(200));
 
 -- Print settings, e.g. the resource server (087 RSServer.GetRSURL through IBack)
 create table if not exists eap_printadditionalinfo (

@@ -10,9 +10,10 @@ namespace Pages1.Tests
         [Fact]
         public void OkGivesTheMemberTheNewCardAndReturnsIt()
         {
-            SiteFixture.Sql("delete from eap_vouchercontrols where voucherid = 9011; delete from eap_voucher where id = 9011; delete from aa_member where id = 'tst-m1';"
-                + " insert into eap_voucher (id, name, vouchername) values (9011, 'MemberChangeCard', 'MemberChangeCard');"
-                + " insert into eap_vouchercontrols (id, voucherid, name) values (901101, 9011, 'Member_Code'), (901102, 9011, 'Member_CardCode'), (901103, 9011, 'NewCardCode');"
+            SiteFixture.Sql("delete from eap_vouchercontrols where voucherid = 'tst-v9011'; delete from eap_voucher where id = 'tst-v9011'; delete from aa_member where id = 'tst-m1';"
+                + " insert into eap_voucher (id, name) values ('tst-v9011', 'MemberChangeCard');"
+                + " insert into eap_vouchercontrols (id, voucherid, name, fieldname, ctlindex) values ('tst-v901101', 'tst-v9011', 'Member_Code', 'Member_Code', 1),"
+                + " ('tst-v901102', 'tst-v9011', 'Member_CardCode', 'Member_CardCode', 2), ('tst-v901103', 'tst-v9011', 'NewCardCode', 'NewCardCode', 3);"
                 + " insert into aa_member (id, code, name, cardcode, ts) values ('tst-m1', 'M01', 'Mia', 'C-OLD', '1')");
             Pages.Resource("AADR", "AADR_Member_00004", "会员换卡");
             Browser browser = Pages.SignedIn();

@@ -27,9 +27,9 @@ namespace WebParts.Tests
 
         private static string VoucherWithParts()
         {
-            int id = new Random().Next(1, int.MaxValue / 4);
+            string id = Guid.NewGuid().ToString();
             string name = "V" + id;
-            Site.Sql("insert into eap_voucher (id, name, vouchername) values (@p0, @p1, @p1)", id, name);
+            Site.Sql("insert into eap_voucher (id, name) values (@p0, @p1)", id, name);
             Site.Sql("insert into eap_vouchertab (id, voucherid, name) values (@p0, @p0, 'tab''s')", id);
             Site.Sql("insert into eap_vouchertable (id, voucherid, name) values (@p0, @p0, 'detail')", id);
             Site.Sql("insert into eap_vouchertablecolumn (id, tableid, name) values (@p0, @p0, 'qty')", id);
@@ -42,10 +42,13 @@ namespace WebParts.Tests
             string name = VoucherWithParts();
             string sql = JToken.Parse(Site.Ajax(Export, "ExportVoucherSQL", new JObject { { "voucherName", name } }.ToString())).Value<string>();
 
-            int id = int.Parse(name.Substring(1));
-            Assert.Contains("insert into EAP_Voucher (id,name,vouchername) values (" + id + ",'" + name + "','" + name + "');", sql);
-            Assert.Contains("insert into EAP_VoucherTab (id,voucherid,name) values (" + id + "," + id + ",'tab''s');", sql);
-            Assert.Contains("insert into EAP_VoucherTableColumn (id,tableid,name) values (" + id + "," + id + ",'qty');", sql);
+            string id = "'" + name.Substring(1) + "'";
+            Assert.Contains("insert into EAP_Voucher (id,code,name,title,", sql);
+            Assert.Contains(") values (" + id + ",NULL,'" + name + "',NULL,", sql);
+            Assert.Contains("insert into EAP_VoucherTab (id,voucherid,code,name,", sql);
+            Assert.Contains(") values (" + id + "," + id + ",NULL,'tab''s',", sql);
+            Assert.Contains("insert into EAP_VoucherTableColumn (id,tableid,voucherid,code,name,", sql);
+            Assert.Contains(") values (" + id + "," + id + ",NULL,NULL,'qty',", sql);
             Assert.True(sql.IndexOf("EAP_VoucherTable ") < sql.IndexOf("EAP_VoucherTableColumn "));
         }
 

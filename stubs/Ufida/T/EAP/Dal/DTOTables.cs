@@ -47,6 +47,9 @@ namespace Ufida.T.EAP.Dal
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>
         private static readonly Dictionary<string, string> childKeys = new Dictionary<string, string>
         {
+            // voucher templates: tabs, fields and grids of a voucher, columns of a grid
+            { "VoucherInfo.Tabs", "VoucherID" }, { "VoucherInfo.LabelControls", "VoucherID" }, { "VoucherInfo.Tables", "VoucherID" },
+            { "TableInfo.Columns", "TableID" },
             { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
             { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },

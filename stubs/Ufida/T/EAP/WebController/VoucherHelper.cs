@@ -1,8 +1,8 @@
 // Stand-in for the platform's voucher helper (Ufida.T.EAP.WebController.VoucherHelper): InitDropDownGridColumns loads the reference
 // drop-down column settings (eap_dropdowncolumnset: refkey, columns, matchmode, sortfield) into DropDownColumnSetCache, once.
-// An instance lays a voucher (form) out in a container: a text box a head field (eap_vouchercontrols of the voucher named in
-// eap_voucher.vouchername; a field "A_B" is the property B of the DTO's property A), filled from the DTO set on it in the request, which
-// GetDTO hands back with the posted values.
+// An instance lays a voucher (form) out in a container: a text box a head field of the voucher's template (IVoucherService; a field
+// "A_B" is the property B of the DTO's property A), filled from the DTO set on it in the request, which GetDTO hands back with the
+// posted values.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -48,14 +48,10 @@ namespace Ufida.T.EAP.WebController
             }
         }
 
+        /// <summary>The template of the voucher (IVoucherService), an empty one when there is none.</summary>
         private Ufida.T.EAP.SystemObject.VoucherInfo ReadVoucher()
         {
-            DBSession session = DBSessionFactory.getDBSession();
-            session.addParamenter("@name", voucherName);
-            var read = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
-            foreach (DataRow row in session.findDataTable("select c.name from eap_vouchercontrols c join eap_voucher v on v.id = c.voucherid where v.vouchername = @name order by c.id").Rows)
-                read.LabelControls.Add(new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true });
-            return read;
+            return getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
         }
 
         public void LoadVoucher()
@@ -139,29 +135,22 @@ namespace Ufida.T.EAP.WebController
             this.dtoType = dtoType;
         }
 
-        /// <summary>Lays the voucher of that name out in the voucher control: an edit box a head field (eap_vouchercontrols), a grid a
-        /// table (eap_vouchertable) with a column a table column (eap_vouchertablecolumn).</summary>
+        /// <summary>Lays the voucher template of that name out in the voucher control: an edit box a head field, a grid a table with a
+        /// column a table column.</summary>
         public void LoadVoucher(string voucherName)
         {
-            Voucher = webVoucher.Voucher = new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
-            DBSession session = DBSessionFactory.getDBSession();
-            session.addParamenter("@name", voucherName);
-            foreach (DataRow row in session.findDataTable("select c.name from eap_vouchercontrols c join eap_voucher v on v.id = c.voucherid where v.vouchername = @name order by c.id").Rows)
+            Voucher = webVoucher.Voucher = getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in Voucher.LabelControls)
             {
-                Voucher.LabelControls.Add(new Ufida.T.EAP.SystemObject.LabelControlInfo { Name = (string)row["name"], FieldName = (string)row["name"], Visible = true });
-                var box = new Ufida.T.EAP.WebControls.EditControl { ID = (string)row["name"] };
-                webVoucher.LabelControls.Add(new Ufida.T.EAP.WebControls.LabelControl { ID = (string)row["name"], ctlControl = box });
+                var box = new Ufida.T.EAP.WebControls.EditControl { ID = label.Name };
+                webVoucher.LabelControls.Add(new Ufida.T.EAP.WebControls.LabelControl { ID = label.Name, ctlControl = box });
                 webVoucher.Controls.Add(box);
             }
-            session = DBSessionFactory.getDBSession();
-            session.addParamenter("@name", voucherName);
-            foreach (DataRow table in session.findDataTable("select t.id, t.name from eap_vouchertable t join eap_voucher v on v.id = t.voucherid where v.vouchername = @name order by t.id").Rows)
+            foreach (Ufida.T.EAP.SystemObject.TableInfo table in Voucher.Tables)
             {
-                var grid = new Ufida.T.EAP.WebControls.Grid.TongGrid { ID = (string)table["name"] };
-                DBSession columns = DBSessionFactory.getDBSession();
-                columns.addParamenter("@tableid", table["id"]);
-                foreach (DataRow column in columns.findDataTable("select name from eap_vouchertablecolumn where tableid = @tableid order by id").Rows)
-                    grid.Columns.Add(new Ufida.T.EAP.WebControls.Grid.TongColumn((string)column["name"], (string)column["name"]) { ColumnName = (string)column["name"] });
+                var grid = new Ufida.T.EAP.WebControls.Grid.TongGrid { ID = table.Name };
+                foreach (Ufida.T.EAP.SystemObject.TableColumnInfo column in table.Columns)
+                    grid.Columns.Add(new Ufida.T.EAP.WebControls.Grid.TongColumn(column.Name, column.Name) { ColumnName = column.Name });
                 webVoucher.Grids.Add(grid);
                 webVoucher.Controls.Add(grid);
             }

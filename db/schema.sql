@@ -546,3 +546,73 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (059/068/088/089 metadata IDE) entity relations, privilege trees and their rights, view modules with their parameters,
+-- view-set items, the package's project path, report metadata (templates and their fields, solutions, columns, carried
+-- items, users' carried items, related entities), metadata registration solutions and report group items: the columns of
+-- their DTOs and of the SQL that reads them
+create table if not exists eap_dtorelation (id varchar(36) primary key, idfromdto varchar(36), idtodto varchar(36), relationtype int,
+  idproperty varchar(36), idfromproperty varchar(36), idtoproperty varchar(36), dependency smallint);
+create table if not exists eap_menutree (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(100),
+  parentid varchar(36), showindex int, tflag int);
+create table if not exists eap_menutreerelation (id varchar(36) primary key, code varchar(100), name varchar(100), ideap_menutree varchar(36),
+  treeid varchar(36), menucode varchar(50), tflag int);
+alter table eap_functionauth add column if not exists id varchar(36);
+alter table eap_functionauth add column if not exists name varchar(100);
+alter table eap_functionauth add column if not exists title varchar(100);
+alter table eap_functionauth add column if not exists functionauthtype varchar(36);
+alter table eap_functionauth add column if not exists ideap_menutreerelation varchar(36);
+alter table eap_fieldauth add column if not exists id varchar(36);
+alter table eap_fieldauth add column if not exists name varchar(100);
+alter table eap_fieldauth add column if not exists title varchar(100);
+alter table eap_fieldauth add column if not exists menucode varchar(50);
+alter table eap_fieldauth add column if not exists fieldauthtype varchar(36);
+alter table eap_fieldauth add column if not exists ideap_menutreerelation varchar(36);
+create table if not exists eap_viewmodule (id varchar(36) primary key, code varchar(100), name varchar(100), idpackage varchar(36), tflag int);
+create table if not exists eap_viewparameter (id varchar(36) primary key, parentid varchar(36), code varchar(100), name varchar(100),
+  parametercode varchar(36));
+create table if not exists eap_viewsetitem (id varchar(36) primary key, idviewset varchar(36), code varchar(100), name varchar(100),
+  parametercode varchar(36), parametervalue varchar(500), memo varchar(500));
+alter table eap_viewset add column if not exists idviewmodule varchar(36);
+alter table eap_viewset add column if not exists iddtopackage varchar(36);
+alter table eap_viewset add column if not exists name varchar(100);
+alter table eap_viewset add column if not exists code varchar(100);
+alter table eap_viewset add column if not exists viewcontroller varchar(500);
+alter table eap_viewset add column if not exists viewurl varchar(500);
+alter table eap_package add column if not exists vsproj varchar(500);
+create table if not exists eap_reporttemplate (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200),
+  reporttype smallint, idmenu varchar(36), menucode varchar(50), mainentity varchar(100), tflag int);
+create table if not exists eap_reportfield (id varchar(36) primary key, ideap_reporttemplate varchar(36), code varchar(100), name varchar(100),
+  aliasname varchar(100), selectfieldname varchar(500), wherefieldname varchar(500), iscolumn smallint, isbundlefield smallint,
+  staticgroup smallint, dtoprop varchar(200), refdtoprop varchar(200));
+create table if not exists eap_reportsolution (id varchar(36) primary key, code varchar(100), name varchar(100), ideap_reporttemplate varchar(36),
+  reporttitle varchar(200), originalreporttitle varchar(200), searchname varchar(100), ideap_search varchar(36), ispublic smallint default 1,
+  isdefault smallint default 1, tflag int);
+create table if not exists eap_reporttablecol (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), selectfieldname varchar(500), bundlefield varchar(100), isbundle smallint, title varchar(200),
+  originaltitle varchar(200), candisplay smallint default 1, display smallint default 1, mustdisplay smallint, fixedheader smallint,
+  isheader smallint, format varchar(100), outputvalue varchar(500), groupoutputvalue varchar(500), footoutputvalue varchar(500),
+  style varchar(200), datatype int, cansum int, totalsum smallint, usersort smallint, sqlsort int, width int, showindex int,
+  idparent varchar(36), hidezerovalue smallint, isshowchart smallint, dtoprop varchar(200), refdtoprop varchar(200), tflag int);
+create table if not exists eap_reportfilteritem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), displayname varchar(200), display smallint, mustdisplay smallint, issystem smallint, itemtype int,
+  searchname varchar(100));
+create table if not exists eap_reportmatrixitem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), displayname varchar(200), display smallint, mustdisplay smallint, issystem smallint, itemtype int,
+  searchname varchar(100), showindex int);
+create table if not exists eap_reportcarrieditem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  reportname varchar(100), columnname varchar(100), itemkey varchar(100), itemtype int, displayname varchar(200), displayvalue varchar(500),
+  showedname varchar(200), showedvalue varchar(500), display smallint, mustdisplay smallint, issystem smallint, position int, showindex int,
+  filteritemid varchar(36));
+create table if not exists eap_reportusercarrieditem (id varchar(36) primary key, carrieditemid varchar(36), solutionid varchar(36),
+  code varchar(100), name varchar(100), displayname varchar(200), displayvalue varchar(500), display smallint, namealign int, showindex int);
+create table if not exists eap_reportrelationentity (id varchar(36) primary key, ideap_reporttemplate varchar(36), code varchar(100),
+  name varchar(100), reportname varchar(100), dtoname varchar(100), entityname varchar(100), entitytype varchar(36), ismainentity smallint,
+  relationentity varchar(100), jointype varchar(50), joinwhere varchar(1000), unionsection int);
+create table if not exists eap_exportmdsolution (id varchar(36) primary key, code varchar(100), name varchar(100), tflag int);
+create table if not exists eap_exportmdsolutionitem (id varchar(36) primary key, idexportmdsolutiondto varchar(36), code varchar(100),
+  name varchar(100), itemname varchar(100));
+create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) primary key, planid varchar(36), ideap_reportsolution varchar(36),
+  code varchar(100), name varchar(100), columnname varchar(100), fieldname varchar(100), grouptitle varchar(200), dtoprop varchar(200),
+  refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
+  begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
+  ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);

@@ -37,8 +37,7 @@ namespace Ufida.T.IDE.BE
             // result is null and ToString throws.
             string id = session.findValue(sql).ToString();
             dto.SolutionID = id;
-            // The flag is set on DTO rather than on the dto that was passed in.
-            Utility.ProcessCustomerDevelopFlag(DTO);
+            Utility.ProcessCustomerDevelopFlag(dto);
             return base.Create(dto);
         }
 

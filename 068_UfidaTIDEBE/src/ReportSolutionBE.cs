@@ -30,9 +30,7 @@ namespace Ufida.T.IDE.BE
                 // error is swallowed and creation continues.
                 if (e.ErrorCode == "DTOManage1003") throw new BusinessException("AA0351");
             }
-            // This flags this.DTO, not the dto argument passed in. The argument is only flagged
-            // later through OnCreating.
-            Utility.ProcessCustomerDevelopFlag(this.DTO);
+            Utility.ProcessCustomerDevelopFlag(dto);
             
             return  base.Create(dto);
             

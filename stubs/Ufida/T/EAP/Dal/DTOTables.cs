@@ -41,7 +41,10 @@ namespace Ufida.T.EAP.Dal
             { "LabelControlInfo", "eap_vouchercontrols" }, { "WebControlInfo", "eap_voucherwebcontrols" },
             { "ReportTemplate", "eap_reporttemplate" }, { "ReportSolution", "eap_reportsolution" }, { "ReportTableCol", "eap_reporttablecol" },
             { "CarriedItemInfo", "eap_reportcarrieditem" }, { "ReportUserCarriedItemDTO", "eap_reportusercarrieditem" },
-            { "ReportRelationEntityDTO", "eap_reportrelationentity" },
+            { "ReportRelationEntityDTO", "eap_reportrelationentity" }, { "ReportField", "eap_reportfield" },
+            { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
+            { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
+            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>
@@ -52,7 +55,9 @@ namespace Ufida.T.EAP.Dal
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },
             { "MenuTreeRelationDTO.FieldAuthDTOs", "IdEap_MenuTreeRelation" }, { "SearchInfoAA.SearchItemAAs", "SearchId" },
             { "SearchInfoAA.SearchItemCtrlInfoAAs", "IdSearchInfo" }, { "SearchInfoAA.SearchPlanInfoAAs", "SearchId" },
-            { "SearchPlanInfoAA.PlanItemAAs", "PlanId" }
+            { "SearchPlanInfoAA.PlanItemAAs", "PlanId" }, { "ReportTemplate.BundleFields", "Ideap_reporttemplate" },
+            { "ReportSolution.TableCols", "Ideap_reportsolution" }, { "ReportSolution.ReportFilterItemDTOs", "Ideap_reportsolution" },
+            { "ReportSolution.CarriedItemInfos", "Ideap_reportsolution" }, { "ExportMDSolutionDTO.Items", "IdExportMDSolutionDTO" }
         };
 
         /// <summary>Table -> (table, column) pairs whose rows point at it.</summary>

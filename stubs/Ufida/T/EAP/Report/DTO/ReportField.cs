@@ -7,6 +7,7 @@ namespace Ufida.T.EAP.Report.DTO
     [Serializable]
     public class ReportField : Ufida.T.EAP.Domains.DTO
     {
+        public object Ideap_reporttemplate { get; set; }
         public string Title { get; set; }
         public string SelectFieldName { get; set; }
         public string AliasName { get; set; }

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Report.DTO;
+using Ufida.T.IDE.LANVAVIA;
+using Xunit;
+
+// The designer's report cards (089 over 088/068), posted as the ajaxpro handler posts them, on the report metadata
+// tables (eap_reporttemplate, eap_reportsolution, eap_reporttablecol, ...).
+public class ReportCardTests
+{
+    private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    private static ResponseData Post(dynamic controller, string action, object data)
+    {
+        return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
+    }
+
+    /// <summary>The enumerations a new report template takes its defaults from (report type, display style, negative format).</summary>
+    internal static void ReportEnums()
+    {
+        foreach (var e in new[] { new[] { "ReportType", "1", "表格" }, new[] { "DisplaysStyles", "1", "表格式" }, new[] { "NegativeFormat", "4", "红字" } })
+        {
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("name", e[0]);
+            session.addParamenter("code", e[1]);
+            session.addParamenter("title", e[2]);
+            session.executeNonQuery("insert into eap_enum (id, name) select @name, @name where not exists (select 1 from eap_enum where name=@name);"
+                + " insert into eap_enumitem (id, idenum, code, name) select @name || @code, @name, @code, @title where not exists (select 1 from eap_enumitem where id=@name || @code)");
+        }
+    }
+
+    [Fact]
+    public void SolutionCardSavesTheReportsColumnsAndLoadsThemBack()
+    {
+        ReportEnums();
+        var template = new ReportTemplate { Name = "RptCard" + run, Title = "报表卡片" + run };
+        new Ufida.T.IDE.BP.ReportTemplateBP().Create(template);
+
+        var dto = (ReportSolution)Post(new ReportSolutionEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Name = "RptCard" + run;
+        dto.Ideap_reporttemplate = template.ID;
+        dto.TableCols.Add(new ReportTableCol { FieldName = "Code", Title = "编码", Display = true, ShowIndex = 1 });
+        dto.CarriedItemInfos.Add(new CarriedItemInfo { ReportName = dto.Name, ColumnName = "Code", DisplayName = "编码" });
+        Post(new ReportSolutionEditController(), "Save", new { dto });
+
+        var back = (ReportSolution)Post(new ReportSolutionEditController(), "Load", new { ID = dto.ID }).Data;
+        Assert.Equal("报表卡片" + run, back.ReportTitle);
+        Assert.Equal("编码", back.TableCols.Single().Title);
+        Assert.Equal("Code", back.CarriedItemInfos.Single().ColumnName);
+    }
+}

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # The data stand-in: a PostgreSQL 15 cluster of the project's own, on 127.0.0.1, with the SQL Server functions
-# (stubs/db/sqlserver_functions.sql) and the schema (db/schema.sql) loaded.
+# (stubs/db/sqlserver_functions.sql), the schema (db/schema.sql) and the page texts (db/resources.sql) loaded.
 #   bash scripts/db.sh start   create (first time) and start it, load both scripts (idempotent)
 #   bash scripts/db.sh stop    stop it
 # Settings: UFIDAT_DB_DIR (cluster folder, default /tmp/ufidat-pg), UFIDAT_DB_PORT (default 5433),
@@ -33,7 +33,7 @@ start)
   if [ -z "$("${PSQL[@]}" -d postgres -tAc "select 1 from pg_database where datname='$NAME'")" ]; then
     "${PSQL[@]}" -d postgres -c "create database \"$NAME\""
   fi
-  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql
+  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql
   echo "PostgreSQL on 127.0.0.1:$PORT, database $NAME"
   ;;
 stop)

@@ -8,15 +8,16 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets).
+        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets;
+        // 018 FormReport/Default, 046 search: the form-report template store).
         private static readonly string[] pages =
         {
             "default.aspx", "AA/AccountCopy.aspx", "ARAP/ArapAdvReceiveArPage.aspx", "CommonPage/printservices/BarcodePrint.aspx",
-            "CommonPage/CardDesigner/BaseFilesSet.aspx", "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "FormReport/Default.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
+            "CommonPage/CardDesigner/BaseFilesSet.aspx", "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
             "BaseInfo/FreeitemsEnum.aspx", "AM/Asset/frm_DeleteAlert.aspx", "FormReport/Import.aspx", "BaseInfo/InventoryBatchUpdate.aspx",
             "BaseInfo/InventoryCentre.aspx", "CommonPage/PrintServices/LeftDesign.aspx", "DR/Member/MemberAccuracyQuery/MemberAccuracyQuery.aspx",
             "Purchase/Common/OrderTracking.aspx", "CommonPage/CarryForward/CarryForward.aspx", "CommonPage/PrintServices/PrintDesign.aspx", "Stock/PSLocationOfInventory.aspx", "FormReport/ReportPage.aspx", "SM/BackUpRestore/RestoreChoose.aspx",
-            "FormReport/search.aspx", "FormReport/SearchCreate_Step2_Hander.aspx", "SM/sitemanage.aspx", "SM/Privilege/UserCard.aspx",
+            "FormReport/SearchCreate_Step2_Hander.aspx", "SM/sitemanage.aspx", "SM/Privilege/UserCard.aspx",
             "SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx", "SM/MessageCenter/vouchermanualsendrule.aspx",
             "CommonPage/Login/Images/ChangePassword.aspx", "CommonPage/CardDesigner/UserDefineItems.aspx", "SM/MessageCenter/SMSTemplate.aspx",
             "CommonPage/CardDesigner/RefFreeEnumItemEdit.aspx", "FormReport/SearchCreate_Step2.aspx",

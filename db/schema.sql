@@ -660,3 +660,24 @@ insert into eap_enum (id, name) values ('SearchLaborCostInventory', 'SearchLabor
 insert into eap_enumitem (id, idenum, code, name) values ('SearchLaborCostInventory01', 'SearchLaborCostInventory', '01', '全部'),
   ('SearchLaborCostInventory02', 'SearchLaborCostInventory', '02', '非劳务'), ('SearchLaborCostInventory03', 'SearchLaborCostInventory', '03', '劳务')
   on conflict do nothing;
+-- the view sets of the BAP view pages (TongPage): the controller of each view and its parameters (search, voucher template)
+insert into eap_viewset (id, name, title, viewurl, viewcontroller) values
+  ('viewset-sa-customercentre', 'queryCustomerListView', '客户业务中心', 'SA/CharacterCentre/CustomerBusinessCentre.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.CustomerListController, Ufida.T.SA.Report.LANVAVIA'),
+  ('viewset-aa-inventorycentre', 'voucherTreeView', '存货中心', 'BaseInfo/InventoryCentre.aspx',
+   'Ufida.T.ST.Report.LANVAVIA.InventoryCentreController, Ufida.T.ST.Report.LANVAVIA')
+  on conflict do nothing;
+insert into eap_viewsetitem (id, idviewset, name, parametercode, parametervalue) values
+  ('viewset-sa-customercentre-search', 'viewset-sa-customercentre', 'SearchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'SA_CustomerBusinessCentre'),
+  ('viewset-aa-inventorycentre-voucher', 'viewset-aa-inventorycentre', 'VoucherName', '2459037C-69CC-40EA-8C36-91D3CCA74E78', 'InventoryCentre')
+  on conflict do nothing;
+-- the inventory centre's card (030, InventoryCentreController): the read-only item card
+insert into eap_voucher (id, code, name, title, dtoname, voucherstyle) values
+  ('voucher-aa-inventorycentre', 'InventoryCentre', 'InventoryCentre', '存货中心', 'InventoryDTO', 6) on conflict do nothing;
+insert into eap_voucherwebcontrols (id, voucherid, code, name) values
+  ('voucher-aa-inventorycentre-card', 'voucher-aa-inventorycentre', 'InventoryCard', 'InventoryCard') on conflict do nothing;
+-- the item classes of the inventory centre's tree (030, InventoryCentreController: depth, code, the path of ids inId) and an item's class
+create table if not exists aa_inventoryclass (id varchar(36) primary key);
+alter table aa_inventoryclass add column if not exists code varchar(200), add column if not exists name varchar(200),
+  add column if not exists idparent varchar(36), add column if not exists depth int, add column if not exists inid varchar(500);
+alter table aa_inventory add column if not exists idinventoryclass varchar(36);

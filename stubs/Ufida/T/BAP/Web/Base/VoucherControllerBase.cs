@@ -1,7 +1,8 @@
 // Stand-in for the platform's voucher (card) page controller (Ufida.T.BAP.Web.Base.VoucherControllerBase<TService,TDTO>): the card's DTO and
 // service, the steps the host runs (Init, InitTemplateInfo, CollectControls, InitStaticVoucherTemplate, InitCulture, ImportJsFile,
 // RegisterClientEvent, the Set*State steps), the client script it renders, and the ajax actions ("<Action>Action" methods marked
-// [AjaxAction], else ExecuteAjaxAction) the page's script sends. The steps' own page work (the platform's card model) is absent.
+// [AjaxAction], else ExecuteAjaxAction) the page's script sends. Execute runs the steps over the view's controls, with the voucher
+// template its view set names, and puts the scripts on the view; the platform's own card model is absent.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,7 +13,7 @@ using Ufida.T.EAP.SystemObject;
 
 namespace Ufida.T.BAP.Web.Base
 {
-    public class VoucherControllerBase<TService, TDTO> : Page where TService : class where TDTO : Ufida.T.EAP.Domains.DTO
+    public class VoucherControllerBase<TService, TDTO> : Page, IController where TService : class where TDTO : Ufida.T.EAP.Domains.DTO
     {
         public VoucherControllerBase()
         {
@@ -75,6 +76,25 @@ namespace Ufida.T.BAP.Web.Base
             ControllerContext = context;
         }
 
+        /// <summary>Runs the card's steps over the view, then puts its script files and scripts on the view.</summary>
+        public void Execute(ControllerContext context)
+        {
+            Init(context);
+            InitTemplateInfo();
+            CollectControls(context.ViewControls);
+            InitStaticVoucherTemplate();
+            InitCulture();
+            ImportJsFile();
+            RegisterClientEvent();
+            SetRegisterClientObjectParam(new Dictionary<string, string>());
+            SetVoucherState();
+            SetVoucherControlState();
+            SetToolbarState();
+            foreach (string file in JsFiles)
+                context.View.ClientScript.RegisterClientScriptInclude(file, Ufida.T.BAP.Web.Util.UrlInfo.GetRelationPath() + file);
+            context.View.ClientScript.RegisterStartupScript(GetType(), "controller", string.Join("\n", JsRender.ToArray()), true);
+        }
+
         protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
         {
         }
@@ -107,8 +127,12 @@ namespace Ufida.T.BAP.Web.Base
         {
         }
 
+        /// <summary>The voucher template that the view set names.</summary>
         protected virtual void InitTemplateInfo()
         {
+            string name;
+            if (ControllerContext != null && ControllerContext.Parameters.TryGetValue(ControllerContext.VoucherNameParameter, out name))
+                VoucherInfo = ((Ufida.T.EAP.Interface.IVoucherService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService))).getVoucherInfo(name) ?? VoucherInfo;
         }
 
         protected virtual void InitCulture()

@@ -199,8 +199,7 @@ namespace Ufida.T.BAP.Web.Report
             Init(context);
             SetCtxStateWhenViewInit(Context.CtxState);
             InitSearchInfo();
-            foreach (SearchPlanItem item in Context.SearchPlanInfo.SearchPlanItems)
-                SearchControl.FilterControls.Add(FilterOf(item));
+            SearchManager.BindSearchPlan(Context.SearchPlanInfo);
             InitPage();
             RegisterEventAndHandleSimpleSearch();
             if (CurrentSearchStyle != SearchStyle.Simple)
@@ -222,34 +221,6 @@ namespace Ufida.T.BAP.Web.Report
                 Context.ReportService.EditReportSolution(Context.ReportSolution);
             if (Session != null)
                 Session[GetType().FullName] = this;
-        }
-
-        /// <summary>The filter of a plan item, edited by the control its search item names.</summary>
-        private static Ufida.T.EAP.SearchControl.FilterControl FilterOf(SearchPlanItem item)
-        {
-            ControlType type = item.SearchItem == null ? ControlType.TextBox : item.SearchItem.CtrlInfo.ControlType;
-            Func<Control> editor;
-            switch (type)
-            {
-                case ControlType.Reference: case ControlType.ReferenceGrid: case ControlType.Combo: case ControlType.ComboBox: case ControlType.ComboBoxList:
-                case ControlType.EnumComboBox: case ControlType.Select:
-                    editor = () => new Ufida.T.EAP.WebControls.RefComboBox { Value = item.BeginValue, Text = item.BeginText }; break;
-                case ControlType.MultiRefTextBox:
-                    editor = () => new Ufida.T.EAP.WebControls.MultiRefTextBox { Value = item.BeginValue, Text = item.BeginText }; break;
-                case ControlType.CheckBox: case ControlType.Bool:
-                    editor = () => new System.Web.UI.WebControls.CheckBox { Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase) }; break;
-                case ControlType.NumberEdit:
-                    editor = () => new Ufida.T.EAP.WebControls.NumTextBox { Value = item.BeginValue }; break;
-                case ControlType.DateTime: case ControlType.DatePicker: case ControlType.DateTimeWithTime: case ControlType.DateRangeDropDown:
-                    editor = () => new Ufida.T.EAP.WebControls.DateSelectDropDown { Value = item.BeginValue, Value2 = item.EndValue }; break;
-                default:
-                    editor = () => new System.Web.UI.WebControls.TextBox { Text = item.BeginValue }; break;
-            }
-            bool between = item.SearchItem != null && item.SearchItem.IsBetween;
-            var filter = new Ufida.T.EAP.SearchControl.FilterControl { ID = item.FieldName, FieldName = item.FieldName, PlanItem = item, BeginControl = editor() };
-            if (between)
-                filter.EndControl = editor();
-            return filter;
         }
 
         private static string ToQueryString(System.Collections.Specialized.NameValueCollection values)

@@ -1,5 +1,8 @@
 // Stand-in for the platform's search manager of a report page (Ufida.T.BAP.Web.Report.SearchManager): the search's
-// name, its control, and the filter controls by field name.
+// name, its control, and the filter controls by field name, one a plan item.
+using System;
+using System.Web.UI;
+using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.SearchControl;
 
 namespace Ufida.T.BAP.Web.Report
@@ -25,6 +28,43 @@ namespace Ufida.T.BAP.Web.Report
         {
             FilterControl filter = SearchControl.FilterControls[fieldName];
             return filter == null ? null : filter.BeginControl as T;
+        }
+
+        /// <summary>Takes the plan's items as the search's filters.</summary>
+        public void BindSearchPlan(SearchPlanInfo plan)
+        {
+            foreach (SearchPlanItem item in plan.SearchPlanItems)
+                SearchControl.FilterControls.Add(FilterOf(item));
+        }
+
+        /// <summary>The filter of a plan item, edited by the control its search item names.</summary>
+        private static FilterControl FilterOf(SearchPlanItem item)
+        {
+            ControlType type = item.SearchItem == null ? ControlType.TextBox : item.SearchItem.CtrlInfo.ControlType;
+            Func<Control> editor;
+            switch (type)
+            {
+                case ControlType.Combo:
+                    editor = () => new Ufida.T.EAP.WebControls.TextComboBox { Value = item.BeginValue, Text = item.BeginText }; break;
+                case ControlType.Reference: case ControlType.ReferenceGrid: case ControlType.ComboBox: case ControlType.ComboBoxList:
+                case ControlType.EnumComboBox: case ControlType.Select:
+                    editor = () => new Ufida.T.EAP.WebControls.RefComboBox { Value = item.BeginValue, Text = item.BeginText }; break;
+                case ControlType.MultiRefTextBox:
+                    editor = () => new Ufida.T.EAP.WebControls.MultiRefTextBox { Value = item.BeginValue, Text = item.BeginText }; break;
+                case ControlType.CheckBox: case ControlType.Bool:
+                    editor = () => new System.Web.UI.WebControls.CheckBox { Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase) }; break;
+                case ControlType.NumberEdit:
+                    editor = () => new Ufida.T.EAP.WebControls.NumTextBox { Value = item.BeginValue }; break;
+                case ControlType.DateTime: case ControlType.DatePicker: case ControlType.DateTimeWithTime: case ControlType.DateRangeDropDown:
+                    editor = () => new Ufida.T.EAP.WebControls.DateSelectDropDown { Value = item.BeginValue, Value2 = item.EndValue }; break;
+                default:
+                    editor = () => new System.Web.UI.WebControls.TextBox { Text = item.BeginValue }; break;
+            }
+            bool between = item.SearchItem != null && item.SearchItem.IsBetween;
+            var filter = new FilterControl { ID = item.FieldName, FieldName = item.FieldName, PlanItem = item, BeginControl = editor() };
+            if (between)
+                filter.EndControl = editor();
+            return filter;
         }
 
         public void SaveCommonSearch()

@@ -1,7 +1,7 @@
 // Stand-in for the platform's voucher list controller (Ufida.T.BAP.Web.Voucher.VoucherList.VoucherListController<TService, TDTO>):
 // the list's grid, paging and search SQL, the steps the page runs (Init, InitControl, InitGrid, InitColumnSet, InitSearchSql,
-// CollectControls, GetGridData, the posted and ajax actions), and the view it writes to. The platform's own list page is
-// absent, so the base steps do nothing.
+// CollectControls, GetGridData, the posted and ajax actions), and the view it writes to. Execute runs the steps over the view's
+// controls with the filters of the search its view set names, and shows the page of rows it finds in the view's grid.
 using System.Collections.Generic;
 using System.Web.UI;
 using Ufida.T.BAP.Web.Base.Action;
@@ -10,7 +10,7 @@ using Ufida.T.EAP.Data;
 
 namespace Ufida.T.BAP.Web.Voucher.VoucherList
 {
-    public class VoucherListController<TService, TDTO>
+    public class VoucherListController<TService, TDTO> : Ufida.T.BAP.Web.Base.IController
     {
         /// <summary>The menu code of the list.</summary>
         public string BusinessCode { get; set; }
@@ -51,6 +51,32 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherList
         {
         }
 
+        /// <summary>Runs the list's steps over the view (its filters the user's current plan of the view's search) and binds the page
+        /// of rows to the grid.</summary>
+        public void Execute(Ufida.T.BAP.Web.Base.ControllerContext context)
+        {
+            View = context.View;
+            Init(context);
+            CollectControls(context.ViewControls);
+            string searchName;
+            if (context.Parameters.TryGetValue(Ufida.T.BAP.Web.Base.ControllerContext.SearchNameParameter, out searchName))
+            {
+                SearchManager.SearchName = searchName;
+                var service = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
+                SearchManager.BindSearchPlan(service.GetCurrentSearchPlan(searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.common, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID()));
+            }
+            InitControl();
+            InitGrid();
+            InitColumnSet();
+            InitSearchSql();
+            ImportJsFile();
+            RegisterClientEvent();
+            RegisterAjaxMethod();
+            UFTable rows = GetGridData() ?? FindPage(null, SearchSql);
+            if (Grid != null && rows != null)
+                Grid.DataSource = rows.DataTable;
+        }
+
         protected virtual void InitControl()
         {
         }
@@ -79,8 +105,12 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherList
         {
         }
 
+        /// <summary>The view's grid.</summary>
         protected virtual void CollectControls(Dictionary<string, Control> viewControls)
         {
+            Control grid;
+            if (viewControls.TryGetValue("grid", out grid))
+                Grid = grid as Ufida.T.EAP.WebControls.Grid.TongGrid;
         }
 
         protected virtual UFTable GetGridData()

@@ -546,3 +546,5 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (BAPView/BaseInfoCard.aspx, BaseInfoList.aspx) the controller of a menu's view (ViewSetDTO.ViewController)
+alter table eap_viewset add column if not exists viewcontroller varchar(200);

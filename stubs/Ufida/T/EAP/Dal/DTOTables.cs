@@ -42,6 +42,8 @@ namespace Ufida.T.EAP.Dal
             { "ReportTemplate", "eap_reporttemplate" }, { "ReportSolution", "eap_reportsolution" }, { "ReportTableCol", "eap_reporttablecol" },
             { "CarriedItemInfo", "eap_reportcarrieditem" }, { "ReportUserCarriedItemDTO", "eap_reportusercarrieditem" },
             { "ReportRelationEntityDTO", "eap_reportrelationentity" },
+            // 082 retail archives (members and their levels)
+            { "MemberTypeDTO", "aa_dr_membertype" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>

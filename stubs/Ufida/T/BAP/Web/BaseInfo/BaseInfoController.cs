@@ -3,6 +3,7 @@
 // the card's "dto" given as the TDTO), the steps the host runs and the voucher template the card or list shows.
 using System;
 using System.Collections.Generic;
+using System.Web;
 using System.Web.UI;
 using Newtonsoft.Json.Linq;
 using Ufida.T.BAP.Base;
@@ -29,10 +30,16 @@ namespace Ufida.T.BAP.Web.BaseInfo
         public string ControllerConfigFolder { get; set; }
         public object InitArgument { get; set; }
         public string BusinessCode { get; set; }
-        public string SearchSql { get; set; }
+        public string SearchSql { get; set; } = "";
         public List<string> JsRender { get; private set; } = new List<string>();
         public bool IsModalDialog { get; set; }
         public bool HasHelpLink { get; set; }
+
+        /// <summary>The request, also when the ajaxpro handler made the controller outside a page request.</summary>
+        public new HttpRequest Request
+        {
+            get { return HttpContext.Current.Request; }
+        }
 
         /// <summary>The page the controller drives.</summary>
         public Page View
@@ -112,12 +119,33 @@ namespace Ufida.T.BAP.Web.BaseInfo
         {
         }
 
+        /// <summary>The actions of the page's tree (a controller that is an ITree): "GetTreeData" (the nodes under "value" at
+        /// "level"), "DeleteTreeNode" and "TreeNodeClick" (the controller's AjaxClickEvent with the request data).</summary>
         protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
         {
+            Ufida.T.BAP.Web.Base.ITree tree = this as Ufida.T.BAP.Web.Base.ITree;
+            if (tree == null)
+                return;
+            Dictionary<string, object> data = ctx.RequestData;
+            if (Action == "GetTreeData")
+                ctx.ResponseData.Data = tree.GetData(data.ContainsKey("value") ? data["value"] : "root", data.ContainsKey("level") ? Convert.ToInt32(data["level"]) : 0);
+            else if (Action == "DeleteTreeNode")
+                tree.Delete(data["value"], data.ContainsKey("level") ? Convert.ToInt32(data["level"]) : 0);
+            else if (Action == "TreeNodeClick")
+            {
+                try
+                {
+                    ctx.ResponseData = (ResponseData)GetType().GetMethod("AjaxClickEvent", new[] { typeof(Dictionary<string, object>) }).Invoke(this, new object[] { data });
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
         }
 
         /// <summary>The ajax call of the page's script: sets Action and the request data (a posted "dto" becomes the TDTO), runs
-        /// InitAjaxProcess, then the action (the card's and list's own ones in RunAction, else ExecuteAjaxAction).</summary>
+        /// InitAjaxProcess, then the page's ExecuteAjaxAction (the card's and list's own actions are in their bases').</summary>
         [AjaxPro.AjaxMethod]
         public virtual ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
         {
@@ -133,14 +161,8 @@ namespace Ufida.T.BAP.Web.BaseInfo
             data["Action"] = action;
             AjaxActionContext = new AjaxActionContext { RequestData = data };
             InitAjaxProcess(data);
-            if (!RunAction(action, AjaxActionContext))
-                ExecuteAjaxAction(AjaxActionContext);
+            ExecuteAjaxAction(AjaxActionContext);
             return AjaxActionContext.ResponseData;
-        }
-
-        protected virtual bool RunAction(string action, AjaxActionContext ctx)
-        {
-            return false;
         }
 
         public virtual TDTO FindById(object id)
@@ -197,6 +219,57 @@ namespace Ufida.T.BAP.Web.BaseInfo
 
         protected virtual void RegisterAjaxMethod()
         {
+        }
+
+        /// <summary>The card's or list's own part of the page's steps (the DTO it shows, its rows).</summary>
+        protected virtual void LoadView()
+        {
+        }
+
+        /// <summary>What the page shows besides the controller's states: the card's DTO, the list's rows.</summary>
+        protected virtual object ViewData
+        {
+            get { return null; }
+        }
+
+        /// <summary>The page's steps when a BAPView page runs the controller: the voucher template (the template id's, through
+        /// IVoucherService) and the controller's steps around LoadView.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Init(new Ufida.T.BAP.Web.Base.ControllerContext());
+            InitCulture();
+            ImportJsFile();
+            InitTemplateInfo();
+            var vouchers = ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)) as Ufida.T.EAP.Interface.IVoucherService;
+            VoucherInfo = (vouchers == null ? null : vouchers.getVoucherInfo(GetTemplateId())) ?? VoucherInfo;
+            InitStaticVoucherTemplate();
+            InitFunction();
+            LoadRef();
+            LoadView();
+            SetState();
+            RegisterClientEvent();
+            RegisterAjaxMethod();
+        }
+
+        /// <summary>A plain page: the ajaxpro proxy of the controller, its script files, and as "BAPView" what it shows (client
+        /// object, template, data, toolbar and control states, tree, scripts to run).</summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            string root = HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/";
+            var scripts = new List<string> { "ajaxpro/core.ashx", "ajaxpro/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx" };
+            scripts.AddRange(JsFiles);
+            var client = (Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute));
+            Ufida.T.BAP.Web.Base.ITree tree = this as Ufida.T.BAP.Web.Base.ITree;
+            var view = new Dictionary<string, object>
+            {
+                { "ClientObject", client == null ? null : client.ClientObjectName }, { "Template", GetTemplateId() }, { "Data", ViewData },
+                { "Functions", UiFunction.States }, { "Tree", tree == null || !tree.Visible ? null : tree.GetData("root", 0) }, { "Script", JsRender }
+            };
+            writer.Write("<!DOCTYPE html><html><head><title>" + HttpUtility.HtmlEncode(VoucherInfo.Title) + "</title>");
+            foreach (string script in scripts)
+                writer.Write("<script type=\"text/javascript\" src=\"" + HttpUtility.HtmlAttributeEncode(script.StartsWith("~/") ? root + script.Substring(2) : root + script) + "\"></script>");
+            writer.Write("</head><body><script type=\"text/javascript\">var BAPView=" + AjaxPro.JavaScriptSerializer.Serialize(view).Replace("</", "<\\/") + ";</script></body></html>");
         }
     }
 }

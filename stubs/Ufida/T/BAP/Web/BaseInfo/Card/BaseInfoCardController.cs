@@ -1,6 +1,7 @@
 // Stand-in for the platform's archive card controller (Ufida.T.BAP.Web.BaseInfo.Card.BaseInfoCardController<TService,TDTO>): the
 // card's DTO (new from GetInstance(InitArgument), or the posted "dto"), its actions New / Load / Save (Create for a new DTO, else
-// Update) / Delete, and the card steps the host runs around them (the platform's rendering of the card is absent).
+// Update) / Delete in the base ExecuteAjaxAction that the page's own calls, and the card steps the host runs around them: on a
+// BAPView page the card is loaded (the query string's "ID") or new, then its voucher, control, toolbar and voucher-state steps run.
 using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Domains;
 
@@ -63,9 +64,9 @@ namespace Ufida.T.BAP.Web.BaseInfo.Card
         {
         }
 
-        protected override bool RunAction(string action, AjaxActionContext ctx)
+        protected override void ExecuteAjaxAction(AjaxActionContext ctx)
         {
-            switch (action)
+            switch (Action)
             {
                 case "New":
                     SetDTO(GetInstance(InitArgument));
@@ -85,10 +86,36 @@ namespace Ufida.T.BAP.Web.BaseInfo.Card
                     Delete(GetDTO());
                     break;
                 default:
-                    return false;
+                    base.ExecuteAjaxAction(ctx);
+                    break;
             }
-            ctx.ResponseData.Data = ViewDto;
-            return true;
+        }
+
+        /// <summary>The action's answer: what the action set, else the DTO the card shows.</summary>
+        public override ResponseData ExecuteAjaxActionInternal(string action, System.Collections.Generic.Dictionary<string, object> data)
+        {
+            ResponseData response = base.ExecuteAjaxActionInternal(action, data);
+            if (response.Data == null)
+                response.Data = ViewDto;
+            return response;
+        }
+
+        protected override void LoadView()
+        {
+            string id = GetQueryString("ID");
+            ExecuteAjaxActionInternal(string.IsNullOrEmpty(id) ? "New" : "Load", new System.Collections.Generic.Dictionary<string, object> { { "ID", id } });
+            InitVoucher();
+            InitControl();
+            SetVoucherState();
+            SetToolbarState();
+            SetVoucherControlState();
+            SetVoucherLayout();
+            SaveStateToView();
+        }
+
+        protected override object ViewData
+        {
+            get { return new { Dto = ViewDto, State = State.ToString(), Controls = ControlStates, Tip = ActionFinishTip }; }
         }
 
         /// <summary>The DTO the card shows.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the platform's archive list controller (Ufida.T.BAP.Web.BaseInfo.List.BaseInfoListController<TService,TDTO>): the
 // list's filter (DefaultWhereSql, SearchSql, OrderSql), its paging (PageIndex, PageSize) and the page of rows FindPage reads through
-// the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql).
+// the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql). On a BAPView page the list runs
+// InitSearchSql and shows the first page of its search.
 using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Data;
 
@@ -43,12 +44,25 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             return table;
         }
 
-        protected override bool RunAction(string action, AjaxActionContext ctx)
+        protected override void ExecuteAjaxAction(AjaxActionContext ctx)
         {
-            if (action != "Search")
-                return false;
-            ctx.ResponseData.Data = FindPage("*", string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql);
-            return true;
+            if (Action == "Search")
+                ctx.ResponseData.Data = FindPage("*", string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql);
+            else
+                base.ExecuteAjaxAction(ctx);
+        }
+
+        private object rows;
+
+        protected override void LoadView()
+        {
+            InitSearchSql();
+            rows = ExecuteAjaxActionInternal("Search", new System.Collections.Generic.Dictionary<string, object>()).Data;
+        }
+
+        protected override object ViewData
+        {
+            get { return rows; }
         }
 
         /// <summary>The service of the list's search (its search plans).</summary>

@@ -45,6 +45,8 @@ namespace Ufida.T.EAP.Dal
             { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
             { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
             { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" },
+            // 082 retail archives (members and their levels)
+            { "MemberTypeDTO", "aa_dr_membertype" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>

@@ -665,11 +665,16 @@ insert into eap_viewset (id, name, title, viewurl, viewcontroller) values
   ('viewset-sa-customercentre', 'queryCustomerListView', '客户业务中心', 'SA/CharacterCentre/CustomerBusinessCentre.aspx',
    'Ufida.T.SA.Report.LANVAVIA.CustomerListController, Ufida.T.SA.Report.LANVAVIA'),
   ('viewset-aa-inventorycentre', 'voucherTreeView', '存货中心', 'BaseInfo/InventoryCentre.aspx',
-   'Ufida.T.ST.Report.LANVAVIA.InventoryCentreController, Ufida.T.ST.Report.LANVAVIA')
+   'Ufida.T.ST.Report.LANVAVIA.InventoryCentreController, Ufida.T.ST.Report.LANVAVIA'),
+  ('viewset-sa-inventorycentre', 'queryInventoryListView', '存货业务中心', 'SA/CharacterCentre/InventoryBusinessCentre.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.InventoryListController, Ufida.T.SA.Report.LANVAVIA'),
+  ('viewset-sa-salepricedetail', 'salePriceDetailView', '销售价格明细', 'SA/SalePriceQuery/SalePriceDetailRpt.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.SalePriceListController, Ufida.T.SA.Report.LANVAVIA')
   on conflict do nothing;
 insert into eap_viewsetitem (id, idviewset, name, parametercode, parametervalue) values
   ('viewset-sa-customercentre-search', 'viewset-sa-customercentre', 'SearchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'SA_CustomerBusinessCentre'),
-  ('viewset-aa-inventorycentre-voucher', 'viewset-aa-inventorycentre', 'VoucherName', '2459037C-69CC-40EA-8C36-91D3CCA74E78', 'InventoryCentre')
+  ('viewset-aa-inventorycentre-voucher', 'viewset-aa-inventorycentre', 'VoucherName', '2459037C-69CC-40EA-8C36-91D3CCA74E78', 'InventoryCentre'),
+  ('viewset-sa-inventorycentre-search', 'viewset-sa-inventorycentre', 'SearchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'SA_InventoryBusinessCentre')
   on conflict do nothing;
 -- the inventory centre's card (030, InventoryCentreController): the read-only item card
 insert into eap_voucher (id, code, name, title, dtoname, voucherstyle) values

@@ -21,9 +21,20 @@ namespace Ufida.T.BAP.Web.Base
             get { return GetType().Name; }
         }
 
+        /// <summary>The view's controls by their ids (a page of the view's own names them itself).</summary>
         protected virtual Dictionary<string, Control> CollectControls()
         {
-            return new Dictionary<string, Control>();
+            var controls = new Dictionary<string, Control>();
+            var pending = new Stack<Control>(Controls.Cast<Control>());
+            while (pending.Count > 0)
+            {
+                Control control = pending.Pop();
+                if (!string.IsNullOrEmpty(control.ID))
+                    controls[control.ID] = control;
+                foreach (Control child in control.Controls)
+                    pending.Push(child);
+            }
+            return controls;
         }
 
         /// <summary>The controller the view set of this view names, with the set's parameters in the context; null when none names one.</summary>

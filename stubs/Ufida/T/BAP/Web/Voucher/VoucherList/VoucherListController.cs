@@ -56,8 +56,8 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherList
         public void Execute(Ufida.T.BAP.Web.Base.ControllerContext context)
         {
             View = context.View;
-            Init(context);
             CollectControls(context.ViewControls);
+            Init(context);
             string searchName;
             if (context.Parameters.TryGetValue(Ufida.T.BAP.Web.Base.ControllerContext.SearchNameParameter, out searchName))
             {

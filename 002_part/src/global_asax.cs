@@ -56,7 +56,7 @@ public class global_asax : System.Web.HttpApplication
     void Application_Error(object sender, EventArgs e)
     {
         //在出现未处理的错误时运行的代码
-        Server.Transfer("Error.aspx");        
+        Server.Transfer("~/Error.aspx");        
     }
 
 

@@ -27,10 +27,8 @@ public partial class AM_Asset_frm_DeleteAlert : System.Web.UI.Page
     {
         IAMCommonService commonService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IAMCommonService)) as IAMCommonService;
 
-        // Each value is passed whole as a single array element, so a query parameter holding
-        // several IDs or codes is never split here.
-        string[] ids=new string[] {QueryString["IDs"]};
-        string[] codes= new string[]{QueryString["Codes"]};
+        string[] ids=QueryString["IDs"].Split(',');
+        string[] codes=QueryString["Codes"].Split(',');
         string voucherType=QueryString["VoucherType"];
         IList lstVoucherInfo=commonService.GetVoucherInfoAfterVoucher(ids,codes,voucherType);
 

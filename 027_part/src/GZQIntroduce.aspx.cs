@@ -77,7 +77,7 @@ public partial class GZQIntroduce : CSPPageBase,IRequiresSessionState
         
         //检测当前用户公众平台开通情况
         CSPUserRelationDTO userRalationObj = UserRelationObj;
-        if (userRalationObj != null && userRalationObj.BindState == CSPUserBindSate.UnBind) 
+        if (userRalationObj != null && userRalationObj.BindState == CSPUserBindSate.ACCEPT) 
             return true;
         else return false;
     }

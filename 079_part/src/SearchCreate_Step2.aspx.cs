@@ -603,7 +603,7 @@ public class FormReport_SearchCreate_Step2 : FormReportControlerBase
             return false;
         }
         Uri absolute;
-        if (Uri.TryCreate(url, UriKind.Absolute, out absolute))
+        if (Uri.TryCreate(url, UriKind.Absolute, out absolute) && !absolute.IsFile)
         {
             return (absolute.Scheme == Uri.UriSchemeHttp || absolute.Scheme == Uri.UriSchemeHttps)
                 && string.Equals(absolute.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase);

@@ -1,5 +1,5 @@
 // Stand-in implementation of the user-enumeration service (IEnumService): the items are rows of eap_enumitem. The import/export
-// of enumerations is not stood in.
+// of enumerations is not stood in. Each enumeration read is kept in the platform's enumeration cache (DataCache.EnumCache).
 using System;
 using System.Collections;
 using System.Data;
@@ -79,6 +79,12 @@ namespace Ufida.T.EAP.Interface
                 return null;
             var result = new EnumObj { ID = table.Rows[0]["id"], Name = table.Rows[0]["name"] as string, Title = table.Rows[0]["title"] as string };
             result.Items.AddRange(Items("upper(e.name) = upper(@v1)", enumName, null));
+            // what is read is kept in the enumeration cache, in place of an older copy
+            lock (Ufida.UESP.Platform.Core.Pub.DataCache.EnumCache.EnumList)
+            {
+                Ufida.UESP.Platform.Core.Pub.DataCache.EnumCache.EnumList.RemoveAll(e => string.Equals(Convert.ToString(e.ID), Convert.ToString(result.ID), StringComparison.OrdinalIgnoreCase));
+                Ufida.UESP.Platform.Core.Pub.DataCache.EnumCache.EnumList.Add(result);
+            }
             return result;
         }
 

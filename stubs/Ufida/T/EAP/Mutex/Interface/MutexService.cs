@@ -197,11 +197,15 @@ namespace Ufida.T.EAP.Mutex.Interface
             return taskId == null || taskId == DBNull.Value ? Guid.NewGuid().ToString() : taskId.ToString();
         }
 
-        /// <summary>Takes the function for the task (a MutexException when another session holds a function it excludes).</summary>
+        /// <summary>Takes the function for the task (a MutexException when another session holds a function it excludes); the state
+        /// says whether the task now holds it (eap_usefunctionlog).</summary>
         public void IsMutex(string taskId, string functionTag, out bool mutexState)
         {
             ApplyFunctions(new[] { functionTag }, HttpContext.Current.Request.Url.PathAndQuery, taskId);
-            mutexState = true;
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@taskid", taskId);
+            session.addParamenter("@functiontag", functionTag);
+            mutexState = session.getCount("eap_usefunctionlog", "taskid = @taskid and functiontag = @functiontag") > 0;
         }
     }
 }

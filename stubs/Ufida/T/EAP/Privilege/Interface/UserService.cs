@@ -21,11 +21,18 @@ namespace Ufida.T.EAP.Privilege.Interface
                 user = HttpContext.Current.Session["UserInfo"] as UserInfo;
         }
 
-        /// <summary>The menu rows (columns SupMenuID, Order, IsItemGroup, EndGrade, Code, Name, RequestUrl, ShortCut).</summary>
+        /// <summary>The menu rows the user may see (columns SupMenuID, Order, IsItemGroup, EndGrade, Code, Name, RequestUrl, ShortCut):
+        /// an administrator every menu; another user the menus of his function rights (eap_functionauth) and the menus above them.</summary>
         public UFTable GetUserMenu(string userId, AccountCharacterEnum accountCharacter)
         {
-            return new UFTable(DBSessionFactory.getDBSession().findDataTable("select supmenuid as \"SupMenuID\", sortno as \"Order\", isitemgroup as \"IsItemGroup\","
-                + " endgrade as \"EndGrade\", code as \"Code\", name as \"Name\", requesturl as \"RequestUrl\", shortcut as \"ShortCut\" from eap_menu"));
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@userid", userId);
+            return new UFTable(session.findDataTable("with recursive allowed (code, supmenuid) as ("
+                + " select m.code, m.supmenuid from eap_menu m where exists (select 1 from eap_user u where u.id = @userid and u.isadmin = 1)"
+                + " or exists (select 1 from eap_functionauth a where a.userid = @userid and lower(a.menucode) = lower(m.code))"
+                + " union select p.code, p.supmenuid from eap_menu p join allowed c on p.code = c.supmenuid)"
+                + " select supmenuid as \"SupMenuID\", sortno as \"Order\", isitemgroup as \"IsItemGroup\", endgrade as \"EndGrade\", code as \"Code\","
+                + " name as \"Name\", requesturl as \"RequestUrl\", shortcut as \"ShortCut\" from eap_menu where code in (select code from allowed)"));
         }
 
         public Ufida.T.EAP.Privilege.DTO.UserDTO GetCurrentUser()

@@ -36,7 +36,11 @@ namespace Ufida.T.BAP.Web.Report
             string reportName = Request.QueryString["ReportName"];
             IReportQuery factory = ReportClasses.FindFactory(reportName);
             if (factory == null)
-                throw new HttpException(404, "No report is named " + reportName);
+            {
+                Response.StatusCode = 404;
+                Response.Write("No report is named " + Encode(reportName));
+                Response.End();
+            }
             Type controllerType = ReportClasses.Find(reportName, t => typeof(ReportWithSimpleSearch).IsAssignableFrom(t)) ?? typeof(ReportBasic);
             Controller = (ReportWithSimpleSearch)Activator.CreateInstance(controllerType, true);
             Controller.UIPage = this;

@@ -650,3 +650,65 @@ create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) prima
   refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
   begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
   ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
+-- (082 / 001 retail: IMember, IStore, IMemberBatchAdd, POS sync) a member card's state, balances and written-card flag, its store and
+-- the voucher it was made from; the card-state log; the member voucher type's code rule; the database's balance encryption function
+-- (balances are kept as text here)
+alter table aa_member add column if not exists memberstate varchar(36);
+alter table aa_member add column if not exists balancestorage varchar(100);
+alter table aa_member add column if not exists balanceinteforstorage numeric(28,8);
+alter table aa_member add column if not exists iswritedcard int default 0;
+alter table aa_member add column if not exists effectivedate timestamp;
+alter table aa_member add column if not exists expirationdate timestamp;
+alter table aa_member add column if not exists idstore varchar(36);
+alter table aa_member add column if not exists sourcevoucherid varchar(36);
+alter table aa_member add column if not exists sourcevouchertype varchar(36);
+alter table aa_member add column if not exists isfromes int default 0;
+create table if not exists aa_dr_membercardlog (id varchar(36) primary key, idmember varchar(36), action varchar(50), memberstate varchar(36),
+  incomeitem varchar(36), balancestorage varchar(100), logtime timestamp);
+alter table sm_vouchertype add column if not exists isautoencoding int default 0;
+alter table sm_vouchertype add column if not exists iseditable int default 1;
+alter table sm_vouchertype add column if not exists serialnolength int default 4;
+create or replace function dr_fn_storageencrypt(value varchar, decrypt int) returns varchar as $$ select value $$ language sql immutable;
+-- (053 UserCard, 082) the user's marketing organisation, the persons a user is made for (IPersonService), and the organisations
+-- above each organisation, itself included (AA_ParentMarketingOrgan: StoreList's tree filter)
+alter table eap_user add column if not exists idmarketingorgan varchar(36);
+create table if not exists aa_person (id varchar(36) primary key, code varchar(50), name varchar(200));
+alter table aa_marketingorgan add column if not exists disabled int default 0;
+alter table aa_marketingorgan add column if not exists isendnode int default 1;
+create or replace view aa_parentmarketingorgan as with recursive up(idson, idparent) as
+  (select id, id from aa_marketingorgan union all select up.idson, m.idparent from up join aa_marketingorgan m on m.id = up.idparent where m.idparent is not null)
+  select idparent, idson from up;
+-- (082 stores, bank accounts and member batches; 009 barcode schemes) stores and the rows of their details that the store list joins,
+-- settle styles, warehouses and bank accounts of a store's card, a marketing organisation's partner, batches of new members, and
+-- barcode schemes with their fields and the scheme of an inventory
+create table if not exists aa_dr_store (id varchar(36) primary key, code varchar(50), name varchar(200), storetype varchar(36), idcustomer varchar(36),
+  idmarketingorgan varchar(36), disabled int default 0, ts varchar(30));
+create table if not exists aa_dr_store_pos (id varchar(36) primary key, idstoredto varchar(36), code varchar(50), name varchar(200));
+create table if not exists aa_dr_store_settlestyle (id varchar(36) primary key, idstoredto varchar(36), idsettlestyle varchar(36), idbankaccount varchar(36));
+create table if not exists aa_dr_store_cashshield (id varchar(36) primary key, idstoredto varchar(36));
+create table if not exists aa_dr_store_shift (id varchar(36) primary key, idstoredto varchar(36), shiftname varchar(36));
+create table if not exists aa_settlestyle (id varchar(36) primary key, code varchar(50), name varchar(200));
+create table if not exists aa_warehouse (id varchar(36) primary key, code varchar(50), name varchar(200), hasposition int default 0);
+create table if not exists aa_bankaccount (id varchar(36) primary key, code varchar(50), name varchar(200), idcurrency int, idmarketingorgan varchar(36),
+  disabled int default 0, virtualpay int default 0);
+alter table aa_marketingorgan add column if not exists idpartner varchar(36);
+create table if not exists aa_dr_memberbatchadd (id varchar(36) primary key, idmembertype varchar(36), idstore varchar(36), quantity int,
+  password varchar(100), effectivedate timestamp, expirationdate timestamp);
+create table if not exists aa_invbarcodesolution (id varchar(36) primary key, code varchar(50), name varchar(200), barcodetype varchar(36));
+create table if not exists aa_invbarcodesolutionitem (id varchar(36) primary key, idsolution varchar(36), name varchar(100), title varchar(100),
+  length int, sequence int);
+alter table aa_inventory add column if not exists idinvbarcodesolution varchar(36);
+-- (001 POSSyncService) what the terminals keep and send: retail document lines, templates, on-hand quantities, members' points, what
+-- a sale's check takes until the sale is saved (stored value paid, promotion quantities), promotions' limits per member, a person's
+-- department
+create table if not exists re_retail_b (id varchar(36) primary key, idretaildto varchar(36), idinventory varchar(36), quantity numeric(28,8), amount numeric(28,8));
+create table if not exists re_postemplate (id varchar(36) primary key, accnum int, idstore varchar(36), posnum varchar(50), data text, ts varchar(30));
+create table if not exists st_currentstock (idinventory varchar(36), idwarehouse varchar(36), basequantity numeric(28,8));
+alter table aa_member add column if not exists balanceintegral numeric(28,8);
+alter table aa_member add column if not exists totalintegral numeric(28,8);
+create table if not exists re_memberintegral (id varchar(36) primary key, idmember varchar(36), integral numeric(28,8), createdate varchar(30),
+  vouchercode varchar(50), type int, idstore varchar(36));
+create table if not exists re_possave (id varchar(36) primary key, storagekey varchar(36), idmember varchar(36), idpromotion varchar(36),
+  amount numeric(28,8), idvoucher varchar(36), created timestamp, done int default 0);
+create table if not exists re_promotionlimit (idsalespromotion_b varchar(36) primary key, limitquantity numeric(28,8));
+alter table aa_person add column if not exists iddepartment varchar(36);

@@ -1029,7 +1029,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
         InitEnableMarket();
         u.EnabledMarketingOrganId = isEnabledMarketingOrgan;
 
-        if (dto.GetFieldValue("IdMarketingOrgan") != null)
+        if (dto.GetFieldValue("IdIdMarketingOrgan") != null)
         {
             u.IdMarketingOrgan = dto.GetFieldValue("IdIdMarketingOrgan").ToString();
         }

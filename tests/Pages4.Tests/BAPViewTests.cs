@@ -32,5 +32,25 @@ namespace Pages4.Tests
             Assert.Contains("{\"Text\":\"TST13 Levels\",\"Value\":\"TST13\"", browser.Text(menus, "{\"action\":\"GetTreeData\",\"data\":{\"value\":\"root\",\"level\":0}}", "ExecuteAjaxActionInternal"));
             Assert.Contains("\"code\":\"TST13\"", browser.Text(menus, "{\"action\":\"TreeNodeClick\",\"data\":{\"NodeValue\":\"root\",\"PageIndex\":1,\"PageSize\":50}}", "ExecuteAjaxActionInternal"));
         }
+
+        /// <summary>The member search dialog and the members a document made (default associate tracking) open from their menu.</summary>
+        [Fact]
+        public void SearchDialogAndLinkedMembersOpen()
+        {
+            SiteFixture.Sql("delete from eap_viewset where idmenu = 'tst-13mm'; delete from aa_member where id = 'tst-13lm';"
+                + " insert into eap_menu (code, name, id) values ('TST13M', 'Members', 'tst-13mm');"
+                + " insert into eap_viewset (id, idmenu, viewcontroller) values ('tst-13v4', 'tst-13mm', 'Ufida.T.AA.DR.LANVAVIA.MemberSearch'),"
+                + " ('tst-13v5', 'tst-13mm', 'Ufida.T.AA.DR.LANVAVIA.MemberDefaultAssociateTrackingController');"
+                + " insert into aa_member (id, code, name, sourcevoucherid, sourcevouchertype) values ('tst-13lm', 'T13LM', 'Lee', 'tst-13rt', 'RE10')");
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            string search = browser.Text("BAPView/Search.aspx?sysId=AADR&mId=TST13M&pId=voucherSearchView&SearchName=AADR_MemberSearch");
+            Assert.Contains("src=\"/BaseInfo/DR/Member/JS/MemberSearch.js\"", search);
+            Assert.Contains("\"SearchName\":\"AADR_MemberSearch\"", search);
+            string linked = browser.Text("BAPView/BaseInfoList.aspx?mId=TST13M&RelationPosition=1&SourceVoucherID=tst-13rt&SourceVoucherType=RE10");
+            Assert.Contains("\"code\":\"T13LM\"", linked);
+            Assert.Contains("\"Functions\":{\"Print\":", linked);
+        }
     }
 }

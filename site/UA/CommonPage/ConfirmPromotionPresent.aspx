@@ -10,7 +10,7 @@
 <asp:Label ID="lblInvTitle" runat="server" />
 <ug:TongGrid ID="grid" runat="server" />
 <uf:TabStrip ID="tabStripPresentScheme" runat="server" />
-<uf:Tab ID="tabSchemeInfo" runat="server" /><uf:Tab ID="tabPresentInfo" runat="server" />
+<uf:Tab ID="tabSchemeInfo" PageViewID="pvSchemeInfo" runat="server" /><uf:Tab ID="tabPresentInfo" PageViewID="pvPresentInfo" runat="server" />
 <uf:MultiPage ID="multiPresentScheme" runat="server" />
 <uf:PageView ID="pvSchemeInfo" runat="server"><ug:TongGrid ID="gridSchemeInfo" runat="server" /></uf:PageView>
 <uf:PageView ID="pvPresentInfo" runat="server">

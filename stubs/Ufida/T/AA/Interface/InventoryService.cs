@@ -14,10 +14,10 @@ namespace Ufida.T.AA.Interface
         {
             return new Ufida.T.EAP.Data.UFTable(DBSessionFactory.getDBSession().findDataTable("select " + fields + " from aa_inventory" + (string.IsNullOrEmpty(where) ? "" : " where " + where)));
         }
+        /// <summary>The item with its barcodes (aa_invbarcode), null if none.</summary>
         public Ufida.T.AA.DTO.InventoryDTO FindById(object id)
         {
-            int count;
-            return FindFirst(out count, new Ufida.T.AA.DTO.InventoryDTO(), "id='" + (id == null ? "" : id.ToString().Replace("'", "''")) + "'", 1);
+            return (Ufida.T.AA.DTO.InventoryDTO)new Ufida.T.EAP.Domains.NewDTOPersister().SearchByID(new Ufida.T.AA.DTO.InventoryDTO(), id);
         }
         /// <summary>The first item that meets the OQL condition (null if none); count is how many do.</summary>
         public Ufida.T.AA.DTO.InventoryDTO FindFirst(out int count, Ufida.T.AA.DTO.InventoryDTO dto, string whereOql, int level)
@@ -31,9 +31,10 @@ namespace Ufida.T.AA.Interface
         {
             return FindList(where);
         }
+        /// <summary>The items that meet the condition, each with its barcodes.</summary>
         public System.Collections.IList FindList(string whereOql)
         {
-            return new Ufida.T.EAP.Domains.NewDTOPersister().Search(new Ufida.T.AA.DTO.InventoryDTO(), new Ufida.T.EAP.Domains.OqlCommand { WhereOql = whereOql });
+            return Ufida.T.EAP.Domains.NewDTOPersister.Find(typeof(Ufida.T.AA.DTO.InventoryDTO), null, whereOql, 2);
         }
         public IList<FreeItemsAvailableDTO> GetFreeEnumAvail(string codeFrom, string idInventory)
         {

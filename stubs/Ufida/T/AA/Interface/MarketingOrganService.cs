@@ -18,9 +18,10 @@ namespace Ufida.T.AA.Interface
             return new NewDTOPersister().SearchByID(new Ufida.T.AA.DTO.MarketingOrganDTO(), id.ToString());
         }
 
+        /// <summary>The fields named of the organisations (IsEndNode, Code, ...) that the where text selects.</summary>
         public Ufida.T.EAP.Data.UFTable FindTable(string selectFields, string where)
         {
-            return new Ufida.T.EAP.Data.UFTable(FindList(selectFields, where));
+            return new Ufida.T.EAP.Data.UFTable(NewDTOPersister.Table(typeof(Ufida.T.AA.DTO.MarketingOrganDTO), selectFields, where));
         }
     }
 }

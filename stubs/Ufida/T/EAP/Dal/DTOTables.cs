@@ -1,7 +1,8 @@
 // Part of the data stand-in (no platform type): where the persister stand-in keeps each DTO type, i.e. the platform's
 // object-relational metadata for the DTOs the parts save: the table of a type, the key by which a child collection's
 // rows point at their parent, the references that forbid a delete, and the columns a type maps to (those of its
-// table that have a public scalar property of the same name; an enumeration item is kept by its id).
+// table that have a public scalar property of the same name; an enumeration item is kept by its id, a DTO reference by its id in
+// the column "id" + the property's name).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -45,8 +46,10 @@ namespace Ufida.T.EAP.Dal
             { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
             { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
             { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" },
-            // 082 retail archives (members and their levels)
-            { "MemberTypeDTO", "aa_dr_membertype" },
+            // 082 retail archives (members and their levels, member batches, stores, partners, bank accounts) and 009 barcodes
+            { "MemberTypeDTO", "aa_dr_membertype" }, { "MemberDTO", "aa_member" }, { "MemberBatchAddDTO", "aa_dr_memberbatchadd" },
+            { "StoreDTO", "aa_dr_store" }, { "PartnerDTO", "aa_partner" }, { "BankAccountDTO", "aa_bankaccount" },
+            { "InventoryDTO", "aa_inventory" }, { "InvBarCodeDTO", "aa_invbarcode" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>
@@ -60,7 +63,7 @@ namespace Ufida.T.EAP.Dal
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },
             { "MenuTreeRelationDTO.FieldAuthDTOs", "IdEap_MenuTreeRelation" }, { "SearchInfoAA.SearchItemAAs", "SearchId" },
             { "SearchInfoAA.SearchItemCtrlInfoAAs", "IdSearchInfo" }, { "SearchInfoAA.SearchPlanInfoAAs", "SearchId" },
-            { "SearchPlanInfoAA.PlanItemAAs", "PlanId" }, { "ReportTemplate.BundleFields", "Ideap_reporttemplate" },
+            { "SearchPlanInfoAA.PlanItemAAs", "PlanId" }, { "InventoryDTO.InvBarCodeDTOs", "IdinventoryDTO" }, { "ReportTemplate.BundleFields", "Ideap_reporttemplate" },
             { "ReportSolution.TableCols", "Ideap_reportsolution" }, { "ReportSolution.ReportFilterItemDTOs", "Ideap_reportsolution" },
             { "ReportSolution.CarriedItemInfos", "Ideap_reportsolution" }, { "ExportMDSolutionDTO.Items", "IdExportMDSolutionDTO" }
         };
@@ -154,7 +157,15 @@ namespace Ufida.T.EAP.Dal
                 foreach (DataColumn column in table.Columns)
                 {
                     PropertyInfo property = t.GetProperty(column.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
-                    if (property != null && property.CanRead && property.GetIndexParameters().Length == 0 && (IsScalar(property.PropertyType) || property.PropertyType == typeof(EnumItem)))
+                    // a reference to another DTO is kept by its id in the column "id" + the property's name (MemberType -> idmembertype)
+                    if (property == null && column.ColumnName.StartsWith("id", StringComparison.OrdinalIgnoreCase))
+                    {
+                        property = t.GetProperty(column.ColumnName.Substring(2), BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+                        if (property != null && !typeof(DTO).IsAssignableFrom(property.PropertyType))
+                            property = null;
+                    }
+                    if (property != null && property.CanRead && property.GetIndexParameters().Length == 0
+                        && (IsScalar(property.PropertyType) || property.PropertyType == typeof(EnumItem) || typeof(DTO).IsAssignableFrom(property.PropertyType)))
                     {
                         result.Add(new KeyValuePair<string, PropertyInfo>(column.ColumnName.ToLowerInvariant(), property));
                         columnTypes[TableOf(t) + "." + column.ColumnName] = column.DataType;

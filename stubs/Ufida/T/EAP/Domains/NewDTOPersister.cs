@@ -342,6 +342,8 @@ namespace Ufida.T.EAP.Domains
                 return DBNull.Value;
             if (value is EnumItem)
                 return ((EnumItem)value).Id;
+            if (value is DTO)
+                return KeyValue(((DTO)value).ID);
             if (value is Guid)
                 return value.ToString();
             if (value is Enum)

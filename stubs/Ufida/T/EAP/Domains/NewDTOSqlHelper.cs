@@ -36,6 +36,9 @@ namespace Ufida.T.EAP.Domains
             {
                 if (column.Key == "id" || (fields != null && fields.Count > 0 && !fields.Any(f => string.Equals(f, column.Key, System.StringComparison.OrdinalIgnoreCase))))
                     continue;
+                // a DTO reference that was not read (null) keeps its column
+                if (typeof(DTO).IsAssignableFrom(column.Value.PropertyType) && column.Value.GetValue(dto, null) == null)
+                    continue;
                 sets.Add("\"" + column.Key + "\"=" + Parameter(session, DTOTables.ForColumn(dto.GetType(), column.Key, NewDTOPersister.ColumnValue(column.Value.GetValue(dto, null)))));
             }
             if (sets.Count == 0)

@@ -18,12 +18,8 @@ namespace Ufida.T.LANVAVIA.Util
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("id", Convert.ToString(id));
             DataTable rows = session.findDataTable("select * from " + table + " where id = @id");
-            if (rows.Rows.Count == 0)
-                return null;
-            var dto = new T();
-            foreach (DataColumn column in rows.Columns)
-                dto.SetFieldValue(column.ColumnName, rows.Rows[0][column] == DBNull.Value ? null : rows.Rows[0][column]);
-            return dto;
+            // each column into the property of its name, as its type (the persister's filling)
+            return rows.Rows.Count == 0 ? null : (T)Ufida.T.EAP.Domains.NewDTOPersister.Fill(typeof(T), rows.Rows[0], 1);
         }
     }
 }

@@ -8,5 +8,8 @@ namespace Ufida.T.AA.DR.DTO
     {
         public Ufida.T.EAP.Domains.EnumItem StoreType { get; set; }
         public Ufida.T.AA.DTO.PartnerDTO Customer { get; set; }
+        /// <summary>The marketing organisation the store belongs to.</summary>
+        public object IdmarketingOrgan { get; set; }
+        public bool Disabled { get; set; }
     }
 }

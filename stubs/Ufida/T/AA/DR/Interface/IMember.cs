@@ -1,9 +1,10 @@
 // Stand-in for the platform's member (loyalty card) service (Ufida.T.AA.DR.Interface.IMember).
 using Ufida.T.AA.DR.DTO;
+using Ufida.T.BAP.Base;
 
 namespace Ufida.T.AA.DR.Interface
 {
-    public interface IMember
+    public interface IMember : IEntityService<MemberDTO>, IEntityFindService<MemberDTO>
     {
         /// <summary>Whether the member's password is the one the DTO carries.</summary>
         bool CheckPwd(MemberDTO member);
@@ -11,14 +12,8 @@ namespace Ufida.T.AA.DR.Interface
         /// <summary>Stores the password the DTO carries as the member's; gives the member back with its new Ts.</summary>
         MemberDTO ChangePwd(MemberDTO member);
 
-        /// <summary>The members (only the fields named) that the where clause selects.</summary>
-        System.Collections.IList FindList(string fields, string where);
-
-        MemberDTO FindById(object id);
         /// <summary>The member with only the fields named.</summary>
         MemberDTO FindById(string fields, object id);
-        MemberDTO FindByIdNoAuth(object id);
-        void Create(MemberDTO member);
         MemberDTO Enabled(MemberDTO member);
         void Enabled(System.Collections.IList ids);
         MemberDTO RecordLoss(MemberDTO member);

@@ -1,6 +1,6 @@
 // Stand-in for the platform's base of the archive (base info) card and list controllers (Ufida.T.BAP.Web.BaseInfo): the entity
 // service (the TService ServiceFactory hands out), the script files, the ajax call the page's script sends (Action + RequestData,
-// the card's "dto" given as the TDTO), the steps the host runs and the voucher template the card or list shows.
+// the card's "dto" given as the TDTO, a list's "dtos" as TDTOs), the steps the host runs and the voucher template the card or list shows.
 using System;
 using System.Collections.Generic;
 using System.Web;
@@ -154,6 +154,8 @@ namespace Ufida.T.BAP.Web.BaseInfo
             {
                 if (data[key] is JObject && string.Equals(key, "dto", StringComparison.OrdinalIgnoreCase))
                     data[key] = ((JObject)data[key]).ToObject<TDTO>();
+                else if (data[key] is JArray && string.Equals(key, "dtos", StringComparison.OrdinalIgnoreCase))
+                    data[key] = ((JArray)data[key]).ToObject<List<TDTO>>();
                 else if (data[key] is JToken)
                     data[key] = ((JToken)data[key]).ToObject<object>();
             }
@@ -162,6 +164,8 @@ namespace Ufida.T.BAP.Web.BaseInfo
             AjaxActionContext = new AjaxActionContext { RequestData = data };
             InitAjaxProcess(data);
             ExecuteAjaxAction(AjaxActionContext);
+            if (AjaxActionContext.Message.Count > 0)
+                AjaxActionContext.ResponseData.Message = AjaxActionContext.Message;
             return AjaxActionContext.ResponseData;
         }
 
@@ -252,24 +256,15 @@ namespace Ufida.T.BAP.Web.BaseInfo
             RegisterAjaxMethod();
         }
 
-        /// <summary>A plain page: the ajaxpro proxy of the controller, its script files, and as "BAPView" what it shows (client
-        /// object, template, data, toolbar and control states, tree, scripts to run).</summary>
+        /// <summary>The page (BAPView/BaseInfoPage.Write): client object, template, data, toolbar states, tree and scripts to run.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
-            string root = HttpRuntime.AppDomainAppVirtualPath.TrimEnd('/') + "/";
-            var scripts = new List<string> { "ajaxpro/core.ashx", "ajaxpro/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx" };
-            scripts.AddRange(JsFiles);
-            var client = (Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute)System.Attribute.GetCustomAttribute(GetType(), typeof(Ufida.T.BAP.Web.Base.Attribute.ClientObjectAttribute));
             Ufida.T.BAP.Web.Base.ITree tree = this as Ufida.T.BAP.Web.Base.ITree;
-            var view = new Dictionary<string, object>
+            Ufida.T.BAP.Web.BAPView.BaseInfoPage.Write(writer, GetType(), JsFiles, VoucherInfo.Title, new Dictionary<string, object>
             {
-                { "ClientObject", client == null ? null : client.ClientObjectName }, { "Template", GetTemplateId() }, { "Data", ViewData },
+                { "ClientObject", Ufida.T.BAP.Web.BAPView.BaseInfoPage.ClientObject(GetType()) }, { "Template", GetTemplateId() }, { "Data", ViewData },
                 { "Functions", UiFunction.States }, { "Tree", tree == null || !tree.Visible ? null : tree.GetData("root", 0) }, { "Script", JsRender }
-            };
-            writer.Write("<!DOCTYPE html><html><head><title>" + HttpUtility.HtmlEncode(VoucherInfo.Title) + "</title>");
-            foreach (string script in scripts)
-                writer.Write("<script type=\"text/javascript\" src=\"" + HttpUtility.HtmlAttributeEncode(script.StartsWith("~/") ? root + script.Substring(2) : root + script) + "\"></script>");
-            writer.Write("</head><body><script type=\"text/javascript\">var BAPView=" + AjaxPro.JavaScriptSerializer.Serialize(view).Replace("</", "<\\/") + ";</script></body></html>");
+            });
         }
     }
 }

@@ -34,16 +34,31 @@ namespace Ufida.T.EAP.Privilege.Interface
                 throw new Ufida.T.EAP.ErrorInfo.SessionException();
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@id", user.UserID);
-            DataTable rows = session.findDataTable("select id, name, shownewfuncintro from eap_user where id = @id");
+            DataTable rows = session.findDataTable("select id, name, shownewfuncintro, idmarketingorgan from eap_user where id = @id");
             if (rows.Rows.Count == 0)
                 return null;
-            return new Ufida.T.EAP.Privilege.DTO.UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
+            var current = new Ufida.T.EAP.Privilege.DTO.UserDTO { ID = rows.Rows[0]["id"], Name = Convert.ToString(rows.Rows[0]["name"]), ShowNewFuncIntro = Convert.ToInt32(rows.Rows[0]["shownewfuncintro"]) };
+            MarketingOrgan(current, rows.Rows[0]["idmarketingorgan"]);
+            return current;
         }
 
-        /// <summary>Whether the user works at the head organisation: users are not placed in marketing organisations in the stand-in, so all do.</summary>
+        /// <summary>The user's marketing organisation (eap_user.idmarketingorgan), with the organisation itself (aa_marketingorgan).</summary>
+        private static void MarketingOrgan(Ufida.T.EAP.Privilege.UserDTO user, object id)
+        {
+            if (id == DBNull.Value)
+                return;
+            user.IdMarketingOrgan = id;
+            user.MarketingOrganDTO = (Ufida.T.AA.DTO.MarketingOrganDTO)new Ufida.T.EAP.Domains.NewDTOPersister().SearchByID(new Ufida.T.AA.DTO.MarketingOrganDTO(), id);
+            if (user is Ufida.T.EAP.Privilege.DTO.UserDTO)
+                ((Ufida.T.EAP.Privilege.DTO.UserDTO)user).MarketingOrganDTO = user.MarketingOrganDTO;
+        }
+
+        /// <summary>Whether the user's marketing organisation is the head office (aa_marketingorgan.isheaderquaters).</summary>
         public bool IsHeadMarketingOrgan(string userId)
         {
-            return true;
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("@id", userId ?? "");
+            return session.getCount("eap_user u join aa_marketingorgan m on m.id = u.idmarketingorgan", "lower(u.id) = lower(@id) and m.isheaderquaters = 1") > 0;
         }
 
         public void UpdateShowNewFuncIntro(Guid userId, int value)
@@ -85,11 +100,14 @@ namespace Ufida.T.EAP.Privilege.Interface
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@id", id.ToString());
-            DataTable rows = session.findDataTable("select id, name, personname, isstop from eap_user where lower(id) = lower(@id)");
+            DataTable rows = session.findDataTable("select id, name, personname, isstop, idmarketingorgan from eap_user where lower(id) = lower(@id)");
             if (rows.Rows.Count == 0)
-                return new UserDTO { ID = id };
+                return null;
             DataRow row = rows.Rows[0];
-            return new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["id"] as string, IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
+            var found = new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["personname"] as string, PersionName = row["personname"] as string,
+                IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
+            MarketingOrgan(found, row["idmarketingorgan"]);
+            return found;
         }
 
         /// <summary>Deletes the user and its role memberships; false when there was no such user.</summary>
@@ -145,12 +163,13 @@ namespace Ufida.T.EAP.Privilege.Interface
 
         public bool Create(Ufida.T.EAP.Privilege.UserDTO user)
         {
-            return Save(user, "insert into eap_user (id, name, personname, password, isstop) values (@id, @name, @personname, @password, @isstop)");
+            return Save(user, "insert into eap_user (id, name, personname, password, isstop, idmarketingorgan) values (@id, @name, @personname, @password, @isstop, @organ)");
         }
 
         public bool Update(Ufida.T.EAP.Privilege.UserDTO user)
         {
-            return Save(user, "update eap_user set name = @name, personname = @personname, password = coalesce(@password, password), isstop = @isstop where lower(id) = lower(@id)");
+            return Save(user, "update eap_user set name = @name, personname = @personname, password = coalesce(@password, password), isstop = @isstop,"
+                + " idmarketingorgan = coalesce(@organ, idmarketingorgan) where lower(id) = lower(@id)");
         }
 
         private static bool Save(Ufida.T.EAP.Privilege.UserDTO user, string sql)
@@ -161,6 +180,7 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("@personname", user.PersonName ?? user.PersionName);
             session.addParamenter("@password", (object)user.Password ?? DBNull.Value);
             session.addParamenter("@isstop", user.IsStoped ? 1 : 0);
+            session.addParamenter("@organ", user.IdMarketingOrgan == null ? (object)DBNull.Value : user.IdMarketingOrgan.ToString());
             return session.executeNonQuery(sql) > 0;
         }
 

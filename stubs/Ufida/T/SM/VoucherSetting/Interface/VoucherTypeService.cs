@@ -1,5 +1,6 @@
 // Stand-in for the platform's voucher type service (implements Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService): whether a
-// voucher type is audited is SM_VoucherType.isneedaudit (1/0) of the row with the menu code; a type with no row is audited.
+// voucher type is audited is SM_VoucherType.isneedaudit (1/0) of the row with the menu code (a type with no row is audited), and
+// likewise whether its codes are made by its code rule and may be edited.
 using System;
 using Ufida.T.EAP.Dal;
 
@@ -55,15 +56,24 @@ namespace Ufida.T.SM.VoucherSetting.Interface
             return rows.Rows.Count == 0 ? null : new Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO(rows.Rows[0]["id"].ToString(), rows.Rows[0]["name"] as string);
         }
 
-        // No code rule is kept with a voucher type here: codes are typed in by hand and may be edited.
+        /// <summary>Whether codes of the voucher type are made by its code rule (sm_vouchertype.isautoencoding of the menu code).</summary>
         public bool IsAutoEncoding(string menuCode)
         {
-            return false;
+            return Flag("isautoencoding", menuCode, false);
         }
 
+        /// <summary>Whether a code may be edited (sm_vouchertype.iseditable of the menu code); a type with no row may be.</summary>
         public bool IsEditable(string menuCode)
         {
-            return true;
+            return Flag("iseditable", menuCode, true);
+        }
+
+        private static bool Flag(string column, string menuCode, bool none)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("menucode", menuCode ?? "");
+            object flag = session.findValue("select " + column + " from sm_vouchertype where menucode = @menucode");
+            return flag == null || flag == DBNull.Value ? none : Convert.ToInt32(flag) == 1;
         }
     }
 }

@@ -1,8 +1,12 @@
 // Stand-in for the platform's archive list controller (Ufida.T.BAP.Web.BaseInfo.List.BaseInfoListController<TService,TDTO>): the
 // list's filter (DefaultWhereSql, SearchSql, OrderSql), its paging (PageIndex, PageSize) and the page of rows FindPage reads through
 // the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql). On a BAPView page the list runs
-// InitSearchSql and shows the first page of its search.
+// InitSearchSql and shows the first page of its search. "Import" (the posted "dtos") and "Export" (the rows of the search) go
+// through the archive's import customiser.
+using System;
+using System.Linq;
 using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.BAP.Web.ImportExport;
 using Ufida.T.EAP.Data;
 
 namespace Ufida.T.BAP.Web.BaseInfo.List
@@ -47,9 +51,22 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
         protected override void ExecuteAjaxAction(AjaxActionContext ctx)
         {
             if (Action == "Search")
-                ctx.ResponseData.Data = FindPage("*", string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql);
+                ctx.ResponseData.Data = FindPage("*", Where);
+            else if (Action == "Import" || Action == "Export")
+            {
+                // the archive's import customiser: "<DTO name less DTO>ImportCustomize" beside the controller
+                Type type = GetType().Assembly.GetTypes().First(t => typeof(BaseIOData).IsAssignableFrom(t) && t.Name == typeof(TDTO).Name.Replace("DTO", "") + "ImportCustomize");
+                var io = (BaseIOData)Activator.CreateInstance(type);
+                string voucher = ctx.RequestData.ContainsKey("VoucherName") ? (string)ctx.RequestData["VoucherName"] : GetTemplateId();
+                ctx.ResponseData.Data = Action == "Import" ? (object)io.ImportData(voucher, (System.Collections.IList)ctx.RequestData["dtos"]) : io.ConcreteExportData(voucher, Where);
+            }
             else
                 base.ExecuteAjaxAction(ctx);
+        }
+
+        private string Where
+        {
+            get { return string.IsNullOrEmpty(SearchSql) ? (DefaultWhereSql ?? "1=1") : SearchSql; }
         }
 
         private object rows;

@@ -1,5 +1,6 @@
 // Stand-in for the platform's base of a "linked documents" page (Ufida.T.BAP.Web.Voucher.VoucherAssociate.VoucherAssociateControllerBase):
-// the grid's rows come from GetGridData over the fields the grid shows; scripts and toolbar functions as on the other pages.
+// the grid's rows come from GetGridData over the fields the grid shows; scripts and toolbar functions as on the other pages. On a
+// BAPView list page (BAPView/BaseInfoPage) it shows its rows.
 using System.Collections.Generic;
 using System.Web.UI;
 using Ufida.T.BAP.Web.Base;
@@ -27,6 +28,24 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherAssociate
         protected void AddJsFile(string path)
         {
             JsFiles.Add(path);
+        }
+
+        private UFTable rows;
+
+        protected override void OnLoad(System.EventArgs e)
+        {
+            base.OnLoad(e);
+            ImportJsFile();
+            InitFunction();
+            rows = GetGridData();
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            Ufida.T.BAP.Web.BAPView.BaseInfoPage.Write(writer, GetType(), JsFiles, "", new Dictionary<string, object>
+            {
+                { "ClientObject", Ufida.T.BAP.Web.BAPView.BaseInfoPage.ClientObject(GetType()) }, { "Data", rows }, { "Functions", UiFunction.States }
+            });
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the platform's voucher search dialog controller (Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchController): the
 // steps the page runs (InitControl, RegisterClientEvent, ImportJsFile, ExecuteAction of the posted action, Search), and the
-// scripts and view it writes to. The platform's own dialog is absent, so the base steps do nothing.
+// scripts and view it writes to. The platform's own dialog is absent, so the base steps do nothing; BAPView/Search.aspx shows the
+// dialog (Show).
 using System.Collections.Generic;
 using System.Web.UI;
 using Ufida.T.BAP.Web.Base.Action;
@@ -49,6 +50,14 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
 
         protected virtual void Search()
         {
+        }
+
+        /// <summary>The dialog's steps when its page shows it (its search panel holds the plan's filters).</summary>
+        public void Show()
+        {
+            ImportJsFile();
+            InitControl();
+            RegisterClientEvent();
         }
 
         /// <summary>The search control the dialog shows.</summary>

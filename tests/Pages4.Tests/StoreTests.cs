@@ -1,0 +1,44 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Site.Tests;
+using Xunit;
+
+namespace Pages4.Tests
+{
+    /// <summary>082's store card and list: a store made under the marketing organisation chosen in the tree, then found by the
+    /// list under that organisation (its own SQL joins the store's detail rows) and not under another.</summary>
+    [Collection("site")]
+    public class StoreTests
+    {
+        private const string Card = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.StoreEdit,Ufida.T.AA.DR.LANVAVIA.ashx";
+        private const string List = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.StoreList,Ufida.T.AA.DR.LANVAVIA.ashx";
+
+        private static JObject Act(Browser browser, string page, string action, object data)
+        {
+            return JObject.Parse(browser.Text(page, new JObject { { "action", action }, { "data", JObject.FromObject(data) } }.ToString(), "ExecuteAjaxActionInternal"));
+        }
+
+        [Fact]
+        public void StoreIsSavedUnderItsOrganisationAndListed()
+        {
+            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-13%'; delete from aa_dr_store_pos where id like 'tst-13%'; delete from aa_marketingorgan where id like 'tst-13%';"
+                + " insert into aa_marketingorgan (id, code, name, isheaderquaters) values ('tst-13hq', 'T13HQ', 'Head', 1);"
+                + " insert into aa_marketingorgan (id, code, name, idparent) values ('tst-13br', 'T13BR', 'Branch', 'tst-13hq'), ('tst-13other', 'T13OT', 'Other', null)");
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            JObject store = (JObject)Act(browser, Card, "New", new { NodeValue = "tst-13br" })["Data"];
+            Assert.Equal("tst-13br", (string)store["IdmarketingOrgan"]);
+            store["ID"] = "tst-13st";
+            store["Code"] = "T13ST";
+            store["Name"] = "Corner shop";
+            store["StoreType"] = new JObject { { "Id", "Store" } };
+            Assert.Equal("Corner shop", (string)Act(browser, Card, "Save", new { dto = store, PostSaveAction = "" })["Data"]["Name"]);
+            SiteFixture.Sql("insert into aa_dr_store_pos (id, idstoredto, code) values ('tst-13p1', 'tst-13st', 'P1'), ('tst-13p2', 'tst-13st', 'P2')");
+
+            Assert.Equal(new[] { "T13ST" }, ((JArray)Act(browser, List, "Search", new { NodeValue = "tst-13hq" })["Data"]["DataTable"]).Select(r => (string)r["code"]));
+            Assert.Empty((JArray)Act(browser, List, "Search", new { NodeValue = "tst-13other" })["Data"]["DataTable"]);
+            Assert.Contains("T13HQ Head", (string)Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
+        }
+    }
+}

@@ -26,7 +26,8 @@ namespace Pages4.Tests
             return browser;
         }
 
-        private static JObject Act(Browser browser, string page, string action, object data)
+        /// <summary>Runs a card or list action of the page through the ajaxpro handler.</summary>
+        internal static JObject Act(Browser browser, string page, string action, object data)
         {
             return JObject.Parse(browser.Text(page, new JObject { { "action", action }, { "data", JObject.FromObject(data) } }.ToString(), "ExecuteAjaxActionInternal"));
         }

@@ -13,11 +13,6 @@ namespace Pages4.Tests
         private const string Card = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.StoreEdit,Ufida.T.AA.DR.LANVAVIA.ashx";
         private const string List = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.StoreList,Ufida.T.AA.DR.LANVAVIA.ashx";
 
-        private static JObject Act(Browser browser, string page, string action, object data)
-        {
-            return JObject.Parse(browser.Text(page, new JObject { { "action", action }, { "data", JObject.FromObject(data) } }.ToString(), "ExecuteAjaxActionInternal"));
-        }
-
         [Fact]
         public void StoreIsSavedUnderItsOrganisationAndListed()
         {
@@ -27,18 +22,18 @@ namespace Pages4.Tests
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            JObject store = (JObject)Act(browser, Card, "New", new { NodeValue = "tst-13br" })["Data"];
+            JObject store = (JObject)MemberCardTests.Act(browser, Card, "New", new { NodeValue = "tst-13br" })["Data"];
             Assert.Equal("tst-13br", (string)store["IdmarketingOrgan"]);
             store["ID"] = "tst-13st";
             store["Code"] = "T13ST";
             store["Name"] = "Corner shop";
             store["StoreType"] = new JObject { { "Id", "Store" } };
-            Assert.Equal("Corner shop", (string)Act(browser, Card, "Save", new { dto = store, PostSaveAction = "" })["Data"]["Name"]);
+            Assert.Equal("Corner shop", (string)MemberCardTests.Act(browser, Card, "Save", new { dto = store, PostSaveAction = "" })["Data"]["Name"]);
             SiteFixture.Sql("insert into aa_dr_store_pos (id, idstoredto, code) values ('tst-13p1', 'tst-13st', 'P1'), ('tst-13p2', 'tst-13st', 'P2')");
 
-            Assert.Equal(new[] { "T13ST" }, ((JArray)Act(browser, List, "Search", new { NodeValue = "tst-13hq" })["Data"]["DataTable"]).Select(r => (string)r["code"]));
-            Assert.Empty((JArray)Act(browser, List, "Search", new { NodeValue = "tst-13other" })["Data"]["DataTable"]);
-            Assert.Contains("T13HQ Head", (string)Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
+            Assert.Equal(new[] { "T13ST" }, ((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13hq" })["Data"]["DataTable"]).Select(r => (string)r["code"]));
+            Assert.Empty((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13other" })["Data"]["DataTable"]);
+            Assert.Contains("T13HQ Head", (string)MemberCardTests.Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
         }
     }
 }

@@ -546,3 +546,24 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (issue 10) the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
+-- Cell file, cell formulas, check formulas; isdeleted: deleted and restorable), reports made from them (basic, sheets' data, Cell
+-- file, computed formula values). Keyword names compare as SQL Server's collation does (018 GetQuery: KeyName='keyyear').
+create table if not exists eap_reporttemplatebasic (templateid varchar(36) primary key, subsysid varchar(20), templatename varchar(200),
+  typeid varchar(36), templateflag int default 0, insubsys int default 0, copyfrom varchar(36), createtime timestamp, creator varchar(50),
+  updatedate timestamp, updater varchar(50), updateid varchar(36), code varchar(50), menucode varchar(50) default '', isdeleted int default 0);
+create table if not exists eap_reporttemplatemodel (templateid varchar(36), sheet int, sheetname varchar(100), rows int, cols int,
+  templatestyle text, updateid varchar(36));
+create table if not exists eap_reporttemplateformat (templateid varchar(36), templatedata bytea, updateid varchar(36));
+create table if not exists eap_reporttemplateformulas (templateid varchar(36), sheet int, sheetname varchar(100), formulatext text,
+  updateid varchar(36), updateflag int default 0);
+create table if not exists eap_reportformulacheck (templateid varchar(36), formulas varchar(1000), errdescript varchar(500));
+create table if not exists eap_reportbasic (reportid varchar(36) primary key, reportname varchar(200), templateid varchar(36),
+  typeid varchar(36), subsysid varchar(20), reportflag int default 0, createdate timestamp, createor varchar(50), updatedate timestamp,
+  updater varchar(50), updateid varchar(36), memo varchar(500), reportcode varchar(50));
+create table if not exists eap_reportdata (reportid varchar(36), templateid varchar(36), reportdata text, templatechanged int default 0,
+  rows int, cols int, updateid varchar(36), sheet int default 0, sheetname varchar(100));
+create table if not exists eap_reportformat (reportid varchar(36), formatdata bytea, updateid varchar(36));
+create table if not exists eap_reportformulavalue (reportid varchar(36), templateid varchar(36), sheet int, formulavaluexml text);
+create collation if not exists ufidat_ci (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
+alter table eap_reportkeywordsdata alter column keyname type varchar(50) collate ufidat_ci;

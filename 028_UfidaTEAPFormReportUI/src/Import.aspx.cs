@@ -1172,10 +1172,6 @@ namespace Ufida.T.EAP.FormReport.UI
                 enableYear = this.startPeriod.CurrentYear;
                 enableMonth = this.startPeriod.CurrentPeriod;
             }
-            else
-            {
-                enableMonth = this.startPeriod.CurrentPeriod;
-            }
             #endregion
 
             RetCodes = periodService.GetYears();
@@ -1232,10 +1228,6 @@ namespace Ufida.T.EAP.FormReport.UI
             if (enableYear <= this.startPeriod.CurrentYear)
             {
                 enableYear = this.startPeriod.CurrentYear;
-                enableMonth = this.startPeriod.CurrentPeriod;
-            }
-            else
-            {
                 enableMonth = this.startPeriod.CurrentPeriod;
             }
             #endregion

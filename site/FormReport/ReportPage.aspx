@@ -6,7 +6,8 @@
 <form id="form1" runat="server">
 <div id="toolbarContainer"></div>
 <object id="CellWeb1"></object>
-<script type="text/javascript"><%= clientScript %> <%= eventRegString %></script>
+<script type="text/javascript"><%= clientScript %></script><%= eventRegString %>
+<%= calcReportjs %>
 <div id="DivHelp" runat="server"></div><div id="DivHelp2" runat="server"></div>
 </form>
 </body>

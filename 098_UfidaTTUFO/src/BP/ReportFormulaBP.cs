@@ -50,7 +50,7 @@ namespace Ufida.T.TUFO.BP
                     string[] accounts = strAccount.Split(',');
                     for (int i = 0; i < accounts.Length; i++)
                     {
-                        string key = strKey.Replace("code", "'" + accounts[i] + "'");
+                        string key = strKey.Replace("code", accounts[i]);
                         dic.Add(key, string.Empty);
                     }
                 }
@@ -160,7 +160,7 @@ namespace Ufida.T.TUFO.BP
                     return true;
                 }
             }
-            return true;
+            return false;
         }
     }
 }

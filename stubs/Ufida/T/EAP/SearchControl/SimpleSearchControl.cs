@@ -9,7 +9,7 @@ namespace Ufida.T.EAP.SearchControl
         /// <summary>The plan's filter as a SQL condition ("1=1" and one condition an item with a value).</summary>
         public string SearchPlanSQLWhere { get; set; }
 
-        /// <summary>The plan whose items the panel shows: one filter a plan item, edited by a text box, a check box or a combo
+        /// <summary>The plan whose items the panel shows: one filter a plan item, edited by a text box, a check box, a multi-reference box, two date boxes, a name box or a combo
         /// box as the item's control type says; the page fills them in PreRenderFilterControl.</summary>
         public Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo SearchPlan { get; set; }
 
@@ -25,10 +25,16 @@ namespace Ufida.T.EAP.SearchControl
                 var type = item.SearchItem.CtrlInfo.ControlType;
                 System.Web.UI.Control editor = type == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox ? new CheckBox()
                     : type == Ufida.T.EAP.QueryExt.DTO.ControlType.TextBox ? (System.Web.UI.Control)new TextBox() : new Ufida.T.EAP.WebControls.RefComboBox();
+                // the editors of a multi-reference, a date range (begin and end) and a person's name
+                if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.MultiRefTextBox) editor = new Ufida.T.EAP.WebControls.MultiRefTextBox();
+                if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) editor = new Ufida.T.EAP.WebControls.DateDropDown();
+                if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.PersonNameTextBox) editor = new Ufida.T.EAP.WebControls.TextComboBox();
                 editor.ID = item.SearchItem.FieldName;
                 var filter = new FilterControl { FieldName = item.SearchItem.FieldName, PlanItem = item, BeginControl = editor };
+                if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) filter.EndControl = new Ufida.T.EAP.WebControls.DateDropDown { ID = editor.ID + "_End" };
                 filter.Controls.Add(new System.Web.UI.LiteralControl(System.Web.HttpUtility.HtmlEncode(item.SearchItem.FieldTitle)));
                 filter.Controls.Add(editor);
+                if (filter.EndControl != null) filter.Controls.Add(filter.EndControl);
                 FilterControls.Add(filter);
                 Controls.Add(filter);
             }

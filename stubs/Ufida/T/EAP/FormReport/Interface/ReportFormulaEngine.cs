@@ -2,7 +2,10 @@
 // splits a cell formula such as QM("1001",,年,月)+QC("1002",,年,月) into its calls, one dictionary a call: call text -> its arguments
 // (quotes taken off), then the function name, then the call text.
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
+using System.Xml.Linq;
+using Ufida.T.EAP.FormReport.DTO;
 
 namespace Ufida.T.EAP.FormReport.Interface
 {
@@ -21,10 +24,64 @@ namespace Ufida.T.EAP.FormReport.Interface
             }
         }
 
-        /// <summary>Computing a whole sheet needs the template store of the form-report module, which is not stood in.</summary>
-        public string CalculateReport(System.Guid templateId, List<Ufida.T.EAP.FormReport.DTO.ReportKeyWordsDataDTO> keyWords, int sheet, ref Dictionary<string, string> formulaValues)
+        /// <summary>Computes a sheet of the template: the cells of its formula XML (sheet, formula elements by type, cell elements with
+        /// row, col and formulatext) get the values of their function calls, computed by the project's report functions (098
+        /// ReportFormulaBP.Invoke) for the keywords, then the arithmetic between them. The cells of the kinds the pages fill in themselves
+        /// (043: date, getreportdata, assistformula, assist; 047: flagcelldata, flagkeywordsdata, flaegassistformula) keep their formula text. The XML comes back in lower case, as the pages read it.</summary>
+        public string CalculateReport(System.Guid templateId, List<ReportKeyWordsDataDTO> keyWords, int sheet, ref Dictionary<string, string> formulaValues)
         {
-            throw new System.NotSupportedException("The form-report template store is not part of the stand-in.");
+            ReportTemplateFormulasDTO formulas = new TemplateService().GetTemplateFormulasByID(templateId).Find(f => f.Sheet == sheet);
+            if (formulas == null || string.IsNullOrEmpty(formulas.FormulaText))
+                return "";
+            XElement root = XElement.Parse(formulas.FormulaText);
+            var cells = new Dictionary<XElement, List<Dictionary<string, string[]>>>();
+            var calls = new Dictionary<string, string[]>();
+            foreach (XElement cell in root.Descendants().Where(e => Is(e, "cell")))
+            {
+                string text = Attribute(cell, "formulatext");
+                string type = cell.Parent == null ? "" : Attribute(cell.Parent, "type");
+                cell.Value = text;
+                if (new[] { "date", "getreportdata", "assistformula", "assist", "flagcelldata", "flagkeywordsdata", "flaegassistformula" }.Contains(type.ToLower()))
+                    continue;
+                cells.Add(cell, AnalyseFormula(text));
+                foreach (KeyValuePair<string, string[]> call in cells[cell].SelectMany(c => c))
+                    calls[call.Key] = call.Value;
+            }
+            Dictionary<string, string> values = calls.Count == 0 ? new Dictionary<string, string>()
+                : (Dictionary<string, string>)FormulaBP().GetType().GetMethod("Invoke").Invoke(FormulaBP(), new object[] { calls, keyWords ?? new List<ReportKeyWordsDataDTO>() });
+            if (formulaValues == null)
+                formulaValues = new Dictionary<string, string>();
+            foreach (KeyValuePair<XElement, List<Dictionary<string, string[]>>> cell in cells)
+            {
+                string expression = cell.Key.Value;
+                foreach (string call in cell.Value.SelectMany(c => c.Keys).OrderByDescending(c => c.Length))
+                {
+                    string value;
+                    if (!values.TryGetValue(call, out value) || value.Length == 0)
+                        value = "0";
+                    formulaValues[call] = value;
+                    expression = expression.Replace(call, value.StartsWith("-") ? "(" + value + ")" : value);
+                }
+                cell.Key.Value = CalculateFormula(expression);
+            }
+            return root.ToString(SaveOptions.DisableFormatting).ToLower();
+        }
+
+        private static bool Is(XElement element, string name)
+        {
+            return string.Equals(element.Name.LocalName, name, System.StringComparison.OrdinalIgnoreCase);
+        }
+
+        private static string Attribute(XElement element, string name)
+        {
+            XAttribute found = element.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, name, System.StringComparison.OrdinalIgnoreCase));
+            return found == null ? "" : found.Value;
+        }
+
+        /// <summary>The project's report functions (098 Ufida.T.TUFO.BP.ReportFormulaBP, in the assemblies beside the program).</summary>
+        internal static object FormulaBP()
+        {
+            return System.Activator.CreateInstance(System.Type.GetType("Ufida.T.TUFO.BP.ReportFormulaBP, Ufida.T.TUFO.BP", true));
         }
 
         public List<Dictionary<string, string[]>> AnalyseFormula(string formula)

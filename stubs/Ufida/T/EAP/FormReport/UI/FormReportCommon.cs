@@ -1,5 +1,6 @@
 // Stand-in for the form-report pages' shared logic (Ufida.T.EAP.FormReport.UI.FormReportCommon): the name a report gets from its
-// keyword values (year, month, department ...), joined by "-".
+// keyword values (year, month, department ...), joined by "-"; what the Cell control gives of a template's or a report's sheet is kept
+// in the form-report store (Interface.TemplateService, ReportService).
 using System.Collections.Generic;
 using System.Linq;
 using Ufida.T.EAP.FormReport.DTO;
@@ -52,7 +53,7 @@ namespace Ufida.T.EAP.FormReport.UI
         {
             var cells = new List<Dictionary<string, object>>();
             if (!string.IsNullOrEmpty(xml))
-                foreach (System.Xml.Linq.XElement cell in System.Xml.Linq.XElement.Parse(xml).Descendants("Cell"))
+                foreach (System.Xml.Linq.XElement cell in System.Xml.Linq.XElement.Parse(xml).Descendants().Where(e => string.Equals(e.Name.LocalName, "cell", System.StringComparison.OrdinalIgnoreCase)))
                 {
                     var item = new Dictionary<string, object> { { "r", (int)cell.Attribute("row") }, { "c", (int)cell.Attribute("col") }, { "v", cell.Value } };
                     if (withFormula && cell.Attribute("formula") != null)
@@ -74,27 +75,53 @@ namespace Ufida.T.EAP.FormReport.UI
             return Ufida.T.SM.AccountOption.Interface.AccountOptionService.Read("SM", "CompanyName") ?? "";
         }
 
-        /// <summary>Saving a template's formulas or cell styles read from the Cell control: the form-report module's store is not stood in.</summary>
+        /// <summary>Keeps the cell formulas (formula XML) of a sheet of the template, as read from the Cell control, with its size.</summary>
         public bool UpdateTemplateFormula(string templateId, string formulas, int cols, int rows, int curSheet, string updateId)
         {
-            throw new System.NotSupportedException("The form-report template store is not part of the stand-in.");
+            var template = new Interface.TemplateService();
+            template.CreateTemplateFormulas(new List<ReportTemplateFormulasDTO> { new ReportTemplateFormulasDTO { TemplateID = templateId, Sheet = curSheet, SheetName = "", FormulaText = formulas, UpdateID = updateId } });
+            return UpdateTemplateModel(templateId, null, cols, rows, curSheet, updateId);
         }
 
+        /// <summary>Keeps the size and, when given, the cell styles (models) of a sheet of the template.</summary>
         public bool UpdateTemplateModel(string templateId, string models, int cols, int rows, int curSheet, string updateId)
         {
-            throw new System.NotSupportedException("The form-report template store is not part of the stand-in.");
+            ReportTemplateModelDTO model = new Interface.TemplateService().GetTemplateModelByID(new System.Guid(templateId)).Find(m => m.Sheet == curSheet)
+                ?? new ReportTemplateModelDTO { TemplateID = templateId, Sheet = curSheet, SheetName = "" };
+            model.Rows = rows;
+            model.Cols = cols;
+            model.TemplateStyle = models ?? model.TemplateStyle;
+            model.UpdateID = updateId;
+            Dal.DBSession session = Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@id", templateId.ToLower());
+            session.addParamenter("@sheet", curSheet);
+            session.executeNonQuery("delete from eap_reporttemplatemodel where lower(templateid) = @id and sheet = @sheet");
+            Interface.FormReportStore.Insert("eap_reporttemplatemodel", model);
+            return true;
         }
 
-        /// <summary>Saving a template's cells read from the Cell control: the form-report module's store is not stood in.</summary>
+        /// <summary>Keeps what the Cell control gives of a sheet of the template: result[0] its formula XML, result[1] its cell styles.</summary>
         public bool UpdateAll(string templateId, object[] result, int cols, int rows, int curSheet, string updateId)
         {
-            throw new System.NotSupportedException("The form-report template store is not part of the stand-in.");
+            return UpdateTemplateFormula(templateId, System.Convert.ToString(result[0]), cols, rows, curSheet, updateId)
+                && UpdateTemplateModel(templateId, result.Length > 1 ? System.Convert.ToString(result[1]) : null, cols, rows, curSheet, updateId);
         }
 
-        /// <summary>Saving a report's cells read from the Cell control: the form-report module's store is not stood in.</summary>
+        /// <summary>Keeps the data of a sheet of the report (report-data XML), as read from the Cell control, and marks it changed.</summary>
         public bool UpdateReportData(string reportId, object dataSource, int cols, int rows, int curSheet, string sheetName, string updateId)
         {
-            throw new System.NotSupportedException("The form-report report store is not part of the stand-in.");
+            var reports = new Interface.ReportService();
+            ReportBasicDTO report = reports.GetReportBasicByID(new System.Guid(reportId));
+            if (report.ReportID.Length == 0)
+                return false;
+            Dal.DBSession session = Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("@id", reportId.ToLower());
+            session.addParamenter("@sheet", curSheet);
+            session.addParamenter("@updateid", updateId);
+            session.executeNonQuery("delete from eap_reportdata where lower(reportid) = @id and sheet = @sheet; update eap_reportformat set updateid = @updateid where lower(reportid) = @id");
+            Interface.FormReportStore.Insert("eap_reportdata", new ReportDataDTO { ReportID = report.ReportID, TemplateId = report.TemplateId, ReportData = System.Convert.ToString(dataSource),
+                TemplateChanged = TemplateChangeFlagDTO.ReportContentChanged, Rows = rows, Cols = cols, UpdateID = updateId, Sheet = curSheet, SheetName = sheetName });
+            return true;
         }
     }
 }

@@ -1,9 +1,11 @@
 // Stand-in for the base page of the form-report pages (Ufida.T.EAP.FormReport.UI.FormReportControlerBase): the signed-in user
-// (Session["UserInfo"]), what the page works on (query OperatorType: template, report data, ...), the subsystem (query SubSysId),
+// (Session["UserInfo"]), what the page works on (query OperatorType: template, report data, ...), the subsystem (query SubSysId; of the
+// request, so that AJAX calls of a page read them too),
 // resource texts of App_GlobalResources/FormReport, and the folder where uploads are unpacked.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Web.UI;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.FormReport.DTO;
@@ -54,7 +56,7 @@ namespace Ufida.T.EAP.FormReport.UI
                 OperatorType type;
                 if (operatorType != null)
                     return operatorType.Value;
-                return Enum.TryParse(Request.QueryString[OperateTypeParaName], true, out type) ? type : OperatorType.Design;
+                return Enum.TryParse(System.Web.HttpContext.Current.Request.QueryString[OperateTypeParaName], true, out type) ? type : OperatorType.Design;
             }
             set { operatorType = value; }
         }
@@ -65,7 +67,7 @@ namespace Ufida.T.EAP.FormReport.UI
             {
                 ReportSubSysDTO value;
                 if (subSys == null)
-                    subSys = Enum.TryParse(Request.QueryString["SubSysId"], true, out value) ? value : ReportSubSysDTO.SYSTEM;
+                    subSys = Enum.TryParse(System.Web.HttpContext.Current.Request.QueryString["SubSysId"], true, out value) ? value : ReportSubSysDTO.SYSTEM;
                 return subSys.Value;
             }
         }
@@ -105,7 +107,8 @@ namespace Ufida.T.EAP.FormReport.UI
         }
 
         /// <summary>Checks a cell formula of a sheet (cols x rows): empty when every function it calls is in the function catalog
-        /// (IReportFormula), else the name of the first function that is not.</summary>
+        /// (IReportFormula) and the project's report functions (098 ReportFormulaBP.VerifyFormula) find its arguments right, else the
+        /// name of the first function that is not in the catalog, or of the first call when its arguments are wrong.</summary>
         public string VeryFormula(string formula, int cols, int rows)
         {
             var engine = (Interface.IReportFormulaEngine)Aop.ServiceFactory.getService(typeof(Interface.IReportFormulaEngine));
@@ -115,7 +118,12 @@ namespace Ufida.T.EAP.FormReport.UI
                 foreach (string[] value in call.Values)
                     if (!known.Contains(value[value.Length - 2]))
                         return value[value.Length - 2];
-            return "";
+            object formulaBP = Interface.ReportFormulaEngine.FormulaBP();
+            bool right;
+            try { right = (bool)formulaBP.GetType().GetMethod("VerifyFormula").Invoke(formulaBP, new object[] { formula ?? "" }); }
+            catch (System.Reflection.TargetInvocationException) { right = true; } // a function of the catalog that the report functions do not hold
+            List<Dictionary<string, string[]>> calls = engine.AnalyseFormula(formula ?? "");
+            return right || calls.Count == 0 ? "" : calls[0].Values.First()[calls[0].Values.First().Length - 2];
         }
 
         /// <summary>The help layers of the page (declared by its view).</summary>

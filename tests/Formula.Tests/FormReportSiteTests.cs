@@ -12,9 +12,9 @@ using static Site.Tests.SiteFixture;
 namespace Formula.Tests
 {
     /// <summary>The form-report pages over HTTP (018 lists, 028 import, 043 report page, 023/052 guide, 046 search, 047 query-create,
-    /// 079 step 2) on a ledger of 2033: 5301 (leaves 530101, 530102) and 5302.</summary>
+    /// 079 step 2) on a ledger of 2025: 5301 (leaves 530101, 530102) and 5302.</summary>
     [Collection("periods")]
-    public class FormReportSiteTests : IClassFixture<SiteFixture>
+    public class FormReportSiteTests : IClassFixture<SiteFixture>, IDisposable
     {
         const string Monthly = "10a00000-0000-0000-0000-000000000002", Empty = "10a00000-0000-0000-0000-000000000003";
         const string Page = "FormReport_ReportPage,App_Web_reportpage", List = "FormReport_Default,App_Web_formreport_default";
@@ -26,16 +26,16 @@ namespace Formula.Tests
 
         public FormReportSiteTests()
         {
-            Sql("delete from gl_journal where year = 2033; delete from aa_account where id between 9101 and 9104; delete from aa_parentaccount where idparent between 9101 and 9104;"
-                + "delete from sm_period where currentyear = 2033; delete from sm_accinformation where sysid = 'SM'; delete from eap_reporttype where id like '10a00000%';"
+            Sql("delete from gl_journal where idaccount between 9101 and 9104; delete from aa_account where id between 9101 and 9104; delete from aa_parentaccount where idparent between 9101 and 9104;"
+                + "delete from sm_period where currentyear = 2025; delete from sm_accinformation where sysid = 'SM'; delete from eap_reporttype where id like '10a00000%';"
                 + "delete from eap_functionauth where userid = @p0; delete from eap_reporttemplatebasic where typeid = @p1", IdA, Monthly);
             Sql("insert into aa_account(id,code,name,dcdirection,isendnode) values(9101,'5301','Bank',@p0,0),(9102,'530101','A',@p0,1),(9103,'530102','B',@p0,1),(9104,'5302','Payables','C',1);"
                 + "insert into aa_parentaccount(idparent,idson) values(9101,9102),(9101,9103),(9102,9102),(9103,9103),(9104,9104);"
-                + "insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2033-' || m, 2033, m, make_date(2033,m,1), make_date(2033,m,1) + interval '1 month' - interval '1 day' from generate_series(1,12) m;"
-                + "insert into sm_accinformation(sysid,name,value) values('SM','StdAccount','2033-01-01'),('SM','TUFO','1');"
-                + "insert into gl_journal(idaccount,year,currentperiod,madedate,ispost,isperiodbegin,periodbeginamountdr) values(9102,2033,1,'2033-01-01',1,1,500);"
-                + "insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(9102,2033,2,'2033-02-10',80,0,1,0),"
-                + "(9103,2033,3,'2033-03-05',170,0,1,0),(9102,2033,3,'2033-03-06',12,0,1,0),(9102,2033,3,'2033-03-07',999,0,0,0),(9104,2033,3,'2033-03-08',0,45,1,0);"
+                + "insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2025-' || m, 2025, m, make_date(2025,m,1), make_date(2025,m,1) + interval '1 month' - interval '1 day' from generate_series(1,12) m;"
+                + "insert into sm_accinformation(sysid,name,value) values('SM','StdAccount','2025-01-01'),('SM','TUFO','1');"
+                + "insert into gl_journal(idaccount,year,currentperiod,madedate,ispost,isperiodbegin,periodbeginamountdr) values(9102,2025,1,'2025-01-01',1,1,500);"
+                + "insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(9102,2025,2,'2025-02-10',80,0,1,0),"
+                + "(9103,2025,3,'2025-03-05',170,0,1,0),(9102,2025,3,'2025-03-06',12,0,1,0),(9102,2025,3,'2025-03-07',999,0,0,0),(9104,2025,3,'2025-03-08',0,45,1,0);"
                 + "insert into eap_keyworddef values (1,'KeyYear','Year'),(2,'KeyMonth','Month'),(3,'KeyDeptName','Department'),(4,'KeyProof','Unposted') on conflict do nothing;"
                 + "insert into eap_reporttype values ('10a00000-0000-0000-0000-000000000001', null, 'Reports', 1, 0), (@p1, '10a00000-0000-0000-0000-000000000001', 'Monthly', 0, 0),"
                 + " (@p2, '10a00000-0000-0000-0000-000000000001', 'Empty', 0, 0);"
@@ -43,8 +43,14 @@ namespace Formula.Tests
                 + "delete from eap_reportformula where formulaid like '10a00000%'; insert into eap_reportformula(formulaid,typeid,formulaname,formulatitle,showindex)"
                 + " values ('10a00000-0000-0000-0000-0000000000f1','10a00000-0000-0000-0000-0000000000c1','QM','Closing balance',-1)", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdA);
             foreach (string key in new[] { "Common:CommonNewAdd", "Common:CommonModify", "Common:CommonDelete", "FormReport:FPT0001" })
-                Sql("delete from eap_resource where module = @p0 and key = @p1; insert into eap_resource (module, key, value) values (@p0, @p1, @p1 || ' {0}')", key.Split(':')[0], key.Split(':')[1]);
-            Assert.True(browser.SignIn(UserA, Password, "2033-03-15"));
+                Sql("delete from eap_resource where module = @p0 and key = @p1; insert into eap_resource (module, key, value) values (@p0, @p1, @p2)", key.Split(':')[0], key.Split(':')[1], key.Split(':')[1] + " {0}");
+            Assert.True(browser.SignIn(UserA, Password, "2025-03-15"));
+        }
+
+        /// <summary>The periods of 2025 go again: the accounts' first period is the earliest there is (ImportTests).</summary>
+        public void Dispose()
+        {
+            Sql("delete from sm_period where currentyear = 2025");
         }
 
         string Ajax(string type, string method, object arguments)
@@ -94,7 +100,7 @@ namespace Formula.Tests
         /// <summary>A report of the template imported from a Cell file for the month (028), its sheet as the Cell control gives it.</summary>
         string ImportedReport(string template, string month, string sheet)
         {
-            string script = Upload("FormReport/Import.aspx?OperatorType=ReportData&TypeId=" + template, "R" + month + ".cll", "cell file", "Button1", "Import", "year", "2033", "month", month, "deptname", "HQ");
+            string script = Upload("FormReport/Import.aspx?OperatorType=ReportData&TypeId=" + template, "R" + month + ".cll", "cell file", "Button1", "Import", "year", "2025", "month", month, "deptname", "HQ");
             string id = Regex.Match(script, "ReportPage.UpdateReportData\\(\"([^\"]+)\"").Groups[1].Value;
             Assert.Equal("true", Ajax(Import, "UpdateReportData", new { reportId = id, dataSource = sheet, cols = 5, rows = 10, curSheet = 0, sheetName = "", updateId = id }));
             return id;
@@ -106,9 +112,9 @@ namespace Formula.Tests
             string template = Template("Balance", Cells);
 
             // posted rows up to March: 500 + 80 + 12 + 170 (QM 5301), 592 + 45 (5301's leaf plus 5302), March twice (FS * 2); the year
-            string page = browser.Text("FormReport/ReportPage.aspx?OperatorType=ReportData&action=queryCreate&KeyYear=2033&KeyMonth=3&infoId=" + template);
+            string page = browser.Text("FormReport/ReportPage.aspx?OperatorType=ReportData&action=queryCreate&KeyYear=2025&KeyMonth=3&infoId=" + template);
 
-            Assert.Contains("xmlData='[{\"r\":2,\"c\":2,\"v\":\"762\"},{\"r\":3,\"c\":2,\"v\":\"637\"},{\"r\":4,\"c\":2,\"v\":\"364\"},{\"r\":1,\"c\":3,\"v\":\"{ufo}$T2033\"}]'", page);
+            Assert.Contains("xmlData='[{\"r\":2,\"c\":2,\"v\":\"762\"},{\"r\":3,\"c\":2,\"v\":\"637\"},{\"r\":4,\"c\":2,\"v\":\"364\"},{\"r\":1,\"c\":3,\"v\":\"{ufo}$T2025\"}]'", page);
         }
 
         [Fact]
@@ -116,13 +122,13 @@ namespace Formula.Tests
         {
             string template = Template("Saved", Cells);
             string report = JToken.Parse(Ajax(Page, "CreateReport", new { reportName = "March", templateId = template, rows = 10, cols = 5, sheet = 0 })).ToString();
-            Assert.Equal("true", Ajax(Page, "SendKeyWordsData", new { reportId = report, keyWords = "<k><KeyYear>2033</KeyYear><KeyMonth>3</KeyMonth></k>", sessionId = "s" }));
-            Ajax(Page, "CalcReport", new { templateId = template, sheetIndex = 0, queryString = "<k><KeyYear>2033</KeyYear><KeyMonth>3</KeyMonth></k>", sessionId = "s", rows = 10, cols = 5 });
+            Assert.Equal("true", Ajax(Page, "SendKeyWordsData", new { reportId = report, keyWords = "<k><KeyYear>2025</KeyYear><KeyMonth>3</KeyMonth></k>", sessionId = "s" }));
+            Ajax(Page, "CalcReport", new { templateId = template, sheetIndex = 0, queryString = "<k><KeyYear>2025</KeyYear><KeyMonth>3</KeyMonth></k>", sessionId = "s", rows = 10, cols = 5 });
 
-            Assert.Equal("\"2033-3\"", Ajax(Page, "HasSameReport", new { templateId = template, sessionId = "s" }));
-            Assert.Contains("<td>March</td><td>2033</td><td>3</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData"));
+            Assert.Equal("\"2025-3\"", Ajax(Page, "HasSameReport", new { templateId = template, sessionId = "s" }));
+            Assert.Contains("<td>March</td><td>2025</td><td>3</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
             Sql("delete from eap_functionauth where userid = @p0", IdA);
-            Assert.DoesNotContain("<td>March</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData"));
+            Assert.DoesNotContain("<td>March</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
         }
 
         [Fact]
@@ -172,11 +178,11 @@ namespace Formula.Tests
             Ajax(Page, "SetSession", new { sessionId = "allTemplateIds", value = one + "," + two });
             Assert.Contains("keysQuery[1] = \"KeyMonth\"", browser.Text("FormReport/SearchCreate_Step2.aspx?mode=2"));
             Assert.Equal("\"{result:true,names:\\\"One\\\",idsNew:\\\"" + two + "\\\"}\"",
-                Ajax("FormReport_SearchCreate_Step2,App_Web_searchcreate_step2", "CheckExists", new { idstring = one + "," + two, paras = "KeyYear=2033&KeyMonth=3" }));
+                Ajax("FormReport_SearchCreate_Step2,App_Web_searchcreate_step2", "CheckExists", new { idstring = one + "," + two, paras = "KeyYear=2025&KeyMonth=3" }));
 
             // 047: the reports computed for both templates, the page's function lock taken, and its checks of the report made
             Sql("delete from eap_usefunctionlog where userid = @p0; delete from eap_functionlist where menucode = 'FIR01'; insert into eap_functionlist (menucode, functiontag) values ('FIR01', 'FR_DESIGN')", IdA);
-            Assert.Contains("\\\"v\\\":\\\"762\\\"", browser.Text("FormReport/SearchCreate_Step2_Hander.aspx?action=queryCreate&KeyYear=2033&KeyMonth=3&taskId=t10&infoId=" + one + "," + two));
+            Assert.Contains("\\\"v\\\":\\\"762\\\"", browser.Text("FormReport/SearchCreate_Step2_Hander.aspx?action=queryCreate&KeyYear=2025&KeyMonth=3&taskId=t10&infoId=" + one + "," + two));
             Assert.Equal("FR_DESIGN", Value("select functiontag from eap_usefunctionlog where userid = @p0", IdA));
             string report = Value("select reportid from eap_reportbasic where templateid = @p0", one);
             const string Hander = "FormReport_SearchCreate_Step2_Hander,App_Web_searchcreate_step2_hander";

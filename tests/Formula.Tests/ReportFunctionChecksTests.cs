@@ -14,7 +14,8 @@ namespace Formula.Tests
         [Fact]
         public void AFormulaWithAnAccountThatIsNoCodeFailsItsCheck()
         {
-            Ufida.T.BAP.Base.BusinessContext.Current.UserInfo = new Ufida.T.EAP.DataStruct.Context.UserInfo { AccountantYear = 2031, LoginDate = new System.DateTime(2031, 3, 10) };
+            Sql("delete from sm_period where currentyear = 2034; insert into sm_period(currentyear,currentperiod,begindate,enddate) values(2034,3,'2034-03-01','2034-03-31')");
+            Ufida.T.BAP.Base.BusinessContext.Current.UserInfo = new Ufida.T.EAP.DataStruct.Context.UserInfo { AccountantYear = 2034, LoginDate = new System.DateTime(2034, 3, 10) };
             var functions = new ReportFormulaBP();
 
             Assert.True(functions.VerifyFormula("QM(\"1002\",,年,月)"));

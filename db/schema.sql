@@ -155,14 +155,48 @@ create table if not exists re_poskey (
   posnum varchar(50)
 );
 
--- Voucher templates and their parts, as 087's ExportTableDataToSQL scripts them
-create table if not exists eap_voucher (id int primary key, name varchar(100), vouchername varchar(100));
-create table if not exists eap_vouchertab (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchercontrols (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_voucherwebcontrols (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchertable (id int primary key, voucherid int, name varchar(100));
-create table if not exists eap_vouchertablecolumn (id int primary key, tableid int, name varchar(100));
-create table if not exists eap_vouchertablecolumngroup (id int primary key, tableid int, name varchar(100));
+-- Voucher templates and their parts (the voucher DTOs VoucherInfo, TabInfo, LabelControlInfo, WebControlInfo, TableInfo,
+-- TableColumnInfo of the voucher service and the IDE's VoucherBP; VoucherHelper reads them, 087's ExportTableDataToSQL scripts them).
+-- Tables of the first, int-keyed shape (with a vouchername column) are replaced.
+do $$ begin
+  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'vouchername') then
+    drop table eap_voucher, eap_vouchertab, eap_vouchercontrols, eap_voucherwebcontrols, eap_vouchertable, eap_vouchertablecolumn, eap_vouchertablecolumngroup;
+  end if;
+end $$;
+create table if not exists eap_voucher (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200), dtoname varchar(100),
+  voucherstyle int, colcount int, tflag int, isallowudi smallint, isallowudiformultitabs smallint, showfoot smallint, onrefchanged varchar(500),
+  onrefclick varchar(500), onrefclicked varchar(500), onvaluechange varchar(500), dynpropertystring text);
+create table if not exists eap_vouchertab (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100), title varchar(200),
+  originaltitle varchar(200), visible smallint default 1, enable smallint default 1, foottab smallint default 0, autoredeploy smallint, isallowudi smallint);
+create table if not exists eap_vouchercontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), labelid varchar(36),
+  code varchar(100), name varchar(100), title varchar(200), originaltitle varchar(200), tabpagename varchar(100), dtoprop varchar(200),
+  fieldname varchar(100), fieldtype varchar(50), controlid varchar(100), controltype varchar(50), ctlindex int, tabindex int, "top" int,
+  "left" int, width int, height int, visible smallint default 1, enable smallint default 1, allownone smallint default 1, allowzero smallint default 1,
+  addreadonly smallint default 0, editreadonly smallint default 0, allowuserdef smallint, recordvalue smallint, showsysfield smallint,
+  maxlength int, precision int, format varchar(100), defaultvalue varchar(200), expression varchar(500), enumname varchar(100),
+  refdtoname varchar(100), refdatasource varchar(200), reflinkfield varchar(100), refpage varchar(200), refshowfield varchar(100),
+  refwhere varchar(500), dropdownwhere varchar(500), dropdownpanelid varchar(100), syspropvalue varchar(200), usercheck varchar(500));
+create table if not exists eap_voucherwebcontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), code varchar(100),
+  name varchar(100), parent varchar(100));
+create table if not exists eap_vouchertable (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100),
+  title varchar(200), originaltitle varchar(200), dtoname varchar(100), tabletype varchar(50), parentfieldname varchar(100),
+  childfieldname varchar(100), parenttable varchar(100), tabindex int, visible smallint default 1, readonly smallint default 0,
+  enable smallint default 1, allowadd smallint, allowdelete smallint, allowsorting smallint, allowcopynew smallint, columnmoveable smallint,
+  columnsizeable smallint, rowheadervisible smallint, statusbarvisible smallint, totalrowvisible smallint, issumdetail smallint,
+  sumfrom varchar(100), emptyrowcount int, tablefixedheight varchar(50), providertype int, onrowadded varchar(500), onenterrow varchar(500),
+  dynpropertystring text);
+create table if not exists eap_vouchertablecolumn (id varchar(36) primary key, tableid varchar(36), voucherid varchar(36), code varchar(100),
+  name varchar(100), title varchar(200), originaltitle varchar(200), dtoprop varchar(200), fieldname varchar(100), fieldtype varchar(50),
+  columntype varchar(50), colindex int, width int, visible smallint default 1, readonly smallint default 0, allownull smallint default 1,
+  allowzero smallint default 1, allowtotal smallint, allowsorting smallint, sortdirection int, sizeable smallint, addcopydata smallint,
+  allowuserdef smallint, allowuserdelete smallint, isuserdef smallint, definelevel int, isi18nfield smallint, monetaryamountinwords smallint,
+  mustshow int default 0, mustrender smallint, maxlength int, precision int, format varchar(100), expression varchar(500),
+  defaultvalue varchar(200), fixedvalue varchar(200), enumname varchar(100), refpage varchar(200), refdtoname varchar(100),
+  refshowfield varchar(100), reflinkfield varchar(100), refdatasource varchar(200), refwhere varchar(500), dropdownwhere varchar(500),
+  dropdownstyle varchar(50), dropdownpanelid varchar(100), syspropvalue varchar(200), showsysfield smallint, usercheck varchar(500),
+  userprompt varchar(500), allowcolumnpaste smallint, islinkfield smallint, sumorder varchar(50), dynpropertystring text);
+create table if not exists eap_vouchertablecolumngroup (id varchar(36) primary key, tableid varchar(36), code varchar(100), name varchar(100),
+  title varchar(200));
 
 -- Print settings, e.g. the resource server (087 RSServer.GetRSURL through IBack)
 create table if not exists eap_printadditionalinfo (
@@ -546,6 +580,76 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (059/068/088/089 metadata IDE) entity relations, privilege trees and their rights, view modules with their parameters,
+-- view-set items, the package's project path, report metadata (templates and their fields, solutions, columns, carried
+-- items, users' carried items, related entities), metadata registration solutions and report group items: the columns of
+-- their DTOs and of the SQL that reads them
+create table if not exists eap_dtorelation (id varchar(36) primary key, idfromdto varchar(36), idtodto varchar(36), relationtype int,
+  idproperty varchar(36), idfromproperty varchar(36), idtoproperty varchar(36), dependency smallint);
+create table if not exists eap_menutree (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(100),
+  parentid varchar(36), showindex int, tflag int);
+create table if not exists eap_menutreerelation (id varchar(36) primary key, code varchar(100), name varchar(100), ideap_menutree varchar(36),
+  treeid varchar(36), menucode varchar(50), tflag int);
+alter table eap_functionauth add column if not exists id varchar(36);
+alter table eap_functionauth add column if not exists name varchar(100);
+alter table eap_functionauth add column if not exists title varchar(100);
+alter table eap_functionauth add column if not exists functionauthtype varchar(36);
+alter table eap_functionauth add column if not exists ideap_menutreerelation varchar(36);
+alter table eap_fieldauth add column if not exists id varchar(36);
+alter table eap_fieldauth add column if not exists name varchar(100);
+alter table eap_fieldauth add column if not exists title varchar(100);
+alter table eap_fieldauth add column if not exists menucode varchar(50);
+alter table eap_fieldauth add column if not exists fieldauthtype varchar(36);
+alter table eap_fieldauth add column if not exists ideap_menutreerelation varchar(36);
+create table if not exists eap_viewmodule (id varchar(36) primary key, code varchar(100), name varchar(100), idpackage varchar(36), tflag int);
+create table if not exists eap_viewparameter (id varchar(36) primary key, parentid varchar(36), code varchar(100), name varchar(100),
+  parametercode varchar(36));
+create table if not exists eap_viewsetitem (id varchar(36) primary key, idviewset varchar(36), code varchar(100), name varchar(100),
+  parametercode varchar(36), parametervalue varchar(500), memo varchar(500));
+alter table eap_viewset add column if not exists idviewmodule varchar(36);
+alter table eap_viewset add column if not exists iddtopackage varchar(36);
+alter table eap_viewset add column if not exists name varchar(100);
+alter table eap_viewset add column if not exists code varchar(100);
+alter table eap_viewset add column if not exists viewcontroller varchar(500);
+alter table eap_viewset add column if not exists viewurl varchar(500);
+alter table eap_package add column if not exists vsproj varchar(500);
+create table if not exists eap_reporttemplate (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200),
+  reporttype smallint, idmenu varchar(36), menucode varchar(50), mainentity varchar(100), tflag int);
+create table if not exists eap_reportfield (id varchar(36) primary key, ideap_reporttemplate varchar(36), code varchar(100), name varchar(100),
+  aliasname varchar(100), selectfieldname varchar(500), wherefieldname varchar(500), iscolumn smallint, isbundlefield smallint,
+  staticgroup smallint, dtoprop varchar(200), refdtoprop varchar(200));
+create table if not exists eap_reportsolution (id varchar(36) primary key, code varchar(100), name varchar(100), ideap_reporttemplate varchar(36),
+  reporttitle varchar(200), originalreporttitle varchar(200), searchname varchar(100), ideap_search varchar(36), ispublic smallint default 1,
+  isdefault smallint default 1, tflag int);
+create table if not exists eap_reporttablecol (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), selectfieldname varchar(500), bundlefield varchar(100), isbundle smallint, title varchar(200),
+  originaltitle varchar(200), candisplay smallint default 1, display smallint default 1, mustdisplay smallint, fixedheader smallint,
+  isheader smallint, format varchar(100), outputvalue varchar(500), groupoutputvalue varchar(500), footoutputvalue varchar(500),
+  style varchar(200), datatype int, cansum int, totalsum smallint, usersort smallint, sqlsort int, width int, showindex int,
+  idparent varchar(36), hidezerovalue smallint, isshowchart smallint, dtoprop varchar(200), refdtoprop varchar(200), tflag int);
+create table if not exists eap_reportfilteritem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), displayname varchar(200), display smallint, mustdisplay smallint, issystem smallint, itemtype int,
+  searchname varchar(100));
+create table if not exists eap_reportmatrixitem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  fieldname varchar(100), displayname varchar(200), display smallint, mustdisplay smallint, issystem smallint, itemtype int,
+  searchname varchar(100), showindex int);
+create table if not exists eap_reportcarrieditem (id varchar(36) primary key, ideap_reportsolution varchar(36), code varchar(100), name varchar(100),
+  reportname varchar(100), columnname varchar(100), itemkey varchar(100), itemtype int, displayname varchar(200), displayvalue varchar(500),
+  showedname varchar(200), showedvalue varchar(500), display smallint, mustdisplay smallint, issystem smallint, position int, showindex int,
+  filteritemid varchar(36));
+create table if not exists eap_reportusercarrieditem (id varchar(36) primary key, carrieditemid varchar(36), solutionid varchar(36),
+  code varchar(100), name varchar(100), displayname varchar(200), displayvalue varchar(500), display smallint, namealign int, showindex int);
+create table if not exists eap_reportrelationentity (id varchar(36) primary key, ideap_reporttemplate varchar(36), code varchar(100),
+  name varchar(100), reportname varchar(100), dtoname varchar(100), entityname varchar(100), entitytype varchar(36), ismainentity smallint,
+  relationentity varchar(100), jointype varchar(50), joinwhere varchar(1000), unionsection int);
+create table if not exists eap_exportmdsolution (id varchar(36) primary key, code varchar(100), name varchar(100), tflag int);
+create table if not exists eap_exportmdsolutionitem (id varchar(36) primary key, idexportmdsolutiondto varchar(36), code varchar(100),
+  name varchar(100), itemname varchar(100));
+create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) primary key, planid varchar(36), ideap_reportsolution varchar(36),
+  code varchar(100), name varchar(100), columnname varchar(100), fieldname varchar(100), grouptitle varchar(200), dtoprop varchar(200),
+  refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
+  begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
+  ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
 -- (issue 10) the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
 -- Cell file, cell formulas, check formulas; isdeleted: deleted and restorable), reports made from them (basic, sheets' data, Cell
 -- file, computed formula values). Keyword names compare as SQL Server's collation does (018 GetQuery: KeyName='keyyear').

@@ -9,21 +9,22 @@ namespace Pages4.Tests
     public class UserCardTests
     {
         private const string Page = "ajaxpro/SM_Privilege_UserCard,App_Web_usercard.ashx";
-        private const string Head = "5e000000-0000-0000-0000-0000000013a1", Branch = "5e000000-0000-0000-0000-0000000013a2", Group = "5e000000-0000-0000-0000-0000000013a3";
+        private const string Head = "5e000000-0000-0000-0000-0000000013a1", Branch = "5e000000-0000-0000-0000-0000000013a2", Group = "5e000000-0000-0000-0000-0000000013a3",
+            Dora = "5e000000-0000-0000-0000-0000000013a4";
 
         [Fact]
         public void UserIsLoadedSavedAndItsMoveChecked()
         {
-            SiteFixture.Sql("delete from eap_user where name = 'tstcarla'; delete from aa_person where id = @p0; delete from aa_marketingorgan where id in (@p1, @p2); delete from eap_group where id = @p3;"
+            SiteFixture.Sql("delete from eap_user where name in ('tstcarla', 'tstdora'); insert into eap_user (id, name, personname) values (@p4, 'tstdora', 'Dora'); delete from aa_person where id = @p0; delete from aa_marketingorgan where id in (@p1, @p2); delete from eap_group where id = @p3;"
                 + " delete from eap_vouchercontrols where voucherid = 'tst-13user'; delete from eap_voucher where id = 'tst-13user';"
                 + " insert into eap_voucher (id, name) values ('tst-13user', 'User'); insert into eap_vouchercontrols (id, voucherid, name, fieldname, ctlindex) values ('tst-13uc', 'tst-13user', 'Code', 'Code', 1);"
-                + " insert into aa_person (id, code, name) values (@p0, 'P13', 'Carla'); insert into eap_group (id, name) values (@p3, 'Clerks');"
+                + " insert into aa_person (id, code, name) values (@p0, 'P13', 'Carla'); insert into eap_group (id, name) values (@p3, 'Tellers 13');"
                 + " insert into aa_marketingorgan (id, code, name, isheaderquaters) values (@p1, 'T13H', 'Head', 1), (@p2, 'T13B', 'Branch', 0)",
-                "5e000000-0000-0000-0000-0000000013c1", Head, Branch, Group);
+                "5e000000-0000-0000-0000-0000000013c1", Head, Branch, Group, Dora);
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            Assert.Contains("value=\"Alice\"", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + SiteFixture.IdA));
+            Assert.Contains("value=\"Dora\"", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + Dora));
             Assert.Contains("该用户不存在", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=5e000000-0000-0000-0000-0000000013ff"));
 
             Assert.Equal("\"success\"", browser.Text(Page, "{\"dto\":{\"ID\":\"new\",\"Name\":\"tstcarla\",\"DynamicPropertyKeys\":[\"action\",\"code_name\",\"password\",\"idgroupdtos\",\"IdGroupDTOs\",\"IdMarketingOrgan\",\"IdIdMarketingOrgan\"],"

@@ -8,12 +8,11 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets;
-        // 018 FormReport/Default, 046 search: the form-report template store).
+        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets).
         private static readonly string[] pages =
         {
             "default.aspx", "AA/AccountCopy.aspx", "ARAP/ArapAdvReceiveArPage.aspx", "CommonPage/printservices/BarcodePrint.aspx",
-            "CommonPage/CardDesigner/BaseFilesSet.aspx", "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
+            "CommonPage/CardDesigner/BaseFilesSet.aspx", "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "FormReport/Default.aspx", "FormReport/search.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
             "BaseInfo/FreeitemsEnum.aspx", "AM/Asset/frm_DeleteAlert.aspx", "FormReport/Import.aspx", "BaseInfo/InventoryBatchUpdate.aspx",
             "BaseInfo/InventoryCentre.aspx", "CommonPage/PrintServices/LeftDesign.aspx", "DR/Member/MemberAccuracyQuery/MemberAccuracyQuery.aspx",
             "Purchase/Common/OrderTracking.aspx", "CommonPage/CarryForward/CarryForward.aspx", "CommonPage/PrintServices/PrintDesign.aspx", "Stock/PSLocationOfInventory.aspx", "FormReport/ReportPage.aspx", "SM/BackUpRestore/RestoreChoose.aspx",

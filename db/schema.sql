@@ -546,3 +546,37 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (issue 14) search plans by name and id as the IDE's query-scheme and plan cards write them (the runtime search service):
+-- the items' fields and editors, the plans' owners and values, a plan kept under a search that has no scheme, and each
+-- user's current plan of a search
+alter table eap_searchitem_ext add column if not exists controltype varchar(50);
+alter table eap_searchitem_ext add column if not exists isbetween smallint default 0;
+alter table eap_searchitem_ext add column if not exists issystem smallint default 0;
+alter table eap_searchitem_ext add column if not exists canfiltersearch smallint default 1;
+alter table eap_searchitem_ext add column if not exists columnname varchar(200);
+alter table eap_searchitem_ext add column if not exists status1 int default 0;
+alter table eap_searchitemctrlinfo_ext add column if not exists controltype varchar(50);
+alter table eap_searchitemctrlinfo_ext add column if not exists enumname varchar(100);
+alter table eap_searchitemctrlinfo_ext add column if not exists refdatasource varchar(200);
+alter table eap_searchitemctrlinfo_ext add column if not exists refwhere varchar(1000);
+alter table eap_searchitemctrlinfo_ext add column if not exists valuetype varchar(50);
+alter table eap_searchitemctrlinfo_ext add column if not exists dtoname varchar(100);
+alter table eap_searchplaninfo_ext add column if not exists searchname varchar(100);
+alter table eap_searchplaninfo_ext add column if not exists userid varchar(36);
+alter table eap_searchplaninfo_ext add column if not exists isdefault smallint default 0;
+alter table eap_searchplaninfo_ext add column if not exists issystem smallint default 0;
+alter table eap_searchplaninfo_ext add column if not exists ispublicplan smallint default 0;
+alter table eap_searchplanitem_ext add column if not exists fieldname varchar(200);
+alter table eap_searchplanitem_ext add column if not exists beginvalue varchar(500);
+alter table eap_searchplanitem_ext add column if not exists endvalue varchar(500);
+alter table eap_searchplanitem_ext add column if not exists begintext varchar(500);
+alter table eap_searchplanitem_ext add column if not exists endtext varchar(500);
+alter table eap_searchplanitem_ext add column if not exists selected smallint default 0;
+create table if not exists eap_searchcurrentplan (searchname varchar(100), userid varchar(36), planid varchar(36));
+-- (issue 14, 005 advance write-off) the AR/AP ledger rows the write-off reads: partner, date, organisation, side, advance or not, amount
+alter table arap_detail add column if not exists idpartner varchar(36);
+alter table arap_detail add column if not exists voucherdate timestamp;
+alter table arap_detail add column if not exists idmarketingorgan varchar(36);
+alter table arap_detail add column if not exists isarflag int;
+alter table arap_detail add column if not exists isadvance int default 0;
+alter table arap_detail add column if not exists origamount numeric(28,8);

@@ -15,6 +15,26 @@ namespace Ufida.T.EAP.SearchControl
 
         public event EventHandler PreRenderFilterControl;
 
+        /// <summary>On a postback the values posted from the plan's editors go into its items (a check box not posted is off), and
+        /// the filter is made again from them.</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (SearchPlan == null || !Page.IsPostBack)
+                return;
+            string prefix = NamingContainer is System.Web.UI.Page ? "" : NamingContainer.UniqueID + IdSeparator;
+            foreach (Ufida.T.EAP.QueryExt.DTO.SearchPlanItem item in SearchPlan.SearchPlanItems)
+            {
+                string value = Page.Request.Form[prefix + item.SearchItem.FieldName];
+                if (item.SearchItem.CtrlInfo.ControlType == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox)
+                    item.BeginValue = value == null ? "0" : "1";
+                else if (value != null)
+                    item.BeginValue = item.BeginText = value;
+            }
+            var service = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
+            SearchPlanSQLWhere = "1=1" + service.GetSearchPlanSQLWhere(SearchPlan);
+        }
+
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
@@ -26,6 +46,12 @@ namespace Ufida.T.EAP.SearchControl
                 System.Web.UI.Control editor = type == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox ? new CheckBox()
                     : type == Ufida.T.EAP.QueryExt.DTO.ControlType.TextBox ? (System.Web.UI.Control)new TextBox() : new Ufida.T.EAP.WebControls.RefComboBox();
                 editor.ID = item.SearchItem.FieldName;
+                if (editor is CheckBox)
+                    ((CheckBox)editor).Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase);
+                else if (editor is TextBox)
+                    ((TextBox)editor).Text = item.BeginValue;
+                else
+                    ((Ufida.T.EAP.WebControls.RefComboBox)editor).Value = item.BeginValue;
                 var filter = new FilterControl { FieldName = item.SearchItem.FieldName, PlanItem = item, BeginControl = editor };
                 filter.Controls.Add(new System.Web.UI.LiteralControl(System.Web.HttpUtility.HtmlEncode(item.SearchItem.FieldTitle)));
                 filter.Controls.Add(editor);

@@ -1,5 +1,5 @@
 // Stand-in for the platform's search panel manager (Ufida.T.BAP.Web.Manager.SearchControlManager): binds a search panel to the
-// signed-in user's current plan of a search (ISearchService) and gives the panel the plan's filter.
+// signed-in user's current plan of a search (ISearchService): the panel shows the plan's items and gives its filter.
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -14,6 +14,7 @@ namespace Ufida.T.BAP.Web.Manager
         {
             ISearchService service = (ISearchService)ServiceFactory.getService(typeof(ISearchService));
             CurrentSearchPlan = service.GetCurrentSearchPlan(searchName, style, BusinessContext.Current.UserInfo.UserID);
+            control.SearchPlan = CurrentSearchPlan;
             control.SearchPlanSQLWhere = "1=1" + service.GetSearchPlanSQLWhere(CurrentSearchPlan);
         }
 

@@ -33,10 +33,21 @@ namespace Ufida.T.EAP.WF.Interface
             return true;
         }
 
-        /// <summary>The text of a condition plan: the search plans the conditions are kept in are not kept by id in the stand-in.</summary>
+        /// <summary>The text of a condition plan (a search plan, ISearchService): "title: value" or "title: from - to" for each
+        /// item with a value, joined by "; "; empty for an unknown plan.</summary>
         public string GetConditionDescription(string planID)
         {
-            throw new System.NotSupportedException("IWFAuditService.GetConditionDescription: search plans are not kept by id in the stand-in");
+            var search = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
+            Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo plan = search.GetSearchPlanInfoByID(planID);
+            var conditions = new System.Collections.Generic.List<string>();
+            if (plan != null)
+                foreach (Ufida.T.EAP.QueryExt.DTO.SearchPlanItem item in plan.SearchPlanItems)
+                {
+                    string begin = string.IsNullOrEmpty(item.BeginText) ? item.BeginValue : item.BeginText, end = string.IsNullOrEmpty(item.EndText) ? item.EndValue : item.EndText;
+                    if (!string.IsNullOrEmpty(begin) || !string.IsNullOrEmpty(end))
+                        conditions.Add(item.SearchItem.FieldTitle + ": " + (string.IsNullOrEmpty(end) ? begin : begin + " - " + end));
+                }
+            return string.Join("; ", conditions);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Ufida.T.EAP.SearchControl
                     ((CheckBox)editor).Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase);
                 else if (editor is TextBox)
                     ((TextBox)editor).Text = item.BeginValue;
-                else
+                else if (editor is Ufida.T.EAP.WebControls.RefComboBox)
                     ((Ufida.T.EAP.WebControls.RefComboBox)editor).Value = item.BeginValue;
                 var filter = new FilterControl { FieldName = item.SearchItem.FieldName, PlanItem = item, BeginControl = editor };
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) filter.EndControl = new Ufida.T.EAP.WebControls.DateDropDown { ID = editor.ID + "_End" };

@@ -40,6 +40,8 @@ namespace Formula.Tests
                 + "insert into eap_reporttype values ('10a00000-0000-0000-0000-000000000001', null, 'Reports', 1, 0), (@p1, '10a00000-0000-0000-0000-000000000001', 'Monthly', 0, 0),"
                 + " (@p2, '10a00000-0000-0000-0000-000000000001', 'Empty', 0, 0);"
                 + "insert into eap_functionauth values (@p3, 'FIR20', 'Read');"
+                + "delete from eap_reportformulatype where typeid like '10a00000%'; insert into eap_reportformulatype(typeid,idparent,typename,isendnode,typelevel,subsysid)"
+                + " values ('10a00000-0000-0000-0000-0000000000c1','','Ledger',1,1,0);"
                 + "delete from eap_reportformula where formulaid like '10a00000%'; insert into eap_reportformula(formulaid,typeid,formulaname,formulatitle,showindex)"
                 + " values ('10a00000-0000-0000-0000-0000000000f1','10a00000-0000-0000-0000-0000000000c1','QM','Closing balance',-1)", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdA);
             foreach (string key in new[] { "Common:CommonNewAdd", "Common:CommonModify", "Common:CommonDelete", "FormReport:FPT0001" })

@@ -7,6 +7,7 @@ using static Formula.Tests.LedgerFormulaTests;
 
 namespace Formula.Tests
 {
+    [Collection("periods")]
     public class FormulaGuideTests
     {
         const string Ledger = "9a000000-0000-0000-0000-000000000001", Balance = "9a000000-0000-0000-0000-000000000002";
@@ -23,6 +24,8 @@ namespace Formula.Tests
             var roots = guide.LoadTreeNodes("root", "", "Voucher");
             var ledger = guide.LoadTreeNodes(Ledger, "", "Voucher");
             Formula_Guide.Formula qm = guide.GetFormula(Qm);
+            // the catalog is the site's too (FormReportSiteTests): it goes back as it was
+            Sql("delete from eap_reportformulatype where typeid like '9a000000%'; delete from eap_reportformula where formulaid like '9a000000%'");
 
             Assert.Equal(new[] { "账务函数" }, roots.Select(n => n.Text));
             Assert.False(roots[0].IsLeaf);

@@ -803,3 +803,36 @@ create table if not exists aa_inventoryclass (id varchar(36) primary key);
 alter table aa_inventoryclass add column if not exists code varchar(200), add column if not exists name varchar(200),
   add column if not exists idparent varchar(36), add column if not exists depth int, add column if not exists inid varchar(500);
 alter table aa_inventory add column if not exists idinventoryclass varchar(36);
+-- the searches of the sales business centres (069 customer centre, 093 InventoryBusinessCentreService): the filters their list
+-- controllers hand events to, and a public plan of each
+insert into eap_searchinfo_ext (id, name, title) values ('search-sa-customercentre', 'SA_CustomerBusinessCentre', '客户业务中心'),
+  ('search-sa-inventorycentre', 'SA_InventoryBusinessCentre', '存货业务中心') on conflict do nothing;
+insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween) values
+  ('search-sa-cc-1', 'search-sa-customercentre', 'Numberdays', '近期天数', 1, 'Combo', 0),
+  ('search-sa-cc-2', 'search-sa-customercentre', 'BusiType.Code', '业务', 2, 'Reference', 0),
+  ('search-sa-cc-3', 'search-sa-customercentre', 'Inventory.ID', '存货', 3, 'MultiRefTextBox', 0),
+  ('search-sa-cc-4', 'search-sa-customercentre', 'Person.ID', '业务员', 4, 'MultiRefTextBox', 0),
+  ('search-sa-cc-5', 'search-sa-customercentre', 'Condition', '条件', 5, 'Reference', 0),
+  ('search-sa-cc-6', 'search-sa-customercentre', 'Amount', '金额', 6, 'NumberEdit', 0),
+  ('search-sa-ic-1', 'search-sa-inventorycentre', 'Numberdays', '近期天数', 1, 'Combo', 0),
+  ('search-sa-ic-2', 'search-sa-inventorycentre', 'BusiType.Code', '业务', 2, 'Reference', 0),
+  ('search-sa-ic-3', 'search-sa-inventorycentre', 'Condition', '条件', 3, 'Reference', 0),
+  ('search-sa-ic-4', 'search-sa-inventorycentre', 'Amount', '金额', 4, 'NumberEdit', 0) on conflict do nothing;
+insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan) values
+  ('search-sa-customercentre', 'search-sa-customercentre', 'SA_CustomerBusinessCentre', '客户业务中心', 1, 1),
+  ('search-sa-inventorycentre', 'search-sa-inventorycentre', 'SA_InventoryBusinessCentre', '存货业务中心', 1, 1) on conflict do nothing;
+insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum, beginvalue, endvalue)
+  select 'plan-' || i.id, i.searchid, i.id, i.fieldname, i.ordernum, '', '' from eap_searchitem_ext i
+  where i.searchid in ('search-sa-customercentre', 'search-sa-inventorycentre') on conflict do nothing;
+-- what the customer centre lists (069, CustomerBusinessCentreService.FindPage): customers' default addresses and sales men, and
+-- the orders' customers, clerks and amounts
+create table if not exists aa_partneraddress (id varchar(36) primary key);
+alter table aa_partneraddress add column if not exists idpartner varchar(36), add column if not exists isdefaultaddress smallint,
+  add column if not exists contact varchar(100), add column if not exists mobilephone varchar(50), add column if not exists telephoneno varchar(50),
+  add column if not exists emailaddr varchar(100);
+alter table aa_partner add column if not exists idsaleman varchar(36), add column if not exists partnertype varchar(36);
+alter table aa_person add column if not exists issalesman smallint;
+alter table sa_saleorder add column if not exists idclerk varchar(36), add column if not exists iddepartment varchar(36),
+  add column if not exists idsettlecustomer varchar(36);
+alter table sa_saleorder_b add column if not exists basequantity numeric(28,8), add column if not exists discountamount numeric(28,8),
+  add column if not exists idproject varchar(36);

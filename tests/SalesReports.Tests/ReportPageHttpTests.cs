@@ -21,10 +21,26 @@ namespace SalesReports.Tests
                 + " delete from eap_reportsolution where name = @p0; insert into eap_reportsolution (id, code, name, searchname) values (@p1, @p0, @p0, @p0)", reportName, id);
             for (int i = 0; i < columns.Length; i++)
                 SiteFixture.Sql("insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, display, cansum, totalsum, showindex, linkurl)"
-                    + " values (@p0, @p1, @p2, @p3, 1, @p4, @p4, @p5, @p6)", id + i, id, columns[i][0], columns[i][1], columns[i].Length > 2 ? 1 : 0, i, columns[i].Length > 3 ? columns[i][3] : null);
+                    + " values (@p0, @p1, @p2, @p3, 1, @p4, @p4, @p5, @p6)", id + i, id, columns[i][0], columns[i][1], columns[i].Length > 2 && columns[i][2] != null ? 1 : 0, i, columns[i].Length > 3 ? columns[i][3] : null);
             for (int i = 0; i < headerItems.Length; i++)
                 SiteFixture.Sql("insert into eap_reportcarrieditem (id, ideap_reportsolution, reportname, columnname, itemkey, showedname, display, position)"
                     + " values (@p0, @p1, @p2, @p3, @p3, @p3, 1, 0)", id + "h" + i, id, reportName, headerItems[i]);
+        }
+
+        /// <summary>A public plan of the search with the items given (field, control type, "between" for a range); no current plan of any user.</summary>
+        internal static void Plan(string searchName, params string[][] items)
+        {
+            string id = Guid.NewGuid().ToString("N").Substring(0, 30);
+            SiteFixture.Sql("delete from eap_searchplanitem_ext where planid in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
+                + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchcurrentplan where searchname = @p0;"
+                + " delete from eap_searchplaninfo_ext where id in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
+                + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchitem_ext where searchid in (select id from eap_searchinfo_ext where name = @p0);"
+                + " delete from eap_searchinfo_ext where name = @p0; insert into eap_searchinfo_ext (id, name) values (@p1, @p0);"
+                + " insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan) values (@p1, @p1, @p0, @p0, 1, 1)", searchName, id);
+            for (int i = 0; i < items.Length; i++)
+                SiteFixture.Sql("insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween) values (@p0, @p1, @p2, @p2, @p3, @p4, @p5);"
+                    + " insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum) values (@p0, @p1, @p0, @p2, @p3)",
+                    id + i, id, items[i][0], i, items[i][1], items[i].Length > 2 ? 1 : 0);
         }
 
         /// <summary>The cells of the report table's rows, as text.</summary>
@@ -34,6 +50,41 @@ namespace SalesReports.Tests
             Assert.True(table.Success, page);
             return Regex.Matches(table.Value, "<tr[^>]*>(.*?)</tr>").Cast<Match>().Skip(1)
                 .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => WebUtility.HtmlDecode(Regex.Replace(c.Groups[1].Value, "<[^>]*>", ""))).ToArray()).ToList();
+        }
+
+        [Fact]
+        public void VatReportShowsTheSearchedMonthPerItemWithItsTotalsAndDrillLinks()
+        {
+            // the report sums every invoice of the month: only this test's may be in it
+            foreach (var table in new[] { "pu_purchaseinvoice|idpurchaseinvoicedto", "sa_saleinvoice|idsaleinvoicedto" })
+            {
+                string[] t = table.Split('|');
+                SiteFixture.Sql("delete from " + t[0] + "_b where " + t[1] + " in (select id from " + t[0] + " where voucherdate >= cast(@p0 as timestamp))", "2036-07-01");
+                SiteFixture.Sql("delete from " + t[0] + " where voucherdate >= cast(@p0 as timestamp)", "2036-07-01");
+            }
+            string a = "PA" + Guid.NewGuid().ToString("N").Substring(0, 8), b = "PB" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            SalesReportTests.Invoices(a, 400m, "2036-07-02", 400m, "2036-07-06");
+            string idB = SalesReportTests.Invoices(b, 0m, "2036-07-02", 110m, "2036-07-06");
+            SiteFixture.Sql("insert into sa_saleinvoice (id, voucherdate, voucherstate) values (@p0, '2036-07-21', ''), (@p1, '2036-08-02', '');"
+                + " insert into sa_saleinvoice_b (id, idsaleinvoicedto, idinventory, basequantity, taxamount) values (@p2, @p0, @p3, 3, 330),"
+                + " (@p4, @p1, (select id from aa_inventory where code = @p5), 1, 999)", "s" + b, "s" + a, "sb" + b, idB, "sb" + a, a);
+            const string report = "SA_InOutTaxContrastQueryRpt";
+            Solution(report, new[] { new[] { "Inventory.code", "存货编码", null, "=\"BAPView/ReportBasic.aspx?ReportName=SA_SaleInvoiceDetailRpt&SourceReportName=" + report + "&Inventory.code=\" & Fields!code.Value" },
+                new[] { "MainTable.CurOutInvoiceAmount", "销项", "sum" } }, "TotalCurOutInvoiceAmount");
+            Plan(report, new[] { "VoucherDate", "DateTime", "between" });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password, "2036-07-31"));
+
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:VoucherDate=2036-07-01&sp:VoucherDate:end=2036-07-31");
+
+            List<string[]> rows = Rows(page);
+            Assert.Equal("400.00", rows.Single(r => r[0] == a)[1]);
+            Assert.Equal("440.00", rows.Single(r => r[0] == b)[1]);
+            Assert.Equal(new[] { "合计", "840.00" }, rows.Last());
+            Assert.Contains("TotalCurOutInvoiceAmount: 840.00", page);
+            Assert.Contains("href=\"/BAPView/ReportBasic.aspx?ReportName=SA_SaleInvoiceDetailRpt&amp;SourceReportName=" + report + "&amp;Inventory.code=" + a + "\"", page);
+            // the search stays the user's current plan: the page opens on it again
+            Assert.Equal("400.00", Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report)).Single(r => r[0] == a)[1]);
         }
 
         [Fact]

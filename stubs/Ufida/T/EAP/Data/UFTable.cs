@@ -44,8 +44,8 @@ namespace Ufida.T.EAP.Data
 
         public DataTable DataTable { get; set; }
 
-        /// <summary>Where the table is one page of a longer result: the size of the whole.</summary>
-        public PagePara PagePara { get; set; }
+        /// <summary>Where the table is one page of a longer result: the size of the whole (a service that pages fills it in).</summary>
+        public PagePara PagePara { get; set; } = new PagePara();
 
         public int Count
         {

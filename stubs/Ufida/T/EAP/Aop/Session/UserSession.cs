@@ -1,4 +1,5 @@
-// Stand-in for the platform's server-side user session (Ufida.T.EAP.Aop.Session.UserSession): values a service keeps for the user between calls.
+// Stand-in for the platform's server-side user session (Ufida.T.EAP.Aop.Session.UserSession): values a service keeps for the user between calls,
+// by names compared without case (the parts read the user as "UserInfo" and as "userInfo").
 using System;
 using System.Collections.Generic;
 
@@ -12,7 +13,7 @@ namespace Ufida.T.EAP.Aop.Session
             if (key != null)
                 values.Remove(key);
         }
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>A missing key reads as null.</summary>
         public object this[string key]

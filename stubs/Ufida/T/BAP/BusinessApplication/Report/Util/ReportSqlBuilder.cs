@@ -46,7 +46,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
         {
             var service = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService)) as Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService;
             string conditions = service == null ? null : service.GetDataAuth(userId == null ? null : userId.ToString(), dataAuthFieldMapping);
-            return string.IsNullOrEmpty(conditions) ? " 1=1 " : " 1=1 " + conditions;
+            return string.IsNullOrEmpty(conditions) ? " 1=1 " : conditions;
         }
 
         /// <summary>The condition of one plan item over its field: a range, a list or one value; empty when it has no value.</summary>

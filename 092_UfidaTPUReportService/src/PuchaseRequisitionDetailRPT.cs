@@ -107,7 +107,7 @@ namespace Ufida.T.PU.Report.Service
         /// 获取报表的所有关联表
         /// </summary>
         /// <returns>Dictionary</returns>
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             // Keys are the table aliases used in the generated SQL; each entry gives the physical
             // table or subquery, the join keyword, the alias it is joined to and the join

@@ -393,7 +393,7 @@ namespace Ufida.T.SA.Report.Service
             return sqlContext;
         }
 
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> LeftJoinDictionary = new Dictionary<string, Dictionary<string, string>>();
 

@@ -600,7 +600,7 @@ namespace Ufida.T.SA.Report.Service
         /// condition. The placeholders {CustomerRelativities} and {flag} in these entries are
         /// replaced only in GetReportSql.
         /// </summary>
-        protected Dictionary<String, Dictionary<String, String>> GetLeftJoinDictionary()
+        protected override Dictionary<String, Dictionary<String, String>> GetLeftJoinDictionary()
         {
             Dictionary<String, Dictionary<String, String>> leftTableMappingInfo = new Dictionary<String, Dictionary<String, String>>();
 

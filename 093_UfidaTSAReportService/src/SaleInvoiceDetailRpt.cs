@@ -185,7 +185,7 @@ namespace Ufida.T.SA.Report.Service
         /// missing; lookup tables use left joins so a missing reference leaves a null column
         /// instead of removing the line.
         /// </summary>
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> LeftJoinLookTables = new Dictionary<string, Dictionary<string, string>>();
             // The detail table is the driving table and every other join hangs off it.

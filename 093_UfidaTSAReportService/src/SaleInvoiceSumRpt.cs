@@ -346,7 +346,7 @@ namespace Ufida.T.SA.Report.Service
 
 
         #region 这部分是将 regJoin 和 baseQueryResult 的里的相关代码封装到  leftJoin  所对应的字典中。
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             var joinInfo = new Dictionary<string, Dictionary<string, string>>();
             // OrigSettleAmounts is a derived table, not a physical one. It totals the settled

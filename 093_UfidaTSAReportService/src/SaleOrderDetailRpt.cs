@@ -211,7 +211,7 @@ namespace Ufida.T.SA.Report.Service
         /// Maps each alias used in the report fields to its table, join type, parent alias and join
         /// condition; the entry with "from" is the root table.
         /// </summary>
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> leftJoinDict = new Dictionary<string, Dictionary<string, string>>();
 

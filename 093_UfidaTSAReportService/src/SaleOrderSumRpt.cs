@@ -413,7 +413,7 @@ namespace Ufida.T.SA.Report.Service
         /// 左表连接字典
         /// </summary>
         /// <returns></returns>
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> leftTableJoin = new Dictionary<string, Dictionary<string, string>>();
 

@@ -118,7 +118,7 @@ namespace Ufida.T.SA.Report.Service
 
             return this.sqlContext;
         }
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> leftJoinDict = new Dictionary<string, Dictionary<string, string>>();
 

@@ -216,7 +216,7 @@ namespace Ufida.T.SA.Report.Service
         /// 表关联字典
         /// </summary>
         /// <returns></returns>
-        protected Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        protected override Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
         {
             Dictionary<string, Dictionary<string, string>> dict = new Dictionary<string, Dictionary<string, string>>();
             dict["SaleQuotationDetailDTO"] = ReportSqlBuilder.GetLeftTableMapping("Sa_SaleQuotation_b", " from", "", "", "true");

@@ -82,3 +82,14 @@ do $$begin
     create operator ~~ (leftarg = bigint, rightarg = text, function = sqlserver_like);
   end if;
 end$$;
+
+-- The catalogue the given SQL asks whether a table exists (if exists (select name from sysobjects where id = object_id(N'T')
+-- and OBJECTPROPERTY(id, N'IsUserTable') = 1) ...): the relations of this database
+create or replace view sysobjects as
+  select c.oid::bigint as id, c.relname::varchar as name, case c.relkind when 'r' then 'U' when 'v' then 'V' else c.relkind::text end as xtype
+  from pg_class c join pg_namespace n on n.oid = c.relnamespace where n.nspname not in ('pg_catalog', 'information_schema');
+create or replace function object_id(name text) returns bigint
+  language sql stable as 'select to_regclass(name)::oid::bigint';
+create or replace function objectproperty(id bigint, property text) returns int
+  language sql stable as
+  $$select case when lower(property) = 'isusertable' then (select case when relkind = 'r' then 1 else 0 end from pg_class where oid = id::oid) end$$;

@@ -1,7 +1,10 @@
 // Stand-in for the platform's report SQL interpreter (the work behind ReportSqlInterpreterFactory<T>): builds the select list
 // from the report columns (a column is a report field with an expression in SpecialFields, or an "Alias.Column"), the WHERE
 // clause from the search plan ("Alias.Column" items with a value or a range), and the joins those pieces need from the
-// report's join map, each written " <join>  <table> as <alias> on <condition>". Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
+// report's join map, each written " <join>  <table> as <alias> on <condition>", and an inner join whose condition filters rows
+// (more than key equalities) with the aliases it hangs from. A map that marks no root takes the root and the joins it lacks from
+// the report's metadata (eap_reportrelationentity: the main entity, and each relation entity joined to its RelationEntity by its
+// JoinType and JoinWhere; a DTO's table is that of eap_dto). Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +21,14 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     {
         public static ReportSqlResult Interpret(ReportSqlContext context, bool summed)
         {
+            var map = context.FieldsAndLeftTablesMappingInfo;
+            if (Root(map) == null)
+                foreach (var entry in GetMetadataJoins(context.ReportName))
+                    if (AliasOf(map, entry.Key) == null)
+                        map[entry.Key] = entry.Value;
             var select = new List<string>();
             var groupBy = new List<string>();
+            var names = new HashSet<string>();
             foreach (ReportTableColumnInfo column in context.ColumnsInfoList)
             {
                 string field = column.FieldName;
@@ -29,6 +38,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 if (!context.SpecialFields.TryGetValue(field, out expression))
                     expression = field;
                 string name = field.Substring(field.LastIndexOf('.') + 1);
+                if (!names.Add(name.ToLowerInvariant()))
+                    name = field.Replace('.', '_');
                 if (summed && column.CanSum == AggregateType.Sum)
                     select.Add("sum(" + expression + ") as " + name);
                 else
@@ -79,10 +90,13 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         private static string GetJoinSql(ReportSqlContext context, string sql)
         {
             var map = context.FieldsAndLeftTablesMappingInfo;
+            string root = Root(map);
             var needed = new List<string>();
             foreach (Match m in Regex.Matches(sql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
                 Need(map, AliasOf(map, m.Groups[1].Value), needed);
-            string root = map.Keys.FirstOrDefault(k => string.Equals(Value(map[k], Builder.RootKey), "true", StringComparison.OrdinalIgnoreCase));
+            foreach (string alias in map.Keys.ToList())
+                if (Value(map[alias], Builder.JoinKey).Trim().StartsWith("inner", StringComparison.OrdinalIgnoreCase) && IsFilter(Value(map[alias], Builder.OnKey)))
+                    Need(map, alias, needed);
             var join = new StringBuilder();
             if (root != null)
             {
@@ -98,6 +112,44 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 context.CurrentLeftTablesCollection[alias] = string.Empty;
             }
             return join.ToString() + " ";
+        }
+
+        private static string Root(Dictionary<string, Dictionary<string, string>> map)
+        {
+            return map.Keys.FirstOrDefault(k => string.Equals(Value(map[k], Builder.RootKey), "true", StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Whether a join condition does more than match keys (alias.column = alias.column, joined by and).</summary>
+        private static bool IsFilter(string on)
+        {
+            string rest = Regex.Replace(on, @"[A-Za-z_][A-Za-z0-9_]*\.[A-Za-z_][A-Za-z0-9_]*\s*=\s*[A-Za-z_][A-Za-z0-9_]*\.[A-Za-z_][A-Za-z0-9_]*|\band\b|[()\s]", string.Empty, RegexOptions.IgnoreCase);
+            return rest.Length > 0;
+        }
+
+        /// <summary>The report's tables as its metadata holds them, as a join map: the main entity (the first by union section)
+        /// is the root; the relation entities of its union section join their RelationEntity.</summary>
+        public static Dictionary<string, Dictionary<string, string>> GetMetadataJoins(string reportName)
+        {
+            var map = new Dictionary<string, Dictionary<string, string>>();
+            if (string.IsNullOrEmpty(reportName))
+                return map;
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("reportName", reportName);
+            var rows = session.findDataTable("select r.entityname, coalesce(d.tablename, r.dtoname) as tablename, coalesce(r.ismainentity, 0) as ismainentity,"
+                + " r.jointype, r.joinwhere, r.relationentity, coalesce(r.unionsection, 0) as unionsection from eap_reportrelationentity r"
+                + " left join eap_dto d on d.name = r.dtoname where r.reportname = @reportName order by coalesce(r.ismainentity, 0) desc, coalesce(r.unionsection, 0)");
+            if (rows.Rows.Count == 0 || Convert.ToInt32(rows.Rows[0]["ismainentity"]) == 0)
+                return map;
+            object section = rows.Rows[0]["unionsection"];
+            foreach (System.Data.DataRow row in rows.Rows)
+            {
+                if (!Equals(row["unionsection"], section))
+                    continue;
+                bool isRoot = map.Count == 0;
+                map[row["entityname"].ToString()] = Builder.GetLeftTableMapping(row["tablename"].ToString(), isRoot ? " from" : row["jointype"] as string,
+                    isRoot ? string.Empty : row["relationentity"] as string, isRoot ? string.Empty : row["joinwhere"] as string, isRoot ? "true" : "false");
+            }
+            return map;
         }
 
         private static void Need(Dictionary<string, Dictionary<string, string>> map, string alias, List<string> needed)

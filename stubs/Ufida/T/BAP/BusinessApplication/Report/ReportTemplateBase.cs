@@ -1,5 +1,6 @@
 // Stand-in for the platform's report template pipeline shared by DetailReportTemplateBase, SumReportTemplateBase and
-// ExecutionReportTemplateBase (Ufida.T.BAP.BusinessApplication.Report): InitReportSqlContext -> the interpreter's SQL
+// ExecutionReportTemplateBase (Ufida.T.BAP.BusinessApplication.Report): InitReportSqlContext (with the report's join map,
+// GetLeftJoinDictionary) -> the interpreter's SQL
 // pieces -> GetReportSql -> CreateDataBaseTableByReportSql (the rows into the work table DbTempTableName, numbered by
 // rowIndex) -> HandleReportQueryResult. In "filter table" mode the pick-list SQL of GetFilterSqlDic fills FilterInfo.
 using System.Collections.Generic;
@@ -43,7 +44,15 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         protected virtual TContext InitReportSqlContext(ReportQueryContext c)
         {
             sqlContext = new ReportSqlContextBuilder<TContext>(c).GenerateReportSqlContext();
+            sqlContext.FieldsAndLeftTablesMappingInfo = GetLeftJoinDictionary();
             return sqlContext;
+        }
+
+        /// <summary>The report's own alias -> table map (see ReportSqlBuilder.GetLeftTableMapping); none by default: the
+        /// interpreter then takes the report's tables from its metadata.</summary>
+        protected virtual Dictionary<string, Dictionary<string, string>> GetLeftJoinDictionary()
+        {
+            return new Dictionary<string, Dictionary<string, string>>();
         }
 
         protected virtual string GetReportSql(ReportSqlResult sqlResult)

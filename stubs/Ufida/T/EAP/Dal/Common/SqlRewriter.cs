@@ -1,8 +1,10 @@
 // Part of the data stand-in (no platform type): turns the SQL Server syntax that the given SQL uses into PostgreSQL's,
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
-// N'..' -> '..', with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
+// N'..' -> '..', '{GUID}' -> 'GUID', dbo.name -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
-// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... .
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
+// top 100 percent -> nothing, a group by or order by with nothing after it -> nothing, and a statement
+// if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it under that condition.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -46,7 +48,9 @@ namespace Ufida.T.EAP.Dal.Common
             if (string.IsNullOrEmpty(sql))
                 return sql;
             List<Tok> toks = Tokenize(sql);
+            Identities(toks);
             SelectAliases(toks);
+            EmptyClauses(toks);
             var limits = new Dictionary<int, string>();
             int depth = 0;
             for (int i = 0; i < toks.Count; i++)
@@ -92,7 +96,10 @@ namespace Ufida.T.EAP.Dal.Common
                             end = Next(toks, Next(toks, n));
                             count = toks[Next(toks, n)].Text;
                         }
-                        limits[depth] = count;
+                        if (IsWord(toks, Next(toks, end), "percent") && count == "100")
+                            end = Next(toks, end);
+                        else
+                            limits[depth] = count;
                         toks.RemoveRange(i, end - i + 1);
                         toks.Insert(i, new Tok(Kind.Space, " "));
                     }
@@ -101,6 +108,12 @@ namespace Ufida.T.EAP.Dal.Common
                         int part = Next(toks, Next(toks, i));
                         if (part < toks.Count && toks[part].Kind == Kind.Word && IsOther(toks, Next(toks, part), ","))
                             toks[part] = new Tok(Kind.Str, "'" + toks[part].Text + "'");
+                    }
+                    else if (word == "dbo" && IsOther(toks, i + 1, "."))
+                    {
+                        // the owner before a table name (dbo.Table): PostgreSQL keeps the tables in its default schema
+                        toks.RemoveRange(i, 2);
+                        i--;
                     }
                     else if (word == "then")
                     {
@@ -122,6 +135,7 @@ namespace Ufida.T.EAP.Dal.Common
                     }
                 }
             }
+            Conditions(toks);
             var sb = new StringBuilder();
             foreach (Tok t in toks)
                 sb.Append(t.Text);
@@ -133,6 +147,111 @@ namespace Ufida.T.EAP.Dal.Common
                 return (semicolon ? s.Substring(0, s.Length - 1) : s) + " limit " + n0 + (semicolon ? ";" : "");
             }
             return sb.ToString();
+        }
+
+        /// <summary>Identity(int,1,1) (a row number of select ... into) -> row_number() over (); alias=Identity(...) -> row_number() over () as alias.</summary>
+        private static void Identities(List<Tok> toks)
+        {
+            for (int i = 0; i < toks.Count; i++)
+            {
+                if (!IsWord(toks, i, "identity") || !IsOther(toks, Next(toks, i), "("))
+                    continue;
+                int close = Close(toks, Next(toks, i));
+                if (close < 0)
+                    return;
+                toks.RemoveRange(i, close - i + 1);
+                toks.Insert(i, new Tok(Kind.Other, "row_number() over ()"));
+                int eq = Prev(toks, i), alias = Prev(toks, eq);
+                if (IsOther(toks, eq, "=") && alias >= 0 && toks[alias].Kind != Kind.Other)
+                {
+                    Tok name = toks[alias];
+                    toks.RemoveRange(alias, i - alias);
+                    i = alias;
+                    toks.Insert(i + 1, new Tok(Kind.Space, " as " + name.Text));
+                }
+            }
+        }
+
+        /// <summary>A group by or order by with nothing after it (before the end, a ")", ";", union or another clause) is dropped.</summary>
+        private static void EmptyClauses(List<Tok> toks)
+        {
+            for (int i = 0; i < toks.Count; i++)
+            {
+                if (!(IsWord(toks, i, "group") || IsWord(toks, i, "order")) || !IsWord(toks, Next(toks, i), "by"))
+                    continue;
+                int after = Next(toks, Next(toks, i));
+                if (after >= toks.Count || IsOther(toks, after, ")") || IsOther(toks, after, ";") || IsWord(toks, after, "union")
+                    || IsWord(toks, after, "order") || IsWord(toks, after, "having"))
+                {
+                    toks.RemoveRange(i, Next(toks, i) - i + 1);
+                    toks.Insert(i, new Tok(Kind.Space, " "));
+                }
+            }
+        }
+
+        /// <summary>A statement if [not] exists (...) followed by one statement (to the next ";") or by begin ... end ->
+        /// do $$begin if [not] exists (...) then ...; end if; end$$.</summary>
+        private static void Conditions(List<Tok> toks)
+        {
+            for (int i = 0; i < toks.Count; i++)
+            {
+                int prev = Prev(toks, i);
+                if (!IsWord(toks, i, "if") || (prev >= 0 && !IsOther(toks, prev, ";")))
+                    continue;
+                int exists = Next(toks, i);
+                if (IsWord(toks, exists, "not"))
+                    exists = Next(toks, exists);
+                if (!IsWord(toks, exists, "exists") || !IsOther(toks, Next(toks, exists), "("))
+                    continue;
+                int condEnd = Close(toks, Next(toks, exists));
+                if (condEnd < 0)
+                    return;
+                int body = Next(toks, condEnd), bodyEnd, end;
+                if (IsWord(toks, body, "begin"))
+                {
+                    end = BlockEnd(toks, body);
+                    if (end < 0)
+                        return;
+                    body++;
+                    bodyEnd = end;
+                }
+                else
+                {
+                    end = body;
+                    while (end < toks.Count && !IsOther(toks, end, ";"))
+                        end = IsOther(toks, end, "(") ? Close(toks, end) + 1 : end + 1;
+                    bodyEnd = end;
+                    end = Math.Min(end, toks.Count - 1);
+                }
+                string statements = string.Concat(toks.GetRange(body, bodyEnd - body).Select(x => x.Text)).Trim().TrimEnd(';');
+                string condition = string.Concat(toks.GetRange(Next(toks, i), condEnd - Next(toks, i) + 1).Select(x => x.Text));
+                toks.RemoveRange(i, end - i + 1);
+                toks.Insert(i, new Tok(Kind.Other, "do $$begin if " + condition + " then " + statements + "; end if; end$$;"));
+            }
+        }
+
+        /// <summary>The ")" that closes the "(" at open, -1 if none.</summary>
+        private static int Close(List<Tok> toks, int open)
+        {
+            int level = 0;
+            for (int j = open; j < toks.Count; j++)
+            {
+                if (IsOther(toks, j, "(")) level++;
+                else if (IsOther(toks, j, ")") && --level == 0) return j;
+            }
+            return -1;
+        }
+
+        /// <summary>The "end" that closes the "begin" at from (case ... end and nested begin ... end counted), -1 if none.</summary>
+        private static int BlockEnd(List<Tok> toks, int from)
+        {
+            int level = 0;
+            for (int j = from; j < toks.Count; j++)
+            {
+                if (IsWord(toks, j, "begin") || IsWord(toks, j, "case")) level++;
+                else if (IsWord(toks, j, "end") && --level == 0) return j;
+            }
+            return -1;
         }
 
         /// <summary>In a select list, an item alias = 'literal' (SQL Server's alias form) -> 'literal' as alias.</summary>
@@ -293,7 +412,11 @@ namespace Ufida.T.EAP.Dal.Common
                     while (i < sql.Length && !(sql[i] == '\'' && !(i + 1 < sql.Length && sql[i + 1] == '\'')))
                         i += sql[i] == '\'' ? 2 : 1;
                     i = Math.Min(i + 1, sql.Length);
-                    toks.Add(new Tok(Kind.Str, sql.Substring(start, i - start)));
+                    string literal = sql.Substring(start, i - start);
+                    // a uniqueidentifier literal in braces ('{GUID}') compares as the GUID itself
+                    if (literal.Length == 40 && literal[1] == '{' && literal[38] == '}')
+                        literal = "'" + literal.Substring(2, 36) + "'";
+                    toks.Add(new Tok(Kind.Str, literal));
                 }
                 else if (c == '[' || c == '"')
                 {

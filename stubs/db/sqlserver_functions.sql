@@ -93,3 +93,15 @@ create or replace function object_id(name text) returns bigint
 create or replace function objectproperty(id bigint, property text) returns int
   language sql stable as
   $$select case when lower(property) = 'isusertable' then (select case when relkind = 'r' then 1 else 0 end from pg_class where oid = id::oid) end$$;
+
+-- a date plus or minus a number of days (getdate()+1, voucherdate - 30), as SQL Server counts it
+create or replace function sqlserver_adddays(d timestamp, n numeric) returns timestamp
+  language sql immutable as $$select d + n * interval '1 day'$$;
+create or replace function sqlserver_subdays(d timestamp, n numeric) returns timestamp
+  language sql immutable as $$select d - n * interval '1 day'$$;
+do $$begin
+  if not exists (select 1 from pg_operator where oprname = '+' and oprleft = 'timestamp'::regtype and oprright = 'numeric'::regtype) then
+    create operator + (leftarg = timestamp, rightarg = numeric, function = sqlserver_adddays);
+    create operator - (leftarg = timestamp, rightarg = numeric, function = sqlserver_subdays);
+  end if;
+end$$;

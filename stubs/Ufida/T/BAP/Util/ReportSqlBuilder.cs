@@ -1,15 +1,16 @@
 // Stand-in for the platform's report join-map helper (Ufida.T.BAP.Util.ReportSqlBuilder): one entry of a report's alias -> table map.
+// An entry keeps the keys that the reports read: RealTable, RelationShip (the join), RelationTable (the parents), RelationCondition, IsMainTable.
 using System.Collections.Generic;
 
 namespace Ufida.T.BAP.Util
 {
     public static class ReportSqlBuilder
     {
-        public const string TableKey = "Table";
-        public const string JoinKey = "Join";
-        public const string ParentKey = "Parent";
-        public const string OnKey = "On";
-        public const string RootKey = "IsRoot";
+        public const string TableKey = "RealTable";
+        public const string JoinKey = "RelationShip";
+        public const string ParentKey = "RelationTable";
+        public const string OnKey = "RelationCondition";
+        public const string RootKey = "IsMainTable";
 
         public static Dictionary<string, string> GetLeftTableMapping(string table, string join, string parents, string on)
         {

@@ -29,6 +29,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             ColumnsInfoList = new List<ReportTableColumnInfo>();
             GroupColInfoCollection = new GroupColumnInfoCollection();
             AliasNameAndSelectFieldNameMapping = new Dictionary<string, string>();
+            SortColumnDict = new DictionaryWithInsert<string, string>();
         }
 
         public string ReportName { get; set; }

@@ -1,5 +1,7 @@
 // Stand-in for the platform's report SQL interpreter (the work behind ReportSqlInterpreterFactory<T>): builds the select list
-// from the report columns (a column is a report field with an expression in SpecialFields, or an "Alias.Column"), the WHERE
+// from the report columns (a column is a report field with an expression in SpecialFields or its SelectFieldName, or an
+// "Alias.Column"; an account
+// report selects from the work table its report staged, by the columns' names), the WHERE
 // clause from the search plan ("Alias.Column" items with a value or a range), and the joins those pieces need from the
 // report's join map, each written " <join>  <table> as <alias> on <condition>", and an inner join whose condition filters rows
 // (more than key equalities) with the aliases it hangs from. A map that marks no root takes the root and the joins it lacks from
@@ -35,17 +37,17 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 if (string.IsNullOrEmpty(field) || context.NoShowFields.Contains(field))
                     continue;
                 string expression;
-                if (!context.SpecialFields.TryGetValue(field, out expression))
-                    expression = field;
                 string name = field.Substring(field.LastIndexOf('.') + 1);
+                if (!context.SpecialFields.TryGetValue(field, out expression))
+                    expression = context is AccountReportSqlContext ? name : string.IsNullOrEmpty(column.SelectFieldName) ? field : column.SelectFieldName;
                 if (!names.Add(name.ToLowerInvariant()))
                     name = field.Replace('.', '_');
                 if (summed && column.CanSum == AggregateType.Sum)
-                    select.Add("sum(" + expression + ") as " + name);
+                    select.Add("sum( " + expression + " ) as " + name);
                 else
                 {
                     select.Add(expression + " as " + name);
-                    if (summed)
+                    if (summed && !Regex.IsMatch(expression, @"^\s*(sum|max|min|avg|count)\s*\(", RegexOptions.IgnoreCase))
                         groupBy.Add(expression);
                 }
             }

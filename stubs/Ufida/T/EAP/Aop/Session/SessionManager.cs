@@ -1,5 +1,5 @@
 // Stand-in for the platform's session access (Ufida.T.EAP.Aop.Session.SessionManager): the user session of the web
-// request (kept in the ASP.NET session), or one for the process when there is no request.
+// request (kept in the ASP.NET session, with the signed-in user as "userInfo"), or one for the process when there is no request.
 using System.Web;
 
 namespace Ufida.T.EAP.Aop.Session
@@ -16,6 +16,8 @@ namespace Ufida.T.EAP.Aop.Session
             UserSession session = context.Session["Ufida.T.EAP.Aop.Session.UserSession"] as UserSession;
             if (session == null)
                 context.Session["Ufida.T.EAP.Aop.Session.UserSession"] = session = new UserSession();
+            // the signed-in user, which the platform's session carries as "userInfo"
+            session["userInfo"] = context.Session["UserInfo"];
             return session;
         }
     }

@@ -1,8 +1,8 @@
 // Part of the data stand-in (no platform type): turns the SQL Server syntax that the given SQL uses into PostgreSQL's,
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
-// N'..' -> '..', '{GUID}' -> 'GUID', dbo.name -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
+// N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
-// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
 // top 100 percent -> nothing, a group by or order by with nothing after it -> nothing, and a statement
 // if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it under that condition.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
@@ -108,6 +108,12 @@ namespace Ufida.T.EAP.Dal.Common
                         int part = Next(toks, Next(toks, i));
                         if (part < toks.Count && toks[part].Kind == Kind.Word && IsOther(toks, Next(toks, part), ","))
                             toks[part] = new Tok(Kind.Str, "'" + toks[part].Text + "'");
+                    }
+                    else if (word == "insert" && Next(toks, i) < toks.Count && (toks[Next(toks, i)].Kind == Kind.Word || toks[Next(toks, i)].Kind == Kind.Ident)
+                        && !IsWord(toks, Next(toks, i), "into"))
+                    {
+                        // insert T ... (into left out) -> insert into T ...
+                        toks.Insert(i + 1, new Tok(Kind.Space, " into"));
                     }
                     else if (word == "dbo" && IsOther(toks, i + 1, "."))
                     {
@@ -444,7 +450,9 @@ namespace Ufida.T.EAP.Dal.Common
                 else if (IsWordChar(c) && !char.IsDigit(c))
                 {
                     while (i < sql.Length && IsWordChar(sql[i])) i++;
-                    toks.Add(new Tok(Kind.Word, sql.Substring(start, i - start)));
+                    string word = sql.Substring(start, i - start);
+                    // a name that starts with # (1 as #a, #temp): a quoted name in PostgreSQL
+                    toks.Add(c == '#' && word.Length > 1 ? new Tok(Kind.Ident, "\"" + word.ToLowerInvariant() + "\"") : new Tok(Kind.Word, word));
                 }
                 else if (char.IsDigit(c))
                 {

@@ -546,3 +546,345 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+
+-- the business data the sales, purchase and stock reports read (092, 093, 096): vouchers, their lines and the archives
+-- they name, with the columns of the reports' SQL
+create table if not exists aa_busitype (id varchar(36) primary key);
+create table if not exists aa_department (id varchar(36) primary key);
+create table if not exists aa_dr_store (id varchar(36) primary key);
+alter table aa_inventory add column if not exists invscost numeric(28,8), add column if not exists issale smallint,
+  add column if not exists idinventoryclass varchar(36), add column if not exists idunitbystock varchar(36),
+  add column if not exists shorthand varchar(200), add column if not exists topquantity numeric(28,8),
+  add column if not exists productinfo varchar(200), add column if not exists priuserdefnvc1 varchar(200),
+  add column if not exists priuserdefnvc2 varchar(200), add column if not exists priuserdefnvc3 varchar(200),
+  add column if not exists priuserdefnvc4 varchar(200), add column if not exists priuserdefnvc5 varchar(200),
+  add column if not exists priuserdefdecm1 numeric(28,8), add column if not exists priuserdefdecm2 numeric(28,8),
+  add column if not exists priuserdefdecm3 numeric(28,8), add column if not exists priuserdefdecm4 numeric(28,8),
+  add column if not exists priuserdefdecm5 numeric(28,8), add column if not exists standardturnoverdays numeric(28,8),
+  add column if not exists idsubunitbyreport varchar(36), add column if not exists isqualityperiod smallint,
+  add column if not exists expiredunit varchar(200), add column if not exists expired numeric(28,8),
+  add column if not exists ismaterial smallint, add column if not exists issingleunit smallint,
+  add column if not exists taxrate varchar(36);
+create table if not exists aa_inventory_multiunit (id varchar(36) primary key);
+alter table aa_inventory_multiunit add column if not exists idinventory varchar(36);
+create table if not exists aa_inventoryclass (id varchar(36) primary key);
+alter table aa_inventoryclass add column if not exists code varchar(200), add column if not exists name varchar(200);
+create table if not exists aa_inventorylocation (id varchar(36) primary key);
+alter table aa_inventorylocation add column if not exists name varchar(200),
+  add column if not exists code varchar(200);
+create table if not exists aa_inventoryprice (id varchar(36) primary key);
+alter table aa_inventoryprice add column if not exists idinventory varchar(36),
+  add column if not exists idunit varchar(36), add column if not exists retailpricenew numeric(28,8);
+create table if not exists aa_parentdepartment (id varchar(36) primary key);
+alter table aa_parentdepartment add column if not exists idson varchar(36),
+  add column if not exists idparent varchar(36);
+alter table aa_partner add column if not exists idpartnerclass varchar(36);
+create table if not exists aa_partnerclass (id varchar(36) primary key);
+alter table aa_project add column if not exists id varchar(36), add column if not exists idclass varchar(36);
+create table if not exists aa_projectclass (id varchar(36) primary key);
+alter table aa_projectclass add column if not exists name varchar(200);
+alter table aa_unit add column if not exists code varchar(200), add column if not exists changetype1 varchar(200),
+  add column if not exists changerate numeric(28,8);
+create table if not exists aa_warehouse (id varchar(36) primary key);
+alter table aa_warehouse add column if not exists idmarketingorgan varchar(36),
+  add column if not exists name varchar(200), add column if not exists code varchar(200);
+create table if not exists pu_purchasearrival (id varchar(36) primary key);
+alter table pu_purchasearrival add column if not exists code varchar(50),
+  add column if not exists voucherdate timestamp, add column if not exists voucherstate varchar(36),
+  add column if not exists idpartner varchar(36), add column if not exists idcustomer varchar(36),
+  add column if not exists idcurrency varchar(36);
+create table if not exists pu_purchasearrival_b (id varchar(36) primary key);
+alter table pu_purchasearrival_b add column if not exists idpurchasearrivaldto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idunit varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists basequantity numeric(28,8),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists origamount numeric(28,8), add column if not exists amount numeric(28,8);
+alter table pu_purchaseinvoice add column if not exists idcustomer varchar(36),
+  add column if not exists idcurrency varchar(36), add column if not exists iddepartment varchar(36);
+alter table pu_purchaseinvoice_b add column if not exists idbaseunit varchar(36),
+  add column if not exists idsubunit varchar(36), add column if not exists inventorybarcode varchar(200),
+  add column if not exists idunit varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists origamount numeric(28,8),
+  add column if not exists amount numeric(28,8), add column if not exists subquantity numeric(28,8),
+  add column if not exists ispresent smallint default 0;
+alter table pu_purchaseorder add column if not exists idcustomer varchar(36),
+  add column if not exists idcurrency varchar(36);
+alter table pu_purchaseorder_b add column if not exists idunit varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists quantity numeric(28,8),
+  add column if not exists taxamount numeric(28,8), add column if not exists origamount numeric(28,8),
+  add column if not exists amount numeric(28,8);
+create table if not exists pu_purchaserequisition (id varchar(36) primary key);
+alter table pu_purchaserequisition add column if not exists code varchar(50),
+  add column if not exists voucherdate timestamp, add column if not exists voucherstate varchar(36),
+  add column if not exists idpartner varchar(36), add column if not exists idcustomer varchar(36),
+  add column if not exists idcurrency varchar(36), add column if not exists idmarketingorgan varchar(36);
+create table if not exists pu_purchaserequisition_b (id varchar(36) primary key);
+alter table pu_purchaserequisition_b add column if not exists idinventory varchar(36),
+  add column if not exists idpurchaserequisitiondto varchar(36), add column if not exists idunit varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists basequantity numeric(28,8),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists origamount numeric(28,8), add column if not exists amount numeric(28,8);
+alter table re_retail add column if not exists idstore varchar(36), add column if not exists voucherstate varchar(200),
+  add column if not exists voucherdate timestamp;
+create table if not exists re_retail_b (id varchar(36) primary key);
+alter table re_retail_b add column if not exists idinventory varchar(36),
+  add column if not exists idretaildto varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists amount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists idbaseunit varchar(36), add column if not exists idsubunit varchar(36),
+  add column if not exists inventorybarcode varchar(200), add column if not exists quantity numeric(28,8),
+  add column if not exists idunit varchar(36), add column if not exists subquantity numeric(28,8),
+  add column if not exists ispresent smallint default 0;
+alter table sa_saledelivery add column if not exists voucherstate varchar(200),
+  add column if not exists voucherdate timestamp, add column if not exists idpartner varchar(36),
+  add column if not exists idcustomer varchar(36), add column if not exists idcurrency varchar(36),
+  add column if not exists idbusinesstype varchar(36);
+create table if not exists sa_saledelivery_b (id varchar(36) primary key);
+alter table sa_saledelivery_b add column if not exists idinventory varchar(36),
+  add column if not exists idsaledeliverydto varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists discountamount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists idunit varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists quantity numeric(28,8),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists origamount numeric(28,8),
+  add column if not exists amount numeric(28,8), add column if not exists ispresent smallint default 0,
+  add column if not exists idsubunit varchar(36), add column if not exists subquantity numeric(28,8),
+  add column if not exists origdiscountamount numeric(28,8), add column if not exists origtax numeric(28,8),
+  add column if not exists origsettleamount numeric(28,8), add column if not exists tax numeric(28,8),
+  add column if not exists settleamount numeric(28,8), add column if not exists origtaxprice numeric(28,8),
+  add column if not exists updated timestamp;
+create table if not exists sa_saledeliverysourcerelation (id varchar(36) primary key);
+alter table sa_saledeliverysourcerelation add column if not exists sourcevoucherdetailid varchar(200),
+  add column if not exists idsourcevouchertype varchar(36), add column if not exists voucherid varchar(200),
+  add column if not exists idsaledeliverydetaildto varchar(36), add column if not exists sourcevoucherid varchar(200),
+  add column if not exists quantity numeric(28,8), add column if not exists invoicetype varchar(200);
+alter table sa_saleinvoice add column if not exists idsettlecustomer varchar(36),
+  add column if not exists idpartner varchar(36), add column if not exists idcurrency varchar(36),
+  add column if not exists iddepartment varchar(36);
+alter table sa_saleinvoice_b add column if not exists idunit varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists origamount numeric(28,8),
+  add column if not exists amount numeric(28,8), add column if not exists idsubunit varchar(36),
+  add column if not exists subquantity numeric(28,8), add column if not exists ispresent smallint default 0,
+  add column if not exists origdiscountamount numeric(28,8), add column if not exists origtax numeric(28,8),
+  add column if not exists origsettleamount numeric(28,8), add column if not exists discountamount numeric(28,8),
+  add column if not exists tax numeric(28,8), add column if not exists settleamount numeric(28,8),
+  add column if not exists inventorybarcode varchar(200), add column if not exists quantity numeric(28,8);
+create table if not exists sa_saleinvoicesourcerelation (id varchar(36) primary key);
+alter table sa_saleinvoicesourcerelation add column if not exists idsaleinvoicedetaildto varchar(36),
+  add column if not exists sourcevoucherdetailid varchar(200), add column if not exists sourcevoucherid varchar(200),
+  add column if not exists quantity numeric(28,8);
+alter table sa_saleorder add column if not exists idpartner varchar(36),
+  add column if not exists idcurrency varchar(36);
+alter table sa_saleorder_b add column if not exists idwarehouse varchar(36),
+  add column if not exists idunit varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists basequantity numeric(28,8),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists origamount numeric(28,8), add column if not exists amount numeric(28,8),
+  add column if not exists ispresent smallint default 0;
+create table if not exists sa_saleorder_sourcerelation (id varchar(36) primary key);
+alter table sa_saleorder_sourcerelation add column if not exists idsaleorderdetaildto varchar(36),
+  add column if not exists sourcevoucherdetailid varchar(200), add column if not exists basequantity numeric(28,8),
+  add column if not exists subquantity numeric(28,8);
+create table if not exists sa_salequotation (id varchar(36) primary key);
+alter table sa_salequotation add column if not exists code varchar(50), add column if not exists voucherdate timestamp,
+  add column if not exists voucherstate varchar(36), add column if not exists idpartner varchar(36),
+  add column if not exists idcustomer varchar(36), add column if not exists idcurrency varchar(36);
+create table if not exists sa_salequotation_b (id varchar(36) primary key);
+alter table sa_salequotation_b add column if not exists idinventory varchar(36),
+  add column if not exists idsalequotationdto varchar(36), add column if not exists idunit varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists basequantity numeric(28,8),
+  add column if not exists origtaxamount numeric(28,8), add column if not exists taxamount numeric(28,8),
+  add column if not exists origamount numeric(28,8), add column if not exists amount numeric(28,8);
+create table if not exists st_adjustcostvoucher (id varchar(36) primary key);
+alter table st_adjustcostvoucher add column if not exists voucherdate timestamp,
+  add column if not exists voucherstate varchar(200), add column if not exists idmarketingorgan varchar(36),
+  add column if not exists idvouchertype varchar(36);
+create table if not exists st_adjustcostvoucher_b (id varchar(36) primary key);
+alter table st_adjustcostvoucher_b add column if not exists idinventory varchar(36),
+  add column if not exists idproject varchar(36), add column if not exists batch varchar(200),
+  add column if not exists idwarehouse varchar(36), add column if not exists amount numeric(28,8),
+  add column if not exists idadjustcostvoucherdto varchar(36);
+create table if not exists st_assemdetachvoucher (id varchar(36) primary key);
+alter table st_assemdetachvoucher add column if not exists code varchar(200),
+  add column if not exists voucherdate timestamp, add column if not exists idvouchertype varchar(36),
+  add column if not exists voucherstate varchar(36);
+create table if not exists st_assemdetachvoucher_b (id varchar(36) primary key);
+alter table st_assemdetachvoucher_b add column if not exists idassemdetachvoucherdto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists basequantity numeric(28,8);
+create table if not exists st_assistantdatabook (id varchar(36) primary key);
+alter table st_assistantdatabook add column if not exists idinventory varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists idvouchertypeflowunite varchar(36),
+  add column if not exists orderno varchar(200), add column if not exists invoucherid varchar(200),
+  add column if not exists invoucherdetailid varchar(200), add column if not exists vouchercodeflowunite varchar(200),
+  add column if not exists voucherdate timestamp, add column if not exists inquantity numeric(28,8),
+  add column if not exists batch varchar(200), add column if not exists expirydate timestamp,
+  add column if not exists freeitem0 varchar(200), add column if not exists freeitem1 varchar(200),
+  add column if not exists freeitem2 varchar(200), add column if not exists freeitem3 varchar(200),
+  add column if not exists freeitem4 varchar(200), add column if not exists freeitem5 varchar(200),
+  add column if not exists freeitem6 varchar(200), add column if not exists freeitem7 varchar(200),
+  add column if not exists freeitem8 varchar(200), add column if not exists freeitem9 varchar(200),
+  add column if not exists iscarriedforwardin smallint, add column if not exists vouchercode varchar(200),
+  add column if not exists purchasesettledetailid varchar(200), add column if not exists inprice numeric(28,8),
+  add column if not exists price numeric(28,8), add column if not exists accountdate timestamp,
+  add column if not exists outquantity numeric(28,8), add column if not exists inamount numeric(28,8),
+  add column if not exists outamount numeric(28,8);
+create table if not exists st_assistantdatarelation (id varchar(36) primary key);
+alter table st_assistantdatarelation add column if not exists assistantdatabookid varchar(200),
+  add column if not exists subsidiarybookid varchar(200), add column if not exists accountdate timestamp,
+  add column if not exists voucherid varchar(200), add column if not exists voucherdetailid varchar(200),
+  add column if not exists idvouchertype varchar(36), add column if not exists quantity numeric(28,8),
+  add column if not exists amount numeric(28,8);
+create table if not exists st_currentstock (id varchar(36) primary key);
+alter table st_currentstock add column if not exists idinventory varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists productiondate timestamp, add column if not exists idwarehouse varchar(36),
+  add column if not exists subquantity numeric(28,8);
+create table if not exists st_locationdetail (id varchar(36) primary key);
+alter table st_locationdetail add column if not exists idrdrecorddetaildto varchar(36),
+  add column if not exists idinvlocation varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists subquantity numeric(28,8);
+create table if not exists st_multilocationdetail (id varchar(36) primary key);
+alter table st_multilocationdetail add column if not exists idpositioninitdetaildto varchar(36),
+  add column if not exists idinvlocation varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists subquantity numeric(28,8);
+create table if not exists st_positionadjustvoucher (id varchar(36) primary key);
+alter table st_positionadjustvoucher add column if not exists idwarehouse varchar(36),
+  add column if not exists idvouchertype varchar(36), add column if not exists idmarketingorgan varchar(36),
+  add column if not exists voucherstate varchar(200);
+create table if not exists st_positionadjustvoucher_b (id varchar(36) primary key);
+alter table st_positionadjustvoucher_b add column if not exists idpositionadjustvoucherdto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists idadjusttolocation varchar(36), add column if not exists freeitem0 varchar(200),
+  add column if not exists freeitem1 varchar(200), add column if not exists freeitem2 varchar(200),
+  add column if not exists freeitem3 varchar(200), add column if not exists freeitem4 varchar(200),
+  add column if not exists freeitem5 varchar(200), add column if not exists freeitem6 varchar(200),
+  add column if not exists freeitem7 varchar(200), add column if not exists freeitem8 varchar(200),
+  add column if not exists freeitem9 varchar(200), add column if not exists batch varchar(200),
+  add column if not exists productiondate timestamp, add column if not exists expirydate timestamp,
+  add column if not exists basequantity numeric(28,8), add column if not exists subquantity numeric(28,8),
+  add column if not exists idunit varchar(36), add column if not exists idunit2 varchar(36),
+  add column if not exists voucherdate timestamp, add column if not exists idadjustfromlocation varchar(36);
+create table if not exists st_positioninit (id varchar(36) primary key);
+create table if not exists st_positioninitdetail (id varchar(36) primary key);
+alter table st_positioninitdetail add column if not exists idpositioninitdto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists freeitem0 varchar(200),
+  add column if not exists freeitem1 varchar(200), add column if not exists freeitem2 varchar(200),
+  add column if not exists freeitem3 varchar(200), add column if not exists freeitem4 varchar(200),
+  add column if not exists freeitem5 varchar(200), add column if not exists freeitem6 varchar(200),
+  add column if not exists freeitem7 varchar(200), add column if not exists freeitem8 varchar(200),
+  add column if not exists freeitem9 varchar(200), add column if not exists batch varchar(200),
+  add column if not exists productiondate timestamp, add column if not exists expirydate timestamp,
+  add column if not exists voucherdate timestamp, add column if not exists idunit varchar(36),
+  add column if not exists idunit2 varchar(36), add column if not exists voucherstate varchar(200);
+create table if not exists st_rdadjust (id varchar(36) primary key);
+alter table st_rdadjust add column if not exists idinventory varchar(36),
+  add column if not exists idpartner varchar(36), add column if not exists idvouchertype varchar(36),
+  add column if not exists idsourcevouchertype varchar(36), add column if not exists idproject varchar(36),
+  add column if not exists voucherstate varchar(200), add column if not exists idbaseunit varchar(36),
+  add column if not exists arrivalbasequantity numeric(28,8),
+  add column if not exists dispatchbasequantity numeric(28,8),
+  add column if not exists arrivalsubquantity numeric(28,8),
+  add column if not exists dispatchsubquantity numeric(28,8), add column if not exists dispatchamount numeric(28,8),
+  add column if not exists arrivalamount numeric(28,8), add column if not exists arrivalprice numeric(28,8),
+  add column if not exists dispatchprice numeric(28,8), add column if not exists createdtime timestamp,
+  add column if not exists voucherdate timestamp;
+alter table st_rdrecord add column if not exists voucherdate timestamp,
+  add column if not exists idsourcevouchertype varchar(36), add column if not exists idbusitype varchar(36),
+  add column if not exists idmarketingorgan varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists idpartner varchar(36), add column if not exists rddirectionflag smallint,
+  add column if not exists priuserdefnvc1 varchar(200), add column if not exists priuserdefnvc2 varchar(200),
+  add column if not exists priuserdefnvc3 varchar(200), add column if not exists priuserdefnvc4 varchar(200),
+  add column if not exists priuserdefnvc5 varchar(200), add column if not exists priuserdefnvc6 varchar(200),
+  add column if not exists priuserdefdecm1 numeric(28,8), add column if not exists priuserdefdecm2 numeric(28,8),
+  add column if not exists priuserdefdecm3 numeric(28,8), add column if not exists priuserdefdecm4 numeric(28,8),
+  add column if not exists priuserdefdecm5 numeric(28,8), add column if not exists priuserdefdecm6 numeric(28,8),
+  add column if not exists pubuserdefnvc1 varchar(200), add column if not exists pubuserdefnvc2 varchar(200),
+  add column if not exists pubuserdefnvc3 varchar(200), add column if not exists pubuserdefnvc4 varchar(200),
+  add column if not exists pubuserdefnvc5 varchar(200), add column if not exists pubuserdefnvc6 varchar(200),
+  add column if not exists pubuserdefdecm1 numeric(28,8), add column if not exists pubuserdefdecm2 numeric(28,8),
+  add column if not exists pubuserdefdecm3 numeric(28,8), add column if not exists pubuserdefdecm4 numeric(28,8),
+  add column if not exists pubuserdefdecm5 numeric(28,8), add column if not exists pubuserdefdecm6 numeric(28,8),
+  add column if not exists beforeupgrade varchar(200), add column if not exists iscarriedforwardin smallint,
+  add column if not exists iddepartment varchar(36), add column if not exists idclerk varchar(36),
+  add column if not exists idrdstyle varchar(36);
+alter table st_rdrecord_b add column if not exists idsourcevouchertype varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists freeitem0 varchar(200),
+  add column if not exists freeitem1 varchar(200), add column if not exists freeitem2 varchar(200),
+  add column if not exists freeitem3 varchar(200), add column if not exists freeitem4 varchar(200),
+  add column if not exists freeitem5 varchar(200), add column if not exists freeitem6 varchar(200),
+  add column if not exists freeitem7 varchar(200), add column if not exists freeitem8 varchar(200),
+  add column if not exists freeitem9 varchar(200), add column if not exists batch varchar(200),
+  add column if not exists productiondate timestamp, add column if not exists expirydate timestamp,
+  add column if not exists idunit varchar(36), add column if not exists quantity numeric(28,8),
+  add column if not exists amount numeric(28,8), add column if not exists origamount numeric(28,8),
+  add column if not exists price numeric(28,8), add column if not exists idunit2 varchar(36),
+  add column if not exists invbarcode varchar(200), add column if not exists priuserdefnvc1 varchar(200),
+  add column if not exists priuserdefnvc2 varchar(200), add column if not exists priuserdefnvc3 varchar(200),
+  add column if not exists priuserdefnvc4 varchar(200), add column if not exists priuserdefdecm1 varchar(200),
+  add column if not exists priuserdefdecm2 varchar(200), add column if not exists priuserdefdecm3 varchar(200),
+  add column if not exists priuserdefdecm4 varchar(200), add column if not exists pubuserdefnvc1 varchar(200),
+  add column if not exists pubuserdefnvc2 varchar(200), add column if not exists pubuserdefnvc3 varchar(200),
+  add column if not exists pubuserdefnvc4 varchar(200), add column if not exists pubuserdefdecm1 varchar(200),
+  add column if not exists pubuserdefdecm2 varchar(200), add column if not exists pubuserdefdecm3 varchar(200),
+  add column if not exists pubuserdefdecm4 varchar(200), add column if not exists subquantity numeric(28,8),
+  add column if not exists createdtime timestamp, add column if not exists origtaxamount numeric(28,8),
+  add column if not exists sourcevoucherdetailid varchar(200), add column if not exists baseprice numeric(28,8),
+  add column if not exists origsaleprice numeric(28,8), add column if not exists origtaxsaleprice numeric(28,8),
+  add column if not exists saleprice numeric(28,8), add column if not exists taxsaleprice numeric(28,8),
+  add column if not exists origsaleamount numeric(28,8), add column if not exists origtaxsaleamount numeric(28,8),
+  add column if not exists saleamount numeric(28,8), add column if not exists taxsaleamount numeric(28,8),
+  add column if not exists idproject varchar(36), add column if not exists saleordercode varchar(200);
+create table if not exists st_rdrecordsourcerelation (id varchar(36) primary key);
+alter table st_rdrecordsourcerelation add column if not exists sourcevoucherdetailid varchar(200),
+  add column if not exists idsourcevouchertype varchar(36);
+create table if not exists st_shapevoucher (id varchar(36) primary key);
+alter table st_shapevoucher add column if not exists code varchar(200), add column if not exists voucherdate timestamp,
+  add column if not exists idvouchertype varchar(36), add column if not exists voucherstate varchar(36);
+create table if not exists st_shapevoucher_b (id varchar(36) primary key);
+alter table st_shapevoucher_b add column if not exists idshapevoucherdto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists idwarehouse varchar(36), add column if not exists basequantity numeric(28,8),
+  add column if not exists idshapevoucher varchar(36);
+create table if not exists st_subsidiarybook (id varchar(36) primary key);
+alter table st_subsidiarybook add column if not exists idinventory varchar(36),
+  add column if not exists idproject varchar(36), add column if not exists idwarehouse varchar(36),
+  add column if not exists idbaseunit varchar(36), add column if not exists idsubunit varchar(36),
+  add column if not exists voucherid varchar(200), add column if not exists voucherdetailid varchar(200),
+  add column if not exists idpartner varchar(36), add column if not exists iddepartment varchar(36),
+  add column if not exists individualid varchar(200), add column if not exists batch varchar(200),
+  add column if not exists expirydate timestamp, add column if not exists idclerk varchar(36),
+  add column if not exists docid int, add column if not exists docno varchar(200),
+  add column if not exists voucherdate timestamp, add column if not exists accountperiod int,
+  add column if not exists accountyear int, add column if not exists inquantity numeric(28,8),
+  add column if not exists outquantity numeric(28,8), add column if not exists insubquantity numeric(28,8),
+  add column if not exists outsubquantity numeric(28,8), add column if not exists inamount numeric(28,8),
+  add column if not exists outamount numeric(28,8), add column if not exists orderno varchar(200),
+  add column if not exists idvouchertype varchar(36), add column if not exists accountdate timestamp;
+create table if not exists st_transvoucher (id varchar(36) primary key);
+alter table st_transvoucher add column if not exists code varchar(200), add column if not exists voucherdate timestamp,
+  add column if not exists idvouchertype varchar(36), add column if not exists voucherstate varchar(36),
+  add column if not exists idinwarehouse varchar(36), add column if not exists idoutwarehouse varchar(36);
+create table if not exists st_transvoucher_b (id varchar(36) primary key);
+alter table st_transvoucher_b add column if not exists idtransvoucherdto varchar(36),
+  add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
+  add column if not exists basequantity numeric(28,8);
+-- the receipt and dispatch lines of the stock vouchers, one row a line, in (rddirectionflag 1) or out
+create or replace view st_rddetail as
+  select b.id, r.id as idrdrecord, r.code, r.voucherdate, r.idvouchertype, r.voucherstate, r.idpartner, r.iddepartment, r.idclerk,
+    r.idrdstyle, r.idbusitype, r.idmarketingorgan, r.idsourcevouchertype, b.idinventory, b.idwarehouse, b.idbaseunit, b.idsubunit,
+    b.idproject, b.batch, b.productiondate, b.expirydate, b.saleordercode,
+    case when r.rddirectionflag = 1 then b.basequantity else 0 end as arrivalbasequantity,
+    case when r.rddirectionflag = 1 then b.subquantity else 0 end as arrivalsubquantity,
+    case when r.rddirectionflag = 1 then b.amount else 0 end as arrivalamount,
+    case when r.rddirectionflag = 1 then 0 else b.basequantity end as dispatchbasequantity,
+    case when r.rddirectionflag = 1 then 0 else b.subquantity end as dispatchsubquantity,
+    case when r.rddirectionflag = 1 then 0 else b.amount end as dispatchamount
+  from st_rdrecord_b b join st_rdrecord r on r.id = b.idrdrecorddto;
+-- the tables and joins of a report as its metadata keeps them (the report interpreter reads them; the IDE designs them)
+create table if not exists eap_reportrelationentity (id varchar(36) primary key, ideap_reporttemplate varchar(36), code varchar(100),
+  name varchar(100), reportname varchar(100), dtoname varchar(100), entityname varchar(100), entitytype varchar(36), ismainentity smallint,
+  relationentity varchar(100), jointype varchar(50), joinwhere varchar(1000), unionsection int);

@@ -1,0 +1,158 @@
+using System;
+using System.Data;
+using Ufida.T.BAP.Base.Report;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.Report.Model;
+using Ufida.T.EAP.ReportModel;
+using Xunit;
+
+namespace StockReports.Tests
+{
+    /// <summary>The three ways a report's SQL is made (the platform's generic report over its metadata, a report's own
+    /// join map and SQL, a report that stages its rows in T-SQL), run through the factories on PostgreSQL.</summary>
+    public class ReportSqlTests
+    {
+        private const string Audited = "CB61249F-8222-44E0-B177-61FBC108AB61";
+
+        private static void Sql(string sql, params object[] values)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            for (int i = 0; i < values.Length; i++)
+                session.addParamenter("p" + i, values[i]);
+            session.executeNonQuery(sql);
+        }
+
+        private static string Id()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        /// <summary>An item with its unit and warehouse; the account's first period when it has none.</summary>
+        private static string Item(string code)
+        {
+            string item = Id();
+            Sql("insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '203101',2031,1,'2031-01-01','2031-01-31'"
+                + " where not exists (select 1 from sm_period)");
+            Sql("insert into aa_unit(id,name) values (@p0,'pcs') on conflict do nothing; insert into aa_warehouse(id,code,name) values (@p0,'W','w') on conflict do nothing", "u9");
+            Sql("insert into aa_inventory(id,code,name) values (@p0,@p1,'item')", item, code);
+            return item;
+        }
+
+        /// <summary>A stock voucher of the type on the date, with a line of the item for each quantity.</summary>
+        private static void Stock(string type, string date, string item, params decimal[] quantities)
+        {
+            string id = Id();
+            Sql("insert into st_rdrecord(id,code,idvouchertype,voucherdate,voucherstate) values (@p0,@p1,@p2,cast(@p3 as timestamp),@p4)", id, "RD" + id.Substring(0, 8), type, date, Audited);
+            foreach (decimal quantity in quantities)
+                Sql("insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity) values (@p0,@p1,@p2,'u9','u9','u9',@p3,@p3)", Id(), id, item, quantity);
+        }
+
+        private static ReportQueryContext Query(string reportName, string dateField, string code, params ReportTableColumnInfo[] columns)
+        {
+            var plan = new SearchPlanInfo();
+            plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = dateField, BeginValue = "2031-03-01", EndValue = "2031-03-31" });
+            plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = "Inventory.Code", BeginValue = code });
+            var context = ReportJobTests.Query(reportName, columns);
+            context.ReportSolution.SearchPlanInfo = context.SearchPlanInfo = plan;
+            return context;
+        }
+
+        private static ReportTableColumnInfo Sum(string field)
+        {
+            return new ReportTableColumnInfo { FieldName = field, CanSum = AggregateType.Sum };
+        }
+
+        [Fact]
+        public void GenericReportTakesItsTablesAndJoinsFromTheReportMetadata()
+        {
+            string code = "G" + Id().Substring(0, 8), item = Item(code);
+            Sql("delete from eap_reportrelationentity where reportname='PU_PurchaseOrderSumRpt';"
+                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
+                + " (@p0,'PU_PurchaseOrderSumRpt','PurchaseOrder_b','PU_PurchaseOrder_b',1,'from','',''),"
+                + " (@p1,'PU_PurchaseOrderSumRpt','PurchaseOrder','PU_PurchaseOrder',0,'inner join','PurchaseOrder_b.idPurchaseOrderDTO=PurchaseOrder.id','PurchaseOrder_b'),"
+                + " (@p2,'PU_PurchaseOrderSumRpt','Inventory','AA_Inventory',0,'inner join','PurchaseOrder_b.idinventory=Inventory.id','PurchaseOrder_b')", Id(), Id(), Id());
+            foreach (var order in new[] { new { Date = "2031-03-05", Quantity = 5m }, new { Date = "2031-03-20", Quantity = 2m }, new { Date = "2031-05-02", Quantity = 100m } })
+            {
+                string id = Id();
+                Sql("insert into pu_purchaseorder(id,code,voucherdate) values (@p0,@p1,cast(@p2 as timestamp))", id, "PO" + id.Substring(0, 8), order.Date);
+                Sql("insert into pu_purchaseorder_b(id,idpurchaseorderdto,idinventory,basequantity) values (@p0,@p1,@p2,@p3)", Id(), id, item, order.Quantity);
+            }
+
+            ReportQueryResult result = new Ufida.T.PU.Report.Service.NewPurchaseReportFactory().Execute(
+                Query("PU_PurchaseOrderSumRpt", "PurchaseOrder.VoucherDate", code, new ReportTableColumnInfo { FieldName = "Inventory.Code" }, Sum("PurchaseOrder_b.BaseQuantity")));
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(7m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
+        }
+
+        [Fact]
+        public void StagedReportRunsItsTSqlIntoTheWorkTable()
+        {
+            string code = "S" + Id().Substring(0, 8), item = Item(code);
+            Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 5m, 3m);
+            Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-05-10", item, 100m);
+            Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 40m);
+            Sql("delete from eap_reportrelationentity where reportname='ST_PurchaseReceiveSumRpt';"
+                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
+                + " (@p0,'ST_PurchaseReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
+                + " (@p1,'ST_PurchaseReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
+                + " (@p2,'ST_PurchaseReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+
+            // the report drops and fills its staging table and the work table (if exists ... begin truncate ... drop ... end,
+            // select rowIndex=Identity(int,1,1),* into ...)
+            ReportQueryResult result = null;
+            for (int run = 0; run < 2; run++)
+                result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(
+                    Query("ST_PurchaseReceiveSumRpt", "RDRecord.VoucherDate", code, new ReportTableColumnInfo { FieldName = "Inventory.Code" }, Sum("RDRecord_b.BaseQuantity")));
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(1L, Convert.ToInt64(rows.Rows[0]["rowindex"]));
+            Assert.Equal(8m, Convert.ToDecimal(rows.Rows[0]["receivequantity"]));
+        }
+
+        [Fact]
+        public void InnerJoinThatFiltersRowsIsKeptWithTheTablesItHangsFrom()
+        {
+            string code = "R" + Id().Substring(0, 8), item = Item(code);
+            Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 30m);
+            Stock("BB007F33-C0F0-4A19-8588-1E0E314D1F56", "2031-03-12", item, 4m);
+            string line = (string)DBSessionFactory.getDBSession().findValue("select b.id from st_rdrecord_b b join st_rdrecord r on r.id=b.idrdrecorddto where b.idinventory='" + item + "' and r.idvouchertype like 'BB%'");
+            string delivery = Id();
+            Sql("insert into sa_saledelivery(id,code,voucherdate,voucherstate) values (@p0,'SD1','2031-03-12',@p1)", delivery, Audited);
+            Sql("insert into sa_saledeliverysourcerelation(id,sourcevoucherdetailid,idsourcevouchertype,voucherid) values (@p0,@p1,'BB007F33-C0F0-4A19-8588-1E0E314D1F56',@p2)", Id(), line, delivery);
+
+            // the outbound type and state filter sits in the ON of the RDRecord join, which no column names
+            ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(
+                Query("ST_RevenueCostAnalysisRpt", "VoucherDate", code, new ReportTableColumnInfo { FieldName = "Inventory.Code" }, new ReportTableColumnInfo { FieldName = "RDRecord_b.BaseQuantity" }));
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(4m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
+        }
+
+        [Fact]
+        public void StockVoucherSumCountsOnlyItsVoucherTypeInTheRange()
+        {
+            string code = "P" + Id().Substring(0, 8), item = Item(code);
+            Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 5m, 3m);
+            Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-05-10", item, 100m);
+            Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 40m);
+            Sql("delete from eap_reportrelationentity where reportname='ST_ProductReceiveSumRpt';"
+                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
+                + " (@p0,'ST_ProductReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
+                + " (@p1,'ST_ProductReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
+                + " (@p2,'ST_ProductReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+
+            // its own SQL names the voucher type as '{GUID}'
+            ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(
+                Query("ST_ProductReceiveSumRpt", "RDRecord.VoucherDate", code, new ReportTableColumnInfo { FieldName = "Inventory.Code" }, Sum("RDRecord_b.BaseQuantity")));
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(8m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
+        }
+    }
+}

@@ -650,12 +650,94 @@ create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) prima
   refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
   begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
   ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
+-- (issue 10) the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
+-- Cell file, cell formulas, check formulas; isdeleted: deleted and restorable), reports made from them (basic, sheets' data, Cell
+-- file, computed formula values). Keyword names compare as SQL Server's collation does (018 GetQuery: KeyName='keyyear').
+create table if not exists eap_reporttemplatebasic (templateid varchar(36) primary key, subsysid varchar(20), templatename varchar(200),
+  typeid varchar(36), templateflag int default 0, insubsys int default 0, copyfrom varchar(36), createtime timestamp, creator varchar(50),
+  updatedate timestamp, updater varchar(50), updateid varchar(36), code varchar(50), menucode varchar(50) default '', isdeleted int default 0);
+create table if not exists eap_reporttemplatemodel (templateid varchar(36), sheet int, sheetname varchar(100), rows int, cols int,
+  templatestyle text, updateid varchar(36));
+create table if not exists eap_reporttemplateformat (templateid varchar(36), templatedata bytea, updateid varchar(36));
+create table if not exists eap_reporttemplateformulas (templateid varchar(36), sheet int, sheetname varchar(100), formulatext text,
+  updateid varchar(36), updateflag int default 0);
+create table if not exists eap_reportformulacheck (templateid varchar(36), formulas varchar(1000), errdescript varchar(500));
+create table if not exists eap_reportbasic (reportid varchar(36) primary key, reportname varchar(200), templateid varchar(36),
+  typeid varchar(36), subsysid varchar(20), reportflag int default 0, createdate timestamp, createor varchar(50), updatedate timestamp,
+  updater varchar(50), updateid varchar(36), memo varchar(500), reportcode varchar(50));
+create table if not exists eap_reportdata (reportid varchar(36), templateid varchar(36), reportdata text, templatechanged int default 0,
+  rows int, cols int, updateid varchar(36), sheet int default 0, sheetname varchar(100));
+create table if not exists eap_reportformat (reportid varchar(36), formatdata bytea, updateid varchar(36));
+create table if not exists eap_reportformulavalue (reportid varchar(36), templateid varchar(36), sheet int, formulavaluexml text);
+create collation if not exists ufidat_ci (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
+alter table eap_reportkeywordsdata alter column keyname type varchar(50) collate ufidat_ci;
+-- (082 / 001 retail: IMember, IStore, IMemberBatchAdd, POS sync) a member card's state, balances and written-card flag, its store and
+-- the voucher it was made from; the card-state log; the member voucher type's code rule; the database's balance encryption function
+-- (balances are kept as text here)
+alter table aa_member add column if not exists memberstate varchar(36);
+alter table aa_member add column if not exists balancestorage varchar(100);
+alter table aa_member add column if not exists balanceinteforstorage numeric(28,8);
+alter table aa_member add column if not exists iswritedcard int default 0;
+alter table aa_member add column if not exists effectivedate timestamp;
+alter table aa_member add column if not exists expirationdate timestamp;
+alter table aa_member add column if not exists idstore varchar(36);
+alter table aa_member add column if not exists sourcevoucherid varchar(36);
+alter table aa_member add column if not exists sourcevouchertype varchar(36);
+alter table aa_member add column if not exists isfromes int default 0;
+create table if not exists aa_dr_membercardlog (id varchar(36) primary key, idmember varchar(36), action varchar(50), memberstate varchar(36),
+  incomeitem varchar(36), balancestorage varchar(100), logtime timestamp);
+alter table sm_vouchertype add column if not exists isautoencoding int default 0;
+alter table sm_vouchertype add column if not exists iseditable int default 1;
+alter table sm_vouchertype add column if not exists serialnolength int default 4;
+create or replace function dr_fn_storageencrypt(value varchar, decrypt int) returns varchar as $$ select value $$ language sql immutable;
+-- (053 UserCard, 082) the user's marketing organisation, the persons a user is made for (IPersonService), and the organisations
+-- above each organisation, itself included (AA_ParentMarketingOrgan: StoreList's tree filter)
+alter table eap_user add column if not exists idmarketingorgan varchar(36);
+create table if not exists aa_person (id varchar(36) primary key, code varchar(50), name varchar(200));
+alter table aa_marketingorgan add column if not exists disabled int default 0;
+alter table aa_marketingorgan add column if not exists isendnode int default 1;
+create or replace view aa_parentmarketingorgan as with recursive up(idson, idparent) as
+  (select id, id from aa_marketingorgan union all select up.idson, m.idparent from up join aa_marketingorgan m on m.id = up.idparent where m.idparent is not null)
+  select idparent, idson from up;
+-- (082 stores, bank accounts and member batches; 009 barcode schemes) stores and the rows of their details that the store list joins,
+-- settle styles, warehouses and bank accounts of a store's card, a marketing organisation's partner, batches of new members, and
+-- barcode schemes with their fields and the scheme of an inventory
+create table if not exists aa_dr_store (id varchar(36) primary key, code varchar(50), name varchar(200), storetype varchar(36), idcustomer varchar(36),
+  idmarketingorgan varchar(36), disabled int default 0, ts varchar(30));
+create table if not exists aa_dr_store_pos (id varchar(36) primary key, idstoredto varchar(36), code varchar(50), name varchar(200));
+create table if not exists aa_dr_store_settlestyle (id varchar(36) primary key, idstoredto varchar(36), idsettlestyle varchar(36), idbankaccount varchar(36));
+create table if not exists aa_dr_store_cashshield (id varchar(36) primary key, idstoredto varchar(36));
+create table if not exists aa_dr_store_shift (id varchar(36) primary key, idstoredto varchar(36), shiftname varchar(36));
+create table if not exists aa_settlestyle (id varchar(36) primary key, code varchar(50), name varchar(200));
+create table if not exists aa_warehouse (id varchar(36) primary key, code varchar(50), name varchar(200), hasposition int default 0);
+create table if not exists aa_bankaccount (id varchar(36) primary key, code varchar(50), name varchar(200), idcurrency int, idmarketingorgan varchar(36),
+  disabled int default 0, virtualpay int default 0);
+alter table aa_marketingorgan add column if not exists idpartner varchar(36);
+create table if not exists aa_dr_memberbatchadd (id varchar(36) primary key, idmembertype varchar(36), idstore varchar(36), quantity int,
+  password varchar(100), effectivedate timestamp, expirationdate timestamp);
+create table if not exists aa_invbarcodesolution (id varchar(36) primary key, code varchar(50), name varchar(200), barcodetype varchar(36));
+create table if not exists aa_invbarcodesolutionitem (id varchar(36) primary key, idsolution varchar(36), name varchar(100), title varchar(100),
+  length int, sequence int);
+alter table aa_inventory add column if not exists idinvbarcodesolution varchar(36);
+-- (001 POSSyncService) what the terminals keep and send: retail document lines, templates, on-hand quantities, members' points, what
+-- a sale's check takes until the sale is saved (stored value paid, promotion quantities), promotions' limits per member, a person's
+-- department
+create table if not exists re_retail_b (id varchar(36) primary key, idretaildto varchar(36), idinventory varchar(36), quantity numeric(28,8), amount numeric(28,8));
+create table if not exists re_postemplate (id varchar(36) primary key, accnum int, idstore varchar(36), posnum varchar(50), data text, ts varchar(30));
+create table if not exists st_currentstock (idinventory varchar(36), idwarehouse varchar(36), basequantity numeric(28,8));
+alter table aa_member add column if not exists balanceintegral numeric(28,8);
+alter table aa_member add column if not exists totalintegral numeric(28,8);
+create table if not exists re_memberintegral (id varchar(36) primary key, idmember varchar(36), integral numeric(28,8), createdate varchar(30),
+  vouchercode varchar(50), type int, idstore varchar(36));
+create table if not exists re_possave (id varchar(36) primary key, storagekey varchar(36), idmember varchar(36), idpromotion varchar(36),
+  amount numeric(28,8), idvoucher varchar(36), created timestamp, done int default 0);
+create table if not exists re_promotionlimit (idsalespromotion_b varchar(36) primary key, limitquantity numeric(28,8));
+alter table aa_person add column if not exists iddepartment varchar(36);
 
 -- the business data the sales, purchase and stock reports read (092, 093, 096): vouchers, their lines and the archives
 -- they name, with the columns of the reports' SQL
 create table if not exists aa_busitype (id varchar(36) primary key);
 create table if not exists aa_department (id varchar(36) primary key);
-create table if not exists aa_dr_store (id varchar(36) primary key);
 alter table aa_inventory add column if not exists invscost numeric(28,8), add column if not exists issale smallint,
   add column if not exists idinventoryclass varchar(36), add column if not exists idunitbystock varchar(36),
   add column if not exists shorthand varchar(200), add column if not exists topquantity numeric(28,8),
@@ -988,86 +1070,3 @@ create or replace view st_rddetail as
     case when r.rddirectionflag = 1 then 0 else b.subquantity end as dispatchsubquantity,
     case when r.rddirectionflag = 1 then 0 else b.amount end as dispatchamount
   from st_rdrecord_b b join st_rdrecord r on r.id = b.idrdrecorddto;
--- (issue 10) the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
--- Cell file, cell formulas, check formulas; isdeleted: deleted and restorable), reports made from them (basic, sheets' data, Cell
--- file, computed formula values). Keyword names compare as SQL Server's collation does (018 GetQuery: KeyName='keyyear').
-create table if not exists eap_reporttemplatebasic (templateid varchar(36) primary key, subsysid varchar(20), templatename varchar(200),
-  typeid varchar(36), templateflag int default 0, insubsys int default 0, copyfrom varchar(36), createtime timestamp, creator varchar(50),
-  updatedate timestamp, updater varchar(50), updateid varchar(36), code varchar(50), menucode varchar(50) default '', isdeleted int default 0);
-create table if not exists eap_reporttemplatemodel (templateid varchar(36), sheet int, sheetname varchar(100), rows int, cols int,
-  templatestyle text, updateid varchar(36));
-create table if not exists eap_reporttemplateformat (templateid varchar(36), templatedata bytea, updateid varchar(36));
-create table if not exists eap_reporttemplateformulas (templateid varchar(36), sheet int, sheetname varchar(100), formulatext text,
-  updateid varchar(36), updateflag int default 0);
-create table if not exists eap_reportformulacheck (templateid varchar(36), formulas varchar(1000), errdescript varchar(500));
-create table if not exists eap_reportbasic (reportid varchar(36) primary key, reportname varchar(200), templateid varchar(36),
-  typeid varchar(36), subsysid varchar(20), reportflag int default 0, createdate timestamp, createor varchar(50), updatedate timestamp,
-  updater varchar(50), updateid varchar(36), memo varchar(500), reportcode varchar(50));
-create table if not exists eap_reportdata (reportid varchar(36), templateid varchar(36), reportdata text, templatechanged int default 0,
-  rows int, cols int, updateid varchar(36), sheet int default 0, sheetname varchar(100));
-create table if not exists eap_reportformat (reportid varchar(36), formatdata bytea, updateid varchar(36));
-create table if not exists eap_reportformulavalue (reportid varchar(36), templateid varchar(36), sheet int, formulavaluexml text);
-create collation if not exists ufidat_ci (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
-alter table eap_reportkeywordsdata alter column keyname type varchar(50) collate ufidat_ci;
--- (082 / 001 retail: IMember, IStore, IMemberBatchAdd, POS sync) a member card's state, balances and written-card flag, its store and
--- the voucher it was made from; the card-state log; the member voucher type's code rule; the database's balance encryption function
--- (balances are kept as text here)
-alter table aa_member add column if not exists memberstate varchar(36);
-alter table aa_member add column if not exists balancestorage varchar(100);
-alter table aa_member add column if not exists balanceinteforstorage numeric(28,8);
-alter table aa_member add column if not exists iswritedcard int default 0;
-alter table aa_member add column if not exists effectivedate timestamp;
-alter table aa_member add column if not exists expirationdate timestamp;
-alter table aa_member add column if not exists idstore varchar(36);
-alter table aa_member add column if not exists sourcevoucherid varchar(36);
-alter table aa_member add column if not exists sourcevouchertype varchar(36);
-alter table aa_member add column if not exists isfromes int default 0;
-create table if not exists aa_dr_membercardlog (id varchar(36) primary key, idmember varchar(36), action varchar(50), memberstate varchar(36),
-  incomeitem varchar(36), balancestorage varchar(100), logtime timestamp);
-alter table sm_vouchertype add column if not exists isautoencoding int default 0;
-alter table sm_vouchertype add column if not exists iseditable int default 1;
-alter table sm_vouchertype add column if not exists serialnolength int default 4;
-create or replace function dr_fn_storageencrypt(value varchar, decrypt int) returns varchar as $$ select value $$ language sql immutable;
--- (053 UserCard, 082) the user's marketing organisation, the persons a user is made for (IPersonService), and the organisations
--- above each organisation, itself included (AA_ParentMarketingOrgan: StoreList's tree filter)
-alter table eap_user add column if not exists idmarketingorgan varchar(36);
-create table if not exists aa_person (id varchar(36) primary key, code varchar(50), name varchar(200));
-alter table aa_marketingorgan add column if not exists disabled int default 0;
-alter table aa_marketingorgan add column if not exists isendnode int default 1;
-create or replace view aa_parentmarketingorgan as with recursive up(idson, idparent) as
-  (select id, id from aa_marketingorgan union all select up.idson, m.idparent from up join aa_marketingorgan m on m.id = up.idparent where m.idparent is not null)
-  select idparent, idson from up;
--- (082 stores, bank accounts and member batches; 009 barcode schemes) stores and the rows of their details that the store list joins,
--- settle styles, warehouses and bank accounts of a store's card, a marketing organisation's partner, batches of new members, and
--- barcode schemes with their fields and the scheme of an inventory
-create table if not exists aa_dr_store (id varchar(36) primary key, code varchar(50), name varchar(200), storetype varchar(36), idcustomer varchar(36),
-  idmarketingorgan varchar(36), disabled int default 0, ts varchar(30));
-create table if not exists aa_dr_store_pos (id varchar(36) primary key, idstoredto varchar(36), code varchar(50), name varchar(200));
-create table if not exists aa_dr_store_settlestyle (id varchar(36) primary key, idstoredto varchar(36), idsettlestyle varchar(36), idbankaccount varchar(36));
-create table if not exists aa_dr_store_cashshield (id varchar(36) primary key, idstoredto varchar(36));
-create table if not exists aa_dr_store_shift (id varchar(36) primary key, idstoredto varchar(36), shiftname varchar(36));
-create table if not exists aa_settlestyle (id varchar(36) primary key, code varchar(50), name varchar(200));
-create table if not exists aa_warehouse (id varchar(36) primary key, code varchar(50), name varchar(200), hasposition int default 0);
-create table if not exists aa_bankaccount (id varchar(36) primary key, code varchar(50), name varchar(200), idcurrency int, idmarketingorgan varchar(36),
-  disabled int default 0, virtualpay int default 0);
-alter table aa_marketingorgan add column if not exists idpartner varchar(36);
-create table if not exists aa_dr_memberbatchadd (id varchar(36) primary key, idmembertype varchar(36), idstore varchar(36), quantity int,
-  password varchar(100), effectivedate timestamp, expirationdate timestamp);
-create table if not exists aa_invbarcodesolution (id varchar(36) primary key, code varchar(50), name varchar(200), barcodetype varchar(36));
-create table if not exists aa_invbarcodesolutionitem (id varchar(36) primary key, idsolution varchar(36), name varchar(100), title varchar(100),
-  length int, sequence int);
-alter table aa_inventory add column if not exists idinvbarcodesolution varchar(36);
--- (001 POSSyncService) what the terminals keep and send: retail document lines, templates, on-hand quantities, members' points, what
--- a sale's check takes until the sale is saved (stored value paid, promotion quantities), promotions' limits per member, a person's
--- department
-create table if not exists re_retail_b (id varchar(36) primary key, idretaildto varchar(36), idinventory varchar(36), quantity numeric(28,8), amount numeric(28,8));
-create table if not exists re_postemplate (id varchar(36) primary key, accnum int, idstore varchar(36), posnum varchar(50), data text, ts varchar(30));
-create table if not exists st_currentstock (idinventory varchar(36), idwarehouse varchar(36), basequantity numeric(28,8));
-alter table aa_member add column if not exists balanceintegral numeric(28,8);
-alter table aa_member add column if not exists totalintegral numeric(28,8);
-create table if not exists re_memberintegral (id varchar(36) primary key, idmember varchar(36), integral numeric(28,8), createdate varchar(30),
-  vouchercode varchar(50), type int, idstore varchar(36));
-create table if not exists re_possave (id varchar(36) primary key, storagekey varchar(36), idmember varchar(36), idpromotion varchar(36),
-  amount numeric(28,8), idvoucher varchar(36), created timestamp, done int default 0);
-create table if not exists re_promotionlimit (idsalespromotion_b varchar(36) primary key, limitquantity numeric(28,8));
-alter table aa_person add column if not exists iddepartment varchar(36);

@@ -546,3 +546,5 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
+-- (035 CarryForward) the account set a carry-forward made an account set from (IPeroidCarryForward; cancelling drops it)
+alter table eap_account add column if not exists carryfrom varchar(36);

@@ -452,7 +452,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
             o_cfPeriod.CAccID = accountCode.Split(',')[2];
             Ufida.T.EAP.DataStruct.Context.PeriodDTO n_cfPeriod = accInfo.getChildDto(this.period.GetNextPeriodInfo(dsName, o_cfPeriod));
 
-            WindowsIdentity id = WindowsIdentity.GetCurrent(TokenAccessLevels.AllAccess);
+            WindowsIdentity id = WindowsIdentity.GetCurrent();
 
             IPeroidCarryForward ayncPcfService = (IPeroidCarryForward)Ufida.T.EAP.Aop.ServiceFactory.getAyncService(typeof(IPeroidCarryForward), (Ufida.T.EAP.Aop.AyncListener)null);
             bool cfDetail_newadd = Convert.ToBoolean(cfDetail);

@@ -1655,7 +1655,6 @@ public partial class RestoreChoose : BasePage
         if (File.Exists(fileName))
         {
             UserInfo ctx = (UserInfo)Session["UserInfo"];
-            ctx = null;
             if (ctx != null)
             {
                 return true;

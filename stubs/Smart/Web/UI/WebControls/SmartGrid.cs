@@ -1,4 +1,5 @@
-// Stand-in for the third-party grid control (Smart.Web.UI.WebControls.SmartGrid, not served by a registry): its column lists.
+// Stand-in for the third-party grid control (Smart.Web.UI.WebControls.SmartGrid, not served by a registry): its column lists, and
+// the rows of the bound table.
 using System.Collections.Generic;
 using System.Data;
 using System.Web.UI;
@@ -17,6 +18,8 @@ namespace Smart.Web.UI.WebControls
         public List<SmartGridColumn> FrozenColumns { get { return frozenColumns; } }
         public bool ColumnSizeable { get; set; }
         public object DataSource { get; set; }
+        /// <summary>Each row starts with a check box (named by the grid's id + "_selected", the row's index as value).</summary>
+        public bool ShowRowCheckBox { get; set; }
 
         /// <summary>The bound DataTable's rows, one cell a column (all the table's columns when none is set).</summary>
         protected override void RenderContents(HtmlTextWriter writer)
@@ -33,6 +36,8 @@ namespace Smart.Web.UI.WebControls
             foreach (DataRow row in table.Rows)
             {
                 writer.Write("<tr>");
+                if (ShowRowCheckBox)
+                    writer.Write("<td><input type=\"checkbox\" name=\"" + UniqueID + "_selected\" value=\"" + table.Rows.IndexOf(row) + "\" /></td>");
                 foreach (string field in fields)
                     writer.Write("<td>" + System.Web.HttpUtility.HtmlEncode(table.Columns.Contains(field) ? row[field].ToString() : "") + "</td>");
                 writer.Write("</tr>");

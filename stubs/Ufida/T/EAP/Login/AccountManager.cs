@@ -20,9 +20,10 @@ namespace Ufida.T.EAP.Login
             return session.findValue("select datasource from eap_account where ltrim(code, '0') = @num") as string;
         }
 
-        /// <summary>The folder backups are kept in (setting UFIDAT_BACKUP_PATH, else the system temp folder's ufidat-backup).</summary>
-        public static string GPath = System.Environment.GetEnvironmentVariable("UFIDAT_BACKUP_PATH")
-            ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ufidat-backup");
+        /// <summary>The folder backups are kept in (made if missing), ending with a separator as the callers add the file name
+        /// (setting UFIDAT_BACKUP_PATH, else the system temp folder's ufidat-backup).</summary>
+        public static string GPath = System.IO.Directory.CreateDirectory(System.Environment.GetEnvironmentVariable("UFIDAT_BACKUP_PATH")
+            ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ufidat-backup")).FullName.TrimEnd('/') + "/";
 
         /// <summary>The host and port of the account services: this machine's.</summary>
         public static string GetHostAndPort()
@@ -36,9 +37,10 @@ namespace Ufida.T.EAP.Login
             return "ufidat";
         }
 
+        /// <summary>The database of a new account set of that number: the system database's name and the number.</summary>
         public string GetNewDsName(string accountNum)
         {
-            return "ufidat";
+            return DBSessionFactory.DefaultDataBase + "_" + accountNum;
         }
 
         /// <summary>The product version of the installation (setting UFIDAT_PRODUCT_VERSION, else the web program's assembly version), and of its last patch.</summary>

@@ -19,7 +19,19 @@ namespace Ufida.T.EAP.WebControls
             set { this.value = value; }
         }
         private string value;
-        public string Text { get; set; }
+        /// <summary>The text set, else on postback the name of the item chosen.</summary>
+        public string Text
+        {
+            get
+            {
+                if (text != null || Page == null || !Page.IsPostBack || EnumItems == null)
+                    return text;
+                Ufida.T.EAP.Domains.EnumItem chosen = EnumItems.Find(item => item.Id == Value);
+                return chosen == null ? null : chosen.Name;
+            }
+            set { text = value; }
+        }
+        private string text;
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {

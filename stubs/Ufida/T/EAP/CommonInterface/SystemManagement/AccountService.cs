@@ -115,10 +115,10 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             session.executeNonQuery("delete from eap_account where lower(id) = lower(@id)");
         }
 
-        /// <summary>An account set's own SQL Server database is not to be had here: every account shares the PostgreSQL database.</summary>
+        /// <summary>Drops the account set's own database (never the system database).</summary>
         public void DeleteAccountDB(string dsName)
         {
-            throw new System.NotSupportedException("account databases are SQL Server databases, not available here");
+            Ufida.T.EAP.Account.Interface.BackService.DropDatabase(dsName);
         }
 
         /// <summary>The cloud services are not had here: no account is bound.</summary>

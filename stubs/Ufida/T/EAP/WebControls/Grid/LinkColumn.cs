@@ -3,6 +3,11 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     public class LinkColumn : TongColumn
     {
+        /// <summary>A column declared in a page's markup.</summary>
+        public LinkColumn()
+        {
+        }
+
         public LinkColumn(string dataField, string caption) : base(dataField, caption)
         {
         }

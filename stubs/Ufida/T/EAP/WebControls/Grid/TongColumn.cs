@@ -5,6 +5,11 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     public class TongColumn : SmartGridColumn
     {
+        /// <summary>A column declared in a page's markup.</summary>
+        public TongColumn()
+        {
+        }
+
         public TongColumn(string dataField, string caption) : base(dataField, caption)
         {
         }

@@ -50,7 +50,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public string OnLoadOnDemand { get; set; }
         public string OnRowDblClicked { get; set; }
         public string OnRowReturnKeyStroked { get; set; }
-        public bool ShowRowCheckBox { get; set; }
         /// <summary>The client functions called when a cell's value changes and when a row is clicked.</summary>
         public string OnValueChange { get; set; }
         public string OnRowClick { get; set; }
@@ -83,12 +82,20 @@ namespace Ufida.T.EAP.WebControls.Grid
                 column.ReadOnly = !enabled;
         }
 
+        /// <summary>A grid with row check boxes keeps its bound rows in the view state: the rows checked are read on postback.</summary>
+        protected override void OnPreRender(System.EventArgs e)
+        {
+            base.OnPreRender(e);
+            if (ShowRowCheckBox && DataSource is System.Data.DataTable)
+                ViewState["rows"] = DataSource;
+        }
+
         /// <summary>The bound table's rows the user checked (row indexes posted back in the field named by the grid's id + "_selected", comma-separated).</summary>
         public System.Data.DataRow[] SelectedRows
         {
             get
             {
-                System.Data.DataTable table = DataSource as System.Data.DataTable;
+                System.Data.DataTable table = DataSource as System.Data.DataTable ?? ViewState["rows"] as System.Data.DataTable;
                 string posted = Page == null ? null : Page.Request.Form[UniqueID + "_selected"];
                 if (table == null || string.IsNullOrEmpty(posted))
                     return new System.Data.DataRow[0];

@@ -73,16 +73,17 @@ namespace Ufida.T.SM.PeriodSetting.Interface
             return list.Count == 0 ? null : (PeriodDTO)list[0];
         }
 
+        /// <summary>The period of the account set's database (dsName) with that id.</summary>
         public PeriodDTO FindDTOByID(string dsName, string periodId)
         {
-            DBSession session = DBSessionFactory.getDBSession();
+            DBSession session = DBSessionFactory.getDBSession(dsName);
             session.addParamenter("@id", periodId ?? "");
             return Periods(session, "cast(id as varchar) = @id").FirstOrDefault();
         }
 
         public PeriodDTO GetNextPeriodInfo(string dsName, Ufida.T.EAP.DataStruct.Context.PeriodDTO period)
         {
-            DBSession session = DBSessionFactory.getDBSession();
+            DBSession session = DBSessionFactory.getDBSession(dsName);
             session.addParamenter("@y", period.CurrentYear);
             session.addParamenter("@p", period.CurrentPeriod);
             return Periods(session, "currentyear * 100 + currentperiod > @y * 100 + @p").FirstOrDefault();
@@ -91,7 +92,7 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         /// <summary>The periods closed for that kind: rows of sm_period with bizclosed (Biz) or finclosed set.</summary>
         public IList<PeriodDTO> GetTerminalProcessedPeriods(string dsName, string periodType)
         {
-            return Periods(DBSessionFactory.getDBSession(), (periodType == "Biz" ? "bizclosed" : "finclosed") + " = 1");
+            return Periods(DBSessionFactory.getDBSession(dsName), (periodType == "Biz" ? "bizclosed" : "finclosed") + " = 1");
         }
 
         private static List<PeriodDTO> Periods(DBSession session, string where)

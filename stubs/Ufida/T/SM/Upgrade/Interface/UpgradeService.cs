@@ -1,6 +1,7 @@
 // Stand-in for the platform's account upgrade service (implements Ufida.T.SM.Upgrade.Interface.IUpgrade): an account set is a row of
 // eap_account (datasource, versiontype = edition, versionno); the product's upgrade scripts are not to be had, so an upgrade checks the
-// account set and the upgrade rule and reports what it found in the state of the last upgrade.
+// account set and the upgrade rule, stamps the installed version on the account set when both hold, and reports what it found in the
+// state of the last upgrade.
 using System.Data;
 using Ufida.T.EAP.Dal;
 using Ufida.T.Upgrade.LANVAVIA;
@@ -35,6 +36,12 @@ namespace Ufida.T.SM.Upgrade.Interface
                 state.ErrorMessages.Add("No account set uses the database " + context.CurrentAccDB + ".");
             else if (!UpgradeAdvisor.CheckCanUpgrade(context.UpgradeInfo, ref message))
                 state.ErrorMessages.Add(message);
+            else
+            {
+                session.addParamenter("ds", context.CurrentAccDB);
+                session.addParamenter("version", context.UpgradeInfo.HighEndVersion.ToString());
+                session.executeNonQuery("update eap_account set versionno = @version where datasource = @ds");
+            }
             lastState = state;
         }
 

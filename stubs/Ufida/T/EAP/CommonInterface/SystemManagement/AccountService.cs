@@ -74,8 +74,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public bool IsCarryPerioded(string versionType, int accountNum)
         {
             Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
-            session.addParamenter("@num", accountNum);
-            return session.getCount("eap_account", "cast(ltrim(code, '0') as int) = @num and state = '1'") > 0;
+            session.addParamenter("@num", accountNum.ToString());
+            return session.getCount("eap_account", "ltrim(code, '0') = @num and state = '1'") > 0;
         }
 
         public bool CheckIfExistAccount(string accountNum)

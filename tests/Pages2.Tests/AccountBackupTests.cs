@@ -59,7 +59,6 @@ namespace Pages2.Tests
         public void ABackupIsRestoredFromTheListWithItsRows()
         {
             AccountSet();
-            Pages.Resource("Account", "RestorationSuccess", "RestorationSuccessCsp", "ChoiceRestorationFile", "NoIdentifyFailed", "FileNoExistFailed");
             Browser browser = Pages.SignedIn();
             Assert.Contains("No account set keeps its data", browser.Ajax(CarryForward, "BackAccount", "{\"AccNum\":\"777\",\"AccName\":\"None\"}"));
             Assert.Equal("true", browser.Ajax(CarryForward, "BackAccount", "{\"AccNum\":\"915\",\"AccName\":\"Acc915\"}"));
@@ -70,8 +69,9 @@ namespace Pages2.Tests
             string page = browser.Text(path);
             string row = Regex.Match(page, "value=\"(\\d+)\" /></td><td>Acc915</td><td>" + backup).Groups[1].Value;
             const string fields = "restore=rdoCoverAccount&ddlAccount=915&hiddenType=Server";
-            Assert.Contains("TalertOnServer('ChoiceRestorationFile'", browser.PostBack(path, page, fields));
-            Assert.Contains("TalertOnServer('RestorationSuccess'", browser.PostBack(path, page, fields + "&RestorePlanGrid_selected=" + row));
+            Assert.Contains("TalertOnServer('" + ResourceHelper.GetResourceValue("Account", "ChoiceRestorationFile") + "'", browser.PostBack(path, page, fields));
+            Assert.Contains("TalertOnServer('" + ResourceHelper.GetResourceValue("Account", "RestorationSuccess") + "'",
+                browser.PostBack(path, page, fields + "&RestorePlanGrid_selected=" + row));
             Assert.Equal(3L, Data("select count(*) from t_rows"));
         }
 

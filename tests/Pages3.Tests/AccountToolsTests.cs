@@ -30,17 +30,14 @@ namespace Pages3.Tests
         public void DirectUpgradeStampsTheInstalledVersionAfterTheBackupPathChecks()
         {
             Browser browser = SignedInTo917();
-            SiteFixture.Sql("delete from eap_backupconfig; delete from eap_resource where module = 'SysManage' and key = any(@p0) or module = 'Account' and key = any(@p1);"
-                + " insert into eap_resource (module, key, value) select 'SysManage', k, k from unnest(@p0) k union all select 'Account', k, k from unnest(@p1) k",
-                new[] { "VersionUpgradeTitle", "DirectUpgradeTip", "CurrentUpgradeAccTip", "SelectBackupFileToUpgrade", "SelectPath", "Attention", "OnlySelectFileInServer",
-                "SeeHelpFile", "UpgradeNow", "Cancel", "CannotUpgradeTip" }, new[] { "Account1464", "Account1455", "AccountServerStr" });
+            SiteFixture.Sql("delete from eap_backupconfig");
             Assert.Contains("917 Acc917", browser.Text("SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx?dsname=ufidat_t917&accname=Acc917&accnum=917"));
             string folder = Path.GetTempPath(), missing = Path.Combine(folder, "no-such-folder-917") + "/";
 
             Assert.Equal("null", browser.Text(Upgrade, "{\"path\":\"" + folder + "\"}", "CheckBackupPath"));
-            Assert.Equal("\"Account1464\"", browser.Text(Upgrade, "{\"path\":\"" + missing + "\"}", "CheckBackupPath"));
+            Assert.Equal("\"" + ResourceHelper.GetResourceValue("Account", "Account1464") + "\"", browser.Text(Upgrade, "{\"path\":\"" + missing + "\"}", "CheckBackupPath"));
             browser.Text(Upgrade, "{\"backupPath\":\"" + missing + "\",\"isBackupAccount\":true}", "DirectUpgrade");
-            Assert.Equal("\"Account1455\"", browser.Text(Upgrade, "{}", "GetUpgradeMessage"));
+            Assert.Equal("\"" + ResourceHelper.GetResourceValue("Account", "Account1455") + "\"", browser.Text(Upgrade, "{}", "GetUpgradeMessage"));
             Assert.Equal(System.DBNull.Value, DBSessionFactory.getDBSession().findValue("select versionno from eap_account where code = '917'"));
 
             browser.Text(Upgrade, "{\"backupPath\":\"" + folder + "\",\"isBackupAccount\":false}", "DirectUpgrade");

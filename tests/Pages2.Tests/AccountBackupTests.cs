@@ -18,6 +18,8 @@ namespace Pages2.Tests
         /// <summary>Account set 915 with the periods 2991.12 (closed) and 2992.01, and three rows of its own.</summary>
         private static void AccountSet()
         {
+            foreach (System.Data.DataRow backup in DBSessionFactory.getDBSession().findDataTable("select backpath || backname || '.zip' from eap_backup where dsname = 'ufidat_t915'").Rows)
+                File.Delete((string)backup[0]);
             SiteFixture.Sql("delete from eap_account where code in ('915', '916'); insert into eap_account (id, code, name, datasource, versiontype)"
                 + " values ('91500000-0000-0000-0000-000000000915', '915', 'Acc915', 'ufidat_t915', 'VERSION_PRO'); delete from eap_backup where dsname = 'ufidat_t915'");
             if (Data("select 1 from pg_database where datname = 'ufidat_t915'", DBSessionFactory.DefaultDataBase) == null)

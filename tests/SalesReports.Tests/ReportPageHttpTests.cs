@@ -108,6 +108,22 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void ReportPageAjaxCallsAnswerFromTheControllerThePageRan()
+        {
+            const string report = "SA_CustomerCreditQueryRpt", ajax = "ajaxpro/Ufida.T.SA.Report.LANVAVIA.CustomerCreditQueryRpt,Ufida.T.SA.Report.LANVAVIA.ashx";
+            Solution(report, new string[0][]);
+            Plan(report, new[] { "AnalysisBy", "Reference" });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            Assert.Equal("false", browser.Text(ajax, "{}", "IsAnalysisByClerk"));
+
+            Assert.Contains("reportTable", browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report));
+
+            // the simple search analyses by clerk unless it is set to analyse by customer
+            Assert.Equal("true", browser.Text(ajax, "{}", "IsAnalysisByClerk"));
+        }
+
+        [Fact]
         public void ReportPageRefusesANameNoFactoryHolds()
         {
             var browser = new Browser();

@@ -8,18 +8,19 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets).
+        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets;
+        // 010 BaseFilesSet, 062 UserDefineItems, 064 SMSTemplate, 078 RefFreeEnumItemEdit: the voucher, rule or enumeration they open,
+        // which a fresh database has none of).
         private static readonly string[] pages =
         {
             "default.aspx", "AA/AccountCopy.aspx", "ARAP/ArapAdvReceiveArPage.aspx", "CommonPage/printservices/BarcodePrint.aspx",
-            "CommonPage/CardDesigner/BaseFilesSet.aspx", "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "FormReport/Default.aspx", "FormReport/search.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
-            "BaseInfo/FreeitemsEnum.aspx", "AM/Asset/frm_DeleteAlert.aspx", "FormReport/Import.aspx", "BaseInfo/InventoryBatchUpdate.aspx",
+            "BaseInfo/DR/Member/ChangeCard.aspx", "MP/Common/DataCheck.aspx", "FormReport/Default.aspx", "FormReport/search.aspx", "SM/Privilege/First.aspx", "FormReport/FormulaGuide.aspx",
+            "BaseInfo/FreeitemsEnum.aspx", "AM/Asset/frm_DeleteAlert.aspx?IDs=tst-none&Codes=KP-0&VoucherType=AssetCard", "FormReport/Import.aspx", "BaseInfo/InventoryBatchUpdate.aspx",
             "BaseInfo/InventoryCentre.aspx", "CommonPage/PrintServices/LeftDesign.aspx", "DR/Member/MemberAccuracyQuery/MemberAccuracyQuery.aspx",
             "Purchase/Common/OrderTracking.aspx", "CommonPage/CarryForward/CarryForward.aspx", "CommonPage/PrintServices/PrintDesign.aspx", "Stock/PSLocationOfInventory.aspx", "FormReport/ReportPage.aspx", "SM/BackUpRestore/RestoreChoose.aspx",
             "FormReport/SearchCreate_Step2_Hander.aspx", "SM/sitemanage.aspx", "SM/Privilege/UserCard.aspx",
             "SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx", "SM/MessageCenter/vouchermanualsendrule.aspx",
-            "CommonPage/Login/Images/ChangePassword.aspx", "CommonPage/CardDesigner/UserDefineItems.aspx", "SM/MessageCenter/SMSTemplate.aspx",
-            "CommonPage/CardDesigner/RefFreeEnumItemEdit.aspx", "FormReport/SearchCreate_Step2.aspx",
+            "CommonPage/Login/Images/ChangePassword.aspx", "FormReport/SearchCreate_Step2.aspx",
         };
 
         /// <summary>Puts eap_resource back to the rows of db/resources.sql, as a fresh database has them.</summary>
@@ -39,7 +40,7 @@ namespace Site.Tests
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
             var failed = new System.Collections.Generic.List<string>();
             foreach (string page in pages)
-                if (browser.Text(page).Contains("NullReferenceException"))
+                if (browser.Text(page).Contains("Object reference not set to an instance of an object"))
                     failed.Add(page);
             Assert.Empty(failed);
         }

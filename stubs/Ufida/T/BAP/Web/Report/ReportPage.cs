@@ -173,10 +173,13 @@ namespace Ufida.T.BAP.Web.Report
             return column.Display;
         }
 
-        /// <summary>The row's value of a column (the field's name after its alias).</summary>
+        /// <summary>The row's value of a column: the field's name after its alias, or with its alias ("Alias_Column") where two
+        /// columns share that name.</summary>
         private static object ValueOf(DataRow row, string fieldName)
         {
-            string name = fieldName.Substring(fieldName.LastIndexOf('.') + 1);
+            string name = fieldName.Replace('.', '_');
+            if (!row.Table.Columns.Contains(name))
+                name = fieldName.Substring(fieldName.LastIndexOf('.') + 1);
             return row.Table.Columns.Contains(name) ? row[name] : null;
         }
 

@@ -1175,3 +1175,12 @@ alter table sa_saleorder add column if not exists idclerk varchar(36), add colum
   add column if not exists idsettlecustomer varchar(36);
 alter table sa_saleorder_b add column if not exists basequantity numeric(28,8), add column if not exists discountamount numeric(28,8),
   add column if not exists idproject varchar(36);
+-- what the inventory centre lists (093 InventoryBusinessCentreService.FindPage): the items' stock limits and cost, the orders'
+-- units, and the quantities the current stock holds for orders, deliveries and dispatches
+alter table aa_inventory add column if not exists lowquantity numeric(28,8), add column if not exists topquantity numeric(28,8),
+  add column if not exists safequantity numeric(28,8), add column if not exists avagcost numeric(28,8);
+alter table sa_saleorder_b add column if not exists idbaseunit varchar(36), add column if not exists idwarehouse varchar(36);
+alter table st_currentstock add column if not exists onwaybasequantity numeric(28,8), add column if not exists forsaleorderbasequantity numeric(28,8),
+  add column if not exists saledeliverybasequantity numeric(28,8), add column if not exists forsaledispatchbasequantity numeric(28,8),
+  add column if not exists materialforsendbasequantity numeric(28,8), add column if not exists transfordispatchbasequantity numeric(28,8),
+  add column if not exists otherfordispatchbasequantity numeric(28,8), add column if not exists producefordispatchbasequantity numeric(28,8);

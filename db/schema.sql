@@ -616,3 +616,4 @@ create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) prima
   refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
   begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
   ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
+alter table eap_reporttemplate add column if not exists reportsql text;

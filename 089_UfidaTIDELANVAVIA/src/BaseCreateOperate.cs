@@ -132,6 +132,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 //插入失败，将新建的DTODelete掉
                 MenuInfoDTO dto = _menuInfoDtoOperator.GetMenuInfoDtoById(_persistMenuDto.ID);
                 _menuInfoDtoOperator.DeleteMenuInfo(dto);
+                throw;
             }
         }
         void PersistMenuDTO()

@@ -51,4 +51,55 @@ public class ReportCardTests
         Assert.Equal("编码", back.TableCols.Single().Title);
         Assert.Equal("Code", back.CarriedItemInfos.Single().ColumnName);
     }
+
+    /// <summary>An enumeration item the wizard's pick-lists give (eap_enumitem), made once.</summary>
+    internal static string EnumItem(string id, string enumName, string code)
+    {
+        var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        session.addParamenter("id", id);
+        session.addParamenter("idenum", enumName);
+        session.addParamenter("code", code);
+        session.executeNonQuery("insert into eap_enumitem (id, idenum, code, name) select @id, @idenum, @code, @code where not exists (select 1 from eap_enumitem where id=@id)");
+        return id;
+    }
+
+    /// <summary>The designer's own menu that the wizard starts from (IDE20) and the toolbar templates it copies, made once.</summary>
+    internal static void WizardRows()
+    {
+        var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        session.executeNonQuery("insert into eap_menu (id, code, name, requesturl, inid, grade) select 'IDE20', 'IDE20', '新建功能', 'BAPView/ReportWithSimpleSearch.aspx', '_IDE_IDE20', 1"
+            + " where not exists (select 1 from eap_menu where code='IDE20')");
+        var mains = (Ufida.T.IDE.Interface.IBusOperationMainService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IBusOperationMainService));
+        foreach (string template in new[] { "reportview", "baseInfoCardView", "baseInfoListView", "voucherView", "voucherListView" })
+        {
+            if (mains.FindList("", "code='" + template + "'").Count > 0)
+                continue;
+            var main = mains.GetInstance(null);
+            main.Code = template;
+            main.ViewType = new Ufida.T.EAP.Domains.EnumItem { Id = template };
+            main.BusOperationDTOs.Add(new Ufida.T.EAP.MetaInfo.BusOperationDTO { Name = "保存" });
+            mains.Create(main);
+        }
+    }
+
+    [Fact]
+    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumns()
+    {
+        ReportEnums();
+        WizardRows();
+        var dto = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Code = "R" + run;
+        dto.Name = "向导报表" + run;
+        dto.SetDynamicFieldValue("idmenutype", EnumItem("D4D0AEC8-0297-4C07-8DA4-6006071008DD", "MenuType", "3"));
+        dto.SetDynamicFieldValue("idreporttype", EnumItem("IdeReportType1", "ReportType", "1"));
+        dto.SetDynamicFieldValue("idrptcopyfromtype", EnumItem("IdeRptFromSql", "RptCopyFromType", "2"));
+        dto.SetDynamicFieldValue("reportsql", "select code, name from aa_partner");
+        dto.SetDynamicFieldValue("reportname", "IdeRpt" + run);
+        Post(new CreateNewEditController(), "Save", new { dto });
+
+        var template = (ReportTemplate)new Ufida.T.IDE.BP.ReportTemplateBP().FindList("*", "name='IdeRpt" + run + "'")[0];
+        Assert.Equal("R" + run, template.MenuCode);
+        var solution = new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRpt" + run);
+        Assert.Equal(new[] { "code", "name" }, new Ufida.T.IDE.BP.ReportSolutionBP().FindById(solution.ID).TableCols.Select(c => c.FieldName).OrderBy(n => n).ToArray());
+    }
 }

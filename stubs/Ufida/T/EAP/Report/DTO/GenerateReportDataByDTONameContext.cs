@@ -15,7 +15,7 @@ namespace Ufida.T.EAP.Report.DTO
     public class GenerateReportDataByDTONameContext
     {
         public string DtoName { get; set; }
-        public Dictionary<string, string> DynamicPropertys { get; set; } = new Dictionary<string, string>();
+        public Dictionary<string, string> DynamicPropertys { get; set; }
         public string MenuCode { get; set; }
         public string ModuleCode { get; set; }
         public string ReportTitle { get; set; }

@@ -17,5 +17,10 @@ namespace Ufida.T.EAP.Report.DTO
         public System.Collections.Generic.List<ReportField> BundleFields { get; set; } = new System.Collections.Generic.List<ReportField>();
         public byte ReportType { get; set; }
         public string Title { get; set; }
+        /// <summary>The menu the report is on, by id and by code; the entity it is made from; the query of a report made from SQL.</summary>
+        public object IdMenu { get; set; }
+        public string MenuCode { get; set; }
+        public string MainEntity { get; set; }
+        public string ReportSql { get; set; }
     }
 }

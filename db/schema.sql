@@ -651,3 +651,67 @@ create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) prima
   begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
   ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
 alter table eap_reporttemplate add column if not exists reportsql text;
+-- (088 the wizard's new archives and vouchers) the voucher type of a new function with its numbering rule, the voucher's place in
+-- the voucher design tree and the voucher tree, its print-count setting and its reference to user-defined items
+alter table sm_vouchertype add column if not exists modulename varchar(50);
+alter table sm_vouchertype add column if not exists auditmodule varchar(50);
+alter table sm_vouchertype add column if not exists isautofillbreakpoint smallint;
+alter table sm_vouchertype add column if not exists iseditable smallint;
+alter table sm_vouchertype add column if not exists prefixion1 varchar(20);
+alter table sm_vouchertype add column if not exists prefixion1length int;
+alter table sm_vouchertype add column if not exists prefixion1content varchar(100);
+alter table sm_vouchertype add column if not exists iscreatorderbyprefixion1 smallint;
+alter table sm_vouchertype add column if not exists prefixion2 varchar(20);
+alter table sm_vouchertype add column if not exists prefixion2content varchar(100);
+alter table sm_vouchertype add column if not exists prefixion2length int;
+alter table sm_vouchertype add column if not exists iscreatorderbyprefixion2 smallint;
+alter table sm_vouchertype add column if not exists prefixion3 varchar(20);
+alter table sm_vouchertype add column if not exists prefixion3content varchar(100);
+alter table sm_vouchertype add column if not exists prefixion3length int;
+alter table sm_vouchertype add column if not exists iscreatorderbyprefixion3 smallint;
+alter table sm_vouchertype add column if not exists separator varchar(10);
+alter table sm_vouchertype add column if not exists serialnolength int;
+alter table sm_vouchertype add column if not exists startordenalnumber decimal(28,0);
+alter table sm_vouchertype add column if not exists disabled smallint;
+alter table sm_vouchertype add column if not exists issystem smallint;
+alter table sm_vouchertype add column if not exists iscodingvisible smallint;
+alter table sm_vouchertype add column if not exists isaudingvisible smallint;
+alter table sm_vouchertype add column if not exists vouchertypealias varchar(100);
+alter table sm_vouchertype add column if not exists isautocreate smallint;
+alter table sm_vouchertype add column if not exists displayorder int;
+alter table sm_vouchertype add column if not exists dtoname varchar(100);
+alter table sm_vouchertype add column if not exists datatype varchar(50);
+alter table sm_vouchertype add column if not exists ismessagecentervisible smallint;
+alter table sm_vouchertype add column if not exists isvouchersearchvisible smallint;
+alter table sm_vouchertype add column if not exists prefixion1intercepttype int;
+alter table sm_vouchertype add column if not exists prefixion2intercepttype int;
+alter table sm_vouchertype add column if not exists prefixion3intercepttype int;
+alter table sm_vouchertype add column if not exists isneedworkflow smallint;
+alter table sm_vouchertype add column if not exists codemanner int;
+alter table sm_vouchertype add column if not exists isprefix1readonly int;
+alter table sm_vouchertype add column if not exists syspropfields varchar(500);
+alter table sm_vouchertype add column if not exists isauditprint smallint;
+create table if not exists sm_codingrulerelationwithprefixion (id varchar(36) primary key, code varchar(100), name varchar(200), idvouchertype varchar(36),
+  idcodingprefixion varchar(36), ddlorder varchar(10), issystem varchar(10), updatedby varchar(50));
+create table if not exists eap_voucherdesigntree (id varchar(36) primary key, voucherinfoid varchar(36), moduleid varchar(36), indexorder int, issystem smallint);
+create table if not exists eap_vouchermodule (id varchar(36) primary key, code varchar(50), name varchar(100));
+create table if not exists eap_vouchertree (id varchar(36) primary key, parentid varchar(36), name varchar(100), title varchar(200), voucherid varchar(36),
+  tableid varchar(36));
+create table if not exists eap_printcountset (id varchar(36) primary key, voucherinfoid varchar(36), iscontrol varchar(10), issystem varchar(10),
+  description varchar(200), orderindex int, printoccasion varchar(36));
+create table if not exists eap_userdefineitemrefset (id varchar(36) primary key, title varchar(200), aadtoname varchar(100), voucherid varchar(36),
+  edittableid varchar(36), visible int, orderindex int, expressionname varchar(100));
+-- (088) the properties that join an entity to another (DTO, DTOCollection): the keys on either side and the kind of relation
+alter table eap_dtoproperty add column if not exists fromproperty varchar(100);
+alter table eap_dtoproperty add column if not exists toproperty varchar(100);
+alter table eap_dtoproperty add column if not exists relationtype varchar(50);
+alter table eap_dtoproperty add column if not exists uniquely smallint;
+alter table eap_dtoproperty add column if not exists supportmutilanguage smallint;
+alter table eap_dtoproperty add column if not exists typeemu varchar(36);
+alter table eap_dtoproperty add column if not exists definelevelemu varchar(36);
+-- (088 DTODictService) the kind of a relation and its dependency flag are SQL Server tinyints, read as bytes: a domain that the
+-- data stand-in reads so
+do $$ begin create domain tinyint as smallint; exception when duplicate_object then null; end $$;
+alter table eap_dtorelation alter column relationtype type tinyint;
+alter table eap_dtorelation alter column dependency type tinyint;
+alter table eap_dtoproperty add column if not exists idenum varchar(36);

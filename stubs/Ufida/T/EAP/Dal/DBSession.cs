@@ -232,8 +232,30 @@ namespace Ufida.T.EAP.Dal
             command.Dispose();
         }
 
-        /// <summary>The rows as a DataTable; a repeated column name gets a number, as SqlDataAdapter does.</summary>
-        private static DataTable Fill(DbDataReader reader)
+        /// <summary>The columns declared as tinyint (the schema's domain over smallint), read once.</summary>
+        private static HashSet<string> tinyIntColumns;
+
+        private HashSet<string> TinyIntColumns()
+        {
+            if (tinyIntColumns == null)
+            {
+                using (var conn = new NpgsqlConnection(connectionString))
+                using (var command = new NpgsqlCommand("select distinct column_name from information_schema.columns where domain_name = 'tinyint'", conn))
+                {
+                    conn.Open();
+                    var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    using (NpgsqlDataReader reader = command.ExecuteReader())
+                        while (reader.Read())
+                            names.Add(reader.GetString(0));
+                    tinyIntColumns = names;
+                }
+            }
+            return tinyIntColumns;
+        }
+
+        /// <summary>The rows as a DataTable; a repeated column name gets a number, as SqlDataAdapter does; a tinyint column gives bytes,
+        /// as SQL Server's does.</summary>
+        private DataTable Fill(DbDataReader reader)
         {
             var table = new DataTable();
             for (int i = 0; i < reader.FieldCount; i++)
@@ -241,7 +263,8 @@ namespace Ufida.T.EAP.Dal
                 string name = reader.GetName(i), unique = name;
                 for (int n = 1; table.Columns.Contains(unique); n++)
                     unique = name + n;
-                table.Columns.Add(unique, reader.GetFieldType(i));
+                Type type = reader.GetFieldType(i);
+                table.Columns.Add(unique, type == typeof(short) && TinyIntColumns().Contains(name) ? typeof(byte) : type);
             }
             var values = new object[reader.FieldCount];
             table.BeginLoadData();

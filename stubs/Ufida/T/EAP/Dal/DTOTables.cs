@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.Dal
             { "ReportRelationEntityDTO", "eap_reportrelationentity" }, { "ReportField", "eap_reportfield" },
             { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
             { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
-            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" },
+            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" }, { "Eap_EnumDTO", "eap_enum" },
         };
 
         /// <summary>"ParentType.Collection" -> the child's property holding the parent's id.</summary>

@@ -270,13 +270,17 @@ namespace Ufida.T.EAP.Domains
             }
             if (level > 1)
             {
-                // a reference to another DTO, kept by its id in the column "id" + the property's name (IDPackage -> Package)
+                // a reference to another DTO, kept by its id in the column "id" + the property's name (IDPackage -> Package), or that name
+                // without its "DTO" (IdEnum -> EnumDTO)
                 foreach (PropertyInfo property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
                 {
+                    string key = "id" + property.Name;
+                    if (!row.Table.Columns.Contains(key) && key.EndsWith("DTO"))
+                        key = key.Substring(0, key.Length - 3);
                     if (!property.CanWrite || !typeof(DTO).IsAssignableFrom(property.PropertyType) || DTOTables.TableOfName(property.PropertyType.Name) == null
-                        || !row.Table.Columns.Contains("id" + property.Name) || row["id" + property.Name] == DBNull.Value)
+                        || !row.Table.Columns.Contains(key) || row[key] == DBNull.Value)
                         continue;
-                    property.SetValue(dto, FindById(property.PropertyType, row["id" + property.Name], 1), null);
+                    property.SetValue(dto, FindById(property.PropertyType, row[key], 1), null);
                 }
             }
             if (level > 1 && dto.ID != null)

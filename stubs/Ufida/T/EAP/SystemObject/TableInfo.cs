@@ -28,6 +28,14 @@ namespace Ufida.T.EAP.SystemObject
         public bool ColumnMoveable { get; set; }
         public bool ColumnSizeable { get; set; }
         public List<TableColumnInfo> Columns { get; set; } = new List<TableColumnInfo>();
+
+        /// <summary>A copy with copies of its columns.</summary>
+        public override object Clone()
+        {
+            var copy = (TableInfo)base.Clone();
+            copy.Columns = Columns == null ? null : Columns.ConvertAll(c => (TableColumnInfo)c.Clone());
+            return copy;
+        }
         public string DtoName { get; set; }
         public string DynPropertyString { get; set; }
         public string OriginalTitle { get; set; }

@@ -90,9 +90,10 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
             return (T)NewDTOPersister.FindById(typeof(T), id, FindOption.FIND_LEVEL3);
         }
 
+        /// <summary>The DTOs with their own child collections (as the platform loads them when read).</summary>
         public virtual IList FindList(string selectFields, string whereOql)
         {
-            return NewDTOPersister.Find(typeof(T), selectFields, whereOql, FindOption.FIND_SELF);
+            return NewDTOPersister.Find(typeof(T), selectFields, whereOql, FindOption.FIND_LEVEL2);
         }
 
         public virtual IList FindListWithLevel(string selectFields, string whereOql, int level)

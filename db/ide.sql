@@ -1,0 +1,99 @@
+-- The metadata designer's own metadata (059/068/088/089), which its code names by id or code: the designer's menu the
+-- "new function" wizard starts from (IDE20), the enumerations its choices come from (menu, archive, voucher and report
+-- types, report sources and display defaults, subsystems, view parameters), the view modules with their parameters, and
+-- the toolbar templates the wizard copies. Loaded by scripts/db.sh after db/schema.sql; rows already there stay.
+insert into eap_menu (id, code, name, requesturl, inid, grade, supmenuid, endgrade) values
+('IDE20', 'IDE20', '新建功能', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE20&pId=CreateNewEdit', '_IDE20', 0, null, 1)
+on conflict do nothing;
+insert into eap_enum (id, name, title) values
+('MenuType', 'MenuType', '菜单类型'), ('ArchType', 'ArchType', '档案类型'), ('ReportType', 'ReportType', '报表类型'),
+('RptCopyFromType', 'RptCopyFromType', '报表数据源类型'), ('DisplaysStyles', 'DisplaysStyles', '显示方式'),
+('NegativeFormat', 'NegativeFormat', '负数格式'), ('078E6AF3-105B-476D-8E08-8B8114EF3524', 'SubSystem', '子系统'),
+('ViewParameterCode', 'ViewParameterCode', '视图参数'), ('VoucherType', 'VoucherType', '单据类型'), ('VoucherState', 'VoucherState', '单据状态')
+on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values
+('01654e9d-e169-4172-96f6-d8516e245084', 'MenuType', '1', '档案'), ('MenuType2', 'MenuType', '2', '单据'),
+('D4D0AEC8-0297-4C07-8DA4-6006071008DD', 'MenuType', '3', '报表'),
+('ArchType1', 'ArchType', '1', '单表档案'), ('ArchType2', 'ArchType', '2', '树形档案'),
+('7A2BA4E7-3A20-4224-9225-9172B113C47A', 'ArchType', '3', '左树右表档案'), ('ArchType4', 'ArchType', '4', '平铺档案'),
+('ReportType1', 'ReportType', '1', '表格'), ('RptCopyFromType1', 'RptCopyFromType', '1', '单据'), ('RptCopyFromType2', 'RptCopyFromType', '2', 'SQL'),
+('DisplaysStyles1', 'DisplaysStyles', '1', '表格式显示'), ('NegativeFormat4', 'NegativeFormat', '4', '红字 -加()'),
+('VoucherType1', 'VoucherType', '1', '普通单据'), ('VoucherState0', 'VoucherState', '0', '未审'), ('VoucherState1', 'VoucherState', '1', '已审'), ('SubSystemIDE', '078E6AF3-105B-476D-8E08-8B8114EF3524', 'IDE', '开发平台'),
+('9CB1E186-281E-4122-A215-C879A9A98D7C', 'ViewParameterCode', 'columnsetName', '列设置方案'),
+('5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'ViewParameterCode', 'searchName', '查询方案'),
+('2459037C-69CC-40EA-8C36-91D3CCA74E78', 'ViewParameterCode', 'templateName', '单据模板'),
+('188EA9AF-F1F1-4E41-8BFD-5EED2D978A98', 'ViewParameterCode', 'DTOName', '实体名称'),
+('3EFED776-EBCD-4AF9-BA94-680865E283A7', 'ViewParameterCode', 'dtoName', '列表实体')
+on conflict do nothing;
+insert into eap_viewmodule (id, code, name) values
+('302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D', 'baseInfoList', '档案列表'), ('F006534E-B234-4B03-9C4B-0200543C0A98', 'openListView', '平铺列表'),
+('3A776A05-C253-4AFE-94D2-600F33D38FB9', 'baseInfoCard', '档案卡片'), ('1647DD4E-E4D2-4B19-874D-2E853619E9A0', 'search', '查询'),
+('B6D7170F-03BA-4F94-8E2D-CA861B8D7673', 'voucherView', '单据'), ('2996A66C-92FB-42DE-96A6-0FCD3639FAA2', 'voucherListView', '单据列表')
+on conflict do nothing;
+insert into eap_viewparameter (id, parentid, code, name, parametercode) values
+('VP-list-columnset', '302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D', 'columnsetName', 'columnsetName', '9CB1E186-281E-4122-A215-C879A9A98D7C'),
+('VP-list-search', '302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD'),
+('VP-list-template', '302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D', 'templateName', 'templateName', '2459037C-69CC-40EA-8C36-91D3CCA74E78'),
+('VP-open-columnset', 'F006534E-B234-4B03-9C4B-0200543C0A98', 'columnsetName', 'columnsetName', '9CB1E186-281E-4122-A215-C879A9A98D7C'),
+('VP-open-search', 'F006534E-B234-4B03-9C4B-0200543C0A98', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD'),
+('VP-card-template', '3A776A05-C253-4AFE-94D2-600F33D38FB9', 'templateName', 'templateName', '2459037C-69CC-40EA-8C36-91D3CCA74E78'),
+('VP-search-search', '1647DD4E-E4D2-4B19-874D-2E853619E9A0', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD'),
+('VP-voucher-template', 'B6D7170F-03BA-4F94-8E2D-CA861B8D7673', 'templateName', 'templateName', '2459037C-69CC-40EA-8C36-91D3CCA74E78'),
+('VP-voucher-columnset', 'B6D7170F-03BA-4F94-8E2D-CA861B8D7673', 'columnsetName', 'columnsetName', '9CB1E186-281E-4122-A215-C879A9A98D7C'),
+('VP-voucher-search', 'B6D7170F-03BA-4F94-8E2D-CA861B8D7673', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD'),
+('VP-voucher-dto', 'B6D7170F-03BA-4F94-8E2D-CA861B8D7673', 'dtoName', 'dtoName', '3EFED776-EBCD-4AF9-BA94-680865E283A7'),
+('VP-vlist-columnset', '2996A66C-92FB-42DE-96A6-0FCD3639FAA2', 'columnsetName', 'columnsetName', '9CB1E186-281E-4122-A215-C879A9A98D7C'),
+('VP-vlist-search', '2996A66C-92FB-42DE-96A6-0FCD3639FAA2', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD')
+on conflict do nothing;
+insert into eap_busoperationmain (id, code, name, viewtype) values
+('BOM-reportview', 'reportview', '报表', 'reportview'), ('BOM-baseInfoCardView', 'baseInfoCardView', '档案卡片', 'baseInfoCardView'),
+('BOM-baseInfoListView', 'baseInfoListView', '档案列表', 'baseInfoListView'), ('BOM-baseInfoEditList', 'baseInfoEditList', '平铺档案', 'baseInfoEditList'),
+('BOM-voucherView', 'voucherView', '单据', 'voucherView'), ('BOM-voucherListView', 'voucherListView', '单据列表', 'voucherListView')
+on conflict do nothing;
+insert into eap_busoperation (id, idbusoperationmain, code, name) values
+('BO-report-query', 'BOM-reportview', 'Query', '查询'), ('BO-card-save', 'BOM-baseInfoCardView', 'Save', '保存'),
+('BO-list-add', 'BOM-baseInfoListView', 'Add', '新增'), ('BO-edit-save', 'BOM-baseInfoEditList', 'Save', '保存'),
+('BO-voucher-save', 'BOM-voucherView', 'Save', '保存'), ('BO-vlist-add', 'BOM-voucherListView', 'Add', '新增')
+on conflict do nothing;
+-- the blank templates the wizard copies: a plain archive (ID, code), a voucher (ID, code, its details, the date, state, maker
+-- and auditor a voucher must have) and its detail (ID, code, the voucher it belongs to)
+insert into eap_package (id, name, title, ns, isendnode) values ('IdeTemplates', 'IdeTemplates', '新建功能模板', 'Ufida.T.Ide.Templates', 1)
+on conflict do nothing;
+insert into eap_dto (id, name, title, tablename, classname, idpackage) values
+('E11A4862-66FD-40B3-9554-DC60066E85CC', 'IDEArchTpt', '档案模板', 'ide_archtpt', 'Ufida.T.Ide.Templates.IDEArchTpt', 'IdeTemplates'),
+('EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'IDESingleDetailVchTpt', '单据模板', 'ide_singledetailvchtpt', 'Ufida.T.Ide.Templates.IDESingleDetailVchTpt', 'IdeTemplates'),
+('155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'IDESingleDetailVchTpt_b', '单据明细模板', 'ide_singledetailvchtpt_b', 'Ufida.T.Ide.Templates.IDESingleDetailVchTpt_b', 'IdeTemplates')
+on conflict do nothing;
+insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlength, definelevel, "notnull", sortno, idtodto, fromproperty, toproperty) values
+('IDEArchTpt.ID', 'E11A4862-66FD-40B3-9554-DC60066E85CC', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null, null),
+('IDEArchTpt.Code', 'E11A4862-66FD-40B3-9554-DC60066E85CC', 'Code', '编码', 'String', 'code', 50, 0, 0, 1, null, null, null),
+('IDESingleDetailVchTpt.ID', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null, null),
+('IDESingleDetailVchTpt.Code', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Code', '单据编号', 'String', 'code', 50, 0, 0, 1, null, null, null),
+('IDESingleDetailVchTpt.FirstDetails', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'FirstDetails', '明细', 'DTOCollection', null, 0, 1, 0, 2,
+  '155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'ID', null),
+('IDESingleDetailVchTpt_b.ID', '155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null, null),
+('IDESingleDetailVchTpt_b.Code', '155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'Code', '编码', 'String', 'code', 50, 0, 0, 1, null, null, null),
+('IDESingleDetailVchTpt_b.Master', '155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'IDESingleDetailVchTpt', '单据', 'DTO', null, 0, 1, 0, 2,
+  'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', null, 'ID'),
+('IDESingleDetailVchTpt_b.IdMaster', '155F7EF6-7AB5-4164-B2BE-7702BEA87108', 'idIDESingleDetailVchTpt', 'idIDESingleDetailVchTpt', 'ID',
+  'idIDESingleDetailVchTpt', 36, 0, 0, 3, null, null, null),
+('IDESingleDetailVchTpt.VoucherDate', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'VoucherDate', '单据日期', 'DateTime', 'voucherdate', 0, 0, 0, 3, null, null, null),
+('IDESingleDetailVchTpt.VoucherState', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'VoucherState', '单据状态', 'Enum', 'voucherstate', 36, 0, 0, 4, null, null, null),
+('IDESingleDetailVchTpt.Makerid', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Makerid', '制单人ID', 'ID', 'makerid', 36, 0, 0, 5, null, null, null),
+('IDESingleDetailVchTpt.Maker', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Maker', '制单人', 'String', 'maker', 50, 0, 0, 6, null, null, null),
+('IDESingleDetailVchTpt.Auditorid', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Auditorid', '审核人ID', 'ID', 'auditorid', 36, 0, 0, 7, null, null, null),
+('IDESingleDetailVchTpt.Auditor', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Auditor', '审核人', 'String', 'auditor', 50, 0, 0, 8, null, null, null)
+on conflict do nothing;
+-- the platform's entities the designer relates new vouchers to (department, partner)
+insert into eap_dto (id, name, title, tablename, classname) values
+('DepartmentDTO', 'DepartmentDTO', '部门', 'aa_department', 'Ufida.T.AA.DTO.DepartmentDTO'),
+('PartnerDTO', 'PartnerDTO', '往来单位', 'aa_partner', 'Ufida.T.AA.DTO.PartnerDTO')
+on conflict do nothing;
+insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlength, definelevel, "notnull", sortno) values
+('DepartmentDTO.ID', 'DepartmentDTO', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0), ('PartnerDTO.ID', 'PartnerDTO', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0)
+on conflict do nothing;
+update eap_dtoproperty set idenum = 'VoucherState' where id = 'IDESingleDetailVchTpt.VoucherState' and idenum is null;
+-- the print-count settings that new vouchers are numbered after (the wizard orders a new voucher's setting after the last)
+insert into eap_printcountset (id, voucherinfoid, iscontrol, issystem, description, orderindex, printoccasion) values
+('PrintCountSet0', null, '0', '1', '打印控制', 0, 'FA661C3A-34C8-4596-978C-1E9F3678D2A9')
+on conflict do nothing;

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.MetaInfo;
+using Ufida.T.IDE.Interface;
+using Ufida.T.IDE.LANVAVIA;
+using Xunit;
+
+// The designer's "new function" wizard (089 CreateNewEditController over 088's ProcessBP), posted as its page posts it, from
+// the designer's own menu (IDE20) and the templates the wizard copies (db/ide.sql).
+public class WizardTests
+{
+    private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
+    private const string Blank = "C21D32AB-283F-4D01-813E-0DAD60F37ECF"; // the blank original the wizard builds from
+
+    private static ResponseData Post(dynamic controller, string action, object data)
+    {
+        return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
+    }
+
+    /// <summary>The menu-type items (db/ide.sql): archive, voucher.</summary>
+    private static readonly Dictionary<string, string> menuTypes = new Dictionary<string, string>
+        { { "1", "01654e9d-e169-4172-96f6-d8516e245084" }, { "2", "MenuType2" } };
+
+    private static MenuInfoDTO NewFunction(string code, string menuType, string entity)
+    {
+        var dto = (MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Code = code;
+        dto.Name = "功能" + code;
+        dto.SetDynamicFieldValue("idmenutype", menuTypes[menuType]);
+        dto.SetDynamicFieldValue("entitycode", entity);
+        dto.SetDynamicFieldValue("idcopyoriginal", Blank);
+        return dto;
+    }
+
+    [Fact]
+    public void NewArchiveMakesItsMenuEntityTableAndViews()
+    {
+        MenuInfoDTO dto = NewFunction("A" + run, "1", "IdeWizArch" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        Post(new CreateNewEditController(), "Save", new { dto });
+
+        var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
+        Assert.Single(menus.FindList("", "code='A" + run + "'"));
+        var entity = ((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizArch" + run + "DTO");
+        Assert.NotNull(entity);
+    }
+
+    [Fact]
+    public void NewVoucherMakesItsEntityWithItsDetailAndTheVoucherLayout()
+    {
+        MenuInfoDTO dto = NewFunction("V" + run, "2", "IdeWizVch" + run);
+        dto.SetDynamicFieldValue("idvouchertype", "VoucherType1");
+        dto.Visibility = true; // the advanced options are shown: no message templates for this voucher
+        dto.SetDynamicFieldValue("IsMessage", false);
+        Post(new CreateNewEditController(), "Save", new { dto });
+
+        var dict = (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService));
+        Assert.NotNull(dict.getDtoByName("IdeWizVch" + run + "_b"));
+        var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
+        int count = 0;
+        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='V" + run + "'", 0);
+        Assert.Equal("IdeWizVch" + run + "DTO", voucher.DtoName);
+    }
+}

@@ -71,14 +71,19 @@ namespace Ufida.T.EAP.Dal
             { "eap_package", new[] { new KeyValuePair<string, string>("eap_dto", "idpackage") } }
         };
 
-        private static readonly ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]> columns = new ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]>();
-        private static readonly ConcurrentDictionary<string, Type> columnTypes = new ConcurrentDictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The columns a type maps to, with the data type of each (read together, so that a reset never parts them).</summary>
+        private class MappedColumns
+        {
+            public KeyValuePair<string, PropertyInfo>[] Columns;
+            public Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        private static readonly ConcurrentDictionary<Type, MappedColumns> columns = new ConcurrentDictionary<Type, MappedColumns>();
 
         /// <summary>Forgets the column lists read so far (a table may have changed).</summary>
         public static void Reset()
         {
             columns.Clear();
-            columnTypes.Clear();
         }
 
         /// <summary>The table of the DTO type of that name (what the metadata names a DTO by), null if none is known.</summary>
@@ -135,7 +140,7 @@ namespace Ufida.T.EAP.Dal
         public static object ForColumn(Type type, string column, object value)
         {
             Type columnType;
-            if (value == null || value == DBNull.Value || !columnTypes.TryGetValue(TableOf(type) + "." + column, out columnType))
+            if (value == null || value == DBNull.Value || !Mapped(type).Types.TryGetValue(column, out columnType))
                 return value;
             if (value is bool && columnType != typeof(bool))
                 return (bool)value ? 1 : 0;
@@ -147,20 +152,27 @@ namespace Ufida.T.EAP.Dal
         /// <summary>The table's columns (lower case) that the type has a scalar property for.</summary>
         public static KeyValuePair<string, PropertyInfo>[] Columns(Type type)
         {
+            return Mapped(type).Columns;
+        }
+
+        private static MappedColumns Mapped(Type type)
+        {
             return columns.GetOrAdd(type, t =>
             {
                 DataTable table = DBSessionFactory.getDBSession().findDataTable("select * from " + TableOf(t) + " where 1=0");
                 var result = new List<KeyValuePair<string, PropertyInfo>>();
+                var mapped = new MappedColumns();
                 foreach (DataColumn column in table.Columns)
                 {
                     PropertyInfo property = t.GetProperty(column.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
                     if (property != null && property.CanRead && property.GetIndexParameters().Length == 0 && (IsScalar(property.PropertyType) || property.PropertyType == typeof(EnumItem)))
                     {
                         result.Add(new KeyValuePair<string, PropertyInfo>(column.ColumnName.ToLowerInvariant(), property));
-                        columnTypes[TableOf(t) + "." + column.ColumnName] = column.DataType;
+                        mapped.Types[column.ColumnName] = column.DataType;
                     }
                 }
-                return result.ToArray();
+                mapped.Columns = result.ToArray();
+                return mapped;
             });
         }
     }

@@ -528,6 +528,8 @@ create table if not exists eap_wftask (id varchar(36) primary key, userid varcha
 -- (021-045) account sets' state and version (035 CarryForward), backup settings and backups (035, 045: IBack), closed periods
 alter table eap_account add column if not exists state varchar(10);
 alter table eap_account add column if not exists versionno varchar(50);
+-- (035 CarryForward) the account set a carry-forward made an account set from (IPeroidCarryForward; cancelling drops it)
+alter table eap_account add column if not exists carryfrom varchar(36);
 create table if not exists eap_backupconfig (islocal boolean, databaseserver varchar(100));
 create table if not exists eap_backup (dsname varchar(100), backdate timestamp, accname varchar(200), backname varchar(200), backpath varchar(500), remark varchar(200));
 alter table sm_period add column if not exists bizclosed int default 0;

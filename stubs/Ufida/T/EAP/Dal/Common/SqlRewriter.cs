@@ -2,7 +2,8 @@
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
 // N'..' -> '..', with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
-// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , the column name notnull (a keyword of PostgreSQL only) -> "notnull".
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , the column name notnull (a keyword of PostgreSQL only) -> "notnull",
+// order by ... desc -> desc nulls last (SQL Server sorts nulls as the lowest values).
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -111,6 +112,10 @@ namespace Ufida.T.EAP.Dal.Common
                         // CREATE TABLE ... ON [PRIMARY]: the filegroup, which PostgreSQL has not
                         toks.RemoveRange(i, Next(toks, i) - i + 1);
                         toks.Insert(i, new Tok(Kind.Space, " "));
+                    }
+                    else if (word == "desc" && !IsWord(toks, Next(toks, i), "nulls"))
+                    {
+                        t.Text += " nulls last";
                     }
                     else if (word == "notnull")
                     {

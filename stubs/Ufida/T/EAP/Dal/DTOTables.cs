@@ -45,7 +45,7 @@ namespace Ufida.T.EAP.Dal
             { "ReportRelationEntityDTO", "eap_reportrelationentity" }, { "ReportField", "eap_reportfield" },
             { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
             { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
-            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" },
+            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" }, { "Eap_EnumDTO", "eap_enum" },
             // 082 retail archives (members and their levels, member batches, stores, partners, bank accounts) and 009 barcodes
             { "MemberTypeDTO", "aa_dr_membertype" }, { "MemberDTO", "aa_member" }, { "MemberBatchAddDTO", "aa_dr_memberbatchadd" },
             { "StoreDTO", "aa_dr_store" }, { "PartnerDTO", "aa_partner" }, { "BankAccountDTO", "aa_bankaccount" },
@@ -74,14 +74,19 @@ namespace Ufida.T.EAP.Dal
             { "eap_package", new[] { new KeyValuePair<string, string>("eap_dto", "idpackage") } }
         };
 
-        private static readonly ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]> columns = new ConcurrentDictionary<Type, KeyValuePair<string, PropertyInfo>[]>();
-        private static readonly ConcurrentDictionary<string, Type> columnTypes = new ConcurrentDictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The columns a type maps to, with the data type of each (read together, so that a reset never parts them).</summary>
+        private class MappedColumns
+        {
+            public KeyValuePair<string, PropertyInfo>[] Columns;
+            public Dictionary<string, Type> Types = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        }
+
+        private static readonly ConcurrentDictionary<Type, MappedColumns> columns = new ConcurrentDictionary<Type, MappedColumns>();
 
         /// <summary>Forgets the column lists read so far (a table may have changed).</summary>
         public static void Reset()
         {
             columns.Clear();
-            columnTypes.Clear();
         }
 
         /// <summary>The table of the DTO type of that name (what the metadata names a DTO by), null if none is known.</summary>
@@ -138,7 +143,7 @@ namespace Ufida.T.EAP.Dal
         public static object ForColumn(Type type, string column, object value)
         {
             Type columnType;
-            if (value == null || value == DBNull.Value || !columnTypes.TryGetValue(TableOf(type) + "." + column, out columnType))
+            if (value == null || value == DBNull.Value || !Mapped(type).Types.TryGetValue(column, out columnType))
                 return value;
             if (value is bool && columnType != typeof(bool))
                 return (bool)value ? 1 : 0;
@@ -150,10 +155,16 @@ namespace Ufida.T.EAP.Dal
         /// <summary>The table's columns (lower case) that the type has a scalar property for.</summary>
         public static KeyValuePair<string, PropertyInfo>[] Columns(Type type)
         {
+            return Mapped(type).Columns;
+        }
+
+        private static MappedColumns Mapped(Type type)
+        {
             return columns.GetOrAdd(type, t =>
             {
                 DataTable table = DBSessionFactory.getDBSession().findDataTable("select * from " + TableOf(t) + " where 1=0");
                 var result = new List<KeyValuePair<string, PropertyInfo>>();
+                var mapped = new MappedColumns();
                 foreach (DataColumn column in table.Columns)
                 {
                     PropertyInfo property = t.GetProperty(column.ColumnName, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
@@ -168,10 +179,11 @@ namespace Ufida.T.EAP.Dal
                         && (IsScalar(property.PropertyType) || property.PropertyType == typeof(EnumItem) || typeof(DTO).IsAssignableFrom(property.PropertyType)))
                     {
                         result.Add(new KeyValuePair<string, PropertyInfo>(column.ColumnName.ToLowerInvariant(), property));
-                        columnTypes[TableOf(t) + "." + column.ColumnName] = column.DataType;
+                        mapped.Types[column.ColumnName] = column.DataType;
                     }
                 }
-                return result.ToArray();
+                mapped.Columns = result.ToArray();
+                return mapped;
             });
         }
     }

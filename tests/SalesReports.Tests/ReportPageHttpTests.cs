@@ -164,6 +164,24 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void ReportThatOnlyTheMetadataDefinesRunsOverItsEntity()
+        {
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8), report = "TSTR" + k;
+            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0, @p0, 'first'), (@p1, @p1, 'second');"
+                + " insert into eap_reporttemplate (id, name, title, mainentity) values (@p2, @p2, @p2, 'AA_Inventory');"
+                + " insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity) values (@p2, @p2, 'Inventory', 'AA_Inventory', 1)",
+                "m1" + k, "m2" + k, report);
+            Solution(report, new[] { new[] { "Inventory.code", "编码" }, new[] { "Inventory.name", "名称" } });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            List<string[]> rows = Rows(browser.Text("BAPView/ReportWithSimpleSearch.aspx?ReportName=" + report));
+
+            Assert.Equal("first", rows.Single(r => r[0] == "m1" + k)[1]);
+            Assert.Equal("second", rows.Single(r => r[0] == "m2" + k)[1]);
+        }
+
+        [Fact]
         public void ReportPageRefusesANameNoFactoryHolds()
         {
             var browser = new Browser();

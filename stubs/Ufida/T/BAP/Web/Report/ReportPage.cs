@@ -1,6 +1,6 @@
 // Stand-in for the platform's report page (the page behind BAPView/ReportBasic.aspx and BAPView/ReportWithSimpleSearch.aspx):
 // it takes ReportName and the drill-down's link parameters, finds the report's page controller and the factory that runs it
-// (ReportClasses), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
+// (ReportClasses; a report only the metadata defines runs as MetadataReportQuery), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
 // panel of the report's plan, the header items, the rows with their drill-down links, a total row and the footer items. A search
 // posted from the panel becomes the user's current plan of the report's search.
 using System;
@@ -34,7 +34,7 @@ namespace Ufida.T.BAP.Web.Report
         protected void Page_Load(object sender, EventArgs e)
         {
             string reportName = Request.QueryString["ReportName"];
-            IReportQuery factory = ReportClasses.FindFactory(reportName);
+            IReportQuery factory = ReportClasses.FindFactory(reportName) ?? MetadataReportQuery.Of(reportName);
             if (factory == null)
             {
                 Response.StatusCode = 404;

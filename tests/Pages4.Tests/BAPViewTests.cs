@@ -30,7 +30,7 @@ namespace Pages4.Tests
 
             const string menus = "ajaxpro/Ufida.T.IDE.LANVAVIA.MenuListController,Ufida.T.IDE.LANVAVIA.ashx";
             Assert.Contains("{\"Text\":\"TST13 Levels\",\"Value\":\"TST13\"", browser.Text(menus, "{\"action\":\"GetTreeData\",\"data\":{\"value\":\"root\",\"level\":0}}", "ExecuteAjaxActionInternal"));
-            Assert.Contains("\"code\":\"TST13\"", browser.Text(menus, "{\"action\":\"TreeNodeClick\",\"data\":{\"NodeValue\":\"root\",\"PageIndex\":1,\"PageSize\":50}}", "ExecuteAjaxActionInternal"));
+            Assert.Contains("\"code\":\"TST13\"", browser.Text(menus, "{\"action\":\"TreeNodeClick\",\"data\":{\"NodeValue\":\"root\",\"PageIndex\":1,\"PageSize\":5000}}", "ExecuteAjaxActionInternal"));
         }
 
         /// <summary>The member search dialog and the members a document made (default associate tracking) open from their menu.</summary>

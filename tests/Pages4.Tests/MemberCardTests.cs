@@ -19,7 +19,7 @@ namespace Pages4.Tests
         private static Browser Levels()
         {
             SiteFixture.Sql("delete from aa_member where id like 'tst-13%' or code like 'TG13%' or code like 'TS13%' or code like 'IMP13%'; delete from aa_dr_membertype where id like 'tst-13%'; delete from aa_dr_memberbatchadd where id like 'tst-13%';"
-                + " delete from sm_vouchertype where menucode = 'AA1060'; insert into sm_vouchertype (id, name, menucode, isautoencoding, serialnolength) values ('tst-13vt', 'Member', 'AA1060', 1, 3);"
+                + " delete from sm_vouchertype where menucode = 'AA1060'; insert into sm_vouchertype (id, name, menucode, isautoencoding, serialnolength, displayorder) values ('tst-13vt', 'Member', 'AA1060', 1, 3, 0);"
                 + " insert into aa_dr_membertype (id, code, name, issystem) values ('tst-13g', 'TG13', 'Gold', 0), ('tst-13s', 'TS13', 'Silver', 0)");
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));

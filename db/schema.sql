@@ -939,7 +939,7 @@ alter table st_assemdetachvoucher_b add column if not exists idassemdetachvouche
 create table if not exists st_assistantdatabook (id varchar(36) primary key);
 alter table st_assistantdatabook add column if not exists idinventory varchar(36),
   add column if not exists idwarehouse varchar(36), add column if not exists idvouchertypeflowunite varchar(36),
-  add column if not exists orderno varchar(200), add column if not exists invoucherid varchar(200),
+  add column if not exists orderno bigint, add column if not exists invoucherid varchar(200),
   add column if not exists invoucherdetailid varchar(200), add column if not exists vouchercodeflowunite varchar(200),
   add column if not exists voucherdate timestamp, add column if not exists inquantity numeric(28,8),
   add column if not exists batch varchar(200), add column if not exists expirydate timestamp,
@@ -1084,7 +1084,7 @@ alter table st_subsidiarybook add column if not exists idinventory varchar(36),
   add column if not exists accountyear int, add column if not exists inquantity numeric(28,8),
   add column if not exists outquantity numeric(28,8), add column if not exists insubquantity numeric(28,8),
   add column if not exists outsubquantity numeric(28,8), add column if not exists inamount numeric(28,8),
-  add column if not exists outamount numeric(28,8), add column if not exists orderno varchar(200),
+  add column if not exists outamount numeric(28,8), add column if not exists orderno bigint,
   add column if not exists idvouchertype varchar(36), add column if not exists accountdate timestamp;
 create table if not exists st_transvoucher (id varchar(36) primary key);
 alter table st_transvoucher add column if not exists code varchar(200), add column if not exists voucherdate timestamp,

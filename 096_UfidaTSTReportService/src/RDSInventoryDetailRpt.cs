@@ -1665,7 +1665,7 @@ namespace Ufida.T.ST.Report.Service
             sqlContext.SpecialFields.Add("InventoryCode", "RDDetail.InventoryCode");
             sqlContext.SpecialFields.Add("Inventory", "RDDetail.Inventory");
             sqlContext.SpecialFields.Add("IDInventory", "RDDetail.IDInventory");
-            sqlContext.SpecialFields.Add("InventoryShorthand", "RDDetail.shorthand");
+            sqlContext.SpecialFields.Add("InventoryShorthand", "RDDetail.InventoryShorthand");
             sqlContext.SpecialFields.Add("Specification", "RDDetail.Specification");
             if (groupBybarCode)
             {

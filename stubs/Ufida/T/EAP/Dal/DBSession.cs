@@ -207,7 +207,22 @@ namespace Ufida.T.EAP.Dal
             {
                 try { return run(); }
                 catch (PostgresException e) when (e.SqlState == "42P08" && transaction == null && tries < command.Parameters.Count && AsText(command, e.MessageText)) { }
+                catch (PostgresException e) when (e.SqlState == "42804" && transaction == null && tries < 50 && TypedNull(command, e)) { }
             }
+        }
+
+        /// <summary>A null of a union's branch that PostgreSQL took as text against another branch's type ("UNION types timestamp
+        /// and text cannot be matched", at the null) goes again as a null of that type, as SQL Server types it.</summary>
+        private static bool TypedNull(NpgsqlCommand command, PostgresException e)
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(e.MessageText, @"^(?:UNION|CASE) types (.+) and text cannot be matched");
+            string sql = command.CommandText;
+            int at = e.Position - 1;
+            if (!match.Success || e.Statement == null || e.Statement.SQL != sql || at < 0 || at + 4 > sql.Length
+                || string.Compare(sql, at, "null", 0, 4, StringComparison.OrdinalIgnoreCase) != 0)
+                return false;
+            command.CommandText = sql.Substring(0, at) + "cast(null as " + match.Groups[1].Value + ")" + sql.Substring(at + 4);
+            return true;
         }
 
         private static bool AsText(NpgsqlCommand command, string message)

@@ -6,7 +6,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public static ReportSqlResult GetReportSqlResult(T context)
         {
             return ReportSqlInterpreter.Interpret(context, context is SumReportSqlContext || context is AccountReportSqlContext
-                || context.ReportType == Ufida.T.EAP.ReportModel.ReportType.GroupReport);
+                || (context is ExecutionReportSqlContext && context.ReportType == Ufida.T.EAP.ReportModel.ReportType.GroupReport));
         }
     }
 }

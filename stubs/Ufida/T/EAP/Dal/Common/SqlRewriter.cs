@@ -3,7 +3,7 @@
 // N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
-// top 100 percent -> nothing, a group by or order by with nothing after it -> nothing, and a statement
+// top 100 percent -> nothing, a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it -> nothing, and a statement
 // if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it under that condition.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
@@ -50,6 +50,7 @@ namespace Ufida.T.EAP.Dal.Common
             List<Tok> toks = Tokenize(sql);
             Identities(toks);
             SelectAliases(toks);
+            DateItems(toks);
             EmptyClauses(toks);
             var limits = new Dictionary<int, string>();
             int depth = 0;
@@ -175,6 +176,21 @@ namespace Ufida.T.EAP.Dal.Common
                     i = alias;
                     toks.Insert(i + 1, new Tok(Kind.Space, " as " + name.Text));
                 }
+            }
+        }
+
+        /// <summary>A select item that is a date and time literal with an alias ('1900-01-01 00:00:00' as CreateTime) -> a timestamp,
+        /// the type SQL Server gives it beside a date column of another branch of a union.</summary>
+        private static void DateItems(List<Tok> toks)
+        {
+            for (int i = 0; i < toks.Count; i++)
+            {
+                if (toks[i].Kind != Kind.Str || !System.Text.RegularExpressions.Regex.IsMatch(toks[i].Text, @"^'\d{4}-\d{2}-\d{2} \d{2}:\d{2}:\d{2}'$"))
+                    continue;
+                int prev = Prev(toks, i), next = Next(toks, i);
+                if ((IsOther(toks, prev, ",") || IsWord(toks, prev, "select") || IsWord(toks, prev, "distinct"))
+                    && next < toks.Count && toks[next].Kind == Kind.Word && !IsWord(toks, next, "from"))
+                    toks[i] = new Tok(Kind.Other, "cast(" + toks[i].Text + " as timestamp)");
             }
         }
 

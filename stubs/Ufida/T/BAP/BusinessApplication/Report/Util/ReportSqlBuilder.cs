@@ -85,10 +85,23 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
             return GetWhereSqlFromLink(context);
         }
 
-        /// <summary>The user-defined-field columns of a voucher alias ("alias.column aliascolumn," lines): none are defined in this account.</summary>
+        /// <summary>The user-defined-field columns of a voucher alias, a line "alias.column aliascolumn," each: the private text and
+        /// decimal items (6 of a main-and-detail voucher, 4 of a main object, else 5) and the public ones (6, 4, else none). A union's
+        /// branches carry a decimal null for the decimals (but a balance's private ones).</summary>
         public static string SqlCategoryOfDefine(string alias, UserDefineSourceType sourceType, bool isUnion)
         {
-            return string.Empty;
+            int pri = sourceType == UserDefineSourceType.MainAndDetail ? 6 : sourceType == UserDefineSourceType.MainObject ? 4 : 5;
+            int pub = sourceType == UserDefineSourceType.MainAndDetail ? 6 : sourceType == UserDefineSourceType.MainObject ? 4 : 0;
+            var lines = new System.Text.StringBuilder("\n");
+            foreach (var item in new[] { new { Kind = "pri", Count = pri }, new { Kind = "pub", Count = pub } })
+                foreach (string type in new[] { "nvc", "decm" })
+                    for (int i = 1; i <= item.Count; i++)
+                    {
+                        string column = item.Kind + "userdef" + type + i;
+                        bool nulled = isUnion && type == "decm" && !(item.Kind == "pri" && sourceType == UserDefineSourceType.Balance);
+                        lines.Append((nulled ? "cast(null as numeric(28,8))" : alias + "." + column) + " " + alias + column + ",\n");
+                    }
+            return lines.ToString();
         }
 
         /// <summary>The WHERE conditions of a drill-down: the source report's search plan, as GetWhereSql.</summary>

@@ -105,3 +105,11 @@ do $$begin
     create operator - (leftarg = timestamp, rightarg = numeric, function = sqlserver_subdays);
   end if;
 end$$;
+
+-- isnull(number, '') takes '' as 0, as SQL Server converts it
+create or replace function isnull(a bigint, b text) returns bigint
+  language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::bigint end)$$;
+create or replace function isnull(a int, b text) returns int
+  language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::int end)$$;
+create or replace function isnull(a numeric, b text) returns numeric
+  language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::numeric end)$$;

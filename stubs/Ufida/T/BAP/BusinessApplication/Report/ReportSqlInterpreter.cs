@@ -2,7 +2,7 @@
 // from the report columns (a column is a report field with an expression in SpecialFields or its SelectFieldName, or an
 // "Alias.Column"; an account
 // report selects from the work table its report staged, by the columns' names), the WHERE
-// clause from the search plan ("Alias.Column" items with a value or a range), and the joins those pieces need from the
+// clause from the search plan ("Alias.Column" items with a value or a range, but those whose search item keeps them out of the SQL), and the joins those pieces need from the
 // report's join map, each written " <join>  <table> as <alias> on <condition>", and an inner join whose condition filters rows
 // (more than key equalities) with the aliases it hangs from. A map that marks no root takes the root and the joins it lacks from
 // the report's metadata (eap_reportrelationentity: the main entity, and each relation entity joined to its RelationEntity by its
@@ -68,7 +68,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             var where = new StringBuilder(" where 1=1 ");
             foreach (SearchPlanItem item in context.SearchPlanItems)
             {
-                if (item.FieldName == null || !item.FieldName.Contains(".") || !IsAlias(context, item.FieldName.Substring(0, item.FieldName.IndexOf('.'))))
+                if (item.FieldName == null || !item.FieldName.Contains(".") || !IsAlias(context, item.FieldName.Substring(0, item.FieldName.IndexOf('.')))
+                    || item.SearchItem != null && !item.SearchItem.CtrlInfo.CanSQL)
                     continue;
                 bool hasBegin = !string.IsNullOrEmpty(item.BeginValue), hasEnd = !string.IsNullOrEmpty(item.EndValue);
                 if (hasBegin && hasEnd)

@@ -56,4 +56,28 @@ public class ReportCardTests
         var solution = new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRpt" + run);
         Assert.Equal(new[] { "code", "name" }, new Ufida.T.IDE.BP.ReportSolutionBP().FindById(solution.ID).TableCols.Select(c => c.FieldName).OrderBy(n => n).ToArray());
     }
+
+    [Fact]
+    public void TemplateCardRefusesATitleThatIsTheNameAndDeletingTheReportsMenuRemovesItsMetadata()
+    {
+        var dto = (ReportTemplate)Post(new ReportTemplateEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Name = "RptSame" + run;
+        dto.Title = "RptSame" + run;
+        var refused = Assert.ThrowsAny<Exception>(() => Post(new ReportTemplateEditController(), "Save", new { dto }));
+        Assert.Equal("报表标题与名称不能相同！", (refused.InnerException ?? refused).Message);
+
+        var wizard = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
+        wizard.Code = "RD" + run;
+        wizard.Name = "删除报表" + run;
+        wizard.SetDynamicFieldValue("idmenutype", "D4D0AEC8-0297-4C07-8DA4-6006071008DD");
+        wizard.SetDynamicFieldValue("idreporttype", "ReportType1");
+        wizard.SetDynamicFieldValue("idrptcopyfromtype", "RptCopyFromType2");
+        wizard.SetDynamicFieldValue("reportsql", "select code from aa_partner");
+        wizard.SetDynamicFieldValue("reportname", "IdeRptDel" + run);
+        Post(new CreateNewEditController(), "Save", new { dto = wizard });
+
+        Assert.Equal(1, new DelReportMetaController().DelReportMetaByMenuCode("RD" + run));
+        Assert.Empty(new Ufida.T.IDE.BP.ReportTemplateBP().FindList("*", "name='IdeRptDel" + run + "'"));
+        Assert.Null(new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRptDel" + run));
+    }
 }

@@ -65,4 +65,23 @@ public class WizardTests
         var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='V" + run + "'", 0);
         Assert.Equal("IdeWizVch" + run + "DTO", voucher.DtoName);
     }
+
+    [Fact]
+    public void DeletingTheMetadataOfANewArchiveRemovesItsMenuViewSetsAndEntity()
+    {
+        MenuInfoDTO dto = NewFunction("D" + run, "1", "IdeWizDel" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        Post(new CreateNewEditController(), "Save", new { dto });
+        var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
+        var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
+        string menuId = ((MenuInfoDTO)menus.FindList("", "code='D" + run + "'")[0]).ID.ToString();
+        Assert.NotEmpty(views.FindList("", "idmenu='" + menuId + "'"));
+
+        var choice = (CreateNewDTO)Post(new DeleteMetaDataEditController(), "Load", new { menuCode = "D" + run }).Data;
+        Post(new DeleteMetaDataEditController(), "DeleteMD", new { dto = choice });
+
+        Assert.Empty(menus.FindList("", "code='D" + run + "'"));
+        Assert.Empty(views.FindList("", "idmenu='" + menuId + "'"));
+        Assert.Null(((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizDel" + run + "DTO"));
+    }
 }

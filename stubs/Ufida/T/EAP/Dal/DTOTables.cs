@@ -57,7 +57,7 @@ namespace Ufida.T.EAP.Dal
         {
             // voucher templates: tabs, fields and grids of a voucher, columns of a grid
             { "VoucherInfo.Tabs", "VoucherID" }, { "VoucherInfo.LabelControls", "VoucherID" }, { "VoucherInfo.Tables", "VoucherID" },
-            { "TableInfo.Columns", "TableID" },
+            { "TableInfo.Columns", "TableID" }, { "TabInfo.LabelControls", "TabID" }, { "TabInfo.WebControls", "TabID" },
             { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
             { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },

@@ -1,6 +1,6 @@
 // Part of the data stand-in (no platform type): turns the SQL Server syntax that the given SQL uses into PostgreSQL's,
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
-// N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
+// N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name and [dbo].[name] -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
 // top 100 percent -> nothing, a group by or order by with nothing after it -> nothing, and a statement
@@ -84,6 +84,12 @@ namespace Ufida.T.EAP.Dal.Common
                         i++;
                     }
                     depth--;
+                }
+                else if (t.Kind == Kind.Ident && t.Text == "\"dbo\"" && IsOther(toks, i + 1, "."))
+                {
+                    // [dbo].[Table], as dbo.Table below
+                    toks.RemoveRange(i, 2);
+                    i--;
                 }
                 else if (t.Kind == Kind.Word)
                 {

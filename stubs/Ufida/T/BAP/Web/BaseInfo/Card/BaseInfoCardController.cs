@@ -72,7 +72,8 @@ namespace Ufida.T.BAP.Web.BaseInfo.Card
                     SetDTO(GetInstance(InitArgument));
                     break;
                 case "Load":
-                    SetDTO(FindById(ctx.RequestData["ID"]));
+                    // a card loaded with no ID is filled by its GetInstance (the delete and export cards, from the menu code)
+                    SetDTO(ctx.RequestData.ContainsKey("ID") ? FindById(ctx.RequestData["ID"]) : GetInstance(InitArgument));
                     break;
                 case "Save":
                     TDTO current = GetDTO();

@@ -3,7 +3,7 @@
 -- types, report sources and display defaults, subsystems, view parameters), the view modules with their parameters, and
 -- the toolbar templates the wizard copies. Loaded by scripts/db.sh after db/schema.sql; rows already there stay.
 insert into eap_menu (id, code, name, requesturl, inid, grade, supmenuid, endgrade) values
-('IDE20', 'IDE20', '新建功能', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE20&pId=CreateNewEdit', '_IDE20', 0, null, 1)
+('IDE20', 'IDE20', '新建功能', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE20&pId=CreateNewEdit', '_IDE_IDE20', 1, 'IDE', 1)
 on conflict do nothing;
 insert into eap_enum (id, name, title) values
 ('MenuType', 'MenuType', '菜单类型'), ('ArchType', 'ArchType', '档案类型'), ('ReportType', 'ReportType', '报表类型'),
@@ -96,4 +96,57 @@ update eap_dtoproperty set idenum = 'VoucherState' where id = 'IDESingleDetailVc
 -- the print-count settings that new vouchers are numbered after (the wizard orders a new voucher's setting after the last)
 insert into eap_printcountset (id, voucherinfoid, iscontrol, issystem, description, orderindex, printoccasion) values
 ('PrintCountSet0', null, '0', '1', '打印控制', 0, 'FA661C3A-34C8-4596-978C-1E9F3678D2A9')
+on conflict do nothing;
+-- the designer's own functions: a menu each, whose view sets name the card and list controllers the BAPView pages run
+insert into eap_menu (id, code, name, requesturl, supmenuid, inid, grade, endgrade) values
+('IDE', 'IDE', '开发平台', null, null, '_IDE', 0, 0),
+('IDE01', 'IDE01', '实体', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE01&pId=baseInfoCard', 'IDE', '_IDE_IDE01', 1, 1),
+('IDE02', 'IDE02', '菜单', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE02&pId=baseInfoList', 'IDE', '_IDE_IDE02', 1, 1),
+('IDE03', 'IDE03', '单据', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE03&pId=baseInfoList', 'IDE', '_IDE_IDE03', 1, 1),
+('IDE04', 'IDE04', '栏目', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE04&pId=baseInfoList', 'IDE', '_IDE_IDE04', 1, 1),
+('IDE05', 'IDE05', '参照', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE05&pId=baseInfoList', 'IDE', '_IDE_IDE05', 1, 1),
+('IDE06', 'IDE06', '查询方案', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE06&pId=baseInfoList', 'IDE', '_IDE_IDE06', 1, 1),
+('IDE07', 'IDE07', '视图集', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE07&pId=baseInfoList', 'IDE', '_IDE_IDE07', 1, 1),
+('IDE08', 'IDE08', '视图模块', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE08&pId=baseInfoList', 'IDE', '_IDE_IDE08', 1, 1),
+('IDE09', 'IDE09', '工具栏', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE09&pId=baseInfoList', 'IDE', '_IDE_IDE09', 1, 1),
+('IDE10', 'IDE10', '功能权限', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE10&pId=baseInfoList', 'IDE', '_IDE_IDE10', 1, 1),
+('IDE11', 'IDE11', '报表模板', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList', 'IDE', '_IDE_IDE11', 1, 1),
+('IDE12', 'IDE12', '报表方案', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE12&pId=baseInfoList', 'IDE', '_IDE_IDE12', 1, 1),
+('IDE13', 'IDE13', '注册方案', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE13&pId=baseInfoList', 'IDE', '_IDE_IDE13', 1, 1),
+('IDE14', 'IDE14', '导出元数据', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE14&pId=baseInfoCard', 'IDE', '_IDE_IDE14', 1, 1),
+('IDE15', 'IDE15', '删除元数据', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE15&pId=baseInfoCard', 'IDE', '_IDE_IDE15', 1, 1),
+('IDE16', 'IDE16', '建表日志', 'BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE16&pId=baseInfoList', 'IDE', '_IDE_IDE16', 1, 1),
+('IDE17', 'IDE17', '标准库', 'IDE/StdDB.aspx', 'IDE', '_IDE_IDE17', 1, 1)
+on conflict do nothing;
+update eap_menu set supmenuid = 'IDE', inid = '_IDE_IDE20', grade = 1 where code = 'IDE20' and supmenuid is null;
+insert into eap_viewset (id, idmenu, viewcontroller, title, subsystemcode) values
+('IDE01_card', 'IDE01', 'Ufida.T.IDE.LANVAVIA.DTOObjEditController', '实体', 'SubSystemIDE'),
+('IDE02_card', 'IDE02', 'Ufida.T.IDE.LANVAVIA.MenuEditController', '菜单', 'SubSystemIDE'),
+('IDE02_list', 'IDE02', 'Ufida.T.IDE.LANVAVIA.MenuListController', '菜单', 'SubSystemIDE'),
+('IDE03_card', 'IDE03', 'Ufida.T.IDE.LANVAVIA.VoucherEditController', '单据', 'SubSystemIDE'),
+('IDE03_list', 'IDE03', 'Ufida.T.IDE.LANVAVIA.VoucherListController', '单据', 'SubSystemIDE'),
+('IDE04_card', 'IDE04', 'Ufida.T.IDE.LANVAVIA.ColumnSetSolutionEditController', '栏目', 'SubSystemIDE'),
+('IDE04_list', 'IDE04', 'Ufida.T.IDE.LANVAVIA.ColumnSetSolutionListController', '栏目', 'SubSystemIDE'),
+('IDE05_card', 'IDE05', 'Ufida.T.IDE.LANVAVIA.ReferEditController', '参照', 'SubSystemIDE'),
+('IDE05_list', 'IDE05', 'Ufida.T.IDE.LANVAVIA.ReferListController', '参照', 'SubSystemIDE'),
+('IDE06_card', 'IDE06', 'Ufida.T.IDE.LANVAVIA.SearchInfoEditController', '查询方案', 'SubSystemIDE'),
+('IDE06_list', 'IDE06', 'Ufida.T.IDE.LANVAVIA.SearchInfoListController', '查询方案', 'SubSystemIDE'),
+('IDE07_card', 'IDE07', 'Ufida.T.IDE.LANVAVIA.ViewSetEditController', '视图集', 'SubSystemIDE'),
+('IDE07_list', 'IDE07', 'Ufida.T.IDE.LANVAVIA.ViewSetListController', '视图集', 'SubSystemIDE'),
+('IDE08_card', 'IDE08', 'Ufida.T.IDE.LANVAVIA.ViewModuleEditController', '视图模块', 'SubSystemIDE'),
+('IDE08_list', 'IDE08', 'Ufida.T.IDE.LANVAVIA.ViewModuleListController', '视图模块', 'SubSystemIDE'),
+('IDE09_card', 'IDE09', 'Ufida.T.IDE.LANVAVIA.BusOperationEditController', '工具栏', 'SubSystemIDE'),
+('IDE09_list', 'IDE09', 'Ufida.T.IDE.LANVAVIA.BusOperationListController', '工具栏', 'SubSystemIDE'),
+('IDE10_card', 'IDE10', 'Ufida.T.IDE.LANVAVIA.PrivilegeEditController', '功能权限', 'SubSystemIDE'),
+('IDE10_list', 'IDE10', 'Ufida.T.IDE.LANVAVIA.PrivilegeListController', '功能权限', 'SubSystemIDE'),
+('IDE11_card', 'IDE11', 'Ufida.T.IDE.LANVAVIA.ReportTemplateEditController', '报表模板', 'SubSystemIDE'),
+('IDE11_list', 'IDE11', 'Ufida.T.IDE.LANVAVIA.ReportTemplateListController', '报表模板', 'SubSystemIDE'),
+('IDE12_card', 'IDE12', 'Ufida.T.IDE.LANVAVIA.ReportSolutionEditController', '报表方案', 'SubSystemIDE'),
+('IDE12_list', 'IDE12', 'Ufida.T.IDE.LANVAVIA.ReportSolutionListController', '报表方案', 'SubSystemIDE'),
+('IDE13_card', 'IDE13', 'Ufida.T.IDE.LANVAVIA.ExportMDSolutionEditController', '注册方案', 'SubSystemIDE'),
+('IDE13_list', 'IDE13', 'Ufida.T.IDE.LANVAVIA.ExportMDSolutionListController', '注册方案', 'SubSystemIDE'),
+('IDE14_card', 'IDE14', 'Ufida.T.IDE.LANVAVIA.ExportMetaDataEditController', '导出元数据', 'SubSystemIDE'),
+('IDE15_card', 'IDE15', 'Ufida.T.IDE.LANVAVIA.DeleteMetaDataEditController', '删除元数据', 'SubSystemIDE'),
+('IDE16_list', 'IDE16', 'Ufida.T.IDE.LANVAVIA.DTOLogListController', '建表日志', 'SubSystemIDE'),
+('IDE20_card', 'IDE20', 'Ufida.T.IDE.LANVAVIA.CreateNewEditController', '新建功能', 'SubSystemIDE')
 on conflict do nothing;

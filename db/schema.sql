@@ -1249,3 +1249,10 @@ alter table st_currentstock add column if not exists onwaybasequantity numeric(2
   add column if not exists saledeliverybasequantity numeric(28,8), add column if not exists forsaledispatchbasequantity numeric(28,8),
   add column if not exists materialforsendbasequantity numeric(28,8), add column if not exists transfordispatchbasequantity numeric(28,8),
   add column if not exists otherfordispatchbasequantity numeric(28,8), add column if not exists producefordispatchbasequantity numeric(28,8);
+-- (088 MenuBP.FindListWithAll, ConvertData) the menus shown in the designer's menu trees, with their account type, number,
+-- subsystem and rights control flag
+alter table eap_menu add column if not exists visibility int default 1;
+alter table eap_menu add column if not exists accounttype int;
+alter table eap_menu add column if not exists autoid int;
+alter table eap_menu add column if not exists subid varchar(50);
+alter table eap_menu add column if not exists iscontrol boolean;

@@ -103,38 +103,4 @@ public class DesignerCardTests
         var back = (ViewSetDTO)Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
         Assert.Equal("单据模板", back.ViewSetItemDTOs.Single().ParameterCode.Name);
     }
-
-    [Fact]
-    public void EntityCodeIsGeneratedIntoThePackagesProject()
-    {
-        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idecode" + run);
-        System.IO.Directory.CreateDirectory(folder);
-        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Demo.csproj"),
-            "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup><Compile Include=\"Other.cs\" /></ItemGroup></Project>");
-        var packages = (IDTOPackageService)ServiceFactory.getService(typeof(IDTOPackageService));
-        DTOPackageDTO package = packages.GetInstance(null);
-        package.Name = "CodePkg" + run;
-        package.Title = "代码包" + run;
-        package.Ns = "Ide.Generated";
-        package.Vsproj = folder.Replace('/', '\\') + "\\Demo.csproj"; // a Windows path, as the designer keeps it
-        packages.Create(package);
-        var entities = (IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService));
-        DTOObjDTO entity = entities.GetInstance(null);
-        entity.Name = "CodeEntity" + run;
-        entity.Title = "代码实体";
-        entity.TableName = "codeentity" + run;
-        entity.IDPackage = package.ID;
-        entity.DTOPropertyDTOs.Add(new DTOPropertyDTO { Name = "ID", Title = "ID", Type = "ID", FieldName = "id" });
-        entity.DTOPropertyDTOs.Add(new DTOPropertyDTO { Name = "Qty", Title = "数量", Type = "Int", FieldName = "qty" });
-        entities.Create(entity);
-
-        new DTOObjEditController().createCodebyDTOObj(entity.ID + "|");
-
-        string properties = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, entity.Name + ".Propties.cs"), System.Text.Encoding.GetEncoding("GB2312"));
-        Assert.Contains("public int Qty", properties);
-        Assert.DoesNotContain("object ID", properties);
-        Assert.Contains("namespace Ide.Generated", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, entity.Name + ".cs")));
-        Assert.Contains("<DependentUpon>" + entity.Name + ".cs</DependentUpon>", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Demo.csproj")));
-        System.IO.Directory.Delete(folder, true);
-    }
 }

@@ -1,0 +1,104 @@
+using System;
+using Newtonsoft.Json.Linq;
+using Site.Tests;
+using Xunit;
+
+[CollectionDefinition("site")]
+public class SiteCollection : ICollectionFixture<SiteFixture>
+{
+}
+
+// The designer from the started site, signed in: its pages (the BAPView list of a designer menu, the standard-DB page) and its
+// controllers' ajax calls, as the pages' scripts post them through the ajaxpro handler.
+[Collection("site")]
+public class DesignerSiteTests
+{
+    private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
+    private readonly Browser browser = new Browser();
+
+    public DesignerSiteTests()
+    {
+        Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+    }
+
+    private JToken Call(string controller, string method, object args)
+    {
+        return JToken.Parse(browser.Text("ajaxpro/Ufida.T.IDE.LANVAVIA." + controller + ",Ufida.T.IDE.LANVAVIA.ashx", JObject.FromObject(args).ToString(), method));
+    }
+
+    private JToken Action(string controller, string action, object data)
+    {
+        return Call(controller, "ExecuteAjaxActionInternal", new { action, data });
+    }
+
+    [Fact]
+    public void WizardsReportIsListedOnTheTemplatePage()
+    {
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = "RS" + run;
+        dto["Name"] = "站点报表" + run;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "idreporttype", "idrptcopyfromtype", "reportsql", "reportname");
+        dto["DynamicPropertyValues"] = new JArray("D4D0AEC8-0297-4C07-8DA4-6006071008DD", "ReportType1", "RptCopyFromType2",
+            "select code, name from aa_partner", "IdeSiteRpt" + run);
+        Assert.Equal("RS" + run, (string)Action("CreateNewEditController", "Save", new { dto })["Data"]["Code"]);
+
+        string list = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList");
+        Assert.Contains("\"name\":\"IdeSiteRpt" + run + "\",\"title\":\"站点报表" + run + "\"", list);
+    }
+
+    [Fact]
+    public void PackageTreeRefusesToDeleteAPackageThatHoldsAnEntity()
+    {
+        JToken package = Call("DTOObjEditController", "GetDTOPackageById", new { id = "IdeTemplates" });
+        Assert.Equal("Ufida.T.Ide.Templates", (string)package["Ns"]);
+        JToken refused = Action("ReportTemplateListController", "DeleteTreeNode", new { value = "IdeTemplates", level = 1 });
+        Assert.StartsWith("已使用的记录", (string)refused["error"]["Message"]);
+    }
+
+    [Fact]
+    public void StandardDbPageShowsItsSettingsAndTheDiffExportAnswersWithItsFile()
+    {
+        string page = browser.Text("IDE/StdDB.aspx");
+        Assert.Contains("value=\"127.0.0.1\"", page);
+
+        JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode = "IDE20" })["Data"];
+        choice["DynamicPropertyKeys"] = new JArray("MenuMD");
+        choice["DynamicPropertyValues"] = new JArray(true);
+        JToken answer = Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "IDE20" });
+        Assert.Contains("$$ServerExport(", (string)answer["Script"][0]);
+    }
+
+    [Fact]
+    public void EntityCodeIsGeneratedIntoThePackagesProject()
+    {
+        string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "idecode" + run);
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "Demo.csproj"),
+            "<Project xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\"><ItemGroup><Compile Include=\"Other.cs\" /></ItemGroup></Project>");
+        var packages = (Ufida.T.IDE.Interface.IDTOPackageService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService));
+        Ufida.T.EAP.MetaInfo.DTOPackageDTO package = packages.GetInstance(null);
+        package.Name = "CodePkg" + run;
+        package.Title = "代码包" + run;
+        package.Ns = "Ide.Generated";
+        package.Vsproj = folder.Replace('/', '\\') + "\\Demo.csproj"; // a Windows path, as the designer keeps it
+        packages.Create(package);
+        var entities = (Ufida.T.IDE.Interface.IDTOObjService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOObjService));
+        Ufida.T.EAP.MetaInfo.DTOObjDTO entity = entities.GetInstance(null);
+        entity.Name = "CodeEntity" + run;
+        entity.Title = "代码实体";
+        entity.TableName = "codeentity" + run;
+        entity.IDPackage = package.ID;
+        entity.DTOPropertyDTOs.Add(new Ufida.T.EAP.MetaInfo.DTOPropertyDTO { Name = "ID", Title = "ID", Type = "ID", FieldName = "id" });
+        entity.DTOPropertyDTOs.Add(new Ufida.T.EAP.MetaInfo.DTOPropertyDTO { Name = "Qty", Title = "数量", Type = "Int", FieldName = "qty" });
+        entities.Create(entity);
+
+        Assert.EndsWith("idecode" + run + "\\", (string)Call("DTOObjEditController", "createCodebyDTOObj", new { inID = entity.ID + "|" }));
+
+        string properties = System.IO.File.ReadAllText(System.IO.Path.Combine(folder, entity.Name + ".Propties.cs"), System.Text.Encoding.GetEncoding("GB2312"));
+        Assert.Contains("public int Qty", properties);
+        Assert.DoesNotContain("object ID", properties);
+        Assert.Contains("namespace Ide.Generated", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, entity.Name + ".cs")));
+        Assert.Contains("<DependentUpon>" + entity.Name + ".cs</DependentUpon>", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Demo.csproj")));
+        System.IO.Directory.Delete(folder, true);
+    }
+}

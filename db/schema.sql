@@ -767,3 +767,37 @@ create table if not exists re_possave (id varchar(36) primary key, storagekey va
   amount numeric(28,8), idvoucher varchar(36), created timestamp, done int default 0);
 create table if not exists re_promotionlimit (idsalespromotion_b varchar(36) primary key, limitquantity numeric(28,8));
 alter table aa_person add column if not exists iddepartment varchar(36);
+-- (issue 14) column sets: what a column shows and how (the IDE's column-set card, ColumnSetDTO), and each user's own widths
+-- and order of a column set's columns
+alter table eap_columnset add column if not exists align smallint;
+alter table eap_columnset add column if not exists fixed1 smallint default 0;
+alter table eap_columnset add column if not exists precision int;
+alter table eap_columnset add column if not exists columnformatstring varchar(100);
+alter table eap_columnset add column if not exists mustselect smallint default 0;
+alter table eap_columnset add column if not exists needsum smallint default 0;
+alter table eap_columnset add column if not exists needresetbooleantxt smallint default 0;
+alter table eap_columnset add column if not exists booleantxt varchar(100);
+alter table eap_columnset add column if not exists idparent varchar(36);
+alter table eap_columnset add column if not exists ismergecolumn smallint default 0;
+alter table eap_columnset add column if not exists ordermode varchar(10);
+create table if not exists eap_usercolumnset (userid varchar(100), solutionid varchar(36), field varchar(200), width int, colpos int);
+-- (issue 14, 036 price query and 034 order tracking) the vouchers' lines that history prices and order tracking read, the
+-- inventory price list, and the archives' disabled flags the tracking filter names
+alter table sa_saledelivery add column if not exists voucherdate timestamp;
+alter table sa_saledelivery add column if not exists idcustomer varchar(36);
+alter table sa_saledelivery add column if not exists idcurrency varchar(36);
+alter table sa_saledelivery add column if not exists idmarketingorgan varchar(36);
+alter table sa_saledelivery add column if not exists ispricetrace int default 0;
+create table if not exists sa_saledelivery_b (id varchar(36) primary key, idsaledeliverydto varchar(36), idinventory varchar(36), idunit varchar(36),
+  quantity numeric(28,8), origprice numeric(28,8), origtaxprice numeric(28,8));
+alter table sa_saleinvoice add column if not exists idcurrency varchar(36);
+alter table sa_saleinvoice add column if not exists ispricetrace int default 0;
+alter table sa_saleinvoice_b add column if not exists idunit varchar(36);
+alter table sa_saleinvoice_b add column if not exists quantity numeric(28,8);
+alter table sa_saleinvoice_b add column if not exists origprice numeric(28,8);
+alter table sa_saleinvoice_b add column if not exists origtaxprice numeric(28,8);
+create table if not exists aa_inventoryprice (id varchar(36) primary key, idinventory varchar(36), idunit varchar(36), retailpricenew numeric(28,8));
+alter table pu_purchaseorder_b add column if not exists quantity numeric(28,8);
+alter table pu_purchaseorder_b add column if not exists executedquantity numeric(28,8) default 0;
+alter table aa_inventory add column if not exists disabled smallint default 0;
+alter table aa_partner add column if not exists disabled smallint default 0;

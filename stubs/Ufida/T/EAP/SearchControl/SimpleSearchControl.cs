@@ -20,6 +20,7 @@ namespace Ufida.T.EAP.SearchControl
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            MakeFilters();
             if (SearchPlan == null || !Page.IsPostBack)
                 return;
             string prefix = NamingContainer is System.Web.UI.Page ? "" : NamingContainer.UniqueID + IdSeparator;
@@ -38,7 +39,16 @@ namespace Ufida.T.EAP.SearchControl
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
-            if (SearchPlan == null)
+            MakeFilters();
+            if (SearchPlan != null && PreRenderFilterControl != null)
+                PreRenderFilterControl(this, EventArgs.Empty);
+        }
+
+        /// <summary>The plan's filters, made once the plan is known: one a plan item, its kind and editor as the item's control type
+        /// says, showing the item's value; a reference box of an enumeration lists the enumeration's items.</summary>
+        private void MakeFilters()
+        {
+            if (SearchPlan == null || FilterControls.Count > 0)
                 return;
             foreach (Ufida.T.EAP.QueryExt.DTO.SearchPlanItem item in SearchPlan.SearchPlanItems)
             {
@@ -50,13 +60,26 @@ namespace Ufida.T.EAP.SearchControl
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) editor = new Ufida.T.EAP.WebControls.DateDropDown();
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.PersonNameTextBox) editor = new Ufida.T.EAP.WebControls.TextComboBox();
                 editor.ID = item.SearchItem.FieldName;
+                var combo = editor as Ufida.T.EAP.WebControls.RefComboBox;
                 if (editor is CheckBox)
                     ((CheckBox)editor).Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase);
                 else if (editor is TextBox)
                     ((TextBox)editor).Text = item.BeginValue;
-                else if (editor is Ufida.T.EAP.WebControls.RefComboBox)
-                    ((Ufida.T.EAP.WebControls.RefComboBox)editor).Value = item.BeginValue;
-                var filter = new FilterControl { FieldName = item.SearchItem.FieldName, PlanItem = item, BeginControl = editor };
+                else if (combo != null)
+                {
+                    combo.Value = item.BeginValue;
+                    combo.Text = item.BeginText ?? item.BeginValue;
+                    combo.RefDataSource = item.SearchItem.CtrlInfo.RefDataSource;
+                    combo.RefWhere = item.SearchItem.CtrlInfo.RefWhere;
+                    combo.EnumName = item.SearchItem.CtrlInfo.EnumName;
+                    if (!string.IsNullOrEmpty(combo.EnumName))
+                        combo.EnumItems = ((Ufida.T.EAP.Interface.IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService))).getEnumValuesByName(combo.EnumName, "", 0);
+                }
+                FilterControl filter = type == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox ? new FilterCheckBox()
+                    : type == Ufida.T.EAP.QueryExt.DTO.ControlType.MultiRefTextBox ? new FilterMultiRefTextBox() : combo != null ? new FilterRefComboBox() : new FilterControl();
+                filter.FieldName = item.SearchItem.FieldName;
+                filter.PlanItem = item;
+                filter.BeginControl = editor;
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) filter.EndControl = new Ufida.T.EAP.WebControls.DateDropDown { ID = editor.ID + "_End" };
                 filter.Controls.Add(new System.Web.UI.LiteralControl(System.Web.HttpUtility.HtmlEncode(item.SearchItem.FieldTitle)));
                 filter.Controls.Add(editor);
@@ -64,22 +87,19 @@ namespace Ufida.T.EAP.SearchControl
                 FilterControls.Add(filter);
                 Controls.Add(filter);
             }
-            if (PreRenderFilterControl != null)
-                PreRenderFilterControl(this, EventArgs.Empty);
         }
 
-        /// <summary>Takes the user's current plan of that search (the search service's) and its filter.</summary>
+        /// <summary>Takes the user's current plan of that search (the search service's), its filters and its filter.</summary>
         public void LoadSearchPlan(string searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle style)
         {
             var service = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
             Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo plan = service.GetCurrentSearchPlan(searchName, style, (string)Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
             SearchPlanSQLWhere = plan == null ? "" : service.GetSearchPlanSQLWhere(plan);
-            plan_ = plan;
+            SearchPlan = plan;
+            MakeFilters();
             if (AfterBindSearchPlan != null)
                 AfterBindSearchPlan(this, EventArgs.Empty);
         }
-
-        private Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo plan_;
 
         /// <summary>The search the control loads (its id when not set).</summary>
         public string SearchName { get; set; }
@@ -95,9 +115,9 @@ namespace Ufida.T.EAP.SearchControl
         /// <summary>Keeps the loaded plan as the user's current plan of the search.</summary>
         public void SetAsCurrentPlan()
         {
-            if (plan_ == null)
+            if (SearchPlan == null)
                 return;
-            new Ufida.T.EAP.QueryExt.Interface.SearchService().SetCurrentSearchPlan(SearchName ?? ID, Ufida.T.EAP.QueryExt.DTO.SearchStyle.All, plan_, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
+            new Ufida.T.EAP.QueryExt.Interface.SearchService().SetCurrentSearchPlan(SearchName ?? ID, Ufida.T.EAP.QueryExt.DTO.SearchStyle.All, SearchPlan, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
         }
     }
 }

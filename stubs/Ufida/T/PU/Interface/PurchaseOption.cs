@@ -1,5 +1,5 @@
 // Stand-in for the purchasing module's option service (implements Ufida.T.PU.Interface.IPurchaseOption): the options are
-// rows of sm_accinformation under module "PU"; the login date is today.
+// rows of sm_accinformation under module "PU"; the login date is the signed-in user's.
 using System;
 using Ufida.T.SM.AccountOption.Interface;
 
@@ -9,7 +9,7 @@ namespace Ufida.T.PU.Interface
     {
         public DateTime GetLoginDate()
         {
-            return DateTime.Today;
+            return Ufida.T.BAP.Base.Util.LoginInfoHelper.GetLoginDate();
         }
 
         /// <summary>Payables reckoned from arrivals ("1") rather than from invoices; arrivals when the option was never set.</summary>

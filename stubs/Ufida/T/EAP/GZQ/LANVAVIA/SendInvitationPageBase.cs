@@ -12,11 +12,12 @@ namespace Ufida.T.EAP.GZQ.LANVAVIA
 {
     public class SendInvitationPageBase : CSPPageBase
     {
-        /// <summary>The users to invite (columns ID, useraccount, username, usergroup, usermobile, userid).</summary>
+        /// <summary>The users to invite (columns ID, useraccount, username, usergroup: the names of the user's groups, usermobile, userid).</summary>
         public DataTable GetDataSource()
         {
-            return DBSessionFactory.getDBSession().findDataTable("select id as \"ID\", name as useraccount, personname as username, '' as usergroup,"
-                + " mobile as usermobile, id as userid from eap_user order by name");
+            return DBSessionFactory.getDBSession().findDataTable("select u.id as \"ID\", u.name as useraccount, u.personname as username, (select string_agg(g.name, ',' order by g.name)"
+                + " from eap_usergroup ug join eap_group g on lower(g.id) = lower(ug.groupid) where lower(ug.userid) = lower(u.id)) as usergroup,"
+                + " u.mobile as usermobile, u.id as userid from eap_user u order by u.name");
         }
 
         /// <summary>Sends the invitations; the users whose invitation failed (here every one: no cloud service answers), by id.</summary>

@@ -1,5 +1,5 @@
 // Stand-in for the third-party grid control (Smart.Web.UI.WebControls.SmartGrid, not served by a registry): its column lists,
-// rendered as a header row of the columns and a row a bound row.
+// rendered as a header row of the columns, then the rows of the bound table.
 using System.Collections.Generic;
 using System.Data;
 using System.Web.UI;
@@ -18,6 +18,8 @@ namespace Smart.Web.UI.WebControls
         public List<SmartGridColumn> FrozenColumns { get { return frozenColumns; } }
         public bool ColumnSizeable { get; set; }
         public object DataSource { get; set; }
+        /// <summary>Each row starts with a check box (named by the grid's id + "_selected", the row's index as value).</summary>
+        public bool ShowRowCheckBox { get; set; }
 
         /// <summary>A header row of the columns, then the bound DataTable's rows, one cell a column (all the table's columns when
         /// none is set).</summary>
@@ -35,6 +37,8 @@ namespace Smart.Web.UI.WebControls
             if (all.Count > 0)
             {
                 writer.Write("<tr>");
+                if (ShowRowCheckBox)
+                    writer.Write("<th></th>");
                 foreach (SmartGridColumn column in all)
                     writer.Write("<th" + HeaderAttributes(column) + ">" + System.Web.HttpUtility.HtmlEncode(column.Caption) + "</th>");
                 writer.Write("</tr>");
@@ -43,6 +47,8 @@ namespace Smart.Web.UI.WebControls
                 foreach (DataRow row in table.Rows)
                 {
                     writer.Write("<tr>");
+                    if (ShowRowCheckBox)
+                        writer.Write("<td><input type=\"checkbox\" name=\"" + UniqueID + "_selected\" value=\"" + table.Rows.IndexOf(row) + "\" /></td>");
                     foreach (string field in fields)
                         writer.Write("<td>" + System.Web.HttpUtility.HtmlEncode(table.Columns.Contains(field) ? row[field].ToString() : "") + "</td>");
                     writer.Write("</tr>");

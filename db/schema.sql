@@ -1140,3 +1140,72 @@ create or replace view st_rddetail as
     case when r.rddirectionflag = 1 then 0 else b.subquantity end as dispatchsubquantity,
     case when r.rddirectionflag = 1 then 0 else b.amount end as dispatchamount
   from st_rdrecord_b b join st_rdrecord r on r.id = b.idrdrecorddto;
+-- (issue 8, the report page) a report column's drill-down link (the report model's link expression) and the settings a report
+-- page keeps in its solution
+alter table eap_reporttablecol add column if not exists linkurl varchar(1000);
+alter table eap_reportsolution add column if not exists userdefined varchar(1000);
+-- the labour-cost filter the sales report pages preset (SAReportWithSimpleSearchBase): all items, items that are not labour
+-- costs, labour costs only
+insert into eap_enum (id, name) values ('SearchLaborCostInventory', 'SearchLaborCostInventory') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values ('SearchLaborCostInventory01', 'SearchLaborCostInventory', '01', '全部'),
+  ('SearchLaborCostInventory02', 'SearchLaborCostInventory', '02', '非劳务'), ('SearchLaborCostInventory03', 'SearchLaborCostInventory', '03', '劳务')
+  on conflict do nothing;
+-- the view sets of the BAP view pages (TongPage): the controller of each view and its parameters (search, voucher template)
+insert into eap_viewset (id, name, title, viewurl, viewcontroller) values
+  ('viewset-sa-customercentre', 'queryCustomerListView', '客户业务中心', 'SA/CharacterCentre/CustomerBusinessCentre.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.CustomerListController, Ufida.T.SA.Report.LANVAVIA'),
+  ('viewset-aa-inventorycentre', 'voucherTreeView', '存货中心', 'BaseInfo/InventoryCentre.aspx',
+   'Ufida.T.ST.Report.LANVAVIA.InventoryCentreController, Ufida.T.ST.Report.LANVAVIA'),
+  ('viewset-sa-inventorycentre', 'queryInventoryListView', '存货业务中心', 'SA/CharacterCentre/InventoryBusinessCentre.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.InventoryListController, Ufida.T.SA.Report.LANVAVIA'),
+  ('viewset-sa-salepricedetail', 'salePriceDetailView', '销售价格明细', 'SA/SalePriceQuery/SalePriceDetailRpt.aspx',
+   'Ufida.T.SA.Report.LANVAVIA.SalePriceListController, Ufida.T.SA.Report.LANVAVIA')
+  on conflict do nothing;
+insert into eap_viewsetitem (id, idviewset, name, parametercode, parametervalue) values
+  ('viewset-sa-customercentre-search', 'viewset-sa-customercentre', 'SearchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'SA_CustomerBusinessCentre'),
+  ('viewset-aa-inventorycentre-voucher', 'viewset-aa-inventorycentre', 'VoucherName', '2459037C-69CC-40EA-8C36-91D3CCA74E78', 'InventoryCentre'),
+  ('viewset-sa-inventorycentre-search', 'viewset-sa-inventorycentre', 'SearchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'SA_InventoryBusinessCentre')
+  on conflict do nothing;
+-- the inventory centre's card (030, InventoryCentreController): the read-only item card
+insert into eap_voucher (id, code, name, title, dtoname, voucherstyle) values
+  ('voucher-aa-inventorycentre', 'InventoryCentre', 'InventoryCentre', '存货中心', 'InventoryDTO', 6) on conflict do nothing;
+insert into eap_voucherwebcontrols (id, voucherid, code, name) values
+  ('voucher-aa-inventorycentre-card', 'voucher-aa-inventorycentre', 'InventoryCard', 'InventoryCard') on conflict do nothing;
+-- the item classes of the inventory centre's tree (030, InventoryCentreController: depth, code, the path of ids inId) and an item's class
+create table if not exists aa_inventoryclass (id varchar(36) primary key);
+alter table aa_inventoryclass add column if not exists code varchar(200), add column if not exists name varchar(200),
+  add column if not exists idparent varchar(36), add column if not exists depth int, add column if not exists inid varchar(500);
+alter table aa_inventory add column if not exists idinventoryclass varchar(36);
+-- the searches of the sales business centres (069 customer centre, 093 InventoryBusinessCentreService): the filters their list
+-- controllers hand events to, and a public plan of each
+insert into eap_searchinfo_ext (id, name, title) values ('search-sa-customercentre', 'SA_CustomerBusinessCentre', '客户业务中心'),
+  ('search-sa-inventorycentre', 'SA_InventoryBusinessCentre', '存货业务中心') on conflict do nothing;
+insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween) values
+  ('search-sa-cc-1', 'search-sa-customercentre', 'Numberdays', '近期天数', 1, 'Combo', 0),
+  ('search-sa-cc-2', 'search-sa-customercentre', 'BusiType.Code', '业务', 2, 'Reference', 0),
+  ('search-sa-cc-3', 'search-sa-customercentre', 'Inventory.ID', '存货', 3, 'MultiRefTextBox', 0),
+  ('search-sa-cc-4', 'search-sa-customercentre', 'Person.ID', '业务员', 4, 'MultiRefTextBox', 0),
+  ('search-sa-cc-5', 'search-sa-customercentre', 'Condition', '条件', 5, 'Reference', 0),
+  ('search-sa-cc-6', 'search-sa-customercentre', 'Amount', '金额', 6, 'NumberEdit', 0),
+  ('search-sa-ic-1', 'search-sa-inventorycentre', 'Numberdays', '近期天数', 1, 'Combo', 0),
+  ('search-sa-ic-2', 'search-sa-inventorycentre', 'BusiType.Code', '业务', 2, 'Reference', 0),
+  ('search-sa-ic-3', 'search-sa-inventorycentre', 'Condition', '条件', 3, 'Reference', 0),
+  ('search-sa-ic-4', 'search-sa-inventorycentre', 'Amount', '金额', 4, 'NumberEdit', 0) on conflict do nothing;
+insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan) values
+  ('search-sa-customercentre', 'search-sa-customercentre', 'SA_CustomerBusinessCentre', '客户业务中心', 1, 1),
+  ('search-sa-inventorycentre', 'search-sa-inventorycentre', 'SA_InventoryBusinessCentre', '存货业务中心', 1, 1) on conflict do nothing;
+insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum, beginvalue, endvalue)
+  select 'plan-' || i.id, i.searchid, i.id, i.fieldname, i.ordernum, '', '' from eap_searchitem_ext i
+  where i.searchid in ('search-sa-customercentre', 'search-sa-inventorycentre') on conflict do nothing;
+-- what the customer centre lists (069, CustomerBusinessCentreService.FindPage): customers' default addresses and sales men, and
+-- the orders' customers, clerks and amounts
+create table if not exists aa_partneraddress (id varchar(36) primary key);
+alter table aa_partneraddress add column if not exists idpartner varchar(36), add column if not exists isdefaultaddress smallint,
+  add column if not exists contact varchar(100), add column if not exists mobilephone varchar(50), add column if not exists telephoneno varchar(50),
+  add column if not exists emailaddr varchar(100);
+alter table aa_partner add column if not exists idsaleman varchar(36), add column if not exists partnertype varchar(36);
+alter table aa_person add column if not exists issalesman smallint;
+alter table sa_saleorder add column if not exists idclerk varchar(36), add column if not exists iddepartment varchar(36),
+  add column if not exists idsettlecustomer varchar(36);
+alter table sa_saleorder_b add column if not exists basequantity numeric(28,8), add column if not exists discountamount numeric(28,8),
+  add column if not exists idproject varchar(36);

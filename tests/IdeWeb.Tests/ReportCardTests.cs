@@ -7,8 +7,9 @@ using Ufida.T.EAP.Report.DTO;
 using Ufida.T.IDE.LANVAVIA;
 using Xunit;
 
-// The designer's report cards (089 over 088/068), posted as the ajaxpro handler posts them, on the report metadata
-// tables (eap_reporttemplate, eap_reportsolution, eap_reporttablecol, ...).
+// The designer's report cards and the wizard's report (089 over 088/068), posted as the ajaxpro handler posts them, on the
+// report metadata tables (eap_reporttemplate, eap_reportsolution, eap_reporttablecol, ...) and the designer's own metadata
+// (db/ide.sql: its menu IDE20, the enumerations, the toolbar templates).
 public class ReportCardTests
 {
     private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -18,24 +19,9 @@ public class ReportCardTests
         return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
     }
 
-    /// <summary>The enumerations a new report template takes its defaults from (report type, display style, negative format).</summary>
-    internal static void ReportEnums()
-    {
-        foreach (var e in new[] { new[] { "ReportType", "1", "表格" }, new[] { "DisplaysStyles", "1", "表格式" }, new[] { "NegativeFormat", "4", "红字" } })
-        {
-            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
-            session.addParamenter("name", e[0]);
-            session.addParamenter("code", e[1]);
-            session.addParamenter("title", e[2]);
-            session.executeNonQuery("insert into eap_enum (id, name) select @name, @name where not exists (select 1 from eap_enum where name=@name);"
-                + " insert into eap_enumitem (id, idenum, code, name) select @name || @code, @name, @code, @title where not exists (select 1 from eap_enumitem where id=@name || @code)");
-        }
-    }
-
     [Fact]
     public void SolutionCardSavesTheReportsColumnsAndLoadsThemBack()
     {
-        ReportEnums();
         var template = new ReportTemplate { Name = "RptCard" + run, Title = "报表卡片" + run };
         new Ufida.T.IDE.BP.ReportTemplateBP().Create(template);
 
@@ -50,5 +36,24 @@ public class ReportCardTests
         Assert.Equal("报表卡片" + run, back.ReportTitle);
         Assert.Equal("编码", back.TableCols.Single().Title);
         Assert.Equal("Code", back.CarriedItemInfos.Single().ColumnName);
+    }
+
+    [Fact]
+    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumns()
+    {
+        var dto = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Code = "R" + run;
+        dto.Name = "向导报表" + run;
+        dto.SetDynamicFieldValue("idmenutype", "D4D0AEC8-0297-4C07-8DA4-6006071008DD");
+        dto.SetDynamicFieldValue("idreporttype", "ReportType1");
+        dto.SetDynamicFieldValue("idrptcopyfromtype", "RptCopyFromType2");
+        dto.SetDynamicFieldValue("reportsql", "select code, name from aa_partner");
+        dto.SetDynamicFieldValue("reportname", "IdeRpt" + run);
+        Post(new CreateNewEditController(), "Save", new { dto });
+
+        var template = (ReportTemplate)new Ufida.T.IDE.BP.ReportTemplateBP().FindList("*", "name='IdeRpt" + run + "'")[0];
+        Assert.Equal("R" + run, template.MenuCode);
+        var solution = new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRpt" + run);
+        Assert.Equal(new[] { "code", "name" }, new Ufida.T.IDE.BP.ReportSolutionBP().FindById(solution.ID).TableCols.Select(c => c.FieldName).OrderBy(n => n).ToArray());
     }
 }

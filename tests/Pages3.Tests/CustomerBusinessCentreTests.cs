@@ -27,5 +27,16 @@ namespace Pages3.Tests
             Assert.Contains("<td>300.00000000</td>", page);
             Assert.DoesNotContain("c2" + k, page);
         }
+
+        [Fact]
+        public void SalesCentreViewsRunTheControllersTheirViewSetsName()
+        {
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            // the item centre's list (094 InventoryListController over 093's service); the price list first opens its search
+            Assert.Matches("<table>(<tr>.*</tr>)?</table>", browser.Text("SA/CharacterCentre/InventoryBusinessCentre.aspx"));
+            Assert.Contains("BAPView/Search.aspx?sysId=SA&mId=AA5020&pId=voucherSearchView", browser.Text("SA/SalePriceQuery/SalePriceDetailRpt.aspx"));
+        }
     }
 }

@@ -51,19 +51,22 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherList
         {
         }
 
-        /// <summary>Runs the list's steps over the view (its filters the user's current plan of the view's search) and binds the page
-        /// of rows to the grid.</summary>
+        /// <summary>Runs the list's steps over the view (its filters and search SQL the user's current plan of the view's search) and
+        /// binds the page of rows to the grid.</summary>
         public void Execute(Ufida.T.BAP.Web.Base.ControllerContext context)
         {
             View = context.View;
             CollectControls(context.ViewControls);
             Init(context);
             string searchName;
+            SearchSql = "1=1";
             if (context.Parameters.TryGetValue(Ufida.T.BAP.Web.Base.ControllerContext.SearchNameParameter, out searchName))
             {
                 SearchManager.SearchName = searchName;
                 var service = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
-                SearchManager.BindSearchPlan(service.GetCurrentSearchPlan(searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.common, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID()));
+                var plan = service.GetCurrentSearchPlan(searchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.common, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
+                SearchManager.BindSearchPlan(plan);
+                SearchSql += service.GetSearchPlanSQLWhere(plan);
             }
             InitControl();
             InitGrid();

@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.MetaInfo;
 using Ufida.T.EAP.SystemObject;
@@ -16,15 +13,10 @@ public class DesignerCardTests
 {
     private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
 
-    private static ResponseData Post(dynamic controller, string action, object data)
-    {
-        return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
-    }
-
     [Fact]
     public void VoucherCardSavesItsTabFieldAndGridColumnAndRefusesTheNameTwice()
     {
-        var dto = (VoucherInfo)Post(new VoucherEditController(), "New", new { NodeValue = "root" }).Data;
+        var dto = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "New", new { NodeValue = "root" }).Data;
         dto.Name = "IdeVch" + run;
         dto.Title = "单据" + run;
         dto.DtoName = "IdeVch" + run + "DTO";
@@ -34,30 +26,30 @@ public class DesignerCardTests
         var table = new TableInfo { Name = "Details", Title = "明细" };
         table.Columns.Add(new TableColumnInfo { Name = "Qty", Title = "数量", FieldName = "Qty" });
         dto.Tables.Add(table);
-        Post(new VoucherEditController(), "Save", new { dto });
+        ReportCardTests.Post(new VoucherEditController(), "Save", new { dto });
 
-        var back = (VoucherInfo)Post(new VoucherEditController(), "Load", new { ID = dto.ID }).Data;
+        var back = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "Load", new { ID = dto.ID }).Data;
         Assert.Equal("编码", back.Tabs.Single().LabelControls.Single().Title);
         Assert.Equal("数量", back.Tables.Single().Columns.Single().Title);
         dto.ID = null;
-        Assert.Throws<Exception>(() => Post(new VoucherEditController(), "Save", new { dto }));
+        Assert.Throws<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto }));
     }
 
     [Fact]
     public void PrivilegeTreeHoldsAMenusRightsThatTheListShows()
     {
-        var tree = (MenuTreeDTO)Post(new PrivilegeTreeEditController(), "New", new { NodeValue = "root" }).Data;
+        var tree = (MenuTreeDTO)ReportCardTests.Post(new PrivilegeTreeEditController(), "New", new { NodeValue = "root" }).Data;
         tree.Code = "PT" + run;
         tree.Name = "权限树" + run;
         tree.Title = "权限树";
-        Post(new PrivilegeTreeEditController(), "Save", new { dto = tree });
+        ReportCardTests.Post(new PrivilegeTreeEditController(), "Save", new { dto = tree });
 
-        var dto = (MenuTreeRelationDTO)Post(new PrivilegeEditController(), "New", new { NodeValue = tree.ID }).Data;
+        var dto = (MenuTreeRelationDTO)ReportCardTests.Post(new PrivilegeEditController(), "New", new { NodeValue = tree.ID }).Data;
         dto.MenuCode = "PM" + run;
         dto.FunctionAuthDTOs.Add(new Ufida.T.EAP.Privilege.DTO.FunctionAuthDTO { Name = "Save", Title = "保存", MenuCode = dto.MenuCode });
-        Post(new PrivilegeEditController(), "Save", new { dto, NodeValue = tree.ID });
+        ReportCardTests.Post(new PrivilegeEditController(), "Save", new { dto, NodeValue = tree.ID });
 
-        var back = (MenuTreeRelationDTO)Post(new PrivilegeEditController(), "Load", new { ID = dto.ID }).Data;
+        var back = (MenuTreeRelationDTO)ReportCardTests.Post(new PrivilegeEditController(), "Load", new { ID = dto.ID }).Data;
         Assert.Equal(tree.ID.ToString(), back.TreeID.ToString());
         Assert.Equal("保存", back.FunctionAuthDTOs.Single().Title);
     }
@@ -71,36 +63,36 @@ public class DesignerCardTests
         solution.Title = "参照列" + run;
         columns.Create(solution);
 
-        var dto = (RefSetDTO)Post(new ReferEditController(), "New", new { NodeValue = "root" }).Data;
+        var dto = (RefSetDTO)ReportCardTests.Post(new ReferEditController(), "New", new { NodeValue = "root" }).Data;
         dto.DataSourceKey = "refIde" + run;
         dto.DataSourceName = "参照" + run;
         dto.SolutionName = solution.Name;
-        Post(new ReferEditController(), "Save", new { dto });
-        Assert.Equal(solution.ID.ToString(), ((RefSetDTO)Post(new ReferEditController(), "Load", new { ID = dto.ID }).Data).SolutionID.ToString());
+        ReportCardTests.Post(new ReferEditController(), "Save", new { dto });
+        Assert.Equal(solution.ID.ToString(), ((RefSetDTO)ReportCardTests.Post(new ReferEditController(), "Load", new { ID = dto.ID }).Data).SolutionID.ToString());
 
         dto.ID = null;
         dto.SolutionName = "NoSuch" + run;
-        Assert.ThrowsAny<Exception>(() => Post(new ReferEditController(), "Save", new { dto }));
+        Assert.ThrowsAny<Exception>(() => ReportCardTests.Post(new ReferEditController(), "Save", new { dto }));
     }
 
     [Fact]
     public void ViewModuleKeepsItsParametersAndAViewSetItsItems()
     {
-        var module = (ViewModuleDTO)Post(new ViewModuleEditController(), "New", new { NodeValue = "root" }).Data;
+        var module = (ViewModuleDTO)ReportCardTests.Post(new ViewModuleEditController(), "New", new { NodeValue = "root" }).Data;
         module.Code = "VM" + run;
         module.Name = "视图" + run;
         module.ViewParameterDTOs.Add(new ViewParameterDTO { Code = "templateName", Name = "templateName",
             ParameterCode = new Ufida.T.EAP.Domains.EnumItem { Id = "2459037C-69CC-40EA-8C36-91D3CCA74E78" } });
-        Post(new ViewModuleEditController(), "Save", new { dto = module });
-        Assert.Equal("templateName", ((ViewModuleDTO)Post(new ViewModuleEditController(), "Load", new { ID = module.ID }).Data).ViewParameterDTOs.Single().Name);
+        ReportCardTests.Post(new ViewModuleEditController(), "Save", new { dto = module });
+        Assert.Equal("templateName", ((ViewModuleDTO)ReportCardTests.Post(new ViewModuleEditController(), "Load", new { ID = module.ID }).Data).ViewParameterDTOs.Single().Name);
 
-        var view = (ViewSetDTO)Post(new ViewSetEditController(), "New", new { NodeValue = "root" }).Data;
+        var view = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "New", new { NodeValue = "root" }).Data;
         view.Title = "视图集" + run;
         view.IDViewModule = module.ID.ToString();
         view.ViewSetItemDTOs.Add(new ViewSetItemDTO { Name = "templateName", ParameterValue = "IdeVch" + run,
             ParameterCode = new Ufida.T.EAP.Domains.EnumItem { Id = "2459037C-69CC-40EA-8C36-91D3CCA74E78" } });
-        Post(new ViewSetEditController(), "Save", new { dto = view });
-        var back = (ViewSetDTO)Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
+        ReportCardTests.Post(new ViewSetEditController(), "Save", new { dto = view });
+        var back = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
         Assert.Equal("单据模板", back.ViewSetItemDTOs.Single().ParameterCode.Name);
     }
 }

@@ -14,7 +14,8 @@ public class ReportCardTests
 {
     private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
 
-    private static ResponseData Post(dynamic controller, string action, object data)
+    /// <summary>The card's action as the ajaxpro handler runs it: the arguments from the posted JSON.</summary>
+    internal static ResponseData Post(dynamic controller, string action, object data)
     {
         return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
     }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Newtonsoft.Json.Linq;
-using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.MetaInfo;
 using Ufida.T.IDE.Interface;
@@ -16,18 +14,13 @@ public class WizardTests
     private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
     private const string Blank = "C21D32AB-283F-4D01-813E-0DAD60F37ECF"; // the blank original the wizard builds from
 
-    private static ResponseData Post(dynamic controller, string action, object data)
-    {
-        return controller.ExecuteAjaxActionInternal(action, JObject.FromObject(data).ToObject<Dictionary<string, object>>());
-    }
-
     /// <summary>The menu-type items (db/ide.sql): archive, voucher.</summary>
     private static readonly Dictionary<string, string> menuTypes = new Dictionary<string, string>
         { { "1", "01654e9d-e169-4172-96f6-d8516e245084" }, { "2", "MenuType2" } };
 
     private static MenuInfoDTO NewFunction(string code, string menuType, string entity)
     {
-        var dto = (MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
+        var dto = (MenuInfoDTO)ReportCardTests.Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
         dto.Code = code;
         dto.Name = "功能" + code;
         dto.SetDynamicFieldValue("idmenutype", menuTypes[menuType]);
@@ -41,7 +34,7 @@ public class WizardTests
     {
         MenuInfoDTO dto = NewFunction("A" + run, "1", "IdeWizArch" + run);
         dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
-        Post(new CreateNewEditController(), "Save", new { dto });
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
 
         var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
         Assert.Single(menus.FindList("", "code='A" + run + "'"));
@@ -56,7 +49,7 @@ public class WizardTests
         dto.SetDynamicFieldValue("idvouchertype", "VoucherType1");
         dto.Visibility = true; // the advanced options are shown: no message templates for this voucher
         dto.SetDynamicFieldValue("IsMessage", false);
-        Post(new CreateNewEditController(), "Save", new { dto });
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
 
         var dict = (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService));
         Assert.NotNull(dict.getDtoByName("IdeWizVch" + run + "_b"));
@@ -71,14 +64,14 @@ public class WizardTests
     {
         MenuInfoDTO dto = NewFunction("D" + run, "1", "IdeWizDel" + run);
         dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
-        Post(new CreateNewEditController(), "Save", new { dto });
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
         var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
         var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
         string menuId = ((MenuInfoDTO)menus.FindList("", "code='D" + run + "'")[0]).ID.ToString();
         Assert.NotEmpty(views.FindList("", "idmenu='" + menuId + "'"));
 
-        var choice = (CreateNewDTO)Post(new DeleteMetaDataEditController(), "Load", new { menuCode = "D" + run }).Data;
-        Post(new DeleteMetaDataEditController(), "DeleteMD", new { dto = choice });
+        var choice = (CreateNewDTO)ReportCardTests.Post(new DeleteMetaDataEditController(), "Load", new { menuCode = "D" + run }).Data;
+        ReportCardTests.Post(new DeleteMetaDataEditController(), "DeleteMD", new { dto = choice });
 
         Assert.Empty(menus.FindList("", "code='D" + run + "'"));
         Assert.Empty(views.FindList("", "idmenu='" + menuId + "'"));

@@ -101,4 +101,21 @@ public class DesignerSiteTests
         Assert.Contains("<DependentUpon>" + entity.Name + ".cs</DependentUpon>", System.IO.File.ReadAllText(System.IO.Path.Combine(folder, "Demo.csproj")));
         System.IO.Directory.Delete(folder, true);
     }
+
+    [Fact]
+    public void AReportsFilterItemTakesItsDefaultsFromTheDesignersPlugInWhenItIsUpdated()
+    {
+        JToken dto = Action("ReportSolutionEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Name"] = "RptFilter" + run;
+        dto["ReportFilterItemDTOs"] = new JArray(JObject.FromObject(new { FieldName = "Code", DisplayName = "编码", ItemType = 5 }));
+        string id = (string)Action("ReportSolutionEditController", "Save", new { dto })["Data"]["ID"];
+
+        dto = Action("ReportSolutionEditController", "Load", new { ID = id })["Data"];
+        dto["ReportFilterItemDTOs"][0]["DisplayName"] = "单据编码";
+        dto["ReportFilterItemDTOs"][0]["Status"] = JToken.FromObject(Ufida.T.EAP.Domains.DTOStatus.Modified);
+        JToken saved = Action("ReportSolutionEditController", "Save", new { dto })["Data"];
+
+        Assert.Equal(1, (int)saved["ReportFilterItemDTOs"][0]["ItemType"]);
+        Assert.Equal("单据编码", (string)saved["ReportFilterItemDTOs"][0]["DisplayName"]);
+    }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the platform's application manager (Ufida.T.EAP.AppBase.AppManager): the web application's named events.
+// Stand-in for the platform's application manager (Ufida.T.EAP.AppBase.AppManager): the web application's named events. An event
+// named for one thing ("Event/solution") also runs the handlers of the event it is named after ("Event").
 using System.Collections.Generic;
 using System.Web;
 
@@ -21,7 +22,11 @@ namespace Ufida.T.EAP.AppBase
                 {
                     AppEvent e;
                     if (!events.TryGetValue(name, out e))
+                    {
                         events[name] = e = new AppEvent();
+                        if (name.Contains("/"))
+                            e.Parent = this[name.Substring(0, name.IndexOf('/'))];
+                    }
                     return e;
                 }
             }

@@ -45,8 +45,10 @@ namespace Ufida.T.EAP.Domains
             Insert(dto);
         }
 
+        /// <summary>Updates the DTO's row, after the app event "type name.BeforeUpdate" has had the DTO.</summary>
         public void Update(DTO dto)
         {
+            Ufida.T.EAP.AppBase.AppManager.Web[dto.GetType().Name + ".BeforeUpdate"].Invoke(this, new Ufida.T.EAP.AppBase.AppEventArgs(dto));
             DBSession session = DBSessionFactory.getDBSession();
             session.executeNonQuery(NewDTOSqlHelper.getUpdateString(new OqlCommand(), session, dto, false, null, null));
             Loaded(dto);

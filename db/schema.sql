@@ -928,6 +928,7 @@ alter table sa_saledelivery add column if not exists voucherstate varchar(200),
   add column if not exists idcustomer varchar(36), add column if not exists idcurrency varchar(36),
   add column if not exists idbusinesstype varchar(36);
 create table if not exists sa_saledelivery_b (id varchar(36) primary key);
+alter table sa_saledelivery_b add column if not exists code varchar(50);
 alter table sa_saledelivery_b add column if not exists idinventory varchar(36),
   add column if not exists idsaledeliverydto varchar(36), add column if not exists basequantity numeric(28,8),
   add column if not exists discountamount numeric(28,8), add column if not exists taxamount numeric(28,8),

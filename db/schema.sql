@@ -1250,3 +1250,8 @@ alter table st_currentstock add column if not exists onwaybasequantity numeric(2
   add column if not exists saledeliverybasequantity numeric(28,8), add column if not exists forsaledispatchbasequantity numeric(28,8),
   add column if not exists materialforsendbasequantity numeric(28,8), add column if not exists transfordispatchbasequantity numeric(28,8),
   add column if not exists otherfordispatchbasequantity numeric(28,8), add column if not exists producefordispatchbasequantity numeric(28,8);
+alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);
+alter table st_rdadjust add column if not exists ismergedflow smallint, add column if not exists sourcevouchercode varchar(200),
+  add column if not exists rdrecordcode varchar(200);
+create table if not exists aa_dr_member (id varchar(36) primary key);
+alter table re_retail add column if not exists idmember varchar(36);

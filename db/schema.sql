@@ -1255,3 +1255,10 @@ alter table st_rdadjust add column if not exists ismergedflow smallint, add colu
   add column if not exists rdrecordcode varchar(200);
 create table if not exists aa_dr_member (id varchar(36) primary key);
 alter table re_retail add column if not exists idmember varchar(36);
+-- (088 MenuBP.FindListWithAll, ConvertData) the menus shown in the designer's menu trees, with their account type, number,
+-- subsystem and rights control flag
+alter table eap_menu add column if not exists visibility int default 1;
+alter table eap_menu add column if not exists accounttype int;
+alter table eap_menu add column if not exists autoid int;
+alter table eap_menu add column if not exists subid varchar(50);
+alter table eap_menu add column if not exists iscontrol boolean;

@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.ReportModel
         // FieldName, Title, CanDisplay, Display, Format, OutputValue, Style, DataType, TotalSum: from ReportTableCol.
         /// <summary>How the column sums (the column solution's own kind, not the saved column's 0/1 flag).</summary>
         public new AggregateType CanSum { get; set; }
-        public List<ReportTableColumnInfo> Childs { get; set; }
+        public List<ReportTableColumnInfo> Childs { get; set; } = new List<ReportTableColumnInfo>();
         public string id { get; set; }
         public string SelectFieldName { get; set; }
         public bool IsMain { get; set; }

@@ -1262,3 +1262,9 @@ alter table eap_menu add column if not exists accounttype int;
 alter table eap_menu add column if not exists autoid int;
 alter table eap_menu add column if not exists subid varchar(50);
 alter table eap_menu add column if not exists iscontrol boolean;
+-- (096 StockAgeRpt) a user's age brackets of the stock-age report
+create table if not exists st_ageanalysisrptset (id varchar(36) primary key, userid varchar(36), reportname varchar(100), days int);
+alter table aa_inventory add column if not exists latestcost numeric(28,8);
+alter table aa_inventory add column if not exists valuetype varchar(36);
+alter table st_rdrecord add column if not exists ismergedflow smallint default 0;
+alter table st_subsidiarybook add column if not exists backvoucher smallint default 0, add column if not exists code varchar(50);

@@ -6,7 +6,7 @@
 // top 100 percent -> nothing, a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
-// (SQL Server sorts nulls as the lowest values).
+// (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -50,6 +50,13 @@ namespace Ufida.T.EAP.Dal.Common
             if (string.IsNullOrEmpty(sql))
                 return sql;
             List<Tok> toks = Tokenize(sql);
+            for (int i = 0; i < toks.Count; i++)
+            {
+                if (toks[i].Kind == Kind.Word && toks[i].Text.Length > 63)
+                    toks[i].Text = ShortName(toks[i].Text);
+                else if (toks[i].Kind == Kind.Str && toks[i].Text.Length > 65 && IsOther(toks, Prev(toks, i), "(") && IsWord(toks, Prev(toks, Prev(toks, i)), "object_id"))
+                    toks[i].Text = "'" + ShortName(toks[i].Text.Substring(1, toks[i].Text.Length - 2)) + "'";
+            }
             Identities(toks);
             SelectAliases(toks);
             DateItems(toks);
@@ -265,6 +272,17 @@ namespace Ufida.T.EAP.Dal.Common
                 string condition = string.Concat(toks.GetRange(Next(toks, i), condEnd - Next(toks, i) + 1).Select(x => x.Text));
                 toks.RemoveRange(i, end - i + 1);
                 toks.Insert(i, new Tok(Kind.Other, "do $$begin if " + condition + " then " + statements + "; end if; end$$;"));
+            }
+        }
+
+        /// <summary>A name longer than PostgreSQL keeps (63 characters; SQL Server's go to 128, as a work table named after its report
+        /// and user): its first 50 characters and a hash of the whole, so that two such names stay apart.</summary>
+        private static string ShortName(string name)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(name.ToLowerInvariant()));
+                return name.Substring(0, 50) + "_" + BitConverter.ToString(hash, 0, 6).Replace("-", string.Empty).ToLowerInvariant();
             }
         }
 

@@ -1250,11 +1250,6 @@ alter table st_currentstock add column if not exists onwaybasequantity numeric(2
   add column if not exists saledeliverybasequantity numeric(28,8), add column if not exists forsaledispatchbasequantity numeric(28,8),
   add column if not exists materialforsendbasequantity numeric(28,8), add column if not exists transfordispatchbasequantity numeric(28,8),
   add column if not exists otherfordispatchbasequantity numeric(28,8), add column if not exists producefordispatchbasequantity numeric(28,8);
-alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);
-alter table st_rdadjust add column if not exists ismergedflow smallint, add column if not exists sourcevouchercode varchar(200),
-  add column if not exists rdrecordcode varchar(200);
-create table if not exists aa_dr_member (id varchar(36) primary key);
-alter table re_retail add column if not exists idmember varchar(36);
 -- (088 MenuBP.FindListWithAll, ConvertData) the menus shown in the designer's menu trees, with their account type, number,
 -- subsystem and rights control flag
 alter table eap_menu add column if not exists visibility int default 1;
@@ -1262,9 +1257,21 @@ alter table eap_menu add column if not exists accounttype int;
 alter table eap_menu add column if not exists autoid int;
 alter table eap_menu add column if not exists subid varchar(50);
 alter table eap_menu add column if not exists iscontrol boolean;
--- (096 StockAgeRpt) a user's age brackets of the stock-age report
+-- (092, 093, 096 reports) the ledger, retail and stock-age columns and tables the reports read: a user's age brackets
+-- (st_ageanalysisrptset), the receipt and dispatch styles (aa_rdstyle)
+alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);
+alter table st_rdadjust add column if not exists ismergedflow smallint, add column if not exists sourcevouchercode varchar(200),
+  add column if not exists rdrecordcode varchar(200);
+create table if not exists aa_dr_member (id varchar(36) primary key);
+alter table re_retail add column if not exists idmember varchar(36);
 create table if not exists st_ageanalysisrptset (id varchar(36) primary key, userid varchar(36), reportname varchar(100), days int);
 alter table aa_inventory add column if not exists latestcost numeric(28,8);
 alter table aa_inventory add column if not exists valuetype varchar(36);
 alter table st_rdrecord add column if not exists ismergedflow smallint default 0;
 alter table st_subsidiarybook add column if not exists backvoucher smallint default 0, add column if not exists code varchar(50);
+alter table st_rdrecord_b add column if not exists idsourcevouchertypebymergedflow varchar(36), add column if not exists idbusitypebymergedflow varchar(36);
+alter table st_rdrecord add column if not exists createdtime timestamp;
+create table if not exists aa_rdstyle (id varchar(36) primary key);
+alter table aa_rdstyle add column if not exists code varchar(50), add column if not exists name varchar(200);
+alter table aa_busitype add column if not exists name varchar(200);
+alter table st_rdrecord_b add column if not exists sourcevoucherid varchar(36), add column if not exists sourcevouchercode varchar(50);

@@ -109,6 +109,8 @@ end$$;
 -- isnull(number, '') takes '' as 0, as SQL Server converts it
 create or replace function isnull(a bigint, b text) returns bigint
   language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::bigint end)$$;
+create or replace function isnull(a smallint, b text) returns smallint
+  language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::smallint end)$$;
 create or replace function isnull(a int, b text) returns int
   language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::int end)$$;
 create or replace function isnull(a numeric, b text) returns numeric

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -131,6 +132,29 @@ namespace StockReports.Tests
             DataTable rows = ReportJobTests.Rows(result, "true");
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(4m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
+        }
+
+        [Fact]
+        public void StockSummaryReadsTheLedgerThroughItsAccountReportOverTheWorkTable()
+        {
+            string code = "L" + Id().Substring(0, 8), item = Item(code);
+            Sql("insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2031' || lpad(m::text, 2, '0'), 2031, m, make_date(2031, m, 1),"
+                + " make_date(2031, m, 1) + interval '1 month - 1 day' from generate_series(1, 12) m where not exists (select 1 from sm_period where currentyear = 2031 and currentperiod = m);"
+                + "insert into eap_accinformation(name,value) values ('Stock','1') on conflict (name) do update set value='1';"
+                + "delete from sm_accinformation where sysid='SM' and name='Stock'; insert into sm_accinformation(sysid,name,value) values ('SM','Stock','2031-01-01')");
+            foreach (var line in new[] { new { Period = 1, In = 7m, Out = 0m }, new { Period = 3, In = 5m, Out = 0m }, new { Period = 3, In = 0m, Out = 2m }, new { Period = 5, In = 100m, Out = 0m } })
+                Sql("insert into st_subsidiarybook(id,idinventory,idwarehouse,idbaseunit,voucherdate,accountyear,accountperiod,inquantity,outquantity) values"
+                    + " (@p0,@p1,'u9','u9',make_date(2031,@p2,10),2031,@p2,@p3,@p4)", Id(), item, line.Period, line.In, line.Out);
+            var context = Query("ST_RDSInventoryTotalRpt", "Period", code, new ReportTableColumnInfo { FieldName = "InventoryCode", SelectFieldName = "Inventory.Code" },
+                Sum("BeginBaseQuantity"), Sum("ArrivalBaseQuantity"), Sum("DispatchBaseQuantity"));
+            context.SearchPlanInfo.SearchPlanItems["Period"].BeginValue = context.SearchPlanInfo.SearchPlanItems["Period"].EndValue = "2031.3";
+
+            // the opening of March and its movements are staged per period, then summed from the work table by the columns' names
+            ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(context);
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(new[] { 7m, 5m, 2m }, new[] { "beginbasequantity", "arrivalbasequantity", "dispatchbasequantity" }.Select(c => Convert.ToDecimal(rows.Rows[0][c])));
         }
 
         [Fact]

@@ -49,6 +49,16 @@ namespace StockReports.Tests
                 Sql("insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity) values (@p0,@p1,@p2,'u9','u9','u9',@p3,@p3)", Id(), id, item, quantity);
         }
 
+        /// <summary>The report's tables in its metadata, as the IDE's report card saves them: the stock lines, their voucher and item.</summary>
+        private static void StockLineTables(string reportName)
+        {
+            Sql("delete from eap_reportrelationentity where reportname=@p0;"
+                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
+                + " (@p1,@p0,'RDRecord_b','ST_RDRecord_b',1,'from','',''),"
+                + " (@p2,@p0,'RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
+                + " (@p3,@p0,'Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", reportName, Id(), Id(), Id());
+        }
+
         private static ReportQueryContext Query(string reportName, string dateField, string code, params ReportTableColumnInfo[] columns)
         {
             var plan = new SearchPlanInfo();
@@ -95,11 +105,7 @@ namespace StockReports.Tests
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 5m, 3m);
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-05-10", item, 100m);
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 40m);
-            Sql("delete from eap_reportrelationentity where reportname='ST_PurchaseReceiveSumRpt';"
-                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
-                + " (@p0,'ST_PurchaseReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
-                + " (@p1,'ST_PurchaseReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
-                + " (@p2,'ST_PurchaseReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+            StockLineTables("ST_PurchaseReceiveSumRpt");
 
             // the report drops and fills its staging table and the work table (if exists ... begin truncate ... drop ... end,
             // select rowIndex=Identity(int,1,1),* into ...)
@@ -164,11 +170,7 @@ namespace StockReports.Tests
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 5m, 3m);
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-05-10", item, 100m);
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 40m);
-            Sql("delete from eap_reportrelationentity where reportname='ST_ProductReceiveSumRpt';"
-                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
-                + " (@p0,'ST_ProductReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
-                + " (@p1,'ST_ProductReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
-                + " (@p2,'ST_ProductReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+            StockLineTables("ST_ProductReceiveSumRpt");
 
             // its own SQL names the voucher type as '{GUID}'
             ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(

@@ -1309,3 +1309,5 @@ create table if not exists aa_rdstyle (id varchar(36) primary key);
 alter table aa_rdstyle add column if not exists code varchar(50), add column if not exists name varchar(200);
 alter table aa_busitype add column if not exists name varchar(200);
 alter table st_rdrecord_b add column if not exists sourcevoucherid varchar(36), add column if not exists sourcevouchercode varchar(50);
+-- the entity property of a search item (094 SaleOrderRankRpt marks the user-defined items of its search as the system's)
+alter table eap_searchitem_ext add column if not exists dtoprop varchar(200);

@@ -161,6 +161,11 @@ namespace SalesReports.Tests
             Assert.Contains("NullReferenceException", browser.Text(stock, "{}", "SetDTOSessionNull"));
             Assert.Contains("reportTable", browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_CurrentStockRpt&SessionName=tst"));
             Assert.Equal("null", browser.Text(stock, "{}", "SetDTOSessionNull"));
+            // and a change the call makes to the page's solution is kept with the solution
+            Solution("ST_RDSSummaryRpt", new string[0][]);
+            Assert.Contains("reportTable", browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_RDSSummaryRpt"));
+            browser.Text("ajaxpro/Ufida.T.ST.Report.LANVAVIA.RDSSummaryRpt,Ufida.T.ST.Report.LANVAVIA.ashx", "{}", "SetSpecialReportColumn");
+            Assert.Contains("ReportColumnClick", (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select userdefined from eap_reportsolution where name = 'ST_RDSSummaryRpt'"));
         }
 
         [Fact]

@@ -8,6 +8,7 @@ namespace Ufida.T.BAP.Base.Report
     {
         public string DbTempTableName { get; set; }
         public int RowCount { get; set; }
-        public UserDefinedInfo UserDefinedInfo { get; set; }
+        /// <summary>The flags the report hands its page (none set: empty).</summary>
+        public UserDefinedInfo UserDefinedInfo { get; set; } = new UserDefinedInfo();
     }
 }

@@ -9,7 +9,7 @@ insert into eap_enum (id, name, title) values
 ('MenuType', 'MenuType', '菜单类型'), ('ArchType', 'ArchType', '档案类型'), ('ReportType', 'ReportType', '报表类型'),
 ('RptCopyFromType', 'RptCopyFromType', '报表数据源类型'), ('DisplaysStyles', 'DisplaysStyles', '显示方式'),
 ('NegativeFormat', 'NegativeFormat', '负数格式'), ('078E6AF3-105B-476D-8E08-8B8114EF3524', 'SubSystem', '子系统'),
-('ViewParameterCode', 'ViewParameterCode', '视图参数'), ('VoucherType', 'VoucherType', '单据类型'), ('VoucherState', 'VoucherState', '单据状态')
+('ViewParameterCode', 'ParameterType', '视图参数'), ('VoucherType', 'VoucherType', '单据类型'), ('VoucherState', 'VoucherState', '单据状态')
 on conflict do nothing;
 insert into eap_enumitem (id, idenum, code, name) values
 ('01654e9d-e169-4172-96f6-d8516e245084', 'MenuType', '1', '档案'), ('MenuType2', 'MenuType', '2', '单据'),
@@ -19,12 +19,21 @@ insert into eap_enumitem (id, idenum, code, name) values
 ('ReportType1', 'ReportType', '1', '表格'), ('RptCopyFromType1', 'RptCopyFromType', '1', '单据'), ('RptCopyFromType2', 'RptCopyFromType', '2', 'SQL'),
 ('DisplaysStyles1', 'DisplaysStyles', '1', '表格式显示'), ('NegativeFormat4', 'NegativeFormat', '4', '红字 -加()'),
 ('VoucherType1', 'VoucherType', '1', '普通单据'), ('VoucherState0', 'VoucherState', '0', '未审'), ('VoucherState1', 'VoucherState', '1', '已审'), ('SubSystemIDE', '078E6AF3-105B-476D-8E08-8B8114EF3524', 'IDE', '开发平台'),
-('9CB1E186-281E-4122-A215-C879A9A98D7C', 'ViewParameterCode', 'columnsetName', '列设置方案'),
-('5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'ViewParameterCode', 'searchName', '查询方案'),
-('2459037C-69CC-40EA-8C36-91D3CCA74E78', 'ViewParameterCode', 'templateName', '单据模板'),
-('188EA9AF-F1F1-4E41-8BFD-5EED2D978A98', 'ViewParameterCode', 'DTOName', '实体名称'),
-('3EFED776-EBCD-4AF9-BA94-680865E283A7', 'ViewParameterCode', 'dtoName', '列表实体')
+('9CB1E186-281E-4122-A215-C879A9A98D7C', 'ViewParameterCode', 'columnsetName', 'columnsetName'),
+('5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'ViewParameterCode', 'searchName', 'searchName'),
+('2459037C-69CC-40EA-8C36-91D3CCA74E78', 'ViewParameterCode', 'templateName', 'templateName'),
+('188EA9AF-F1F1-4E41-8BFD-5EED2D978A98', 'ViewParameterCode', 'DTOName', 'DTOName'),
+('3EFED776-EBCD-4AF9-BA94-680865E283A7', 'ViewParameterCode', 'VoucherDTOName', 'VoucherDTOName'),
+('PT-ArchType', 'ViewParameterCode', 'ArchType', 'ArchType'), ('PT-ListDTOName', 'ViewParameterCode', 'ListDTOName', 'ListDTOName'),
+('PT-TreeDTOName', 'ViewParameterCode', 'TreeDTOName', 'TreeDTOName'), ('PT-TreeParentField', 'ViewParameterCode', 'TreeParentField', 'TreeParentField'),
+('PT-ListRelaField', 'ViewParameterCode', 'ListRelaField', 'ListRelaField'),
+('PT-LeftClassMenuCode', 'ViewParameterCode', 'LeftClassMenuCode', 'LeftClassMenuCode'),
+('PT-LeftClassMenuCode2', 'ViewParameterCode', 'LeftClassMenuCode2', 'LeftClassMenuCode2'),
+('PT-LeftClassArchWithBtn', 'ViewParameterCode', 'LeftClassArchWithBtn', 'LeftClassArchWithBtn')
 on conflict do nothing;
+-- (the view parameters are named as the view sets' items: the copy of a view set finds them by name)
+update eap_enum set name = 'ParameterType' where id = 'ViewParameterCode';
+update eap_enumitem set name = code where idenum = 'ViewParameterCode';
 insert into eap_viewmodule (id, code, name) values
 ('302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D', 'baseInfoList', '档案列表'), ('F006534E-B234-4B03-9C4B-0200543C0A98', 'openListView', '平铺列表'),
 ('3A776A05-C253-4AFE-94D2-600F33D38FB9', 'baseInfoCard', '档案卡片'), ('1647DD4E-E4D2-4B19-874D-2E853619E9A0', 'search', '查询'),

@@ -29,7 +29,8 @@ public class DesignerCardTests
         ReportCardTests.Post(new VoucherEditController(), "Save", new { dto });
 
         var back = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "Load", new { ID = dto.ID }).Data;
-        Assert.Equal("编码", back.Tabs.Single().LabelControls.Single().Title);
+        Assert.Equal("head", back.Tabs.Single().Name);
+        Assert.Equal("编码", back.LabelControls.Single().Title);
         Assert.Equal("数量", back.Tables.Single().Columns.Single().Title);
         dto.ID = null;
         Assert.Throws<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto }));
@@ -93,6 +94,6 @@ public class DesignerCardTests
             ParameterCode = new Ufida.T.EAP.Domains.EnumItem { Id = "2459037C-69CC-40EA-8C36-91D3CCA74E78" } });
         ReportCardTests.Post(new ViewSetEditController(), "Save", new { dto = view });
         var back = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
-        Assert.Equal("单据模板", back.ViewSetItemDTOs.Single().ParameterCode.Name);
+        Assert.Equal("templateName", back.ViewSetItemDTOs.Single().ParameterCode.Name);
     }
 }

@@ -81,4 +81,30 @@ public class ReportCardTests
         Assert.Empty(new Ufida.T.IDE.BP.ReportTemplateBP().FindList("*", "name='IdeRptDel" + run + "'"));
         Assert.Null(new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRptDel" + run));
     }
+
+    [Fact]
+    public void ColumnCardAddsAColumnToItsSolutionAndAGroupItemIsCopiedToThePlansOfItsSearch()
+    {
+        var solution = (ReportSolution)Post(new ReportSolutionEditController(), "New", new { NodeValue = "root" }).Data;
+        solution.Name = "RptCols" + run;
+        Post(new ReportSolutionEditController(), "Save", new { dto = solution });
+        var col = (ReportTableCol)Post(new ReportTableColEditController(), "New", new { NodeValue = "root" }).Data;
+        col.FieldName = "Amount";
+        col.Title = "金额";
+        col.Ideap_reportsolution = solution.ID;
+        Post(new ReportTableColEditController(), "Save", new { dto = col });
+        Assert.Equal("金额", ((ReportSolution)Post(new ReportSolutionEditController(), "Load", new { ID = solution.ID }).Data).TableCols.Single().Title);
+
+        var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        session.addParamenter("p0", "RptCols" + run);
+        session.addParamenter("p1", "P1" + run);
+        session.addParamenter("p2", "P2" + run);
+        session.executeNonQuery("insert into eap_searchplaninfo_ext (id, searchname, planname) values (@p1, @p0, 'mine'), (@p2, @p0, 'public')");
+        var group = (Ufida.T.EAP.QueryExt.DTO.GroupItemInfo)Post(new GroupItemInfoEditController(), "New", new { NodeValue = "root" }).Data;
+        group.ColumnName = "Amount";
+        group.FieldName = "Amount";
+        group.PlanID = "P1" + run;
+        Post(new GroupItemInfoEditController(), "Save", new { dto = group });
+        Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_searchplanitemgroupinfo_ext", "planid='P2" + run + "' and columnname='Amount'"));
+    }
 }

@@ -77,4 +77,24 @@ public class WizardTests
         Assert.Empty(views.FindList("", "idmenu='" + menuId + "'"));
         Assert.Null(((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizDel" + run + "DTO"));
     }
+
+    [Fact]
+    public void CopyingAnArchiveMakesANewEntityWithTheOriginalsProperties()
+    {
+        MenuInfoDTO original = NewFunction("CO" + run, "1", "IdeWizOrig" + run);
+        original.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
+        var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
+        int count = 0;
+        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='CO" + run + "'", 0);
+
+        MenuInfoDTO copy = NewFunction("CC" + run, "1", "IdeWizCopy" + run);
+        copy.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        copy.SetDynamicFieldValue("idcopyoriginal", voucher.ID.ToString());
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
+
+        var dict = (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService));
+        Assert.Equal(dict.getDtoByName("IdeWizOrig" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n),
+            dict.getDtoByName("IdeWizCopy" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n));
+    }
 }

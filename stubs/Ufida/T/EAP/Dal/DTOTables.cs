@@ -45,7 +45,7 @@ namespace Ufida.T.EAP.Dal
             { "ReportRelationEntityDTO", "eap_reportrelationentity" }, { "ReportField", "eap_reportfield" },
             { "ReportFilterItemDTO", "eap_reportfilteritem" }, { "ReportMatrixItemDTO", "eap_reportmatrixitem" },
             { "ExportMDSolutionDTO", "eap_exportmdsolution" }, { "ExportMDSolutionItemDTO", "eap_exportmdsolutionitem" },
-            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" }, { "Eap_EnumDTO", "eap_enum" },
+            { "GroupItemInfo", "eap_searchplanitemgroupinfo_ext" }, { "Eap_EnumDTO", "eap_enum" }, { "SearchPlanInfo", "eap_searchplaninfo_ext" },
             // 082 retail archives (members and their levels, member batches, stores, partners, bank accounts) and 009 barcodes
             { "MemberTypeDTO", "aa_dr_membertype" }, { "MemberDTO", "aa_member" }, { "MemberBatchAddDTO", "aa_dr_memberbatchadd" },
             { "StoreDTO", "aa_dr_store" }, { "PartnerDTO", "aa_partner" }, { "BankAccountDTO", "aa_bankaccount" },
@@ -57,7 +57,7 @@ namespace Ufida.T.EAP.Dal
         {
             // voucher templates: tabs, fields and grids of a voucher, columns of a grid
             { "VoucherInfo.Tabs", "VoucherID" }, { "VoucherInfo.LabelControls", "VoucherID" }, { "VoucherInfo.Tables", "VoucherID" },
-            { "TableInfo.Columns", "TableID" }, { "TabInfo.LabelControls", "TabID" }, { "TabInfo.WebControls", "TabID" },
+            { "TableInfo.Columns", "TableID" },
             { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
             { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },

@@ -89,11 +89,13 @@ public class ReportCardTests
         solution.Name = "RptCols" + run;
         Post(new ReportSolutionEditController(), "Save", new { dto = solution });
         var col = (ReportTableCol)Post(new ReportTableColEditController(), "New", new { NodeValue = "root" }).Data;
-        col.FieldName = "Amount";
+        col.FieldName = "Amount" + run;
         col.Title = "金额";
         col.Ideap_reportsolution = solution.ID;
         Post(new ReportTableColEditController(), "Save", new { dto = col });
         Assert.Equal("金额", ((ReportSolution)Post(new ReportSolutionEditController(), "Load", new { ID = solution.ID }).Data).TableCols.Single().Title);
+        col.ID = null;
+        Assert.Equal("栏目名称已存在，请重新输入!", Assert.ThrowsAny<Exception>(() => Post(new ReportTableColEditController(), "Save", new { dto = col })).Message);
 
         var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
         session.addParamenter("p0", "RptCols" + run);
@@ -101,10 +103,10 @@ public class ReportCardTests
         session.addParamenter("p2", "P2" + run);
         session.executeNonQuery("insert into eap_searchplaninfo_ext (id, searchname, planname) values (@p1, @p0, 'mine'), (@p2, @p0, 'public')");
         var group = (Ufida.T.EAP.QueryExt.DTO.GroupItemInfo)Post(new GroupItemInfoEditController(), "New", new { NodeValue = "root" }).Data;
-        group.ColumnName = "Amount";
-        group.FieldName = "Amount";
+        group.ColumnName = "Amount" + run;
+        group.FieldName = "Amount" + run;
         group.PlanID = "P1" + run;
         Post(new GroupItemInfoEditController(), "Save", new { dto = group });
-        Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_searchplanitemgroupinfo_ext", "planid='P2" + run + "' and columnname='Amount'"));
+        Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_searchplanitemgroupinfo_ext", "planid='P2" + run + "' and columnname='Amount" + run + "'"));
     }
 }

@@ -30,9 +30,11 @@ public class WizardTests
     }
 
     [Fact]
-    public void NewArchiveMakesItsMenuEntityTableAndViews()
+    public void NewArchiveMakesItsMenuEntityTableAndViewsAndNeedsAnEntityCode()
     {
-        MenuInfoDTO dto = NewFunction("A" + run, "1", "IdeWizArch" + run);
+        MenuInfoDTO dto = NewFunction("A" + run, "1", "");
+        Assert.Equal("实体编码不能为空", Assert.ThrowsAny<Exception>(() => ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto })).Message);
+        dto.SetDynamicFieldValue("entitycode", "IdeWizArch" + run);
         dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
         ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
 
@@ -93,6 +95,9 @@ public class WizardTests
         copy.SetDynamicFieldValue("idcopyoriginal", voucher.ID.ToString());
         ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
 
+        var wizard = new CreateNewEditController();
+        Assert.Contains(wizard.GetCopyOriginals("1"), o => (string)o.GetValue(0) == voucher.ID.ToString() && (string)o.GetValue(2) == "功能CO" + run);
+        Assert.Equal("SA_IdeWizOrig" + run + "1Rpt", wizard.GetReportName(voucher.ID.ToString(), 1, "SA"));
         var dict = (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService));
         Assert.Equal(dict.getDtoByName("IdeWizOrig" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n),
             dict.getDtoByName("IdeWizCopy" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n));

@@ -65,7 +65,7 @@ public class ReportCardTests
         dto.Name = "RptSame" + run;
         dto.Title = "RptSame" + run;
         var refused = Assert.ThrowsAny<Exception>(() => Post(new ReportTemplateEditController(), "Save", new { dto }));
-        Assert.Equal("报表标题与名称不能相同！", (refused.InnerException ?? refused).Message);
+        Assert.Equal("报表标题与名称不能相同！", refused.Message);
 
         var wizard = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
         wizard.Code = "RD" + run;

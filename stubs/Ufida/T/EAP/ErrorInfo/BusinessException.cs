@@ -1,4 +1,5 @@
-// Stand-in for the platform's business-rule exception (Ufida.T.EAP.ErrorInfo.BusinessException): a resource code and the object it is about.
+// Stand-in for the platform's business-rule exception (Ufida.T.EAP.ErrorInfo.BusinessException): a resource code and the object it is about;
+// one made with no message of its own tells that of the exception it wraps (the rules' BusinessException("", new Exception(text))).
 using System;
 
 namespace Ufida.T.EAP.ErrorInfo
@@ -22,6 +23,11 @@ namespace Ufida.T.EAP.ErrorInfo
 
         public BusinessException(string message, Exception innerException) : base(message, innerException)
         {
+        }
+
+        public override string Message
+        {
+            get { return string.IsNullOrEmpty(base.Message) && InnerException != null ? InnerException.Message : base.Message; }
         }
 
         public string ErrorCode { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in for the platform's report page (the page behind BAPView/ReportBasic.aspx and BAPView/ReportWithSimpleSearch.aspx):
 // it takes ReportName and the drill-down's link parameters, finds the report's page controller and the factory that runs it
 // (ReportClasses; a report only the metadata defines runs as MetadataReportQuery), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
-// panel of the report's plan, the header items, the rows with their drill-down links, a total row and the footer items. A search
+// panel of the report's plan as the report's search dialog sets its filters, the header items, the rows with their drill-down links, a total row and the footer items. A search
 // posted from the panel becomes the user's current plan of the report's search.
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ using Ufida.T.BAP.Base;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.Base.Util;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.SearchControl;
 using Ufida.T.EAP.Report.Model;
 using Ufida.T.EAP.ReportModel;
 using UrlInfo = Ufida.T.BAP.Web.Util.UrlInfo;
@@ -108,7 +109,7 @@ namespace Ufida.T.BAP.Web.Report
         {
             TReportControllerContext context = Controller.Context;
             report.Controls.Add(new LiteralControl("<h2>" + Encode(context.ReportName) + "</h2>"));
-            Controller.SearchControl.Controls.Add(new LiteralControl(SearchPanel(context.SearchPlanInfo)));
+            Controller.SearchControl.Controls.Add(new LiteralControl(SearchPanel(Controller.SearchManager, SearchDialog(context))));
             report.Controls.Add(Controller.SearchControl);
             var html = new StringBuilder();
             foreach (var item in context.ReportHelper.Instance.TableHeader_UserDef)
@@ -146,19 +147,58 @@ namespace Ufida.T.BAP.Web.Report
             report.Controls.Add(new LiteralControl(html.ToString()));
         }
 
-        /// <summary>The plan's items, each with its title and value (and the end of a range), and the search button.</summary>
-        private static string SearchPanel(SearchPlanInfo plan)
+        /// <summary>The report's search dialog (the class named after the report with "Search"), run over the page's search; null when
+        /// the report has none.</summary>
+        private TReportSearchViewBase SearchDialog(TReportControllerContext context)
+        {
+            Type type = ReportClasses.Find(context.ReportName + "Search", t => typeof(TReportSearchViewBase).IsAssignableFrom(t));
+            if (type == null)
+                return null;
+            var dialog = (TReportSearchViewBase)Activator.CreateInstance(type, true);
+            dialog.Personalize(Controller.SearchManager, new TReportSearchControllerContext { ReportName = context.ReportName, SearchName = context.SearchName, UserID = context.UserID });
+            return dialog;
+        }
+
+        /// <summary>The search's filters, each with its title and value (and the end of a range) as the dialog leaves them (hidden,
+        /// read-only, its client handlers), and the search button.</summary>
+        private static string SearchPanel(SearchManager search, TReportSearchViewBase dialog)
         {
             var html = new StringBuilder("<div id=\"searchPanel\">");
-            foreach (SearchPlanItem item in plan.SearchPlanItems)
+            foreach (FilterControl filter in search.SearchControl.FilterControls)
             {
+                SearchPlanItem item = filter.PlanItem;
+                if (!filter.Visible || (filter.BeginControl != null && !filter.BeginControl.Visible))
+                    continue;
                 string title = item.SearchItem == null ? item.FieldName : item.SearchItem.FieldTitle ?? item.FieldName;
-                html.Append("<label>" + Encode(title) + " <input name=\"sp:" + Encode(item.FieldName) + "\" value=\"" + Encode(item.BeginValue) + "\" />");
-                if (item.SearchItem != null && item.SearchItem.IsBetween)
-                    html.Append(" - <input name=\"sp:" + Encode(item.FieldName) + ":end\" value=\"" + Encode(item.EndValue) + "\" />");
+                html.Append("<label>" + Encode(title) + " " + Input("sp:" + item.FieldName, filter.BeginControl, item.BeginValue, true));
+                if (filter.EndControl != null)
+                    html.Append(" - " + Input("sp:" + item.FieldName + ":end", filter.EndControl, item.EndValue, false));
                 html.Append("</label> ");
             }
-            return html.Append("<input type=\"submit\" name=\"__SEARCH\" value=\"查询\" /></div>").ToString();
+            bool enabled = dialog == null || (dialog.SearchButton.Enabled && dialog.SearchButton.Visible && dialog.BtnPanel.Enabled);
+            return html.Append("<input type=\"submit\" name=\"__SEARCH\" value=\"查询\"" + (enabled ? "" : " disabled=\"disabled\"") + " /></div>").ToString();
+        }
+
+        /// <summary>A filter's input: its editor's value (a check box as a box), read-only as the editor is, with the editor's client handlers.</summary>
+        private static string Input(string name, Control editor, string value, bool begin)
+        {
+            var edit = editor as Ufida.T.EAP.WebControls.EditControl;
+            var text = editor as TextBox;
+            var box = editor as CheckBox;
+            var web = editor as System.Web.UI.WebControls.WebControl;
+            if (begin && edit != null && edit.Value != null)
+                value = Convert.ToString(edit.Value, CultureInfo.InvariantCulture);
+            if (begin && text != null)
+                value = text.Text;
+            bool readOnly = (edit != null && edit.ReadOnly) || (text != null && text.ReadOnly) || (web != null && !web.Enabled);
+            var html = new StringBuilder("<input name=\"" + Encode(name) + "\"");
+            html.Append(box != null ? " type=\"checkbox\" value=\"1\"" + (box.Checked ? " checked=\"checked\"" : "") : " value=\"" + Encode(value) + "\"");
+            if (readOnly)
+                html.Append(box != null ? " disabled=\"disabled\"" : " readonly=\"readonly\"");
+            if (web != null)
+                foreach (string key in web.Attributes.Keys)
+                    html.Append(" " + Encode(key) + "=\"" + Encode(web.Attributes[key]) + "\"");
+            return html.Append(" />").ToString();
         }
 
         /// <summary>Whether the column shows: as the page set it for the user or the solution, else as the solution keeps it.</summary>

@@ -127,7 +127,7 @@ namespace Ufida.T.BAP.Web.Report
                 for (int i = 0; i < columns.Count; i++)
                 {
                     object value = ValueOf(row, columns[i].FieldName);
-                    if ((columns[i].TotalSum || columns[i].CanSum == AggregateType.Sum) && value is IConvertible && value != DBNull.Value && !(value is string))
+                    if (Summed(context, columns[i]) && value is IConvertible && value != DBNull.Value && !(value is string))
                         totals[i] = (totals[i] ?? 0m) + Convert.ToDecimal(value, CultureInfo.InvariantCulture);
                     string text = Format(value, columns[i].Format), link = string.IsNullOrEmpty(columns[i].Linkurl) ? null : Link(row, columns[i]);
                     html.Append("<td>" + (link == null ? text : "<a href=\"" + Encode(link) + "\">" + text + "</a>") + "</td>");
@@ -211,6 +211,16 @@ namespace Ufida.T.BAP.Web.Report
             if (context.ReportSolution.ID != null && context.ReportService.SolutionColumns.TryGetValue(context.ReportSolution.ID, out set) && set.TryGetValue(column.FieldName, out shown))
                 return shown;
             return column.Display;
+        }
+
+        /// <summary>Whether the total row sums the column: as the page set it for the user, else as the solution keeps it.</summary>
+        private static bool Summed(TReportControllerContext context, ReportTableColumnInfo column)
+        {
+            Dictionary<string, bool> set;
+            bool summed;
+            if (context.ReportService.UserTotalSums.TryGetValue(context.ReportName + "|" + context.UserID, out set) && set.TryGetValue(column.FieldName, out summed))
+                return summed;
+            return column.TotalSum || column.CanSum == AggregateType.Sum;
         }
 
         /// <summary>The row's value of a column: the field's name after its alias, or with its alias ("Alias_Column") where two

@@ -189,7 +189,7 @@ namespace Ufida.T.BAP.Web.Report
         /// <summary>
         /// Runs the report page the way the platform's report page does: PreLoad, Init, the view's states, the search steps, InitPage
         /// and InitColumn, the report through its factory (with the page's filter context and user-defined info), the report
-        /// parameters and model hooks, Render; a changed solution is saved. The controller stays in the session for the page's
+        /// parameters and model hooks, the toolbar's action the page posted (__ACTION, to OperateEntry), Render; a changed solution is saved. The controller stays in the session for the page's
         /// ajax calls.
         /// </summary>
         public void Execute(TReportControllerContext context, IReportQuery factory, ReportSearchType searchType)
@@ -216,6 +216,9 @@ namespace Ufida.T.BAP.Web.Report
             AddAndSetReportParameterDefine();
             AddDelegateMethodToReportHelper();
             InitReportControl();
+            string action = Request == null ? null : Request.Form["__ACTION"];
+            if (!string.IsNullOrEmpty(action))
+                OperateEntry(UIPage, new ActionEventArgs(action));
             Render();
             if (ReportSolutionChange)
                 Context.ReportService.EditReportSolution(Context.ReportSolution);

@@ -1,6 +1,7 @@
 // Stand-in for the platform's report solution service as a report page uses it (Ufida.T.BAP.Web.Report.TReportService):
-// which columns show, per solution or per user, kept in memory with the page's context; a solution the page changed is saved
+// which columns show and are summed, per solution or per user, kept in memory while the site runs; a solution the page changed is saved
 // where the report metadata keeps it (eap_reportsolution, eap_reporttablecol, eap_searchplanitemgroupinfo_ext).
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Ufida.T.EAP.ReportModel;
 
@@ -21,11 +22,14 @@ namespace Ufida.T.BAP.Web.Report
                 sums[column] = totalSum;
         }
         /// <summary>"report|user" -> (column -> summed in the total row).</summary>
-        public Dictionary<string, Dictionary<string, bool>> UserTotalSums = new Dictionary<string, Dictionary<string, bool>>();
+        public ConcurrentDictionary<string, Dictionary<string, bool>> UserTotalSums = KeptUserTotalSums;
         /// <summary>Solution id -> (column "name" -> shown).</summary>
-        public Dictionary<string, Dictionary<string, bool>> SolutionColumns = new Dictionary<string, Dictionary<string, bool>>();
+        public ConcurrentDictionary<string, Dictionary<string, bool>> SolutionColumns = KeptSolutionColumns;
         /// <summary>"report|user" -> (column -> shown).</summary>
-        public Dictionary<string, Dictionary<string, bool>> UserColumns = new Dictionary<string, Dictionary<string, bool>>();
+        public ConcurrentDictionary<string, Dictionary<string, bool>> UserColumns = KeptUserColumns;
+
+        private static readonly ConcurrentDictionary<string, Dictionary<string, bool>> KeptUserTotalSums = new ConcurrentDictionary<string, Dictionary<string, bool>>(),
+            KeptSolutionColumns = new ConcurrentDictionary<string, Dictionary<string, bool>>(), KeptUserColumns = new ConcurrentDictionary<string, Dictionary<string, bool>>();
 
         public void SetCanDisplayForTableCol(string solutionId, Dictionary<string, bool> columns)
         {

@@ -650,3 +650,18 @@ create table if not exists eap_searchplanitemgroupinfo_ext (id varchar(36) prima
   refdtoprop varchar(200), cancolumngroup smallint, canrowgroup smallint, columngroup smallint, rowgroup smallint, isfixed smallint,
   begingrouplevel int, endgrouplevel int, datefieldgrpstyle int, datefieldgrpstyletext varchar(100), grpfieldtype int, isgroup smallint,
   ishorizontal smallint, ishorizontallayout smallint, ismutilevelgroup smallint, isstaticgroup smallint, issum smallint, issystem smallint);
+-- (i12: 064 SMSTemplate, 055 vouchermanualsendrule) message templates of a message object (ISMSTemplate), the fields development set
+-- up for the messages of a DTO (getDTODevelopFields), and the associations of a voucher type's messages (IMessageAssociateInfo)
+create table if not exists sm_smstemplate (id varchar(36) primary key, code varchar(100), name varchar(100), messageobject varchar(100),
+  selectfields text, subjecttitle varchar(1000), subjectvalue varchar(1000), bodytitle varchar(1000), sendnum int default -1, messagetype varchar(36));
+create table if not exists sm_dtodevelopfield (dtoname varchar(100), fieldname varchar(100));
+create table if not exists sm_messageassociateinfo (id varchar(36) primary key, code varchar(100), name varchar(100), messageobject varchar(100),
+  associatetype varchar(36), associatefield varchar(200), associateselectfield varchar(200));
+-- (i12: 062 UserDefineItems) the definitions of the user-defined fields: a DTO's own (dtoname), or public ones (ispublic, by head
+-- or body type); the columns of UserDefineItemInfo
+create table if not exists eap_userdefineitem (id varchar(36) primary key, dtoname varchar(100), fieldname varchar(100), type int,
+  ispublic smallint default 0, title varchar(200), originaltitle varchar(200), fieldtype varchar(50), isdecimal smallint, precision int,
+  defaultvalue varchar(200), valuefrom varchar(50), expression varchar(500), expressiontips varchar(500), userprompt varchar(500),
+  maxlength int, enumname varchar(100), refdtoname varchar(100), reflinkfield varchar(100), refshowfield varchar(100),
+  tabpagename varchar(100), voucherids varchar(1000), vouchernames varchar(1000), visible smallint default 1, allownone smallint default 1,
+  editreadonly smallint default 0, recordvalue smallint default 0);

@@ -14,7 +14,7 @@
 <asp:CustomValidator ID="CustomValidator1" runat="server" />
 <asp:Label ID="lblDetailSend" runat="server" /><input id="chkIsAll" type="checkbox" runat="server" /><asp:Label ID="lblDetailAll" runat="server" />
 <asp:Label ID="lblDetailSendPre" runat="server" /><asp:TextBox ID="txtDetailCount" runat="server" /><asp:Label ID="lblDetailSendUnit" runat="server" />
-<asp:Label ID="lblDetailNumTip" runat="server" />
+<asp:Label ID="lblDetailNumTip" runat="server" /><asp:Label ID="lblShow" runat="server" />
 <asp:Button ID="btnOK" runat="server" OnClick="btnOK_Click" /><input id="btnCancel" type="button" runat="server" />
 </form>
 </body>

@@ -11,7 +11,7 @@ namespace Smart.Web.UI.WebControls
             Visible = true;
         }
 
-        public SmartGridColumn(string dataField, string caption)
+        public SmartGridColumn(string dataField, string caption) : this()
         {
             DataField = dataField;
             Caption = caption;

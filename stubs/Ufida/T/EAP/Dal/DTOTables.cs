@@ -19,6 +19,8 @@ namespace Ufida.T.EAP.Dal
     {
         private static readonly Dictionary<string, string> tables = new Dictionary<string, string>
         {
+            // message templates and the message associations of voucher types (064, 055)
+            { "SMSTemplateDTO", "sm_smstemplate" }, { "MessageAssociateInfoDTO", "sm_messageassociateinfo" },
             // 098 formulas (periods, ledger keywords, currencies, auxiliary items and the archives they name)
             { "PeriodDTO", "sm_period" }, { "KeyWordDTO", "gl_keyword" }, { "CurrencyDTO", "aa_currency" },
             { "AuxiliaryAccountingDTO", "eap_auxiliaryaccounting" }, { "DepartmentDTO", "aa_department" }, { "PersonDTO", "aa_person" },

@@ -1,4 +1,5 @@
-// Stand-in for the platform's voucher design service: the free items are the rows of eap_freeitem.
+// Stand-in for the platform's voucher design service: the free items are the rows of eap_freeitem; the card designer's saves
+// write the voucher template tables (eap_vouchertab, eap_vouchercontrols, eap_vouchertable, eap_vouchertablecolumn).
 using System;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.SystemObject;
@@ -16,20 +17,38 @@ namespace Ufida.T.EAP.Interface
             return length == null ? null : new FreeItemInfo { Name = name, MaxLength = Convert.ToInt32(length) };
         }
 
-        // The card designer's saves (010): the stand-in keeps no voucher templates, so they are refused.
+        /// <summary>Writes the tab and the fields given (the card designer's save of a tab, 010).</summary>
         public void UpdateVoucherInfo(TabInfo tabInfo, System.Collections.Generic.List<LabelControlInfo> labelControls)
         {
-            throw new NotSupportedException("IVoucherDesignService.UpdateVoucherInfo is not in the stand-in");
+            Update(tabInfo, labelControls);
         }
 
+        /// <summary>Writes the grid and the columns given.</summary>
         public void UpdateVoucherInfo(TableInfo tableInfo, System.Collections.Generic.List<TableColumnInfo> columns)
         {
-            throw new NotSupportedException("IVoucherDesignService.UpdateVoucherInfo is not in the stand-in");
+            Update(tableInfo, columns);
         }
 
+        /// <summary>Gives the title to the fields and grid columns of that DTO property on every template of the DTO.</summary>
         public void AllUpdateTitleAndVisable(string dtoProp, string dtoName, string voucherName, string title)
         {
-            throw new NotSupportedException("IVoucherDesignService.AllUpdateTitleAndVisable is not in the stand-in");
+            foreach (string table in new[] { "eap_vouchercontrols", "eap_vouchertablecolumn" })
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("title", title);
+                session.addParamenter("prop", dtoProp);
+                session.addParamenter("dto", dtoName);
+                session.executeNonQuery("update " + table + " set title = @title where dtoprop = @prop and voucherid in (select id from eap_voucher where dtoname = @dto)");
+            }
+        }
+
+        private static void Update<T>(Ufida.T.EAP.Domains.DTO part, System.Collections.Generic.IEnumerable<T> children) where T : Ufida.T.EAP.Domains.DTO
+        {
+            var persister = new Ufida.T.EAP.Domains.NewDTOPersister();
+            persister.Update(part);
+            foreach (T child in children)
+                if (child != null)
+                    persister.Update(child);
         }
     }
 }

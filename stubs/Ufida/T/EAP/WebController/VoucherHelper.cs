@@ -27,38 +27,34 @@ namespace Ufida.T.EAP.WebController
         }
 
         private Ufida.T.EAP.SystemObject.VoucherInfo voucher;
-        private bool voucherRead;
 
-        /// <summary>The voucher's layout, read when first asked for (a page adjusts its fields before LoadVoucher lays them out).</summary>
+        /// <summary>The voucher's layout: the one the page sets, else read when first asked for (a page adjusts its fields before
+        /// LoadVoucher lays them out).</summary>
         public Ufida.T.EAP.SystemObject.VoucherInfo Voucher
         {
             get
             {
                 if (voucher == null)
-                {
                     voucher = ReadVoucher();
-                    voucherRead = true;
-                }
                 return voucher;
             }
-            set
-            {
-                voucher = value;
-                voucherRead = false;
-            }
+            set { voucher = value; }
         }
 
         /// <summary>The template of the voucher (IVoucherService), an empty one when there is none.</summary>
         private Ufida.T.EAP.SystemObject.VoucherInfo ReadVoucher()
         {
-            return getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            return Service.getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+        }
+
+        private static Ufida.T.EAP.Interface.IVoucherService Service
+        {
+            get { return (Ufida.T.EAP.Interface.IVoucherService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)); }
         }
 
         public void LoadVoucher()
         {
-            if (!voucherRead)
-                Voucher = ReadVoucher();
-            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in voucher.LabelControls)
+            foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in Voucher.LabelControls)
                 container.Controls.Add(new System.Web.UI.WebControls.TextBox { ID = label.Name });
         }
 
@@ -93,10 +89,14 @@ namespace Ufida.T.EAP.WebController
             return dto;
         }
 
-        /// <summary>The voucher template of that name (IVoucherService); the second argument names no cache here.</summary>
+        /// <summary>The voucher template of that name (IVoucherService); one that has none is an error. The second argument names no
+        /// cache here.</summary>
         public static Ufida.T.EAP.SystemObject.VoucherInfo getVoucherInfo(string voucherName, string cacheKey = null)
         {
-            return ((Ufida.T.EAP.Interface.IVoucherService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService))).getVoucherInfo(voucherName);
+            Ufida.T.EAP.SystemObject.VoucherInfo found = Service.getVoucherInfo(voucherName);
+            if (found == null)
+                throw new Ufida.T.EAP.ErrorInfo.BusinessException("No voucher template is named '" + voucherName + "'");
+            return found;
         }
 
         /// <summary>Drops the cached template of the voucher: no template is cached here.</summary>
@@ -135,26 +135,56 @@ namespace Ufida.T.EAP.WebController
             this.dtoType = dtoType;
         }
 
-        /// <summary>Lays the voucher template of that name out in the voucher control: an edit box a head field, a grid a table with a
-        /// column a table column.</summary>
+        /// <summary>Lays the voucher template of that name out in the voucher control: a control of its type a head field, a grid a table
+        /// with a column a table column.</summary>
         public void LoadVoucher(string voucherName)
         {
-            Voucher = webVoucher.Voucher = getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
+            Voucher = webVoucher.Voucher = Service.getVoucherInfo(voucherName) ?? new Ufida.T.EAP.SystemObject.VoucherInfo { Name = voucherName };
             foreach (Ufida.T.EAP.SystemObject.LabelControlInfo label in Voucher.LabelControls)
             {
-                var box = new Ufida.T.EAP.WebControls.EditControl { ID = label.Name };
-                webVoucher.LabelControls.Add(new Ufida.T.EAP.WebControls.LabelControl { ID = label.Name, ctlControl = box });
-                webVoucher.Controls.Add(box);
+                System.Web.UI.WebControls.WebControl control = NewControl(label.ControlType);
+                control.ID = label.Name;
+                webVoucher.LabelControls.Add(new Ufida.T.EAP.WebControls.LabelControl { ID = label.Name, ctlControl = control });
+                webVoucher.Controls.Add(control);
             }
             foreach (Ufida.T.EAP.SystemObject.TableInfo table in Voucher.Tables)
             {
                 var grid = new Ufida.T.EAP.WebControls.Grid.TongGrid { ID = table.Name };
                 foreach (Ufida.T.EAP.SystemObject.TableColumnInfo column in table.Columns)
-                    grid.Columns.Add(new Ufida.T.EAP.WebControls.Grid.TongColumn(column.Name, column.Name) { ColumnName = column.Name });
+                {
+                    Ufida.T.EAP.WebControls.Grid.TongColumn gridColumn = NewColumn(column.ColumnType, column.Name, column.Title);
+                    gridColumn.ColumnName = column.Name;
+                    gridColumn.Visible = column.Visible;
+                    gridColumn.ReadOnly = column.ReadOnly;
+                    grid.Columns.Add(gridColumn);
+                }
                 webVoucher.Grids.Add(grid);
                 webVoucher.Controls.Add(grid);
             }
         }
+        /// <summary>The control of the field's control type: the platform's edit control of that name (RefComboBox, NumTextBox, ...), a
+        /// check box or radio button, else a plain edit box.</summary>
+        private static System.Web.UI.WebControls.WebControl NewControl(string controlType)
+        {
+            Type type = string.IsNullOrEmpty(controlType) ? null : typeof(Ufida.T.EAP.WebControls.EditControl).Assembly.GetType("Ufida.T.EAP.WebControls." + controlType);
+            if (type == null || !typeof(Ufida.T.EAP.WebControls.EditControl).IsAssignableFrom(type))
+                type = string.IsNullOrEmpty(controlType) ? null : typeof(System.Web.UI.WebControls.CheckBox).Assembly.GetType("System.Web.UI.WebControls." + controlType);
+            if (type == null || !typeof(System.Web.UI.WebControls.CheckBox).IsAssignableFrom(type))
+                type = typeof(Ufida.T.EAP.WebControls.EditControl);
+            return (System.Web.UI.WebControls.WebControl)Activator.CreateInstance(type);
+        }
+
+        /// <summary>The grid column of the column type (TextBox: TextBoxColumn, RefComboBox: RefComboColumn, ...), else a plain one.</summary>
+        private static Ufida.T.EAP.WebControls.Grid.TongColumn NewColumn(string columnType, string name, string title)
+        {
+            Type type = null;
+            foreach (string typeName in string.IsNullOrEmpty(columnType) ? new string[0] : new[] { columnType, columnType.Replace("Box", "") })
+                type = type ?? typeof(Ufida.T.EAP.WebControls.Grid.TongColumn).Assembly.GetType("Ufida.T.EAP.WebControls.Grid." + typeName + "Column");
+            if (type == null || !typeof(Ufida.T.EAP.WebControls.Grid.TongColumn).IsAssignableFrom(type))
+                type = typeof(Ufida.T.EAP.WebControls.Grid.TongColumn);
+            return (Ufida.T.EAP.WebControls.Grid.TongColumn)Activator.CreateInstance(type, name, title);
+        }
+
         /// <summary>Drops all cached voucher templates: no template is cached here.</summary>
         public static void Refresh()
         {

@@ -1,11 +1,12 @@
 // Stand-in for the platform's editing control (Ufida.T.EAP.WebControls.EditControl): the value, text and code it holds
-// and the client script hooks and restrictions the page sets on it.
+// and the client script hooks and restrictions the page sets on it. As an input it renders its name, value and read-only
+// state, and takes the value posted back under its name.
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace Ufida.T.EAP.WebControls
 {
-    public class EditControl : WebControl
+    public class EditControl : WebControl, IPostBackDataHandler
     {
         /// <summary>The client function run when the reference button is clicked.</summary>
         public string OnRefClicked { get; set; }
@@ -34,5 +35,29 @@ namespace Ufida.T.EAP.WebControls
         public string DropDownWhere { get; set; }
         /// <summary>The enumeration items the drop-down offers.</summary>
         public Ufida.T.EAP.Domains.EnumItem[] EnumItems { get; set; }
+
+        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            if (postCollection[postDataKey] == null)
+                return false;
+            Value = postCollection[postDataKey];
+            return true;
+        }
+
+        public void RaisePostDataChangedEvent()
+        {
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (TagKey != HtmlTextWriterTag.Input)
+                return;
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, System.Convert.ToString(Value));
+            if (ReadOnly)
+                writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");
+        }
     }
 }

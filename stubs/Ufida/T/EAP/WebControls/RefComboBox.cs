@@ -1,28 +1,16 @@
 // Stand-in for the platform's reference combo box (Ufida.T.EAP.WebControls.RefComboBox): a text input whose reference settings go to
-// the page as attributes, for the client script that drives it; its value is the text posted back.
+// the page as attributes, for the client script that drives it; its value is the text posted back (as any EditControl's).
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace Ufida.T.EAP.WebControls
 {
-    public class RefComboBox : EditControl, IPostBackDataHandler
+    public class RefComboBox : EditControl
     {
         public new string Value
         {
             get { return System.Convert.ToString(base.Value); }
             set { base.Value = value; }
-        }
-
-        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
-        {
-            if (postCollection[postDataKey] == null)
-                return false;
-            base.Value = postCollection[postDataKey];
-            return true;
-        }
-
-        public void RaisePostDataChangedEvent()
-        {
         }
 
         /// <summary>The client script that sets the control up; the platform's client library is not here, so there is none.</summary>
@@ -72,9 +60,6 @@ namespace Ufida.T.EAP.WebControls
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             base.AddAttributesToRender(writer);
-            writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
-            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
-            writer.AddAttribute(HtmlTextWriterAttribute.Value, Value);
             writer.AddAttribute("refDataSource", RefDataSource);
             writer.AddAttribute("refObject", RefObject);
             writer.AddAttribute("dropDownPanelID", DropDownPanelID);

@@ -1,5 +1,6 @@
 // Stand-in for the platform's voucher page control (Ufida.T.EAP.Voucher.WebComponent.WebVoucher): the head fields, the
-// head and body tab strips and the grids a voucher template is rendered into.
+// head and body tab strips and the grids a voucher template is rendered into; the client functions the page names go to the
+// page as its attributes.
 using System.Collections.Generic;
 using Ufida.T.EAP.WebControls;
 using Ufida.T.EAP.WebControls.Grid;
@@ -37,6 +38,15 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         public Ufida.T.EAP.WebControls.EditControl getLabelControlByID(string name)
         {
             return getLabelControl(name);
+        }
+
+        protected override void AddAttributesToRender(System.Web.UI.HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!string.IsNullOrEmpty(AfterLoadVoucherClientEvent))
+                writer.AddAttribute("afterLoadVoucher", AfterLoadVoucherClientEvent);
+            if (!string.IsNullOrEmpty(OnRefChanged))
+                writer.AddAttribute("onRefChanged", OnRefChanged);
         }
     }
 }

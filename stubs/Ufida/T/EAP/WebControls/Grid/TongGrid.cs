@@ -1,4 +1,6 @@
-// Stand-in for the platform's grid control (Ufida.T.EAP.WebControls.Grid.TongGrid): the third-party grid (SmartGrid) under the platform's name.
+// Stand-in for the platform's grid control (Ufida.T.EAP.WebControls.Grid.TongGrid): the third-party grid (SmartGrid) under the platform's name,
+// with a header row of its visible columns (caption, and the field in "field") before the rows, and the client function to call once
+// it has loaded in "afterLoadGrid".
 namespace Ufida.T.EAP.WebControls.Grid
 {
     public class TongGrid : Smart.Web.UI.WebControls.SmartGrid
@@ -117,5 +119,22 @@ namespace Ufida.T.EAP.WebControls.Grid
         public string OnRefClick { get; set; }
         public string OnComboClick { get; set; }
         public string BeforeCellEdit { get; set; }
+
+        protected override void AddAttributesToRender(System.Web.UI.HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!string.IsNullOrEmpty(AfterLoadGrid))
+                writer.AddAttribute("afterLoadGrid", AfterLoadGrid);
+        }
+
+        protected override void RenderContents(System.Web.UI.HtmlTextWriter writer)
+        {
+            writer.Write("<table><tr>");
+            foreach (Smart.Web.UI.WebControls.SmartGridColumn column in Columns)
+                if (column.Visible)
+                    writer.Write("<th field=\"" + System.Web.HttpUtility.HtmlAttributeEncode(column.DataField) + "\">" + System.Web.HttpUtility.HtmlEncode(column.Caption) + "</th>");
+            writer.Write("</tr></table>");
+            base.RenderContents(writer);
+        }
     }
 }

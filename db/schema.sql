@@ -665,3 +665,8 @@ create table if not exists eap_userdefineitem (id varchar(36) primary key, dtona
   maxlength int, enumname varchar(100), refdtoname varchar(100), reflinkfield varchar(100), refshowfield varchar(100),
   tabpagename varchar(100), voucherids varchar(1000), vouchernames varchar(1000), visible smallint default 1, allownone smallint default 1,
   editreadonly smallint default 0, recordvalue smallint default 0);
+-- (i12: 055 vouchermanualsendrule GetSendTime) the enumeration items the code names by id: when a voucher's message is sent (on
+-- save, on audit, in the approval workflow)
+insert into eap_enumitem (id, code, name) values ('94F00FC8-BCB7-438F-8EA9-39C0B43C757F', 'Save', '保存时'),
+  ('0BAD080E-7013-4933-9B21-02A27E7EB6A2', 'Audit', '审核时'), ('A2CF2332-FD60-4F9B-ACB8-E0CE3CB4145C', 'WF', '审批流')
+  on conflict (id) do nothing;

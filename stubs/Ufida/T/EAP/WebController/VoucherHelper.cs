@@ -166,12 +166,13 @@ namespace Ufida.T.EAP.WebController
         /// check box or radio button, else a plain edit box.</summary>
         private static System.Web.UI.WebControls.WebControl NewControl(string controlType)
         {
-            Type type = string.IsNullOrEmpty(controlType) ? null : typeof(Ufida.T.EAP.WebControls.EditControl).Assembly.GetType("Ufida.T.EAP.WebControls." + controlType);
-            if (type == null || !typeof(Ufida.T.EAP.WebControls.EditControl).IsAssignableFrom(type))
-                type = string.IsNullOrEmpty(controlType) ? null : typeof(System.Web.UI.WebControls.CheckBox).Assembly.GetType("System.Web.UI.WebControls." + controlType);
-            if (type == null || !typeof(System.Web.UI.WebControls.CheckBox).IsAssignableFrom(type))
-                type = typeof(Ufida.T.EAP.WebControls.EditControl);
-            return (System.Web.UI.WebControls.WebControl)Activator.CreateInstance(type);
+            Type edit = typeof(Ufida.T.EAP.WebControls.EditControl).Assembly.GetType("Ufida.T.EAP.WebControls." + controlType);
+            Type check = typeof(System.Web.UI.WebControls.CheckBox).Assembly.GetType("System.Web.UI.WebControls." + controlType);
+            if (edit != null && typeof(Ufida.T.EAP.WebControls.EditControl).IsAssignableFrom(edit))
+                return (System.Web.UI.WebControls.WebControl)Activator.CreateInstance(edit);
+            if (check != null && typeof(System.Web.UI.WebControls.CheckBox).IsAssignableFrom(check))
+                return (System.Web.UI.WebControls.WebControl)Activator.CreateInstance(check);
+            return new Ufida.T.EAP.WebControls.EditControl();
         }
 
         /// <summary>The grid column of the column type (TextBox: TextBoxColumn, RefComboBox: RefComboColumn, ...), else a plain one.</summary>

@@ -99,6 +99,9 @@ namespace Ufida.T.EAP.VoucherDesign.Interface
         {
             foreach (UserDefineItemInfo item in items)
             {
+                // the page sends the field by its name alone: the name tells public from own and number from text
+                item.IsPublic = item.FieldName.StartsWith("pub", StringComparison.OrdinalIgnoreCase);
+                item.IsDecimal = item.FieldName.IndexOf("decm", StringComparison.OrdinalIgnoreCase) >= 0;
                 if (!paired)
                     Keep(item, dtoName);
                 if (item.Type == 1)

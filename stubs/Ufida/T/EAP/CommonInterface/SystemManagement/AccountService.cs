@@ -74,8 +74,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public bool IsCarryPerioded(string versionType, int accountNum)
         {
             Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
-            session.addParamenter("@num", accountNum);
-            return session.getCount("eap_account", "cast(ltrim(code, '0') as int) = @num and state = '1'") > 0;
+            session.addParamenter("@num", accountNum.ToString());
+            return session.getCount("eap_account", "ltrim(code, '0') = @num and state = '1'") > 0;
         }
 
         public bool CheckIfExistAccount(string accountNum)
@@ -115,10 +115,10 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             session.executeNonQuery("delete from eap_account where lower(id) = lower(@id)");
         }
 
-        /// <summary>An account set's own SQL Server database is not to be had here: every account shares the PostgreSQL database.</summary>
+        /// <summary>Drops the account set's own database (never the system database).</summary>
         public void DeleteAccountDB(string dsName)
         {
-            throw new System.NotSupportedException("account databases are SQL Server databases, not available here");
+            Ufida.T.EAP.Account.Interface.BackService.DropDatabase(dsName);
         }
 
         /// <summary>The cloud services are not had here: no account is bound.</summary>

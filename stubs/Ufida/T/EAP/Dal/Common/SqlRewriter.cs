@@ -4,7 +4,9 @@
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
 // top 100 percent -> nothing, a group by or order by with nothing after it -> nothing, and a statement
-// if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it under that condition.
+// if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it under that condition,
+// the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last (SQL Server sorts nulls
+// as the lowest values).
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -130,6 +132,14 @@ namespace Ufida.T.EAP.Dal.Common
                         // CREATE TABLE ... ON [PRIMARY]: the filegroup, which PostgreSQL has not
                         toks.RemoveRange(i, Next(toks, i) - i + 1);
                         toks.Insert(i, new Tok(Kind.Space, " "));
+                    }
+                    else if (word == "desc" && !IsWord(toks, Next(toks, i), "nulls"))
+                    {
+                        t.Text += " nulls last";
+                    }
+                    else if (word == "notnull")
+                    {
+                        t.Text = "\"notnull\"";
                     }
                     else if (word == "convert" && IsOther(toks, Next(toks, i), "("))
                     {

@@ -1260,3 +1260,12 @@ create table if not exists eap_userdefineitem (id varchar(36) primary key, dtona
 insert into eap_enumitem (id, code, name) values ('94F00FC8-BCB7-438F-8EA9-39C0B43C757F', 'Save', '保存时'),
   ('0BAD080E-7013-4933-9B21-02A27E7EB6A2', 'Audit', '审核时'), ('A2CF2332-FD60-4F9B-ACB8-E0CE3CB4145C', 'WF', '审批流')
   on conflict (id) do nothing;
+-- (i12: 055 vouchermanualsendrule) the voucher message rules (IVoucherMessageRule): a rule, its send times and its other receivers,
+-- the columns of their DTOs
+create table if not exists sm_vouchermessagerule (id varchar(36) primary key, code varchar(100), name varchar(200), associatereceiver varchar(1000),
+  sms smallint, mail smallint, internalmessage smallint, sns smallint, searchwhere text, messagetype varchar(36), idmessageobject varchar(100),
+  template varchar(100), category varchar(36), iduser varchar(36), priority varchar(36), sendtime varchar(36), idsmstemplatedto varchar(36));
+create table if not exists sm_vouchermessagesendtime (id varchar(36) primary key, idsm_vouchermessagerule varchar(36), sendtime varchar(36));
+create table if not exists sm_messagereceivers (id varchar(36) primary key, idmessagerule varchar(36), email varchar(200), phone varchar(50),
+  department varchar(100), idpersondto varchar(36), personcode varchar(50), personname varchar(100), iduserdto varchar(36),
+  useraccount varchar(50), username varchar(100), messagetype varchar(36), idmember varchar(36));

@@ -24,7 +24,7 @@ namespace Pages3.Tests
                 + " insert into eap_vouchertable (id, voucherid, name, title, dtoname, tabletype, parentfieldname) values (@p4, @p0, 'Lines', 'Lines', 'TstLineDTO', 'Table', 'Lines');"
                 + " insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, fieldtype, title, colindex, showsysfield) values"
                 + " (@p5, @p4, @p0, 'Qty', 'Qty', 'Decimal', 'Quantity', 1, 1), (@p6, @p4, @p0, 'Price', 'Price', 'Decimal', 'Price', 2, 1);"
-                + " delete from sm_vouchertype where id = 'tst-vt'; insert into sm_vouchertype (id, name, vouchername) values ('tst-vt', 'Order', 'TstOrder')",
+                + " delete from sm_vouchertype where id = 'tst-vt'; insert into sm_vouchertype (id, name, vouchername, displayorder) values ('tst-vt', 'Order', 'TstOrder', 0)",
                 Prefix + "00", Prefix + "01", Prefix + "02", Prefix + "03", Prefix + "04", Prefix + "05", Prefix + "06");
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));

@@ -20,8 +20,10 @@ namespace Ufida.T.EAP.Dal
     {
         private static readonly Dictionary<string, string> tables = new Dictionary<string, string>
         {
-            // message templates and the message associations of voucher types (064, 055)
+            // message templates, the message associations of voucher types, voucher message rules (064, 055)
             { "SMSTemplateDTO", "sm_smstemplate" }, { "MessageAssociateInfoDTO", "sm_messageassociateinfo" },
+            { "VoucherMessageRuleDTO", "sm_vouchermessagerule" }, { "VoucherMessageSendTimeDTO", "sm_vouchermessagesendtime" },
+            { "MessageReceiversDTO", "sm_messagereceivers" },
             // 098 formulas (periods, ledger keywords, currencies, auxiliary items and the archives they name)
             { "PeriodDTO", "sm_period" }, { "KeyWordDTO", "gl_keyword" }, { "CurrencyDTO", "aa_currency" },
             { "AuxiliaryAccountingDTO", "eap_auxiliaryaccounting" }, { "DepartmentDTO", "aa_department" }, { "PersonDTO", "aa_person" },
@@ -60,6 +62,7 @@ namespace Ufida.T.EAP.Dal
             // voucher templates: tabs, fields and grids of a voucher, columns of a grid
             { "VoucherInfo.Tabs", "VoucherID" }, { "VoucherInfo.LabelControls", "VoucherID" }, { "VoucherInfo.Tables", "VoucherID" },
             { "TableInfo.Columns", "TableID" },
+            { "VoucherMessageRuleDTO.VoucherMessageSendTimeDTOs", "IdSM_VoucherMessageRule" }, { "VoucherMessageRuleDTO.MessageReceiversDTOs", "IdmessageRule" },
             { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
             { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },
             { "ViewModuleDTO.ViewParameterDTOs", "ParentID" }, { "MenuTreeRelationDTO.FunctionAuthDTOs", "IdEap_MenuTreeRelation" },

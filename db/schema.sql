@@ -1004,7 +1004,7 @@ alter table st_assemdetachvoucher_b add column if not exists idassemdetachvouche
 create table if not exists st_assistantdatabook (id varchar(36) primary key);
 alter table st_assistantdatabook add column if not exists idinventory varchar(36),
   add column if not exists idwarehouse varchar(36), add column if not exists idvouchertypeflowunite varchar(36),
-  add column if not exists orderno varchar(200), add column if not exists invoucherid varchar(200),
+  add column if not exists orderno bigint, add column if not exists invoucherid varchar(200),
   add column if not exists invoucherdetailid varchar(200), add column if not exists vouchercodeflowunite varchar(200),
   add column if not exists voucherdate timestamp, add column if not exists inquantity numeric(28,8),
   add column if not exists batch varchar(200), add column if not exists expirydate timestamp,
@@ -1013,7 +1013,7 @@ alter table st_assistantdatabook add column if not exists idinventory varchar(36
   add column if not exists freeitem4 varchar(200), add column if not exists freeitem5 varchar(200),
   add column if not exists freeitem6 varchar(200), add column if not exists freeitem7 varchar(200),
   add column if not exists freeitem8 varchar(200), add column if not exists freeitem9 varchar(200),
-  add column if not exists iscarriedforwardin smallint, add column if not exists vouchercode varchar(200),
+  add column if not exists iscarriedforwardin smallint default 0, add column if not exists vouchercode varchar(200),
   add column if not exists purchasesettledetailid varchar(200), add column if not exists inprice numeric(28,8),
   add column if not exists price numeric(28,8), add column if not exists accountdate timestamp,
   add column if not exists outquantity numeric(28,8), add column if not exists inamount numeric(28,8),
@@ -1095,7 +1095,7 @@ alter table st_rdrecord add column if not exists voucherdate timestamp,
   add column if not exists pubuserdefdecm1 numeric(28,8), add column if not exists pubuserdefdecm2 numeric(28,8),
   add column if not exists pubuserdefdecm3 numeric(28,8), add column if not exists pubuserdefdecm4 numeric(28,8),
   add column if not exists pubuserdefdecm5 numeric(28,8), add column if not exists pubuserdefdecm6 numeric(28,8),
-  add column if not exists beforeupgrade varchar(200), add column if not exists iscarriedforwardin smallint,
+  add column if not exists beforeupgrade varchar(200), add column if not exists iscarriedforwardin smallint default 0,
   add column if not exists iddepartment varchar(36), add column if not exists idclerk varchar(36),
   add column if not exists idrdstyle varchar(36);
 alter table st_rdrecord_b add column if not exists idsourcevouchertype varchar(36),
@@ -1149,7 +1149,7 @@ alter table st_subsidiarybook add column if not exists idinventory varchar(36),
   add column if not exists accountyear int, add column if not exists inquantity numeric(28,8),
   add column if not exists outquantity numeric(28,8), add column if not exists insubquantity numeric(28,8),
   add column if not exists outsubquantity numeric(28,8), add column if not exists inamount numeric(28,8),
-  add column if not exists outamount numeric(28,8), add column if not exists orderno varchar(200),
+  add column if not exists outamount numeric(28,8), add column if not exists orderno bigint,
   add column if not exists idvouchertype varchar(36), add column if not exists accountdate timestamp;
 create table if not exists st_transvoucher (id varchar(36) primary key);
 alter table st_transvoucher add column if not exists code varchar(200), add column if not exists voucherdate timestamp,
@@ -1249,6 +1249,13 @@ alter table st_currentstock add column if not exists onwaybasequantity numeric(2
   add column if not exists saledeliverybasequantity numeric(28,8), add column if not exists forsaledispatchbasequantity numeric(28,8),
   add column if not exists materialforsendbasequantity numeric(28,8), add column if not exists transfordispatchbasequantity numeric(28,8),
   add column if not exists otherfordispatchbasequantity numeric(28,8), add column if not exists producefordispatchbasequantity numeric(28,8);
+-- (088 MenuBP.FindListWithAll, ConvertData) the menus shown in the designer's menu trees, with their account type, number,
+-- subsystem and rights control flag
+alter table eap_menu add column if not exists visibility int default 1;
+alter table eap_menu add column if not exists accounttype int;
+alter table eap_menu add column if not exists autoid int;
+alter table eap_menu add column if not exists subid varchar(50);
+alter table eap_menu add column if not exists iscontrol boolean;
 -- (i12: 064 SMSTemplate, 055 vouchermanualsendrule) message templates of a message object (ISMSTemplate), the fields development set
 -- up for the messages of a DTO (getDTODevelopFields), and the associations of a voucher type's messages (IMessageAssociateInfo)
 create table if not exists sm_smstemplate (id varchar(36) primary key, code varchar(100), name varchar(100), messageobject varchar(100),

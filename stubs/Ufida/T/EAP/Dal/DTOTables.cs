@@ -61,7 +61,7 @@ namespace Ufida.T.EAP.Dal
         {
             // voucher templates: tabs, fields and grids of a voucher, columns of a grid
             { "VoucherInfo.Tabs", "VoucherID" }, { "VoucherInfo.LabelControls", "VoucherID" }, { "VoucherInfo.Tables", "VoucherID" },
-            { "TableInfo.Columns", "TableID" },
+            { "TableInfo.Columns", "TableID" }, { "TabInfo.LabelControls", "TabID" }, { "TabInfo.WebControls", "TabID" },
             { "VoucherMessageRuleDTO.VoucherMessageSendTimeDTOs", "IdSM_VoucherMessageRule" }, { "VoucherMessageRuleDTO.MessageReceiversDTOs", "IdmessageRule" },
             { "DTOObjDTO.DTOPropertyDTOs", "IdDTO" }, { "ColumnSetSolutionDTO.ColumnSetDTOs", "SolutionID" },
             { "BusOperationMainDTO.BusOperationDTOs", "Idbusoperationmain" }, { "ViewSetDTO.ViewSetItemDTOs", "IDViewSet" },

@@ -34,7 +34,8 @@ namespace Pages2.Tests
             Assert.Contains("<input id=\"Code\" type=\"text\" name=\"Code\" value=\"\" readonly=\"readonly\" />", page);
             Assert.Contains("name=\"MainUnit\" value=\"\" readonly=\"readonly\" refDataSource", page);
             Assert.Contains("<input id=\"Memo\" type=\"text\" name=\"Memo\" value=\"\" />", page);
-            Assert.Contains("<span id=\"Items\"><table><tr><th field=\"Quantity\">Quantity</th></tr></table>", page);
+            Assert.Contains("<th field=\"FreeItem0\" hidden kind=\"RefComboColumn\"", page);
+            Assert.Contains("<th field=\"Quantity\" kind=\"TextBoxColumn\"", page);
         }
 
         [Fact]

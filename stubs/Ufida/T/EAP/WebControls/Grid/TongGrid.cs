@@ -1,6 +1,5 @@
 // Stand-in for the platform's grid control (Ufida.T.EAP.WebControls.Grid.TongGrid): the third-party grid (SmartGrid) under the platform's name,
-// with a header row of its visible columns (caption, and the field in "field") before the rows, and the client function to call once
-// it has loaded in "afterLoadGrid".
+// with the client function to call once it has loaded in "afterLoadGrid".
 namespace Ufida.T.EAP.WebControls.Grid
 {
     public class TongGrid : Smart.Web.UI.WebControls.SmartGrid
@@ -132,16 +131,6 @@ namespace Ufida.T.EAP.WebControls.Grid
             base.AddAttributesToRender(writer);
             if (!string.IsNullOrEmpty(AfterLoadGrid))
                 writer.AddAttribute("afterLoadGrid", AfterLoadGrid);
-        }
-
-        protected override void RenderContents(System.Web.UI.HtmlTextWriter writer)
-        {
-            writer.Write("<table><tr>");
-            foreach (Smart.Web.UI.WebControls.SmartGridColumn column in Columns)
-                if (column.Visible)
-                    writer.Write("<th field=\"" + System.Web.HttpUtility.HtmlAttributeEncode(column.DataField) + "\">" + System.Web.HttpUtility.HtmlEncode(column.Caption) + "</th>");
-            writer.Write("</tr></table>");
-            base.RenderContents(writer);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -48,6 +49,16 @@ namespace StockReports.Tests
                 Sql("insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity) values (@p0,@p1,@p2,'u9','u9','u9',@p3,@p3)", Id(), id, item, quantity);
         }
 
+        /// <summary>The report's tables in its metadata, as the IDE's report card saves them: the stock lines, their voucher and item.</summary>
+        private static void StockLineTables(string reportName)
+        {
+            Sql("delete from eap_reportrelationentity where reportname=@p0;"
+                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
+                + " (@p1,@p0,'RDRecord_b','ST_RDRecord_b',1,'from','',''),"
+                + " (@p2,@p0,'RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
+                + " (@p3,@p0,'Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", reportName, Id(), Id(), Id());
+        }
+
         private static ReportQueryContext Query(string reportName, string dateField, string code, params ReportTableColumnInfo[] columns)
         {
             var plan = new SearchPlanInfo();
@@ -94,11 +105,7 @@ namespace StockReports.Tests
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 5m, 3m);
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-05-10", item, 100m);
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 40m);
-            Sql("delete from eap_reportrelationentity where reportname='ST_PurchaseReceiveSumRpt';"
-                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
-                + " (@p0,'ST_PurchaseReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
-                + " (@p1,'ST_PurchaseReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
-                + " (@p2,'ST_PurchaseReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+            StockLineTables("ST_PurchaseReceiveSumRpt");
 
             // the report drops and fills its staging table and the work table (if exists ... begin truncate ... drop ... end,
             // select rowIndex=Identity(int,1,1),* into ...)
@@ -134,17 +141,36 @@ namespace StockReports.Tests
         }
 
         [Fact]
+        public void StockSummaryReadsTheLedgerThroughItsAccountReportOverTheWorkTable()
+        {
+            string code = "L" + Id().Substring(0, 8), item = Item(code);
+            Sql("insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2031' || lpad(m::text, 2, '0'), 2031, m, make_date(2031, m, 1),"
+                + " make_date(2031, m, 1) + interval '1 month - 1 day' from generate_series(1, 12) m where not exists (select 1 from sm_period where currentyear = 2031 and currentperiod = m);"
+                + "insert into eap_accinformation(name,value) values ('Stock','1') on conflict (name) do update set value='1';"
+                + "delete from sm_accinformation where sysid='SM' and name='Stock'; insert into sm_accinformation(sysid,name,value) values ('SM','Stock','2031-01-01')");
+            foreach (var line in new[] { new { Period = 1, In = 7m, Out = 0m }, new { Period = 3, In = 5m, Out = 0m }, new { Period = 3, In = 0m, Out = 2m }, new { Period = 5, In = 100m, Out = 0m } })
+                Sql("insert into st_subsidiarybook(id,idinventory,idwarehouse,idbaseunit,voucherdate,accountyear,accountperiod,inquantity,outquantity) values"
+                    + " (@p0,@p1,'u9','u9',make_date(2031,@p2,10),2031,@p2,@p3,@p4)", Id(), item, line.Period, line.In, line.Out);
+            var context = Query("ST_RDSInventoryTotalRpt", "Period", code, new ReportTableColumnInfo { FieldName = "InventoryCode", SelectFieldName = "Inventory.Code" },
+                Sum("BeginBaseQuantity"), Sum("ArrivalBaseQuantity"), Sum("DispatchBaseQuantity"));
+            context.SearchPlanInfo.SearchPlanItems["Period"].BeginValue = context.SearchPlanInfo.SearchPlanItems["Period"].EndValue = "2031.3";
+
+            // the opening of March and its movements are staged per period, then summed from the work table by the columns' names
+            ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(context);
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal(new[] { 7m, 5m, 2m }, new[] { "beginbasequantity", "arrivalbasequantity", "dispatchbasequantity" }.Select(c => Convert.ToDecimal(rows.Rows[0][c])));
+        }
+
+        [Fact]
         public void StockVoucherSumCountsOnlyItsVoucherTypeInTheRange()
         {
             string code = "P" + Id().Substring(0, 8), item = Item(code);
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-03-10", item, 5m, 3m);
             Stock("5BC94E04-28DF-4B00-B809-198E3943BE16", "2031-05-10", item, 100m);
             Stock("9A2C7C5A-A428-4669-AA40-0AA07758241B", "2031-03-10", item, 40m);
-            Sql("delete from eap_reportrelationentity where reportname='ST_ProductReceiveSumRpt';"
-                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
-                + " (@p0,'ST_ProductReceiveSumRpt','RDRecord_b','ST_RDRecord_b',1,'from','',''),"
-                + " (@p1,'ST_ProductReceiveSumRpt','RDRecord','ST_RDRecord',0,'inner join','RDRecord_b.idRDRecordDTO=RDRecord.id','RDRecord_b'),"
-                + " (@p2,'ST_ProductReceiveSumRpt','Inventory','AA_Inventory',0,'inner join','RDRecord_b.idinventory=Inventory.id','RDRecord_b')", Id(), Id(), Id());
+            StockLineTables("ST_ProductReceiveSumRpt");
 
             // its own SQL names the voucher type as '{GUID}'
             ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(

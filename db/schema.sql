@@ -1338,3 +1338,5 @@ create table if not exists sm_vouchermessagesendtime (id varchar(36) primary key
 create table if not exists sm_messagereceivers (id varchar(36) primary key, idmessagerule varchar(36), email varchar(200), phone varchar(50),
   department varchar(100), idpersondto varchar(36), personcode varchar(50), personname varchar(100), iduserdto varchar(36),
   useraccount varchar(50), username varchar(100), messagetype varchar(36), idmember varchar(36));
+-- the entity property of a search item (094 SaleOrderRankRpt marks the user-defined items of its search as the system's)
+alter table eap_searchitem_ext add column if not exists dtoprop varchar(200);

@@ -32,18 +32,19 @@ public class DesignerSiteTests
     }
 
     [Fact]
-    public void WizardsReportIsListedOnTheTemplatePage()
+    public void WizardsReportIsListedOnTheTemplatePageAndOpensOnTheReportPage()
     {
         JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
         dto["Code"] = "RS" + run;
         dto["Name"] = "站点报表" + run;
         dto["DynamicPropertyKeys"] = new JArray("idmenutype", "idreporttype", "idrptcopyfromtype", "reportsql", "reportname");
         dto["DynamicPropertyValues"] = new JArray("D4D0AEC8-0297-4C07-8DA4-6006071008DD", "ReportType1", "RptCopyFromType2",
-            "select code, name from aa_partner", "IdeSiteRpt" + run);
+            "select code, name from aa_partner union all select 'W" + run + "', '站点行'", "IdeSiteRpt" + run);
         Assert.Equal("RS" + run, (string)Action("CreateNewEditController", "Save", new { dto })["Data"]["Code"]);
 
         string list = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList");
         Assert.Contains("\"name\":\"IdeSiteRpt" + run + "\",\"title\":\"站点报表" + run + "\"", list);
+        Assert.Matches("W" + run + @"\s*</td>\s*<td[^>]*>\s*站点行", browser.Text("BAPView/ReportBasic.aspx?ReportName=IdeSiteRpt" + run));
     }
 
     [Fact]

@@ -130,7 +130,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         }
 
         /// <summary>The report's tables as its metadata holds them, as a join map: the main entity (the first by union section)
-        /// is the root; the relation entities of its union section join their RelationEntity.</summary>
+        /// is the root; the relation entities of its union section join their RelationEntity. A report made from a query (the
+        /// designer's wizard keeps it as its template's ReportSql) reads its main entity from that query.</summary>
         public static Dictionary<string, Dictionary<string, string>> GetMetadataJoins(string reportName)
         {
             var map = new Dictionary<string, Dictionary<string, string>>();
@@ -138,9 +139,11 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 return map;
             var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
             session.addParamenter("reportName", reportName);
-            var rows = session.findDataTable("select r.entityname, coalesce(d.tablename, r.dtoname) as tablename, coalesce(r.ismainentity, 0) as ismainentity,"
+            var rows = session.findDataTable("select r.entityname, case when r.ismainentity = 1 and coalesce(t.reportsql, '') <> '' then '(' || t.reportsql || ')'"
+                + " else coalesce(d.tablename, r.dtoname) end as tablename, coalesce(r.ismainentity, 0) as ismainentity,"
                 + " r.jointype, r.joinwhere, r.relationentity, coalesce(r.unionsection, 0) as unionsection from eap_reportrelationentity r"
-                + " left join eap_dto d on d.name = r.dtoname where r.reportname = @reportName order by coalesce(r.ismainentity, 0) desc, coalesce(r.unionsection, 0)");
+                + " left join eap_dto d on d.name = r.dtoname left join eap_reporttemplate t on t.id = r.ideap_reporttemplate"
+                + " where r.reportname = @reportName order by coalesce(r.ismainentity, 0) desc, coalesce(r.unionsection, 0)");
             if (rows.Rows.Count == 0 || Convert.ToInt32(rows.Rows[0]["ismainentity"]) == 0)
                 return map;
             object section = rows.Rows[0]["unionsection"];

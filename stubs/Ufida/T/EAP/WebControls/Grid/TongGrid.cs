@@ -1,4 +1,5 @@
-// Stand-in for the platform's grid control (Ufida.T.EAP.WebControls.Grid.TongGrid): the third-party grid (SmartGrid) under the platform's name.
+// Stand-in for the platform's grid control (Ufida.T.EAP.WebControls.Grid.TongGrid): the third-party grid (SmartGrid) under the platform's name,
+// with the client function to call once it has loaded in "afterLoadGrid".
 namespace Ufida.T.EAP.WebControls.Grid
 {
     public class TongGrid : Smart.Web.UI.WebControls.SmartGrid
@@ -124,5 +125,12 @@ namespace Ufida.T.EAP.WebControls.Grid
         public string OnRefClick { get; set; }
         public string OnComboClick { get; set; }
         public string BeforeCellEdit { get; set; }
+
+        protected override void AddAttributesToRender(System.Web.UI.HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            if (!string.IsNullOrEmpty(AfterLoadGrid))
+                writer.AddAttribute("afterLoadGrid", AfterLoadGrid);
+        }
     }
 }

@@ -1102,18 +1102,6 @@ alter table st_positioninitdetail add column if not exists idpositioninitdto var
   add column if not exists productiondate timestamp, add column if not exists expirydate timestamp,
   add column if not exists voucherdate timestamp, add column if not exists idunit varchar(36),
   add column if not exists idunit2 varchar(36), add column if not exists voucherstate varchar(200);
-create table if not exists st_rdadjust (id varchar(36) primary key);
-alter table st_rdadjust add column if not exists idinventory varchar(36),
-  add column if not exists idpartner varchar(36), add column if not exists idvouchertype varchar(36),
-  add column if not exists idsourcevouchertype varchar(36), add column if not exists idproject varchar(36),
-  add column if not exists voucherstate varchar(200), add column if not exists idbaseunit varchar(36),
-  add column if not exists arrivalbasequantity numeric(28,8),
-  add column if not exists dispatchbasequantity numeric(28,8),
-  add column if not exists arrivalsubquantity numeric(28,8),
-  add column if not exists dispatchsubquantity numeric(28,8), add column if not exists dispatchamount numeric(28,8),
-  add column if not exists arrivalamount numeric(28,8), add column if not exists arrivalprice numeric(28,8),
-  add column if not exists dispatchprice numeric(28,8), add column if not exists createdtime timestamp,
-  add column if not exists voucherdate timestamp;
 alter table st_rdrecord add column if not exists voucherdate timestamp,
   add column if not exists idsourcevouchertype varchar(36), add column if not exists idbusitype varchar(36),
   add column if not exists idmarketingorgan varchar(36), add column if not exists idwarehouse varchar(36),
@@ -1294,8 +1282,6 @@ alter table eap_menu add column if not exists iscontrol boolean;
 -- (092, 093, 096 reports) the ledger, retail and stock-age columns and tables the reports read: a user's age brackets
 -- (st_ageanalysisrptset), the receipt and dispatch styles (aa_rdstyle)
 alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);
-alter table st_rdadjust add column if not exists ismergedflow smallint, add column if not exists sourcevouchercode varchar(200),
-  add column if not exists rdrecordcode varchar(200);
 create table if not exists aa_dr_member (id varchar(36) primary key);
 alter table re_retail add column if not exists idmember varchar(36);
 create table if not exists st_ageanalysisrptset (id varchar(36) primary key, userid varchar(36), reportname varchar(100), days int);
@@ -1309,3 +1295,38 @@ create table if not exists aa_rdstyle (id varchar(36) primary key);
 alter table aa_rdstyle add column if not exists code varchar(50), add column if not exists name varchar(200);
 alter table aa_busitype add column if not exists name varchar(200);
 alter table st_rdrecord_b add column if not exists sourcevoucherid varchar(36), add column if not exists sourcevouchercode varchar(50);
+alter table st_positionadjustvoucher add column if not exists code varchar(50), add column if not exists createdtime timestamp;
+-- (096 RDSRunningAccountRpt) the stock vouchers' lines as the running account reads them, one row a line, in (rddirectionflag 1) or out,
+-- with their item's and warehouse's code and name
+do $$ begin if exists (select 1 from pg_tables where tablename = 'st_rdadjust') then drop table st_rdadjust; end if; end $$;
+alter table st_rdrecord add column if not exists memo varchar(500);
+alter table st_rdrecord_b add column if not exists saleorderid varchar(36), add column if not exists sourcevouchercodebymergedflow varchar(50);
+create or replace view st_rdadjust as
+  select b.id, r.id as idrdrecord, r.code as rdrecordcode, r.code, r.voucherdate, r.idvouchertype, r.voucherstate, r.idpartner, r.iddepartment,
+    r.idclerk, r.idrdstyle, r.idbusitype, r.idmarketingorgan, coalesce(b.idsourcevouchertype, r.idsourcevouchertype) as idsourcevouchertype,
+    r.ismergedflow, r.createdtime, r.memo, b.idinventory, b.idwarehouse, b.idbaseunit, b.idsubunit, b.idproject, b.batch, b.productiondate,
+    b.expirydate, b.invbarcode as inventorybarcode, b.saleordercode, b.saleorderid, b.sourcevoucherid, b.sourcevouchercode,
+    b.sourcevoucherdetailid, b.sourcevouchercodebymergedflow, b.freeitem0, b.freeitem1, b.freeitem2, b.freeitem3, b.freeitem4, b.freeitem5,
+    b.freeitem6, b.freeitem7, b.freeitem8, b.freeitem9,
+    case when r.rddirectionflag = 1 then b.basequantity else 0 end as arrivalbasequantity,
+    case when r.rddirectionflag = 1 then b.subquantity else 0 end as arrivalsubquantity,
+    case when r.rddirectionflag = 1 then b.amount else 0 end as arrivalamount,
+    case when r.rddirectionflag = 1 then b.price else 0 end as arrivalprice,
+    case when r.rddirectionflag = 1 then 0 else b.basequantity end as dispatchbasequantity,
+    case when r.rddirectionflag = 1 then 0 else b.subquantity end as dispatchsubquantity,
+    case when r.rddirectionflag = 1 then 0 else b.amount end as dispatchamount,
+    case when r.rddirectionflag = 1 then 0 else b.price end as dispatchprice,
+    i.code as inventorycode, i.name as inventory, w.code as warehousecode, w.name as warehouse
+  from st_rdrecord_b b join st_rdrecord r on r.id = b.idrdrecorddto left join aa_inventory i on i.id = b.idinventory
+    left join aa_warehouse w on w.id = b.idwarehouse;
+alter table aa_inventory add column if not exists idunitbypurchase varchar(36);
+alter table sa_saleinvoicesourcerelation add column if not exists idsourcevouchertype varchar(36), add column if not exists voucherid varchar(36);
+alter table aa_unit add column if not exists issingleunit smallint;
+alter table arap_receivepayment_b add column if not exists origcurrentamount numeric(28,8), add column if not exists currentamount numeric(28,8);
+create table if not exists arap_strikebalance (id varchar(36) primary key, voucherstate varchar(36), idbusitype varchar(36),
+  idfirstpartner varchar(36), idsecondpartner varchar(36));
+create table if not exists arap_strikebalance_firstdetail (id varchar(36) primary key, idarapstrikebalancedto varchar(36),
+  voucherdetailid varchar(36), origcurrentamount numeric(28,8), currentamount numeric(28,8));
+create table if not exists arap_strikebalance_seconddetail (id varchar(36) primary key, idarapstrikebalancedto varchar(36),
+  voucherdetailid varchar(36), origcurrentamount numeric(28,8), currentamount numeric(28,8));
+alter table st_subsidiarybook add column if not exists idvouchertypeflowunite varchar(36);

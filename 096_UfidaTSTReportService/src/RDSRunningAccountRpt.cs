@@ -99,7 +99,7 @@ namespace Ufida.T.ST.Report.Service
             // the measure columns, {2} the trailing columns (and an INTO target for the
             // table-creating runs), {3} the where clause, {4} extra conditions.
             sqlResult.SelectSql = @"  select {0},{1}" + sqlResult.SelectSql +
-                ",RDDetail.IDInventory IDInventory,RDDetail.IDPartner IDPartner,Partner.Name Partner,Partner.Code PartnerCode,{2}";
+                ",RDDetail.IDWarehouse IDWarehouse,RDDetail.IDInventory IDInventory,RDDetail.IDPartner IDPartner,Partner.Name Partner,Partner.Code PartnerCode,{2}";
 
             // Each join is added only if its alias text isn't already present. Contains is a plain
             // substring check, so an alias such as "SourceVoucherType" also counts as containing

@@ -74,26 +74,33 @@ namespace SalesReports.Tests
             Plan(report, new[] { "VoucherDate", "DateTime", "between" });
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password, "2036-07-31"));
+            try
+            {
+                string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:VoucherDate=2036-07-01&sp:VoucherDate:end=2036-07-31");
 
-            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:VoucherDate=2036-07-01&sp:VoucherDate:end=2036-07-31");
-
-            List<string[]> rows = Rows(page);
-            Assert.Equal("400.00", rows.Single(r => r[0] == a)[1]);
-            Assert.Equal("440.00", rows.Single(r => r[0] == b)[1]);
-            Assert.Equal(new[] { "合计", "840.00" }, rows.Last());
-            Assert.Contains("TotalCurOutInvoiceAmount: 840.00", page);
-            Assert.Contains("href=\"/BAPView/ReportBasic.aspx?ReportName=SA_SaleInvoiceDetailRpt&amp;SourceReportName=" + report + "&amp;Inventory.code=" + a + "\"", page);
-            // the search stays the user's current plan: the page opens on it again
-            Assert.Equal("400.00", Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report)).Single(r => r[0] == a)[1]);
+                List<string[]> rows = Rows(page);
+                Assert.Equal("400.00", rows.Single(r => r[0] == a)[1]);
+                Assert.Equal("440.00", rows.Single(r => r[0] == b)[1]);
+                Assert.Equal(new[] { "合计", "840.00" }, rows.Last());
+                Assert.Contains("TotalCurOutInvoiceAmount: 840.00", page);
+                Assert.Contains("href=\"/BAPView/ReportBasic.aspx?ReportName=SA_SaleInvoiceDetailRpt&amp;SourceReportName=" + report + "&amp;Inventory.code=" + a + "\"", page);
+                // the search stays the user's current plan: the page opens on it again
+                Assert.Equal("400.00", Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report)).Single(r => r[0] == a)[1]);
+            }
+            finally
+            {
+                // its sign-in (dated 2036) is no online session of later tests' lists
+                SiteFixture.Sql("delete from eap_useronline where sessionid = @p0", browser.Cookies.GetCookies(new Uri(SiteFixture.Root))["ASP.NET_SessionId"].Value);
+            }
         }
 
         [Fact]
         public void PurchaseAndStockReportsShowTheirRowsThroughTheirFactories()
         {
             string k = Guid.NewGuid().ToString("N").Substring(0, 8);
-            SiteFixture.Sql("insert into pu_purchaseinvoice (id, code) values (@p0, @p1); insert into pu_purchaseinvoice_b (id, idpurchaseinvoicedto, taxamount, origtaxamount)"
-                + " values (@p2, @p0, 1000, 1000); insert into arap_detail (id, voucherdetailid, cashamount, settleamount, origcashamount, origsettleamount, auditflag)"
-                + " values (@p3, @p2, 400, 0, 400, 0, 1)", "pi" + k, "PI" + k, "pib" + k, "ad" + k);
+            SiteFixture.Sql("insert into pu_purchaseinvoice (id, code) values (@p0, @p1); insert into pu_purchaseinvoice_b (id, idpurchaseinvoicedto, idinventory, taxamount, origtaxamount)"
+                + " values (@p2, @p0, @p4, 1000, 1000); insert into arap_detail (id, voucherdetailid, cashamount, settleamount, origcashamount, origsettleamount, auditflag)"
+                + " values (@p3, @p2, 400, 0, 400, 0, 1)", "pi" + k, "PI" + k, "pib" + k, "ad" + k, "inv" + k);
             SiteFixture.Sql("insert into aa_inventory (id, code) values (@p0, @p1); insert into aa_unit (id, name) values (@p2, 'pcs');"
                 + " insert into st_rdrecord (id, idvouchertype) values (@p3, 'AC3E4CA8-18ED-4E48-8464-F64379BCB10D'), (@p4, '9A2C7C5A-A428-4669-AA40-0AA07758241B');"
                 + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idbaseunit, basequantity) values (@p5, @p3, @p0, @p2, 5), (@p6, @p3, @p0, @p2, 7), (@p7, @p4, @p0, @p2, 100)",

@@ -42,8 +42,8 @@ namespace StockReports.Tests
         public void PurchaseInvoiceExecutionShowsWhatIsLeftToPay()
         {
             string k = Guid.NewGuid().ToString("N").Substring(0, 8);
-            Sql("insert into pu_purchaseinvoice(id,code) values('pi" + k + "','PI" + k + "');"
-                + "insert into pu_purchaseinvoice_b(id,idpurchaseinvoicedto,taxamount,origtaxamount) values('pib" + k + "','pi" + k + "',1000,1000);"
+            Sql("insert into pu_purchaseinvoice(id,code) values('pi" + k + "','PI" + k + "');" + "insert into aa_inventory(id,code) values('inv" + k + "','INV" + k + "');"
+                + "insert into pu_purchaseinvoice_b(id,idpurchaseinvoicedto,idinventory,taxamount,origtaxamount) values('pib" + k + "','pi" + k + "','inv" + k + "',1000,1000);"
                 + "insert into arap_receivepayment(id,code,voucherstate) values('rp" + k + "','RP" + k + "','x');"
                 + "insert into arap_receivepayment_b(id,idarapreceivepaymentdto,voucherdetailid) values('rpb" + k + "','rp" + k + "','pib" + k + "');"
                 + "insert into arap_detail(id,voucherdetailid,cashamount,settleamount,origcashamount,origsettleamount,auditflag) values('ad" + k + "','pib" + k + "',400,0,400,0,1)");

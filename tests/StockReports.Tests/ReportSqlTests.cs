@@ -129,7 +129,8 @@ namespace StockReports.Tests
             string line = (string)DBSessionFactory.getDBSession().findValue("select b.id from st_rdrecord_b b join st_rdrecord r on r.id=b.idrdrecorddto where b.idinventory='" + item + "' and r.idvouchertype like 'BB%'");
             string delivery = Id();
             Sql("insert into sa_saledelivery(id,code,voucherdate,voucherstate) values (@p0,'SD1','2031-03-12',@p1)", delivery, Audited);
-            Sql("insert into sa_saledeliverysourcerelation(id,sourcevoucherdetailid,idsourcevouchertype,voucherid) values (@p0,@p1,'BB007F33-C0F0-4A19-8588-1E0E314D1F56',@p2)", Id(), line, delivery);
+            Sql("insert into sa_saledelivery_b(id,idsaledeliverydto) values (@p0,@p1)", delivery, delivery);
+            Sql("insert into sa_saledeliverysourcerelation(id,sourcevoucherdetailid,idsourcevouchertype,voucherid,idsaledeliverydetaildto) values (@p0,@p1,'BB007F33-C0F0-4A19-8588-1E0E314D1F56',@p2,@p2)", Id(), line, delivery);
 
             // the outbound type and state filter sits in the ON of the RDRecord join, which no column names
             ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(

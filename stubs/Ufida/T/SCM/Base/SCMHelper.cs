@@ -17,8 +17,8 @@ namespace Ufida.T.SCM.Base
         /// ReportSubunitPrice (AA_InventoryUnitPrice), rounded to the precision; the line's own sub quantity when no rate.</summary>
         public static string GetReportSubQuantity(int precision, string baseUnitAlias, string idBaseUnit, string baseQuantity, string subQuantity)
         {
-            return "(case when isnull(ReportSubunitPrice.changeRate,0)=0 then " + subQuantity + " else round(" + baseQuantity
-                + "/ReportSubunitPrice.changeRate," + precision + ") end)";
+            return "(case when isnull(ReportSubunitPrice.rateofexchange,0)=0 then " + subQuantity + " else round(" + baseQuantity
+                + "/ReportSubunitPrice.rateofexchange," + precision + ") end)";
         }
 
         public static string GetReportSubQuantity(int precision, string baseUnitAlias, string idBaseUnit, string tableAlias, string quantity, string quantity2)

@@ -38,8 +38,10 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                     continue;
                 string expression;
                 string name = field.Substring(field.LastIndexOf('.') + 1);
-                if (!context.SpecialFields.TryGetValue(field, out expression))
-                    expression = context is AccountReportSqlContext ? name : string.IsNullOrEmpty(column.SelectFieldName) ? field : column.SelectFieldName;
+                bool account = context is AccountReportSqlContext;
+                // an account report sums the work table's column of that name
+                if (account && summed && column.CanSum == AggregateType.Sum || !context.SpecialFields.TryGetValue(field, out expression))
+                    expression = account ? name : string.IsNullOrEmpty(column.SelectFieldName) ? field : column.SelectFieldName;
                 if (!names.Add(name.ToLowerInvariant()))
                     name = field.Replace('.', '_');
                 if (summed && column.CanSum == AggregateType.Sum)
@@ -59,7 +61,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 DataAuthSql = string.Empty,
                 OrderBySql = GetOrderBySql(context)
             };
-            result.JoinSql = GetJoinSql(context, result.SelectSql + result.WhereSql + result.GroupBySql + result.OrderBySql);
+            result.JoinSql = GetJoinSql(context, result.SelectSql + result.WhereSql + result.GroupBySql + result.OrderBySql,
+                string.Join(" ", context.SpecialFields.Values.ToArray()));
             return result;
         }
 
@@ -89,32 +92,45 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             return " order by " + string.Join(",", context.SortColumnDict.Select(p => p.Key + " " + p.Value).ToArray());
         }
 
-        /// <summary>" from root" and, parents first, the joins of every alias the given SQL names.</summary>
-        private static string GetJoinSql(ReportSqlContext context, string sql)
+        /// <summary>" from root" and, parents first, the joins of every alias the given SQL names or the report's own expressions
+        /// (its SpecialFields, which its SQL reads beside the columns) name as the map writes them, and the inner joins whose
+        /// condition filters rows.</summary>
+        private static string GetJoinSql(ReportSqlContext context, string sql, string reportSql)
         {
             var map = context.FieldsAndLeftTablesMappingInfo;
             string root = Root(map);
             var needed = new List<string>();
             foreach (Match m in Regex.Matches(sql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
                 Need(map, AliasOf(map, m.Groups[1].Value), needed);
+            foreach (Match m in Regex.Matches(reportSql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
+                if (map.ContainsKey(m.Groups[1].Value))
+                    Need(map, m.Groups[1].Value, needed);
             foreach (string alias in map.Keys.ToList())
                 if (Value(map[alias], Builder.JoinKey).Trim().StartsWith("inner", StringComparison.OrdinalIgnoreCase) && IsFilter(Value(map[alias], Builder.OnKey)))
                     Need(map, alias, needed);
             var join = new StringBuilder();
+            context.CurrentLeftTablesCollection.Clear();
             if (root != null)
             {
                 join.Append(" from " + Value(map[root], Builder.TableKey).Trim() + " as " + root);
                 context.CurrentLeftTablesCollection[root] = string.Empty;
             }
             foreach (string alias in map.Keys.Where(needed.Contains))
-            {
-                if (alias == root)
-                    continue;
-                var entry = map[alias];
-                join.Append(" " + Value(entry, Builder.JoinKey).Trim().ToLower() + "  " + Value(entry, Builder.TableKey).TrimStart() + " as " + alias + " on " + Value(entry, Builder.OnKey));
-                context.CurrentLeftTablesCollection[alias] = string.Empty;
-            }
+                Join(context, alias, join);
             return join.ToString() + " ";
+        }
+
+        /// <summary>The join of the alias, after those of the aliases it hangs from.</summary>
+        private static void Join(ReportSqlContext context, string alias, StringBuilder join)
+        {
+            var map = context.FieldsAndLeftTablesMappingInfo;
+            if (alias == null || context.CurrentLeftTablesCollection.ContainsKey(alias))
+                return;
+            context.CurrentLeftTablesCollection[alias] = string.Empty;
+            var entry = map[alias];
+            foreach (string parent in Value(entry, Builder.ParentKey).Split(','))
+                Join(context, AliasOf(map, parent.Trim()), join);
+            join.Append(" " + Value(entry, Builder.JoinKey).Trim().ToLower() + "  " + Value(entry, Builder.TableKey).TrimStart() + " as " + alias + " on " + Value(entry, Builder.OnKey));
         }
 
         private static string Root(Dictionary<string, Dictionary<string, string>> map)

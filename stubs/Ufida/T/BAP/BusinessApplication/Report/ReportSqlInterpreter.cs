@@ -2,9 +2,10 @@
 // from the report columns (a column is a report field with an expression in SpecialFields or its SelectFieldName, or an
 // "Alias.Column"; an account
 // report selects from the work table its report staged, by the columns' names), the WHERE
-// clause from the search plan ("Alias.Column" items with a value or a range, but those whose search item keeps them out of the SQL), and the joins those pieces need from the
-// report's join map, each written " <join>  <table> as <alias> on <condition>", and an inner join whose condition filters rows
-// (more than key equalities) with the aliases it hangs from. A map that marks no root takes the root and the joins it lacks from
+// clause from the search plan ("Alias.Column" items with a value or a range, but those whose search item keeps them out of the SQL), and the joins those pieces and the
+// report's own expressions (SpecialFields) need from the report's join map, each written " <join>  <table> as <alias> on <condition>"
+// after those of the aliases it hangs from, and an inner join whose condition filters rows (more than key equalities).
+// An account report (over the work table its report staged) sums a summed column by its name there. A map that marks no root takes the root and the joins it lacks from
 // the report's metadata (eap_reportrelationentity: the main entity, and each relation entity joined to its RelationEntity by its
 // JoinType and JoinWhere; a DTO's table is that of eap_dto). Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
 using System;

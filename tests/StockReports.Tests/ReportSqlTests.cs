@@ -14,9 +14,9 @@ namespace StockReports.Tests
     /// join map and SQL, a report that stages its rows in T-SQL), run through the factories on PostgreSQL.</summary>
     public class ReportSqlTests
     {
-        private const string Audited = "CB61249F-8222-44E0-B177-61FBC108AB61";
+        internal const string Audited = "CB61249F-8222-44E0-B177-61FBC108AB61";
 
-        private static void Sql(string sql, params object[] values)
+        internal static void Sql(string sql, params object[] values)
         {
             DBSession session = DBSessionFactory.getDBSession();
             for (int i = 0; i < values.Length; i++)
@@ -24,7 +24,7 @@ namespace StockReports.Tests
             session.executeNonQuery(sql);
         }
 
-        private static string Id()
+        internal static string Id()
         {
             return Guid.NewGuid().ToString();
         }

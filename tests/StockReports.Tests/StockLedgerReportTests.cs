@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.Base.Report;
-using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
 using Xunit;
+using static StockReports.Tests.ReportSqlTests;
 
 namespace StockReports.Tests
 {
@@ -14,24 +15,9 @@ namespace StockReports.Tests
     /// receipt of 5 and a dispatch of 2 in March, and a receipt of 100 in May, outside the searched March.</summary>
     public class StockLedgerReportTests
     {
-        private const string Audited = "CB61249F-8222-44E0-B177-61FBC108AB61";
-
-        private static void Sql(string sql, params object[] values)
-        {
-            DBSession session = DBSessionFactory.getDBSession();
-            for (int i = 0; i < values.Length; i++)
-                session.addParamenter("p" + i, values[i]);
-            session.executeNonQuery(sql);
-        }
-
-        private static string Id()
-        {
-            return Guid.NewGuid().ToString();
-        }
-
         private readonly string code = "T" + Id().Substring(0, 8), item = Id(), warehouse = Id(), location = Id(), unit = Id();
         /// <summary>The vouchers by date: the voucher's id, its line's id.</summary>
-        private readonly System.Collections.Generic.Dictionary<string, string[]> vouchers = new System.Collections.Generic.Dictionary<string, string[]>();
+        private readonly Dictionary<string, string[]> vouchers = new Dictionary<string, string[]>();
 
         public StockLedgerReportTests()
         {

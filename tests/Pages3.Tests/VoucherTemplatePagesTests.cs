@@ -48,6 +48,13 @@ namespace Pages3.Tests
             Assert.Equal(new[] { "_rowNo", "Qty:Decimal", "Price:Decimal" }, root[2]["Items"][0]["Items"].Select(n => (string)n["Value"]));
             JArray head = JArray.Parse(browser.Text(tree, voucher + "\"headRootNode\"}", "LoadTreeNodes"));
             Assert.Equal(new[] { "Number", "Memo" }, head.Select(n => (string)n["Text"]));
+
+            SiteFixture.Sql("update eap_vouchertablecolumn set showsysfield = 0 where id = @p0; delete from eap_printdesignfield where vouchername = 'TstOrder'", Prefix + "06");
+            Assert.Equal(new[] { "_rowNo", "Qty:Decimal" }, JArray.Parse(browser.Text(tree, voucher + "\"root\"}", "LoadTreeNodes"))[2]["Items"][0]["Items"].Select(n => (string)n["Value"]));
+            Assert.Equal("1", browser.Text(tree, "{\"printDirName\":\"TstOrder\",\"fieldName\":\"Lines.Price:Decimal\",\"mustShowCode\":1}", "setMustShow"));
+            browser.Text(tree, "{\"printDirName\":\"TstOrder\",\"fieldName\":\"headRootNode.Memo:String\",\"mustShowCode\":-1}", "setMustShow");
+            Assert.Equal(new[] { "_rowNo", "Qty:Decimal", "Price:Decimal" }, JArray.Parse(browser.Text(tree, voucher + "\"root\"}", "LoadTreeNodes"))[2]["Items"][0]["Items"].Select(n => (string)n["Value"]));
+            Assert.Equal(new[] { "Number" }, JArray.Parse(browser.Text(tree, voucher + "\"headRootNode\"}", "LoadTreeNodes")).Select(n => (string)n["Text"]));
             JArray report = JArray.Parse(browser.Text(tree, "{\"voucherName\":\"TstRpt\",\"templetaID\":\"\",\"printDirType\":\"1\",\"isSys\":false,\"nodeValue\":\"root\"}", "LoadTreeNodes"));
             Assert.Equal("Details.Qty:1", (string)report[2]["Items"][0]["Items"][0]["Value"]);
         }
@@ -96,8 +103,12 @@ namespace Pages3.Tests
             string saved = PostBack(browser, rule, page, "txtVoucher=" + System.Uri.EscapeDataString("[Number] {[Quantity(明细)]}") + "&txtDetail=&btnOK=OK");
             Assert.Contains("PageAlert(", saved);
             Assert.Contains("[Number] {[Quantity(明细)]}</textarea>", browser.Text(rule));
-            Assert.Equal("\"\"", browser.Text("ajaxpro/Ufida.T.SM.MessageCenter.UI.SMSTemplate,App_Web_smstemplate.ashx", "{\"str\":\"{[Qty(明细)]}\",\"messageRule\":\"VoucherMessageSetting\","
-                + "\"messageObject\":\"tst-vt\",\"objList\":[{\"ItemKey\":\"[Qty(明细)]\",\"ItemValue\":\"Lines.Qty\"}]}", "GetCheckDetailFormalStr"));
+            System.Func<string, string, string, string> check = (messageRule, messageObject, text) => browser.Text("ajaxpro/Ufida.T.SM.MessageCenter.UI.SMSTemplate,App_Web_smstemplate.ashx",
+                "{\"str\":\"" + text + "\",\"messageRule\":\"" + messageRule + "\",\"messageObject\":\"" + messageObject + "\",\"objList\":[{\"ItemKey\":\"[Qty(明细)]\",\"ItemValue\":\"Lines.Qty\"}]}",
+                "GetCheckDetailFormalStr");
+            Assert.Equal("\"\"", check("VoucherMessageSetting", "tst-vt", "{[Qty(明细)]}"));
+            Assert.Equal("\"模板中的大括号不成对\"", check("VoucherMessageSetting", "tst-vt", "{[Qty(明细)]"));
+            Assert.Equal("\"模板中的大括号位置不正确\"", check("AlertMessageSetting", "tst-al", "}[Qty(明细)]{"));
 
             string alert = browser.Text("SM/MessageCenter/SMSTemplate.aspx?messageRule=AlertMessageSetting&MessageObject=tst-al");
             Assert.Contains("value=\"InvName\">[Inventory]", alert);

@@ -122,11 +122,14 @@ namespace Ufida.T.EAP.Print.Interface
             session.executeNonQuery("insert into eap_printdesignfield (vouchername, fieldname, mustshow) values (@name, @field, @mustshow)");
         }
 
-        /// <summary>The fields of other vouchers the voucher's templates can print (rows of eap_printotherfield).</summary>
+        /// <summary>The fields of other vouchers the voucher's templates can print (rows of eap_printotherfield), and the voucher's fields
+        /// marked to print always or never (UpdateDesignField's rows: visible is the mark).</summary>
         public IList<PrintDesignFieldDTO> GetPrintOtherVouchers(string voucherName)
         {
             var list = new List<PrintDesignFieldDTO>();
-            foreach (DataRow row in Session("@name", voucherName).findDataTable("select * from eap_printotherfield where vouchername = @name").Rows)
+            foreach (DataRow row in Session("@name", voucherName).findDataTable("select name, visible, detailname, isdetailfield, sourcefieldattr, sourcefieldname,"
+                + " sourcefieldtitle from eap_printotherfield where vouchername = @name union all select fieldname, mustshow, null, 0, null, null, null"
+                + " from eap_printdesignfield where vouchername = @name").Rows)
                 list.Add(new PrintDesignFieldDTO { Name = row["name"] as string, Visible = System.Convert.ToInt32(row["visible"]) == 1, DetailName = row["detailname"] as string,
                     IsDetailField = System.Convert.ToInt32(row["isdetailfield"]) == 1, SourceFieldAttr = row["sourcefieldattr"] as string,
                     SourceFieldName = row["sourcefieldname"] as string, SourceFieldTtitle = row["sourcefieldtitle"] as string });

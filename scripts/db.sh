@@ -33,7 +33,7 @@ start)
   if [ -z "$("${PSQL[@]}" -d postgres -tAc "select 1 from pg_database where datname='$NAME'")" ]; then
     "${PSQL[@]}" -d postgres -c "create database \"$NAME\""
   fi
-  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql
+  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql -f db/retail.sql
   echo "PostgreSQL on 127.0.0.1:$PORT, database $NAME"
   ;;
 stop)

@@ -1,7 +1,7 @@
 -- The retail archives' own metadata (082), which their code names by id or name: the member-state enumeration whose items the
--- member card's actions set and its card and list show, and the voucher template of the store card (StoreEdit), whose fields
--- and five detail grids the card's steps find by name, and the round-store grid also as the fifth. Loaded by scripts/db.sh
--- after db/schema.sql; rows already there stay.
+-- member card's actions set and its card and list show, the promotion kinds of a member level's discounts and points, and the
+-- voucher templates of the member, member level, member batch and store cards, with the fields and grids that the cards' steps
+-- find by name (and some grids by position). Loaded by scripts/db.sh after db/schema.sql; rows already there stay.
 insert into eap_enum (id, name, title) values ('MemberState', 'MemberState', '会员状态') on conflict do nothing;
 insert into eap_enumitem (id, idenum, code, name, position) values
 ('4A9D4144-3986-4F26-A99E-BC30402BB06C', 'MemberState', '01', '正常，未启用', 1),
@@ -9,7 +9,14 @@ insert into eap_enumitem (id, idenum, code, name, position) values
 ('3A0F52C4-CBD1-49BB-9B3E-8D71B0FD374B', 'MemberState', '03', '挂失', 3),
 ('1E9E9EC5-793B-476F-A685-B9BE37B922FD', 'MemberState', '04', '注销', 4)
 on conflict do nothing;
-insert into eap_voucher (id, code, name, title, dtoname) values ('AADR-StoreEdit', 'StoreEdit', 'StoreEdit', '门店', 'StoreDTO') on conflict do nothing;
+insert into eap_enum (id, name, title) values ('PromotionMemberType', 'PromotionMemberType', '促销类型') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name, position) values
+('InventoryAndClass', 'PromotionMemberType', '01', '存货+存货分类', 1), ('InventoryAndBrand', 'PromotionMemberType', '02', '存货+品牌', 2)
+on conflict do nothing;
+insert into eap_voucher (id, code, name, title, dtoname) values ('AADR-StoreEdit', 'StoreEdit', 'StoreEdit', '门店', 'StoreDTO'),
+('AADR-MemberEdit', 'MemberEdit', 'MemberEdit', '会员', 'MemberDTO'), ('AADR-MemberTypeEdit', 'MemberTypeEdit', 'MemberTypeEdit', '会员级别', 'MemberTypeDTO'),
+('AADR-MemberBatchAdd', 'MemberBatchAdd', 'MemberBatchAdd', '会员批量新增', 'MemberBatchAddDTO')
+on conflict do nothing;
 insert into eap_vouchercontrols (id, voucherid, name, fieldname, controlid, title, ctlindex) values
 ('AADR-StoreEdit-Code', 'AADR-StoreEdit', 'Code', 'Code', 'Code', '编码', 1),
 ('AADR-StoreEdit-Name', 'AADR-StoreEdit', 'Name', 'Name', 'Name', '名称', 2),
@@ -29,4 +36,50 @@ on conflict do nothing;
 insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, colindex) values
 ('AADR-StoreEdit-RoundStore_Code', 'AADR-StoreEdit-RoundStoreDetails', 'AADR-StoreEdit', 'RoundStore_Code', 'RoundStore_Code', 1),
 ('AADR-StoreEdit-RoundStore', 'AADR-StoreEdit-RoundStoreDetails', 'AADR-StoreEdit', 'RoundStore', 'RoundStore', 2)
+on conflict do nothing;
+insert into eap_vouchercontrols (id, voucherid, name, fieldname, controlid, title, ctlindex) values
+('AADR-MemberEdit-Code', 'AADR-MemberEdit', 'Code', 'Code', 'Code', '编码', 1),
+('AADR-MemberEdit-Name', 'AADR-MemberEdit', 'Name', 'Name', 'Name', '名称', 2),
+('AADR-MemberEdit-MemberType', 'AADR-MemberEdit', 'MemberType', 'MemberType', 'MemberType', '会员级别', 3),
+('AADR-MemberEdit-Password', 'AADR-MemberEdit', 'Password', 'Password', 'Password', '密码', 4),
+('AADR-MemberEdit-Partner', 'AADR-MemberEdit', 'Partner', 'Partner', 'Partner', '往来单位', 5),
+('AADR-MemberEdit-Person', 'AADR-MemberEdit', 'Person', 'Person', 'Person', '业务员', 6),
+('AADR-MemberEdit-PartnerClass', 'AADR-MemberEdit', 'PartnerClass', 'PartnerClass', 'PartnerClass', '往来单位分类', 7),
+('AADR-MemberEdit-OpenIntegral', 'AADR-MemberEdit', 'OpenIntegral', 'OpenIntegral', 'OpenIntegral', '期初积分', 8),
+('AADR-MemberEdit-TotalIntegral', 'AADR-MemberEdit', 'TotalIntegral', 'TotalIntegral', 'TotalIntegral', '累计积分', 9),
+('AADR-MemberEdit-BalanceIntegral', 'AADR-MemberEdit', 'BalanceIntegral', 'BalanceIntegral', 'BalanceIntegral', '积分余额', 10),
+('AADR-MemberEdit-OpenAmount', 'AADR-MemberEdit', 'OpenAmount', 'OpenAmount', 'OpenAmount', '期初消费金额', 11),
+('AADR-MemberEdit-TotalAmount', 'AADR-MemberEdit', 'TotalAmount', 'TotalAmount', 'TotalAmount', '累计消费金额', 12),
+('AADR-MemberEdit-OpenConsumTimes', 'AADR-MemberEdit', 'OpenConsumTimes', 'OpenConsumTimes', 'OpenConsumTimes', '期初消费次数', 13),
+('AADR-MemberEdit-TotalConsumTimes', 'AADR-MemberEdit', 'TotalConsumTimes', 'TotalConsumTimes', 'TotalConsumTimes', '累计消费次数', 14),
+('AADR-MemberEdit-LastConsumDate', 'AADR-MemberEdit', 'LastConsumDate', 'LastConsumDate', 'LastConsumDate', '最后消费日期', 15),
+('AADR-MemberTypeEdit-Code', 'AADR-MemberTypeEdit', 'Code', 'Code', 'Code', '编码', 1),
+('AADR-MemberTypeEdit-Name', 'AADR-MemberTypeEdit', 'Name', 'Name', 'Name', '名称', 2),
+('AADR-MemberTypeEdit-InitPassword', 'AADR-MemberTypeEdit', 'InitPassword', 'InitPassword', 'InitPassword', '初始密码', 3),
+('AADR-MemberTypeEdit-BottomAmount', 'AADR-MemberTypeEdit', 'BottomAmount', 'BottomAmount', 'BottomAmount', '会员底额', 4),
+('AADR-MemberTypeEdit-CanOverAmount', 'AADR-MemberTypeEdit', 'CanOverAmount', 'CanOverAmount', 'CanOverAmount', '可超额消费金额', 5),
+('AADR-MemberTypeEdit-DiscountType', 'AADR-MemberTypeEdit', 'DiscountType', 'DiscountType', 'DiscountType', '折扣方式', 6),
+('AADR-MemberTypeEdit-IntegralType', 'AADR-MemberTypeEdit', 'IntegralType', 'IntegralType', 'IntegralType', '积分方式', 7),
+('AADR-MemberTypeEdit-WeekDayDesc', 'AADR-MemberTypeEdit', 'WeekDayDesc', 'WeekDayDesc', 'WeekDayDesc', '会员日', 8),
+('AADR-MemberBatchAdd-MemberType', 'AADR-MemberBatchAdd', 'MemberType', 'MemberType', 'MemberType', '会员级别', 1),
+('AADR-MemberBatchAdd-Quantity', 'AADR-MemberBatchAdd', 'Quantity', 'Quantity', 'Quantity', '数量', 2),
+('AADR-MemberBatchAdd-Password', 'AADR-MemberBatchAdd', 'Password', 'Password', 'Password', '密码', 3),
+('AADR-MemberBatchAdd-Person', 'AADR-MemberBatchAdd', 'Person', 'Person', 'Person', '业务员', 4)
+on conflict do nothing;
+insert into eap_vouchertable (id, voucherid, name, tabindex) values
+('AADR-MemberEdit-IntegralDetails', 'AADR-MemberEdit', 'IntegralDetails', 0),
+('AADR-MT-IntegralDetails', 'AADR-MemberTypeEdit', 'IntegralDetails', 0),
+('AADR-MT-IntegralDoubleDetails', 'AADR-MemberTypeEdit', 'IntegralDoubleDetails', 1),
+('AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'DiscountDetails', 2),
+('AADR-MT-StorageRuleDetails', 'AADR-MemberTypeEdit', 'StorageRuleDetails', 3)
+on conflict do nothing;
+insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, colindex) values
+('AADR-MT-Integral-Inventory', 'AADR-MT-IntegralDetails', 'AADR-MemberTypeEdit', 'Inventory', 'Inventory', 1),
+('AADR-MT-Integral-Inventory_Code', 'AADR-MT-IntegralDetails', 'AADR-MemberTypeEdit', 'Inventory_Code', 'Inventory_Code', 2),
+('AADR-MT-Integral-InventoryClass', 'AADR-MT-IntegralDetails', 'AADR-MemberTypeEdit', 'InventoryClass', 'InventoryClass', 3),
+('AADR-MT-Integral-Brand', 'AADR-MT-IntegralDetails', 'AADR-MemberTypeEdit', 'Brand', 'Brand', 4),
+('AADR-MT-Discount-Inventory', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'Inventory', 'Inventory', 1),
+('AADR-MT-Discount-Inventory_Code', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'Inventory_Code', 'Inventory_Code', 2),
+('AADR-MT-Discount-InventoryClass', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'InventoryClass', 'InventoryClass', 3),
+('AADR-MT-Discount-Brand', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'Brand', 'Brand', 4)
 on conflict do nothing;

@@ -53,16 +53,14 @@ namespace Pages4.Tests
             Assert.Contains("\"Functions\":{\"Print\":", linked);
         }
 
-        /// <summary>The member card page of an enabled member: its own steps set the toolbar (enable no more, undo loss hidden).</summary>
+        /// <summary>The member card page of an enabled member, on its shipped template (db/retail.sql): its own steps set the toolbar
+        /// (enable no more, undo loss hidden).</summary>
         [Fact]
         public void MemberCardPageShowsTheCardsFunctions()
         {
             SiteFixture.Sql("delete from eap_viewset where idmenu = 'tst-13mc'; delete from aa_member where id = 'tst-13cm';"
                 + " delete from eap_vouchertable where voucherid = 'tst-13vme'; delete from eap_vouchercontrols where voucherid = 'tst-13vme'; delete from eap_voucher where id = 'tst-13vme';"
-                + " insert into eap_voucher (id, name) values ('tst-13vme', 'MemberEdit'); insert into eap_vouchertable (id, voucherid, name) values ('tst-13vmt', 'tst-13vme', 'Head');"
-                + " insert into eap_vouchercontrols (id, voucherid, name, fieldname, ctlindex) values ('tst-13c1', 'tst-13vme', 'Password', 'Password', 1),"
-                + " ('tst-13c2', 'tst-13vme', 'MemberType', 'MemberType', 2), ('tst-13c3', 'tst-13vme', 'Partner', 'Partner', 3), ('tst-13c4', 'tst-13vme', 'Person', 'Person', 4),"
-                + " ('tst-13c5', 'tst-13vme', 'PartnerClass', 'PartnerClass', 5); update eap_user set idmarketingorgan = 'tst-13hq' where id = @p0;"
+                + " update eap_user set idmarketingorgan = 'tst-13hq' where id = @p0;"
                 + " insert into eap_menu (code, name, id) values ('TST13C', 'Member', 'tst-13mc'); insert into eap_viewset (id, idmenu, viewcontroller) values ('tst-13v6', 'tst-13mc', 'Ufida.T.AA.DR.LANVAVIA.MemberEditController');"
                 + " insert into aa_member (id, code, name, memberstate) values ('tst-13cm', 'T13CM', 'Cleo', 'C6CBFF38-386C-475C-ACAB-B60764F550DB')", SiteFixture.IdA);
             var browser = new Browser();

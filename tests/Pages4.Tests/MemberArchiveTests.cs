@@ -16,6 +16,7 @@ namespace Pages4.Tests
         {
             SiteFixture.Sql("delete from sa_saledelivery where id = '5e000000-0000-0000-0000-000000000821'; insert into sa_saledelivery (id, code) values ('5e000000-0000-0000-0000-000000000821', 'TST-082')");
             var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
             Assert.Equal("{\"ID\":\"5e000000-0000-0000-0000-000000000821\",\"MId\":\"SA04\",\"voucher\":\"销货单\",\"SysId\":\"SA\"}",
                 browser.Text(Page, "{\"voucherCode\":\"TST-082\"}", "GetVoucherID"));
@@ -30,6 +31,7 @@ namespace Pages4.Tests
             const string rule = "{\"dto\":{\"ID\":\"5e000000-0000-0000-0000-000000000823\",\"StorageRuleDetails\":[{\"ID\":\"r1\",\"Status\":0,\"FullAmount\":AMOUNT,"
                 + "\"EffectiveDate\":\"2026-03-01T00:00:00\",\"ExpirationDate\":\"2026-09-30T00:00:00\",\"StorageType\":{\"Id\":\"9B68B274-2010-43B9-BFE9-13CD5527ED8A\"}}]}}";
             var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
             Assert.Equal("{\"Disposable\":1}", browser.Text(Edit, rule.Replace("AMOUNT", "100"), "StorageCheck"));
             Assert.Equal("{}", browser.Text(Edit, rule.Replace("AMOUNT", "200"), "StorageCheck"));

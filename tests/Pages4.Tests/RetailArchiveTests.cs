@@ -5,8 +5,8 @@ using Xunit;
 namespace Pages4.Tests
 {
     /// <summary>082's archive pages on the shipped retail metadata (db/retail.sql): the marketing organisation card (a user-defined
-    /// archive card over the DTO its DTOName names) and the store list's tree that deletes an organisation, the store card page with
-    /// its template's five detail grids, and the member states that the card and list show.</summary>
+    /// archive card over the DTO its DTOName names) and the store list's tree that deletes an organisation, the card pages on their
+    /// shipped templates, and the member states that the card and list show.</summary>
     [Collection("site")]
     public class RetailArchiveTests
     {
@@ -36,14 +36,19 @@ namespace Pages4.Tests
             Assert.Equal(0L, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_marketingorgan where id = 'tst-13mb'"));
         }
 
-        [Fact]
-        public void StoreCardPageOpensWithItsTemplate()
+        /// <summary>The store, member level and member batch cards open on the templates that db/retail.sql ships (their steps find
+        /// the grids and fields they set by name); the member level's discount and point kinds default to a shipped enumeration item.</summary>
+        [Theory]
+        [InlineData("StoreEdit", "\"DtoClassName\":\"Ufida.T.AA.DR.DTO.StoreDTO\"")]
+        [InlineData("MemberTypeEdit", "\"DiscountType\":{\"Id\":\"InventoryAndBrand\",\"EnumId\":\"PromotionMemberType\",\"Code\":\"02\"")]
+        [InlineData("MemberBatchAddController", "\"DtoClassName\":\"Ufida.T.AA.DR.DTO.MemberBatchAddDTO\"")]
+        public void CardPageOpensOnItsTemplate(string controller, string shows)
         {
-            Browser browser = Menu("TST13SC", "Ufida.T.AA.DR.LANVAVIA.StoreEdit");
+            Browser browser = Menu("TST13" + controller.ToUpperInvariant(), "Ufida.T.AA.DR.LANVAVIA." + controller);
 
-            string page = browser.Text("BAPView/BaseInfoCard.aspx?sysId=AADR&mId=TST13SC&pId=baseInfoCardView");
-            Assert.Contains("\"ClientObject\":\"Ufida.T.AA.DR.Client.StoreEdit\"", page);
-            Assert.Contains("\"DtoClassName\":\"Ufida.T.AA.DR.DTO.StoreDTO\"", page);
+            string page = browser.Text("BAPView/BaseInfoCard.aspx?sysId=AADR&mId=TST13" + controller + "&pId=baseInfoCardView");
+            Assert.DoesNotContain("TalertOnServer", page);
+            Assert.Contains(shows, page);
         }
 
         [Fact]

@@ -91,12 +91,14 @@ namespace Ufida.T.EAP.Domains
             return property != null && property.GetIndexParameters().Length == 0 ? property.GetValue(this, null) : GetDynamicFieldValue(field);
         }
 
-        /// <summary>Sets the field by name (any case): the DTO's own property where it has one, else a dynamic field.</summary>
+        /// <summary>Sets the field by name (any case): the DTO's own property where it has one (the value converted to its type),
+        /// else a dynamic field.</summary>
         public void SetFieldValue(string field, object value)
         {
             System.Reflection.PropertyInfo property = GetType().GetProperty(field, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
             if (property != null && property.CanWrite && property.GetIndexParameters().Length == 0)
-                property.SetValue(this, value, null);
+                property.SetValue(this, value is IConvertible && !property.PropertyType.IsInstanceOfType(value)
+                    ? Convert.ChangeType(value, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType) : value, null);
             else
                 SetDynamicFieldValue(field, value);
         }

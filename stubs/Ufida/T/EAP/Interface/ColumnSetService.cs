@@ -109,7 +109,7 @@ namespace Ufida.T.EAP.Interface
             session.addParamenter("field", field);
             session.addParamenter("value", value);
             return session.executeNonQuery("update eap_usercolumnset u set " + column + " = @value from eap_columnsetsolution s where s.id = u.solutionid and lower(s.name) = lower(@name)"
-                + " and u.userid = @user and u.field = @field; insert into eap_usercolumnset (userid, solutionid, field, " + column + ") select @user, s.id, @field, @value"
+                + " and u.userid = @user and u.field = @field; insert into eap_usercolumnset (userid, solutionid, field, " + column + ") select cast(@user as varchar), s.id, cast(@field as varchar), @value"
                 + " from eap_columnsetsolution s where lower(s.name) = lower(@name) and not exists (select 1 from eap_usercolumnset u where u.solutionid = s.id and u.userid = @user"
                 + " and u.field = @field)") > 0;
         }

@@ -1,5 +1,6 @@
 // Stand-in for the platform's long-request helper (Ufida.T.BAP.Web.Core.PowerRequest): a page opened with ?PowerRequestKey=k reads its
-// parameters from the dictionary kept in Session[k] (a query too long for a URL); any other page reads its query string.
+// parameters from the dictionary kept in Session[k] (a query too long for a URL); any other page reads its query string. A
+// parameter not given is "".
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -19,9 +20,9 @@ namespace Ufida.T.BAP.Web.Core
         {
             string key = GetPowerRequestKey(page);
             if (key == null)
-                return page.Request.QueryString[name];
+                return page.Request.QueryString[name] ?? "";
             string value;
-            return ((IDictionary<string, string>)page.Session[key]).TryGetValue(name, out value) ? value : null;
+            return ((IDictionary<string, string>)page.Session[key]).TryGetValue(name, out value) ? value : "";
         }
 
         /// <summary>The kept parameters' names as the items of a script array ('a','b').</summary>

@@ -1298,3 +1298,7 @@ alter table eap_refset add column if not exists solutionname varchar(100);
 alter table eap_refset add column if not exists treelevelgradefield varchar(100);
 alter table eap_refset add column if not exists treetitle varchar(100);
 alter table aa_inventoryclass add column if not exists idparent varchar(36);
+-- (issue 14, 044 restart costing) the warehouses and production receipts chosen for the next cost recalculation, and the production
+-- order a receipt comes from
+create table if not exists st_costingchoice (position int, id varchar(36));
+alter table st_rdrecord add column if not exists idproductionorder varchar(36);

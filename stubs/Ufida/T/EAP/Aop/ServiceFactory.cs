@@ -221,9 +221,41 @@ namespace Ufida.T.EAP.Aop
             return null;
         }
 
+        /// <summary>The service for a call whose end a listener is told of: each call runs, then the listener hears whether it
+        /// succeeded, with the result or the exception, and the method's name.</summary>
         public static object getAyncService(Type serviceType, AyncListener listener)
         {
-            return getService(serviceType);
+            object service = getService(serviceType);
+            return listener == null || !serviceType.IsInterface ? service : new NotifyProxy(serviceType, service, listener).GetTransparentProxy();
+        }
+
+        private class NotifyProxy : RealProxy
+        {
+            private readonly object service;
+            private readonly AyncListener listener;
+
+            public NotifyProxy(Type serviceType, object service, AyncListener listener) : base(serviceType)
+            {
+                this.service = service;
+                this.listener = listener;
+            }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object[] args = call.Args;
+                object result = null;
+                try
+                {
+                    result = call.MethodBase.Invoke(service, args);
+                    listener.notify(true, result, call.MethodName);
+                }
+                catch (TargetInvocationException e)
+                {
+                    listener.notify(false, e.InnerException, call.MethodName);
+                }
+                return new ReturnMessage(result, args, args.Length, call.LogicalCallContext, call);
+            }
         }
 
         private static Type FindImplementation(Type serviceType)

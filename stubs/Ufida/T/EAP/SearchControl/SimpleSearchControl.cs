@@ -68,12 +68,13 @@ namespace Ufida.T.EAP.SearchControl
                 else if (combo != null)
                 {
                     combo.Value = item.BeginValue;
+                    combo.Code = item.BeginValue;
                     combo.Text = item.BeginText ?? item.BeginValue;
                     combo.RefDataSource = item.SearchItem.CtrlInfo.RefDataSource;
                     combo.RefWhere = item.SearchItem.CtrlInfo.RefWhere;
                     combo.EnumName = item.SearchItem.CtrlInfo.EnumName;
                     if (!string.IsNullOrEmpty(combo.EnumName))
-                        combo.EnumItems = ((Ufida.T.EAP.Interface.IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService))).getEnumValuesByName(combo.EnumName, "", 0);
+                        combo.EnumItems = ((Ufida.T.EAP.Interface.IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IEnumService))).getEnumValuesByName(combo.EnumName, "", int.MaxValue);
                 }
                 FilterControl filter = type == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox ? new FilterCheckBox()
                     : type == Ufida.T.EAP.QueryExt.DTO.ControlType.MultiRefTextBox ? new FilterMultiRefTextBox() : combo != null ? new FilterRefComboBox() : new FilterControl();

@@ -82,12 +82,20 @@ namespace Ufida.T.EAP.WebControls.Grid
                 column.ReadOnly = !enabled;
         }
 
-        /// <summary>A grid with row check boxes keeps its bound rows in the view state: the rows checked are read on postback.</summary>
+        /// <summary>The grid keeps its bound rows in the view state (as its client posts them back): on a postback they are its data
+        /// again, and the rows checked are read from them.</summary>
         protected override void OnPreRender(System.EventArgs e)
         {
             base.OnPreRender(e);
-            if (ShowRowCheckBox && DataSource is System.Data.DataTable)
+            if (DataSource is System.Data.DataTable)
                 ViewState["rows"] = DataSource;
+        }
+
+        protected override void OnLoad(System.EventArgs e)
+        {
+            base.OnLoad(e);
+            if (DataSource == null)
+                DataSource = ViewState["rows"];
         }
 
         /// <summary>The bound table's rows the user checked (row indexes posted back in the field named by the grid's id + "_selected", comma-separated).</summary>

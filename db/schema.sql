@@ -962,6 +962,7 @@ alter table sa_saledelivery add column if not exists voucherstate varchar(200),
   add column if not exists idcustomer varchar(36), add column if not exists idcurrency varchar(36),
   add column if not exists idbusinesstype varchar(36);
 create table if not exists sa_saledelivery_b (id varchar(36) primary key);
+alter table sa_saledelivery_b add column if not exists code varchar(50);
 alter table sa_saledelivery_b add column if not exists idinventory varchar(36),
   add column if not exists idsaledeliverydto varchar(36), add column if not exists basequantity numeric(28,8),
   add column if not exists discountamount numeric(28,8), add column if not exists taxamount numeric(28,8),
@@ -1302,3 +1303,21 @@ alter table aa_inventoryclass add column if not exists idparent varchar(36);
 -- order a receipt comes from
 create table if not exists st_costingchoice (position int, id varchar(36));
 alter table st_rdrecord add column if not exists idproductionorder varchar(36);
+-- (092, 093, 096 reports) the ledger, retail and stock-age columns and tables the reports read: a user's age brackets
+-- (st_ageanalysisrptset), the receipt and dispatch styles (aa_rdstyle)
+alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);
+alter table st_rdadjust add column if not exists ismergedflow smallint, add column if not exists sourcevouchercode varchar(200),
+  add column if not exists rdrecordcode varchar(200);
+create table if not exists aa_dr_member (id varchar(36) primary key);
+alter table re_retail add column if not exists idmember varchar(36);
+create table if not exists st_ageanalysisrptset (id varchar(36) primary key, userid varchar(36), reportname varchar(100), days int);
+alter table aa_inventory add column if not exists latestcost numeric(28,8);
+alter table aa_inventory add column if not exists valuetype varchar(36);
+alter table st_rdrecord add column if not exists ismergedflow smallint default 0;
+alter table st_subsidiarybook add column if not exists backvoucher smallint default 0, add column if not exists code varchar(50);
+alter table st_rdrecord_b add column if not exists idsourcevouchertypebymergedflow varchar(36), add column if not exists idbusitypebymergedflow varchar(36);
+alter table st_rdrecord add column if not exists createdtime timestamp;
+create table if not exists aa_rdstyle (id varchar(36) primary key);
+alter table aa_rdstyle add column if not exists code varchar(50), add column if not exists name varchar(200);
+alter table aa_busitype add column if not exists name varchar(200);
+alter table st_rdrecord_b add column if not exists sourcevoucherid varchar(36), add column if not exists sourcevouchercode varchar(50);

@@ -1321,5 +1321,34 @@ create table if not exists aa_rdstyle (id varchar(36) primary key);
 alter table aa_rdstyle add column if not exists code varchar(50), add column if not exists name varchar(200);
 alter table aa_busitype add column if not exists name varchar(200);
 alter table st_rdrecord_b add column if not exists sourcevoucherid varchar(36), add column if not exists sourcevouchercode varchar(50);
+-- (i12: 064 SMSTemplate, 055 vouchermanualsendrule) message templates of a message object (ISMSTemplate), the fields development set
+-- up for the messages of a DTO (getDTODevelopFields), and the associations of a voucher type's messages (IMessageAssociateInfo)
+create table if not exists sm_smstemplate (id varchar(36) primary key, code varchar(100), name varchar(100), messageobject varchar(100),
+  selectfields text, subjecttitle varchar(1000), subjectvalue varchar(1000), bodytitle varchar(1000), sendnum int default -1, messagetype varchar(36));
+create table if not exists sm_dtodevelopfield (dtoname varchar(100), fieldname varchar(100));
+create table if not exists sm_messageassociateinfo (id varchar(36) primary key, code varchar(100), name varchar(100), messageobject varchar(100),
+  associatetype varchar(36), associatefield varchar(200), associateselectfield varchar(200));
+-- (i12: 062 UserDefineItems) the definitions of the user-defined fields: a DTO's own (dtoname), or public ones (ispublic, by head
+-- or body type); the columns of UserDefineItemInfo
+create table if not exists eap_userdefineitem (id varchar(36) primary key, dtoname varchar(100), fieldname varchar(100), type int,
+  ispublic smallint default 0, title varchar(200), originaltitle varchar(200), fieldtype varchar(50), isdecimal smallint, precision int,
+  defaultvalue varchar(200), valuefrom varchar(50), expression varchar(500), expressiontips varchar(500), userprompt varchar(500),
+  maxlength int, enumname varchar(100), refdtoname varchar(100), reflinkfield varchar(100), refshowfield varchar(100),
+  tabpagename varchar(100), voucherids varchar(1000), vouchernames varchar(1000), visible smallint default 1, allownone smallint default 1,
+  editreadonly smallint default 0, recordvalue smallint default 0);
+-- (i12: 055 vouchermanualsendrule GetSendTime) the enumeration items the code names by id: when a voucher's message is sent (on
+-- save, on audit, in the approval workflow)
+insert into eap_enumitem (id, code, name) values ('94F00FC8-BCB7-438F-8EA9-39C0B43C757F', 'Save', '保存时'),
+  ('0BAD080E-7013-4933-9B21-02A27E7EB6A2', 'Audit', '审核时'), ('A2CF2332-FD60-4F9B-ACB8-E0CE3CB4145C', 'WF', '审批流')
+  on conflict (id) do nothing;
+-- (i12: 055 vouchermanualsendrule) the voucher message rules (IVoucherMessageRule): a rule, its send times and its other receivers,
+-- the columns of their DTOs
+create table if not exists sm_vouchermessagerule (id varchar(36) primary key, code varchar(100), name varchar(200), associatereceiver varchar(1000),
+  sms smallint, mail smallint, internalmessage smallint, sns smallint, searchwhere text, messagetype varchar(36), idmessageobject varchar(100),
+  template varchar(100), category varchar(36), iduser varchar(36), priority varchar(36), sendtime varchar(36), idsmstemplatedto varchar(36));
+create table if not exists sm_vouchermessagesendtime (id varchar(36) primary key, idsm_vouchermessagerule varchar(36), sendtime varchar(36));
+create table if not exists sm_messagereceivers (id varchar(36) primary key, idmessagerule varchar(36), email varchar(200), phone varchar(50),
+  department varchar(100), idpersondto varchar(36), personcode varchar(50), personname varchar(100), iduserdto varchar(36),
+  useraccount varchar(50), username varchar(100), messagetype varchar(36), idmember varchar(36));
 -- the entity property of a search item (094 SaleOrderRankRpt marks the user-defined items of its search as the system's)
 alter table eap_searchitem_ext add column if not exists dtoprop varchar(200);

@@ -246,7 +246,8 @@ namespace Ufida.T.BAP.Web.Report
 
         /// <summary>
         /// The row's link: the column's link expression ("=" then quoted texts and Fields!Name.Value joined by &amp;, as the report
-        /// model writes them) over the row, handed to the page's drill-down hook (its BeforeAssociate, else SetBeforeAssociateSpecialInfo)
+        /// model writes them) over the row, handed to the page's drill-down hook (its IBeforeAssociate, else its own BeforeAssociate, else
+        /// SetBeforeAssociateSpecialInfo)
         /// with the voucher type or menu the link names and the column's title; null when the hook refuses the row.
         /// </summary>
         private string Link(DataRow row, ReportTableColumnInfo column)
@@ -260,7 +261,8 @@ namespace Ufida.T.BAP.Web.Report
             try
             {
                 MethodInfo hook = Controller.GetType().GetMethods().FirstOrDefault(m => m.Name == "BeforeAssociate" && m.GetParameters().Length == 3);
-                string[] answer = hook == null ? Controller.SetBeforeAssociateSpecialInfo(info, code, column.Title)
+                string[] answer = Controller is IBeforeAssociate ? ((IBeforeAssociate)Controller).BeforeAssociate(info, code, column.Title)
+                    : hook == null ? Controller.SetBeforeAssociateSpecialInfo(info, code, column.Title)
                     : (string[])hook.Invoke(Controller, new[] { Activator.CreateInstance(hook.GetParameters()[0].ParameterType, url), code, column.Title });
                 url = answer[0];
             }

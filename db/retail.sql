@@ -83,3 +83,5 @@ insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, col
 ('AADR-MT-Discount-InventoryClass', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'InventoryClass', 'InventoryClass', 3),
 ('AADR-MT-Discount-Brand', 'AADR-MT-DiscountDetails', 'AADR-MemberTypeEdit', 'Brand', 'Brand', 4)
 on conflict do nothing;
+-- the head office, the marketing organisation that the code names by id (a user the user card saves with no organisation gets it)
+insert into aa_marketingorgan (id, code, name, isheaderquaters) values ('4AD74463-E871-4DC1-BEB0-6E6EAA0A6386', '00', '总部', 1) on conflict do nothing;

@@ -4,6 +4,7 @@
 // pieces -> GetReportSql -> CreateDataBaseTableByReportSql (the rows into the work table DbTempTableName, numbered by
 // rowIndex) -> HandleReportQueryResult. In "filter table" mode the pick-list SQL of GetFilterSqlDic fills FilterInfo.
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Dal;
 
@@ -63,9 +64,12 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             return sql + sqlResult.OrderBySql;
         }
 
-        /// <summary>Puts the rows of the report SQL into the work table, numbered from 1 by rowIndex.</summary>
+        /// <summary>Puts the rows of the report SQL into the work table, numbered from 1 by rowIndex. A report that lower-cases its
+        /// SQL (and so the values it compares) compares its text values case-insensitively, as SQL Server's collation does.</summary>
         protected virtual void CreateDataBaseTableByReportSql(string reportSql)
         {
+            if (reportSql == reportSql.ToLowerInvariant())
+                reportSql = Regex.Replace(reportSql, @"((?:\b[a-z_][a-z0-9_]*\.)?\b[a-z_][a-z0-9_]*)\s*(=|<>|!=)\s*('[^']*[a-z][^']*')", "lower($1) $2 $3");
             DBSession session = DBSessionFactory.getDBSession();
             session.execute("drop table if exists " + sqlContext.DbTempTableName);
             session.execute("create table " + sqlContext.DbTempTableName + " as select row_number() over () as rowIndex, reportrows.* from (" + reportSql + ") reportrows");

@@ -1364,3 +1364,25 @@ create table if not exists sm_messagereceivers (id varchar(36) primary key, idme
   useraccount varchar(50), username varchar(100), messagetype varchar(36), idmember varchar(36));
 -- the entity property of a search item (094 SaleOrderRankRpt marks the user-defined items of its search as the system's)
 alter table eap_searchitem_ext add column if not exists dtoprop varchar(200);
+-- (093 SaleOrderSumRpt, SaleOrderDetailRpt) the execution state of each sale order line, which the reports read after running
+-- Pro_SA_SaleOrderUpdateVoucherState: an order not unaudited is in force, its line not executed, under way or executed by the
+-- base quantity its sale deliveries and sale dispatches (not unaudited) took from it. The ids are those VoucherType and
+-- VoucherState make from their names (the sale order and the unaudited state).
+alter table sa_saleorder_b add column if not exists detailvoucherstate varchar(50);
+alter table sa_saledeliverysourcerelation add column if not exists basequantity numeric(28,8), add column if not exists subquantity numeric(28,8),
+  add column if not exists idbaseunit varchar(36);
+alter table st_rdrecordsourcerelation add column if not exists voucherid varchar(36), add column if not exists idrdrecorddetaildto varchar(36),
+  add column if not exists basequantity numeric(28,8), add column if not exists subquantity numeric(28,8), add column if not exists idbaseunit varchar(36);
+create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as $$
+  update sa_saleorder_b b set detailvoucherstate = s.state from (select l.id, case when o.voucherstate = 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'
+      then null when x.executed = 0 then '生效未执行' when x.executed < l.basequantity then '执行中' else '执行完' end as state
+    from sa_saleorder_b l join sa_saleorder o on o.id = l.idsaleorderdto cross join lateral (select
+      coalesce((select sum(r.basequantity) from sa_saledeliverysourcerelation r join sa_saledelivery d on d.id = r.voucherid
+        where r.sourcevoucherdetailid = l.id and r.idsourcevouchertype = '6CD59336-6142-EDFD-82F2-8B774BF8575C'
+        and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0)
+      + coalesce((select sum(r.basequantity) from st_rdrecordsourcerelation r join st_rdrecord d on d.id = r.voucherid
+        where r.sourcevoucherdetailid = l.id and r.idsourcevouchertype = '6CD59336-6142-EDFD-82F2-8B774BF8575C'
+        and d.idvouchertype in ('BB007F33-C0F0-4A19-8588-1E0E314D1F56', 'EB475F0D-3379-4568-BB37-77877E830594')
+        and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
+  where s.id = b.id;
+$$;

@@ -2,7 +2,7 @@
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
 // N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name and [dbo].[name] -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
-// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
 // top 100 percent -> nothing, a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
@@ -130,6 +130,13 @@ namespace Ufida.T.EAP.Dal.Common
                     {
                         // insert T ... (into left out) -> insert into T ...
                         toks.Insert(i + 1, new Tok(Kind.Space, " into"));
+                    }
+                    else if (word == "exec" && Prev(toks, i) < 0 && Next(toks, i) < toks.Count && toks[Next(toks, i)].Kind == Kind.Word)
+                    {
+                        // exec procedure [arguments] -> call procedure([arguments])
+                        toks[i] = new Tok(Kind.Word, "call");
+                        toks.Insert(Next(toks, i) + 1, new Tok(Kind.Other, "("));
+                        toks.Add(new Tok(Kind.Other, ")"));
                     }
                     else if (word == "dbo" && IsOther(toks, i + 1, "."))
                     {

@@ -1279,6 +1279,18 @@ alter table eap_menu add column if not exists accounttype int;
 alter table eap_menu add column if not exists autoid int;
 alter table eap_menu add column if not exists subid varchar(50);
 alter table eap_menu add column if not exists iscontrol boolean;
+-- (issue 14, 040/041 reference pages) a reference's names as the IDE's reference card keeps them (RefSetDTO), and the
+-- parent of an inventory class (the class tree of the inventory reference)
+alter table eap_refset add column if not exists categorydata varchar(100);
+alter table eap_refset add column if not exists categorytree varchar(200);
+alter table eap_refset add column if not exists solutionname varchar(100);
+alter table eap_refset add column if not exists treelevelgradefield varchar(100);
+alter table eap_refset add column if not exists treetitle varchar(100);
+alter table aa_inventoryclass add column if not exists idparent varchar(36);
+-- (issue 14, 044 restart costing) the warehouses and production receipts chosen for the next cost recalculation, and the production
+-- order a receipt comes from
+create table if not exists st_costingchoice (position int, id varchar(36));
+alter table st_rdrecord add column if not exists idproductionorder varchar(36);
 -- (092, 093, 096 reports) the ledger, retail and stock-age columns and tables the reports read: a user's age brackets
 -- (st_ageanalysisrptset), the receipt and dispatch styles (aa_rdstyle)
 alter table st_subsidiarybook add column if not exists saleordercode varchar(200), add column if not exists vouchercodeflowunite varchar(200);

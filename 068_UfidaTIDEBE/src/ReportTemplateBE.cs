@@ -56,8 +56,7 @@ namespace Ufida.T.IDE.BE
             cmd.OPathStr = "name";
             if (new NewDTOPersister().CheckUnqueForCreate(this.DTO, cmd))
             {
-                // The message is put in the inner exception, and the outer BusinessException
-                // message is empty.
+                // The message is put in the inner exception; the BusinessException tells it as its own.
                 throw new BusinessException("", new System.Exception("报表名称不能重复！"));
             }
             #endregion

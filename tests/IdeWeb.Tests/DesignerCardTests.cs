@@ -33,7 +33,7 @@ public class DesignerCardTests
         Assert.Equal("编码", back.LabelControls.Single().Title);
         Assert.Equal("数量", back.Tables.Single().Columns.Single().Title);
         dto.ID = null;
-        Assert.Throws<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto }));
+        Assert.Equal("单据名称不能重复", Assert.Throws<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto })).Message);
     }
 
     [Fact]

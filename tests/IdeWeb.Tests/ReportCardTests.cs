@@ -21,7 +21,7 @@ public class ReportCardTests
     }
 
     [Fact]
-    public void SolutionCardSavesTheReportsColumnsAndLoadsThemBack()
+    public void SolutionCardSavesTheReportsColumnsAndLoadsThemBackAndRefusesTheNameTwice()
     {
         var template = new ReportTemplate { Name = "RptCard" + run, Title = "报表卡片" + run };
         new Ufida.T.IDE.BP.ReportTemplateBP().Create(template);
@@ -37,10 +37,12 @@ public class ReportCardTests
         Assert.Equal("报表卡片" + run, back.ReportTitle);
         Assert.Equal("编码", back.TableCols.Single().Title);
         Assert.Equal("Code", back.CarriedItemInfos.Single().ColumnName);
+        dto.ID = null;
+        Assert.Equal("报表名称已存在，请重新输入!", Assert.ThrowsAny<Exception>(() => Post(new ReportSolutionEditController(), "Save", new { dto })).Message);
     }
 
     [Fact]
-    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumns()
+    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumnsAndNeedsItsName()
     {
         var dto = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
         dto.Code = "R" + run;
@@ -49,6 +51,7 @@ public class ReportCardTests
         dto.SetDynamicFieldValue("idreporttype", "ReportType1");
         dto.SetDynamicFieldValue("idrptcopyfromtype", "RptCopyFromType2");
         dto.SetDynamicFieldValue("reportsql", "select code, name from aa_partner");
+        Assert.Equal("请设置报表名称", Assert.ThrowsAny<Exception>(() => Post(new CreateNewEditController(), "Save", new { dto })).Message);
         dto.SetDynamicFieldValue("reportname", "IdeRpt" + run);
         Post(new CreateNewEditController(), "Save", new { dto });
 
@@ -59,13 +62,17 @@ public class ReportCardTests
     }
 
     [Fact]
-    public void TemplateCardRefusesATitleThatIsTheNameAndDeletingTheReportsMenuRemovesItsMetadata()
+    public void TemplateCardRefusesATitleThatIsTheNameOrANameTakenAndDeletingTheReportsMenuRemovesItsMetadata()
     {
         var dto = (ReportTemplate)Post(new ReportTemplateEditController(), "New", new { NodeValue = "root" }).Data;
         dto.Name = "RptSame" + run;
         dto.Title = "RptSame" + run;
         var refused = Assert.ThrowsAny<Exception>(() => Post(new ReportTemplateEditController(), "Save", new { dto }));
         Assert.Equal("报表标题与名称不能相同！", refused.Message);
+        dto.Title = "报表" + run;
+        Post(new ReportTemplateEditController(), "Save", new { dto });
+        dto.ID = null;
+        Assert.Equal("报表名称不能重复！", Assert.ThrowsAny<Exception>(() => Post(new ReportTemplateEditController(), "Save", new { dto })).Message);
 
         var wizard = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
         wizard.Code = "RD" + run;

@@ -57,12 +57,13 @@ public class DesignerSiteTests
     }
 
     [Fact]
-    public void StandardDbPageShowsItsSettingsAndTheDiffExportAnswersWithItsFile()
+    public void StandardDbPageShowsItsSettingsAndTheDiffExportAnswersWithItsFileOfWhatWasChosen()
     {
         string page = browser.Text("IDE/StdDB.aspx");
         Assert.Contains("value=\"127.0.0.1\"", page);
 
         JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode = "IDE20" })["Data"];
+        Assert.Equal("请选择要导出元数据项！", (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "IDE20" })["error"]["Message"]);
         choice["DynamicPropertyKeys"] = new JArray("MenuMD");
         choice["DynamicPropertyValues"] = new JArray(true);
         JToken answer = Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "IDE20" });

@@ -7,6 +7,9 @@ using Ufida.T.IDE.Interface;
 using Ufida.T.IDE.LANVAVIA;
 using Xunit;
 
+// One test at a time: a test switches the account's customer development on, which the other tests' saves read.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The designer's cards (089 over 088/068) posted as the ajaxpro handler posts them: vouchers with their tabs, fields and grid
 // columns, privilege trees and their menus' rights, lookups, view modules with their parameters, view sets with their items.
 public class DesignerCardTests
@@ -95,5 +98,25 @@ public class DesignerCardTests
         ReportCardTests.Post(new ViewSetEditController(), "Save", new { dto = view });
         var back = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
         Assert.Equal("templateName", back.ViewSetItemDTOs.Single().ParameterCode.Name);
+    }
+
+    [Fact]
+    public void ASystemViewSetIsNotDeletedWhileCustomerDevelopmentIsOn()
+    {
+        var view = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "New", new { NodeValue = "root" }).Data;
+        view.Title = "系统视图" + run;
+        ReportCardTests.Post(new ViewSetEditController(), "Save", new { dto = view }); // made while customer development is off: system data
+        var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        session.executeNonQuery("insert into sm_accinformation (sysid, name, value) values ('IDE', 'AllowCustomerDevelop', '1')");
+        try
+        {
+            var loaded = ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
+            Assert.Equal("系统数据，不允许删除", Assert.ThrowsAny<Exception>(() => ReportCardTests.Post(new ViewSetEditController(), "Delete", new { dto = loaded })).Message);
+        }
+        finally
+        {
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().executeNonQuery("delete from sm_accinformation where name = 'AllowCustomerDevelop'");
+        }
+        Assert.NotNull(ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data);
     }
 }

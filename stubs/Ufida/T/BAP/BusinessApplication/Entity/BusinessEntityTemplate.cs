@@ -1,6 +1,6 @@
 // Stand-in for the platform's business entity base (Ufida.T.BAP.BusinessApplication.Entity.BusinessEntityTemplate<T>):
-// holds the DTO being worked on, runs the hooks around each save (OnCreating / OnCreated, ...) and saves and finds
-// through the persister stand-in.
+// holds the DTO being worked on, marks it (modified, to delete) and runs the hooks around each save (OnCreating / OnCreated,
+// ...), and saves and finds through the persister stand-in.
 using System;
 using System.Collections;
 using System.Data;
@@ -61,17 +61,17 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected virtual void Update()
         {
-            OnUpdating();
             if (DTO.Status == DTOStatus.Unchanged)
                 DTO.Status = DTOStatus.Modified;
+            OnUpdating();
             new NewDTOPersister().SaveMultilayer(DTO);
             OnUpdated();
         }
 
         protected virtual void Delete()
         {
-            OnDeleting();
             DTO.Status = DTOStatus.Deleted;
+            OnDeleting();
             new NewDTOPersister().SaveMultilayer(DTO);
             OnDeleted();
         }

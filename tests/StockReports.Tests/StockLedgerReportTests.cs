@@ -126,13 +126,16 @@ namespace StockReports.Tests
                     ledger, item, warehouse, vouchers["2031-03-20"][0], vouchers["2031-03-20"][1], Id(), batch);
             }
 
-            DataTable rows = Run(Query("ST_RDSTraceRpt", "RRecord.VoucherDate", new[] { "IDInventory=Inventory.ID", "InventoryCode=Inventory.Code", "IDWarehouse=Warehouse.ID", "Warehouse=Warehouse.Name", "RBusinessType=BusinessType.Name" },
+            ReportQueryResult result = new Ufida.T.ST.Report.Service.NewStockReportFactory().Execute(Query("ST_RDSTraceRpt", "RRecord.VoucherDate",
+                new[] { "IDInventory=Inventory.ID", "InventoryCode=Inventory.Code", "IDWarehouse=Warehouse.ID", "Warehouse=Warehouse.Name", "RBusinessType=BusinessType.Name" },
                 "ReceiveQuantity", "DispatchQuantity"));
+            DataTable rows = ReportJobTests.Rows(result, "true");
 
-            // March's receipt only: what went to the dispatch (A0) and what is left of it (A1)
+            // March's receipt only, on a row for what went to the dispatch (A0) and one for what is left of it (A1)
             Assert.Equal(new[] { "A0", "A1" }, rows.Rows.Cast<DataRow>().Select(r => (string)r["displayindex"]).OrderBy(d => d));
             Assert.All(rows.Rows.Cast<DataRow>(), r => Assert.Equal("RD" + vouchers["2031-03-05"][0].Substring(0, 8), r["rrecordcode"]));
-            Assert.Equal(new[] { 10m, 2m }, Sums(rows, "receivequantity", "dispatchquantity"));
+            Assert.Equal("5.0000", result.UserDefinedInfo["ReceiveQuantity"]);
+            Assert.Equal(new[] { 2m }, Sums(rows, "dispatchquantity"));
         }
     }
 }

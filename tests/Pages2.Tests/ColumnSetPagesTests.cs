@@ -46,7 +46,7 @@ namespace Pages2.Tests
         }
 
         /// <summary>034: the lines of the orders of the login date in the column set's columns (the supplier's name through the order's
-        /// partner), sorted as the column set says.</summary>
+        /// partner), sorted as the column set says; Filter lists the lines of the order the user's search plan names.</summary>
         [Fact]
         public void OrderTrackingListsTheLoginDatesOrderLinesSortedAsTheColumnSetSays()
         {
@@ -58,14 +58,22 @@ namespace Pages2.Tests
                 + " ('tst14-o2', 'T14-2', '2026-03-15 10:00', 'tst14-v', '4AD74463-E871-4DC1-BEB0-6E6EAA0A6386'), ('tst14-o3', 'T14-3', '2026-03-14', 'tst14-v', '4AD74463-E871-4DC1-BEB0-6E6EAA0A6386');"
                 + " insert into pu_purchaseorder_b (id, idpurchaseorderdto, idinventory, quantity, executedquantity) values ('tst14-b1', 'tst14-o1', 'tst14-i', 10, 10),"
                 + " ('tst14-b2', 'tst14-o2', 'tst14-i', 5, 2), ('tst14-b3', 'tst14-o3', 'tst14-i', 1, 0)");
+            SiteFixture.Sql("delete from eap_searchplanitem_ext where planid = 'tst14-pp'; delete from eap_searchplaninfo_ext where id = 'tst14-pp'; delete from eap_searchitem_ext where id = 'tst14-ps1';"
+                + " delete from eap_searchinfo_ext where id = 'tst14-ps'; insert into eap_searchinfo_ext (id, name) values ('tst14-ps', 'PU_PurchaseOrderTracking');"
+                + " insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, controltype, status1) values ('tst14-ps1', 'tst14-ps', 'PurchaseOrder.Code', 'Order', 'TextBox', 16);"
+                + " insert into eap_searchplaninfo_ext (id, searchid, planname, userid) values ('tst14-pp', 'tst14-ps', 'Mine', @p0);"
+                + " insert into eap_searchplanitem_ext (id, planid, searchitemid, ordernum, beginvalue) values ('tst14-pp1', 'tst14-pp', 'tst14-ps1', 1, '')", SiteFixture.IdA);
             ColumnSet("PurchaseOrderTrack", "PurchaseOrder.Code|Order|1|0||desc", "PurchaseOrder.Partner.Name|Supplier|1|0||", "Inventory.Name|Item|1|0||",
                 "PurchaseOrderDetailDTO.ExecutedQuantity|Received|1|0||");
 
-            string page = Pages.SignedIn().Text("Purchase/Common/OrderTracking.aspx");
+            Browser browser = Pages.SignedIn();
+            string page = browser.Text("Purchase/Common/OrderTracking.aspx");
 
             Assert.Contains("<th field=\"PurchaseOrder_Partner_Name\" width=\"90px\">Supplier</th>", page);
             Assert.Contains("<tr><td>T14-2</td><td>Parts Co</td><td>Bolt</td><td>2.00000000</td></tr><tr><td>T14-1</td><td>Parts Co</td><td>Bolt</td><td>10.00000000</td></tr>", page);
             Assert.DoesNotContain("T14-3", page);
+            Assert.Contains("</th></tr><tr><td>T14-3</td><td>Parts Co</td><td>Bolt</td><td>0.00000000</td></tr></table>",
+                browser.PostBack("Purchase/Common/OrderTracking.aspx", page, "PurchaseOrder.Code=T14-3&btnFilter=x"));
         }
 
         /// <summary>039: the page builds its five grids from their column sets; with no shortage handed to it, it shows none.</summary>

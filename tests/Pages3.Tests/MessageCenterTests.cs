@@ -17,16 +17,13 @@ namespace Pages3.Tests
         [Fact]
         public void DetailBlocksMustBeBalancedFlatAndHoldDetailsButNoTotals()
         {
-            SiteFixture.Sql("delete from eap_resource where module = 'SM' and key like 'SM_MessageCenter_SMSTemplate%'; insert into eap_resource values"
-                + " ('SM', 'SM_MessageCenter_SMSTemplateBraceCountError', 'unbalanced'), ('SM', 'SM_MessageCenter_SMSTemplateBracePositionError', 'nested'),"
-                + " ('SM', 'SM_MessageCenter_SMSTemplateVouItemNotInBraceError', 'item outside'), ('SM', 'SM_MessageCenter_SMSTemplateSumItemInBraceError', 'item inside')");
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            Assert.Equal("\"unbalanced\"", Check(browser, "{[数量(表体)]"));
-            Assert.Equal("\"nested\"", Check(browser, "{a{[数量(表体)]}}"));
-            Assert.Equal("\"[数量(表体)] outside\"", Check(browser, "[数量(表体)]"));
-            Assert.Equal("\"[总数量(表体)] inside\"", Check(browser, "{[总数量(表体)]}"));
+            Assert.Equal("\"模板中的大括号不成对\"", Check(browser, "{[数量(表体)]"));
+            Assert.Equal("\"模板中的大括号位置不正确\"", Check(browser, "{a{[数量(表体)]}}"));
+            Assert.Equal("\"明细项目[数量(表体)]必须放在大括号中\"", Check(browser, "[数量(表体)]"));
+            Assert.Equal("\"合计项目[总数量(表体)]不能放在大括号中\"", Check(browser, "{[总数量(表体)]}"));
             Assert.Equal("\"\"", Check(browser, "[总数量(表体)]"));
         }
     }

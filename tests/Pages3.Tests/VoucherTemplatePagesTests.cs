@@ -15,7 +15,7 @@ namespace Pages3.Tests
         /// <summary>The template TstOrder of TstOrderDTO: a head tab with the fields Code and Memo, a grid Lines (TstLineDTO) with Qty and Price.</summary>
         private static Browser Order()
         {
-            SiteFixture.Sql("delete from eap_vouchercontrols where voucherid = @p0; delete from eap_vouchertablecolumn where voucherid = @p0;"
+            SiteFixture.Sql("delete from eap_printdesignfield where vouchername = 'TstOrder'; delete from eap_vouchercontrols where voucherid = @p0; delete from eap_vouchertablecolumn where voucherid = @p0;"
                 + " delete from eap_vouchertable where voucherid = @p0; delete from eap_vouchertab where voucherid = @p0; delete from eap_voucher where id = @p0;"
                 + " insert into eap_voucher (id, name, title, dtoname, voucherstyle) values (@p0, 'TstOrder', 'Order', 'TstOrderDTO', 1);"
                 + " insert into eap_vouchertab (id, voucherid, name, title) values (@p1, @p0, 'TabHead1', 'Head');"
@@ -49,7 +49,7 @@ namespace Pages3.Tests
             JArray head = JArray.Parse(browser.Text(tree, voucher + "\"headRootNode\"}", "LoadTreeNodes"));
             Assert.Equal(new[] { "Number", "Memo" }, head.Select(n => (string)n["Text"]));
 
-            SiteFixture.Sql("update eap_vouchertablecolumn set showsysfield = 0 where id = @p0; delete from eap_printdesignfield where vouchername = 'TstOrder'", Prefix + "06");
+            SiteFixture.Sql("update eap_vouchertablecolumn set showsysfield = 0 where id = @p0", Prefix + "06");
             Assert.Equal(new[] { "_rowNo", "Qty:Decimal" }, JArray.Parse(browser.Text(tree, voucher + "\"root\"}", "LoadTreeNodes"))[2]["Items"][0]["Items"].Select(n => (string)n["Value"]));
             Assert.Equal("1", browser.Text(tree, "{\"printDirName\":\"TstOrder\",\"fieldName\":\"Lines.Price:Decimal\",\"mustShowCode\":1}", "setMustShow"));
             browser.Text(tree, "{\"printDirName\":\"TstOrder\",\"fieldName\":\"headRootNode.Memo:String\",\"mustShowCode\":-1}", "setMustShow");

@@ -8,7 +8,7 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session; 036 PriceQuery, 039 QuantityControl, 044 RestartCostingVoucher: column sets;
+        // 033 OAResult: the query page's session;
         // 010 BaseFilesSet, 062 UserDefineItems, 064 SMSTemplate, 078 RefFreeEnumItemEdit: the voucher, rule or enumeration they open,
         // which a fresh database has none of).
         private static readonly string[] pages =
@@ -20,7 +20,8 @@ namespace Site.Tests
             "Purchase/Common/OrderTracking.aspx", "CommonPage/CarryForward/CarryForward.aspx", "CommonPage/PrintServices/PrintDesign.aspx", "Stock/PSLocationOfInventory.aspx", "FormReport/ReportPage.aspx", "SM/BackUpRestore/RestoreChoose.aspx",
             "FormReport/SearchCreate_Step2_Hander.aspx", "SM/sitemanage.aspx", "SM/Privilege/UserCard.aspx",
             "SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx", "SM/MessageCenter/vouchermanualsendrule.aspx",
-            "CommonPage/Login/Images/ChangePassword.aspx", "FormReport/SearchCreate_Step2.aspx",
+            "CommonPage/Login/Images/ChangePassword.aspx", "FormReport/SearchCreate_Step2.aspx", "SA/Common/PriceQuery.aspx",
+            "UA/CommonStock/QuantityControl.aspx?operation=add&Code=SA04", "Stock/StockTools/RestartCostingVoucher.aspx",
         };
 
         /// <summary>Puts eap_resource back to the rows of db/resources.sql, as a fresh database has them.</summary>

@@ -8,7 +8,8 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session;
+        // 033 OAResult: the query page's session; 044 RestartCostingVoucher: the search plan of Pages2's costing test, which it
+        // reads once that test has run;
         // 010 BaseFilesSet, 062 UserDefineItems, 064 SMSTemplate, 078 RefFreeEnumItemEdit: the voucher, rule or enumeration they open,
         // which a fresh database has none of).
         private static readonly string[] pages =
@@ -21,7 +22,7 @@ namespace Site.Tests
             "FormReport/SearchCreate_Step2_Hander.aspx", "SM/sitemanage.aspx", "SM/Privilege/UserCard.aspx",
             "SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx", "SM/MessageCenter/vouchermanualsendrule.aspx",
             "CommonPage/Login/Images/ChangePassword.aspx", "FormReport/SearchCreate_Step2.aspx", "SA/Common/PriceQuery.aspx",
-            "UA/CommonStock/QuantityControl.aspx?operation=add&Code=SA04", "Stock/StockTools/RestartCostingVoucher.aspx",
+            "UA/CommonStock/QuantityControl.aspx?operation=add&Code=SA04",
         };
 
         /// <summary>Puts eap_resource back to the rows of db/resources.sql, as a fresh database has them.</summary>

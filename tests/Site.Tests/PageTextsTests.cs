@@ -8,8 +8,8 @@ namespace Site.Tests
     public class PageTextsTests
     {
         // Not here: pages that stop before their texts for want of another part (015 ConfirmPromotionPresent: its tab;
-        // 033 OAResult: the query page's session; 044 RestartCostingVoucher: the search plan of Pages2's costing test, which it
-        // reads once that test has run;
+        // 033 OAResult: the query page's session; 044 RestartCostingVoucher: once a costing search plan is stored (Pages2), the
+        // user's marketing organisation, which a user made on the user card has and this test's users have not;
         // 010 BaseFilesSet, 062 UserDefineItems, 064 SMSTemplate, 078 RefFreeEnumItemEdit: the voucher, rule or enumeration they open,
         // which a fresh database has none of).
         private static readonly string[] pages =

@@ -141,13 +141,8 @@ namespace Ufida.T.EAP.QueryExt.Interface
                 searchPlanInfo.ID = Guid.NewGuid().ToString();
             string planId = searchPlanInfo.ID.ToString();
             DBSession session = DBSessionFactory.getDBSession();
-            session.addParamenter("id", planId);
-            session.addParamenter("name", searchPlanInfo.Name ?? "");
-            session.addParamenter("planname", searchPlanInfo.PlanName ?? searchPlanInfo.Name ?? "");
-            session.addParamenter("user", searchPlanInfo.UserID);
-            session.addParamenter("issystem", searchPlanInfo.IsSystem ? 1 : 0);
-            session.addParamenter("ispublic", searchPlanInfo.IsPublicPlan ? 1 : 0);
-            if (session.executeNonQuery("update eap_searchplaninfo_ext set planname = @planname, userid = @user, issystem = @issystem, ispublicplan = @ispublic where lower(id) = lower(@id)") == 0)
+            // the plan's own values go with each of the two statements that may write them
+            Action planValues = () =>
             {
                 session.addParamenter("id", planId);
                 session.addParamenter("name", searchPlanInfo.Name ?? "");
@@ -155,6 +150,11 @@ namespace Ufida.T.EAP.QueryExt.Interface
                 session.addParamenter("user", searchPlanInfo.UserID);
                 session.addParamenter("issystem", searchPlanInfo.IsSystem ? 1 : 0);
                 session.addParamenter("ispublic", searchPlanInfo.IsPublicPlan ? 1 : 0);
+            };
+            planValues();
+            if (session.executeNonQuery("update eap_searchplaninfo_ext set planname = @planname, userid = @user, issystem = @issystem, ispublicplan = @ispublic where lower(id) = lower(@id)") == 0)
+            {
+                planValues();
                 session.addParamenter("style", (int)searchPlanInfo.SearchStyle);
                 session.executeNonQuery("insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, userid, issystem, ispublicplan, searchstyle)"
                     + " values (@id, (select id from eap_searchinfo_ext where lower(name) = lower(@name) limit 1), @name, @planname, @user, @issystem, @ispublic, @style)");

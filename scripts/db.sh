@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # The data stand-in: a PostgreSQL 15 cluster of the project's own, on 127.0.0.1, with the SQL Server functions
-# (stubs/db/sqlserver_functions.sql), the schema (db/schema.sql) and the page texts (db/resources.sql) loaded.
+# (stubs/db/sqlserver_functions.sql), the schema (db/schema.sql), the page texts (db/resources.sql) and the other data files of db/ loaded.
 #   bash scripts/db.sh start   create (first time) and start it, load both scripts (idempotent)
 #   bash scripts/db.sh stop    stop it
 # Settings: UFIDAT_DB_DIR (cluster folder, default /tmp/ufidat-pg), UFIDAT_DB_PORT (default 5433),
@@ -33,7 +33,8 @@ start)
   if [ -z "$("${PSQL[@]}" -d postgres -tAc "select 1 from pg_database where datname='$NAME'")" ]; then
     "${PSQL[@]}" -d postgres -c "create database \"$NAME\""
   fi
-  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql -f db/retail.sql
+  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql -f db/retail.sql \
+    $(for f in db/reports-*.sql; do [ -f "$f" ] && echo "-f $f"; done)
   echo "PostgreSQL on 127.0.0.1:$PORT, database $NAME"
   ;;
 stop)

@@ -57,7 +57,7 @@ namespace Ufida.T.BAP.Web.Report
             session.addParamenter("search", solution.SearchName);
             session.addParamenter("userdefined", solution.Userdefined);
             session.executeNonQuery("update eap_reportsolution set userdefined = @userdefined where id = @id; insert into eap_reportsolution (id, code, name, searchname,"
-                + " userdefined, ispublic, isdefault) select @id, @name, @name, @search, @userdefined, 1, 1 where not exists (select 1 from eap_reportsolution where id = @id)");
+                + " userdefined, ispublic, isdefault) select cast(@id as varchar), @name, @name, @search, @userdefined, 1, 1 where not exists (select 1 from eap_reportsolution where id = cast(@id as varchar))");
             foreach (ReportTableColumnInfo column in solution.Columns)
             {
                 session.addParamenter("id", column.id ?? string.Empty);

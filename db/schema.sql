@@ -1398,3 +1398,15 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
+-- (issue 9, 096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
+-- the barcodes of aa_invbarcode
+create or replace view aa_inventorybarcode as select id, barcode, idinventorydto, idunit from aa_invbarcode;
+-- the consigned processing settlements whose lines settle the delegated receipts' lines (096 DelegateReceiveExecuteRpt's DelegateSettleView)
+create table if not exists mp_consignmanufacturesettlevoucher (id varchar(36) primary key);
+alter table mp_consignmanufacturesettlevoucher add column if not exists code varchar(50);
+create table if not exists mp_consignmanufacturesettlevoucher_b (id varchar(36) primary key);
+alter table mp_consignmanufacturesettlevoucher_b add column if not exists idconsignmanufacturesettlevoucherdto varchar(36),
+  add column if not exists sourcevoucherdetailid varchar(36), add column if not exists idsourcevouchertype varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists subquantity numeric(28,8),
+  add column if not exists basequantity numeric(28,8), add column if not exists origtaxamount numeric(28,8),
+  add column if not exists taxamount numeric(28,8);

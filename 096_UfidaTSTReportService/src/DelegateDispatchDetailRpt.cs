@@ -35,13 +35,12 @@ namespace Ufida.T.ST.Report.Service
             }
             else
             {
-                    // Filter runs keep only rows of this one voucher type, appended to the
-                    // filter's own where text.
-                    whereSql = sqlResult.WhereSql + " and IDVoucherType='C3BE052D-F6CE-4D17-970F-270111C59518'";
+                    whereSql = sqlResult.WhereSql;
 
             }
-            // Applies on both paths, so rows dated before the system start date are never listed,
-            // even from a drill-down.
+            // Applies on both paths, so only rows of this one voucher type are listed, and rows dated before the system
+            // start date never, even from a drill-down.
+            whereSql += " and IDVoucherType='C3BE052D-F6CE-4D17-970F-270111C59518'";
             whereSql += " and RDRecord.VoucherDate>='" + ReportDateHelper.GetSysBeginDate() + "'";
             string expirySql = Ufida.T.SCM.Base.SCMHelper.GetExpiryWhereSql(sqlContext);
             whereSql += expirySql;

@@ -28,16 +28,16 @@ namespace Ufida.T.ST.Report.Service
             {
                 IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
-                // A drill-down keeps only the listed detail ids; the voucher type filter is not
-                // added on this path.
+                // A drill-down keeps only the listed detail ids.
                 whereSql = " where RDrecord_b.id in (" + srv.ExecuteAssociate(queryContext).DetailIDSql + ")";
             }
             else
             {
-                whereSql = sqlResult.WhereSql + " and IDVoucherType='D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6'";  
+                whereSql = sqlResult.WhereSql;
             }
-            // Both paths share the start-date cut and the expiry filter, which must follow the
+            // Both paths share the voucher type, the start-date cut and the expiry filter, which must follow the
             // where clause built above.
+            whereSql += " and IDVoucherType='D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6'";
             whereSql += " and RDRecord.VoucherDate>='" + ReportDateHelper.GetSysBeginDate() + "'";
             string expirySql = Ufida.T.SCM.Base.SCMHelper.GetExpiryWhereSql(sqlContext);
             whereSql += expirySql;

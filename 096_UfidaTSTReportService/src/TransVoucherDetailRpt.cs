@@ -31,18 +31,17 @@ namespace Ufida.T.ST.Report.Service
             {
                 IReportAssociate srv = ServiceFactory.getService(typeof(IReportAssociate)) as IReportAssociate;
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
-                // Drill-down keeps only the returned detail ids and skips both the voucher type
-                // and the organisation filters.
+                // Drill-down keeps only the returned detail ids and skips the organisation filter.
                 whereSql = " where TransVoucher_b.id in (" + srv.ExecuteAssociate(queryContext).DetailIDSql + ")";
             }
             else
             {
-                // This voucher type id is written with braces, unlike the other reports.
-                whereSql = sqlResult.WhereSql +  " and IDVoucherType='{9CDE6B76-266C-47F3-AAF6-347D3B23F10B}'";
+                whereSql = sqlResult.WhereSql;
                 whereSql += STSqlHelper.GetChildMarketingOrganSql("TransVoucher.IdmarketingOrgan", "", sqlContext.SearchPlanInfo);
             }
-            // Start-date and expiry limits apply on both paths, after the branch-specific where
-            // text.
+            // The voucher type, start-date and expiry limits apply on both paths, after the branch-specific where
+            // text. This voucher type id is written with braces, unlike the other reports.
+            whereSql += " and IDVoucherType='{9CDE6B76-266C-47F3-AAF6-347D3B23F10B}'";
             whereSql += " and TransVoucher.VoucherDate>='" + ReportDateHelper.GetSysBeginDate() + "'";
             string expirySql = Ufida.T.SCM.Base.SCMHelper.GetExpiryWhereSql(sqlContext);
             whereSql += expirySql;

@@ -24,11 +24,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     {
         public static ReportSqlResult Interpret(ReportSqlContext context, bool summed)
         {
-            var map = context.FieldsAndLeftTablesMappingInfo;
-            if (Root(map) == null)
-                foreach (var entry in GetMetadataJoins(context.ReportName))
-                    if (AliasOf(map, entry.Key) == null)
-                        map[entry.Key] = entry.Value;
+            AddMetadataJoins(context);
             var select = new List<string>();
             var groupBy = new List<string>();
             var names = new HashSet<string>();
@@ -67,8 +63,21 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             return result;
         }
 
+        /// <summary>A map that marks no root takes the root and the joins it lacks from the report's metadata.</summary>
+        private static void AddMetadataJoins(ReportSqlContext context)
+        {
+            var map = context.FieldsAndLeftTablesMappingInfo;
+            if (Root(map) == null)
+                foreach (var entry in GetMetadataJoins(context.ReportName))
+                    if (AliasOf(map, entry.Key) == null)
+                        map[entry.Key] = entry.Value;
+        }
+
+        /// <summary>" where 1=1 and ..." of the plan's items on the report's tables (those of its map, or of its metadata where
+        /// its map marks no root, as a drill-down's detail ids are read before the report is interpreted).</summary>
         public static string GetWhereSql(ReportSqlContext context)
         {
+            AddMetadataJoins(context);
             var where = new StringBuilder(" where 1=1 ");
             foreach (SearchPlanItem item in context.SearchPlanItems)
             {

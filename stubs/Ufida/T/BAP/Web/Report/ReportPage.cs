@@ -67,7 +67,8 @@ namespace Ufida.T.BAP.Web.Report
             Show();
         }
 
-        /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value").</summary>
+        /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value"),
+        /// each an item of the SQL.</summary>
         private SearchPlanInfo LinkPlan(string source, string userId)
         {
             ReportSolution sourceSolution = TReportControler.GetReportSolutionFromName(source, userId);
@@ -79,7 +80,8 @@ namespace Ufida.T.BAP.Web.Report
                 if (key != null && key.Contains(".") && !key.StartsWith("["))
                 {
                     plan.SearchPlanItems.RemoveAll(i => string.Equals(i.FieldName, key, StringComparison.OrdinalIgnoreCase));
-                    plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = key, BeginValue = Request.QueryString[key], BeginText = Request.QueryString[key], Selected = true });
+                    plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = key, BeginValue = Request.QueryString[key], BeginText = Request.QueryString[key], Selected = true,
+                        SearchItem = new SearchItem { Name = key, FieldName = key, FieldTitle = key, CtrlInfo = new SearchItemCtrlInfo { CanSQL = true } } });
                 }
             return plan;
         }

@@ -33,9 +33,12 @@ insert into eap_reportsolution (id, code, name, searchname, ispublic, isdefault)
   where not exists (select 1 from eap_reportsolution s where lower(s.name) = lower(r.report)) on conflict (id) do nothing;
 
 -- the columns of each kind: field, its expression where it is not the field, title, summed
-insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, display, cansum, totalsum, showindex)
+-- (a sum's item links to the detail report of its voucher, over the row's item and vendor)
+insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, display, cansum, totalsum, showindex, linkurl)
   select md5(r.report || '|' || replace(c.field, '{V}', r.v)), md5(r.report || '|solution'), replace(c.field, '{V}', r.v),
-    replace(c.sel, '{V}', r.v), c.title, 1, c.summed, c.summed, c.i
+    replace(c.sel, '{V}', r.v), c.title, 1, c.summed, c.summed, c.i,
+    case when c.i = 4 and r.kind in ('sum', 'requisitionsum') then '="BAPView/ReportBasic.aspx?ReportName=' || replace(r.report, 'Sum', 'Detail')
+      || '&SourceReportName=' || r.report || '&Inventory.Code=" & Fields!Code.Value' || case when r.kind = 'sum' then ' & "&Vendor.Name=" & Fields!Name.Value' else '' end end
   from pu_report r join (values
     ('detail,requisition,orderexecute,arrivalexecute,requisitionexecute,invoiceexecute,price', 1, '{V}.VoucherDate', null, 'VoucherDate', 0),
     ('detail,requisition,orderexecute,arrivalexecute,requisitionexecute,invoiceexecute', 2, '{V}.Code', null, 'Code', 0),
@@ -89,7 +92,8 @@ insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernu
   on conflict (id) do nothing;
 
 -- the tables of the reports whose class marks no root (all but the requisition detail and the invoice execution, which map
--- their own): the lines ({V}_b) are the main entity, joined by the voucher, its item, vendor, unit and the executed quantities
+-- their own): the lines ({V}_b) are the main entity, joined by the voucher, its item, vendor, unit and the executed quantities;
+-- an entity the report already relates under that name is kept
 insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype, joinwhere, relationentity)
   select md5(r.report || '|' || replace(e.entity, '{V}', r.v)), r.report, replace(e.entity, '{V}', r.v), replace(e.dto, '{V}', r.v), e.main,
     e.jointype, replace(e.joinwhere, '{V}', r.v), replace(e.relation, '{V}', r.v)
@@ -105,7 +109,7 @@ insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismai
     ('integrated', 'Inventory', 'AA_Inventory', 0, 'inner join', '{V}.idinventory=Inventory.id', '{V}'),
     ('integrated', 'Vendor', 'AA_Partner', 0, 'left join', '{V}.idpartner=Vendor.id', '{V}')
   ) e(kinds, entity, dto, main, jointype, joinwhere, relation) on (',' || e.kinds || ',') like ('%,' || r.kind || ',%')
-  where not exists (select 1 from eap_reportrelationentity x where x.reportname = r.report and x.id <> md5(r.report || '|' || replace(e.entity, '{V}', r.v)))
+  where not exists (select 1 from eap_reportrelationentity x where x.reportname = r.report and lower(x.entityname) = lower(replace(e.entity, '{V}', r.v)))
   on conflict (id) do nothing;
 
 drop table pu_report;

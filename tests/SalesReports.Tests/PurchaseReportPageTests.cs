@@ -1,12 +1,14 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using Site.Tests;
 using Xunit;
 
 namespace SalesReports.Tests
 {
     /// <summary>The purchase reports (092) on the report page over HTTP, with the solutions, plans and tables that
-    /// db/reports-purchase.sql ships, on vouchers of March 2038 and one line of each kind in May, which the searched range leaves out.</summary>
+    /// db/reports-purchase.sql ships (a sum's rows drilling to the detail report), on vouchers of March 2038 and one line of each kind in May, which the searched range leaves out.</summary>
     [Collection("site")]
     public class PurchaseReportPageTests
     {
@@ -37,8 +39,9 @@ namespace SalesReports.Tests
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password, "2038-03-31"));
             try
             {
-                Func<string, string, string, string[]> run = (report, voucher, more) => ReportPageHttpTests.Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report,
-                    "__SEARCH=1&sp:" + voucher + ".VoucherDate=2038-03-01&sp:" + voucher + ".VoucherDate:end=2038-03-31" + more)).Select(r => string.Join("|", r)).ToArray();
+                Func<string, string[]> rows = page => ReportPageHttpTests.Rows(page).Select(r => string.Join("|", r)).ToArray();
+                Func<string, string, string, string[]> run = (report, voucher, more) => rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report,
+                    "__SEARCH=1&sp:" + voucher + ".VoucherDate=2038-03-01&sp:" + voucher + ".VoucherDate:end=2038-03-31" + more));
                 // each report's total row, over the March lines only
                 Assert.Equal("合计||||||10.00|1030.00", run("PU_PurchaseOrderDetailRpt", "PurchaseOrder", "").Last());
                 Assert.Equal("合计||||||5.00|530.00", run("PU_PurchaseArrivalDetailRpt", "PurchaseArrival", "").Last());
@@ -50,6 +53,9 @@ namespace SalesReports.Tests
                 // the sums group by vendor and item
                 Assert.Equal(new[] { k + "A|" + k + "I1|one|2.00|200.00", k + "A|" + k + "I2|two|3.00|330.00", k + "B|" + k + "I1|one|5.00|500.00", "合计|||10.00|1030.00" },
                     run("PU_PurchaseOrderSumRpt", "PurchaseOrder", "").OrderBy(r => r.StartsWith("合计")).ThenBy(r => r, StringComparer.Ordinal));
+                // a sum's row drills to the detail report of its item and vendor, over the searched month
+                string link = Regex.Match(browser.Text("BAPView/ReportBasic.aspx?ReportName=PU_PurchaseOrderSumRpt"), "href=\"/([^\"]*Inventory.Code=" + k + "I1&amp;Vendor.Name=" + k + "A)\"").Groups[1].Value;
+                Assert.Equal(new[] { "2038-03-02|O1|" + k + "A|" + k + "I1|one||2.00|200.00", "合计||||||2.00|200.00" }, rows(browser.Text(WebUtility.HtmlDecode(link))));
                 Assert.Equal("合计|||5.00|530.00", run("PU_PurchaseArrivalSumRpt", "PurchaseArrival", "").Last());
                 Assert.Equal("合计|||6.00|600.00", run("PU_PurchaseInvoiceSumRPT", "PurchaseInvoice", "").Last());
                 Assert.Equal("合计||14.00|1440.00", run("PU_PuchaseRequisitionSumRPT", "PurchaseRequisition", "").Last());

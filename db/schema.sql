@@ -1398,3 +1398,30 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
+-- (issue 8, the report page's views) the sale price list (094 SalePriceListController at SA/SalePriceQuery/SalePriceDetailRpt.aspx):
+-- the columns of the delivery lines it lists (the column set SalePriceDetail; the line's id is the one its price detail takes) and
+-- the search dialog (094 SalePriceSearch) of the menu AA5020 that the list opens (BAPView/Search.aspx?sysId=SA&mId=AA5020)
+insert into eap_columnsetsolution (id, name, title, dtoname) values ('columnset-sa-pricedetail', 'SalePriceDetail', '销售价格明细',
+  'SaleDeliveryDetailDTO') on conflict do nothing;
+insert into eap_columnset (id, solutionid, colpos, field, caption, display, issystem) values
+  ('columnset-sa-pricedetail-0', 'columnset-sa-pricedetail', 0, 'SaleDeliveryDetailDTO.ID', 'ID', 0, 1),
+  ('columnset-sa-pricedetail-1', 'columnset-sa-pricedetail', 1, 'SaleDelivery.Code', '单据编号', 1, 0),
+  ('columnset-sa-pricedetail-2', 'columnset-sa-pricedetail', 2, 'SaleDelivery.VoucherDate', '单据日期', 1, 0),
+  ('columnset-sa-pricedetail-3', 'columnset-sa-pricedetail', 3, 'Inventory.Code', '存货编码', 1, 0),
+  ('columnset-sa-pricedetail-4', 'columnset-sa-pricedetail', 4, 'Inventory.Name', '存货名称', 1, 0),
+  ('columnset-sa-pricedetail-5', 'columnset-sa-pricedetail', 5, 'SaleDeliveryDetailDTO.OrigTaxPrice', '含税单价', 1, 0)
+  on conflict do nothing;
+insert into eap_menu (id, code, name, requesturl) values ('AA5020', 'AA5020', '销售价格明细', 'SA/SalePriceQuery/SalePriceDetailRpt.aspx')
+  on conflict do nothing;
+insert into eap_viewset (id, idmenu, name, title, viewcontroller) values ('viewset-sa-salepricesearch', 'AA5020', 'voucherSearchView',
+  '销售价格明细查询', 'Ufida.T.SA.Report.LANVAVIA.SalePriceSearch') on conflict do nothing;
+-- the report search dialogs not named after their report (the report page opens the one the view set named after the report's
+-- search names): 094 SaleExcuteRptAdvanceSearch, which names the searches of the sale invoice detail and sum reports as its own;
+-- CustomerCreditQuerySeach, the customer credit report's (its analysis direction filter and client handler are the report page's);
+-- SalePriceFluctuationSearch, the sale price fluctuation report's
+insert into eap_viewset (id, name, title, viewcontroller) values
+  ('viewset-sa-invoicedetail-search', 'SA_SaleInvoiceDetailRpt', '销售发票明细表查询', 'Ufida.T.SA.Report.LANVAVIA.SaleExcuteRptAdvanceSearch'),
+  ('viewset-sa-invoicesum-search', 'SA_SaleInvoiceSumRpt', '销售发票汇总表查询', 'Ufida.T.SA.Report.LANVAVIA.SaleExcuteRptAdvanceSearch'),
+  ('viewset-sa-customercredit-search', 'SA_CustomerCreditQueryRpt', '客户信用查询', 'Ufida.T.SA.Report.LANVAVIA.CustomerCreditQuerySeach'),
+  ('viewset-sa-pricefluct-search', 'SA_PriceFluctuationRpt', '销售价格波动分析查询', 'Ufida.T.SA.Report.LANVAVIA.SalePriceFluctuationSearch')
+  on conflict do nothing;

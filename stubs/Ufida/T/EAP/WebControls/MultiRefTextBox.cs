@@ -5,8 +5,6 @@ namespace Ufida.T.EAP.WebControls
     {
         /// <summary>The text box that shows the chosen items.</summary>
         public System.Web.UI.WebControls.TextBox TextBox { get; } = new System.Web.UI.WebControls.TextBox();
-        public string RefWhere { get; set; }
         public string OnRefClick { get; set; }
-        public string OnRefClicked { get; set; }
     }
 }

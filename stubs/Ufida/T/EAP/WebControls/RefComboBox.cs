@@ -18,7 +18,6 @@ namespace Ufida.T.EAP.WebControls
         {
             return string.Empty;
         }
-        public string RefWhere { get; set; }
         public string DropDownWhere { get; set; }
         public System.Collections.Generic.IList<Ufida.T.EAP.Domains.EnumItem> EnumItems { get; set; }
         public RefComboBox() : base(HtmlTextWriterTag.Input)
@@ -41,8 +40,6 @@ namespace Ufida.T.EAP.WebControls
         public bool ShowEmptyRow { get; set; }
         public bool RefContinuumSelectButtonVisible { get; set; }
         public bool AllowEdit { get; set; }
-        /// <summary>The client function called when the chosen value changes.</summary>
-        public string OnRefChanged { get; set; }
         public string RefAddPage { get; set; }
         public bool AllowColumnSet { get; set; }
         public string EnumName { get; set; }

@@ -147,11 +147,18 @@ namespace Ufida.T.BAP.Web.Report
             report.Controls.Add(new LiteralControl(html.ToString()));
         }
 
-        /// <summary>The report's search dialog (the class named after the report with "Search"), run over the page's search; null when
-        /// the report has none.</summary>
+        /// <summary>The report's search dialog (the class named after the report with "Search", else the one the view set of the report's
+        /// search names: eap_viewset, the row named after the search), run over the page's search; null when the report has none.</summary>
         private TReportSearchViewBase SearchDialog(TReportControllerContext context)
         {
             Type type = ReportClasses.Find(context.ReportName + "Search", t => typeof(TReportSearchViewBase).IsAssignableFrom(t));
+            if (type == null)
+            {
+                Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+                session.addParamenter("name", context.SearchName);
+                string name = Convert.ToString(session.findValue("select viewcontroller from eap_viewset where name = @name and coalesce(viewcontroller, '') <> '' limit 1"));
+                type = Ufida.T.EAP.Aop.ServiceFactory.Classes().FirstOrDefault(t => t.FullName == name && typeof(TReportSearchViewBase).IsAssignableFrom(t));
+            }
             if (type == null)
                 return null;
             var dialog = (TReportSearchViewBase)Activator.CreateInstance(type, true);
@@ -179,7 +186,8 @@ namespace Ufida.T.BAP.Web.Report
             return html.Append("<input type=\"submit\" name=\"__SEARCH\" value=\"查询\"" + (enabled ? "" : " disabled=\"disabled\"") + " /></div>").ToString();
         }
 
-        /// <summary>A filter's input: its editor's value (a check box as a box), read-only as the editor is, with the editor's client handlers.</summary>
+        /// <summary>A filter's input: its editor's value (a check box as a box), read-only as the editor is, with the editor's client handlers
+        /// and the condition on the rows its reference offers.</summary>
         private static string Input(string name, Control editor, string value, bool begin)
         {
             var edit = editor as Ufida.T.EAP.WebControls.EditControl;
@@ -195,6 +203,9 @@ namespace Ufida.T.BAP.Web.Report
             html.Append(box != null ? " type=\"checkbox\" value=\"1\"" + (box.Checked ? " checked=\"checked\"" : "") : " value=\"" + Encode(value) + "\"");
             if (readOnly)
                 html.Append(box != null ? " disabled=\"disabled\"" : " readonly=\"readonly\"");
+            if (edit != null)
+                foreach (var setting in new[] { new[] { "onRefChanged", edit.OnRefChanged }, new[] { "refWhere", edit.RefWhere } }.Where(a => !string.IsNullOrEmpty(a[1])))
+                    html.Append(" " + setting[0] + "=\"" + Encode(setting[1]) + "\"");
             if (web != null)
                 foreach (string key in web.Attributes.Keys)
                     html.Append(" " + Encode(key) + "=\"" + Encode(web.Attributes[key]) + "\"");

@@ -17,6 +17,7 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
         {
             SearchManager = new SearchManager();
             JsFiles = new List<string>();
+            CancelButton = new System.Web.UI.WebControls.Button();
         }
 
         public Page View { get; set; }

@@ -14,6 +14,8 @@ namespace SalesReports.Tests
             string k = Guid.NewGuid().ToString("N").Substring(0, 8);
             SiteFixture.Sql("insert into aa_unit (id, name) values (@p0, 'pcs'); insert into aa_inventory (id, code, name) values (@p1, @p1, 'ordered'), (@p2, @p2, 'draft');"
                 + " insert into sa_saleorder (id, code, voucherdate, voucherstate) values (@p1, @p1, '2026-03-05', 'cb61249f-8222-44e0-b177-61fbc108ab61'), (@p2, @p2, '2026-03-06', 'draft');"
+                // where the account keeps several organisations, the centre lists the orders of the user's
+                + " update sa_saleorder set idmarketingorgan = (select id from aa_marketingorgan order by code limit 1) where id in (@p1, @p2);"
                 + " insert into sa_saleorder_b (id, idsaleorderdto, idinventory, idbaseunit, basequantity, taxamount) values (@p1, @p1, @p1, @p0, 2, 300), (@p2, @p2, @p2, @p0, 1, 50);"
                 + " insert into st_currentstock (idinventory, basequantity) values (@p1, 10), (@p2, 4)", "u" + k, "a" + k, "b" + k);
             var browser = new Browser();

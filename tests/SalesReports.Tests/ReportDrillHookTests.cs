@@ -7,8 +7,13 @@ namespace SalesReports.Tests
 {
     /// <summary>A page's drill-down hook that it implements as IBeforeAssociate (094 SaleOrderExecuteRpt) turns the row's links.</summary>
     [Collection("site")]
-    public class ReportDrillHookTests
+    public class ReportDrillHookTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ReportPageHttpTests.Shipped();
+        }
+
         [Fact]
         public void DeliveryBeforeTheAccountOpenedLinksToTheOpeningDeliveryEditor()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -10,15 +11,49 @@ namespace SalesReports.Tests
 {
     /// <summary>The report page (BAPView/ReportBasic.aspx) over HTTP, signed in, on report metadata and rows the tests make.</summary>
     [Collection("site")]
-    public class ReportPageHttpTests
+    public class ReportPageHttpTests : IDisposable
     {
+        /// <summary>The reports (and searches) whose metadata the tests made.</summary>
+        private static readonly HashSet<string> made = new HashSet<string>();
+
+        private const string SolutionRows = "delete from eap_reporttablecol where ideap_reportsolution in (select id from eap_reportsolution where name = @p0);"
+            + " delete from eap_reportcarrieditem where ideap_reportsolution in (select id from eap_reportsolution where name = @p0); delete from eap_reportsolution where name = @p0;";
+
+        private const string PlanRows = "delete from eap_searchplanitem_ext where planid in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
+            + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchcurrentplan where searchname = @p0;"
+            + " delete from eap_searchplaninfo_ext where id in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
+            + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchitem_ext where searchid in (select id from eap_searchinfo_ext where name = @p0);"
+            + " delete from eap_searchinfo_ext where name = @p0;";
+
+        /// <summary>The metadata of the reports the tests made theirs as it ships again (db/reports-*.sql), so that later tests find it.</summary>
+        internal static void Shipped()
+        {
+            foreach (string report in made)
+                SiteFixture.Sql(SolutionRows + PlanRows + " delete from eap_reportrelationentity where reportname = @p0", report);
+            made.Clear();
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "db", "schema.sql")))
+                root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+            foreach (string file in Directory.GetFiles(Path.Combine(root, "db"), "reports-*.sql"))
+                using (var connection = new Npgsql.NpgsqlConnection(Ufida.T.EAP.Dal.DBSessionFactory.ConnectionString))
+                {
+                    connection.Open();
+                    using (var command = new Npgsql.NpgsqlCommand(File.ReadAllText(file), connection))
+                        command.ExecuteNonQuery();
+                }
+        }
+
+        public void Dispose()
+        {
+            Shipped();
+        }
+
         /// <summary>The report's solution: its columns (field, title, summed, link) and its header items (key, name).</summary>
         internal static void Solution(string reportName, string[][] columns, params string[] headerItems)
         {
+            made.Add(reportName);
             string id = Guid.NewGuid().ToString("N").Substring(0, 30);
-            SiteFixture.Sql("delete from eap_reporttablecol where ideap_reportsolution in (select id from eap_reportsolution where name = @p0);"
-                + " delete from eap_reportcarrieditem where ideap_reportsolution in (select id from eap_reportsolution where name = @p0);"
-                + " delete from eap_reportsolution where name = @p0; insert into eap_reportsolution (id, code, name, searchname) values (@p1, @p0, @p0, @p0)", reportName, id);
+            SiteFixture.Sql(SolutionRows + " insert into eap_reportsolution (id, code, name, searchname) values (@p1, @p0, @p0, @p0)", reportName, id);
             for (int i = 0; i < columns.Length; i++)
                 SiteFixture.Sql("insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, display, cansum, totalsum, showindex, linkurl)"
                     + " values (@p0, @p1, @p2, @p3, 1, @p4, @p4, @p5, @p6)", id + i, id, columns[i][0], columns[i][1], columns[i].Length > 2 && columns[i][2] != null ? 1 : 0, i, columns[i].Length > 3 ? columns[i][3] : null);
@@ -30,12 +65,9 @@ namespace SalesReports.Tests
         /// <summary>A public plan of the search with the items given (field, control type, "between" for a range); no current plan of any user.</summary>
         internal static void Plan(string searchName, params string[][] items)
         {
+            made.Add(searchName);
             string id = Guid.NewGuid().ToString("N").Substring(0, 30);
-            SiteFixture.Sql("delete from eap_searchplanitem_ext where planid in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
-                + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchcurrentplan where searchname = @p0;"
-                + " delete from eap_searchplaninfo_ext where id in (select p.id from eap_searchplaninfo_ext p left join eap_searchinfo_ext s on s.id = p.searchid"
-                + " where coalesce(s.name, p.searchname) = @p0); delete from eap_searchitem_ext where searchid in (select id from eap_searchinfo_ext where name = @p0);"
-                + " delete from eap_searchinfo_ext where name = @p0; insert into eap_searchinfo_ext (id, name) values (@p1, @p0);"
+            SiteFixture.Sql(PlanRows + " insert into eap_searchinfo_ext (id, name) values (@p1, @p0);"
                 + " insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan) values (@p1, @p1, @p0, @p0, 1, 1)", searchName, id);
             for (int i = 0; i < items.Length; i++)
                 SiteFixture.Sql("insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween) values (@p0, @p1, @p2, @p2, @p3, @p4, @p5);"

@@ -5,8 +5,13 @@ namespace SalesReports.Tests
 {
     /// <summary>The report page's search panel as the report's search dialog (097 InvCostAnalysisRptSearchController) sets its filters.</summary>
     [Collection("site")]
-    public class ReportSearchDialogTests
+    public class ReportSearchDialogTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ReportPageHttpTests.Shipped();
+        }
+
         [Fact]
         public void SearchDialogLocksTheCostChangeFiltersUntilLargeChangesAreSearched()
         {
@@ -14,22 +19,15 @@ namespace SalesReports.Tests
             ReportPageHttpTests.Plan(report, new[] { "CostFluxLarge", "CheckBox" }, new[] { "CostFluxValue", "Reference" }, new[] { "CostFluxRange", "TextBox" });
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
-            try
-            {
-                string panel = browser.Text(page);
-                Assert.Contains("<input name=\"sp:CostFluxLarge\" type=\"checkbox\" value=\"1\" onclick=\"costFluxLargeChange();\" />", panel);
-                Assert.Contains("<input name=\"sp:CostFluxValue\" value=\"\" readonly=\"readonly\" />", panel);
-                Assert.Contains("<input name=\"sp:CostFluxRange\" value=\"\" readonly=\"readonly\" onchange=\"CostFluxRangeValueChange();\" />", panel);
+            string panel = browser.Text(page);
+            Assert.Contains("<input name=\"sp:CostFluxLarge\" type=\"checkbox\" value=\"1\" onclick=\"costFluxLargeChange();\" />", panel);
+            Assert.Contains("<input name=\"sp:CostFluxValue\" value=\"\" readonly=\"readonly\" />", panel);
+            Assert.Contains("<input name=\"sp:CostFluxRange\" value=\"\" readonly=\"readonly\" onchange=\"CostFluxRangeValueChange();\" />", panel);
 
-                panel = browser.Text(page, "__SEARCH=1&sp:CostFluxLarge=1&sp:CostFluxRange=10");
-                Assert.Contains("<input name=\"sp:CostFluxLarge\" type=\"checkbox\" value=\"1\" checked=\"checked\"", panel);
-                Assert.Contains("<input name=\"sp:CostFluxValue\" value=\"\" />", panel);
-                Assert.Contains("<input name=\"sp:CostFluxRange\" value=\"10\" onchange=", panel);
-            }
-            finally
-            {
-                ReportPageHttpTests.Plan(report);
-            }
+            panel = browser.Text(page, "__SEARCH=1&sp:CostFluxLarge=1&sp:CostFluxRange=10");
+            Assert.Contains("<input name=\"sp:CostFluxLarge\" type=\"checkbox\" value=\"1\" checked=\"checked\"", panel);
+            Assert.Contains("<input name=\"sp:CostFluxValue\" value=\"\" />", panel);
+            Assert.Contains("<input name=\"sp:CostFluxRange\" value=\"10\" onchange=", panel);
         }
     }
 }

@@ -7,8 +7,13 @@ namespace SalesReports.Tests
 {
     /// <summary>A report page's toolbar action (097 RDSInventoryTotalRpt.OperateEntry): the columns the user's style shows, kept for the user.</summary>
     [Collection("site")]
-    public class ReportToolbarActionTests
+    public class ReportToolbarActionTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            ReportPageHttpTests.Shipped();
+        }
+
         [Fact]
         public void QuantityStyleShowsTheQuantitiesOnlyUntilTheUserPicksAnotherStyle()
         {

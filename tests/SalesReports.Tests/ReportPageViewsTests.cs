@@ -40,5 +40,23 @@ namespace SalesReports.Tests
                 browser.Text("SA/SalePriceQuery/SalePriceDetailRpt.aspx?FinishSearch=true&IsSearched=true"));
             Assert.Contains("ajaxpro/Ufida.T.SA.Report.LANVAVIA.SalePriceSearch,", browser.Text("BAPView/Search.aspx?sysId=SA&mId=AA5020&pId=voucherSearchView"));
         }
+
+        [Fact]
+        public void ReportPageOpensTheSearchDialogTheViewSetOfItsSearchNames()
+        {
+            // 094 SaleExcuteRptAdvanceSearch, which names no report of its own: outside the invoice reports, with promotions off, the price
+            // source filter offers no promotion price
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8), report = "TSTD" + k;
+            SiteFixture.Sql("insert into eap_reporttemplate (id, name, title, mainentity) values (@p0, @p0, @p0, 'AA_Inventory');"
+                + " insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity) values (@p0, @p0, 'Inventory', 'AA_Inventory', 1);"
+                + " insert into eap_viewset (id, name, viewcontroller) values (@p0, @p0, 'Ufida.T.SA.Report.LANVAVIA.SaleExcuteRptAdvanceSearch')", report);
+            ReportPageHttpTests.Solution(report, new[] { new[] { "Inventory.code", "编码" } });
+            ReportPageHttpTests.Plan(report, new[] { "PriceStrategyType", "MultiRefTextBox" });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            Assert.Contains("<input name=\"sp:PriceStrategyType\" value=\"\" refWhere=\" AND 1=1 and [Eap_EnumItemDTO].Code &lt;&gt; (&#39;7767D315-8FFE-4C80-BD38-3470DE0F9F3B&#39;) \" />",
+                browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report));
+        }
     }
 }

@@ -2,21 +2,22 @@
 -- vouchers): each report's public default solution (its columns), its search plan (the date range and the items its code reads) and,
 -- where its code marks no root of its own, its tables (the relation entities, as its own join dictionaries write them). A report's
 -- rows are added only while it has none, so what a user changed stays. Ids are fixed: md5 of the report and the row.
-create temporary table stockdocument_report (reportname varchar(100), family varchar(20), kind varchar(10), linktype varchar(30));
+create temporary table stockdocument_report (reportname varchar(100), family varchar(20), kind varchar(10), linktype varchar(30),
+  subquantity varchar(30));
 insert into stockdocument_report values
-  ('ST_PurchaseReceiveSumRpt', 'RD', 'Sum', 'AssociateDetail'), ('ST_PurchaseReceiveDetailRpt', 'RD', 'Detail', null),
-  ('ST_ProductReceiveSumRpt', 'RD', 'Sum', 'Associate'), ('ST_ProductReceiveDetailRpt', 'RD', 'Detail', null),
-  ('ST_DelegateReceiveSumRpt', 'RD', 'Sum', 'DetailDrillDown'), ('ST_DelegateReceiveDetailRpt', 'RD', 'Detail', null),
-  ('ST_OtherReceiveSumRpt', 'RD', 'Sum', 'ForAssociateShow'), ('ST_OtherReceiveDetailRpt', 'RD', 'Detail', null),
-  ('ST_SaleDispatchSumRpt', 'RD', 'Sum', 'Associate'), ('ST_SaleDispatchDetailRpt', 'RD', 'Detail', null),
-  ('ST_RetailDispatchSumRpt', 'RD', 'Sum', 'Associate'), ('ST_RetailDispatchDetailRpt', 'RD', 'Detail', null),
-  ('ST_MaterialDispatchSumRpt', 'RD', 'Sum', 'DetailReport'), ('ST_MaterialDispatchDetailRpt', 'RD', 'Detail', null),
-  ('ST_DelegateDispatchSumRpt', 'RD', 'Sum', 'DetailDrillDown'), ('ST_DelegateDispatchDetailRpt', 'RD', 'Detail', null),
-  ('ST_OtherDispatchSumRpt', 'RD', 'Sum', 'ForAssociateShow'), ('ST_OtherDispatchDetailRpt', 'RD', 'Detail', null),
-  ('ST_DelegateReceiveExecuteRpt', 'RD', 'Execute', null),
-  ('ST_AssemDetachSumRpt', 'AssemDetachVoucher', 'Sum', 'NextLink'), ('ST_AssemDetachDetailRpt', 'AssemDetachVoucher', 'Detail', null),
-  ('ST_ShapeVoucherSumRpt', 'ShapeVoucher', 'Sum', 'DetailDrillDown'), ('ST_ShapeVoucherDetailRpt', 'ShapeVoucher', 'Detail', null),
-  ('ST_TransVoucherSumRpt', 'TransVoucher', 'Sum', 'DetailDrillDown'), ('ST_TransVoucherDetailRpt', 'TransVoucher', 'Detail', null);
+  ('ST_PurchaseReceiveSumRpt', 'RD', 'Sum', 'AssociateDetail', 'ReceiveSubQuantity'), ('ST_PurchaseReceiveDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_ProductReceiveSumRpt', 'RD', 'Sum', 'Associate', 'ReceiveSubQuantity'), ('ST_ProductReceiveDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_DelegateReceiveSumRpt', 'RD', 'Sum', 'DetailDrillDown', null), ('ST_DelegateReceiveDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_OtherReceiveSumRpt', 'RD', 'Sum', 'ForAssociateShow', 'SubQuantity'), ('ST_OtherReceiveDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_SaleDispatchSumRpt', 'RD', 'Sum', 'Associate', 'DispatchSubQuantity'), ('ST_SaleDispatchDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_RetailDispatchSumRpt', 'RD', 'Sum', 'Associate', 'SubQuantity'), ('ST_RetailDispatchDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_MaterialDispatchSumRpt', 'RD', 'Sum', 'DetailReport', 'SubQuantity'), ('ST_MaterialDispatchDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_DelegateDispatchSumRpt', 'RD', 'Sum', 'DetailDrillDown', null), ('ST_DelegateDispatchDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_OtherDispatchSumRpt', 'RD', 'Sum', 'ForAssociateShow', 'SubQuantity'), ('ST_OtherDispatchDetailRpt', 'RD', 'Detail', null, null),
+  ('ST_DelegateReceiveExecuteRpt', 'RD', 'Execute', null, null),
+  ('ST_AssemDetachSumRpt', 'AssemDetachVoucher', 'Sum', 'NextLink', 'SubQuantity'), ('ST_AssemDetachDetailRpt', 'AssemDetachVoucher', 'Detail', null, null),
+  ('ST_ShapeVoucherSumRpt', 'ShapeVoucher', 'Sum', 'DetailDrillDown', 'SubQuantity'), ('ST_ShapeVoucherDetailRpt', 'ShapeVoucher', 'Detail', null, null),
+  ('ST_TransVoucherSumRpt', 'TransVoucher', 'Sum', 'DetailDrillDown', 'SubQuantity'), ('ST_TransVoucherDetailRpt', 'TransVoucher', 'Detail', null, null);
 
 -- the tables of the reports whose code gives none (the delegated ones give their own): the lines (the root), their voucher, item,
 -- base unit and warehouse
@@ -47,13 +48,15 @@ from stockdocument_report r join (values
 ) e (family, entityname, dtoname, ismain, jointype, joinwhere, relationentity) on e.family = r.family
 where r.reportname not like 'ST\_Delegate%' and not exists (select 1 from eap_reportrelationentity x where x.reportname = r.reportname);
 
--- the solutions: a sum report sums the lines' quantities per item (each row drills to the detail report's lines of the item); a detail
+-- the solutions: a sum report sums the lines' quantities per item (each row drills to the detail report's lines of the item), and
+-- in the report sub-unit where its code gives that quantity (SubUnit and its sub quantity among its SpecialFields); a detail
 -- report lists the lines with their voucher; the delegated receipts' execution lists them with what their settlements settled
 insert into eap_reportsolution (id, code, name, searchname, reporttitle, ispublic, isdefault)
 select md5(r.reportname), r.reportname, r.reportname, r.reportname, r.reportname, 1, 1 from stockdocument_report r
 where not exists (select 1 from eap_reportsolution x where x.name = r.reportname);
 insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, display, cansum, totalsum, showindex, linkurl)
-select md5(r.reportname || '|' || c.field), md5(r.reportname), replace(c.field, 'X', case r.family when 'RD' then 'RDRecord' else r.family end),
+select md5(r.reportname || '|' || c.field), md5(r.reportname), case c.field when 'SubQuantity' then r.subquantity
+    else replace(c.field, 'X', case r.family when 'RD' then 'RDRecord' else r.family end) end,
   c.title, c.display, c.summed, c.summed, c.showindex,
   case when c.linked = 1 then '="BAPView/ReportBasic.aspx?ReportName=' || replace(r.reportname, 'Sum', 'Detail') || '&SourceReportName=' || r.reportname
     || '&ReportSearchType=' || r.linktype || '&' || case r.family when 'RD' then 'RDRecord' else r.family end || '_b.idinventory=" & Fields!idinventory.Value' end
@@ -62,6 +65,8 @@ from stockdocument_report r join (values
   ('Sum', 'Inventory.Name', '存货名称', 1, 0, 1, 0),
   ('Sum', 'X_b.idinventory', 'idinventory', 0, 0, 2, 0),
   ('Sum', 'X_b.BaseQuantity', '数量', 1, 1, 3, 0),
+  ('Sum', 'SubUnit', '辅计量单位', 1, 0, 4, 0),
+  ('Sum', 'SubQuantity', '辅计量单位数量', 1, 1, 5, 0),
   ('Detail', 'X.Code', '单据编号', 1, 0, 0, 0),
   ('Detail', 'X.VoucherDate', '单据日期', 1, 0, 1, 0),
   ('Detail', 'Inventory.Code', '存货编码', 1, 0, 2, 0),
@@ -73,7 +78,7 @@ from stockdocument_report r join (values
   ('Execute', 'Inventory.Name', '存货名称', 1, 0, 3, 0),
   ('Execute', 'X_b.BaseQuantity', '数量', 1, 1, 4, 0),
   ('Execute', 'DelegateSettleView.DelegateSettleBaseQuantity', '结算数量', 1, 1, 5, 0)
-) c (kind, field, title, display, summed, showindex, linked) on c.kind = r.kind
+) c (kind, field, title, display, summed, showindex, linked) on c.kind = r.kind and (c.field not like 'Sub%' or r.subquantity is not null)
 where not exists (select 1 from eap_reporttablecol x where x.ideap_reportsolution = md5(r.reportname));
 
 -- the search plans: the vouchers' date range, the item, and the items the pages' code finds (the reversed vouchers, the warehouses);

@@ -1428,6 +1428,10 @@ insert into eap_viewset (id, name, title, viewcontroller) values
 -- (issue 9, 096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
 -- the barcodes of aa_invbarcode
 create or replace view aa_inventorybarcode as select id, barcode, idinventorydto, idunit from aa_invbarcode;
+-- the lines' quantities in their sub unit, which the assembly, shape and transfer sum reports show in the report sub-unit
+alter table st_assemdetachvoucher_b add column if not exists subquantity numeric(28,8);
+alter table st_shapevoucher_b add column if not exists subquantity numeric(28,8);
+alter table st_transvoucher_b add column if not exists subquantity numeric(28,8);
 -- the consigned processing settlements whose lines settle the delegated receipts' lines (096 DelegateReceiveExecuteRpt's DelegateSettleView)
 create table if not exists mp_consignmanufacturesettlevoucher (id varchar(36) primary key);
 alter table mp_consignmanufacturesettlevoucher add column if not exists code varchar(50);

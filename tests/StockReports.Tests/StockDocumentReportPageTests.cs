@@ -53,8 +53,10 @@ namespace StockReports.Tests
         public void SumReportTotalsTheSearchedMonthPerItemAndDrillsToTheItemsLines(string report, string voucher, string voucherType)
         {
             string k = Guid.NewGuid().ToString("N").Substring(0, 8), table = "st_" + voucher.ToLowerInvariant();
-            // items A and B; vouchers of the report's type in March (A 5 and B 7, A 3) and May (A 100), and one of another type in March (A 40)
-            SiteFixture.Sql("insert into aa_unit (id, name) values (@p0, 'pcs'); insert into aa_inventory (id, code, name) values (@p0 || 'A', @p0 || 'A', 'a'), (@p0 || 'B', @p0 || 'B', 'b');"
+            // items A (kept in boxes of 2) and B; vouchers of the report's type in March (A 5 and B 7, A 3) and May (A 100), and one of another type in March (A 40)
+            SiteFixture.Sql("insert into aa_unit (id, name) values (@p0, 'pcs'), (@p0 || 'x', 'box'); insert into aa_inventory (id, code, name, idunitbystock) values"
+                + " (@p0 || 'A', @p0 || 'A', 'a', @p0 || 'x'), (@p0 || 'B', @p0 || 'B', 'b', null); insert into aa_inventoryunitprice (idinventory, idunit, rateofexchange)"
+                + " values (@p0 || 'A', @p0 || 'x', 2);"
                 + " insert into " + table + " (id, code, voucherdate, idvouchertype, voucherstate) values (@p0 || '1', @p0 || '1', '2037-03-05', @p1, @p2),"
                 + " (@p0 || '2', @p0 || '2', '2037-03-20', @p1, @p2), (@p0 || '3', @p0 || '3', '2037-05-02', @p1, @p2), (@p0 || '4', @p0 || '4', '2037-03-10', 'tst-other', @p2);"
                 + " insert into " + table + "_b (id, id" + voucher + "dto, idinventory, idbaseunit, basequantity) values (@p0 || '1A', @p0 || '1', @p0 || 'A', @p0, 5),"
@@ -71,6 +73,9 @@ namespace StockReports.Tests
             {
                 string sum = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_" + report + "SumRpt", search);
                 Assert.Equal(new[] { k + "A:8.00", k + "B:7.00", "合计:15.00" }, Rows(sum, "存货", "数量"));
+                // and in the report's sub-unit, where the report gives it
+                if (!report.StartsWith("Delegate"))
+                    Assert.Equal(new[] { k + "A:box:4.00", k + "B::", "合计:合计:4.00" }, Rows(sum, "存货", "辅计量单位", "辅计量单位数量"));
                 string detail = browser.Text(WebUtility.HtmlDecode(Regex.Match(sum, "<a href=\"([^\"]*)\">" + k + "A</a>").Groups[1].Value));
                 Assert.Equal(new[] { k + "1:5.00", k + "2:3.00", "合计:8.00" }, Rows(detail, "单", "数量"));
                 string lines = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_" + report + "DetailRpt", search);

@@ -1432,6 +1432,9 @@ create or replace view aa_inventorybarcode as select id, barcode, idinventorydto
 alter table st_assemdetachvoucher_b add column if not exists subquantity numeric(28,8);
 alter table st_shapevoucher_b add column if not exists subquantity numeric(28,8);
 alter table st_transvoucher_b add column if not exists subquantity numeric(28,8);
+-- the side of an assembly line (assembled or consumed) and of a shape line (in or out), by which the reports show a line's counterparts
+alter table st_assemdetachvoucher_b add column if not exists type varchar(36);
+alter table st_shapevoucher_b add column if not exists transformtype varchar(36);
 -- the consigned processing settlements whose lines settle the delegated receipts' lines (096 DelegateReceiveExecuteRpt's DelegateSettleView)
 create table if not exists mp_consignmanufacturesettlevoucher (id varchar(36) primary key);
 alter table mp_consignmanufacturesettlevoucher add column if not exists code varchar(50);

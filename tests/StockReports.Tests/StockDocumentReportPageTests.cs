@@ -115,5 +115,30 @@ namespace StockReports.Tests
                 browser.Text(page, search);
             }
         }
+
+        [Theory]
+        [InlineData("AssemDetach", "AssemDetachVoucher", "30B3E62A-9EB0-4D81-87A6-49EA5F1F5891", "idassemdetachvoucherdto", "type")]
+        [InlineData("ShapeVoucher", "ShapeVoucher", "6D6FB7AD-D9B3-4AFA-81F5-527EF430927E", "idshapevoucher", "transformtype")]
+        public void ReversedSumShowsTheOtherSideOfTheSearchedItemsVouchers(string report, string voucher, string voucherType, string otherSide, string side)
+        {
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8), table = "st_" + voucher.ToLowerInvariant();
+            // one voucher: A 5 on one side, B 2 on the other (a shape voucher's other side names it as its idShapeVoucher)
+            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0 || 'A', @p0 || 'A', 'a'), (@p0 || 'B', @p0 || 'B', 'b');"
+                + " insert into " + table + " (id, code, voucherdate, idvouchertype) values (@p0, @p0, '2037-03-05', @p1);"
+                + " insert into " + table + "_b (id, id" + voucher + "dto, idinventory, basequantity, " + side + ") values (@p0 || 'A', @p0, @p0 || 'A', 5, 'in');"
+                + " insert into " + table + "_b (id, " + otherSide + ", idinventory, basequantity, " + side + ") values (@p0 || 'B', @p0, @p0 || 'B', 2, 'out')", k, voucherType);
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            string page = "BAPView/ReportBasic.aspx?ReportName=ST_" + report + "SumRpt";
+
+            try
+            {
+                Assert.Equal(new[] { k + "A:5.00", "合计:5.00" }, Rows(browser.Text(page, "__SEARCH=1&sp:IsReverse=1&sp:Inventory.Code=" + k + "B&sp:Inventory.Code:end=" + k + "B"), "存货", "数量"));
+            }
+            finally
+            {
+                browser.Text(page, "__SEARCH=1");
+            }
+        }
     }
 }

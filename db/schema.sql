@@ -1398,3 +1398,12 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
+
+-- stock ledger reports (096 RDS*): the ledger line's voucher and business type across merged flows (RDSInventoryDetailRpt)
+alter table st_subsidiarybook add column if not exists voucheridflowunite varchar(36), add column if not exists idbusitypeflowunite varchar(36);
+-- purchase settlements of stock receipts (the estimate balance report, TempValueBalanceRpt: what of each receipt line is settled)
+create table if not exists st_purchasesettlevoucher (id varchar(36) primary key, code varchar(200), voucherdate timestamp, voucherstate varchar(36));
+create table if not exists st_purchasesettlevoucher_b (id varchar(36) primary key, idpurchasesettlevoucherdto varchar(36),
+  idrdrecorddetail varchar(36), idunit varchar(36), settleamount numeric(28,8), rdsettlequantity numeric(28,8));
+alter table st_rdrecord_b add column if not exists feeamount numeric(28,8), add column if not exists feeadjust numeric(28,8),
+  add column if not exists baseestimatedprice numeric(28,8), add column if not exists changerate numeric(28,8);

@@ -84,15 +84,16 @@ namespace Ufida.T.BAP.Web.Report
             return plan;
         }
 
-        /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search.</summary>
+        /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search; a field
+        /// left empty is an empty value, as the panel posts it.</summary>
         private void Search(TReportControllerContext context)
         {
             SearchPlanInfo plan = context.SearchService.GetCurrentSearchPlan(context.SearchName, SearchStyle.Report, context.UserID);
             foreach (SearchPlanItem item in plan.SearchPlanItems)
             {
-                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName);
-                item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end");
-                item.Selected = item.BeginValue != null || item.EndValue != null;
+                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName) ?? "";
+                item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end") ?? "";
+                item.Selected = item.BeginValue != "" || item.EndValue != "";
             }
             context.SearchService.SetCurrentSearchPlan(context.SearchName, SearchStyle.Report, plan, context.UserID);
             context.QueryString["IsSearched"] = "1";

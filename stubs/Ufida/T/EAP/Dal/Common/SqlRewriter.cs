@@ -2,7 +2,8 @@
 // just before the SQL runs. Literals and comments are left as they are. [Name] -> "name" (the tables are lower case),
 // N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name and [dbo].[name] -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
-// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
+// CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias
+// (over the statement's order by where the row number stands before *),
 // top 100 percent -> nothing, a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
@@ -186,7 +187,8 @@ namespace Ufida.T.EAP.Dal.Common
             return sb.ToString();
         }
 
-        /// <summary>Identity(int,1,1) (a row number of select ... into) -> row_number() over (); alias=Identity(...) -> row_number() over () as alias.</summary>
+        /// <summary>Identity(int,1,1) (a row number of select ... into) -> row_number() over (), numbered in the order by of the statement
+        /// where it stands before * (the columns it sorts on are the selected ones); alias=Identity(...) -> row_number() over () as alias.</summary>
         private static void Identities(List<Tok> toks)
         {
             for (int i = 0; i < toks.Count; i++)
@@ -197,7 +199,7 @@ namespace Ufida.T.EAP.Dal.Common
                 if (close < 0)
                     return;
                 toks.RemoveRange(i, close - i + 1);
-                toks.Insert(i, new Tok(Kind.Other, "row_number() over ()"));
+                toks.Insert(i, new Tok(Kind.Other, "row_number() over (" + (IsOther(toks, i, ",") && IsOther(toks, Next(toks, i), "*") ? OrderOf(toks, i) : "") + ")"));
                 int eq = Prev(toks, i), alias = Prev(toks, eq);
                 if (IsOther(toks, eq, "=") && alias >= 0 && toks[alias].Kind != Kind.Other)
                 {
@@ -207,6 +209,25 @@ namespace Ufida.T.EAP.Dal.Common
                     toks.Insert(i + 1, new Tok(Kind.Space, " as " + name.Text));
                 }
             }
+        }
+
+        /// <summary>The order by of the statement from the token given on (at its level), as its text; else empty.</summary>
+        private static string OrderOf(List<Tok> toks, int from)
+        {
+            int level = 0, start = -1;
+            var text = new StringBuilder();
+            for (int j = from; j < toks.Count; j++)
+            {
+                if (IsOther(toks, j, "("))
+                    level++;
+                else if (IsOther(toks, j, ")") && --level < 0 || level == 0 && IsOther(toks, j, ";"))
+                    break;
+                else if (start < 0 && level == 0 && IsWord(toks, j, "order") && IsWord(toks, Next(toks, j), "by"))
+                    start = j;
+                if (start >= 0)
+                    text.Append(toks[j].Text);
+            }
+            return text.ToString();
         }
 
         /// <summary>A select item that is a date and time literal with an alias ('1900-01-01 00:00:00' as CreateTime) -> a timestamp,

@@ -9,11 +9,6 @@ using static StockReports.Tests.ReportSqlTests;
 
 namespace StockReports.Tests
 {
-    [CollectionDefinition("site")]
-    public class SiteCollection : ICollectionFixture<SiteFixture>
-    {
-    }
-
     /// <summary>The stock ledger reports from the report page (their solutions and plans as db/reports-stock-ledger.sql ships them),
     /// searched for March 2031 in a warehouse of the test's own: one item with a location opening of 10, a receipt of 4 in
     /// February, a receipt of 5 and a dispatch of 2 in March and a receipt of 100 in May (each with its line in the stock

@@ -81,8 +81,9 @@ from stockdocument_report r join (values
 ) c (kind, field, title, display, summed, showindex, linked) on c.kind = r.kind and (c.field not like 'Sub%' or r.subquantity is not null)
 where not exists (select 1 from eap_reporttablecol x where x.ideap_reportsolution = md5(r.reportname));
 
--- the search plans: the vouchers' date range, the item, and the items the pages' code finds (the reversed vouchers, the warehouses);
--- an item on a table's column goes into the report's SQL (status1 16). The delegated receipts' execution, whose code reads all the
+-- the search plans: the vouchers' date range, the item, and the items the reports' and pages' code reads (the reversed vouchers, the
+-- warehouses, the source voucher type, which the code itself puts in the SQL); an item on a table's column goes into the report's SQL
+-- (status1 16). A value not set is empty, as the search panel posts it. The delegated receipts' execution, whose code reads all the
 -- stock vouchers' lines, searches those of the delegated receipts' voucher type.
 insert into eap_searchinfo_ext (id, name) select md5(r.reportname || '|search'), r.reportname from stockdocument_report r
 where not exists (select 1 from eap_searchinfo_ext x where x.name = r.reportname);
@@ -92,16 +93,17 @@ where exists (select 1 from eap_searchinfo_ext x where x.id = md5(r.reportname |
   and not exists (select 1 from eap_searchplaninfo_ext x where x.searchid = md5(r.reportname || '|search'));
 insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween, status1)
 select md5(r.reportname || '|item|' || i.field), md5(r.reportname || '|search'), replace(i.field, 'X', case r.family when 'RD' then 'RDRecord' else r.family end),
-  i.title, i.ordernum, i.controltype, i.isbetween, case when i.field like '%.%' then 16 else 0 end
-from stockdocument_report r join (values ('', 'X.VoucherDate', '单据日期', 0, 'DateTime', 1), ('', 'Inventory.Code', '存货编码', 1, 'Reference', 1),
-  ('AssemDetachVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0), ('ShapeVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0),
-  ('TransVoucher', 'OutWarehouse.ID', '调出仓库', 2, 'MultiRefTextBox', 0), ('TransVoucher', 'InWarehouse.ID', '调入仓库', 3, 'MultiRefTextBox', 0),
-  ('Execute', 'X.IDVoucherType', '单据类型', 2, 'Text', 0))
-  i (family, field, title, ordernum, controltype, isbetween) on i.family in ('', r.family, r.kind)
+  i.title, i.ordernum, i.controltype, i.isbetween, i.status1
+from stockdocument_report r join (values ('', 'X.VoucherDate', '单据日期', 0, 'DateTime', 1, 16), ('', 'Inventory.Code', '存货编码', 1, 'Reference', 1, 16),
+  ('AssemDetachVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0, 0), ('ShapeVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0, 0),
+  ('TransVoucher', 'OutWarehouse.ID', '调出仓库', 2, 'MultiRefTextBox', 0, 16), ('TransVoucher', 'InWarehouse.ID', '调入仓库', 3, 'MultiRefTextBox', 0, 16),
+  ('Execute', 'X.IDVoucherType', '单据类型', 2, 'Text', 0, 16), ('Source', 'X_b.IDSourceVoucherType', '来源单据类型', 2, 'Text', 0, 0))
+  i (family, field, title, ordernum, controltype, isbetween, status1) on i.family in ('', r.family, r.kind)
+    or i.family = 'Source' and r.reportname similar to 'ST\_(PurchaseReceive|SaleDispatch|RetailDispatch)%'
 where exists (select 1 from eap_searchinfo_ext x where x.id = md5(r.reportname || '|search'))
   and not exists (select 1 from eap_searchitem_ext x where x.searchid = md5(r.reportname || '|search'));
 insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum, beginvalue, begintext)
-select i.id, md5(r.reportname || '|plan'), i.id, i.fieldname, i.ordernum, v.value, v.value from stockdocument_report r join eap_searchitem_ext i on i.searchid = md5(r.reportname || '|search')
+select i.id, md5(r.reportname || '|plan'), i.id, i.fieldname, i.ordernum, coalesce(v.value, ''), coalesce(v.value, '') from stockdocument_report r join eap_searchitem_ext i on i.searchid = md5(r.reportname || '|search')
   left join (values ('RDRecord.IDVoucherType', 'D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6')) v (field, value) on v.field = i.fieldname
 where exists (select 1 from eap_searchplaninfo_ext x where x.id = md5(r.reportname || '|plan'))
   and not exists (select 1 from eap_searchplanitem_ext x where x.planid = md5(r.reportname || '|plan'));

@@ -80,6 +80,13 @@ namespace StockReports.Tests
                 Assert.Equal(new[] { k + "1:5.00", k + "2:3.00", "合计:8.00" }, Rows(detail, "单", "数量"));
                 string lines = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_" + report + "DetailRpt", search);
                 Assert.Equal(new[] { k + "1:" + k + "A:5.00", k + "1:" + k + "B:7.00", k + "2:" + k + "A:3.00", "合计:合计:15.00" }, Rows(lines, "单", "存货", "数量"));
+                if (new[] { "PurchaseReceive", "SaleDispatch", "RetailDispatch" }.Contains(report))
+                {
+                    // the source voucher type, which the report's own code puts in its SQL
+                    SiteFixture.Sql("update st_rdrecord_b set idsourcevouchertype = 'tst-src' where idrdrecorddto = @p0", k + "1");
+                    Assert.Equal(new[] { k + "A:5.00", k + "B:7.00", "合计:12.00" },
+                        Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_" + report + "SumRpt", search + "&sp:RDRecord_b.IDSourceVoucherType=tst-src"), "存货", "数量"));
+                }
             }
             finally
             {

@@ -45,6 +45,7 @@ from (values
   ('ST_InvCostAnalysisRpt', 1, 'Inventory.Code', '存货编码', 0, null), ('ST_InvCostAnalysisRpt', 2, 'Inventory.Name', '存货名称', 0, null),
   ('ST_InvCostAnalysisRpt', 3, 'RDDetail.ArrivalBaseQuantity', '入库数量', 1, null), ('ST_InvCostAnalysisRpt', 4, 'RDDetail.ArrivalAmount', '入库金额', 1, null),
   ('ST_InvCostAnalysisRpt', 5, 'RDDetail.DispatchBaseQuantity', '出库数量', 1, null), ('ST_InvCostAnalysisRpt', 6, 'RDDetail.DispatchAmount', '出库金额', 1, null),
+  ('ST_StockAgeRpt', 1, 'Inventory.Code', '存货编码', 0, null), ('ST_StockAgeRpt', 2, 'Inventory.Name', '存货名称', 0, null),
   ('ST_ExpiredRpt', 1, 'Warehouse.Name', '仓库', 0, null), ('ST_ExpiredRpt', 2, 'Inventory.Code', '存货编码', 0, null),
   ('ST_ExpiredRpt', 3, 'Inventory.Name', '存货名称', 0, null), ('ST_ExpiredRpt', 4, 'CurrentStock.ProductionDate', '生产日期', 0, null),
   ('ST_ExpiredRpt', 5, 'BaseUnit.Name', '计量单位', 0, null), ('ST_ExpiredRpt', 6, 'CurrentStock.BaseQuantity', '数量', 1, null),
@@ -52,6 +53,13 @@ from (values
   ) v(report, place, field, title, summed, selectfield)
 where exists (select 1 from eap_reportsolution s where s.id = md5(v.report)) and not exists (select 1 from eap_reporttablecol c
   where c.ideap_reportsolution = md5(v.report) and lower(c.fieldname) = lower(v.field));
+
+-- StockAge groups by the ids of the item and the warehouse, which join its work table to their last dispatch; not shown
+insert into eap_reporttablecol (id, ideap_reportsolution, code, fieldname, title, originaltitle, candisplay, display, cansum, totalsum, showindex)
+select md5('ST_StockAgeRpt|' || v.field), md5('ST_StockAgeRpt'), v.field, v.field, v.field, v.field, 0, 0, 0, 0, v.place
+from (values (90, 'RDRecord_b.idinventory'), (91, 'RDRecord_b.idwarehouse')) v(place, field)
+where exists (select 1 from eap_reportsolution s where s.id = md5('ST_StockAgeRpt')) and not exists (select 1 from eap_reporttablecol c
+  where c.ideap_reportsolution = md5('ST_StockAgeRpt') and lower(c.fieldname) = lower(v.field));
 
 -- ObsoleteMaterial's page shows the total amount of its rows in the header
 insert into eap_reportcarrieditem (id, ideap_reportsolution, reportname, columnname, itemkey, showedname, display, position, showindex)
@@ -73,16 +81,22 @@ select md5(v.report || '|search|' || v.field), md5('search|' || v.report), v.fie
 from (values
   ('ST_ObsoleteMaterialRpt', 1, 'RDRecord_b.VoucherDate', '截止日期', 'DateTime', 0, 0), ('ST_ObsoleteMaterialRpt', 2, 'ObsoleteDays', '呆滞天数', 'NumberEdit', 0, 0),
   ('ST_ObsoleteMaterialRpt', 3, 'LastBusinessDate', '最后业务', 'Combo', 0, 0), ('ST_ObsoleteMaterialRpt', 4, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
+  ('ST_ObsoleteMaterialRpt', 5, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
   ('ST_CapitalOccupancyRpt', 1, 'RDRecord.VoucherDate', '期间', 'TextBox', 1, 0), ('ST_CapitalOccupancyRpt', 2, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
+  ('ST_CapitalOccupancyRpt', 3, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
   ('ST_MaterialTurnoverRpt', 1, 'RDRecord.VoucherDate', '期间', 'TextBox', 1, 0), ('ST_MaterialTurnoverRpt', 2, 'AnalysisMethod', '分析方式', 'Combo', 0, 0),
-  ('ST_MaterialTurnoverRpt', 3, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
+  ('ST_MaterialTurnoverRpt', 3, 'Inventory.Code', '存货编码', 'TextBox', 0, 16), ('ST_MaterialTurnoverRpt', 4, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
   ('ST_PeriodStartOfStockRpt', 1, 'Warehouse.Name', '仓库', 'TextBox', 0, 16), ('ST_PeriodStartOfStockRpt', 2, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
   ('ST_CurrentStockMessageRpt', 1, 'PriceSource', '价格来源', 'Combo', 0, 0), ('ST_CurrentStockMessageRpt', 2, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
   ('ST_CurrentStockMessageRpt', 3, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
   ('ST_CurrentStockRpt', 1, 'Warehouse.Name', '仓库', 'TextBox', 0, 16), ('ST_CurrentStockRpt', 2, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
   ('ST_InvCostAnalysisRpt', 1, 'RDDetail.VoucherDate', '日期', 'DateTime', 1, 16), ('ST_InvCostAnalysisRpt', 2, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
+  ('ST_InvCostAnalysisRpt', 3, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
+  ('ST_StockAgeRpt', 1, 'RDRecord.VoucherDate', '截止日期', 'DateTime', 0, 0), ('ST_StockAgeRpt', 2, 'StockAge', '库龄', 'NumberEdit', 1, 0),
+  ('ST_StockAgeRpt', 3, 'IsIncludeRedVoucher', '包含红字出库', 'CheckBox', 0, 0), ('ST_StockAgeRpt', 4, 'Inventory.Code', '存货编码', 'TextBox', 1, 0),
   ('ST_ExpiredRpt', 1, 'PriceSource', '价格来源', 'Reference', 0, 0), ('ST_ExpiredRpt', 2, 'WarningAdvanceDays', '预警提前天数', 'NumberEdit', 0, 0),
-  ('ST_ExpiredRpt', 3, 'WarningSatge', '预警阶段', 'NumberEdit', 0, 0), ('ST_ExpiredRpt', 4, 'Inventory.Code', '存货编码', 'Reference', 1, 16)
+  ('ST_ExpiredRpt', 3, 'WarningSatge', '预警阶段', 'NumberEdit', 0, 0), ('ST_ExpiredRpt', 4, 'Inventory.Code', '存货编码', 'Reference', 1, 16),
+  ('ST_ExpiredRpt', 5, 'Warehouse.Name', '仓库', 'TextBox', 0, 16)
   ) v(report, place, field, title, control, range, sql)
 where exists (select 1 from eap_searchinfo_ext i where i.id = md5('search|' || v.report)) on conflict (id) do nothing;
 insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum, beginvalue, endvalue, begintext, endtext)

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using Site.Tests;
+using Xunit;
+
+namespace StockReports.Tests
+{
+    [CollectionDefinition("site")]
+    public class SiteCollection : ICollectionFixture<SiteFixture>
+    {
+    }
+
+    /// <summary>The stock analysis reports (096/097) over HTTP through the report page, on the metadata db/reports-stock-analysis.sql
+    /// ships and stock a test makes in a warehouse of its own: openings on 2041-01-01 (A 5 for 50, B 8 for 160), a receipt of A
+    /// 10 for 100 on 2041-02-10, a dispatch of A 4 for 40 on 2041-03-05, and a receipt of B 7 for 140 on 2041-05-02 after the
+    /// range; in stock now A 11, B 15 and C 3 (A and C kept by shelf life, C made today).</summary>
+    [Collection("site")]
+    public class StockAnalysisReportPageTests
+    {
+        private static readonly string[] Reports = { "ST_ObsoleteMaterialRpt", "ST_CapitalOccupancyRpt", "ST_MaterialTurnoverRpt", "ST_PeriodStartOfStockRpt",
+            "ST_CurrentStockMessageRpt", "ST_StockAgeRpt", "ST_CurrentStockRpt", "ST_InvCostAnalysisRpt", "ST_ExpiredRpt" };
+        private readonly string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+        private readonly Browser browser = new Browser();
+
+        public StockAnalysisReportPageTests()
+        {
+            // the shipped metadata, as a start loads it again (other tests put solutions and tables of their own under these names, and a
+            // report's run adds columns to its solution)
+            foreach (string report in Reports)
+                SiteFixture.Sql("delete from eap_reporttablecol where ideap_reportsolution in (select id from eap_reportsolution where name = @p0)"
+                    + " and id <> md5(@p0 || '|' || fieldname); delete from eap_reportsolution where name = @p0 and id <> md5(@p0);"
+                    + " delete from eap_reportrelationentity where reportname = @p0 and id <> md5(@p0 || '|' || entityname)", report);
+            string repo = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(repo, "db", "reports-stock-analysis.sql")))
+                repo = Path.GetDirectoryName(repo.TrimEnd('/'));
+            SiteFixture.Sql(File.ReadAllText(Path.Combine(repo, "db", "reports-stock-analysis.sql")));
+            // the account's periods of 2041 and its retail option, as the account's setup leaves them
+            SiteFixture.Sql("insert into sm_period (code, currentyear, currentperiod, begindate, enddate) select '2041' || lpad(m::text, 2, '0'), 2041, m,"
+                + " make_date(2041, m, 1), make_date(2041, m, 1) + interval '1 month' - interval '1 second' from generate_series(1, 6) m"
+                + " where not exists (select 1 from sm_period where currentyear = 2041 and currentperiod = m);"
+                + " insert into sm_accinformation (sysid, name, value) select 'SM', 'Retail', '0' where not exists (select 1 from sm_accinformation where sysid = 'SM' and name = 'Retail')");
+            SiteFixture.Sql("insert into aa_unit (id, name) values (@p0, 'pcs'); insert into aa_warehouse (id, code, name) values (@p1, @p1, @p1);"
+                + " insert into aa_inventory (id, code, name, ismaterial, issale, isqualityperiod, expired, expiredunit, invscost, topquantity, standardturnoverdays)"
+                + " values (@p1 || 'A', @p1 || 'A', 'a', 1, 1, 1, 10, 'd899f707-67fe-477d-b664-a31700b44d86', 11, 3, 30), (@p1 || 'B', @p1 || 'B', 'b', 1, 1, 0, null, null, 19, 100, 30),"
+                + " (@p1 || 'C', @p1 || 'C', 'c', 1, 1, 1, 10, 'd899f707-67fe-477d-b664-a31700b44d86', 5, 0, 30);"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p1 || t.c, @p1 || t.c, t.type,"
+                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values ('o', 'AC3E4CA8-18ED-4E48-8464-F64379BCB10D', '2041-01-01', 1),"
+                + " ('p', '9A2C7C5A-A428-4669-AA40-0AA07758241B', '2041-02-10', 1), ('s', 'BB007F33-C0F0-4A19-8588-1E0E314D1F56', '2041-03-05', 0),"
+                + " ('m', '9A2C7C5A-A428-4669-AA40-0AA07758241B', '2041-05-02', 1)) t(c, type, d, flag);"
+                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p1 || t.c || t.i, @p1 || t.c,"
+                + " @p1 || t.i, @p1, @p0, t.q, t.a from (values ('o', 'A', 5, 50), ('o', 'B', 8, 160), ('p', 'A', 10, 100), ('s', 'A', 4, 40), ('m', 'B', 7, 140)) t(c, i, q, a);"
+                + " insert into st_currentstock (idinventory, idwarehouse, idbaseunit, basequantity, productiondate) values (@p1 || 'A', @p1, @p0, 11, '2026-01-05'),"
+                + " (@p1 || 'B', @p1, @p0, 15, '2026-01-05'), (@p1 || 'C', @p1, @p0, 3, current_date)", "u" + k, "W" + k);
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+        }
+
+        /// <summary>The report searched with the values given (the warehouse's always), its rows as "first cell: the others".</summary>
+        private List<string> Search(string report, string values = "")
+        {
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:Warehouse.Name=W" + k + values);
+            Match table = Regex.Match(page, "<table id=\"reportTable\".*?</table>", RegexOptions.Singleline);
+            Assert.True(table.Success, page);
+            return Regex.Matches(table.Value, "<tr[^>]*>(.*?)</tr>").Cast<Match>().Skip(1).Select(r => string.Join("|",
+                Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().Select(c => WebUtility.HtmlDecode(Regex.Replace(c.Groups[1].Value, "<[^>]*>", "")))))
+                .Select(r => r.Replace("W" + k, "")).OrderBy(r => r, StringComparer.Ordinal).ToList();
+        }
+
+        [Fact]
+        public void ReportsOverTablesTheMetadataOrTheirJoinMapGiveShowTheWarehousesRows()
+        {
+            // opening stock only: the receipt is left out
+            Assert.Equal(new[] { "|A|a|pcs|5.00|50.00", "|B|b|pcs|8.00|160.00", "合计||||13.00|210.00" }, Search("ST_PeriodStartOfStockRpt"));
+            Assert.Equal(new[] { "|A|a|pcs|11.00", "|B|b|pcs|15.00", "|C|c|pcs|3.00", "合计||||29.00" }, Search("ST_CurrentStockRpt"));
+            // receipts and dispatches of the quarter: B's receipt in May is left out
+            Assert.Equal(new[] { "A|a|15.00|150.00|4.00|40.00", "B|b|8.00|160.00|0.00|0.00", "合计||23.00|310.00|4.00|40.00" },
+                Search("ST_InvCostAnalysisRpt", "&sp:RDDetail.VoucherDate=2041-01-01&sp:RDDetail.VoucherDate:end=2041-03-31"));
+        }
+
+        [Fact]
+        public void CurrentStockReportsValueTheStockAndListWhatReachedItsWarningDate()
+        {
+            Assert.Equal(new[] { "|A|a|pcs|11.00|11.00|121.00", "|B|b|pcs|15.00|19.00|285.00", "|C|c|pcs|3.00|5.00|15.00", "合计||||29.00||421.00" },
+                Search("ST_CurrentStockMessageRpt", "&sp:PriceSource=" + Uri.EscapeDataString("参考成本")));
+            // A made on 2026-01-05 with a shelf life of 10 days is warned of from its fifth day; C made today not yet, B keeps none
+            Assert.Equal(new[] { "|A|a|2026-01-05|pcs|11.00|", "合计|||||11.00|" }, Search("ST_ExpiredRpt"));
+        }
+
+        [Fact]
+        public void StagedReportsWorkOutIdleStockOccupancyAndTurnoverOfTheQuarter()
+        {
+            // on 2041-03-31, 30 days idle: B, untouched since its opening 89 days before; A was dispatched on 2041-03-05
+            Assert.Equal(new[] { "B|b|pcs|2041-01-01|89|8.00|160.00|1.00|100.00|-92.00", "合计|||||8.00|160.00|||" },
+                Search("ST_ObsoleteMaterialRpt", "&sp:RDRecord_b.VoucherDate=2041-03-31&sp:ObsoleteDays=30"));
+            // balances at the end of period 3: A 5 + 10 - 4 = 11 for 110, B 8 for 160, shares of 270
+            Assert.Equal(new[] { "A|a|11.00|110.00|0.41", "B|b|8.00|160.00|0.59", "合计||19.00|270.00|" },
+                Search("ST_CapitalOccupancyRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3"));
+            // A: 90 days x 4 dispatched / (89.5 x 5 + 49.5 x 10 - 26.5 x 4 = 836.5) = 0.43, 90 / 0.43 = 209.30 days, 179.30 over its 30
+            Assert.Equal(new[] { "A|a|11.00|110.00|4.00|40.00|0.43|209.30|30.00|179.30", "B|b|8.00|160.00|0.00|0.00|0.00||30.00|-30.00", "合计||19.00|270.00||||||" },
+                Search("ST_MaterialTurnoverRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3"));
+        }
+    }
+}

@@ -19,7 +19,7 @@ namespace StockReports.Tests
     /// 10 for 100 on 2041-02-10, a dispatch of A 4 for 40 on 2041-03-05, and a receipt of B 7 for 140 on 2041-05-02 after the
     /// range; in stock now A 11, B 15 and C 3 (A and C kept by shelf life, C made today).</summary>
     [Collection("site")]
-    public class StockAnalysisReportPageTests
+    public class StockAnalysisReportPageTests : IDisposable
     {
         private static readonly string[] Reports = { "ST_ObsoleteMaterialRpt", "ST_CapitalOccupancyRpt", "ST_MaterialTurnoverRpt", "ST_PeriodStartOfStockRpt",
             "ST_CurrentStockMessageRpt", "ST_StockAgeRpt", "ST_CurrentStockRpt", "ST_InvCostAnalysisRpt", "ST_ExpiredRpt" };
@@ -33,7 +33,11 @@ namespace StockReports.Tests
             foreach (string report in Reports)
                 SiteFixture.Sql("delete from eap_reporttablecol where ideap_reportsolution in (select id from eap_reportsolution where name = @p0)"
                     + " and id <> md5(@p0 || '|' || fieldname); delete from eap_reportsolution where name = @p0 and id <> md5(@p0);"
-                    + " delete from eap_reportrelationentity where reportname = @p0 and id <> md5(@p0 || '|' || entityname)", report);
+                    + " delete from eap_reportrelationentity where reportname = @p0 and id <> md5(@p0 || '|' || entityname);"
+                    + " delete from eap_searchplanitem_ext where planid in (select id from eap_searchplaninfo_ext where searchname = @p0 and id <> md5('search|' || @p0));"
+                    + " delete from eap_searchplaninfo_ext where searchname = @p0 and id <> md5('search|' || @p0); delete from eap_searchcurrentplan where searchname = @p0;"
+                    + " delete from eap_searchitem_ext where searchid in (select id from eap_searchinfo_ext where name = @p0 and id <> md5('search|' || @p0));"
+                    + " delete from eap_searchinfo_ext where name = @p0 and id <> md5('search|' || @p0)", report);
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "db", "reports-stock-analysis.sql")))
                 repo = Path.GetDirectoryName(repo.TrimEnd('/'));
@@ -56,6 +60,13 @@ namespace StockReports.Tests
                 + " insert into st_currentstock (idinventory, idwarehouse, idbaseunit, basequantity, productiondate) values (@p1 || 'A', @p1, @p0, 11, '2026-01-05'),"
                 + " (@p1 || 'B', @p1, @p0, 15, '2026-01-05'), (@p1 || 'C', @p1, @p0, 3, current_date)", "u" + k, "W" + k);
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+        }
+
+        /// <summary>The searches' values go back to none: a search of the page is kept in the public plan.</summary>
+        public void Dispose()
+        {
+            SiteFixture.Sql("update eap_searchplanitem_ext set beginvalue = '', endvalue = '', begintext = '', endtext = ''"
+                + " where planid in (select md5('search|' || r) from unnest(@p0) r)", (object)Reports);
         }
 
         /// <summary>The report searched with the values given (the warehouse's always), its rows as "first cell: the others".</summary>

@@ -74,9 +74,9 @@ namespace Ufida.T.EAP.QueryExt.Interface
                 + " left join eap_searchitemctrlinfo_ext c on c.itemid = i.id where pi.planid = @id order by pi.ordernum").Rows)
                 plan.SearchPlanItems.Add(new SearchPlanItem
                 {
-                    // an item left empty reads as "" (the reports test their values against "")
+                    // a value left empty reads as "" (the reports test the values against "")
                     FieldName = Text(item["fieldname"]), BeginValue = Text(item["beginvalue"]) ?? "", EndValue = Text(item["endvalue"]) ?? "",
-                    BeginText = Text(item["begintext"]) ?? "", EndText = Text(item["endtext"]) ?? "", Selected = Flag(item["selected"]),
+                    BeginText = Text(item["begintext"]), EndText = Text(item["endtext"]), Selected = Flag(item["selected"]),
                     OrderNum = item["ordernum"] == DBNull.Value ? 0 : Convert.ToInt32(item["ordernum"]), SearchItem = ItemOf(item),
                 });
             return plan;

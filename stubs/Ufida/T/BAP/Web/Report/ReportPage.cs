@@ -67,7 +67,8 @@ namespace Ufida.T.BAP.Web.Report
             Show();
         }
 
-        /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value").</summary>
+        /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value"),
+        /// each an item of the SQL.</summary>
         private SearchPlanInfo LinkPlan(string source, string userId)
         {
             ReportSolution sourceSolution = TReportControler.GetReportSolutionFromName(source, userId);
@@ -79,20 +80,22 @@ namespace Ufida.T.BAP.Web.Report
                 if (key != null && key.Contains(".") && !key.StartsWith("["))
                 {
                     plan.SearchPlanItems.RemoveAll(i => string.Equals(i.FieldName, key, StringComparison.OrdinalIgnoreCase));
-                    plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = key, BeginValue = Request.QueryString[key], BeginText = Request.QueryString[key], Selected = true });
+                    plan.SearchPlanItems.Add(new SearchPlanItem { FieldName = key, BeginValue = Request.QueryString[key], BeginText = Request.QueryString[key], Selected = true,
+                        SearchItem = new SearchItem { Name = key, FieldName = key, FieldTitle = key, CtrlInfo = new SearchItemCtrlInfo { CanSQL = true } } });
                 }
             return plan;
         }
 
-        /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search.</summary>
+        /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search; a field
+        /// left empty is an empty value, as the panel posts it.</summary>
         private void Search(TReportControllerContext context)
         {
             SearchPlanInfo plan = context.SearchService.GetCurrentSearchPlan(context.SearchName, SearchStyle.Report, context.UserID);
             foreach (SearchPlanItem item in plan.SearchPlanItems)
             {
-                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName);
-                item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end");
-                item.Selected = item.BeginValue != null || item.EndValue != null;
+                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName) ?? "";
+                item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end") ?? "";
+                item.Selected = item.BeginValue != "" || item.EndValue != "";
             }
             context.SearchService.SetCurrentSearchPlan(context.SearchName, SearchStyle.Report, plan, context.UserID);
             context.QueryString["IsSearched"] = "1";

@@ -9,11 +9,6 @@ using Xunit;
 
 namespace StockReports.Tests
 {
-    [CollectionDefinition("site")]
-    public class SiteCollection : ICollectionFixture<SiteFixture>
-    {
-    }
-
     /// <summary>The stock analysis reports (096/097) over HTTP through the report page, on the metadata db/reports-stock-analysis.sql
     /// ships and stock a test makes in a warehouse of its own: openings on 2041-01-01 (A 5 for 50, B 8 for 160), a receipt of A
     /// 10 for 100 on 2041-02-10, a dispatch of A 4 for 40 on 2041-03-05, and a receipt of B 7 for 140 on 2041-05-02 after the

@@ -45,6 +45,26 @@ insert into stock_ledger_col values
   ('ST_TempValueBalanceRpt', 8, 'CurrentAccountAmount', null, '本期结算金额', 1),
   ('ST_TempValueBalanceRpt', 9, 'EndBalanceBaseQuantity', null, '期末余额数量', 1),
   ('ST_TempValueBalanceRpt', 10, 'EndBalanceAmount', null, '期末余额金额', 1),
+  -- 收发存汇总表 (over the stock lines, ST_RDDetail)
+  ('ST_RDSSummaryRpt', 0, 'InventoryCode', 'Inventory.Code', '存货编码', 0),
+  ('ST_RDSSummaryRpt', 1, 'InventoryName', 'Inventory.Name', '存货名称', 0),
+  ('ST_RDSSummaryRpt', 2, 'ArrivalBaseQuantity', 'RDRecord.ArrivalBaseQuantity', '收入数量', 1),
+  ('ST_RDSSummaryRpt', 3, 'ArrivalAmount', 'RDRecord.ArrivalAmount', '收入金额', 1),
+  ('ST_RDSSummaryRpt', 4, 'DispatchBaseQuantity', 'RDRecord.DispatchBaseQuantity', '发出数量', 1),
+  ('ST_RDSSummaryRpt', 5, 'DispatchAmount', 'RDRecord.DispatchAmount', '发出金额', 1),
+  -- 暂估余额表（按单据）: the opening purchase receipts (its tables below)
+  ('ST_RDSTempValueRpt', 0, 'VoucherCode', 'RDRecord.Code', '单据编号', 0),
+  ('ST_RDSTempValueRpt', 1, 'VoucherDate', 'RDRecord.VoucherDate', '单据日期', 0),
+  ('ST_RDSTempValueRpt', 2, 'InventoryCode', 'Inventory.Code', '存货编码', 0),
+  ('ST_RDSTempValueRpt', 3, 'InventoryName', 'Inventory.Name', '存货名称', 0),
+  ('ST_RDSTempValueRpt', 4, 'BaseQuantity', 'RDRecord_b.BaseQuantity', '数量', 1),
+  ('ST_RDSTempValueRpt', 5, 'Amount', 'RDRecord_b.Amount', '金额', 1),
+  -- 销售收入成本分析: the sale dispatches with their deliveries (its own join map), what went out, its revenue and its cost within the range
+  ('ST_RevenueCostAnalysisRpt', 0, 'InventoryCode', 'Inventory.Code', '存货编码', 0),
+  ('ST_RevenueCostAnalysisRpt', 1, 'InventoryName', 'Inventory.Name', '存货名称', 0),
+  ('ST_RevenueCostAnalysisRpt', 2, 'CurDispatchBaseQuantity', null, '本期发出数量', 1),
+  ('ST_RevenueCostAnalysisRpt', 3, 'CurDispatchCurRevenueAmount', null, '本期收入金额', 1),
+  ('ST_RevenueCostAnalysisRpt', 4, 'CurDispatchCurCostedAmount', null, '本期成本金额', 1),
   -- 库位收发存汇总表
   ('ST_RDSPositionTotalRpt', 0, 'Warehouse', 'Warehouse.Name', '仓库', 0),
   ('ST_RDSPositionTotalRpt', 1, 'InventoryLocation', 'InventoryLocation.Name', '库位', 0),
@@ -82,6 +102,15 @@ insert into stock_ledger_col values
 
 -- search items: search, order, field, title, control type, a range, status1 (16: the interpreter filters on it)
 insert into stock_ledger_item values
+  ('ST_RDSSummaryRpt', 0, 'RDRecord.VoucherDate', '单据日期', 'DateTime', 1, 16),
+  ('ST_RDSSummaryRpt', 1, 'Warehouse.ID', '仓库', 'Reference', 0, 16),
+  ('ST_RDSTempValueRpt', 0, 'RDRecord.VoucherDate', '单据日期', 'DateTime', 1, 16),
+  ('ST_RDSTempValueRpt', 1, 'Warehouse.ID', '仓库', 'Reference', 0, 16),
+  ('ST_RDSTempValueRpt', 2, 'IsArrival', '显示到达', 'CheckBox', 0, 0),
+  ('ST_RDSTempValueRpt', 3, 'IsInvoice', '显示发票', 'CheckBox', 0, 0),
+  ('ST_RDSTempValueRpt', 4, 'IsPayment', '显示付款', 'CheckBox', 0, 0),
+  ('ST_RevenueCostAnalysisRpt', 0, 'VoucherDate', '单据日期', 'DateTime', 1, 0),
+  ('ST_RevenueCostAnalysisRpt', 1, 'Warehouse.ID', '仓库', 'Reference', 0, 16),
   ('ST_TempValueBalanceRpt', 0, 'VoucherDate', '单据日期', 'DateTime', 1, 0),
   ('ST_TempValueBalanceRpt', 1, 'IsAudit', '仅统计已审核单据', 'CheckBox', 0, 0),
   ('ST_TempValueBalanceRpt', 2, 'Warehouse.ID', '仓库', 'Reference', 0, 16),
@@ -105,11 +134,22 @@ insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfield
   select md5(report || '|' || fieldname), md5(report), fieldname, selectfieldname, title, 1, summed, summed, showindex from stock_ledger_col c
   where exists (select 1 from eap_reportsolution s where s.id = md5(c.report)) on conflict (id) do nothing;
 -- groupings (summed): the inventory detail by warehouse, as it groups unless the account prices by item (ST PriceMode 1); the
--- estimate balance by item (its SQL groups by the columns shown and each receipt line)
+-- estimate balance by item (its SQL groups by the columns shown and each receipt line); the revenue and cost by item
 insert into eap_searchplanitemgroupinfo_ext (id, ideap_reportsolution, columnname, fieldname, grouptitle, isgroup, issum, begingrouplevel)
   select md5(report || '|group|' || fieldname), md5(report), fieldname, fieldname, title, 1, 1, 0
-  from (values ('ST_RDSInventoryDetailRpt', 'IDWarehouse', '仓库'), ('ST_TempValueBalanceRpt', 'InventoryCode', '存货编码')) g(report, fieldname, title)
+  from (values ('ST_RDSInventoryDetailRpt', 'IDWarehouse', '仓库'), ('ST_TempValueBalanceRpt', 'InventoryCode', '存货编码'),
+    ('ST_RevenueCostAnalysisRpt', 'InventoryCode', '存货编码')) g(report, fieldname, title)
   where exists (select 1 from eap_reportsolution s where s.id = md5(g.report)) on conflict (id) do nothing;
+
+-- the estimate receipts' tables (its code gives no join map): the lines of the opening purchase receipts, their voucher, item and warehouse
+insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype, joinwhere, relationentity)
+  select md5('ST_RDSTempValueRpt|' || entity), 'ST_RDSTempValueRpt', entity, dto, main, jointype, joinwhere, relation from (values
+    ('RDRecord_b', 'ST_RDRecord_b', 1, 'from', '', ''),
+    ('RDRecord', 'ST_RDRecord', 0, 'inner join', 'RDRecord_b.idRDRecordDTO=RDRecord.id and RDRecord.idvouchertype=''0CD1BD25-C2E3-4015-8044-6891F33A75CD''', 'RDRecord_b'),
+    ('Inventory', 'AA_Inventory', 0, 'inner join', 'RDRecord_b.idinventory=Inventory.id', 'RDRecord_b'),
+    ('Warehouse', 'AA_Warehouse', 0, 'left join', 'RDRecord_b.idwarehouse=Warehouse.id', 'RDRecord_b')) e(entity, dto, main, jointype, joinwhere, relation)
+  where not exists (select 1 from eap_reportrelationentity r where r.reportname = 'ST_RDSTempValueRpt' and r.id <> md5('ST_RDSTempValueRpt|' || e.entity))
+  on conflict (id) do nothing;
 
 insert into eap_searchinfo_ext (id, name, title)
   select distinct md5(search || '|search'), search, search from stock_ledger_item i

@@ -1446,3 +1446,5 @@ create table if not exists st_purchasesettlevoucher_b (id varchar(36) primary ke
   idrdrecorddetail varchar(36), idunit varchar(36), settleamount numeric(28,8), rdsettlequantity numeric(28,8));
 alter table st_rdrecord_b add column if not exists feeamount numeric(28,8), add column if not exists feeadjust numeric(28,8),
   add column if not exists baseestimatedprice numeric(28,8), add column if not exists changerate numeric(28,8);
+-- a report column's select expression longer than 500 characters (the expressions of the reports' columns)
+alter table eap_reporttablecol alter column selectfieldname type varchar(4000);

@@ -17,14 +17,14 @@ namespace StockReports.Tests
     [Collection("site")]
     public class StockLedgerReportPageTests
     {
-        private readonly string code = "T" + Id().Substring(0, 8), item = Id(), warehouse = Id();
+        private readonly string code = "T" + Id().Substring(0, 8), item = Id(), estimated = Id(), warehouse = Id();
         /// <summary>The receipts' and the dispatch's voucher and line, by date.</summary>
         private readonly Dictionary<string, string[]> vouchers = new Dictionary<string, string[]>();
         private readonly Browser browser = new Browser();
 
         public StockLedgerReportPageTests()
         {
-            string unit = Id(), location = Id(), init = Id(), estimated = Id();
+            string unit = Id(), location = Id(), init = Id();
             Sql("insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2031' || lpad(m::text, 2, '0'), 2031, m, make_date(2031, m, 1),"
                 + " make_date(2031, m, 1) + interval '1 month - 1 day' from generate_series(1, 12) m where not exists (select 1 from sm_period where currentyear = 2031 and currentperiod = m);"
                 + "delete from sm_accinformation where sysid='SM' and name='Stock'; insert into sm_accinformation(sysid,name,value) values ('SM','Stock','2031-01-01');"
@@ -41,7 +41,7 @@ namespace StockReports.Tests
                 string voucher = Id(), detail = Id(), type = line.In ? "tst-st1001" : "tst-st1002";
                 vouchers[line.Date] = new[] { voucher, detail };
                 Sql("insert into st_rdrecord(id,code,idvouchertype,voucherdate,voucherstate,rddirectionflag,idwarehouse) values (@p0,@p1,@p2,cast(@p3 as timestamp),@p4,@p5,@p6);"
-                    + "insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity) values (@p7,@p0,@p8,@p9,@p9,@p6,@p10,@p10);"
+                    + "insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity,amount) values (@p7,@p0,@p8,@p9,@p9,@p6,@p10,@p10,@p10 * 10);"
                     + "insert into st_locationdetail(id,idrdrecorddetaildto,idinvlocation,basequantity,subquantity) values (@p11,@p7,@p12,@p10,0);"
                     + "insert into st_subsidiarybook(id,idinventory,idwarehouse,idbaseunit,voucherid,voucherdetailid,voucherdate,accountdate,accountyear,accountperiod,"
                     + "inquantity,outquantity,inamount,outamount,orderno,idvouchertypeflowunite,voucheridflowunite,vouchercodeflowunite) values (@p13,@p8,@p6,@p9,@p0,@p7,"
@@ -169,6 +169,38 @@ namespace StockReports.Tests
             // by receipt line: opening (February's 10 at 10), received in March (5 at 12), settled in March (4 for 44), left (6 at 10, 5 at 12); May's receipt left out
             Assert.Equal(new[] { "10.00", "100.00", "5.00", "60.00", "4.00", "44.00", "11.00", "120.00" }, rows.Last().Skip(3).ToArray());
             Assert.Equal(3, rows.Count);
+        }
+
+        [Fact]
+        public void ReportsOverTheStockLinesSumTheVouchersOfTheMonth()
+        {
+            // opening purchase receipts of the estimated item (3 for 30 in March, 8 for 80 in January); sale dispatches of the first item at 12 a unit
+            // (3 in March, 9 in May), each from its delivery of that month (sold for 50 and 150)
+            foreach (var line in new[] { new { Type = "0CD1BD25-C2E3-4015-8044-6891F33A75CD", Date = "2031-03-02", Item = estimated, Quantity = 3m, Amount = 30m },
+                new { Type = "0CD1BD25-C2E3-4015-8044-6891F33A75CD", Date = "2031-01-05", Item = estimated, Quantity = 8m, Amount = 80m },
+                new { Type = "BB007F33-C0F0-4A19-8588-1E0E314D1F56", Date = "2031-03-25", Item = item, Quantity = 3m, Amount = 50m },
+                new { Type = "BB007F33-C0F0-4A19-8588-1E0E314D1F56", Date = "2031-05-10", Item = item, Quantity = 9m, Amount = 150m } })
+            {
+                string voucher = Id();
+                Sql("insert into st_rdrecord(id,code,idvouchertype,voucherdate,voucherstate,rddirectionflag,idwarehouse) values (@p0,@p0,@p1,cast(@p2 as timestamp),@p3,@p4,@p5);"
+                    + "insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity,amount,baseprice) select @p0,@p0,@p6,idunit,idunit,@p5,@p7,@p7,"
+                    + "case when @p4 = 0 then @p7 * 12 else @p8 end,12 from aa_inventory where id = @p6", voucher, line.Type, line.Date, Audited, line.Type.StartsWith("BB") ? 0 : 1, warehouse,
+                    line.Item, line.Quantity, line.Amount);
+                if (line.Type.StartsWith("BB"))
+                    Sql("insert into sa_saledelivery(id,code,voucherdate,voucherstate) values (@p0,@p0,cast(@p1 as timestamp),@p2);"
+                        + "insert into sa_saledelivery_b(id,idsaledeliverydto,idinventory,basequantity,discountamount) values (@p0,@p0,@p3,@p4,@p5);"
+                        + "insert into sa_saledeliverysourcerelation(id,sourcevoucherdetailid,idsourcevouchertype,voucherid,idsaledeliverydetaildto) values (@p0,@p6,@p7,@p0,@p0)",
+                        Id(), line.Date, Audited, item, line.Quantity, line.Amount, voucher, line.Type);
+            }
+
+            // by item: received (March's receipt of 5 at 10; the estimated item's purchase receipt of 5 for 60 and opening receipt of 3 for 30), dispatched (2 at 10, the sale of 3 at 12)
+            List<string[]> summary = March("ST_RDSSummaryRpt", "RDRecord.VoucherDate");
+            Assert.Equal(new[] { code, "item", "5.00", "50.00", "5.00", "56.00" }, summary.Single(r => r[0] == code));
+            Assert.Equal(new[] { code + "E", "estimated", "8.00", "90.00", "0.00", "0.00" }, summary.Single(r => r[0] == code + "E"));
+            // the opening purchase receipts of the month
+            Assert.Equal(new[] { code + "E:3.00:30.00", "合计:3.00:30.00" }, March("ST_RDSTempValueRpt", "RDRecord.VoucherDate").Select(r => (r[2] == "" ? r[0] : r[2]) + ":" + r[4] + ":" + r[5]));
+            // the item's sales of the month: dispatched, revenue, cost
+            Assert.Equal(new[] { code, "item", "3.00", "50.00", "36.00" }, March("ST_RevenueCostAnalysisRpt").First());
         }
     }
 }

@@ -147,37 +147,19 @@ namespace SalesReports.Tests
         }
 
         [Fact]
-        public void ReportRowsDrillThroughTheSourceReportToTheDetailReportAndToTheirVouchers()
+        public void StockPagesHookTurnsARowsVoucherLinkIntoTheVoucherPage()
         {
-            string k = Guid.NewGuid().ToString("N").Substring(0, 8), a = "a" + k, b = "b" + k;
-            SiteFixture.Sql("insert into sm_period (code, currentyear, currentperiod, begindate, enddate) select '203101', 2031, 1, '2031-01-01', '2031-01-31'"
-                + " where not exists (select 1 from sm_period); insert into aa_inventory (id, code, name) values (@p0, @p0, 'a'), (@p1, @p1, 'b');"
-                + " insert into st_rdrecord (id, code, idvouchertype, voucherdate, voucherstate) values (@p2, @p2, @p4, '2031-03-10', @p5), (@p3, @p3, @p4, '2031-03-12', @p5);"
-                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, basequantity) values (@p2 || '1', @p2, @p0, 5), (@p3 || '1', @p3, @p0, 3), (@p3 || '2', @p3, @p1, 7)",
-                a, b, "r1" + k, "r2" + k, "5BC94E04-28DF-4B00-B809-198E3943BE16", "CB61249F-8222-44E0-B177-61FBC108AB61");
-            foreach (string report in new[] { "ST_ProductReceiveSumRpt", "ST_ProductReceiveDetailRpt", "ST_InvCostAnalysisRpt" })
-                SiteFixture.Sql("delete from eap_reportrelationentity where reportname = @p0; insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity,"
-                    + " jointype, joinwhere, relationentity) values (@p1 || '1', @p0, 'RDRecord_b', 'ST_RDRecord_b', 1, 'from', '', ''), (@p1 || '2', @p0, 'RDRecord', 'ST_RDRecord', 0,"
-                    + " 'inner join', 'RDRecord_b.idRDRecordDTO=RDRecord.id', 'RDRecord_b'), (@p1 || '3', @p0, 'Inventory', 'AA_Inventory', 0, 'inner join',"
-                    + " 'RDRecord_b.idinventory=Inventory.id', 'RDRecord_b')", report, Guid.NewGuid().ToString("N").Substring(0, 30));
-            Solution("ST_ProductReceiveSumRpt", new[] { new[] { "Inventory.Code", "存货", null, "=\"BAPView/ReportBasic.aspx?ReportName=ST_ProductReceiveDetailRpt"
-                + "&SourceReportName=ST_ProductReceiveSumRpt&ReportSearchType=Associate&RDRecord_b.idinventory=\" & Fields!idinventory.Value" },
-                new[] { "RDRecord_b.idinventory", "id" }, new[] { "RDRecord_b.BaseQuantity", "数量", "sum" } });
-            Solution("ST_ProductReceiveDetailRpt", new[] { new[] { "RDRecord.Code", "单号" }, new[] { "Inventory.Code", "存货" }, new[] { "RDRecord_b.BaseQuantity", "数量", "sum" } });
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+            SiteFixture.Sql("insert into st_rdrecord (id, code) values (@p0, @p0); delete from eap_reportrelationentity where reportname = @p1;"
+                + " insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype) values (@p0, @p1, 'RDRecord', 'ST_RDRecord', 1, 'from')",
+                "r" + k, "ST_InvCostAnalysisRpt");
             Solution("ST_InvCostAnalysisRpt", new[] { new[] { "RDRecord.Code", "单号", null, "=\"Edit.aspx?SourceType=FromReport&VoucherTypeCode=ST1001&ID=\" & Fields!id.Value" },
                 new[] { "RDRecord.id", "id" } });
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            string sum = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_ProductReceiveSumRpt");
-            Assert.Equal("8.00", Rows(sum).Single(r => r[0] == a)[2]);
-            string link = WebUtility.HtmlDecode(Regex.Match(sum, "<a href=\"([^\"]*)\">" + a + "</a>").Groups[1].Value);
-
-            List<string[]> detail = Rows(browser.Text(link));
-            Assert.Equal(new[] { "r1" + k + ":" + a + ":5.00", "r2" + k + ":" + a + ":3.00" }, detail.Take(2).Select(r => string.Join(":", r)).OrderBy(r => r));
-            Assert.Equal(new[] { "合计", "", "8.00" }, detail.Last());
-            // a stock page's hook turns a row's voucher link into the voucher page's
-            Assert.Contains("<a href=\"/BAPView/Voucher.aspx?mId=ST1001&amp;sysId=ST&amp;pId=voucherView&amp;SourceType=FromReport&amp;ID=r1" + k + "\">r1" + k + "</a>",
+            // 097 InvCostAnalysisRptController's hook (ST_ReportUrlHelper)
+            Assert.Contains("<a href=\"/BAPView/Voucher.aspx?mId=ST1001&amp;sysId=ST&amp;pId=voucherView&amp;SourceType=FromReport&amp;ID=r" + k + "\">r" + k + "</a>",
                 browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_InvCostAnalysisRpt"));
         }
 

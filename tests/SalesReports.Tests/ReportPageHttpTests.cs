@@ -16,6 +16,13 @@ namespace SalesReports.Tests
         /// <summary>The reports (and searches) whose metadata the tests made.</summary>
         private static readonly HashSet<string> made = new HashSet<string>();
 
+        static ReportPageHttpTests()
+        {
+            // what the last tests made goes too, whichever test class runs last, before the other projects' tests
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => Shipped();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Shipped();
+        }
+
         private const string SolutionRows = "delete from eap_reporttablecol where ideap_reportsolution in (select id from eap_reportsolution where name = @p0);"
             + " delete from eap_reportcarrieditem where ideap_reportsolution in (select id from eap_reportsolution where name = @p0); delete from eap_reportsolution where name = @p0;";
 
@@ -28,6 +35,8 @@ namespace SalesReports.Tests
         /// <summary>The metadata of the reports the tests made theirs as it ships again (db/reports-*.sql), so that later tests find it.</summary>
         internal static void Shipped()
         {
+            if (made.Count == 0)
+                return;
             foreach (string report in made)
                 SiteFixture.Sql(SolutionRows + PlanRows + " delete from eap_reportrelationentity where reportname = @p0", report);
             made.Clear();

@@ -1398,3 +1398,7 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
+-- (093 sales analysis reports) the store's warehouse that the purchase-sale-stock summary reads, the reference property of a
+-- search item that the gross profit analysis page updates
+alter table aa_dr_store add column if not exists idwarehouse varchar(36);
+alter table eap_searchitem_ext add column if not exists refdtoprop varchar(200);

@@ -115,3 +115,9 @@ create or replace function isnull(a int, b text) returns int
   language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::int end)$$;
 create or replace function isnull(a numeric, b text) returns numeric
   language sql immutable as $$select coalesce(a, case when trim(b) = '' then 0 else b::numeric end)$$;
+-- isnull(text, number) (a tax rate kept as an enum item's name, divided by 100) as the number SQL Server converts the text to;
+-- isnull(text, '') stays text
+create or replace function isnull(a varchar, b int) returns numeric
+  language sql immutable as $$select coalesce(nullif(trim(a), '')::numeric, b)$$;
+create or replace function isnull(a varchar, b text) returns varchar
+  language sql immutable as $$select coalesce(a, b)$$;

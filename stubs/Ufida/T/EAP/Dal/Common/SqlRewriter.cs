@@ -3,7 +3,7 @@
 // N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name and [dbo].[name] -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias,
-// top 100 percent -> nothing, a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
+// top 100 percent -> nothing, a batch of updates -> the updates each ended by ";", a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
 // (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash.
@@ -137,6 +137,12 @@ namespace Ufida.T.EAP.Dal.Common
                         toks[i] = new Tok(Kind.Word, "call");
                         toks.Insert(Next(toks, i) + 1, new Tok(Kind.Other, "("));
                         toks.Add(new Tok(Kind.Other, ")"));
+                    }
+                    else if (word == "update" && depth == 0 && StatementEnds(toks, Prev(toks, i)))
+                    {
+                        // a batch of updates with no ";" between them -> one ";" before each next update
+                        toks.Insert(i, new Tok(Kind.Other, ";"));
+                        i++;
                     }
                     else if (word == "dbo" && IsOther(toks, i + 1, "."))
                     {
@@ -449,6 +455,16 @@ namespace Ufida.T.EAP.Dal.Common
         private static bool IsWord(List<Tok> toks, int i, string word)
         {
             return i >= 0 && i < toks.Count && toks[i].Kind == Kind.Word && string.Equals(toks[i].Text, word, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Whether the token ends a statement (a value, a number, a name or ")"; no keyword that an update may follow in one statement).</summary>
+        private static bool StatementEnds(List<Tok> toks, int i)
+        {
+            if (i < 0)
+                return false;
+            Tok t = toks[i];
+            return t.Kind == Kind.Str || t.Kind == Kind.Ident || (t.Kind == Kind.Other && (t.Text == ")" || char.IsDigit(t.Text[0]))) || (t.Kind == Kind.Word
+                && Array.IndexOf(new[] { "for", "do", "begin", "then", "else", "before", "after", "of", "or", "and", "instead", "on", "as" }, t.Text.ToLowerInvariant()) < 0);
         }
 
         private static bool IsOther(List<Tok> toks, int i, string text)

@@ -49,7 +49,7 @@ namespace SalesReports.Tests
             string april = "sp:SaleDelivery.voucherdate=2037-04-01&sp:SaleDelivery.voucherdate:end=2037-04-30&sp:Inventory.code=";
 
             // item, name, quantity, income, cost (quantity times the item's reference cost), gross profit
-            Assert.Equal("2.00|200.00|100.00|100.00", string.Join("|", Search("SA_BusinessGrossProfitSumRpt", april + "A" + k).Single().Skip(2)));
+            Assert.Equal("2.00|200.00|100.00|100.00", string.Join("|", Search("SA_BusinessGrossProfitSumRpt", april + "A" + k).Single(r => r[0] == "A" + k).Skip(2)));
             // the analysis page first updates its solution's and search's metadata in one batch
             List<string[]> analysis = Search("SA_GrossProfitAnalysisRpt", april + "&sp:SaleDelivery.voucherState=");
             Assert.Equal("D2" + k + "|B" + k + "|3.00|330.00|60.00|270.00", string.Join("|", analysis.Single(r => r[0] == "D2" + k).Where((c, i) => i < 2 || i > 3)));

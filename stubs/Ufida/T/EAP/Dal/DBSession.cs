@@ -65,13 +65,31 @@ namespace Ufida.T.EAP.Dal
 
         public DataTable findDataTable(string sql)
         {
+            return findDataTable(sql, false);
+        }
+
+        /// <summary>The rows of the query. A number with more digits than a decimal holds (PostgreSQL keeps every digit of a product
+        /// or a quotient, where SQL Server keeps at most 38 with fewer places) is read again rounded to 10 places.</summary>
+        private DataTable findDataTable(string sql, bool rounded)
+        {
             NpgsqlCommand command = NewCommand(sql);
+            var columns = new List<string>();
             try
             {
                 using (NpgsqlDataReader reader = Run(command, () => command.ExecuteReader()))
-                    return Fill(reader);
+                {
+                    try { return Fill(reader); }
+                    catch (OverflowException) when (!rounded)
+                    {
+                        for (int i = 0; i < reader.FieldCount; i++)
+                            columns.Add(reader.GetDataTypeName(i) == "numeric" ? "round(rounded." + reader.GetName(i) + ", 10) as " + reader.GetName(i) : "rounded." + reader.GetName(i));
+                        foreach (NpgsqlParameter parameter in command.Parameters)
+                            addParamenter(parameter.ParameterName, parameter.Value);
+                    }
+                }
             }
             finally { Done(command); }
+            return findDataTable("select " + string.Join(", ", columns.ToArray()) + " from (" + sql + ") rounded", true);
         }
 
         public object findValue(string sql)

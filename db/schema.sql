@@ -1437,6 +1437,17 @@ alter table mp_consignmanufacturesettlevoucher_b add column if not exists idcons
   add column if not exists quantity numeric(28,8), add column if not exists subquantity numeric(28,8),
   add column if not exists basequantity numeric(28,8), add column if not exists origtaxamount numeric(28,8),
   add column if not exists taxamount numeric(28,8);
+
+-- stock ledger reports (096 RDS*): the ledger line's voucher and business type across merged flows (RDSInventoryDetailRpt)
+alter table st_subsidiarybook add column if not exists voucheridflowunite varchar(36), add column if not exists idbusitypeflowunite varchar(36);
+-- purchase settlements of stock receipts (the estimate balance report, TempValueBalanceRpt: what of each receipt line is settled)
+create table if not exists st_purchasesettlevoucher (id varchar(36) primary key, code varchar(200), voucherdate timestamp, voucherstate varchar(36));
+create table if not exists st_purchasesettlevoucher_b (id varchar(36) primary key, idpurchasesettlevoucherdto varchar(36),
+  idrdrecorddetail varchar(36), idunit varchar(36), settleamount numeric(28,8), rdsettlequantity numeric(28,8));
+alter table st_rdrecord_b add column if not exists feeamount numeric(28,8), add column if not exists feeadjust numeric(28,8),
+  add column if not exists baseestimatedprice numeric(28,8), add column if not exists changerate numeric(28,8);
+-- a report column's select expression longer than 500 characters (the expressions of the reports' columns)
+alter table eap_reporttablecol alter column selectfieldname type varchar(4000);
 -- (093 sales analysis reports) the store's warehouse that the purchase-sale-stock summary reads, the reference property of a
 -- search item that the gross profit analysis page updates
 alter table aa_dr_store add column if not exists idwarehouse varchar(36);

@@ -19,6 +19,7 @@ create or replace view pu_purchaseintegrated as
     from pu_purchaseinvoice_b b join pu_purchaseinvoice h on h.id = b.idpurchaseinvoicedto;
 
 -- the reports: name, the voucher ({V}: its header alias, {V}_b its lines) and the kind of columns
+drop table if exists pg_temp.pu_report;
 create temporary table pu_report (report varchar(100), v varchar(50), kind varchar(20));
 insert into pu_report values ('PU_PurchaseOrderDetailRpt', 'PurchaseOrder', 'detail'), ('PU_PurchaseArrivalDetailRpt', 'PurchaseArrival', 'detail'),
   ('PU_PurchaseInvoiceDetailRPT', 'PurchaseInvoice', 'detail'), ('PU_PuchaseRequisitionDetailRPT', 'PurchaseRequisition', 'requisition'),
@@ -66,6 +67,7 @@ insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfield
 
 -- the search of each report with its public default plan: the voucher date range (used in the SQL: status1 16), and the
 -- labour-cost filter (IsLaborCost), audit and settle-state items the requisition detail and invoice execution reports read
+drop table if exists pg_temp.pu_searchitem;
 create temporary table pu_searchitem (report varchar(100), i int, field varchar(200), controltype varchar(50), isbetween int, status1 int);
 insert into pu_searchitem select report, 1, v || '.VoucherDate', 'DateTime', 1, 16 from pu_report;
 insert into pu_searchitem values ('PU_PuchaseRequisitionDetailRPT', 2, 'IsLaborCost', 'EnumComboBox', 0, 0),

@@ -31,6 +31,7 @@ namespace SalesReports.Tests
                 + " insert into pu_purchaseinvoice (id, code, voucherdate, idpartner) values (@p0 || 'n1', 'N1', '2038-03-06', @p0 || 'v1'), (@p0 || 'n2', 'N2', '2038-03-21', @p0 || 'v2'), (@p0 || 'n3', 'N3', '2038-05-03', @p0 || 'v1');"
                 + " insert into pu_purchaseinvoice_b (id, idpurchaseinvoicedto, idinventory, quantity, taxamount) values (@p0 || 'n1a', @p0 || 'n1', @p0 || 'i1', 2, 200),"
                 + " (@p0 || 'n2a', @p0 || 'n2', @p0 || 'i2', 4, 400), (@p0 || 'n3a', @p0 || 'n3', @p0 || 'i1', 1, 150);"
+                + " insert into arap_detail (id, voucherdetailid, cashamount, settleamount, origcashamount, origsettleamount, auditflag) values (@p0 || 'ad', @p0 || 'n1a', 150, 0, 150, 0, 1);"
                 + " insert into aa_unit (id, name) values (@p0 || 'u', 'pcs'); insert into pu_purchaserequisition (id, code, voucherdate) values (@p0 || 'r1', 'R1', '2038-03-01'), (@p0 || 'r2', 'R2', '2038-05-01');"
                 + " insert into pu_purchaserequisition_b (id, idpurchaserequisitiondto, idinventory, idunit, quantity, taxamount) values (@p0 || 'r1a', @p0 || 'r1', @p0 || 'i1', @p0 || 'u', 10, 1000),"
                 + " (@p0 || 'r1b', @p0 || 'r1', @p0 || 'i2', @p0 || 'u', 4, 440), (@p0 || 'r2a', @p0 || 'r2', @p0 || 'i1', @p0 || 'u', 6, 600);"
@@ -62,7 +63,8 @@ namespace SalesReports.Tests
                 string[] integrated = run("PU_PurchaseIntegratedSumRpt", "PurchaseIntegrated", "");
                 Assert.Contains(k + "A|" + k + "I1|one|2.00|200.00|2.00|200.00|2.00|200.00", integrated);
                 Assert.Equal("合计|||10.00|1030.00|5.00|530.00|6.00|600.00", integrated.Last());
-                // executed: received 1 of the arrival, 4 of the ordered 10, 2 of the requested 14 ordered
+                // executed: 150 of the first invoice paid, received 1 of the arrival, 4 of the ordered 10, 2 of the requested 14 ordered
+                Assert.Equal("合计|||||600.00|450.00", run("PU_PurchaseInvoiceExecuteRPT", "PurchaseInvoice", "").Last());
                 Assert.Equal("合计|||||10.00|4.00|6.00", run("PU_PurchaseOrderExecuteRpt", "PurchaseOrder", "").Last());
                 Assert.Equal("合计|||||5.00|1.00|4.00", run("PU_PurchaseArrivalExecuteRpt", "PurchaseArrival", "").Last());
                 Assert.Equal("合计||||14.00|2.00|12.00", run("PU_PuchaseRequisitionExecuteRPT", "PurchaseRequisition", "").Last());

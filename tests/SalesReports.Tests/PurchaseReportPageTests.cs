@@ -74,6 +74,9 @@ namespace SalesReports.Tests
             }
             finally
             {
+                // the searched month stays no plan of the reports (the search keeps it in their public plans) for later tests
+                SiteFixture.Sql("delete from eap_searchcurrentplan where searchname like 'PU%' or searchname = @p0; update eap_searchplanitem_ext set beginvalue = null, endvalue = null,"
+                    + " begintext = null, endtext = null, selected = 0 where planid in (select id from eap_searchplaninfo_ext where searchname like 'PU%' or searchname = @p0)", "AA_PurchasePriceFluctuationRpt");
                 SiteFixture.Sql("delete from eap_useronline where sessionid = @p0", browser.Cookies.GetCookies(new Uri(SiteFixture.Root))["ASP.NET_SessionId"].Value);
             }
         }

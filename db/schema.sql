@@ -1448,3 +1448,7 @@ alter table st_rdrecord_b add column if not exists feeamount numeric(28,8), add 
   add column if not exists baseestimatedprice numeric(28,8), add column if not exists changerate numeric(28,8);
 -- a report column's select expression longer than 500 characters (the expressions of the reports' columns)
 alter table eap_reporttablecol alter column selectfieldname type varchar(4000);
+-- (093 sales analysis reports) the store's warehouse that the purchase-sale-stock summary reads, the reference property of a
+-- search item that the gross profit analysis page updates
+alter table aa_dr_store add column if not exists idwarehouse varchar(36);
+alter table eap_searchitem_ext add column if not exists refdtoprop varchar(200);

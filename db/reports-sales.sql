@@ -1,0 +1,61 @@
+-- The metadata of the sales voucher reports of 093 (NewSaleReportFactory): quotation, order, delivery and invoice detail and
+-- summary reports and the execution reports. For each report: its public default solution (named after the report, its search
+-- named after it too) with the columns its code, SQL and page controller name, its public default search plan with the items
+-- its code reads (the voucher date range first), and, for a report whose class gives no join map of its own, its tables as
+-- relation entities. Fixed ids (md5 of the report and the field), so a run again adds only what is missing and keeps what a
+-- user changed.
+
+-- solutions: (report)
+insert into eap_reportsolution (id, code, name, searchname, ispublic, isdefault)
+select md5(r), r, r, r, 1, 1 from (values ('SA_SaleQuotationDetailRPT'), ('SA_SaleQuotationSumRPT'), ('SA_SaleOrderDetailRpt'), ('SA_SaleOrderSumRpt'),
+  ('SA_SaleDeliveryDetailRpt'), ('SA_SaleDeliverySumRpt'), ('SA_SaleInvoiceDetailRpt'), ('SA_SaleInvoiceSumRpt')) v(r)
+on conflict (id) do nothing;
+
+-- columns: (report, order, field, title, summed)
+insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, candisplay, display, cansum, totalsum, showindex)
+select md5(r || '|' || f), md5(r), f, t, 1, 1, s, s, i from (values
+  ('SA_SaleQuotationDetailRPT', 1, 'SaleQuotation.code', '单据编号', 0), ('SA_SaleQuotationDetailRPT', 2, 'SaleQuotation.voucherdate', '单据日期', 0),
+  ('SA_SaleQuotationDetailRPT', 3, 'Inventory.code', '存货编码', 0), ('SA_SaleQuotationDetailRPT', 4, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleQuotationDetailRPT', 5, 'SaleQuotationDetailDTO.baseQuantity', '数量', 1), ('SA_SaleQuotationDetailRPT', 6, 'SaleQuotationDetailDTO.taxAmount', '含税金额', 1),
+  ('SA_SaleQuotationSumRPT', 1, 'Inventory.code', '存货编码', 0), ('SA_SaleQuotationSumRPT', 2, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleQuotationSumRPT', 3, 'SaleQuotationDetailDTO.baseQuantity', '数量', 1), ('SA_SaleQuotationSumRPT', 4, 'TaxAmount', '含税金额', 1),
+  ('SA_SaleQuotationSumRPT', 5, 'SaleOrderIssueQuantity', '销售订单数量', 1),
+  ('SA_SaleOrderDetailRpt', 1, 'SaleOrder.code', '单据编号', 0), ('SA_SaleOrderDetailRpt', 2, 'SaleOrder.voucherdate', '单据日期', 0),
+  ('SA_SaleOrderDetailRpt', 3, 'Inventory.code', '存货编码', 0), ('SA_SaleOrderDetailRpt', 4, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleOrderDetailRpt', 5, 'SaleOrderDetailDTO.baseQuantity', '数量', 1), ('SA_SaleOrderDetailRpt', 6, 'SaleOrderDetailDTO.taxAmount', '含税金额', 1),
+  ('SA_SaleOrderSumRpt', 1, 'Inventory.code', '存货编码', 0), ('SA_SaleOrderSumRpt', 2, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleOrderSumRpt', 3, 'baseQuantity', '数量', 1), ('SA_SaleOrderSumRpt', 4, 'taxAmount', '含税金额', 1),
+  ('SA_SaleDeliveryDetailRpt', 1, 'SaleDelivery.code', '单据编号', 0), ('SA_SaleDeliveryDetailRpt', 2, 'SaleDelivery.voucherdate', '单据日期', 0),
+  ('SA_SaleDeliveryDetailRpt', 3, 'Inventory.code', '存货编码', 0), ('SA_SaleDeliveryDetailRpt', 4, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleDeliveryDetailRpt', 5, 'SaleDeliveryDetailDTO.baseQuantity', '数量', 1), ('SA_SaleDeliveryDetailRpt', 6, 'SaleDeliveryDetailDTO.taxAmount', '含税金额', 1),
+  ('SA_SaleDeliverySumRpt', 1, 'Inventory.code', '存货编码', 0), ('SA_SaleDeliverySumRpt', 2, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleDeliverySumRpt', 3, 'SaleDeliveryDetailDTO.baseQuantity', '数量', 1), ('SA_SaleDeliverySumRpt', 4, 'SaleDeliveryDetailDTO.taxAmount', '含税金额', 1),
+  ('SA_SaleInvoiceDetailRpt', 1, 'SaleInvoice.code', '单据编号', 0), ('SA_SaleInvoiceDetailRpt', 2, 'SaleInvoice.voucherdate', '单据日期', 0),
+  ('SA_SaleInvoiceDetailRpt', 3, 'Inventory.code', '存货编码', 0), ('SA_SaleInvoiceDetailRpt', 4, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleInvoiceDetailRpt', 5, 'SaleInvoice_b.baseQuantity', '数量', 1), ('SA_SaleInvoiceDetailRpt', 6, 'SaleInvoice_b.taxAmount', '含税金额', 1),
+  ('SA_SaleInvoiceSumRpt', 1, 'Inventory.code', '存货编码', 0), ('SA_SaleInvoiceSumRpt', 2, 'Inventory.name', '存货名称', 0),
+  ('SA_SaleInvoiceSumRpt', 3, 'SaleInvoice_b.baseQuantity', '数量', 1), ('SA_SaleInvoiceSumRpt', 4, 'SaleInvoice_b.taxAmount', '含税金额', 1)
+) v(r, i, f, t, s)
+on conflict (id) do nothing;
+
+-- searches and their public default plans: (report, order, field, control, range, status1); status1's 16 puts the item in the SQL
+with v(r, i, f, c, b, q) as (values
+  ('SA_SaleQuotationDetailRPT', 1, 'SaleQuotation.VoucherDate', 'DateTime', 1, 16), ('SA_SaleQuotationDetailRPT', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleQuotationSumRPT', 1, 'SaleQuotation.VoucherDate', 'DateTime', 1, 16), ('SA_SaleQuotationSumRPT', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleOrderDetailRpt', 1, 'SaleOrder.VoucherDate', 'DateTime', 1, 16), ('SA_SaleOrderDetailRpt', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleOrderSumRpt', 1, 'SaleOrder.VoucherDate', 'DateTime', 1, 16), ('SA_SaleOrderSumRpt', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleDeliveryDetailRpt', 1, 'SaleDelivery.VoucherDate', 'DateTime', 1, 16), ('SA_SaleDeliveryDetailRpt', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleDeliverySumRpt', 1, 'SaleDelivery.VoucherDate', 'DateTime', 1, 16),
+  ('SA_SaleInvoiceDetailRpt', 1, 'SaleInvoice.VoucherDate', 'DateTime', 1, 16), ('SA_SaleInvoiceDetailRpt', 2, 'isLaborCost', 'Enum', 0, 0),
+  ('SA_SaleInvoiceSumRpt', 1, 'SaleInvoice.VoucherDate', 'DateTime', 1, 16), ('SA_SaleInvoiceSumRpt', 2, 'isLaborCost', 'Enum', 0, 0)
+), searches as (
+  insert into eap_searchinfo_ext (id, name, code, title) select distinct md5(r || '|search'), r, r, r from v on conflict (id) do nothing
+), plans as (
+  insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan)
+  select distinct md5(r || '|plan'), md5(r || '|search'), r, r, 1, 1 from v on conflict (id) do nothing
+), items as (
+  insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween, status1)
+  select md5(r || '|search|' || f), md5(r || '|search'), f, f, i, c, b, q from v on conflict (id) do nothing
+)
+insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum)
+select md5(r || '|plan|' || f), md5(r || '|plan'), md5(r || '|search|' || f), f, i from v on conflict (id) do nothing;

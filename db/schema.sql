@@ -1398,7 +1398,8 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
--- (093 sales voucher reports, db/reports-sales.sql) the columns their SQL reads: the dispatch cost adjustment of a stock line
+-- (093 sales voucher reports, db/reports-sales.sql) the columns their SQL reads: a stock line's dispatch cost adjustment, a delivery
+-- line's source voucher code, the quantity of a stock line's source relation
 alter table st_rdrecord_b add column if not exists dispatchadjust numeric(28,8);
 alter table sa_saledelivery_b add column if not exists sourcevouchercode varchar(100);
 alter table st_rdrecordsourcerelation add column if not exists quantity numeric(28,8);

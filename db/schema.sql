@@ -1403,3 +1403,4 @@ $$;
 alter table st_rdrecord_b add column if not exists dispatchadjust numeric(28,8);
 alter table sa_saledelivery_b add column if not exists sourcevouchercode varchar(100);
 alter table st_rdrecordsourcerelation add column if not exists quantity numeric(28,8);
+alter table sa_saleinvoice add column if not exists iscancel varchar(36);

@@ -56,5 +56,36 @@ namespace SalesReports.Tests
             Assert.Equal(new[] { "2.00", "200.00" }, items.Single(r => r[0] == "A" + k).Skip(2).Take(2));
             Assert.Equal(new[] { "4.00", "440.00" }, items.Single(r => r[0] == "B" + k).Skip(2).Take(2));
         }
+
+        [Theory]
+        [InlineData("delivery", "SA_SaleDeliveryExecuteRpt")]
+        [InlineData("order", "SA_SaleOrderOverViewExecuteRpt")]
+        public void ExecutionReportsOverTheirMetadataTablesShowTheMonthsLines(string kind, string report)
+        {
+            // the order overview formats its totals by the account's quantity precision, an option a new account is not given
+            SiteFixture.Sql("insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecision', '2'"
+                + " where not exists (select 1 from sm_accinformation where sysid = 'UA' and name = 'QuantityPrecision')");
+            Vouchers(kind);
+
+            List<string[]> lines = April(report, "Sale" + char.ToUpper(kind[0]) + kind.Substring(1) + ".VoucherDate").Where(r => r[2].EndsWith(k)).ToList();
+
+            Assert.Equal(new[] { kind + k + "1:A" + k + ":2.00:200.00", kind + k + "1:B" + k + ":1.00:110.00", kind + k + "2:B" + k + ":3.00:330.00" },
+                lines.Select(r => string.Join(":", r[0], r[2], r[4], r[5])).OrderBy(r => r));
+        }
+
+        [Fact]
+        public void InvoiceExecutionLeavesWhatAnAuditedReceiptSettledUnsettled()
+        {
+            Vouchers("invoice");
+            SiteFixture.Sql("insert into arap_receivepayment (id, code, voucherstate) values (@p0 || '1', @p0, 'CB61249F-8222-44E0-B177-61FBC108AB61'), (@p0 || '2', @p0, '');"
+                + " insert into arap_receivepayment_b (id, idarapreceivepaymentdto, voucherdetailid, origcurrentamount, currentamount)"
+                + " values (@p0 || '1', @p0 || '1', @p1 || '2b', 100, 100), (@p0 || '2', @p0 || '2', @p1 || '1a', 50, 50)", "rp" + k, "invoice" + k);
+
+            List<string[]> lines = April("SA_SaleInvoiceExecuteRPT", "SaleInvoice.VoucherDate").Where(r => r[2].EndsWith(k)).ToList();
+
+            // the receipt not audited settles nothing
+            Assert.Equal(new[] { "invoice" + k + "1:A" + k + ":200.00:200.00", "invoice" + k + "1:B" + k + ":110.00:110.00", "invoice" + k + "2:B" + k + ":330.00:230.00" },
+                lines.Select(r => string.Join(":", r[0], r[2], r[5], r[6])).OrderBy(r => r));
+        }
     }
 }

@@ -12,9 +12,11 @@ select md5(r), r, r, r, 1, 1 from (values ('SA_SaleQuotationDetailRPT'), ('SA_Sa
   ('SA_SaleInvoiceExecuteRPT'), ('SA_SaleDeliveryExecuteRpt'), ('SA_SaleOrderExecuteRpt'), ('SA_SaleOrderOverViewExecuteRpt'), ('SA_SaleOrderPurManuExecuteRPT'), ('SA_SaleOrderPurchaseExecuteSumRpt')) v(r)
 on conflict (id) do nothing;
 
--- columns: (report, order, field, title, summed)
-insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, candisplay, display, cansum, totalsum, showindex)
-select md5(r || '|' || f), md5(r), f, t, 1, 1, s, s, i from (values
+-- columns: (report, order, field, title, summed); a summary's item links to the detail report of the same vouchers, which takes
+-- the summary's search and the item (the report page's link form)
+insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, title, candisplay, display, cansum, totalsum, showindex, linkurl)
+select md5(r || '|' || f), md5(r), f, t, 1, 1, s, s, i, case when f = 'Inventory.code' and r ~ 'Sum(RPT|Rpt)$' and r !~ 'Execute' then '="BAPView/ReportBasic.aspx?ReportName='
+  || regexp_replace(r, 'Sum(RPT|Rpt)$', 'Detail\1') || '&SourceReportName=' || r || '&Inventory.code=" & Fields!code.Value' end from (values
   ('SA_SaleQuotationDetailRPT', 1, 'SaleQuotation.code', '单据编号', 0), ('SA_SaleQuotationDetailRPT', 2, 'SaleQuotation.voucherdate', '单据日期', 0),
   ('SA_SaleQuotationDetailRPT', 3, 'Inventory.code', '存货编码', 0), ('SA_SaleQuotationDetailRPT', 4, 'Inventory.name', '存货名称', 0),
   ('SA_SaleQuotationDetailRPT', 5, 'SaleQuotationDetailDTO.baseQuantity', '数量', 1), ('SA_SaleQuotationDetailRPT', 6, 'SaleQuotationDetailDTO.taxAmount', '含税金额', 1),

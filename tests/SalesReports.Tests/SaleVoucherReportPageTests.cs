@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
 using Site.Tests;
 using Xunit;
 using static SalesReports.Tests.ReportPageHttpTests;
@@ -34,9 +36,10 @@ namespace SalesReports.Tests
                 + " (@p0 || '2b', @p0 || '2', @p3, @p1, @p1, 3, 330), (@p0 || '3a', @p0 || '3', @p2, @p1, @p1, 9, 999)", id, "u" + k, "A" + k, "B" + k);
         }
 
-        private List<string[]> April(string report, string dateField)
+        /// <summary>The report page searched for April 2037.</summary>
+        private string April(string report, string dateField)
         {
-            return Rows(browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:" + dateField + "=2037-04-01&sp:" + dateField + ":end=2037-04-30"));
+            return browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:" + dateField + "=2037-04-01&sp:" + dateField + ":end=2037-04-30");
         }
 
         [Theory]
@@ -49,12 +52,15 @@ namespace SalesReports.Tests
             Vouchers(kind);
             string date = "Sale" + char.ToUpper(kind[0]) + kind.Substring(1) + ".VoucherDate";
 
-            List<string[]> lines = April(detail, date).Where(r => r[2].EndsWith(k)).ToList();
+            List<string[]> lines = Rows(April(detail, date)).Where(r => r[2].EndsWith(k)).ToList();
             Assert.Equal(new[] { kind + k + "1:2037-04-05:A" + k + ":2.00:200.00", kind + k + "1:2037-04-05:B" + k + ":1.00:110.00", kind + k + "2:2037-04-20:B" + k + ":3.00:330.00" },
                 lines.Select(r => string.Join(":", r[0], r[1], r[2], r[4], r[5])).OrderBy(r => r));
-            List<string[]> items = April(sum, date);
-            Assert.Equal(new[] { "2.00", "200.00" }, items.Single(r => r[0] == "A" + k).Skip(2).Take(2));
-            Assert.Equal(new[] { "4.00", "440.00" }, items.Single(r => r[0] == "B" + k).Skip(2).Take(2));
+            string page = April(sum, date);
+            Assert.Equal(new[] { "2.00", "200.00" }, Rows(page).Single(r => r[0] == "A" + k).Skip(2).Take(2));
+            Assert.Equal(new[] { "4.00", "440.00" }, Rows(page).Single(r => r[0] == "B" + k).Skip(2).Take(2));
+            // an item's row opens the detail report of its lines of the month
+            string link = WebUtility.HtmlDecode(Regex.Match(page, "<a href=\"([^\"]*)\">A" + k + "</a>").Groups[1].Value);
+            Assert.Equal(new[] { "A" + k + ":2.00", "合计:2.00" }, Rows(browser.Text(link)).Select(r => (r[2] == "" ? r[0] : r[2]) + ":" + r[4]));
         }
 
         [Theory]
@@ -67,7 +73,7 @@ namespace SalesReports.Tests
                 + " where not exists (select 1 from sm_accinformation where sysid = 'UA' and name = 'QuantityPrecision')");
             Vouchers(kind);
 
-            List<string[]> lines = April(report, "Sale" + char.ToUpper(kind[0]) + kind.Substring(1) + ".VoucherDate").Where(r => r[2].EndsWith(k)).ToList();
+            List<string[]> lines = Rows(April(report, "Sale" + char.ToUpper(kind[0]) + kind.Substring(1) + ".VoucherDate")).Where(r => r[2].EndsWith(k)).ToList();
 
             Assert.Equal(new[] { kind + k + "1:A" + k + ":2.00:200.00", kind + k + "1:B" + k + ":1.00:110.00", kind + k + "2:B" + k + ":3.00:330.00" },
                 lines.Select(r => string.Join(":", r[0], r[2], r[4], r[5])).OrderBy(r => r));
@@ -81,7 +87,7 @@ namespace SalesReports.Tests
                 + " insert into arap_receivepayment_b (id, idarapreceivepaymentdto, voucherdetailid, origcurrentamount, currentamount)"
                 + " values (@p0 || '1', @p0 || '1', @p1 || '2b', 100, 100), (@p0 || '2', @p0 || '2', @p1 || '1a', 50, 50)", "rp" + k, "invoice" + k);
 
-            List<string[]> lines = April("SA_SaleInvoiceExecuteRPT", "SaleInvoice.VoucherDate").Where(r => r[2].EndsWith(k)).ToList();
+            List<string[]> lines = Rows(April("SA_SaleInvoiceExecuteRPT", "SaleInvoice.VoucherDate")).Where(r => r[2].EndsWith(k)).ToList();
 
             // the receipt not audited settles nothing
             Assert.Equal(new[] { "invoice" + k + "1:A" + k + ":200.00:200.00", "invoice" + k + "1:B" + k + ":110.00:110.00", "invoice" + k + "2:B" + k + ":330.00:230.00" },

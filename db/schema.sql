@@ -1431,3 +1431,15 @@ insert into eap_viewset (id, name, title, viewcontroller) values
   ('viewset-sa-customercredit-search', 'SA_CustomerCreditQueryRpt', '客户信用查询', 'Ufida.T.SA.Report.LANVAVIA.CustomerCreditQuerySeach'),
   ('viewset-sa-pricefluct-search', 'SA_PriceFluctuationRpt', '销售价格波动分析查询', 'Ufida.T.SA.Report.LANVAVIA.SalePriceFluctuationSearch')
   on conflict do nothing;
+-- (issue 9, 096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
+-- the barcodes of aa_invbarcode
+create or replace view aa_inventorybarcode as select id, barcode, idinventorydto, idunit from aa_invbarcode;
+-- the consigned processing settlements whose lines settle the delegated receipts' lines (096 DelegateReceiveExecuteRpt's DelegateSettleView)
+create table if not exists mp_consignmanufacturesettlevoucher (id varchar(36) primary key);
+alter table mp_consignmanufacturesettlevoucher add column if not exists code varchar(50);
+create table if not exists mp_consignmanufacturesettlevoucher_b (id varchar(36) primary key);
+alter table mp_consignmanufacturesettlevoucher_b add column if not exists idconsignmanufacturesettlevoucherdto varchar(36),
+  add column if not exists sourcevoucherdetailid varchar(36), add column if not exists idsourcevouchertype varchar(36),
+  add column if not exists quantity numeric(28,8), add column if not exists subquantity numeric(28,8),
+  add column if not exists basequantity numeric(28,8), add column if not exists origtaxamount numeric(28,8),
+  add column if not exists taxamount numeric(28,8);

@@ -169,6 +169,7 @@ create temp table sales_analysis_search as select * from (values
   ('SA_PurchaseSaleStockSumRpt', 1, 'CommanTable.voucherdate', '单据日期', 'DateTime', 1, 0, null),
   ('SA_PurchaseSaleStockSumRpt', 2, 'hasUnAudit', '含未审核', 'CheckBox', 0, 0, '0'),
   ('SA_PurchaseSaleStockSumRpt', 3, 'IsLaborCost', '劳务', 'EnumComboBox', 0, 0, '01'),
+  ('SA_PurchaseSaleStockSumRpt', 4, 'warehouse.code', '仓库', 'MultiRefTextBox', 0, 0, null),
   ('SA_SalesComprehensiveRankRpt', 1, 'SaleDeliveryDTO.voucherdate', '单据日期', 'DateTime', 1, 16, null),
   ('SA_SalesComprehensiveRankRpt', 2, 'XNum', '排行数', 'NumberEdit', 0, 0, '10'),
   ('SA_SalesComprehensiveRankRpt', 3, 'CostPriceType', '成本', 'EnumComboBox', 0, 0, null),

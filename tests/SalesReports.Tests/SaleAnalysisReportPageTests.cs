@@ -34,8 +34,8 @@ namespace SalesReports.Tests
         private void Voucher(string table, string code, string date, string customer, string item, decimal quantity, decimal amount)
         {
             SiteFixture.Sql("insert into " + table + " (id, code, voucherdate, idcustomer) values (@p0, @p0, cast(@p1 as timestamp), @p2);"
-                + " insert into " + table + "_b (id, id" + table.Substring(3) + "dto, idinventory, idbaseunit, basequantity, discountamount, taxamount, origtaxamount, ispresent)"
-                + " values (@p0, @p0, @p3, @p4, @p5, @p6, @p7, @p7, 0)", code + k, date, customer + k, item + k, "u" + k, quantity, amount, amount * 1.1m);
+                + " insert into " + table + "_b (id, id" + table.Substring(3) + "dto, idinventory, idbaseunit, quantity, basequantity, discountamount, taxamount, origtaxamount, ispresent)"
+                + " values (@p0, @p0, @p3, @p4, @p5, @p5, @p6, @p7, @p7, 0)", code + k, date, customer + k, item + k, "u" + k, quantity, amount, amount * 1.1m);
         }
 
         private List<string[]> Search(string report, string search)
@@ -90,6 +90,21 @@ namespace SalesReports.Tests
             Assert.Equal(new[] { "O1" + k }, Search("SA_SalesReportMessageRpt", april + "DD4F2C12-2BA7-4A04-9E4D-4F5D42A0C193").Select(r => r[1]).Where(c => c.EndsWith(k)));
             List<string[]> deliveries = Search("SA_SalesReportMessageRpt", april + "delivery").Where(r => r[1].EndsWith(k)).ToList();
             Assert.Equal(new[] { "D1" + k + "|否|2.00|220.00", "D2" + k + "|否|3.00|363.00" }, deliveries.Select(r => r[1] + "|" + string.Join("|", r.Skip(4))).OrderBy(r => r));
+        }
+
+        [Fact]
+        public void StockEstimateAndPurchaseSaleStockSumStageTheirRowsFromStockAndInvoices()
+        {
+            SiteFixture.Sql("insert into st_currentstock (idinventory, idwarehouse, basequantity, idbaseunit) values (@p0, @p1, 10, @p2)", "A" + k, "w" + k, "u" + k);
+            Voucher("sa_saleinvoice", "I1", "2037-04-25", "X", "A", 2, 200);
+            Voucher("sa_saleinvoice", "I2", "2037-05-03", "X", "A", 5, 500);
+
+            // the stock of 10 at the latest sale price (May's 999 for 9), read though PostgreSQL keeps more places than a decimal holds
+            Assert.Equal("10.00|111.00|1110.00", string.Join("|", Search("AA_StoctInventoryGrossProfitEstimateRpt", "sp:Inventory.code=A" + k
+                + "&sp:price=latestSalePrice&sp:cost=01&sp:unit=01").Single(r => r[0] == "A" + k).Skip(2)));
+            // April's invoice is the sale (2 for 220 with tax); no warehouse chosen is every warehouse
+            Assert.Equal("2.00|220.00", string.Join("|", Search("SA_PurchaseSaleStockSumRpt", "sp:CommanTable.voucherdate=2037-04-01&sp:CommanTable.voucherdate:end=2037-04-30"
+                + "&sp:hasUnAudit=1&sp:IsLaborCost=01&sp:warehouse.code=").Single(r => r[0] == "A" + k).Skip(4).Take(2)));
         }
     }
 }

@@ -4,22 +4,22 @@
 -- no tables of its own, its relation entities. Fixed ids (md5 of report and field) and "on conflict do nothing": a user's
 -- change stays. Loaded by scripts/db.sh on every start.
 
--- solutions: report, search name
+-- solutions (each searches by the plan of its own name)
 insert into eap_reportsolution (id, code, name, reporttitle, searchname, ispublic, isdefault)
-select md5(r), r, r, r, s, 1, 1 from (values
-  ('SA_InOutTaxContrastQueryRpt', 'SA_InOutTaxContrastQueryRpt'),
-  ('SA_SalesReportMessageRpt', 'SA_SalesReportMessageRpt'),
-  ('SA_SaleOrderRankRpt', 'SA_SaleOrderRankRpt'),
-  ('AA_StoctInventoryGrossProfitEstimateRpt', 'AA_StoctInventoryGrossProfitEstimateRpt'),
-  ('SA_BusinessGrossProfitSumRpt', 'SA_BusinessGrossProfitSumRpt'),
-  ('SA_GrossProfitAnalysisRpt', 'SA_GrossProfitAnalysisRpt'),
-  ('SA_PriceFluctuationRpt', 'SA_PriceFluctuationRpt'),
-  ('SA_CustomerCreditQueryRpt', 'SA_CustomerCreditQueryRpt'),
-  ('SA_SaleSumAnalysisRpt', 'SA_SaleSumAnalysisRpt'),
-  ('SA_PurchaseSaleStockSumRpt', 'SA_PurchaseSaleStockSumRpt'),
-  ('SA_SalesComprehensiveRankRpt', 'SA_SalesComprehensiveRankRpt'),
-  ('SA_SaleDispatchBilledExecuteRpt', 'SA_SaleDispatchBilledExecuteRpt')
-) v(r, s) on conflict (id) do nothing;
+select md5(r), r, r, r, r, 1, 1 from (values
+  ('SA_InOutTaxContrastQueryRpt'),
+  ('SA_SalesReportMessageRpt'),
+  ('SA_SaleOrderRankRpt'),
+  ('AA_StoctInventoryGrossProfitEstimateRpt'),
+  ('SA_BusinessGrossProfitSumRpt'),
+  ('SA_GrossProfitAnalysisRpt'),
+  ('SA_PriceFluctuationRpt'),
+  ('SA_CustomerCreditQueryRpt'),
+  ('SA_SaleSumAnalysisRpt'),
+  ('SA_PurchaseSaleStockSumRpt'),
+  ('SA_SalesComprehensiveRankRpt'),
+  ('SA_SaleDispatchBilledExecuteRpt')
+) v(r) on conflict (id) do nothing;
 
 -- columns: report, order, field, title, summed (1), the expression it selects (the field itself when none)
 insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, candisplay, display, cansum, totalsum, showindex)
@@ -72,7 +72,7 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_PriceFluctuationRpt', 5, 'origPrice', '单价', 0, 'SaleDeliveryDetailDTO.origPrice'),
   ('SA_PriceFluctuationRpt', 6, 'origTaxPrice', '含税单价', 0, 'SaleDeliveryDetailDTO.origTaxPrice'),
   ('SA_CustomerCreditQueryRpt', 1, 'customerCode', '客户编码', 0, 'Customer.code'),
-  ('SA_CustomerCreditQueryRpt', 2, 'IDCustomer', '客户', 0, 'Customer.name'),
+  ('SA_CustomerCreditQueryRpt', 2, 'customerName', '客户', 0, 'Customer.name'),
   ('SA_CustomerCreditQueryRpt', 3, 'amount', '应收金额', 1, 'ArapDetail.origamount'),
   ('SA_CustomerCreditQueryRpt', 4, 'settleAmount', '已收金额', 1, 'ArapDetail.origsettleamount'),
   ('SA_CustomerCreditQueryRpt', 5, 'balanceAmount', '应收余额', 1, 'isnull(ArapDetail.origamount,0)-isnull(ArapDetail.origsettleamount,0)'),

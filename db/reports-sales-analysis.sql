@@ -102,6 +102,15 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_SaleDispatchBilledExecuteRpt', 6, 'noSaleInvoiceBaseQuantity', '未开票数量', 1, null)
 ) v(r, i, f, t, s, x) on conflict (id) do nothing;
 
+-- header items whose values the page works out (InOutTaxContrastQueryRpt.HandleTable_UserDef, by key): report, key, title
+insert into eap_reportcarrieditem (id, ideap_reportsolution, reportname, columnname, itemkey, showedname, display, position, showindex)
+select md5(r || '|item|' || k), md5(r), r, k, k, t, 1, 0, i from (values
+  ('SA_InOutTaxContrastQueryRpt', 1, 'TotalRetainedAmount', '期初金额'),
+  ('SA_InOutTaxContrastQueryRpt', 2, 'TotalCurInInvoiceAmount', '本期来票金额'),
+  ('SA_InOutTaxContrastQueryRpt', 3, 'TotalCurOutInvoiceAmount', '本期开票金额'),
+  ('SA_InOutTaxContrastQueryRpt', 4, 'TotalBalanceAmount', '结存金额')
+) v(r, i, k, t) on conflict (id) do nothing;
+
 -- the tables of the reports whose code gives none (a report over a query names it as its template's ReportSql): report, entity,
 -- table, main (1), join, its condition, the entity it joins
 insert into eap_reporttemplate (id, code, name, title, mainentity, reportsql)

@@ -93,9 +93,12 @@ namespace SalesReports.Tests
         }
 
         [Fact]
-        public void StockEstimateAndPurchaseSaleStockSumStageTheirRowsFromStockAndInvoices()
+        public void StockEstimateDispatchesBilledAndPurchaseSaleStockSumStageTheirRows()
         {
-            SiteFixture.Sql("insert into st_currentstock (idinventory, idwarehouse, basequantity, idbaseunit) values (@p0, @p1, 10, @p2)", "A" + k, "w" + k, "u" + k);
+            SiteFixture.Sql("insert into st_currentstock (idinventory, idwarehouse, basequantity, idbaseunit) values (@p0, @p1, 10, @p2);"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherdate, voucherstate) values (@p3, @p3, 'BB007F33-C0F0-4A19-8588-1E0E314D1F56', '2037-04-06', @p4);"
+                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idunit, idbaseunit, quantity, basequantity) values (@p3, @p3, @p0, @p2, @p2, 2, 2)",
+                "A" + k, "w" + k, "u" + k, "R" + k, "CB61249F-8222-44E0-B177-61FBC108AB61");
             Voucher("sa_saleinvoice", "I1", "2037-04-25", "X", "A", 2, 200);
             Voucher("sa_saleinvoice", "I2", "2037-05-03", "X", "A", 5, 500);
 
@@ -105,6 +108,9 @@ namespace SalesReports.Tests
             // April's invoice is the sale (2 for 220 with tax); no warehouse chosen is every warehouse
             Assert.Equal("2.00|220.00", string.Join("|", Search("SA_PurchaseSaleStockSumRpt", "sp:CommanTable.voucherdate=2037-04-01&sp:CommanTable.voucherdate:end=2037-04-30"
                 + "&sp:hasUnAudit=1&sp:IsLaborCost=01&sp:warehouse.code=").Single(r => r[0] == "A" + k).Skip(4).Take(2)));
+            // April's sale dispatch of 2, none of it invoiced
+            Assert.Equal("2.00|2.00", string.Join("|", Search("SA_SaleDispatchBilledExecuteRpt", "sp:RDRecord.voucherdate=2037-04-01&sp:RDRecord.voucherdate:end=2037-04-30"
+                + "&sp:Inventory.code=").Single(r => r[0] == "R" + k).Skip(4)));
         }
     }
 }

@@ -4,22 +4,22 @@
 -- no tables of its own, its relation entities. Fixed ids (md5 of report and field) and "on conflict do nothing": a user's
 -- change stays. Loaded by scripts/db.sh on every start.
 
--- solutions: report, search name
+-- solutions (each searches by the plan of its own name)
 insert into eap_reportsolution (id, code, name, reporttitle, searchname, ispublic, isdefault)
-select md5(r), r, r, r, s, 1, 1 from (values
-  ('SA_InOutTaxContrastQueryRpt', 'SA_InOutTaxContrastQueryRpt'),
-  ('SA_SalesReportMessageRpt', 'SA_SalesReportMessageRpt'),
-  ('SA_SaleOrderRankRpt', 'SA_SaleOrderRankRpt'),
-  ('AA_StoctInventoryGrossProfitEstimateRpt', 'AA_StoctInventoryGrossProfitEstimateRpt'),
-  ('SA_BusinessGrossProfitSumRpt', 'SA_BusinessGrossProfitSumRpt'),
-  ('SA_GrossProfitAnalysisRpt', 'SA_GrossProfitAnalysisRpt'),
-  ('SA_PriceFluctuationRpt', 'SA_PriceFluctuationRpt'),
-  ('SA_CustomerCreditQueryRpt', 'SA_CustomerCreditQueryRpt'),
-  ('SA_SaleSumAnalysisRpt', 'SA_SaleSumAnalysisRpt'),
-  ('SA_PurchaseSaleStockSumRpt', 'SA_PurchaseSaleStockSumRpt'),
-  ('SA_SalesComprehensiveRankRpt', 'SA_SalesComprehensiveRankRpt'),
-  ('SA_SaleDispatchBilledExecuteRpt', 'SA_SaleDispatchBilledExecuteRpt')
-) v(r, s) on conflict (id) do nothing;
+select md5(r), r, r, r, r, 1, 1 from (values
+  ('SA_InOutTaxContrastQueryRpt'),
+  ('SA_SalesReportMessageRpt'),
+  ('SA_SaleOrderRankRpt'),
+  ('AA_StoctInventoryGrossProfitEstimateRpt'),
+  ('SA_BusinessGrossProfitSumRpt'),
+  ('SA_GrossProfitAnalysisRpt'),
+  ('SA_PriceFluctuationRpt'),
+  ('SA_CustomerCreditQueryRpt'),
+  ('SA_SaleSumAnalysisRpt'),
+  ('SA_PurchaseSaleStockSumRpt'),
+  ('SA_SalesComprehensiveRankRpt'),
+  ('SA_SaleDispatchBilledExecuteRpt')
+) v(r) on conflict (id) do nothing;
 
 -- columns: report, order, field, title, summed (1), the expression it selects (the field itself when none)
 insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, candisplay, display, cansum, totalsum, showindex)
@@ -72,7 +72,7 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_PriceFluctuationRpt', 5, 'origPrice', '单价', 0, 'SaleDeliveryDetailDTO.origPrice'),
   ('SA_PriceFluctuationRpt', 6, 'origTaxPrice', '含税单价', 0, 'SaleDeliveryDetailDTO.origTaxPrice'),
   ('SA_CustomerCreditQueryRpt', 1, 'customerCode', '客户编码', 0, 'Customer.code'),
-  ('SA_CustomerCreditQueryRpt', 2, 'IDCustomer', '客户', 0, 'Customer.name'),
+  ('SA_CustomerCreditQueryRpt', 2, 'customerName', '客户', 0, 'Customer.name'),
   ('SA_CustomerCreditQueryRpt', 3, 'amount', '应收金额', 1, 'ArapDetail.origamount'),
   ('SA_CustomerCreditQueryRpt', 4, 'settleAmount', '已收金额', 1, 'ArapDetail.origsettleamount'),
   ('SA_CustomerCreditQueryRpt', 5, 'balanceAmount', '应收余额', 1, 'isnull(ArapDetail.origamount,0)-isnull(ArapDetail.origsettleamount,0)'),
@@ -101,6 +101,15 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_SaleDispatchBilledExecuteRpt', 5, 'RDRecordDetailDTO.basequantity', '出库数量', 1, null),
   ('SA_SaleDispatchBilledExecuteRpt', 6, 'noSaleInvoiceBaseQuantity', '未开票数量', 1, null)
 ) v(r, i, f, t, s, x) on conflict (id) do nothing;
+
+-- header items whose values the page works out (InOutTaxContrastQueryRpt.HandleTable_UserDef, by key): report, key, title
+insert into eap_reportcarrieditem (id, ideap_reportsolution, reportname, columnname, itemkey, showedname, display, position, showindex)
+select md5(r || '|item|' || k), md5(r), r, k, k, t, 1, 0, i from (values
+  ('SA_InOutTaxContrastQueryRpt', 1, 'TotalRetainedAmount', '期初金额'),
+  ('SA_InOutTaxContrastQueryRpt', 2, 'TotalCurInInvoiceAmount', '本期来票金额'),
+  ('SA_InOutTaxContrastQueryRpt', 3, 'TotalCurOutInvoiceAmount', '本期开票金额'),
+  ('SA_InOutTaxContrastQueryRpt', 4, 'TotalBalanceAmount', '结存金额')
+) v(r, i, k, t) on conflict (id) do nothing;
 
 -- the tables of the reports whose code gives none (a report over a query names it as its template's ReportSql): report, entity,
 -- table, main (1), join, its condition, the entity it joins
@@ -169,6 +178,7 @@ create temp table sales_analysis_search as select * from (values
   ('SA_PurchaseSaleStockSumRpt', 1, 'CommanTable.voucherdate', '单据日期', 'DateTime', 1, 0, null),
   ('SA_PurchaseSaleStockSumRpt', 2, 'hasUnAudit', '含未审核', 'CheckBox', 0, 0, '0'),
   ('SA_PurchaseSaleStockSumRpt', 3, 'IsLaborCost', '劳务', 'EnumComboBox', 0, 0, '01'),
+  ('SA_PurchaseSaleStockSumRpt', 4, 'warehouse.code', '仓库', 'MultiRefTextBox', 0, 0, null),
   ('SA_SalesComprehensiveRankRpt', 1, 'SaleDeliveryDTO.voucherdate', '单据日期', 'DateTime', 1, 16, null),
   ('SA_SalesComprehensiveRankRpt', 2, 'XNum', '排行数', 'NumberEdit', 0, 0, '10'),
   ('SA_SalesComprehensiveRankRpt', 3, 'CostPriceType', '成本', 'EnumComboBox', 0, 0, null),

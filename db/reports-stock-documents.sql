@@ -82,7 +82,7 @@ from stockdocument_report r join (values
 where not exists (select 1 from eap_reporttablecol x where x.ideap_reportsolution = md5(r.reportname));
 
 -- the search plans: the vouchers' date range, the item, and the items the reports' and pages' code reads (the reversed vouchers, the
--- warehouses, the source voucher type, which the code itself puts in the SQL); an item on a table's column goes into the report's SQL
+-- warehouses, the source voucher type, which the code itself puts in the SQL, the location of the other receipts' lines); an item on a table's column goes into the report's SQL
 -- (status1 16). A value not set is empty, as the search panel posts it. The delegated receipts' execution, whose code reads all the
 -- stock vouchers' lines, searches those of the delegated receipts' voucher type.
 insert into eap_searchinfo_ext (id, name) select md5(r.reportname || '|search'), r.reportname from stockdocument_report r
@@ -97,8 +97,9 @@ select md5(r.reportname || '|item|' || i.field), md5(r.reportname || '|search'),
 from stockdocument_report r join (values ('', 'X.VoucherDate', '单据日期', 0, 'DateTime', 1, 16), ('', 'Inventory.Code', '存货编码', 1, 'Reference', 1, 16),
   ('AssemDetachVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0, 0), ('ShapeVoucher', 'IsReverse', 'IsReverse', 2, 'CheckBox', 0, 0),
   ('TransVoucher', 'OutWarehouse.ID', '调出仓库', 2, 'MultiRefTextBox', 0, 16), ('TransVoucher', 'InWarehouse.ID', '调入仓库', 3, 'MultiRefTextBox', 0, 16),
-  ('Execute', 'X.IDVoucherType', '单据类型', 2, 'Text', 0, 16), ('Source', 'X_b.IDSourceVoucherType', '来源单据类型', 2, 'Text', 0, 0))
-  i (family, field, title, ordernum, controltype, isbetween, status1) on i.family in ('', r.family, r.kind)
+  ('Execute', 'X.IDVoucherType', '单据类型', 2, 'Text', 0, 16), ('Source', 'X_b.IDSourceVoucherType', '来源单据类型', 2, 'Text', 0, 0),
+  ('ST_OtherReceiveDetailRpt', 'InventoryLocation.ID', '货位', 2, 'Reference', 0, 16))
+  i (family, field, title, ordernum, controltype, isbetween, status1) on i.family in ('', r.family, r.kind, r.reportname)
     or i.family = 'Source' and r.reportname similar to 'ST\_(PurchaseReceive|SaleDispatch|RetailDispatch)%'
 where exists (select 1 from eap_searchinfo_ext x where x.id = md5(r.reportname || '|search'))
   and not exists (select 1 from eap_searchitem_ext x where x.searchid = md5(r.reportname || '|search'));

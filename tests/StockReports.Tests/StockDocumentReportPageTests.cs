@@ -147,5 +147,29 @@ namespace StockReports.Tests
                 browser.Text(page, "__SEARCH=1");
             }
         }
+
+        [Fact]
+        public void OtherReceiptDetailSearchedByLocationListsTheLinesPutThere()
+        {
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+            // a receipt of A 5 (at the location) and B 7
+            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0 || 'A', @p0 || 'A', 'a'), (@p0 || 'B', @p0 || 'B', 'b');"
+                + " insert into aa_inventorylocation (id, code, name) values (@p0, @p0, 'L'); insert into st_rdrecord (id, code, voucherdate, idvouchertype)"
+                + " values (@p0, @p0, '2037-03-05', '71778230-49C1-4C8A-8AFB-1C462CDFB3ED'); insert into st_rdrecord_b (id, idrdrecorddto, idinventory, basequantity)"
+                + " values (@p0 || 'A', @p0, @p0 || 'A', 5), (@p0 || 'B', @p0, @p0 || 'B', 7);"
+                + " insert into st_locationdetail (id, idrdrecorddetaildto, idinvlocation, basequantity) values (@p0, @p0 || 'A', @p0, 5)", k);
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            const string page = "BAPView/ReportBasic.aspx?ReportName=ST_OtherReceiveDetailRpt";
+
+            try
+            {
+                Assert.Equal(new[] { k + "A:5.00", "合计:5.00" }, Rows(browser.Text(page, "__SEARCH=1&sp:InventoryLocation.ID=" + k), "存货", "数量"));
+            }
+            finally
+            {
+                browser.Text(page, "__SEARCH=1");
+            }
+        }
     }
 }

@@ -1452,3 +1452,7 @@ alter table eap_reporttablecol alter column selectfieldname type varchar(4000);
 -- search item that the gross profit analysis page updates
 alter table aa_dr_store add column if not exists idwarehouse varchar(36);
 alter table eap_searchitem_ext add column if not exists refdtoprop varchar(200);
+-- the items of the voucher state enum that the stock reports join (State.Code = '01' for audited vouchers) and whose ids the
+-- reports and 038's audit filter name
+insert into eap_enumitem (id, idenum, code, name) values ('CB61249F-8222-44E0-B177-61FBC108AB61', '5FAFB816-D4EC-4A04-883B-C45F7B8AB846', '01', '已审'),
+  ('D6C5E975-900D-40D3-AEF0-5D189D230FB1', '5FAFB816-D4EC-4A04-883B-C45F7B8AB846', null, '未审') on conflict do nothing;

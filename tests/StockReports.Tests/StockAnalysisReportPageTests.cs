@@ -37,11 +37,10 @@ namespace StockReports.Tests
             while (!File.Exists(Path.Combine(repo, "db", "reports-stock-analysis.sql")))
                 repo = Path.GetDirectoryName(repo.TrimEnd('/'));
             SiteFixture.Sql(File.ReadAllText(Path.Combine(repo, "db", "reports-stock-analysis.sql")));
-            // the account's periods of 2041 and its retail option, as the account's setup leaves them
+            // the account's periods of 2041, as the account's setup leaves them (its retail option stays unset, as on a new account)
             SiteFixture.Sql("insert into sm_period (code, currentyear, currentperiod, begindate, enddate) select '2041' || lpad(m::text, 2, '0'), 2041, m,"
                 + " make_date(2041, m, 1), make_date(2041, m, 1) + interval '1 month' - interval '1 second' from generate_series(1, 6) m"
-                + " where not exists (select 1 from sm_period where currentyear = 2041 and currentperiod = m);"
-                + " insert into sm_accinformation (sysid, name, value) select 'SM', 'Retail', '0' where not exists (select 1 from sm_accinformation where sysid = 'SM' and name = 'Retail')");
+                + " where not exists (select 1 from sm_period where currentyear = 2041 and currentperiod = m)");
             SiteFixture.Sql("insert into aa_unit (id, name) values (@p0, 'pcs'); insert into aa_warehouse (id, code, name) values (@p1, @p1, @p1);"
                 + " insert into aa_inventory (id, code, name, ismaterial, issale, isqualityperiod, expired, expiredunit, invscost, topquantity, standardturnoverdays)"
                 + " values (@p1 || 'A', @p1 || 'A', 'a', 1, 1, 1, 10, 'd899f707-67fe-477d-b664-a31700b44d86', 11, 3, 30), (@p1 || 'B', @p1 || 'B', 'b', 1, 1, 0, null, null, 19, 100, 30),"

@@ -1398,6 +1398,12 @@ create or replace procedure pro_sa_saleorderupdatevoucherstate() language sql as
         and d.voucherstate <> 'F9382FC4-667E-03BF-4D73-0DFC5E29279B'), 0) as executed) x) s
   where s.id = b.id;
 $$;
+-- (093 sales voucher reports, db/reports-sales.sql) the columns their SQL reads: a stock line's dispatch cost adjustment, a delivery
+-- line's source voucher code, the quantity of a stock line's source relation
+alter table st_rdrecord_b add column if not exists dispatchadjust numeric(28,8);
+alter table sa_saledelivery_b add column if not exists sourcevouchercode varchar(100);
+alter table st_rdrecordsourcerelation add column if not exists quantity numeric(28,8);
+alter table sa_saleinvoice add column if not exists iscancel varchar(36);
 -- (issue 8, the report page's views) the sale price list (094 SalePriceListController at SA/SalePriceQuery/SalePriceDetailRpt.aspx):
 -- the columns of the delivery lines it lists (the column set SalePriceDetail; the line's id is the one its price detail takes) and
 -- the search dialog (094 SalePriceSearch) of the menu AA5020 that the list opens (BAPView/Search.aspx?sysId=SA&mId=AA5020)
@@ -1428,6 +1434,13 @@ insert into eap_viewset (id, name, title, viewcontroller) values
 -- (issue 9, 096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
 -- the barcodes of aa_invbarcode
 create or replace view aa_inventorybarcode as select id, barcode, idinventorydto, idunit from aa_invbarcode;
+-- the lines' quantities in their sub unit, which the assembly, shape and transfer sum reports show in the report sub-unit
+alter table st_assemdetachvoucher_b add column if not exists subquantity numeric(28,8);
+alter table st_shapevoucher_b add column if not exists subquantity numeric(28,8);
+alter table st_transvoucher_b add column if not exists subquantity numeric(28,8);
+-- the side of an assembly line (assembled or consumed) and of a shape line (in or out), by which the reports show a line's counterparts
+alter table st_assemdetachvoucher_b add column if not exists type varchar(36);
+alter table st_shapevoucher_b add column if not exists transformtype varchar(36);
 -- the consigned processing settlements whose lines settle the delegated receipts' lines (096 DelegateReceiveExecuteRpt's DelegateSettleView)
 create table if not exists mp_consignmanufacturesettlevoucher (id varchar(36) primary key);
 alter table mp_consignmanufacturesettlevoucher add column if not exists code varchar(50);

@@ -1469,3 +1469,7 @@ alter table eap_searchitem_ext add column if not exists refdtoprop varchar(200);
 -- reports and 038's audit filter name
 insert into eap_enumitem (id, idenum, code, name) values ('CB61249F-8222-44E0-B177-61FBC108AB61', '5FAFB816-D4EC-4A04-883B-C45F7B8AB846', '01', '已审'),
   ('D6C5E975-900D-40D3-AEF0-5D189D230FB1', '5FAFB816-D4EC-4A04-883B-C45F7B8AB846', null, '未审') on conflict do nothing;
+-- the account's quantity precision as a module option (094's order overview parses it), the same two places that the
+-- account-info stand-in reads when the account sets none
+insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecision', '2'
+  where not exists (select 1 from sm_accinformation where sysid = 'UA' and name = 'QuantityPrecision');

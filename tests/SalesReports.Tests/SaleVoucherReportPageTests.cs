@@ -68,9 +68,6 @@ namespace SalesReports.Tests
         [InlineData("order", "SA_SaleOrderOverViewExecuteRpt")]
         public void ExecutionReportsOverTheirMetadataTablesShowTheMonthsLines(string kind, string report)
         {
-            // the order overview formats its totals by the account's quantity precision, an option a new account is not given
-            SiteFixture.Sql("insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecision', '2'"
-                + " where not exists (select 1 from sm_accinformation where sysid = 'UA' and name = 'QuantityPrecision')");
             Vouchers(kind);
 
             List<string[]> lines = Rows(April(report, "Sale" + char.ToUpper(kind[0]) + kind.Substring(1) + ".VoucherDate")).Where(r => r[2].EndsWith(k)).ToList();

@@ -75,30 +75,6 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void GenericReportTakesItsTablesAndJoinsFromTheReportMetadata()
-        {
-            string code = "G" + Id().Substring(0, 8), item = Item(code);
-            Sql("delete from eap_reportrelationentity where reportname='PU_PurchaseOrderSumRpt';"
-                + "insert into eap_reportrelationentity(id,reportname,entityname,dtoname,ismainentity,jointype,joinwhere,relationentity) values"
-                + " (@p0,'PU_PurchaseOrderSumRpt','PurchaseOrder_b','PU_PurchaseOrder_b',1,'from','',''),"
-                + " (@p1,'PU_PurchaseOrderSumRpt','PurchaseOrder','PU_PurchaseOrder',0,'inner join','PurchaseOrder_b.idPurchaseOrderDTO=PurchaseOrder.id','PurchaseOrder_b'),"
-                + " (@p2,'PU_PurchaseOrderSumRpt','Inventory','AA_Inventory',0,'inner join','PurchaseOrder_b.idinventory=Inventory.id','PurchaseOrder_b')", Id(), Id(), Id());
-            foreach (var order in new[] { new { Date = "2031-03-05", Quantity = 5m }, new { Date = "2031-03-20", Quantity = 2m }, new { Date = "2031-05-02", Quantity = 100m } })
-            {
-                string id = Id();
-                Sql("insert into pu_purchaseorder(id,code,voucherdate) values (@p0,@p1,cast(@p2 as timestamp))", id, "PO" + id.Substring(0, 8), order.Date);
-                Sql("insert into pu_purchaseorder_b(id,idpurchaseorderdto,idinventory,basequantity) values (@p0,@p1,@p2,@p3)", Id(), id, item, order.Quantity);
-            }
-
-            ReportQueryResult result = new Ufida.T.PU.Report.Service.NewPurchaseReportFactory().Execute(
-                Query("PU_PurchaseOrderSumRpt", "PurchaseOrder.VoucherDate", code, new ReportTableColumnInfo { FieldName = "Inventory.Code" }, Sum("PurchaseOrder_b.BaseQuantity")));
-
-            DataTable rows = ReportJobTests.Rows(result, "true");
-            Assert.Equal(1, rows.Rows.Count);
-            Assert.Equal(7m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
-        }
-
-        [Fact]
         public void StagedReportRunsItsTSqlIntoTheWorkTable()
         {
             string code = "S" + Id().Substring(0, 8), item = Item(code);

@@ -97,6 +97,10 @@ namespace StockReports.Tests
         [Fact]
         public void StagedReportsWorkOutIdleStockOccupancyAndTurnoverOfTheQuarter()
         {
+            // with no cut-off date the idle stock report cannot run: the page says why above the panel where the date is entered
+            string refused = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_ObsoleteMaterialRpt", "__SEARCH=1&sp:RDRecord_b.VoucherDate=");
+            Assert.Contains("TalertOnServer(", refused);
+            Assert.Contains("name=\"sp:RDRecord_b.VoucherDate\"", refused);
             // on 2041-03-31, 30 days idle: B, untouched since its opening 89 days before; A was dispatched on 2041-03-05
             Assert.Equal(new[] { "B|b|pcs|2041-01-01|89|8.00|160.00|1.00|100.00|-92.00", "合计|||||8.00|160.00|||" },
                 Search("ST_ObsoleteMaterialRpt", "&sp:RDRecord_b.VoucherDate=2041-03-31&sp:ObsoleteDays=30"));

@@ -63,7 +63,17 @@ namespace Ufida.T.BAP.Web.Report
             SearchStyle style;
             Controller.CurrentSearchStyle = Enum.TryParse(Request.Params["SearchStyle"], true, out style) ? style : SearchStyle.Simple;
 
-            Controller.Execute(context, factory, searchType);
+            try
+            {
+                Controller.Execute(context, factory, searchType);
+            }
+            catch (Exception error) when (!(error is System.Threading.ThreadAbortException))
+            {
+                // a report that cannot run with the plan's values (one left empty) says why above its search panel, where they are changed
+                report.Controls.Add(new LiteralControl("<h2>" + Encode(reportName) + "</h2>" + SearchPanel(Controller.SearchManager, null)));
+                ClientScript.RegisterStartupScript(GetType(), "error", "TalertOnServer('" + HttpUtility.JavaScriptStringEncode(error.Message) + "',5);", true);
+                return;
+            }
             Show();
         }
 

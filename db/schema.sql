@@ -1473,3 +1473,6 @@ insert into eap_enumitem (id, idenum, code, name) values ('CB61249F-8222-44E0-B1
 -- account-info stand-in reads when the account sets none
 insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecision', '2'
   where not exists (select 1 from sm_accinformation where sysid = 'UA' and name = 'QuantityPrecision');
+-- a report column's output expressions as a report's run writes them (096 StockAgeRpt's age columns)
+alter table eap_reporttablecol alter column outputvalue type varchar(4000), alter column groupoutputvalue type varchar(4000),
+  alter column footoutputvalue type varchar(4000);

@@ -95,6 +95,14 @@ namespace StockReports.Tests
         }
 
         [Fact]
+        public void StockAgeOpensAgainOnTheAgeColumnsItsFirstRunAddedUnderTheirHeaders()
+        {
+            // the first run adds the age columns under their headers; the second runs on them (Search checks the page shows its table)
+            Search("ST_StockAgeRpt");
+            Search("ST_StockAgeRpt");
+        }
+
+        [Fact]
         public void StagedReportsWorkOutIdleStockOccupancyAndTurnoverOfTheQuarter()
         {
             // with no cut-off date the idle stock report cannot run: the page says why above the panel where the date is entered

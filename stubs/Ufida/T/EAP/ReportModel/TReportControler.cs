@@ -1,6 +1,6 @@
 // Stand-in for the platform's report solution helper (Ufida.T.EAP.ReportModel.TReportControler): a report's solution as the
 // metadata IDE's report cards keep it (the solution named after the report in eap_reportsolution, its columns in
-// eap_reporttablecol, its group items in eap_searchplanitemgroupinfo_ext) with the user's current plan of its search; a report
+// eap_reporttablecol (those that hold others are only their header: the others are the columns), its group items in eap_searchplanitemgroupinfo_ext) with the user's current plan of its search; a report
 // with no solution gets a new empty one.
 using System;
 using System.Collections.Generic;
@@ -28,7 +28,8 @@ namespace Ufida.T.EAP.ReportModel
                 solution.SearchName = Text(found.Rows[0]["searchname"]);
                 solution.Userdefined = Text(found.Rows[0]["userdefined"]) ?? string.Empty;
                 session.addParamenter("id", solution.ID);
-                foreach (DataRow row in session.findDataTable("select * from eap_reporttablecol where ideap_reportsolution = @id order by showindex, fieldname").Rows)
+                foreach (DataRow row in session.findDataTable("select * from eap_reporttablecol c where ideap_reportsolution = @id and not exists"
+                    + " (select 1 from eap_reporttablecol p where p.idparent = c.id) order by showindex, fieldname").Rows)
                     solution.Columns.Add(new ReportTableColumnInfo
                     {
                         id = row["id"].ToString(), ID = row["id"].ToString(), FieldName = Text(row["fieldname"]), SelectFieldName = Text(row["selectfieldname"]),

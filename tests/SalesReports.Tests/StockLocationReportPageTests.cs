@@ -15,7 +15,7 @@ namespace SalesReports.Tests
             string k = Guid.NewGuid().ToString("N").Substring(0, 8), audited = "CB61249F-8222-44E0-B177-61FBC108AB61";
             // an opening of 10 at the location, a receipt of 5 in March and one of 100 in May, outside the search
             SiteFixture.Sql("insert into sm_period (code, currentyear, currentperiod, begindate, enddate) select '203101', 2031, 1, '2031-01-01', '2031-01-31'"
-                + " where not exists (select 1 from sm_period); insert into sm_vouchertype (id, code, name) values ('tst-st1001', 'ST1001', 'receipt') on conflict do nothing;"
+                + " where not exists (select 1 from sm_period); insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0) on conflict do nothing;"
                 + " insert into aa_inventory (id, code, name) values (@p1, @p1, 'item'); insert into aa_unit (id, name) values (@p1, 'pcs');"
                 + " insert into aa_warehouse (id, code, name) values (@p1, @p1, 'w'); insert into aa_inventorylocation (id, code, name) values (@p1, @p1, 'L' || @p1);"
                 + " insert into st_positioninit (id) values (@p1); insert into st_positioninitdetail (id, idpositioninitdto, idinventory, idbaseunit, idwarehouse, voucherstate)"

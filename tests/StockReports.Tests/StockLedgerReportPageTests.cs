@@ -28,7 +28,7 @@ namespace StockReports.Tests
             Sql("insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2031' || lpad(m::text, 2, '0'), 2031, m, make_date(2031, m, 1),"
                 + " make_date(2031, m, 1) + interval '1 month - 1 day' from generate_series(1, 12) m where not exists (select 1 from sm_period where currentyear = 2031 and currentperiod = m);"
                 + "delete from sm_accinformation where sysid='SM' and name='Stock'; insert into sm_accinformation(sysid,name,value) values ('SM','Stock','2031-01-01');"
-                + "insert into sm_vouchertype(id,code,name) values ('tst-st1001','ST1001','receipt'),('tst-st1002','ST1002','dispatch') on conflict do nothing;"
+                + "insert into sm_vouchertype(id,code,name,displayorder) values ('tst-st1001','ST1001','receipt',0),('tst-st1002','ST1002','dispatch',0) on conflict do nothing;"
                 + "insert into aa_unit(id,name) values (@p0,'pcs'); insert into aa_inventory(id,code,name,idunit) values (@p1,@p2,'item',@p0),(@p5,@p2 || 'E','estimated',@p0);"
                 + "insert into aa_warehouse(id,code,name) values (@p3,@p2,'w'); insert into aa_inventorylocation(id,code,name) values (@p4,@p2,'l')",
                 unit, item, code, warehouse, location, estimated);

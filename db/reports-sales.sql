@@ -5,6 +5,39 @@
 -- relation entities. Fixed ids (md5 of the report and the field), so a run again adds only what is missing and keeps what a
 -- user changed.
 
+-- what followed each source line (an order or delivery line) in the execution reports, as the reports' drill-down links tie them
+-- (093 *Link.cs): the deliveries, sale dispatches, invoices, purchase orders and purchase receipts made from it (their first code,
+-- base quantity, quantity and amounts), the quotation an order line came from, and what audited receipts settled of the line, of
+-- the deliveries and of the invoices made from it
+create or replace view sa_sale_delivered as
+  select r.sourcevoucherdetailid, min(d.code) as code, sum(r.basequantity) as basequantity, sum(r.quantity) as quantity,
+    sum(l.origtaxamount) as origtaxamount from sa_saledeliverysourcerelation r join sa_saledelivery d on d.id = r.voucherid
+  left join sa_saledelivery_b l on l.id = r.idsaledeliverydetaildto group by r.sourcevoucherdetailid;
+create or replace view sa_sale_dispatched as
+  select r.sourcevoucherdetailid, min(d.code) as code, sum(r.basequantity) as basequantity, sum(r.quantity) as quantity
+  from st_rdrecordsourcerelation r join st_rdrecord d on d.id = r.voucherid
+  where d.idvouchertype in ('BB007F33-C0F0-4A19-8588-1E0E314D1F56', 'EB475F0D-3379-4568-BB37-77877E830594') group by r.sourcevoucherdetailid;
+create or replace view sa_sale_purchasereceived as
+  select r.sourcevoucherdetailid, min(d.code) as code, sum(r.basequantity) as basequantity
+  from st_rdrecordsourcerelation r join st_rdrecord d on d.id = r.voucherid where d.rddirectionflag = 1 group by r.sourcevoucherdetailid;
+create or replace view sa_sale_invoiced as
+  select r.sourcevoucherdetailid, min(h.code) as code, sum(l.basequantity) as basequantity, sum(r.quantity) as quantity,
+    sum(l.origtaxamount) as origtaxamount from sa_saleinvoicesourcerelation r join sa_saleinvoice_b l on l.id = r.idsaleinvoicedetaildto
+  join sa_saleinvoice h on h.id = l.idsaleinvoicedto group by r.sourcevoucherdetailid;
+create or replace view sa_sale_purchased as
+  select r.sourcevoucherdetailid, min(h.code) as code, sum(l.basequantity) as basequantity from pu_purchaseorder_sourcerelation r
+  join pu_purchaseorder_b l on l.id = r.idpurchaseorderdetaildto join pu_purchaseorder h on h.id = l.idpurchaseorderdto group by r.sourcevoucherdetailid;
+create or replace view sa_saleorder_quotation as
+  select r.idsaleorderdetaildto, min(h.code) as code, sum(r.basequantity) as basequantity from sa_saleorder_sourcerelation r
+  join sa_salequotation_b l on l.id = r.sourcevoucherdetailid join sa_salequotation h on h.id = l.idsalequotationdto group by r.idsaleorderdetaildto;
+create or replace view sa_sale_settled as
+  select s.sourcevoucherdetailid, min(h.code) as code, sum(b.origcurrentamount) as origsettleamount, sum(b.currentamount) as settleamount
+  from (select voucherdetailid as sourcevoucherdetailid, voucherdetailid from arap_receivepayment_b
+    union select sourcevoucherdetailid, idsaledeliverydetaildto from sa_saledeliverysourcerelation
+    union select sourcevoucherdetailid, idsaleinvoicedetaildto from sa_saleinvoicesourcerelation) s
+  join arap_receivepayment_b b on b.voucherdetailid = s.voucherdetailid join arap_receivepayment h on h.id = b.idarapreceivepaymentdto
+  where h.voucherstate = 'CB61249F-8222-44E0-B177-61FBC108AB61' group by s.sourcevoucherdetailid;
+
 -- solutions: (report)
 insert into eap_reportsolution (id, code, name, searchname, ispublic, isdefault)
 select md5(r), r, r, r, 1, 1 from (values ('SA_SaleQuotationDetailRPT'), ('SA_SaleQuotationSumRPT'), ('SA_SaleOrderDetailRpt'), ('SA_SaleOrderSumRpt'),
@@ -59,6 +92,49 @@ select md5(r || '|' || f), md5(r), f, t, 1, 1, s, s, i, case when f = 'Inventory
 ) v(r, i, f, t, s)
 on conflict (id) do nothing;
 
+-- the execution columns the report pages name (094 GetControlCols): what followed each line and what of it is left, as
+-- (report, order, field, expression, title, summed)
+insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, candisplay, display, cansum, totalsum, showindex)
+select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (values
+  ('SA_SaleOrderExecuteRpt', 7, 'saleDeliveryCode', 'Delivered.code', '发货单号', 0), ('SA_SaleOrderExecuteRpt', 8, 'SaleBaseQuantity', 'Delivered.basequantity', '发货数量', 1),
+  ('SA_SaleOrderExecuteRpt', 9, 'noSaleDeliverybaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Delivered.basequantity, 0)', '未发货数量', 1),
+  ('SA_SaleOrderExecuteRpt', 10, 'rDRecordCode', 'Dispatched.code', '出库单号', 0), ('SA_SaleOrderExecuteRpt', 11, 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
+  ('SA_SaleOrderExecuteRpt', 12, 'noRDRecordBaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Dispatched.basequantity, 0)', '未出库数量', 1),
+  ('SA_SaleOrderExecuteRpt', 13, 'saleInvoiceCode', 'Invoiced.code', '发票号', 0), ('SA_SaleOrderExecuteRpt', 14, 'saleInvoiceBaseQuantity', 'Invoiced.basequantity', '开票数量', 1),
+  ('SA_SaleOrderExecuteRpt', 15, 'noSaleInvoiceBaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Invoiced.basequantity, 0)', '未开票数量', 1),
+  ('SA_SaleOrderExecuteRpt', 16, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
+  ('SA_SaleOrderExecuteRpt', 17, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
+  ('SA_SaleOrderExecuteRpt', 18, 'ReceivePaymentCode', 'Settled.code', '收款单号', 0), ('SA_SaleOrderExecuteRpt', 19, 'origSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
+  ('SA_SaleOrderExecuteRpt', 20, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 7, 'SaleQuantity', 'Delivered.quantity', '发货数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 8, 'saleDeliveryOrigTaxAmount', 'Delivered.origtaxamount', '发货金额', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 9, 'rDRecordQuantity', 'Dispatched.quantity', '出库数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 10, 'SaleInvoiceQuantity', 'Invoiced.quantity', '开票数量', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 11, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1), ('SA_SaleOrderOverViewExecuteRpt', 12, 'origSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 13, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
+  ('SA_SaleDeliveryExecuteRpt', 7, 'rDRecordCode', 'Dispatched.code', '出库单号', 0), ('SA_SaleDeliveryExecuteRpt', 8, 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
+  ('SA_SaleDeliveryExecuteRpt', 9, 'noRDRecordBaseQuantity', 'coalesce(SaleDelivery_b.basequantity, 0) - coalesce(Dispatched.basequantity, 0)', '未出库数量', 1),
+  ('SA_SaleDeliveryExecuteRpt', 10, 'saleInvoiceCode', 'Invoiced.code', '发票号', 0), ('SA_SaleDeliveryExecuteRpt', 11, 'saleInvoiceBaseQuantity', 'Invoiced.basequantity', '开票数量', 1),
+  ('SA_SaleDeliveryExecuteRpt', 12, 'noSaleInvoiceBaseQuantity', 'coalesce(SaleDelivery_b.basequantity, 0) - coalesce(Invoiced.basequantity, 0)', '未开票数量', 1),
+  ('SA_SaleDeliveryExecuteRpt', 13, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
+  ('SA_SaleDeliveryExecuteRpt', 14, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
+  ('SA_SaleDeliveryExecuteRpt', 15, 'receivePaymentCode', 'Settled.code', '收款单号', 0), ('SA_SaleDeliveryExecuteRpt', 16, 'detailOrigSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
+  ('SA_SaleDeliveryExecuteRpt', 17, 'noOrigSettleAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
+  ('SA_SaleOrderPurManuExecuteRPT', 7, 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 8, 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),
+  ('SA_SaleOrderPurManuExecuteRPT', 9, 'PurchaseOrderCode', 'Purchased.code', '采购订单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 10, 'PurchaseOrderBaseQuantity', 'Purchased.basequantity', '采购数量', 1),
+  ('SA_SaleOrderPurManuExecuteRPT', 11, 'PurchaseReceiveCode', 'PurchaseReceived.code', '采购入库单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 12, 'PurchaseReceiveBaseQuantity', 'PurchaseReceived.basequantity', '入库数量', 1),
+  ('SA_SaleOrderPurManuExecuteRPT', 13, 'SaleDeliveryCode', 'Delivered.code', '发货单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 14, 'SaleDeliveryBaseQuantity', 'Delivered.basequantity', '发货数量', 1),
+  ('SA_SaleOrderPurManuExecuteRPT', 15, 'SaleDispatchCode', 'Dispatched.code', '销货单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 16, 'SaleDispatchBaseQuantity', 'Dispatched.basequantity', '销货数量', 1),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 7, 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), ('SA_SaleOrderPurchaseExecuteSumRpt', 8, 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 9, 'pu_purcahseorder_relationforcode_code', 'Purchased.code', '采购订单号', 0),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 10, 'pu_purcahseorder_relation_basequantity', 'Purchased.basequantity', '采购数量', 1),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 11, 'st_rdrecord_relationforcode_code1', 'PurchaseReceived.code', '采购入库单号', 0),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 12, 'st_rdrecord_relation_basequantity1', 'PurchaseReceived.basequantity', '入库数量', 1),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 13, 'sa_saledelivery_relationforcode_code', 'Delivered.code', '发货单号', 0),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 14, 'sa_saledelivery_relation_basequantity', 'Delivered.basequantity', '发货数量', 1),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 15, 'st_rdrecord_relationforcode_code', 'Dispatched.code', '销货单号', 0),
+  ('SA_SaleOrderPurchaseExecuteSumRpt', 16, 'st_rdrecord_relation_basequantity', 'Dispatched.basequantity', '销货数量', 1)
+) v(r, i, f, e, t, s)
+on conflict (id) do nothing;
+
 -- the tables of the execution reports whose classes give no join map (ExecutionReportTemplateBase's own query): their lines, the
 -- voucher and the item: (report, entity, table, main, join, condition, joined to)
 insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype, joinwhere, relationentity)
@@ -74,6 +150,19 @@ select md5(r || '|' || e), r, e, d, m, j, w, p from (values
   ('SA_SaleOrderPurchaseExecuteSumRpt', 'SaleOrder_b', 'SA_SaleOrder_b', 1, 'from', '', ''), ('SA_SaleOrderPurchaseExecuteSumRpt', 'SaleOrder', 'SA_SaleOrder', 0, 'inner join', 'SaleOrder_b.idSaleOrderDTO=SaleOrder.id', 'SaleOrder_b'),
   ('SA_SaleOrderPurchaseExecuteSumRpt', 'Inventory', 'AA_Inventory', 0, 'inner join', 'SaleOrder_b.idinventory=Inventory.id', 'SaleOrder_b')
 ) v(r, e, d, m, j, w, p)
+on conflict (id) do nothing;
+
+-- and what followed their lines (the views above) that their columns read, each left-joined to the line it came from: (report,
+-- lines; entity, view, key)
+insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype, joinwhere, relationentity)
+select md5(r || '|' || e), r, e, d, 0, 'left join', l || '.id=' || e || '.' || k, l from (values
+  ('SA_SaleOrderExecuteRpt', 'SaleOrder_b'), ('SA_SaleOrderOverViewExecuteRpt', 'SaleOrder_b'), ('SA_SaleDeliveryExecuteRpt', 'SaleDelivery_b'),
+  ('SA_SaleOrderPurManuExecuteRPT', 'SaleOrder_b'), ('SA_SaleOrderPurchaseExecuteSumRpt', 'SaleOrder_b')) v(r, l)
+cross join (values ('Delivered', 'sa_sale_delivered', 'sourcevoucherdetailid'), ('Dispatched', 'sa_sale_dispatched', 'sourcevoucherdetailid'),
+  ('Invoiced', 'sa_sale_invoiced', 'sourcevoucherdetailid'), ('Settled', 'sa_sale_settled', 'sourcevoucherdetailid'),
+  ('Purchased', 'sa_sale_purchased', 'sourcevoucherdetailid'), ('PurchaseReceived', 'sa_sale_purchasereceived', 'sourcevoucherdetailid'),
+  ('Quotation', 'sa_saleorder_quotation', 'idsaleorderdetaildto')) x(e, d, k)
+where exists (select 1 from eap_reporttablecol c where c.ideap_reportsolution = md5(r) and c.selectfieldname like '%' || e || '.%')
 on conflict (id) do nothing;
 
 -- searches and their public default plans: (report, order, field, control, range, status1); status1's 16 puts the item in the SQL

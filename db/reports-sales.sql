@@ -95,7 +95,7 @@ on conflict (id) do nothing;
 -- the execution columns the report pages name (094 GetControlCols): what followed each line and what of it is left, as
 -- (report, order, field, expression, title, summed)
 insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, candisplay, display, cansum, totalsum, showindex)
-select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (values
+select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (select * from (values
   ('SA_SaleOrderExecuteRpt', 7, 'saleDeliveryCode', 'Delivered.code', '发货单号', 0), ('SA_SaleOrderExecuteRpt', 8, 'SaleBaseQuantity', 'Delivered.basequantity', '发货数量', 1),
   ('SA_SaleOrderExecuteRpt', 9, 'noSaleDeliverybaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Delivered.basequantity, 0)', '未发货数量', 1),
   ('SA_SaleOrderExecuteRpt', 10, 'rDRecordCode', 'Dispatched.code', '出库单号', 0), ('SA_SaleOrderExecuteRpt', 11, 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
@@ -117,22 +117,21 @@ select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (values
   ('SA_SaleDeliveryExecuteRpt', 13, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
   ('SA_SaleDeliveryExecuteRpt', 14, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
   ('SA_SaleDeliveryExecuteRpt', 15, 'receivePaymentCode', 'Settled.code', '收款单号', 0), ('SA_SaleDeliveryExecuteRpt', 16, 'detailOrigSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
-  ('SA_SaleDeliveryExecuteRpt', 17, 'noOrigSettleAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
-  ('SA_SaleOrderPurManuExecuteRPT', 7, 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 8, 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),
-  ('SA_SaleOrderPurManuExecuteRPT', 9, 'PurchaseOrderCode', 'Purchased.code', '采购订单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 10, 'PurchaseOrderBaseQuantity', 'Purchased.basequantity', '采购数量', 1),
-  ('SA_SaleOrderPurManuExecuteRPT', 11, 'PurchaseReceiveCode', 'PurchaseReceived.code', '采购入库单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 12, 'PurchaseReceiveBaseQuantity', 'PurchaseReceived.basequantity', '入库数量', 1),
-  ('SA_SaleOrderPurManuExecuteRPT', 13, 'SaleDeliveryCode', 'Delivered.code', '发货单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 14, 'SaleDeliveryBaseQuantity', 'Delivered.basequantity', '发货数量', 1),
-  ('SA_SaleOrderPurManuExecuteRPT', 15, 'SaleDispatchCode', 'Dispatched.code', '销货单号', 0), ('SA_SaleOrderPurManuExecuteRPT', 16, 'SaleDispatchBaseQuantity', 'Dispatched.basequantity', '销货数量', 1),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 7, 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), ('SA_SaleOrderPurchaseExecuteSumRpt', 8, 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 9, 'pu_purcahseorder_relationforcode_code', 'Purchased.code', '采购订单号', 0),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 10, 'pu_purcahseorder_relation_basequantity', 'Purchased.basequantity', '采购数量', 1),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 11, 'st_rdrecord_relationforcode_code1', 'PurchaseReceived.code', '采购入库单号', 0),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 12, 'st_rdrecord_relation_basequantity1', 'PurchaseReceived.basequantity', '入库数量', 1),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 13, 'sa_saledelivery_relationforcode_code', 'Delivered.code', '发货单号', 0),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 14, 'sa_saledelivery_relation_basequantity', 'Delivered.basequantity', '发货数量', 1),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 15, 'st_rdrecord_relationforcode_code', 'Dispatched.code', '销货单号', 0),
-  ('SA_SaleOrderPurchaseExecuteSumRpt', 16, 'st_rdrecord_relation_basequantity', 'Dispatched.basequantity', '销货数量', 1)
+  ('SA_SaleDeliveryExecuteRpt', 17, 'noOrigSettleAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1)
 ) v(r, i, f, e, t, s)
+-- the order purchase/manufacture report and the order purchase summary show the same, each under its page's names
+union all select r, i, f, e, t, s from (values
+  (7, 'SaleQuotationCode', 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), (8, 'QuotationBaseQuantity', 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),
+  (9, 'PurchaseOrderCode', 'pu_purcahseorder_relationforcode_code', 'Purchased.code', '采购订单号', 0),
+  (10, 'PurchaseOrderBaseQuantity', 'pu_purcahseorder_relation_basequantity', 'Purchased.basequantity', '采购数量', 1),
+  (11, 'PurchaseReceiveCode', 'st_rdrecord_relationforcode_code1', 'PurchaseReceived.code', '采购入库单号', 0),
+  (12, 'PurchaseReceiveBaseQuantity', 'st_rdrecord_relation_basequantity1', 'PurchaseReceived.basequantity', '入库数量', 1),
+  (13, 'SaleDeliveryCode', 'sa_saledelivery_relationforcode_code', 'Delivered.code', '发货单号', 0),
+  (14, 'SaleDeliveryBaseQuantity', 'sa_saledelivery_relation_basequantity', 'Delivered.basequantity', '发货数量', 1),
+  (15, 'SaleDispatchCode', 'st_rdrecord_relationforcode_code', 'Dispatched.code', '销货单号', 0),
+  (16, 'SaleDispatchBaseQuantity', 'st_rdrecord_relation_basequantity', 'Dispatched.basequantity', '销货数量', 1)
+) c(i, manu, purchase, e, t, s) cross join lateral (values ('SA_SaleOrderPurManuExecuteRPT', manu), ('SA_SaleOrderPurchaseExecuteSumRpt', purchase)) n(r, f)
+) x
 on conflict (id) do nothing;
 
 -- the tables of the execution reports whose classes give no join map (ExecutionReportTemplateBase's own query): their lines, the

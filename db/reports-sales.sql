@@ -98,27 +98,23 @@ insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfield
 select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (select * from (values
   ('SA_SaleOrderExecuteRpt', 7, 'saleDeliveryCode', 'Delivered.code', '发货单号', 0), ('SA_SaleOrderExecuteRpt', 8, 'SaleBaseQuantity', 'Delivered.basequantity', '发货数量', 1),
   ('SA_SaleOrderExecuteRpt', 9, 'noSaleDeliverybaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Delivered.basequantity, 0)', '未发货数量', 1),
-  ('SA_SaleOrderExecuteRpt', 10, 'rDRecordCode', 'Dispatched.code', '出库单号', 0), ('SA_SaleOrderExecuteRpt', 11, 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
-  ('SA_SaleOrderExecuteRpt', 12, 'noRDRecordBaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Dispatched.basequantity, 0)', '未出库数量', 1),
-  ('SA_SaleOrderExecuteRpt', 13, 'saleInvoiceCode', 'Invoiced.code', '发票号', 0), ('SA_SaleOrderExecuteRpt', 14, 'saleInvoiceBaseQuantity', 'Invoiced.basequantity', '开票数量', 1),
-  ('SA_SaleOrderExecuteRpt', 15, 'noSaleInvoiceBaseQuantity', 'coalesce(SaleOrder_b.basequantity, 0) - coalesce(Invoiced.basequantity, 0)', '未开票数量', 1),
-  ('SA_SaleOrderExecuteRpt', 16, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
-  ('SA_SaleOrderExecuteRpt', 17, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
-  ('SA_SaleOrderExecuteRpt', 18, 'ReceivePaymentCode', 'Settled.code', '收款单号', 0), ('SA_SaleOrderExecuteRpt', 19, 'origSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
-  ('SA_SaleOrderExecuteRpt', 20, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
   ('SA_SaleOrderOverViewExecuteRpt', 7, 'SaleQuantity', 'Delivered.quantity', '发货数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 8, 'saleDeliveryOrigTaxAmount', 'Delivered.origtaxamount', '发货金额', 1),
   ('SA_SaleOrderOverViewExecuteRpt', 9, 'rDRecordQuantity', 'Dispatched.quantity', '出库数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 10, 'SaleInvoiceQuantity', 'Invoiced.quantity', '开票数量', 1),
   ('SA_SaleOrderOverViewExecuteRpt', 11, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1), ('SA_SaleOrderOverViewExecuteRpt', 12, 'origSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
-  ('SA_SaleOrderOverViewExecuteRpt', 13, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
-  ('SA_SaleDeliveryExecuteRpt', 7, 'rDRecordCode', 'Dispatched.code', '出库单号', 0), ('SA_SaleDeliveryExecuteRpt', 8, 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
-  ('SA_SaleDeliveryExecuteRpt', 9, 'noRDRecordBaseQuantity', 'coalesce(SaleDelivery_b.basequantity, 0) - coalesce(Dispatched.basequantity, 0)', '未出库数量', 1),
-  ('SA_SaleDeliveryExecuteRpt', 10, 'saleInvoiceCode', 'Invoiced.code', '发票号', 0), ('SA_SaleDeliveryExecuteRpt', 11, 'saleInvoiceBaseQuantity', 'Invoiced.basequantity', '开票数量', 1),
-  ('SA_SaleDeliveryExecuteRpt', 12, 'noSaleInvoiceBaseQuantity', 'coalesce(SaleDelivery_b.basequantity, 0) - coalesce(Invoiced.basequantity, 0)', '未开票数量', 1),
-  ('SA_SaleDeliveryExecuteRpt', 13, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
-  ('SA_SaleDeliveryExecuteRpt', 14, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
-  ('SA_SaleDeliveryExecuteRpt', 15, 'receivePaymentCode', 'Settled.code', '收款单号', 0), ('SA_SaleDeliveryExecuteRpt', 16, 'detailOrigSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
-  ('SA_SaleDeliveryExecuteRpt', 17, 'noOrigSettleAmount', 'coalesce(SaleDelivery_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1)
+  ('SA_SaleOrderOverViewExecuteRpt', 13, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1)
 ) v(r, i, f, e, t, s)
+-- the order execution report and the delivery execution report follow their lines ({L}) alike, each under its page's names
+union all select r, i + o, f, replace(e, '{L}', l), t, s from (values
+  (7, 'rDRecordCode', 'rDRecordCode', 'Dispatched.code', '出库单号', 0), (8, 'rDRecordBaseQuantity', 'rDRecordBaseQuantity', 'Dispatched.basequantity', '出库数量', 1),
+  (9, 'noRDRecordBaseQuantity', 'noRDRecordBaseQuantity', 'coalesce({L}.basequantity, 0) - coalesce(Dispatched.basequantity, 0)', '未出库数量', 1),
+  (10, 'saleInvoiceCode', 'saleInvoiceCode', 'Invoiced.code', '发票号', 0), (11, 'saleInvoiceBaseQuantity', 'saleInvoiceBaseQuantity', 'Invoiced.basequantity', '开票数量', 1),
+  (12, 'noSaleInvoiceBaseQuantity', 'noSaleInvoiceBaseQuantity', 'coalesce({L}.basequantity, 0) - coalesce(Invoiced.basequantity, 0)', '未开票数量', 1),
+  (13, 'saleInvoiceOrigTaxAmount', 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1),
+  (14, 'noSaleInvoiceOrigTaxAmount', 'noSaleInvoiceOrigTaxAmount', 'coalesce({L}.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
+  (15, 'ReceivePaymentCode', 'receivePaymentCode', 'Settled.code', '收款单号', 0), (16, 'origSettleAmount', 'detailOrigSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
+  (17, 'saleOrderNoSettleOrigAmount', 'noOrigSettleAmount', 'coalesce({L}.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1)
+) c(i, ordered, delivered, e, t, s)
+cross join lateral (values ('SA_SaleOrderExecuteRpt', ordered, 'SaleOrder_b', 3), ('SA_SaleDeliveryExecuteRpt', delivered, 'SaleDelivery_b', 0)) n(r, f, l, o)
 -- the order purchase/manufacture report and the order purchase summary show the same, each under its page's names
 union all select r, i, f, e, t, s from (values
   (7, 'SaleQuotationCode', 'SaleQuotationCode', 'Quotation.code', '报价单号', 0), (8, 'QuotationBaseQuantity', 'QuotationBaseQuantity', 'Quotation.basequantity', '报价数量', 1),

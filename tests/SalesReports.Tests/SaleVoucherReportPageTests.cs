@@ -11,7 +11,7 @@ namespace SalesReports.Tests
 {
     /// <summary>The sales voucher reports of 093 from the report page, on the metadata db/reports-sales.sql ships and vouchers the test makes.</summary>
     [Collection("site")]
-    public class SaleVoucherReportPageTests
+    public class SaleVoucherReportPageTests : IDisposable
     {
         private readonly string k = Guid.NewGuid().ToString("N").Substring(0, 8);
         private readonly Browser browser = new Browser();
@@ -24,6 +24,17 @@ namespace SalesReports.Tests
                 + " insert into aa_unit (id, name) values (@p2, 'pcs'); insert into aa_partner (id, code, name) values (@p2, @p2, 'c')", "A" + k, "B" + k, "u" + k);
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
         }
+
+        /// <summary>The month searched stays in the plan the user searched with: the searched reports' plans go back to no values, as
+        /// other tests open them.</summary>
+        public void Dispose()
+        {
+            foreach (string report in searched)
+                SiteFixture.Sql("update eap_searchplanitem_ext set beginvalue = null, endvalue = null, begintext = null, endtext = null, selected = 0 where planid in"
+                    + " (select planid from eap_searchcurrentplan where searchname = @p0 and userid = @p1)", report, SiteFixture.IdA);
+        }
+
+        private readonly List<string> searched = new List<string>();
 
         /// <summary>Vouchers of the kind (quotation, order, delivery, invoice): two in April 2037 (A 2 for 200 and B 1 for 110; B 3 for 330)
         /// and one in May (A 9 for 999).</summary>
@@ -39,6 +50,7 @@ namespace SalesReports.Tests
         /// <summary>The report page searched for April 2037.</summary>
         private string April(string report, string dateField)
         {
+            searched.Add(report);
             return browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:" + dateField + "=2037-04-01&sp:" + dateField + ":end=2037-04-30");
         }
 

@@ -31,7 +31,7 @@ create or replace view sa_saleorder_quotation as
   select r.idsaleorderdetaildto, min(h.code) as code, sum(r.basequantity) as basequantity from sa_saleorder_sourcerelation r
   join sa_salequotation_b l on l.id = r.sourcevoucherdetailid join sa_salequotation h on h.id = l.idsalequotationdto group by r.idsaleorderdetaildto;
 create or replace view sa_sale_settled as
-  select s.sourcevoucherdetailid, min(h.code) as code, sum(b.origcurrentamount) as origsettleamount, sum(b.currentamount) as settleamount
+  select s.sourcevoucherdetailid, min(h.code) as code, sum(b.origcurrentamount) as origsettleamount
   from (select voucherdetailid as sourcevoucherdetailid, voucherdetailid from arap_receivepayment_b
     union select sourcevoucherdetailid, idsaledeliverydetaildto from sa_saledeliverysourcerelation
     union select sourcevoucherdetailid, idsaleinvoicedetaildto from sa_saleinvoicesourcerelation) s

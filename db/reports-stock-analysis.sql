@@ -93,7 +93,7 @@ from (values
   ('ST_InvCostAnalysisRpt', 1, 'RDDetail.VoucherDate', '日期', 'DateTime', 1, 16), ('ST_InvCostAnalysisRpt', 2, 'Inventory.Code', '存货编码', 'TextBox', 0, 16),
   ('ST_InvCostAnalysisRpt', 3, 'Warehouse.Name', '仓库', 'TextBox', 0, 16),
   ('ST_StockAgeRpt', 1, 'RDRecord.VoucherDate', '截止日期', 'DateTime', 0, 0), ('ST_StockAgeRpt', 2, 'StockAge', '库龄', 'NumberEdit', 1, 0),
-  ('ST_StockAgeRpt', 3, 'IsIncludeRedVoucher', '包含红字出库', 'CheckBox', 0, 0), ('ST_StockAgeRpt', 4, 'Inventory.Code', '存货编码', 'TextBox', 1, 0),
+  ('ST_StockAgeRpt', 3, 'IsIncludeRedVoucher', '包含红字出库', 'CheckBox', 0, 0), ('ST_StockAgeRpt', 4, 'Inventory.Code', '存货编码', 'TextBox', 1, 16),
   ('ST_ExpiredRpt', 1, 'PriceSource', '价格来源', 'Reference', 0, 0), ('ST_ExpiredRpt', 2, 'WarningAdvanceDays', '预警提前天数', 'NumberEdit', 0, 0),
   ('ST_ExpiredRpt', 3, 'WarningSatge', '预警阶段', 'NumberEdit', 0, 0), ('ST_ExpiredRpt', 4, 'Inventory.Code', '存货编码', 'Reference', 1, 16),
   ('ST_ExpiredRpt', 5, 'Warehouse.Name', '仓库', 'TextBox', 0, 16)

@@ -33,6 +33,8 @@ namespace StockReports.Tests
                     + " delete from eap_searchplaninfo_ext where searchname = @p0 and id <> md5('search|' || @p0); delete from eap_searchcurrentplan where searchname = @p0;"
                     + " delete from eap_searchitem_ext where searchid in (select id from eap_searchinfo_ext where name = @p0 and id <> md5('search|' || @p0));"
                     + " delete from eap_searchinfo_ext where name = @p0 and id <> md5('search|' || @p0)", report);
+            // and the age brackets the stock age report saved for the user with the columns it added for them (the default brackets again)
+            SiteFixture.Sql("delete from st_ageanalysisrptset where userid = @p0", SiteFixture.IdA);
             string repo = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(repo, "db", "reports-stock-analysis.sql")))
                 repo = Path.GetDirectoryName(repo.TrimEnd('/'));
@@ -95,11 +97,23 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void StockAgeOpensAgainOnTheAgeColumnsItsFirstRunAddedUnderTheirHeaders()
+        public void StockAgePutsTheReceiptsOnHandAtItsCutOffInTheirAgeBracketsAndOpensAgainOnTheColumnsItsFirstRunAdded()
         {
-            // the first run adds the age columns under their headers; the second runs on them (Search checks the page shows its table)
-            Search("ST_StockAgeRpt");
-            Search("ST_StockAgeRpt");
+            // D and E valued otherwise than by single receipt (those the report reads from the stock ledger), received (voucher types as the
+            // account has them): D 5 for 50 on 2041-02-01, 3 for 36 on 2041-03-10 and 2 for 20 on 2041-03-20, after the cut-off; E 1 for 10
+            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0) on conflict do nothing;"
+                + " insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'D', @p0 || 'D', 'd', 'tst-average'), (@p0 || 'E', @p0 || 'E', 'e', 'tst-average');"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, 'tst-st1001',"
+                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), 1 from (values ('1', '2041-02-01'), ('2', '2041-03-10'), ('3', '2041-03-20')) t(c, d);"
+                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
+                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'D', 5, 50), ('2', 'D', 3, 36), ('3', 'D', 2, 20), ('2', 'E', 1, 10)) t(c, i, q, a)", "W" + k, "u" + k);
+            string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "D&sp:Inventory.Code:end=W" + k + "D";
+            // the first run adds the age columns under their headers; the second runs on them
+            Search("ST_StockAgeRpt", search);
+
+            // on 2041-03-15: 3 for 36 in 0-30 days, 5 for 50 in 31-60, none older; 8 for 86 in all
+            Assert.Equal(new[] { "D|d|3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00", "合计||3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00" },
+                Search("ST_StockAgeRpt", search));
         }
 
         [Fact]

@@ -99,21 +99,28 @@ namespace StockReports.Tests
         [Fact]
         public void StockAgePutsTheReceiptsOnHandAtItsCutOffInTheirAgeBracketsAndOpensAgainOnTheColumnsItsFirstRunAdded()
         {
-            // D and E valued otherwise than by single receipt (those the report reads from the stock ledger), received (voucher types as the
-            // account has them): D 5 for 50 on 2041-02-01, 3 for 36 on 2041-03-10 and 2 for 20 on 2041-03-20, after the cut-off; E 1 for 10
-            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0) on conflict do nothing;"
-                + " insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'D', @p0 || 'D', 'd', 'tst-average'), (@p0 || 'E', @p0 || 'E', 'e', 'tst-average');"
-                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, 'tst-st1001',"
-                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), 1 from (values ('1', '2041-02-01'), ('2', '2041-03-10'), ('3', '2041-03-20')) t(c, d);"
+            // received and dispatched (voucher types as the account has them): D, valued by its movements, 5 for 50 on 2041-02-01, 3 for 36 on
+            // 2041-03-10 and 2 for 20 on 2041-03-20, after the cut-off; E, valued by single receipt, 5 for 50 on 2041-02-01 of which 2 for 20 went
+            // on 2041-03-05 (as the stock ledger keeps it); F, outside the codes searched, 1 for 10
+            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0), ('tst-st1002', 'ST1002', 'dispatch', 0)"
+                + " on conflict do nothing; insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'D', @p0 || 'D', 'd', 'tst-average'),"
+                + " (@p0 || 'E', @p0 || 'E', 'e', '859E1F5F-A3EC-4BA1-A2EA-43CC903DB904'), (@p0 || 'F', @p0 || 'F', 'f', 'tst-average');"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, t.type,"
+                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values ('1', '2041-02-01', 'tst-st1001', 1),"
+                + " ('2', '2041-03-10', 'tst-st1001', 1), ('3', '2041-03-20', 'tst-st1001', 1), ('4', '2041-03-05', 'tst-st1002', 0)) t(c, d, type, flag);"
                 + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
-                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'D', 5, 50), ('2', 'D', 3, 36), ('3', 'D', 2, 20), ('2', 'E', 1, 10)) t(c, i, q, a)", "W" + k, "u" + k);
-            string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "D&sp:Inventory.Code:end=W" + k + "D";
+                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'D', 5, 50), ('2', 'D', 3, 36), ('3', 'D', 2, 20), ('1', 'E', 5, 50), ('4', 'E', 2, 20),"
+                + " ('2', 'F', 1, 10)) t(c, i, q, a);"
+                + " insert into st_subsidiarybook (id, idinventory, idwarehouse, voucherid, voucherdetailid, individualid, voucherdate, inquantity, outquantity, inamount,"
+                + " outamount, backvoucher) values (@p0 || '1E', @p0 || 'E', @p0, @p0 || '1', @p0 || '1E', null, '2041-02-01', 5, 0, 50, 0, 0),"
+                + " (@p0 || '4E', @p0 || 'E', @p0, @p0 || '4', @p0 || '4E', @p0 || '1E', '2041-03-05', 0, 2, 0, 20, 0)", "W" + k, "u" + k);
+            string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "D&sp:Inventory.Code:end=W" + k + "E";
             // the first run adds the age columns under their headers; the second runs on them
             Search("ST_StockAgeRpt", search);
 
-            // on 2041-03-15: 3 for 36 in 0-30 days, 5 for 50 in 31-60, none older; 8 for 86 in all
-            Assert.Equal(new[] { "D|d|3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00", "合计||3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00" },
-                Search("ST_StockAgeRpt", search));
+            // on 2041-03-15 (0-30 days, 31-60, three older brackets, all): D 3 for 36 and 5 for 50; E what is left of its receipt, 3 for 30
+            Assert.Equal(new[] { "D|d|3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00", "E|e|0.00|0.00|3.00|30.00|0.00|0.00|0.00|0.00|0.00|0.00|3.00|30.00",
+                "合计||3.00|36.00|8.00|80.00|0.00|0.00|0.00|0.00|0.00|0.00|11.00|116.00" }, Search("ST_StockAgeRpt", search));
         }
 
         [Fact]

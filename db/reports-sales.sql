@@ -92,7 +92,7 @@ select md5(r || '|' || f), md5(r), f, t, 1, 1, s, s, i, case when f = 'Inventory
 ) v(r, i, f, t, s)
 on conflict (id) do nothing;
 
--- the execution columns the report pages name (094 GetControlCols): what followed each line and what of it is left, as
+-- the execution columns the report pages name (094 GetControlCols, and the fields their column formulas read): what followed each line and what of it is left, as
 -- (report, order, field, expression, title, summed)
 insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, candisplay, display, cansum, totalsum, showindex)
 select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (select * from (values
@@ -101,7 +101,13 @@ select md5(r || '|' || f), md5(r), f, e, t, 1, 1, s, s, i from (select * from (v
   ('SA_SaleOrderOverViewExecuteRpt', 7, 'SaleQuantity', 'Delivered.quantity', '发货数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 8, 'saleDeliveryOrigTaxAmount', 'Delivered.origtaxamount', '发货金额', 1),
   ('SA_SaleOrderOverViewExecuteRpt', 9, 'rDRecordQuantity', 'Dispatched.quantity', '出库数量', 1), ('SA_SaleOrderOverViewExecuteRpt', 10, 'SaleInvoiceQuantity', 'Invoiced.quantity', '开票数量', 1),
   ('SA_SaleOrderOverViewExecuteRpt', 11, 'saleInvoiceOrigTaxAmount', 'Invoiced.origtaxamount', '开票金额', 1), ('SA_SaleOrderOverViewExecuteRpt', 12, 'origSettleAmount', 'Settled.origsettleamount', '收款金额', 1),
-  ('SA_SaleOrderOverViewExecuteRpt', 13, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1)
+  ('SA_SaleOrderOverViewExecuteRpt', 13, 'saleOrderNoSettleOrigAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Settled.origsettleamount, 0)', '未收款金额', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 14, 'noSaleInvoiceOrigTaxAmount', 'coalesce(SaleOrder_b.origtaxamount, 0) - coalesce(Invoiced.origtaxamount, 0)', '未开票金额', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 15, 'noSaleDeliveryQuantity', 'coalesce(SaleOrder_b.quantity, 0) - coalesce(Delivered.quantity, 0)', '未发货数量', 1),
+  ('SA_SaleOrderOverViewExecuteRpt', 16, 'origTaxPrice', 'SaleOrder_b.origtaxamount / nullif(SaleOrder_b.quantity, 0)', '含税单价', 0),
+  ('SA_SaleOrderExecuteRpt', 21, 'saleDeliveryOrigTaxAmount', 'Delivered.origtaxamount', '发货金额', 1),
+  ('SA_SaleOrderExecuteRpt', 22, 'noSaleDeliveryQuantity', 'coalesce(SaleOrder_b.quantity, 0) - coalesce(Delivered.quantity, 0)', '未发货数量(单位)', 1),
+  ('SA_SaleOrderExecuteRpt', 23, 'origTaxPrice', 'SaleOrder_b.origtaxamount / nullif(SaleOrder_b.quantity, 0)', '含税单价', 0)
 ) v(r, i, f, e, t, s)
 -- the order execution report and the delivery execution report follow their lines ({L}) alike, each under its page's names
 union all select r, i + o, f, replace(e, '{L}', l), t, s from (values

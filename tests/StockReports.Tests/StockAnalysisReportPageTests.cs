@@ -124,6 +124,46 @@ namespace StockReports.Tests
         }
 
         [Fact]
+        public void StockAgeCapsTheBracketsOfAnItemValuedByItsMovementsAtWhatIsOnHandNewestFirst()
+        {
+            // G, valued by its movements, received 4 for 40 on 2041-01-05, 3 for 36 on 2041-02-01 and 2 for 20 on 2041-03-01, dispatched 6 for
+            // 60 on 2041-03-10 and received 5 for 50 on 2041-03-20, after the cut-off; H received 1 for 10 on 2041-02-20
+            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0), ('tst-st1002', 'ST1002', 'dispatch', 0)"
+                + " on conflict do nothing; insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'G', @p0 || 'G', 'g', 'tst-average'),"
+                + " (@p0 || 'H', @p0 || 'H', 'h', 'tst-average');"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, t.type,"
+                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values ('1', '2041-01-05', 'tst-st1001', 1),"
+                + " ('2', '2041-02-01', 'tst-st1001', 1), ('3', '2041-03-01', 'tst-st1001', 1), ('4', '2041-03-10', 'tst-st1002', 0), ('5', '2041-03-20', 'tst-st1001', 1),"
+                + " ('6', '2041-02-20', 'tst-st1001', 1)) t(c, d, type, flag);"
+                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
+                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'G', 4, 40), ('2', 'G', 3, 36), ('3', 'G', 2, 20), ('4', 'G', 6, 60), ('5', 'G', 5, 50),"
+                + " ('6', 'H', 1, 10)) t(c, i, q, a)", "W" + k, "u" + k);
+            string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "G&sp:Inventory.Code:end=W" + k + "H";
+            Search("ST_StockAgeRpt", search);
+
+            // on 2041-03-15 G holds 9 - 6 = 3 for 96 - 60 = 36: the newest 2 for 20 (0-30 days), then 1 left of the 3 received 42 days
+            // before, for 36 - 20 = 16 (31-60), none of the oldest (61-90); the total row sums what the rows show
+            Assert.Equal(new[] { "G|g|2.00|20.00|1.00|16.00|0.00|0.00|0.00|0.00|0.00|0.00|3.00|36.00", "H|h|1.00|10.00|0.00|0.00|0.00|0.00|0.00|0.00|0.00|0.00|1.00|10.00",
+                "合计||3.00|30.00|1.00|16.00|0.00|0.00|0.00|0.00|0.00|0.00|4.00|46.00" }, Search("ST_StockAgeRpt", search));
+        }
+
+        [Fact]
+        public void CapitalOccupancyRunsItsAmountAndShareDownTheRowsOnTheColumnsItsFirstRunAdded()
+        {
+            // a solution its run never laid out (a new account's): the first run adds the share and running columns, the second shows them
+            string search = "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3";
+            SiteFixture.Sql("update eap_reportsolution set userdefined = null where name = 'ST_CapitalOccupancyRpt'");
+            Search("ST_CapitalOccupancyRpt", search);
+
+            // at the end of period 3 A holds 110 and B 160 (its May receipt left out), of 270: A 40.74 %, B 59.26 %; the running amount and
+            // share follow the order the report lists them in (its staging table keeps none): A then B (110, 270) or B then A (160, 270)
+            List<string> rows = Search("ST_CapitalOccupancyRpt", search);
+            Assert.True(new[] { new[] { "A|a|11.00|110.00|40.74 %|110.00|40.74 %", "B|b|8.00|160.00|59.26 %|270.00|100.00 %", "合计||19.00|270.00|||" },
+                new[] { "A|a|11.00|110.00|40.74 %|270.00|100.00 %", "B|b|8.00|160.00|59.26 %|160.00|59.26 %", "合计||19.00|270.00|||" } }.Any(rows.SequenceEqual),
+                string.Join(", ", rows));
+        }
+
+        [Fact]
         public void StagedReportsWorkOutIdleStockOccupancyAndTurnoverOfTheQuarter()
         {
             // with no cut-off date the idle stock report cannot run: the page says why above the panel where the date is entered

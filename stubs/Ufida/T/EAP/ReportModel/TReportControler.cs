@@ -36,7 +36,7 @@ namespace Ufida.T.EAP.ReportModel
                         Title = Text(row["title"]) ?? Text(row["fieldname"]), CanDisplay = Flag(row["candisplay"]), Display = Flag(row["display"]),
                         Format = Text(row["format"]), DataType = Number(row["datatype"]), CanSum = (AggregateType)Number(row["cansum"]),
                         TotalSum = Flag(row["totalsum"]), SqlSort = Number(row["sqlsort"]), Width = Number(row["width"]), ShowIndex = Number(row["showindex"]),
-                        Linkurl = Text(row["linkurl"])
+                        Linkurl = Text(row["linkurl"]), OutputValue = Text(row["outputvalue"]), FootOutputValue = Text(row["footoutputvalue"])
                     });
                 session.addParamenter("id", solution.ID);
                 foreach (DataRow row in session.findDataTable("select * from eap_searchplanitemgroupinfo_ext where ideap_reportsolution = @id order by begingrouplevel, fieldname").Rows)

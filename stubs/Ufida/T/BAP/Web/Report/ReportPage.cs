@@ -1,7 +1,7 @@
 // Stand-in for the platform's report page (the page behind BAPView/ReportBasic.aspx and BAPView/ReportWithSimpleSearch.aspx):
 // it takes ReportName and the drill-down's link parameters, finds the report's page controller and the factory that runs it
 // (ReportClasses; a report only the metadata defines runs as MetadataReportQuery), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
-// panel of the report's plan as the report's search dialog sets its filters, the header items, the rows with their drill-down links, a total row and the footer items. A search
+// panel of the report's plan as the report's search dialog sets its filters, the header items, the rows (a column's display formula worked out) with their drill-down links, a total row and the footer items. A search
 // posted from the panel becomes the user's current plan of the report's search.
 using System;
 using System.Collections.Generic;
@@ -134,12 +134,15 @@ namespace Ufida.T.BAP.Web.Report
                 html.Append("<th>" + Encode(column.Title ?? column.FieldName) + "</th>");
             html.Append("</tr>");
             var totals = new decimal?[columns.Count];
-            foreach (DataRow row in rows.Rows)
+            DataRow[] all = rows.Rows.Cast<DataRow>().ToArray();
+            foreach (DataRow row in all)
             {
                 html.Append("<tr>");
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    object value = ValueOf(row, columns[i].FieldName);
+                    object value;
+                    if (!Evaluate(columns[i].OutputValue, all, row, new[] { row }, out value))
+                        value = ValueOf(row, columns[i].FieldName);
                     if (Summed(context, columns[i]) && value is IConvertible && value != DBNull.Value && !(value is string))
                         totals[i] = (totals[i] ?? 0m) + Convert.ToDecimal(value, CultureInfo.InvariantCulture);
                     string text = Format(value, columns[i].Format), link = string.IsNullOrEmpty(columns[i].Linkurl) ? null : Link(row, columns[i]);
@@ -147,6 +150,10 @@ namespace Ufida.T.BAP.Web.Report
                 }
                 html.Append("</tr>");
             }
+            object foot;
+            for (int i = 0; i < columns.Count; i++)
+                if (totals[i] != null && Evaluate(columns[i].FootOutputValue, all, all[0], all, out foot))
+                    totals[i] = foot is IConvertible && !(foot is string) ? Convert.ToDecimal(foot, CultureInfo.InvariantCulture) : (decimal?)null;
             if (totals.Any(t => t != null))
             {
                 html.Append("<tr class=\"total\">");
@@ -255,6 +262,77 @@ namespace Ufida.T.BAP.Web.Report
             if (!row.Table.Columns.Contains(name))
                 name = fieldName.Substring(fieldName.LastIndexOf('.') + 1);
             return row.Table.Columns.Contains(name) ? row[name] : null;
+        }
+
+        /// <summary>
+        /// A column's display formula ("=" then the expression, as the report model writes it) worked out as the platform's viewer does:
+        /// Fields!X.Value is the row's field X, Parameters!X.Value the report's parameter X; IIF, CDbl/CDec, Round, arithmetic and
+        /// comparisons; RunningValue(x,Sum,Nothing) down the rows to this one; sum, max and CountRows() over the rows in scope (the row
+        /// itself in a cell, all rows in the total row). False when there is no formula or it uses what a flat table has not (a group's
+        /// Level): the column then shows its field.
+        /// </summary>
+        private bool Evaluate(string formula, DataRow[] rows, DataRow row, DataRow[] scope, out object value)
+        {
+            value = null;
+            if (string.IsNullOrEmpty(formula) || !formula.StartsWith("="))
+                return false;
+            string text = Regex.Replace(formula.Substring(1), "\"((?:[^\"]|\"\")*)\"|\\b(Fields|Parameters)!(\\w+)\\.Value\\b|\\bNothing\\b", m => m.Groups[1].Success
+                ? "'" + m.Groups[1].Value.Replace("\"\"", "\"").Replace("'", "\\'") + "'" : m.Groups[2].Success ? "[" + m.Groups[2].Value.ToLowerInvariant() + "!" + m.Groups[3].Value + "]" : "null",
+                RegexOptions.IgnoreCase);
+            var expression = new NCalc.Expression(text, CultureInfo.InvariantCulture)
+            {
+                Options = NCalc.ExpressionOptions.DecimalAsDefault | NCalc.ExpressionOptions.AllowNullParameter | NCalc.ExpressionOptions.IgnoreCaseAtBuiltInFunctions
+            };
+            expression.EvaluateParameter += (name, args) => args.Result = name.StartsWith("fields!") ? Convert.IsDBNull(ValueOf(row, name.Substring(7))) ? null : ValueOf(row, name.Substring(7))
+                : Controller.Context.ReportHelper.ReportParameters.Where(p => string.Equals(p.Name, name.Substring(11), StringComparison.OrdinalIgnoreCase)).Select(p => Number(p.DefaultValue)).FirstOrDefault();
+            expression.EvaluateFunction += (name, args) =>
+            {
+                DataRow current = row;
+                Func<IEnumerable<DataRow>, IEnumerable<decimal?>> each = over => over.Select(r => { row = r; return (decimal?)Number(args.Parameters.Evaluate(0)); }).ToList();
+                switch (name.ToLowerInvariant())
+                {
+                    case "iif":
+                        args.Result = Convert.ToBoolean(args.Parameters.Evaluate(0)) ? args.Parameters.Evaluate(1) : args.Parameters.Evaluate(2);
+                        break;
+                    case "cdbl":
+                    case "cdec":
+                        args.Result = Number(args.Parameters.Evaluate(0)) ?? 0m;
+                        break;
+                    case "sum":
+                        args.Result = each(scope).Sum(v => v ?? 0m);
+                        break;
+                    case "max":
+                        args.Result = each(scope).Max();
+                        break;
+                    case "runningvalue":
+                        args.Result = each(rows.Take(Array.IndexOf(rows, current) + 1)).Sum(v => v ?? 0m);
+                        break;
+                    case "countrows":
+                        args.Result = scope.Length;
+                        break;
+                }
+                row = current;
+            };
+            try
+            {
+                value = Number(expression.Evaluate());
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>A value as a number where it is one (a parameter keeps its value as text); null for none.</summary>
+        private static object Number(object value)
+        {
+            decimal number;
+            if (value == null || value == DBNull.Value)
+                return null;
+            if (value is string)
+                return decimal.TryParse((string)value, NumberStyles.Number, CultureInfo.InvariantCulture, out number) ? number : value;
+            return value is IConvertible && !(value is bool) && !(value is DateTime) ? Convert.ToDecimal(value, CultureInfo.InvariantCulture) : value;
         }
 
         private static string Format(object value, string format)

@@ -94,6 +94,16 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_PurchaseSaleStockSumRpt', 8, 'stockBaseQuantity', '库存数量', 1, null),
   ('SA_SalesComprehensiveRankRpt', 1, 'Inventory.code', '存货编码', 0, null),
   ('SA_SalesComprehensiveRankRpt', 2, 'Inventory.name', '存货名称', 0, null),
+  ('SA_SalesComprehensiveRankRpt', 3, 'SaleQuantity', '销售数量', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 4, 'SaleAmount', '销售金额', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 5, 'SaleGrossProfit', '销售毛利', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 6, 'RetailQuantity', '零售数量', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 7, 'RetailAmount', '零售金额', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 8, 'RetailGrossProfit', '零售毛利', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 9, 'TotalAmount', '合计金额', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 10, 'TotalGrossProfit', '合计毛利', 1, null),
+  ('SA_SalesComprehensiveRankRpt', 11, 'TotalGrossProfitRate', '毛利率', 0, null),
+  ('SA_SalesComprehensiveRankRpt', 12, 'TotalAmount_Y', '金额占比', 0, null),
   ('SA_SaleDispatchBilledExecuteRpt', 1, 'RDRecord.code', '单据编号', 0, null),
   ('SA_SaleDispatchBilledExecuteRpt', 2, 'RDRecord.voucherdate', '单据日期', 0, null),
   ('SA_SaleDispatchBilledExecuteRpt', 3, 'Inventory.code', '存货编码', 0, null),
@@ -101,6 +111,9 @@ select md5(r || '|' || f), md5(r), f, x, t, 1, 1, s, s, i from (values
   ('SA_SaleDispatchBilledExecuteRpt', 5, 'RDRecordDetailDTO.basequantity', '出库数量', 1, null),
   ('SA_SaleDispatchBilledExecuteRpt', 6, 'noSaleInvoiceBaseQuantity', '未开票数量', 1, null)
 ) v(r, i, f, t, s, x) on conflict (id) do nothing;
+-- the rankings rank by their amount, the biggest first (a column's sort: 1 up, 2 down), unless a user sorts otherwise
+update eap_reporttablecol set sqlsort = 2 where sqlsort is null
+  and id in (md5('SA_SaleOrderRankRpt|SaleDeliveryDetailDTO.discountAmount'), md5('SA_SalesComprehensiveRankRpt|TotalAmount'));
 
 -- header items whose values the page works out (InOutTaxContrastQueryRpt.HandleTable_UserDef, by key): report, key, title
 insert into eap_reportcarrieditem (id, ideap_reportsolution, reportname, columnname, itemkey, showedname, display, position, showindex)

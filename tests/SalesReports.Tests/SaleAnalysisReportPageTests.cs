@@ -78,6 +78,22 @@ namespace SalesReports.Tests
             // customer, name, amount, with tax, cost, gross profit, its rate, its share of 370, the share of 583 with tax
             Assert.Equal("200.00|220.00|100.00|100.00|0.50|0.27|0.38", string.Join("|", rows.Single(r => r[0] == "X" + k).Skip(2)));
             Assert.Equal("330.00|363.00|60.00|270.00|0.82|0.73|0.62", string.Join("|", rows.Single(r => r[0] == "Y" + k).Skip(2)));
+            // its default sort is the amount, the biggest first: the top one is Y
+            Assert.Equal(new[] { "Y" + k }, Search("SA_SaleOrderRankRpt", "sp:SaleDelivery.voucherdate=2037-04-01&sp:SaleDelivery.voucherdate:end=2037-04-30&sp:Cost=01&sp:XNum=1")
+                .Select(r => r[0]).Where(c => c.EndsWith(k)));
+        }
+
+        [Fact]
+        public void SalesComprehensiveRankRanksTheItemsByTheirAmountWithTheirProfit()
+        {
+            // the ranking counts the audited deliveries
+            SiteFixture.Sql("update sa_saledelivery set voucherstate = 'CB61249F-8222-44E0-B177-61FBC108AB61' where code like @p0", "%" + k);
+            string april = "sp:SaleDeliveryDTO.voucherdate=2037-04-01&sp:SaleDeliveryDTO.voucherdate:end=2037-04-30&sp:CostPriceType=&sp:XNum=";
+
+            // item, sale (quantity, amount, gross profit), retail (none), total amount, gross profit, its rate, the share of 530; B's 330 first
+            Assert.Equal(new[] { "B" + k + "|3.00|330.00|270.00|0.00|0.00|0.00|330.00|270.00|0.82|0.62", "A" + k + "|2.00|200.00|100.00|0.00|0.00|0.00|200.00|100.00|0.50|0.38" },
+                Search("SA_SalesComprehensiveRankRpt", april + "10").Where(r => r[0].EndsWith(k)).Select(r => r[0] + "|" + string.Join("|", r.Skip(2))));
+            Assert.Equal(new[] { "B" + k }, Search("SA_SalesComprehensiveRankRpt", april + "1").Select(r => r[0]).Where(c => c.EndsWith(k)));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the platform's SQL context builder (Ufida.T.BAP.BusinessApplication.Report.ReportSqlContextBuilder<T>): copies the request into a new SQL context.
+// Stand-in for the platform's SQL context builder (Ufida.T.BAP.BusinessApplication.Report.ReportSqlContextBuilder<T>): copies the request into a new SQL context,
+// with the solution's sort (its columns sorted up or down, in column order) as the column name the report's SQL gives each -> asc or desc.
 using System.Collections.Generic;
 using System.Web;
 using Ufida.T.BAP.Base.Report;
@@ -27,6 +28,9 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             context.QueryString = HttpUtility.ParseQueryString(c.UrlString ?? string.Empty);
             context.ReportSolution = c.ReportSolution ?? TReportControler.GetReportSolutionFromName(c.ReportName, c.UserID);
             context.ColumnsInfoList = new List<ReportTableColumnInfo>(context.ReportSolution.Columns);
+            foreach (ReportTableColumnInfo column in context.ColumnsInfoList)
+                if (!string.IsNullOrEmpty(column.FieldName) && (column.SqlSort == (int)SortType.RPT_ASC || column.SqlSort == (int)SortType.RPT_DESC))
+                    context.SortColumnDict[column.FieldName.Substring(column.FieldName.LastIndexOf('.') + 1)] = column.SqlSort == (int)SortType.RPT_DESC ? "desc" : "asc";
             context.GroupColInfoCollection = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(context.ReportSolution);
             context.ReportType = TReportControler.GetReportType(context.ReportSolution, context.GroupColInfoCollection.GroupColumnInfos);
             if (string.IsNullOrEmpty(c.DbTempTableName))

@@ -7,7 +7,9 @@
 // after those of the aliases it hangs from, and an inner join whose condition filters rows (more than key equalities).
 // An account report (over the work table its report staged) sums a summed column by its name there. A map that marks no root takes the root and the joins it lacks from
 // the report's metadata (eap_reportrelationentity: the main entity, and each relation entity joined to its RelationEntity by its
-// JoinType and JoinWhere; a DTO's table is that of eap_dto). Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
+// JoinType and JoinWhere; a DTO's table is that of eap_dto). The solution's sort is no part of the pieces (the reports order their
+// work tables by the context's SortColumnDict: an order by in the pieces would sit in the union members and grouped subqueries they
+// build). Row rights: the stand-in's users have no row restriction, so the permission clause is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,7 +58,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 WhereSql = GetWhereSql(context),
                 GroupBySql = string.Join(",", groupBy.ToArray()),
                 DataAuthSql = string.Empty,
-                OrderBySql = GetOrderBySql(context)
+                OrderBySql = string.Empty
             };
             result.JoinSql = GetJoinSql(context, result.SelectSql + result.WhereSql + result.GroupBySql + result.OrderBySql,
                 string.Join(" ", context.SpecialFields.Values.ToArray()));
@@ -93,13 +95,6 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                     where.Append(" and " + item.FieldName + " <= " + Quote(item.EndValue));
             }
             return where.ToString();
-        }
-
-        private static string GetOrderBySql(ReportSqlContext context)
-        {
-            if (context.SortColumnDict == null || context.SortColumnDict.Count == 0)
-                return string.Empty;
-            return " order by " + string.Join(",", context.SortColumnDict.Select(p => p.Key + " " + p.Value).ToArray());
         }
 
         /// <summary>" from root" and, parents first, the joins of every alias the given SQL names or the report's own expressions

@@ -3,7 +3,7 @@
 // N'..' -> '..', '{GUID}' -> 'GUID', #name -> "#name", dbo.name and [dbo].[name] -> name, with (nolock) -> nothing, select top n -> ... limit n, select item alias='text' -> 'text' as alias, dateadd(day, ..) -> dateadd('day', ..),
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias
-// (over the statement's order by where the row number stands before *),
+// (over the statement's order by where the row number stands before *, or where that sorts on select items, by their expressions),
 // top 100 percent -> nothing, a batch of updates -> the updates each ended by ";", a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
@@ -205,7 +205,7 @@ namespace Ufida.T.EAP.Dal.Common
                 if (close < 0)
                     return;
                 toks.RemoveRange(i, close - i + 1);
-                toks.Insert(i, new Tok(Kind.Other, "row_number() over (" + (IsOther(toks, i, ",") && IsOther(toks, Next(toks, i), "*") ? OrderOf(toks, i) : "") + ")"));
+                toks.Insert(i, new Tok(Kind.Other, "row_number() over (" + (IsOther(toks, i, ",") && IsOther(toks, Next(toks, i), "*") ? OrderOf(toks, i) : ItemOrder(toks, i)) + ")"));
                 int eq = Prev(toks, i), alias = Prev(toks, eq);
                 if (IsOther(toks, eq, "=") && alias >= 0 && toks[alias].Kind != Kind.Other)
                 {
@@ -215,6 +215,33 @@ namespace Ufida.T.EAP.Dal.Common
                     toks.Insert(i + 1, new Tok(Kind.Space, " as " + name.Text));
                 }
             }
+        }
+
+        /// <summary>The order by of the statement from the token given on when every name it sorts on is that of a select item after that
+        /// token (expression as name), with each written as the item's expression (a row number's order can't name the items); else empty.</summary>
+        private static string ItemOrder(List<Tok> toks, int from)
+        {
+            var items = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            int level = 0, start = from;
+            for (int j = from; j < toks.Count && level >= 0; j++)
+            {
+                level += IsOther(toks, j, "(") ? 1 : IsOther(toks, j, ")") ? -1 : 0;
+                if (level != 0 || !(IsOther(toks, j, ",") || IsWord(toks, j, "into") || IsWord(toks, j, "from")))
+                    continue;
+                int name = Prev(toks, j), asWord = Prev(toks, name);
+                if (IsWord(toks, asWord, "as") && asWord > start)
+                    items[toks[name].Text] = "(" + string.Concat(toks.GetRange(start, asWord - start).Select(t => t.Text)) + ")";
+                if (!IsOther(toks, j, ","))
+                    break;
+                start = j + 1;
+            }
+            string order = OrderOf(toks, from), expression = null;
+            var names = System.Text.RegularExpressions.Regex.Matches(order, @"(?<=^order\s+by\s+|,\s*)\w+\b(?!\s*[.(])", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (names.Count == 0 || names.Cast<System.Text.RegularExpressions.Match>().Any(m => !items.TryGetValue(m.Value, out expression)))
+                return string.Empty;
+            for (int k = names.Count - 1; k >= 0; k--)
+                order = order.Substring(0, names[k].Index) + items[names[k].Value] + order.Substring(names[k].Index + names[k].Length);
+            return order;
         }
 
         /// <summary>The order by of the statement from the token given on (at its level), as its text; else empty.</summary>

@@ -217,6 +217,20 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void ACheckBoxLeftClearSearchesWithItsItemOff()
+        {
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            // the purchase-sale-stock report's box "with unaudited vouchers" left clear posts nothing; its SQL reads the item as 0 or 1
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=SA_PurchaseSaleStockSumRpt",
+                "__SEARCH=1&sp:CommanTable.voucherdate=2037-04-01&sp:CommanTable.voucherdate:end=2037-04-30&sp:IsLaborCost=01");
+
+            Assert.DoesNotContain("TalertOnServer", page);
+            Rows(page);
+        }
+
+        [Fact]
         public void ReportPageRefusesANameNoFactoryHolds()
         {
             var browser = new Browser();

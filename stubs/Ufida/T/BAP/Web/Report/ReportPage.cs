@@ -97,13 +97,14 @@ namespace Ufida.T.BAP.Web.Report
         }
 
         /// <summary>The panel's values ("sp:" and the field, ":end" for the end of a range) become the user's current plan of the search; a field
-        /// left empty is an empty value, as the panel posts it.</summary>
+        /// left empty is an empty value, as the panel posts it, and a check box left clear is 0.</summary>
         private void Search(TReportControllerContext context)
         {
             SearchPlanInfo plan = context.SearchService.GetCurrentSearchPlan(context.SearchName, SearchStyle.Report, context.UserID);
             foreach (SearchPlanItem item in plan.SearchPlanItems)
             {
-                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName) ?? "";
+                bool box = item.SearchItem != null && item.SearchItem.CtrlInfo != null && item.SearchItem.CtrlInfo.ControlType == ControlType.CheckBox;
+                item.BeginValue = item.BeginText = Posted("sp:" + item.FieldName) ?? (box ? "0" : "");
                 item.EndValue = item.EndText = Posted("sp:" + item.FieldName + ":end") ?? "";
                 item.Selected = item.BeginValue != "" || item.EndValue != "";
             }

@@ -96,24 +96,30 @@ namespace StockReports.Tests
             Assert.Equal(new[] { "|A|a|2026-01-05|pcs|11.00|", "合计|||||11.00|" }, Search("ST_ExpiredRpt"));
         }
 
+        /// <summary>Items of the test's warehouse (code after the warehouse's, value type), vouchers (code, date, voucher type as the account
+        /// has them, direction) and their lines (voucher, item, quantity, amount); then the SQL given.</summary>
+        private void Moved(string items, string vouchers, string lines, string more = "")
+        {
+            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0), ('tst-st1002', 'ST1002', 'dispatch', 0)"
+                + " on conflict do nothing; insert into aa_inventory (id, code, name, valuetype) select @p0 || t.i, @p0 || t.i, lower(t.i), t.v from (values " + items + ") t(i, v);"
+                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, t.type,"
+                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values " + vouchers + ") t(c, d, type, flag);"
+                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
+                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values " + lines + ") t(c, i, q, a);" + more, "W" + k, "u" + k);
+        }
+
         [Fact]
         public void StockAgePutsTheReceiptsOnHandAtItsCutOffInTheirAgeBracketsAndOpensAgainOnTheColumnsItsFirstRunAdded()
         {
             // received and dispatched (voucher types as the account has them): D, valued by its movements, 5 for 50 on 2041-02-01, 3 for 36 on
             // 2041-03-10 and 2 for 20 on 2041-03-20, after the cut-off; E, valued by single receipt, 5 for 50 on 2041-02-01 of which 2 for 20 went
             // on 2041-03-05 (as the stock ledger keeps it); F, outside the codes searched, 1 for 10
-            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0), ('tst-st1002', 'ST1002', 'dispatch', 0)"
-                + " on conflict do nothing; insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'D', @p0 || 'D', 'd', 'tst-average'),"
-                + " (@p0 || 'E', @p0 || 'E', 'e', '859E1F5F-A3EC-4BA1-A2EA-43CC903DB904'), (@p0 || 'F', @p0 || 'F', 'f', 'tst-average');"
-                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, t.type,"
-                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values ('1', '2041-02-01', 'tst-st1001', 1),"
-                + " ('2', '2041-03-10', 'tst-st1001', 1), ('3', '2041-03-20', 'tst-st1001', 1), ('4', '2041-03-05', 'tst-st1002', 0)) t(c, d, type, flag);"
-                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
-                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'D', 5, 50), ('2', 'D', 3, 36), ('3', 'D', 2, 20), ('1', 'E', 5, 50), ('4', 'E', 2, 20),"
-                + " ('2', 'F', 1, 10)) t(c, i, q, a);"
-                + " insert into st_subsidiarybook (id, idinventory, idwarehouse, voucherid, voucherdetailid, individualid, voucherdate, inquantity, outquantity, inamount,"
+            Moved("('D', 'tst-average'), ('E', '859E1F5F-A3EC-4BA1-A2EA-43CC903DB904'), ('F', 'tst-average')", "('1', '2041-02-01', 'tst-st1001', 1),"
+                + " ('2', '2041-03-10', 'tst-st1001', 1), ('3', '2041-03-20', 'tst-st1001', 1), ('4', '2041-03-05', 'tst-st1002', 0)",
+                "('1', 'D', 5, 50), ('2', 'D', 3, 36), ('3', 'D', 2, 20), ('1', 'E', 5, 50), ('4', 'E', 2, 20), ('2', 'F', 1, 10)",
+                " insert into st_subsidiarybook (id, idinventory, idwarehouse, voucherid, voucherdetailid, individualid, voucherdate, inquantity, outquantity, inamount,"
                 + " outamount, backvoucher) values (@p0 || '1E', @p0 || 'E', @p0, @p0 || '1', @p0 || '1E', null, '2041-02-01', 5, 0, 50, 0, 0),"
-                + " (@p0 || '4E', @p0 || 'E', @p0, @p0 || '4', @p0 || '4E', @p0 || '1E', '2041-03-05', 0, 2, 0, 20, 0)", "W" + k, "u" + k);
+                + " (@p0 || '4E', @p0 || 'E', @p0, @p0 || '4', @p0 || '4E', @p0 || '1E', '2041-03-05', 0, 2, 0, 20, 0)");
             string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "D&sp:Inventory.Code:end=W" + k + "E";
             // the first run adds the age columns under their headers; the second runs on them
             Search("ST_StockAgeRpt", search);
@@ -128,16 +134,9 @@ namespace StockReports.Tests
         {
             // G, valued by its movements, received 4 for 40 on 2041-01-05, 3 for 36 on 2041-02-01 and 2 for 20 on 2041-03-01, dispatched 6 for
             // 60 on 2041-03-10 and received 5 for 50 on 2041-03-20, after the cut-off; H received 1 for 10 on 2041-02-20
-            SiteFixture.Sql("insert into sm_vouchertype (id, code, name, displayorder) values ('tst-st1001', 'ST1001', 'receipt', 0), ('tst-st1002', 'ST1002', 'dispatch', 0)"
-                + " on conflict do nothing; insert into aa_inventory (id, code, name, valuetype) values (@p0 || 'G', @p0 || 'G', 'g', 'tst-average'),"
-                + " (@p0 || 'H', @p0 || 'H', 'h', 'tst-average');"
-                + " insert into st_rdrecord (id, code, idvouchertype, voucherstate, voucherdate, rddirectionflag) select @p0 || t.c, @p0 || t.c, t.type,"
-                + " 'CB61249F-8222-44E0-B177-61FBC108AB61', cast(t.d as timestamp), t.flag from (values ('1', '2041-01-05', 'tst-st1001', 1),"
-                + " ('2', '2041-02-01', 'tst-st1001', 1), ('3', '2041-03-01', 'tst-st1001', 1), ('4', '2041-03-10', 'tst-st1002', 0), ('5', '2041-03-20', 'tst-st1001', 1),"
-                + " ('6', '2041-02-20', 'tst-st1001', 1)) t(c, d, type, flag);"
-                + " insert into st_rdrecord_b (id, idrdrecorddto, idinventory, idwarehouse, idbaseunit, basequantity, amount) select @p0 || t.c || t.i, @p0 || t.c,"
-                + " @p0 || t.i, @p0, @p1, t.q, t.a from (values ('1', 'G', 4, 40), ('2', 'G', 3, 36), ('3', 'G', 2, 20), ('4', 'G', 6, 60), ('5', 'G', 5, 50),"
-                + " ('6', 'H', 1, 10)) t(c, i, q, a)", "W" + k, "u" + k);
+            Moved("('G', 'tst-average'), ('H', 'tst-average')", "('1', '2041-01-05', 'tst-st1001', 1), ('2', '2041-02-01', 'tst-st1001', 1),"
+                + " ('3', '2041-03-01', 'tst-st1001', 1), ('4', '2041-03-10', 'tst-st1002', 0), ('5', '2041-03-20', 'tst-st1001', 1), ('6', '2041-02-20', 'tst-st1001', 1)",
+                "('1', 'G', 4, 40), ('2', 'G', 3, 36), ('3', 'G', 2, 20), ('4', 'G', 6, 60), ('5', 'G', 5, 50), ('6', 'H', 1, 10)");
             string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "G&sp:Inventory.Code:end=W" + k + "H";
             Search("ST_StockAgeRpt", search);
 

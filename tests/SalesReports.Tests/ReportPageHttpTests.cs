@@ -231,6 +231,28 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void AUsersSearchIsKeptForThatUserAlone()
+        {
+            const string report = "SA_SaleOrderDetailRpt", page = "BAPView/ReportBasic.aspx?ReportName=" + report;
+            var alice = new Browser();
+            var bob = new Browser();
+            Assert.True(alice.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
+            try
+            {
+                alice.Text(page, "__SEARCH=1&sp:SaleOrder.VoucherDate=2038-01-01&sp:SaleOrder.VoucherDate:end=2038-01-31");
+
+                Assert.Contains("value=\"2038-01-01\"", alice.Text(page));
+                Assert.DoesNotContain("value=\"2038-01-01\"", bob.Text(page));
+            }
+            finally
+            {
+                SiteFixture.Sql("delete from eap_searchplanitem_ext where planid in (select id from eap_searchplaninfo_ext where searchname = @p0 and userid = @p1);"
+                    + " delete from eap_searchplaninfo_ext where searchname = @p0 and userid = @p1; delete from eap_searchcurrentplan where searchname = @p0 and userid = @p1", report, SiteFixture.IdA);
+            }
+        }
+
+        [Fact]
         public void ReportPageRefusesANameNoFactoryHolds()
         {
             var browser = new Browser();

@@ -31,7 +31,8 @@ namespace Ufida.T.EAP.Account.Interface
             return Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select islocal as \"IsLocal\", databaseserver as \"DatabaseServer\" from eap_backupconfig");
         }
 
-        /// <summary>Writes "path.zip": the dump of the account set's database and the account set it belongs to. No message: the disk
+        /// <summary>Writes "path.zip" (a backup of the same name, made within the same second, is replaced): the dump of the account set's
+        /// database and the account set it belongs to. No message: the disk
         /// space is not measured beforehand (a full disk fails the dump).</summary>
         public System.Collections.Generic.List<string> BackupDatabaseWithImpersonation(string dsName, string path, string name)
         {
@@ -39,7 +40,7 @@ namespace Ufida.T.EAP.Account.Interface
             info.AccountPath = Path.GetDirectoryName(path);
             try
             {
-                using (ZipArchive zip = ZipFile.Open(path + ".zip", ZipArchiveMode.Create))
+                using (ZipArchive zip = new ZipArchive(File.Create(path + ".zip"), ZipArchiveMode.Create))
                 {
                     using (Stream entry = zip.CreateEntry(InfoEntry).Open())
                         new XmlSerializer(typeof(BackupFileAdditionalInfo)).Serialize(entry, info);

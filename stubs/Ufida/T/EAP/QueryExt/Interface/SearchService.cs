@@ -115,11 +115,19 @@ namespace Ufida.T.EAP.QueryExt.Interface
             SetCurrentSearchPlan(searchPlanInfo.Name, SearchStyle.None, searchPlanInfo, Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
         }
 
-        /// <summary>Keeps the plan with its values and makes it the user's current plan of the search.</summary>
+        /// <summary>Keeps the plan with its values and makes it the user's current plan of the search; the values given to a plan that is
+        /// not the user's own (a public one) are kept in the user's own copy of it, so that other users' plan stays as it was.</summary>
         public void SetCurrentSearchPlan(string searchName, SearchStyle style, SearchPlanInfo searchPlanInfo, object userId)
         {
             if (searchPlanInfo.Name == null)
                 searchPlanInfo.Name = searchName;
+            string user = Convert.ToString(userId);
+            if (!string.IsNullOrEmpty(user) && searchPlanInfo.UserID != user)
+            {
+                searchPlanInfo.ID = Guid.NewGuid().ToString();
+                searchPlanInfo.UserID = user;
+                searchPlanInfo.IsPublicPlan = searchPlanInfo.IsSystem = false;
+            }
             UpdateSearchPlanInfo(searchPlanInfo, false);
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("name", searchName ?? "");

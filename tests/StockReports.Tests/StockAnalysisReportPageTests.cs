@@ -109,7 +109,7 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void StockAgePutsTheReceiptsOnHandAtItsCutOffInTheirAgeBracketsAndOpensAgainOnTheColumnsItsFirstRunAdded()
+        public void StockAgePutsTheReceiptsOnHandAtItsCutOffInTheAgeBracketsItsFirstRunAddsAndOpensAgainOnThem()
         {
             // received and dispatched (voucher types as the account has them): D, valued by its movements, 5 for 50 on 2041-02-01, 3 for 36 on
             // 2041-03-10 and 2 for 20 on 2041-03-20, after the cut-off; E, valued by single receipt, 5 for 50 on 2041-02-01 of which 2 for 20 went
@@ -121,12 +121,13 @@ namespace StockReports.Tests
                 + " outamount, backvoucher) values (@p0 || '1E', @p0 || 'E', @p0, @p0 || '1', @p0 || '1E', null, '2041-02-01', 5, 0, 50, 0, 0),"
                 + " (@p0 || '4E', @p0 || 'E', @p0, @p0 || '4', @p0 || '4E', @p0 || '1E', '2041-03-05', 0, 2, 0, 20, 0)");
             string search = "&sp:RDRecord.VoucherDate=2041-03-15&sp:Inventory.Code=W" + k + "D&sp:Inventory.Code:end=W" + k + "E";
-            // the first run adds the age columns under their headers; the second runs on them
-            Search("ST_StockAgeRpt", search);
+            // the first run adds the age columns under their headers and shows them; the second runs on them
+            List<string> first = Search("ST_StockAgeRpt", search);
+            Assert.Equal(first, Search("ST_StockAgeRpt", search));
 
             // on 2041-03-15 (0-30 days, 31-60, three older brackets, all): D 3 for 36 and 5 for 50; E what is left of its receipt, 3 for 30
             Assert.Equal(new[] { "D|d|3.00|36.00|5.00|50.00|0.00|0.00|0.00|0.00|0.00|0.00|8.00|86.00", "E|e|0.00|0.00|3.00|30.00|0.00|0.00|0.00|0.00|0.00|0.00|3.00|30.00",
-                "合计||3.00|36.00|8.00|80.00|0.00|0.00|0.00|0.00|0.00|0.00|11.00|116.00" }, Search("ST_StockAgeRpt", search));
+                "合计||3.00|36.00|8.00|80.00|0.00|0.00|0.00|0.00|0.00|0.00|11.00|116.00" }, first);
         }
 
         [Fact]
@@ -147,12 +148,11 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void CapitalOccupancyRunsItsAmountAndShareDownTheRowsOnTheColumnsItsFirstRunAdded()
+        public void CapitalOccupancyRunsItsAmountAndShareDownTheRowsOnTheColumnsItsFirstRunAdds()
         {
-            // a solution its run never laid out (a new account's): the first run adds the share and running columns, the second shows them
+            // a solution its run never laid out (a new account's): the first run adds the share and running columns and shows them
             string search = "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3";
             SiteFixture.Sql("update eap_reportsolution set userdefined = null where name = 'ST_CapitalOccupancyRpt'");
-            Search("ST_CapitalOccupancyRpt", search);
 
             // at the end of period 3 A holds 110 and B 160 (its May receipt left out), of 270: A 40.74 %, B 59.26 %; the running amount and
             // share follow the order the report lists them in (its staging table keeps none): A then B (110, 270) or B then A (160, 270)

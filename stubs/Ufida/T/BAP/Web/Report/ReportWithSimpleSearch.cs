@@ -212,7 +212,10 @@ namespace Ufida.T.BAP.Web.Report
                 UrlString = ToQueryString(Context.QueryString), ReportSearchType = searchType, FilterContext = GetFilterContext(), UserDefinedInfo = GetUserDefinedInfo()
             };
             if (Context.CtxState["CanShowReportData"])
+            {
                 QueryResult = factory.Execute(query);
+                ReadColumnsTheRunLaidOut();
+            }
             AddAndSetReportParameterDefine();
             AddDelegateMethodToReportHelper();
             InitReportControl();
@@ -224,6 +227,22 @@ namespace Ufida.T.BAP.Web.Report
                 Context.ReportService.EditReportSolution(Context.ReportSolution);
             if (Session != null)
                 Session[GetType().FullName] = this;
+        }
+
+        /// <summary>A report whose run lays out its solution's columns anew (stock age's brackets, capital occupancy's periods) shows the
+        /// columns as the run left them; those it kept keep what the page set on them.</summary>
+        private void ReadColumnsTheRunLaidOut()
+        {
+            List<Ufida.T.EAP.ReportModel.ReportTableColumnInfo> stored = Ufida.T.EAP.ReportModel.TReportControler.GetReportSolutionFromName(Context.ReportName, Context.UserID).Columns;
+            var shown = new Dictionary<string, Ufida.T.EAP.ReportModel.ReportTableColumnInfo>();
+            foreach (Ufida.T.EAP.ReportModel.ReportTableColumnInfo column in Context.ReportSolution.Columns)
+                if (column.id != null)
+                    shown[column.id] = column;
+            if (stored.Count == 0 || stored.Count == shown.Count && stored.TrueForAll(c => shown.ContainsKey(c.id)))
+                return;
+            List<Ufida.T.EAP.ReportModel.ReportTableColumnInfo> columns = stored.ConvertAll(c => shown.ContainsKey(c.id) ? shown[c.id] : c);
+            columns.AddRange(Context.ReportSolution.Columns.FindAll(c => c.id == null));
+            Context.ReportSolution.Columns = columns;
         }
 
         private static string ToQueryString(System.Collections.Specialized.NameValueCollection values)

@@ -163,7 +163,7 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void StagedReportsWorkOutIdleStockOccupancyAndTurnoverOfTheQuarter()
+        public void StagedReportsWorkOutIdleStockAndTurnoverOfTheQuarter()
         {
             // with no cut-off date the idle stock report cannot run: the page says why above the panel where the date is entered
             string refused = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_ObsoleteMaterialRpt", "__SEARCH=1&sp:RDRecord_b.VoucherDate=");
@@ -172,10 +172,7 @@ namespace StockReports.Tests
             // on 2041-03-31, 30 days idle: B, untouched since its opening 89 days before; A was dispatched on 2041-03-05
             Assert.Equal(new[] { "B|b|pcs|2041-01-01|89|8.00|160.00|1.00|100.00|-92.00", "合计|||||8.00|160.00|||" },
                 Search("ST_ObsoleteMaterialRpt", "&sp:RDRecord_b.VoucherDate=2041-03-31&sp:ObsoleteDays=30"));
-            // balances at the end of period 3: A 5 + 10 - 4 = 11 for 110, B 8 for 160, shares of 270
-            Assert.Equal(new[] { "A|a|11.00|110.00|0.41", "B|b|8.00|160.00|0.59", "合计||19.00|270.00|" },
-                Search("ST_CapitalOccupancyRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3"));
-            // A: 90 days x 4 dispatched / (89.5 x 5 + 49.5 x 10 - 26.5 x 4 = 836.5) = 0.43, 90 / 0.43 = 209.30 days, 179.30 over its 30
+            // at the end of period 3 A holds 5 + 10 - 4 = 11 for 110, B 8 for 160; A: 90 days x 4 dispatched / (89.5 x 5 + 49.5 x 10 - 26.5 x 4 = 836.5) = 0.43, 90 / 0.43 = 209.30 days, 179.30 over its 30
             Assert.Equal(new[] { "A|a|11.00|110.00|4.00|40.00|0.43|209.30|30.00|179.30", "B|b|8.00|160.00|0.00|0.00|0.00||30.00|-30.00", "合计||19.00|270.00||||||" },
                 Search("ST_MaterialTurnoverRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3"));
         }

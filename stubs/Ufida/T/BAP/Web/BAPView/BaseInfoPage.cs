@@ -38,12 +38,12 @@ namespace Ufida.T.BAP.Web.BAPView
             {
                 Response.StatusCode = 404;
                 Response.Write("No view of the page " + page + " is named for the menu " + HttpUtility.HtmlEncode(Request.QueryString["mId"]));
-                Response.End();
+                Context.ApplicationInstance.CompleteRequest();
             }
             else if (typeof(IHttpHandler).IsAssignableFrom(controller))
             {
                 Server.Execute((IHttpHandler)Activator.CreateInstance(controller), Response.Output, true);
-                Response.End();
+                Context.ApplicationInstance.CompleteRequest();
             }
             else
             {
@@ -63,11 +63,16 @@ namespace Ufida.T.BAP.Web.BAPView
         protected override void OnPreRenderComplete(EventArgs e)
         {
             base.OnPreRenderComplete(e);
-            search.Show();
+            if (search != null)
+                search.Show();
         }
 
         protected override void Render(HtmlTextWriter writer)
         {
+            // the page's answer is written already (no view of the page, or the controller ran as its own page): ended without aborting
+            // the thread, which Mono's server does not always recover from
+            if (search == null)
+                return;
             var panel = (Ufida.T.EAP.SearchControl.SimpleSearchControl)search.SearchControl;
             Write(writer, search.GetType(), search.JsFiles, "", new Dictionary<string, object>
             {

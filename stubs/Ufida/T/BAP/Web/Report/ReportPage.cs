@@ -40,7 +40,10 @@ namespace Ufida.T.BAP.Web.Report
             {
                 Response.StatusCode = 404;
                 Response.Write("No report is named " + Encode(reportName));
-                Response.End();
+                Response.Flush();
+                Response.SuppressContent = true;
+                Context.ApplicationInstance.CompleteRequest();
+                return;
             }
             Type controllerType = ReportClasses.Find(reportName, t => typeof(ReportWithSimpleSearch).IsAssignableFrom(t)) ?? typeof(ReportBasic);
             Controller = (ReportWithSimpleSearch)Activator.CreateInstance(controllerType, true);

@@ -1,7 +1,8 @@
 // Stand-in implementation of the platform's reference-data service (Ufida.T.EAP.Interface.IRefSetService) over the references the
 // IDE's reference card keeps (eap_refset): a reference's data is the table of its entity (the entity of CategoryDataID, else the
 // one its key names: "Ref" + entity name, eap_dto.tablename), shown in the columns of its column set; its trees are the rows of
-// the tree entities (CategoryTree) or, for a reference with no category, of its own entity, by their idparent.
+// the tree entities (CategoryTree), with the entity's rows under the node they are in, or, for a reference with no category, of its own
+// entity, by their idparent.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -153,10 +154,37 @@ namespace Ufida.T.EAP.Interface
             return new UFTable(nodes);
         }
 
+        /// <summary>The tree of a reference whose entity is classed by a category tree: [0] the tree's roots, [1] the nodes under them and
+        /// the entity's rows not disabled (RelationCodeField: the node a row is in, as its id&lt;tree table&gt; says), [2] and [3] the rows
+        /// of [0] and [1] that may be shown (all); Value is a row's id. A reference with no category tree: its own tree's nodes.</summary>
         public DataSet GetRefSelectTreeDataSet(string dataSourceKey, string refText, string where, bool onlyEndNode)
         {
             var set = new DataSet();
-            set.Tables.Add(GetRefSelectTreeTable(dataSourceKey, refText, where, onlyEndNode).DataTable);
+            UFTable reference = GetRefSetTableByDataSourceKey(dataSourceKey);
+            string tree = reference.Count == 0 ? "" : (reference.DataTable.Rows[0]["CategoryTree"] as string ?? "").Split(',')[0], title;
+            if (tree == "")
+            {
+                set.Tables.Add(GetRefSelectTreeTable(dataSourceKey, refText, where, onlyEndNode).DataTable);
+                return set;
+            }
+            string entity = EntityOf(dataSourceKey, null), table = TableOf(entity, out title), treeTable = TableOf(tree, out title);
+            DataTable nodes = Nodes(tree, null, out title), roots = nodes.Clone(), under = nodes.Clone();
+            under.TableName = entity;
+            under.Columns.Add("RelationCodeField");
+            foreach (DataRow node in nodes.Rows)
+            {
+                node["Value"] = node["ID"];
+                node["IsEndNode"] = "0";
+                (node["IdParent"].ToString() == "" ? roots : under).ImportRow(node);
+            }
+            string pointer = "id" + treeTable.Substring(treeTable.IndexOf('_') + 1);
+            foreach (DataRow row in DBSessionFactory.getDBSession().findDataTable("select id, code, name, " + pointer + " from " + table
+                + (ColumnsOf(table).Contains("disabled") ? " where coalesce(disabled, 0) = 0" : "") + " order by code").Rows)
+                under.Rows.Add(row["id"], row["id"], row["name"], row["code"], null, "1", row[pointer]);
+            DataTable shownRoots = roots.Copy(), shownUnder = under.Copy();
+            shownRoots.TableName += "Shown";
+            shownUnder.TableName += "Shown";
+            set.Tables.AddRange(new[] { roots, under, shownRoots, shownUnder });
             return set;
         }
 

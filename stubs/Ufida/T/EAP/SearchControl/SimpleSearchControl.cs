@@ -15,7 +15,7 @@ namespace Ufida.T.EAP.SearchControl
 
         public event EventHandler PreRenderFilterControl;
 
-        /// <summary>On a postback the values posted from the plan's editors go into its items (a check box not posted is off), and
+        /// <summary>On a postback the values posted from the plan's editors (a range's end from its end editor) go into its items (a check box not posted is off), and
         /// the filter is made again from them.</summary>
         protected override void OnLoad(EventArgs e)
         {
@@ -31,6 +31,9 @@ namespace Ufida.T.EAP.SearchControl
                     item.BeginValue = value == null ? "0" : "1";
                 else if (value != null)
                     item.BeginValue = item.BeginText = value;
+                string end = Page.Request.Form[prefix + item.SearchItem.FieldName + "_End"];
+                if (end != null)
+                    item.EndValue = item.EndText = end;
             }
             var service = (Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService));
             SearchPlanSQLWhere = "1=1" + service.GetSearchPlanSQLWhere(SearchPlan);

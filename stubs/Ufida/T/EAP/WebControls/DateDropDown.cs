@@ -17,6 +17,7 @@ namespace Ufida.T.EAP.WebControls
         {
             base.AddAttributesToRender(writer);
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "text");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Value.HasValue ? Value.Value.ToString("yyyy-MM-dd") : "");
         }
     }

@@ -18,7 +18,7 @@ namespace Formula.Tests
     {
         const string Monthly = "10a00000-0000-0000-0000-000000000002", Empty = "10a00000-0000-0000-0000-000000000003";
         const string Page = "FormReport_ReportPage,App_Web_reportpage", List = "FormReport_Default,App_Web_formreport_default";
-        const string Import = "Ufida.T.EAP.FormReport.UI.FormReport_Import,Ufida.T.EAP.FormReport.UI";
+        const string Import = "Ufida.T.EAP.FormReport.UI.FormReport_Import,Ufida.T.EAP.FormReport.UI", Hander = "FormReport_SearchCreate_Step2_Hander,App_Web_searchcreate_step2_hander";
         const string Cells = "<formulas><sheet><formula type=\"calc\"><cell row=\"2\" col=\"2\" formulatext='QM(\"5301\",,年,月)'/>"
             + "<cell row=\"3\" col=\"2\" formulatext='QM(\"530101\",,年,月)+QM(\"5302\",,年,月)'/><cell row=\"4\" col=\"2\" formulatext='FS(\"5301\",,年,月)*2'/></formula>"
             + "<formula type=\"date\"><cell row=\"1\" col=\"3\" formulatext=\"TYEAR()\"/></formula></sheet></formulas>";
@@ -187,10 +187,19 @@ namespace Formula.Tests
             Assert.Contains("\\\"v\\\":\\\"762\\\"", browser.Text("FormReport/SearchCreate_Step2_Hander.aspx?action=queryCreate&KeyYear=2025&KeyMonth=3&taskId=t10&infoId=" + one + "," + two));
             Assert.Equal("FR_DESIGN", Value("select functiontag from eap_usefunctionlog where userid = @p0", IdA));
             string report = Value("select reportid from eap_reportbasic where templateid = @p0", one);
-            const string Hander = "FormReport_SearchCreate_Step2_Hander,App_Web_searchcreate_step2_hander";
             Assert.Equal("true", Ajax(Hander, "ExistReport", new { reportId = report, currentOperate = "Report" }));
             Assert.Equal("true", Ajax(Hander, "HasCheck", new { reportId = report }));
             Assert.Equal("\"B2 exceeds B3\\r\\n\"", Ajax(Hander, "CheckReport", new { reportId = report }));
+        }
+
+        [Fact]
+        public void TheAdministratorMayEditATemplateAndAUserWithoutTheRightMayNot()
+        {
+            var design = new { templateId = Template("Exit", Cells), reportId = "", operateType = "Design" };
+            Assert.Equal("true", Ajax(Hander, "HasExitRight", design));
+            var bob = new Browser();
+            Assert.True(bob.SignIn(UserB, Password, "2025-03-15"));
+            Assert.Equal("false", bob.Text("ajaxpro/" + Hander + ".ashx", JObject.FromObject(design).ToString(), "HasExitRight"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Site.Tests;
 using Ufida.T.EAP.Dal;
@@ -14,14 +15,20 @@ namespace Pages3.Tests
         [Fact]
         public void SystemItemsAreListedAndFieldsMarkedMustPrint()
         {
-            SiteFixture.Sql("delete from eap_printsysparameter; insert into eap_printsysparameter values ('voucher', 1, 'MakerName', 'Maker'), ('voucher', 2, 'PrintDate', 'Date');"
-                + " delete from eap_printdesignfield where vouchername = 'TSTVoucher'");
+            SiteFixture.Sql("delete from eap_printdesignfield where vouchername = 'TSTVoucher'");
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            JArray nodes = JArray.Parse(browser.Text(Page, "{\"nodeValue\":\"sysRootNode\",\"voucherName\":\"TSTVoucher\",\"templetaID\":\"\",\"printDirType\":\"0\",\"isSys\":false}", "LoadTreeNodes"));
-            Assert.Equal("Maker", (string)nodes[0]["Text"]);
-            Assert.Equal("PrintDate", (string)nodes[1]["Value"]);
+            // the shipped system items: a voucher's template prints the user and the print count; a report's calls the user the maker,
+            // has no print count and prints its name with no title
+            string items = "{\"nodeValue\":\"sysRootNode\",\"voucherName\":\"TSTVoucher\",\"templetaID\":\"\",\"printDirType\":\"KIND\",\"isSys\":false}";
+            JArray nodes = JArray.Parse(browser.Text(Page, items.Replace("KIND", "0"), "LoadTreeNodes"));
+            Assert.Equal("PrintUser", (string)nodes[0]["Value"]);
+            Assert.Equal("PrintCount", (string)nodes[5]["Value"]);
+            JArray report = JArray.Parse(browser.Text(Page, items.Replace("KIND", "1"), "LoadTreeNodes"));
+            Assert.Equal("制单人", (string)report[0]["Text"]);
+            Assert.DoesNotContain(report, n => (string)n["Value"] == "PrintCount");
+            Assert.Equal("1", (string)report.Single(n => (string)n["Value"] == "ReportName")["Attributes"]["notitle"]);
 
             Assert.Equal("1", browser.Text(Page, "{\"printDirName\":\"TSTVoucher\",\"fieldName\":\"Code:String\",\"mustShowCode\":1}", "setMustShow"));
             const string mustShow = "select mustshow from eap_printdesignfield where vouchername = 'TSTVoucher' and fieldname = 'Code'";

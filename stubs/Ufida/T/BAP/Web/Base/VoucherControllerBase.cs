@@ -2,7 +2,8 @@
 // service, the steps the host runs (Init, InitTemplateInfo, CollectControls, InitStaticVoucherTemplate, InitCulture, ImportJsFile,
 // RegisterClientEvent, the Set*State steps), the client script it renders, and the ajax actions ("<Action>Action" methods marked
 // [AjaxAction], else ExecuteAjaxAction) the page's script sends. Execute runs the steps over the view's controls, with the voucher
-// template its view set names, and puts the scripts on the view; the platform's own card model is absent.
+// template its view set names, and puts the scripts on the view, with the controller's ajaxpro proxy and, for a controller that is an
+// ITree, the tree the view shows beside the card; the platform's own card model is absent.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -59,15 +60,20 @@ namespace Ufida.T.BAP.Web.Base
             return System.Web.HttpContext.Current == null ? null : System.Web.HttpContext.Current.Request.QueryString[name];
         }
 
-        /// <summary>Runs the ajax action: the page's "[AjaxAction] <action>Action(AjaxActionContext)" method, else ExecuteAjaxAction.</summary>
-        protected ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
+        /// <summary>Runs the ajax action the page's script sends: the page's "[AjaxAction] <action>Action(AjaxActionContext)" method, else
+        /// ExecuteAjaxAction. The answer is what the action set, else the DTO the card shows.</summary>
+        [AjaxPro.AjaxMethod]
+        public ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
         {
+            Action = action;
             var ctx = new AjaxActionContext { RequestData = data ?? new Dictionary<string, object>() };
             MethodInfo method = GetType().GetMethod(action + "Action", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (method != null && method.IsDefined(typeof(AjaxActionAttribute), true))
                 method.Invoke(this, new object[] { ctx });
             else
                 ExecuteAjaxAction(ctx);
+            if (ctx.ResponseData.Data == null)
+                ctx.ResponseData.Data = DTO;
             return ctx.ResponseData;
         }
 
@@ -90,13 +96,20 @@ namespace Ufida.T.BAP.Web.Base
             SetVoucherState();
             SetVoucherControlState();
             SetToolbarState();
+            AjaxPro.Utility.RegisterTypeForAjax(GetType(), context.View);
             foreach (string file in JsFiles)
                 context.View.ClientScript.RegisterClientScriptInclude(file, Ufida.T.BAP.Web.Util.UrlInfo.GetRelationPath() + file);
             context.View.ClientScript.RegisterStartupScript(GetType(), "controller", string.Join("\n", JsRender.ToArray()), true);
+            ITree tree = this as ITree;
+            if (tree != null && tree.Visible)
+                (context.View.Form ?? (Control)context.View).Controls.AddAt(0, new LiteralControl(TreeAction.Draw(tree)));
         }
 
+        /// <summary>The actions of the page's tree, for a controller that is an ITree (TreeAction).</summary>
         protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
         {
+            if (this is ITree)
+                TreeAction.Run((ITree)this, Action, ctx);
         }
 
         protected virtual void SetRegisterClientObjectParam(Dictionary<string, string> param)

@@ -123,25 +123,8 @@ namespace Ufida.T.BAP.Web.BaseInfo
         /// "level"), "DeleteTreeNode" and "TreeNodeClick" (the controller's AjaxClickEvent with the request data).</summary>
         protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
         {
-            Ufida.T.BAP.Web.Base.ITree tree = this as Ufida.T.BAP.Web.Base.ITree;
-            if (tree == null)
-                return;
-            Dictionary<string, object> data = ctx.RequestData;
-            if (Action == "GetTreeData")
-                ctx.ResponseData.Data = tree.GetData(data.ContainsKey("value") ? data["value"] : "root", data.ContainsKey("level") ? Convert.ToInt32(data["level"]) : 0);
-            else if (Action == "DeleteTreeNode")
-                tree.Delete(data["value"], data.ContainsKey("level") ? Convert.ToInt32(data["level"]) : 0);
-            else if (Action == "TreeNodeClick")
-            {
-                try
-                {
-                    ctx.ResponseData = (ResponseData)GetType().GetMethod("AjaxClickEvent", new[] { typeof(Dictionary<string, object>) }).Invoke(this, new object[] { data });
-                }
-                catch (System.Reflection.TargetInvocationException e)
-                {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                }
-            }
+            if (this is Ufida.T.BAP.Web.Base.ITree)
+                Ufida.T.BAP.Web.Base.TreeAction.Run((Ufida.T.BAP.Web.Base.ITree)this, Action, ctx);
         }
 
         /// <summary>The ajax call of the page's script: sets Action and the request data (a posted "dto" becomes the TDTO), runs

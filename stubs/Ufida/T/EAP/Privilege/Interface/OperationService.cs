@@ -1,5 +1,7 @@
 // Stand-in for the platform's operation service (implements Ufida.T.EAP.Privilege.Interface.IOperationService): a menu's buttons at a
-// position are the rows of eap_menuoperation (menucode, position, id, parentid, operationname, title, visibility, sortno).
+// position are the rows of eap_menuoperation (menucode, position, id, parentid, operationname, title, visibility, sortno); the signed-in
+// user (Session["UserInfo"]) is given those he has the right of, as the menus: an administrator all, another user those of his rows in
+// eap_functionauth (user, menu code, operation).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,15 +23,17 @@ namespace Ufida.T.EAP.Privilege.Interface
                 + " visibility as \"Visibility\" from eap_menuoperation where menucode = @code and position = @position order by sortno"));
         }
 
-        /// <summary>The visible buttons, each with its visible sub-buttons.</summary>
+        /// <summary>The visible buttons the signed-in user has the right of, each with its sub-buttons of that kind.</summary>
         public IList GetButtons(string menuCode, int position)
         {
             var buttons = new List<ToolButtonInfo>();
             var byId = new Dictionary<string, ToolButtonInfo>();
             DataTable rows = GetOperation(menuCode, position).DataTable;
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.BAP.Base.BusinessContext.Current.UserInfo;
+            var rights = new HoldFunctionAuthService();
             foreach (DataRow row in rows.Rows)
             {
-                if (Convert.ToInt32(row["Visibility"]) == 0)
+                if (Convert.ToInt32(row["Visibility"]) == 0 || user == null || !user.IsAdmin && !rights.IsHasAuth(user.UserID, menuCode, Convert.ToString(row["OperationName"])))
                     continue;
                 var button = new ToolButtonInfo();
                 button.SetData(row);

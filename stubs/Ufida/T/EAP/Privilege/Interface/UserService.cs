@@ -107,12 +107,12 @@ namespace Ufida.T.EAP.Privilege.Interface
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@id", id.ToString());
-            DataTable rows = session.findDataTable("select id, name, personname, isstop, idmarketingorgan from eap_user where lower(id) = lower(@id)");
+            DataTable rows = session.findDataTable("select id, name, personname, password, isstop, idmarketingorgan from eap_user where lower(id) = lower(@id)");
             if (rows.Rows.Count == 0)
                 return null;
             DataRow row = rows.Rows[0];
             var found = new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["personname"] as string, PersionName = row["personname"] as string,
-                IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
+                Password = row["password"] as string, IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
             MarketingOrgan(found, row["idmarketingorgan"]);
             return found;
         }

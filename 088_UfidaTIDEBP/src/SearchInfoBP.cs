@@ -115,6 +115,9 @@ namespace Ufida.T.IDE.BP
                     break;
             }
 
+            // An item posted without its control row gets a new one, of the item's control type.
+            while (dto.SearchItemCtrlInfoAAs.Count < dto.SearchItemAAs.Count)
+                dto.SearchItemCtrlInfoAAs.Add(new SearchItemCtrlInfoAA { ID = Guid.NewGuid(), ControlType = dto.SearchItemAAs[dto.SearchItemCtrlInfoAAs.Count].ControlType });
             // Prefix styles are recomputed only for a new scheme or when the first control row is
             // marked modified. Because || stops at the first true test, index 0 is read only when
             // the scheme is not new, and it then needs at least one control row.
@@ -141,9 +144,7 @@ namespace Ufida.T.IDE.BP
                     }       
                 }
             }
-            // Items and control rows are paired by position: item i belongs to control row i. Both
-            // lists must have the same length and order, or the indexing throws or links the wrong
-            // pair.
+            // Items and control rows are paired by position: item i belongs to control row i.
             int count = 0;
             foreach (SearchItemAA item in dto.SearchItemAAs)
             {

@@ -133,9 +133,8 @@ namespace Ufida.T.IDE.LANVAVIA
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
             ISearchInfoService svc = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(ISearchInfoService)) as ISearchInfoService;
-            // An empty parent selects the top level of the tree. Selecting null for idParent makes
-            // every node look like a top-level one.
-            Ufida.T.EAP.Data.UFTable dt = svc.FindTableByParent("ID,Name,title,EndGrade,null as idParent", value.ToString() == "root" ? "" : value.ToString());
+            // An empty parent selects the top level of the tree.
+            Ufida.T.EAP.Data.UFTable dt = svc.FindTableByParent("ID,Name,title,EndGrade", value.ToString() == "root" ? "" : value.ToString());
             IList<TreeNodeInfo> lst = new List<TreeNodeInfo>();
             if (dt != null && dt.Count > 0)
             {

@@ -167,20 +167,6 @@ public class IdeTests
     public void WizardMakesAnArchiveEntityFromTheTemplate()
     {
         var entities = (IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService));
-        const string template = "E11A4862-66FD-40B3-9554-DC60066E85CC"; // the blank archive the wizard copies
-        if (entities.FindById(template) == null)
-        {
-            var packages = (IDTOPackageService)ServiceFactory.getService(typeof(IDTOPackageService));
-            DTOPackageDTO package = packages.GetInstance(null);
-            package.Name = "IdeTemplates" + run;
-            package.Title = "模板" + run;
-            package.Ns = "Ufida.T.Ide.Templates";
-            packages.Create(package);
-            DTOObjDTO blank = Entity(entities, "IdeArchTemplate");
-            blank.ID = template;
-            blank.IDPackage = package.ID;
-            entities.Create(blank);
-        }
         var pc = new ParamContext
         {
             MenuType = new Ufida.T.EAP.Domains.EnumItem { Id = "01654e9d-e169-4172-96f6-d8516e245084", Code = "1" },
@@ -220,16 +206,6 @@ public class IdeTests
     public void ToolbarsOfAnArchiveAreClonedFromTheTemplates()
     {
         var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
-        foreach (string template in new[] { "baseInfoCardView", "baseInfoListView" })
-        {
-            if (mains.FindList("", "code='" + template + "'").Count > 0)
-                continue;
-            BusOperationMainDTO main = mains.GetInstance(null);
-            main.Code = template;
-            main.ViewType = new Ufida.T.EAP.Domains.EnumItem { Id = template };
-            main.BusOperationDTOs.Add(new BusOperationDTO { Name = "保存" });
-            mains.Create(main);
-        }
         var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
         MenuInfoDTO menu = menus.GetInstance(null);
         menu.Code = "B" + run;

@@ -40,6 +40,15 @@ public class DesignerCardTests
     }
 
     [Fact]
+    public void VoucherCardOffersAnEntitysPropertiesAsTextBoxColumnsOfTheirFieldTypes()
+    {
+        TableColumnInfo code = new VoucherEditController().GetTableColumns("E11A4862-66FD-40B3-9554-DC60066E85CC") // the blank archive
+            .Cast<TableColumnInfo>().Single(c => c.Name == "Code");
+        Assert.Equal("文本框", code.ColumnTypeEnu.Name);
+        Assert.Equal("String", code.FieldTypeEnu.Code);
+    }
+
+    [Fact]
     public void PrivilegeTreeHoldsAMenusRightsThatTheListShows()
     {
         var tree = (MenuTreeDTO)ReportCardTests.Post(new PrivilegeTreeEditController(), "New", new { NodeValue = "root" }).Data;

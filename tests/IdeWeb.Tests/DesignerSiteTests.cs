@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Site.Tests;
 using Xunit;
@@ -45,6 +46,72 @@ public class DesignerSiteTests
         string list = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList");
         Assert.Contains("\"name\":\"IdeSiteRpt" + run + "\",\"title\":\"站点报表" + run + "\"", list);
         Assert.Matches("W" + run + @"\s*</td>\s*<td[^>]*>\s*站点行", browser.Text("BAPView/ReportBasic.aspx?ReportName=IdeSiteRpt" + run));
+    }
+
+    [Fact]
+    public void EntityCardPageShowsTheShippedLayoutOfTheEntityAndItsProperties()
+    {
+        string page = browser.Text("BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE01&pId=baseInfoCard&NodeValue=IdeTemplates");
+        Assert.Contains("\"ClientObject\":\"Ufida.T.IDE.Client.DTOObjEdit\"", page);
+        Assert.Contains("<title>实体</title>", page); // the shipped layout, whose grid the card sets up
+    }
+
+    [Fact]
+    public void QuerySchemeCardSavesTheItemsItIsGivenEachWithItsControlRow()
+    {
+        JToken dto = NewScheme("SI" + run);
+        dto["SearchItemAAs"] = new JArray(JObject.FromObject(new { FieldName = "Code", FieldTitle = "编码", ControlType = "TextBox" }));
+        string id = (string)Action("SearchInfoEditController", "Save", new { dto })["Data"]["ID"];
+
+        JToken back = Action("SearchInfoEditController", "Load", new { ID = id })["Data"];
+        Assert.Equal("编码", (string)back["SearchItemAAs"].Single()["FieldTitle"]);
+        Assert.Equal("TextBox", (string)back["SearchItemCtrlInfoAAs"].Single()["ControlType"]);
+        Assert.Equal((string)back["SearchItemAAs"][0]["ID"], (string)back["SearchItemCtrlInfoAAs"][0]["ItemId"]);
+    }
+
+    [Fact]
+    public void QueryItemCardTakesTheDefaultsOfItsControlTypesTemplate()
+    {
+        string scheme = (string)Action("SearchInfoEditController", "Save", new { dto = NewScheme("SQ" + run) })["Data"]["ID"];
+        JToken item = Action("SearchItemEditController", "New", new { NodeValue = scheme })["Data"];
+        item["FieldName"] = "Partner.ID";
+        item["FieldTitle"] = "往来单位";
+        item["ControlType"] = "MultiRefTextBox";
+        item["SearchId"] = scheme;
+        JToken saved = Action("SearchItemEditController", "Save", new { dto = item })["Data"];
+        Assert.Equal("DropDownGrid", (string)saved["DropDownStyle"]);
+        Assert.True((bool)saved["PropTitleCanChange"]);
+        Assert.Equal("Partner.ID", (string)Action("SearchInfoEditController", "Load", new { ID = scheme })["Data"]["SearchItemAAs"].Single()["FieldName"]);
+    }
+
+    [Fact]
+    public void QuerySchemeListPageShowsTheCategoryTreeAndTheSchemesOfACategory()
+    {
+        Action("SearchInfoEditController", "Save", new { dto = NewScheme("SL" + run) });
+        string page = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE06&pId=baseInfoList");
+        Assert.Contains("\"Text\":\"单据\",\"Value\":\"2\",\"IsLeaf\":true", page);
+        JToken rows = Action("SearchInfoListController", "TreeNodeClick", new { NodeValue = "1", PageIndex = 1, PageSize = 1000 })["Data"]["DataTable"];
+        Assert.Contains(rows, r => (string)r["name"] == "SL" + run);
+    }
+
+    [Fact]
+    public void RightsListPageShowsThePrivilegeTreesAsBranches()
+    {
+        JToken tree = Action("PrivilegeTreeEditController", "New", new { NodeValue = "root" })["Data"];
+        tree["Code"] = "RT" + run;
+        tree["Name"] = tree["Title"] = "权限页" + run;
+        Action("PrivilegeTreeEditController", "Save", new { dto = tree });
+        string page = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE10&pId=baseInfoList");
+        Assert.Contains("\"Text\":\"权限页" + run + "\",\"Value\":\"" + (string)tree["ID"] + "\",\"IsLeaf\":false", page);
+    }
+
+    /// <summary>A new query scheme of the card, named and titled.</summary>
+    internal JToken NewScheme(string name)
+    {
+        JToken dto = Action("SearchInfoEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Name"] = dto["Code"] = name;
+        dto["Title"] = "查询" + name;
+        return dto;
     }
 
     [Fact]

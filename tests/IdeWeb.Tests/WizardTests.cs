@@ -62,22 +62,65 @@ public class WizardTests
     }
 
     [Fact]
-    public void DeletingTheMetadataOfANewArchiveRemovesItsMenuViewSetsAndEntity()
+    public void DeletingTheMetadataOfANewArchiveRemovesItsMenuViewSetsToolbarsAndEntity()
     {
         MenuInfoDTO dto = NewFunction("D" + run, "1", "IdeWizDel" + run);
         dto.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
         ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
         var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
         var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
+        var toolbars = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
         string menuId = ((MenuInfoDTO)menus.FindList("", "code='D" + run + "'")[0]).ID.ToString();
         Assert.NotEmpty(views.FindList("", "idmenu='" + menuId + "'"));
+        Assert.Equal(2, toolbars.FindList("", "idmenu='" + menuId + "'").Count); // the card's and the list's, from the templates
 
         var choice = (CreateNewDTO)ReportCardTests.Post(new DeleteMetaDataEditController(), "Load", new { menuCode = "D" + run }).Data;
         ReportCardTests.Post(new DeleteMetaDataEditController(), "DeleteMD", new { dto = choice });
 
         Assert.Empty(menus.FindList("", "code='D" + run + "'"));
         Assert.Empty(views.FindList("", "idmenu='" + menuId + "'"));
+        Assert.Empty(toolbars.FindList("", "idmenu='" + menuId + "'"));
         Assert.Null(((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizDel" + run + "DTO"));
+    }
+
+    [Fact]
+    public void NewTreeArchivesParentIsItsOwnEntityAndItsArchiveTypeIsReadBackFromItsLayout()
+    {
+        MenuInfoDTO dto = NewFunction("L" + run, "1", "IdeWizTree" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "ArchType2");
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+
+        Ufida.T.EAP.Domains.DTOInfo tree = Dict.getDtoByName("IdeWizTree" + run + "DTO");
+        Assert.Contains(Dict.getRelations(tree), r => r.IdFromDto == tree.Id && r.IdToDto == tree.Id);
+        Assert.Equal("树形档案", new CreateNewEditController().GetArchtypeEnumItemByVoucherId(VoucherOf("L" + run).ID.ToString()).Name);
+    }
+
+    [Fact]
+    public void NewLeftTreeArchiveMakesItsClassTreeWithAMenuOfItsOwnAndPointsAtIt()
+    {
+        MenuInfoDTO dto = NewFunction("T" + run, "1", "IdeWizList" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
+        dto.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
+        dto.SetDynamicFieldValue("lefttreeentitycode", "IdeWizClass" + run);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+
+        Ufida.T.EAP.Domains.DTOInfo list = Dict.getDtoByName("IdeWizList" + run + "DTO"), tree = Dict.getDtoByName("IdeWizClass" + run);
+        Assert.Contains(Dict.getRelations(list), r => r.IdFromDto == list.Id && r.IdToDto == tree.Id);
+        Assert.Contains(Dict.getRelations(tree), r => r.IdFromDto == tree.Id && r.IdToDto == tree.Id);
+        Assert.Equal("IdeWizClass" + run, VoucherOf("T" + run + "Class").DtoName);
+    }
+
+    private static Ufida.T.EAP.Interface.IDTODictService Dict
+    {
+        get { return (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService)); }
+    }
+
+    /// <summary>The voucher layout of that name.</summary>
+    private static Ufida.T.EAP.SystemObject.VoucherInfo VoucherOf(string name)
+    {
+        int count = 0;
+        return (Ufida.T.EAP.SystemObject.VoucherInfo)((IVoucherService)ServiceFactory.getService(typeof(IVoucherService)))
+            .FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='" + name + "'", 0);
     }
 
     [Fact]

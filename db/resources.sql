@@ -3,7 +3,7 @@
 insert into eap_resource (module, key, value) values
 ('AA', 'AA11119', '未启用的自由项不能设为必输项'),
 ('AA', 'AA_Account_SrcNoChild', '源科目{0}没有下级科目'),
-('AA', 'AA_Account_TargetNotEnd', '目标科目{0}不是末级科目'),
+('AA', 'AA_Account_TargetNotEnd', '目标科目不是末级科目'),
 ('AA', 'AA_BatchUpdate_ErrorListTitle', '未更新的记录：'),
 ('AA', 'AA_BatchUpdate_NoData', '没有符合条件的记录'),
 ('AA', 'AA_BatchUpdate_NotSelectData', '请先选择要更新的记录'),
@@ -203,7 +203,7 @@ insert into eap_resource (module, key, value) values
 ('Privilege', 'EmailNotValid', '电子邮件格式不正确'),
 ('Privilege', 'Error001', '没有操作权限'),
 ('Privilege', 'Error004', '用户不存在'),
-('Privilege', 'Error005', '角色不存在'),
+('Privilege', 'Error005', '该用户还有未处理的工作流任务'),
 ('Privilege', 'Error008', '备注不能超过{0}个字符'),
 ('Privilege', 'Error009', '用户名不能为空'),
 ('Privilege', 'Error010', '姓名不能为空'),

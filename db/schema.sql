@@ -157,15 +157,17 @@ create table if not exists re_poskey (
 
 -- Voucher templates and their parts (the voucher DTOs VoucherInfo, TabInfo, LabelControlInfo, WebControlInfo, TableInfo,
 -- TableColumnInfo of the voucher service and the IDE's VoucherBP; VoucherHelper reads them, 087's ExportTableDataToSQL scripts them).
--- Tables of the first, int-keyed shape (with a vouchername column) are replaced.
+-- Tables of the first, int-keyed shape are replaced.
 do $$ begin
-  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'vouchername') then
+  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'id' and data_type = 'integer') then
     drop table eap_voucher, eap_vouchertab, eap_vouchercontrols, eap_voucherwebcontrols, eap_vouchertable, eap_vouchertablecolumn, eap_vouchertablecolumngroup;
   end if;
 end $$;
 create table if not exists eap_voucher (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200), dtoname varchar(100),
   voucherstyle int, colcount int, tflag int, isallowudi smallint, isallowudiformultitabs smallint, showfoot smallint, onrefchanged varchar(500),
   onrefclick varchar(500), onrefclicked varchar(500), onvaluechange varchar(500), dynpropertystring text);
+-- the template's name under the column that 087's ExportReportSQL selects by, whoever writes the row
+alter table eap_voucher add column if not exists vouchername varchar(100) generated always as (name) stored;
 create table if not exists eap_vouchertab (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100), title varchar(200),
   originaltitle varchar(200), visible smallint default 1, enable smallint default 1, foottab smallint default 0, autoredeploy smallint, isallowudi smallint);
 create table if not exists eap_vouchercontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), labelid varchar(36),

@@ -319,38 +319,25 @@ namespace Ufida.T.SM.MessageCenter.UI
                     throw new SessionException();
                 }
             }
-            SMSTemplateDTO dto = null;
             string id = Request.QueryString["idSMS"];
-            // Lookup order is: template already in the session for this user, then the stored
-            // template by idSMS, then the template for the message object. The session copy
-            // therefore takes priority over the database.
-            if (Session[userInfo.UserID + "_SMSTemplateDTO"] != null)
+            string messageRule = Request.QueryString["messageRule"];
+            // For alert rules MessageObject is an enum item id, and templates are stored under
+            // that item's Code.
+            string templateObject = messageRule.Equals("AlertMessageSetting", StringComparison.OrdinalIgnoreCase)
+                ? enumService.getEnumItem(this.messageObject).Code : this.messageObject;
+            // The template in the session (the one this user last loaded, set here or handed over
+            // by the rule's page) is taken when it is this rule's: the one of idSMS, or without an
+            // idSMS the one of this message object. Otherwise the stored template is read, by
+            // idSMS, else by the message object.
+            SMSTemplateDTO dto = Session[userInfo.UserID + "_SMSTemplateDTO"] as SMSTemplateDTO;
+            if (dto == null || (string.IsNullOrEmpty(id) ? templateObject != dto.MessageObject : !id.Equals(Convert.ToString(dto.ID), StringComparison.OrdinalIgnoreCase)))
             {
-                dto = (SMSTemplateDTO)Session[userInfo.UserID + "_SMSTemplateDTO"];
-            }
-            else if (!string.IsNullOrEmpty(id))
-            {
-                dto = smsService.FindByID(id);
-            }
-            else
-            {
-                string messageRule = Request.QueryString["messageRule"];
-                // For alert rules MessageObject is an enum item id, and templates are stored under
-                // that item's Code.
-                if (messageRule.Equals("AlertMessageSetting", StringComparison.OrdinalIgnoreCase))
-                {
-                    EnumItem enumItem = enumService.getEnumItem(this.messageObject);
-                    dto = smsService.FindDtoByObject(enumItem.Code);
-                }
-                else
-                {
-                    dto = smsService.FindDtoByObject(this.messageObject);
-                }
+                dto = string.IsNullOrEmpty(id) ? smsService.FindDtoByObject(templateObject) : smsService.FindByID(id);
             }
             if (dto != null)
             {
-                // The loaded template is cached per user id, so the preview and later postbacks
-                // reuse it.
+                // The loaded template is kept per user id, so the preview, later postbacks and the
+                // rule's page reuse it.
                 Session[userInfo.UserID + "_SMSTemplateDTO"] = dto;
 
             }
@@ -782,9 +769,8 @@ namespace Ufida.T.SM.MessageCenter.UI
                         {
                             if (flagTmpPosR > 0)
                             {
-                                // The next search start adds the previous start, the match
-                                // position and the token length.
-                                flagTmpPosL = flagTmpPosL + flagTmpPosR + item.Length;
+                                // The next search starts just past the previous match.
+                                flagTmpPosL = flagTmpPosR + item.Length;
                                 if (flagTmpPosL >= str.Length - 1)
                                 {
                                     break;
@@ -988,7 +974,7 @@ namespace Ufida.T.SM.MessageCenter.UI
                         {
                             if (flagTmpPosR > 0)
                             {
-                                flagTmpPosL = flagTmpPosL + flagTmpPosR + item.Length;
+                                flagTmpPosL = flagTmpPosR + item.Length;
                                 if (flagTmpPosL >= str.Length - 1)
                                 {
                                     break;

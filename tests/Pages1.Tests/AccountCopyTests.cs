@@ -13,7 +13,7 @@ namespace Pages1.Tests
             SiteFixture.Sql("delete from aa_parentaccount where idson in (select id from aa_account where code like 'TST%'); delete from aa_account where code like 'TST%';"
                 + " insert into aa_account (id, code, name, isendnode) values (990001, 'TST1', 'Cash', 0), (990002, 'TST101', 'Bank', 0), (990003, 'TST10101', 'Branch', 1), (990004, 'TSTX', 'Target', 1)");
             foreach (string[] text in new[] { new[] { "ClientTip_Common_016", "确定" }, new[] { "ClientTip_Common_Affirmance", "确定" }, new[] { "ClientTip_Common_017", "取消" },
-                new[] { "ClientTip_Common_Cancel", "取消" }, new[] { "AA_Account_TargetNotEnd", "目标科目不是末级科目" } })
+                new[] { "ClientTip_Common_Cancel", "取消" } })
                 Pages.Resource("AA", text[0], text[1]);
             Browser browser = Pages.SignedIn();
             string form = browser.Text("AA/AccountCopy.aspx");

@@ -33,5 +33,17 @@ namespace Pages2.Tests
             Assert.Equal("1", browser.Ajax(First, "DeleteGroup", "{\"GroupID\":\"tst-role1\"}"));
             Assert.Equal("false", browser.Ajax(First, "ExistedGroupName", "{\"groupID\":\"tst-role1\"}"));
         }
+
+        [Fact]
+        public void UserChecksTellAnUnknownIdAndRefuseDeletingAUserWithOpenWorkflowTasks()
+        {
+            SiteFixture.Sql("delete from eap_wftask where id = 'tst-task'; insert into eap_wftask (id, userid, handled) values ('tst-task', @p0, 0)", SiteFixture.IdB);
+            Browser browser = Pages.SignedIn();
+
+            Assert.Equal("true", browser.Ajax(First, "CheckUserExist", "{\"userId\":\"" + SiteFixture.IdB + "\"}"));
+            Assert.Equal("false", browser.Ajax(First, "CheckUserExist", "{\"userId\":\"5e000000-0000-0000-0000-0000000000ff\"}"));
+            Assert.Equal("\"该用户还有未处理的工作流任务\"", browser.Ajax(First, "DelBeforeChecked", "{\"userId\":\"" + SiteFixture.IdB + "\"}"));
+            Assert.Equal("\"\"", browser.Ajax(First, "DelBeforeChecked", "{\"userId\":\"" + SiteFixture.IdA + "\"}"));
+        }
     }
 }

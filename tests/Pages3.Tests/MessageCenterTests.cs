@@ -23,6 +23,7 @@ namespace Pages3.Tests
             Assert.Equal("\"模板中的大括号不成对\"", Check(browser, "{[数量(表体)]"));
             Assert.Equal("\"模板中的大括号位置不正确\"", Check(browser, "{a{[数量(表体)]}}"));
             Assert.Equal("\"明细项目[数量(表体)]必须放在大括号中\"", Check(browser, "[数量(表体)]"));
+            Assert.Equal("\"明细项目[数量(表体)]必须放在大括号中\"", Check(browser, "{[数量(表体)]}{[数量(表体)]}[数量(表体)]"));
             Assert.Equal("\"合计项目[总数量(表体)]不能放在大括号中\"", Check(browser, "{[总数量(表体)]}"));
             Assert.Equal("\"\"", Check(browser, "[总数量(表体)]"));
         }

@@ -112,6 +112,7 @@ namespace Pages3.Tests
 
             string alert = browser.Text("SM/MessageCenter/SMSTemplate.aspx?messageRule=AlertMessageSetting&MessageObject=tst-al");
             Assert.Contains("value=\"InvName\">[Inventory]", alert);
+            Assert.DoesNotContain("[Number]", alert);
             Assert.DoesNotContain("[Id]", alert);
         }
 

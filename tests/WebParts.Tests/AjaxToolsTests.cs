@@ -50,6 +50,7 @@ namespace WebParts.Tests
             Assert.Contains("insert into EAP_VoucherTableColumn (id,tableid,voucherid,code,name,", sql);
             Assert.Contains(") values (" + id + "," + id + ",NULL,NULL,'qty',", sql);
             Assert.True(sql.IndexOf("EAP_VoucherTable ") < sql.IndexOf("EAP_VoucherTableColumn "));
+            Assert.Equal(sql, JToken.Parse(Site.Ajax(Export, "ExportReportSQL", new JObject { { "searchPlanID", name } }.ToString())).Value<string>());
         }
 
         [Fact]

@@ -103,13 +103,15 @@ namespace Ufida.T.EAP.Privilege.Interface
             return session.executeNonQuery("update eap_user set password = @new where id = @id and password = @old") > 0;
         }
 
+        /// <summary>The user of that id; for an unknown id a user with no id and no name, as its callers read it (022 CheckUserExist
+        /// reads the name, 053 the id).</summary>
         public UserDTO FindById(Guid id)
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@id", id.ToString());
             DataTable rows = session.findDataTable("select id, name, personname, isstop, idmarketingorgan from eap_user where lower(id) = lower(@id)");
             if (rows.Rows.Count == 0)
-                return null;
+                return new UserDTO();
             DataRow row = rows.Rows[0];
             var found = new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["personname"] as string, PersionName = row["personname"] as string,
                 IsStoped = Convert.ToInt32(row["isstop"]) == 1 };

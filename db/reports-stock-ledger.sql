@@ -4,7 +4,7 @@
 -- already has a solution or a search keeps it. Loaded by scripts/db.sh after db/schema.sql.
 
 create temporary table stock_ledger_col (report varchar(100), showindex int, fieldname varchar(100), selectfieldname varchar(500),
-  title varchar(200), summed int);
+  title varchar(200), summed int, outputvalue varchar(1000), sqlsort int);
 create temporary table stock_ledger_item (search varchar(100), ordernum int, fieldname varchar(200), title varchar(100),
   controltype varchar(50), isbetween int, status1 int);
 
@@ -82,15 +82,17 @@ insert into stock_ledger_col values
   ('ST_RDSPositionDetailRpt', 5, 'ArrivalBaseQuantity', null, '收入数量', 1),
   ('ST_RDSPositionDetailRpt', 6, 'DispatchBaseQuantity', null, '发出数量', 1),
   ('ST_RDSPositionDetailRpt', 7, 'BaseQuantity', null, '结存数量', 0),
-  -- 存货流水账
+  -- 存货流水账 (the item's code and name: the line's, from its stock lines)
   ('ST_RDSRunningAccountRpt', 0, 'IDRDRecord', null, 'IDRDRecord', 0),
   ('ST_RDSRunningAccountRpt', 1, 'VoucherTypeCode', null, 'VoucherTypeCode', 0),
   ('ST_RDSRunningAccountRpt', 2, 'VoucherCode', null, '单据编号', 0),
   ('ST_RDSRunningAccountRpt', 3, 'VoucherDate', null, '单据日期', 0),
-  ('ST_RDSRunningAccountRpt', 4, 'BeginBaseQuantity', null, '期初数量', 0),
-  ('ST_RDSRunningAccountRpt', 5, 'ArrivalBaseQuantity', null, '收入数量', 0),
-  ('ST_RDSRunningAccountRpt', 6, 'DispatchBaseQuantity', null, '发出数量', 0),
-  ('ST_RDSRunningAccountRpt', 7, 'BaseQuantity', null, '结存数量', 0),
+  ('ST_RDSRunningAccountRpt', 4, 'InventoryCode', null, '存货编码', 0),
+  ('ST_RDSRunningAccountRpt', 5, 'Inventory', null, '存货名称', 0),
+  ('ST_RDSRunningAccountRpt', 6, 'BeginBaseQuantity', null, '期初数量', 0),
+  ('ST_RDSRunningAccountRpt', 7, 'ArrivalBaseQuantity', null, '收入数量', 0),
+  ('ST_RDSRunningAccountRpt', 8, 'DispatchBaseQuantity', null, '发出数量', 0),
+  ('ST_RDSRunningAccountRpt', 9, 'BaseQuantity', null, '结存数量', 0),
   -- 商品历史出入库记录
   ('ST_RDSTraceRpt', 0, 'IDInventory', 'Inventory.ID', 'IDInventory', 0),
   ('ST_RDSTraceRpt', 1, 'InventoryCode', 'Inventory.Code', '存货编码', 0),
@@ -99,6 +101,19 @@ insert into stock_ledger_col values
   ('ST_RDSTraceRpt', 4, 'RBusinessType', 'BusinessType.Name', '业务类型', 0),
   ('ST_RDSTraceRpt', 5, 'ReceiveQuantity', null, '入库数量', 0),
   ('ST_RDSTraceRpt', 6, 'DispatchQuantity', null, '出库数量', 1);
+
+-- the balances, as the viewer works them out from the rows (the reports leave each voucher row's balance 0): the running sum of
+-- the balance and what came in less what went out; in the inventory detail within the item's rows of the warehouse and period (each
+-- period of an item opens with a row of its balance), in the running account down all its rows but its period totals (83), so that
+-- a period's total shows the stock held at its end
+update stock_ledger_col set outputvalue = '=RunningValue(CDec(Fields!' || fieldname || '.Value)+CDec(Fields!Arrival' || fieldname
+  || '.Value)-CDec(Fields!Dispatch' || fieldname || '.Value),Sum,"IDWarehouse,IDInventory,Period")'
+  where report = 'ST_RDSInventoryDetailRpt' and fieldname in ('BaseQuantity', 'Amount');
+update stock_ledger_col set outputvalue = '=RunningValue(IIF(Fields!eap_reportrowtype.Value=83,0,CDec(Fields!BaseQuantity.Value)'
+  || '+CDec(Fields!ArrivalBaseQuantity.Value)-CDec(Fields!DispatchBaseQuantity.Value)),Sum,Nothing)'
+  where report = 'ST_RDSRunningAccountRpt' and fieldname = 'BaseQuantity';
+-- the running account's vouchers by date within each period (its order then takes the date and the time made)
+update stock_ledger_col set sqlsort = 1 where report = 'ST_RDSRunningAccountRpt' and fieldname = 'VoucherDate';
 
 -- search items: search, order, field, title, control type, a range, status1 (16: the interpreter filters on it)
 insert into stock_ledger_item values
@@ -130,14 +145,15 @@ insert into stock_ledger_item values
 insert into eap_reportsolution (id, code, name, searchname, ispublic, isdefault)
   select distinct md5(report), report, report, report, 1, 1 from stock_ledger_col c
   where not exists (select 1 from eap_reportsolution s where lower(s.name) = lower(c.report)) on conflict (id) do nothing;
-insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, display, cansum, totalsum, showindex)
-  select md5(report || '|' || fieldname), md5(report), fieldname, selectfieldname, title, 1, summed, summed, showindex from stock_ledger_col c
+insert into eap_reporttablecol (id, ideap_reportsolution, fieldname, selectfieldname, title, display, cansum, totalsum, showindex, outputvalue, sqlsort)
+  select md5(report || '|' || fieldname), md5(report), fieldname, selectfieldname, title, 1, summed, summed, showindex, outputvalue, sqlsort
+  from stock_ledger_col c
   where exists (select 1 from eap_reportsolution s where s.id = md5(c.report)) on conflict (id) do nothing;
--- groupings (summed): the inventory detail by warehouse, as it groups unless the account prices by item (ST PriceMode 1); the
+-- groupings (summed): the inventory detail by warehouse, as it groups unless the account prices by item (ST PriceMode 1), and by item; the
 -- estimate balance by item (its SQL groups by the columns shown and each receipt line); the revenue and cost by item
 insert into eap_searchplanitemgroupinfo_ext (id, ideap_reportsolution, columnname, fieldname, grouptitle, isgroup, issum, begingrouplevel)
   select md5(report || '|group|' || fieldname), md5(report), fieldname, fieldname, title, 1, 1, 0
-  from (values ('ST_RDSInventoryDetailRpt', 'IDWarehouse', '仓库'), ('ST_TempValueBalanceRpt', 'InventoryCode', '存货编码'),
+  from (values ('ST_RDSInventoryDetailRpt', 'IDWarehouse', '仓库'), ('ST_RDSInventoryDetailRpt', 'IDInventory', '存货'), ('ST_TempValueBalanceRpt', 'InventoryCode', '存货编码'),
     ('ST_RevenueCostAnalysisRpt', 'InventoryCode', '存货编码')) g(report, fieldname, title)
   where exists (select 1 from eap_reportsolution s where s.id = md5(g.report)) on conflict (id) do nothing;
 

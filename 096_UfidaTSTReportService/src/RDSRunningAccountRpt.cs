@@ -766,6 +766,14 @@ namespace Ufida.T.ST.Report.Service
             {
                 reportSqlResult4.GroupBySql += "VoucherCode,";
             }
+            if (reportSqlResult4.SelectSql.Contains("InventoryCode as InventoryCode"))
+            {
+                reportSqlResult4.GroupBySql += "InventoryCode,";
+            }
+            if (reportSqlResult4.SelectSql.Contains("Inventory as Inventory"))
+            {
+                reportSqlResult4.GroupBySql += "Inventory,";
+            }
             if (reportSqlResult4.SelectSql.Contains("IDRDRecord"))
             {
                 reportSqlResult4.GroupBySql += "IDRDRecord,";

@@ -85,10 +85,10 @@ namespace StockReports.Tests
             Sql(sql);
         }
 
-        /// <summary>The report's rows (the page's total row last), searched for March in the test's warehouse.</summary>
-        private List<string[]> March(string reportName, string dateField = "VoucherDate")
+        /// <summary>The report's rows (the page's total row last), searched for March (or from the month given) in the test's warehouse.</summary>
+        private List<string[]> March(string reportName, string dateField = "VoucherDate", string from = "2031-03-01")
         {
-            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + reportName, "__SEARCH=1&sp:" + dateField + "=2031-03-01&sp:" + dateField
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + reportName, "__SEARCH=1&sp:" + dateField + "=" + from + "&sp:" + dateField
                 + ":end=2031-03-31&sp:Warehouse.ID=" + warehouse);
             Match table = Regex.Match(page, "<table id=\"reportTable\".*?</table>", RegexOptions.Singleline);
             Assert.True(table.Success, page);
@@ -115,16 +115,29 @@ namespace StockReports.Tests
         }
 
         [Fact]
-        public void RunningAccountHasTheOpeningEachVoucherAndItsOwnTotal()
+        public void LedgerBalancesRunDownEachItemAndMonthToTheStockHeld()
         {
-            List<string[]> rows = March("ST_RDSRunningAccountRpt");
+            // a second item in the warehouse: 8 received on February 20th, 3 dispatched on March 10th (10 a unit)
+            string second = Id();
+            Sql("insert into aa_inventory(id,code,name,idunit) select @p0, code || 'S', 'second', idunit from aa_inventory where id = @p1", second, item);
+            foreach (var line in new[] { new { Date = "2031-02-20", In = 8m, Out = 0m }, new { Date = "2031-03-10", In = 0m, Out = 3m } })
+                Sql("insert into st_rdrecord(id,code,idvouchertype,voucherdate,voucherstate,rddirectionflag,idwarehouse) values (@p0,@p0,@p1,cast(@p2 as timestamp),@p3,@p4,@p5);"
+                    + "insert into st_rdrecord_b(id,idrdrecorddto,idinventory,idbaseunit,idunit,idwarehouse,basequantity,quantity,amount) select @p0,@p0,id,idunit,idunit,@p5,@p6+@p7,@p6+@p7,(@p6+@p7)*10 from aa_inventory where id = @p8;"
+                    + "insert into st_subsidiarybook(id,idinventory,idwarehouse,idbaseunit,voucherid,voucherdetailid,voucherdate,accountdate,accountyear,accountperiod,inquantity,outquantity,inamount,outamount,"
+                    + "orderno,idvouchertypeflowunite,voucheridflowunite,vouchercodeflowunite) select @p0,id,@p5,idunit,@p0,@p0,cast(@p2 as timestamp),cast(@p2 as timestamp),2031,@p9,@p6,@p7,@p6*10,@p7*10,1,@p1,@p0,@p0"
+                    + " from aa_inventory where id = @p8", Id(), line.In > 0 ? "tst-st1001" : "tst-st1002", line.Date, Audited, line.In > 0 ? 1 : 0, warehouse, line.In, line.Out, second, int.Parse(line.Date.Substring(5, 2)));
 
-            // the opening (February's receipt), March's vouchers, and the report's own total row (received, dispatched, stock): no page total
-            Assert.Equal(4, rows.Count);
-            Assert.Equal("4.00", rows[0][7]);
-            Assert.Equal(new[] { vouchers["2031-03-05"][0] + ":5.00:0.00", vouchers["2031-03-20"][0] + ":0.00:2.00" }.OrderBy(r => r),
-                rows.Skip(1).Take(2).Select(r => r[0] + ":" + r[5] + ":" + r[6]).OrderBy(r => r));
-            Assert.Equal(new[] { "5.00", "2.00", "3.00" }, rows[3].Skip(5).ToArray());
+            // the inventory detail, February and March: each item's month opens with its stock, then each voucher's balance (quantity/amount)
+            List<string[]> detail = March("ST_RDSInventoryDetailRpt", from: "2031-02-01");
+            Assert.Equal(new[] { "0.00/0.00", "4.00/40.00", "4.00/40.00", "9.00/90.00", "7.00/70.00" }, detail.Where(r => r[2] == code).Select(r => r[11] + "/" + r[12]));
+            Assert.Equal(new[] { "0.00/0.00", "8.00/80.00", "8.00/80.00", "5.00/50.00" }, detail.Where(r => r[2] == code + "S").Select(r => r[11] + "/" + r[12]));
+
+            // the running account (the estimated item's purchase receipts too): the opening, the vouchers by date (item, received,
+            // dispatched) with the stock after each, and each month's own total row with the stock held at its end
+            Sql("insert into sm_vouchertype(id,code,name,displayorder) values ('9A2C7C5A-A428-4669-AA40-0AA07758241B','ST1001','purchase receipt',0) on conflict do nothing");
+            Assert.Equal(new[] { ":0.00:0.00:0.00", code + ":4.00:0.00:4.00", code + "E:10.00:0.00:14.00", code + "S:8.00:0.00:22.00", ":22.00:0.00:22.00",
+                code + ":5.00:0.00:27.00", code + "E:5.00:0.00:32.00", code + "S:0.00:3.00:29.00", code + ":0.00:2.00:27.00", ":10.00:5.00:27.00" },
+                March("ST_RDSRunningAccountRpt", from: "2031-02-01").Select(r => r[4] + ":" + r[7] + ":" + r[8] + ":" + r[9]));
         }
 
         [Fact]

@@ -271,7 +271,8 @@ namespace Ufida.T.BAP.Web.Report
         /// <summary>
         /// A column's display formula ("=" then the expression, as the report model writes it) worked out as the platform's viewer does:
         /// Fields!X.Value is the row's field X, Parameters!X.Value the report's parameter X; IIF, CDbl/CDec, Round, arithmetic and
-        /// comparisons; RunningValue(x,Sum,Nothing) down the rows to this one; sum, max and CountRows() over the rows in scope (the row
+        /// comparisons; RunningValue(x,Sum,Nothing) down the rows to this one, RunningValue(x,Sum,"A,B") down those of them in this row's
+        /// group (the rows whose fields A and B are this row's); sum, max and CountRows() over the rows in scope (the row
         /// itself in a cell, all rows in the total row). False when there is no formula or it uses what a flat table has not (a group's
         /// Level): the column then shows its field.
         /// </summary>
@@ -288,6 +289,7 @@ namespace Ufida.T.BAP.Web.Report
                 Options = NCalc.ExpressionOptions.DecimalAsDefault | NCalc.ExpressionOptions.AllowNullParameter | NCalc.ExpressionOptions.IgnoreCaseAtBuiltInFunctions
             };
             expression.EvaluateParameter += (name, args) => args.Result = name.StartsWith("fields!") ? Convert.IsDBNull(ValueOf(row, name.Substring(7))) ? null : ValueOf(row, name.Substring(7))
+                : !name.StartsWith("parameters!") ? null // Nothing
                 : Controller.Context.ReportHelper.ReportParameters.Where(p => string.Equals(p.Name, name.Substring(11), StringComparison.OrdinalIgnoreCase)).Select(p => Number(p.DefaultValue)).FirstOrDefault();
             expression.EvaluateFunction += (name, args) =>
             {
@@ -309,7 +311,8 @@ namespace Ufida.T.BAP.Web.Report
                         args.Result = each(scope).Max();
                         break;
                     case "runningvalue":
-                        args.Result = each(rows.Take(Array.IndexOf(rows, current) + 1)).Sum(v => v ?? 0m);
+                        string[] group = Convert.ToString(args.Parameters.Count > 2 ? args.Parameters.Evaluate(2) : null).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                        args.Result = each(rows.Take(Array.IndexOf(rows, current) + 1).Where(r => group.All(f => Equals(ValueOf(r, f.Trim()), ValueOf(current, f.Trim()))))).Sum(v => v ?? 0m);
                         break;
                     case "countrows":
                         args.Result = scope.Length;

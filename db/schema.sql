@@ -1184,6 +1184,15 @@ create table if not exists st_transvoucher_b (id varchar(36) primary key);
 alter table st_transvoucher_b add column if not exists idtransvoucherdto varchar(36),
   add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
   add column if not exists basequantity numeric(28,8);
+-- (issue 26) the vouchers' state ids compare as SQL Server's collation compares them: 093's business centres name the audited
+-- state in lower case, the reports in upper case (the stock lines' views read st_rdrecord's, so they are made again below)
+do $$ declare t text; begin
+  foreach t in array array['sa_saleorder', 'sa_saleinvoice', 'sa_saledelivery', 'st_rdrecord'] loop
+    if (select collation_name from information_schema.columns where table_name = t and column_name = 'voucherstate') is distinct from 'ufidat_ci' then
+      drop view if exists st_rddetail, st_rdadjust;
+      execute format('alter table %I alter column voucherstate type varchar(200) collate ufidat_ci', t);
+    end if;
+  end loop; end $$;
 -- the receipt and dispatch lines of the stock vouchers, one row a line, in (rddirectionflag 1) or out
 create or replace view st_rddetail as
   select b.id, r.id as idrdrecord, r.code, r.voucherdate, r.idvouchertype, r.voucherstate, r.idpartner, r.iddepartment, r.idclerk,

@@ -10,22 +10,30 @@ namespace Pages3.Tests
     public class CustomerBusinessCentreTests
     {
         [Fact]
-        public void CustomerCentreListsTheCustomersWithEffectiveOrders()
+        public void CentresAndTheOrderReportShowTheAuditedOrdersWhateverTheCaseOfTheirState()
         {
+            // audited orders, their state id in upper case (as the reports compare it) and in lower case (as the centres do), and a draft
             string k = Guid.NewGuid().ToString("N").Substring(0, 8);
-            SiteFixture.Sql("delete from eap_searchcurrentplan where searchname = 'SA_CustomerBusinessCentre';"
-                + " insert into aa_partner (id, code, name) values (@p0, @p0, 'buyer'), (@p1, @p1, 'idle'); insert into aa_inventory (id, code) values (@p2, @p2);"
-                + " insert into sa_saleorder (id, code, voucherdate, idcustomer, voucherstate) values (@p3, @p3, '2026-03-05', @p0, 'cb61249f-8222-44e0-b177-61fbc108ab61'),"
-                + " (@p4, @p4, '2026-03-06', @p1, 'draft'); insert into sa_saleorder_b (id, idsaleorderdto, idinventory, basequantity, discountamount)"
-                + " values (@p3, @p3, @p2, 2, 300), (@p4, @p4, @p2, 1, 50)", "c1" + k, "c2" + k, "i" + k, "o1" + k, "o2" + k);
+            SiteFixture.Sql("delete from eap_searchcurrentplan where searchname in ('SA_CustomerBusinessCentre', 'SA_InventoryBusinessCentre');"
+                + " insert into aa_partner (id, code, name) values (@p0, @p0, 'buyer'), (@p1, @p1, 'idle'), (@p5, @p5, 'other'); insert into aa_inventory (id, code) values (@p2, @p2);"
+                + " insert into aa_unit (id, name) values (@p2, 'pcs'); insert into st_currentstock (idinventory, idbaseunit, basequantity) values (@p2, @p2, 9);"
+                + " insert into sa_saleorder (id, code, voucherdate, idcustomer, voucherstate) values (@p3, @p3, '2026-03-05', @p0, 'CB61249F-8222-44E0-B177-61FBC108AB61'),"
+                + " (@p4, @p4, '2026-03-06', @p1, 'draft'), (@p6, @p6, '2026-03-07', @p5, 'cb61249f-8222-44e0-b177-61fbc108ab61');"
+                + " insert into sa_saleorder_b (id, idsaleorderdto, idinventory, idbaseunit, basequantity, discountamount, taxamount)"
+                + " values (@p3, @p3, @p2, @p2, 2, 300, 330), (@p4, @p4, @p2, @p2, 1, 50, 55), (@p6, @p6, @p2, @p2, 1, 100, 110)", "c1" + k, "c2" + k, "i" + k, "o1" + k, "o2" + k, "c3" + k, "o3" + k);
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
             string page = browser.Text("SA/CharacterCentre/CustomerBusinessCentre.aspx");
-
-            Assert.Contains("<td>c1" + k + "</td><td>c1" + k + "</td><td>buyer</td>", page);
-            Assert.Contains("<td>300.00000000</td>", page);
+            Assert.Contains("<td>c1" + k + "</td><td>c1" + k + "</td><td>buyer</td><td></td><td></td><td></td><td></td><td></td><td>2.00000000</td><td>300.00000000</td>", page);
+            Assert.Contains("<td>c3" + k + "</td><td>c3" + k + "</td><td>other</td><td></td><td></td><td></td><td></td><td></td><td>1.00000000</td><td>100.00000000</td>", page);
             Assert.DoesNotContain("c2" + k, page);
+            // the item's usable stock and what its audited orders come to
+            Assert.Matches("<td>i" + k + "</td>(<td>[^<]*</td>){9}<td>9.00000000</td><td>440.00000000</td>", browser.Text("SA/CharacterCentre/InventoryBusinessCentre.aspx"));
+            // the order detail report of the month lists the same order
+            Assert.Matches("<td>o1" + k + "</td><td>2026-03-05</td><td>i" + k + "</td><td></td><td>2.00</td><td>330.00</td>", browser.Text("BAPView/ReportBasic.aspx?ReportName=SA_SaleOrderDetailRpt",
+                "__SEARCH=1&sp:SaleOrder.VoucherDate=2026-03-05&sp:SaleOrder.VoucherDate:end=2026-03-05"));
+            SiteFixture.Sql("delete from eap_searchcurrentplan where searchname = 'SA_SaleOrderDetailRpt' and userid = @p0", SiteFixture.IdA);
         }
 
         [Fact]

@@ -31,6 +31,36 @@ public class DesignerSiteTests
         return Call(controller, "ExecuteAjaxActionInternal", new { action, data });
     }
 
+    /// <summary>A card opened with its page's query string: New, the fields given, Save; the answer of the save.</summary>
+    private JToken Card(string controller, string query, object fields)
+    {
+        JToken dto = Action(controller + ",Ufida.T.IDE.LANVAVIA.ashx?" + query + "&x=", "New", new { NodeValue = "root" })["Data"];
+        ((JObject)dto).Merge(JObject.FromObject(fields));
+        return Action(controller + ",Ufida.T.IDE.LANVAVIA.ashx?" + query + "&x=", "Save", new { NodeValue = "root", dto });
+    }
+
+    [Fact]
+    public void FieldAndGridColumnCardsAddToAWizardVoucherAndItsSumGrid()
+    {
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = "VF" + run;
+        dto["Name"] = "字段" + run;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idvouchertype", "IsMessage");
+        dto["DynamicPropertyValues"] = new JArray("MenuType2", "IdeVF" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "VoucherType1", false);
+        Action("CreateNewEditController", "Save", new { dto });
+        var text = new { Code = "TextBox", Name = "文本框" };
+
+        JToken field = Card("VoucherFieldEditController", "SourceVoucherName=VF" + run + "&SourceTabName=TabFoot1",
+            new { Name = "Makerid", Title = "制单ID", FieldName = "Makerid", FieldTypeEnu = new { Code = "String", Name = "String" }, ControlTypeEnu = text });
+        Assert.Equal("制单ID", (string)field["Data"]["Title"]);
+        JToken column = Card("VoucherTableColumnEditController", "SourceVoucherName=VF" + run + "&SourceTableName=FirstDetails",
+            new { Name = "Code", Title = "编码", FieldName = "Code", FieldTypeEnu = new { Code = "String", Name = "String" }, ColumnTypeEnu = text,
+                DynPropertyString = "<DynProperty><Item><Key>DefaultTotal</Key><Value>true</Value></Item></DynProperty>" });
+        Assert.Null(column["error"]);
+        Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
+            "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "')"));
+    }
+
     [Fact]
     public void WizardsReportIsListedOnTheTemplatePageAndOpensOnTheReportPage()
     {

@@ -60,10 +60,11 @@ namespace Ufida.T.EAP.Dal
         }
 
         /// <summary>A session on the named database of the data stand-in's own server: the server and account named
-        /// are not reached (the program reaches no other address).</summary>
+        /// are not reached (the program reaches no other address). SQL Server's system database master is the configured one,
+        /// where the server's catalog (pg_database) is read as well.</summary>
         public static DBSession getDBSession(Ufida.T.EAP.Dict.DBType dbType, string server, string dataBase, string user, string password)
         {
-            return getDBSession(dataBase);
+            return getDBSession(string.Equals(dataBase, "master", StringComparison.OrdinalIgnoreCase) ? null : dataBase);
         }
     }
 }

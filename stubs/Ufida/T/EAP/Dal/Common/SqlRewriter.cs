@@ -7,7 +7,8 @@
 // top 100 percent -> nothing, a batch of updates -> the updates each ended by ";", a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
-// (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash.
+// (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash,
+// count(..) -> cast(count(..) as int) (an int, as SQL Server gives it), master..sysdatabases -> the server's databases from pg_database.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -168,6 +169,25 @@ namespace Ufida.T.EAP.Dal.Common
                     else if (word == "notnull")
                     {
                         t.Text = "\"notnull\"";
+                    }
+                    else if (word == "count" && IsOther(toks, Next(toks, i), "(") && !IsOther(toks, Prev(toks, i), "."))
+                    {
+                        // count(..) [over (..)] -> cast(count(..) [over (..)] as int): SQL Server's count is an int
+                        int close = Close(toks, Next(toks, i));
+                        if (close >= 0 && IsWord(toks, Next(toks, close), "over") && IsOther(toks, Next(toks, Next(toks, close)), "("))
+                            close = Close(toks, Next(toks, Next(toks, close)));
+                        if (close >= 0)
+                        {
+                            t.Text = "cast(" + t.Text;
+                            toks.Insert(close + 1, new Tok(Kind.Other, " as int)"));
+                        }
+                    }
+                    else if (word == "sysdatabases" && IsOther(toks, i - 1, ".") && IsOther(toks, i - 2, ".") && IsWord(toks, i - 3, "master"))
+                    {
+                        // master..sysdatabases, SQL Server's list of the server's databases -> PostgreSQL's
+                        toks.RemoveRange(i - 3, 3);
+                        i -= 3;
+                        toks[i] = new Tok(Kind.Other, "(select datname as name, oid as dbid from pg_database where not datistemplate) sysdatabases");
                     }
                     else if (word == "convert" && IsOther(toks, Next(toks, i), "("))
                     {

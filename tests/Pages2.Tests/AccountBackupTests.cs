@@ -74,7 +74,7 @@ namespace Pages2.Tests
             Assert.Contains("TalertOnServer('" + ResourceHelper.GetResourceValue("Account", "ChoiceRestorationFile") + "'", browser.PostBack(path, page, fields));
             Assert.Contains("TalertOnServer('" + ResourceHelper.GetResourceValue("Account", "RestorationSuccess") + "'",
                 browser.PostBack(path, page, fields + "&RestorePlanGrid_selected=" + row));
-            Assert.Equal(3L, Data("select count(*) from t_rows"));
+            Assert.Equal(3, Data("select count(*) from t_rows"));
         }
 
         [Fact]

@@ -86,7 +86,7 @@ namespace Pages4.Tests
             JObject saved = Act(browser, batch, "Save", new { dto = new { ID = "tst-13batch", Status = 0, Quantity = 2, Password = "pw", MemberType = new { ID = "tst-13s" } } });
 
             Assert.Equal("window.close();", (string)saved["Script"][0]);
-            Assert.Equal(2L, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_member where idmembertype = 'tst-13s' and code in ('TS13001', 'TS13002')"));
+            Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_member where idmembertype = 'tst-13s' and code in ('TS13001', 'TS13002')"));
             Assert.Equal("\"TS13003\"", browser.Text(batch, "{\"codingPrefixions\":[\"TS13\"]}", "GetMemberCode"));
         }
 

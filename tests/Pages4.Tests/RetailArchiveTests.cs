@@ -33,7 +33,7 @@ namespace Pages4.Tests
             Assert.Equal("Head", (string)MemberCardTests.Act(browser, card, "Load", new { DTOName = "MarketingOrganDTO", ID = "tst-13mb" })["Data"]["Parent"]["Name"]);
 
             MemberCardTests.Act(browser, "ajaxpro/Ufida.T.AA.DR.LANVAVIA.StoreList,Ufida.T.AA.DR.LANVAVIA.ashx", "DeleteTreeNode", new { value = "tst-13mb", level = 1 });
-            Assert.Equal(0L, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_marketingorgan where id = 'tst-13mb'"));
+            Assert.Equal(0, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_marketingorgan where id = 'tst-13mb'"));
         }
 
         /// <summary>The store, member level and member batch cards open on the templates that db/retail.sql ships (their steps find

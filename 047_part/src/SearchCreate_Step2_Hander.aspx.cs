@@ -1358,8 +1358,8 @@ public class FormReport_SearchCreate_Step2_Hander : FormReportControlerBase, IRe
         {
             Session["allids"] = GetParamValue(urlquery, "allids");
             Session["infoId"] = GetParamValue(urlquery, "infoId");
-            urlquery = urlquery.Replace(Session["allids"].ToString(), "");
-            urlquery = urlquery.Replace(Session["infoId"].ToString(), "");
+            urlquery = urlquery.Replace("allids=" + Session["allids"], "allids=");
+            urlquery = urlquery.Replace("infoId=" + Session["infoId"], "infoId=");
             if (!urlquery.Contains("&from=session"))
             {
                 urlquery += "&from=session";

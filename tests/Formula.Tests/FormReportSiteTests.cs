@@ -39,11 +39,7 @@ namespace Formula.Tests
                 + "insert into eap_keyworddef values (1,'KeyYear','Year'),(2,'KeyMonth','Month'),(3,'KeyDeptName','Department'),(4,'KeyProof','Unposted') on conflict do nothing;"
                 + "insert into eap_reporttype values ('10a00000-0000-0000-0000-000000000001', null, 'Reports', 1, 0), (@p1, '10a00000-0000-0000-0000-000000000001', 'Monthly', 0, 0),"
                 + " (@p2, '10a00000-0000-0000-0000-000000000001', 'Empty', 0, 0);"
-                + "insert into eap_functionauth values (@p3, 'FIR20', 'Read');"
-                + "delete from eap_reportformulatype where typeid like '10a00000%'; insert into eap_reportformulatype(typeid,idparent,typename,isendnode,typelevel,subsysid)"
-                + " values ('10a00000-0000-0000-0000-0000000000c1','','Ledger',1,1,0);"
-                + "delete from eap_reportformula where formulaid like '10a00000%'; insert into eap_reportformula(formulaid,typeid,formulaname,formulatitle,showindex)"
-                + " values ('10a00000-0000-0000-0000-0000000000f1','10a00000-0000-0000-0000-0000000000c1','QM','Closing balance',-1)", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdA);
+                + "insert into eap_functionauth values (@p3, 'FIR20', 'Read');", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdA);
             foreach (string key in new[] { "Common:CommonNewAdd", "Common:CommonModify", "Common:CommonDelete", "FormReport:FPT0001" })
                 Sql("delete from eap_resource where module = @p0 and key = @p1; insert into eap_resource (module, key, value) values (@p0, @p1, @p2)", key.Split(':')[0], key.Split(':')[1], key.Split(':')[1] + " {0}");
             Assert.True(browser.SignIn(UserA, Password, "2025-03-15"));
@@ -79,6 +75,13 @@ namespace Formula.Tests
                 stream.Write(bytes, 0, bytes.Length);
             using (var reader = new StreamReader(request.GetResponse().GetResponseStream()))
                 return reader.ReadToEnd();
+        }
+
+        /// <summary>The page's form as a browser posts it back: the hidden fields of its first answer and the given fields.</summary>
+        string Form(string path, string fields)
+        {
+            return string.Join("&", Regex.Matches(browser.Text(path), "name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
+                .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(System.Web.HttpUtility.HtmlDecode(m.Groups[2].Value)))) + "&" + fields;
         }
 
         /// <summary>A template imported from a Cell file (028), its cells' formulas saved as the page's Cell script then does (UpdateAll),
@@ -170,10 +173,8 @@ namespace Formula.Tests
             // 046: the keyword and report filters of one template, and of two; the back button goes to the local page it was given
             string search = "FormReport/search.aspx?mode=2&pageFlag=query&returnUrl=Default.aspx&templateId=";
             Assert.Contains("keysQuery[1] = \"KeyMonth\"", browser.Text(search + one + "," + two));
-            string page = browser.Text(search + one);
-            Assert.Contains("id=\"createDate_End\"", page);
-            using (HttpWebResponse back = browser.Send(search + one, string.Join("&", Regex.Matches(page, "name=\"(__[A-Z]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"").Cast<Match>()
-                .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(System.Web.HttpUtility.HtmlDecode(m.Groups[2].Value)))) + "&btnBack=x"))
+            Assert.Contains("id=\"createDate_End\"", browser.Text(search + one));
+            using (HttpWebResponse back = browser.Send(search + one, Form(search + one, "btnBack=x")))
                 Assert.EndsWith("/FormReport/Default.aspx", back.Headers["Location"]);
 
             // 079: the templates chosen before (the session value 043's SetSession keeps), and which of them have a report for March
@@ -194,16 +195,49 @@ namespace Formula.Tests
         }
 
         [Fact]
-        public void TheFormulaGuideListsTheCatalogAndChecksFormulasThroughTheReportFunctions()
+        public void ExecuteGoesOnToTheNextTemplateAndOnceMoreFromThere()
+        {
+            string one = Template("Executed", Cells), two = Template("Next", Cells);
+            string page = "FormReport/SearchCreate_Step2_Hander.aspx?action=view&KeyYear=2025&KeyMonth=3&infoId=" + one + "," + two + "&allids=" + one + "," + two;
+
+            string next, last;
+            using (HttpWebResponse execute = browser.Send(page, Form(page, "btnExecute=x")))
+                next = execute.Headers["Location"];
+            using (HttpWebResponse execute = browser.Send(next, Form(next, "btnExecute=x")))
+                last = execute.Headers["Location"];
+
+            // the ids go in the session: the page of the next template, then the end of the chain (no id left)
+            Assert.EndsWith("/FormReport/SearchCreate_Step2_Hander.aspx?action=view&KeyYear=2025&KeyMonth=3&infoId=&allids=&succ=1&from=session", next);
+            Assert.EndsWith("/FormReport/SearchCreate_Step2_Hander.aspx?action=view&KeyYear=2025&KeyMonth=3&infoId=&from=session&allids=&succ=2", last);
+        }
+
+        [Fact]
+        public void TheFormulaGuideListsSearchesAndDescribesTheShippedFunctionsAndPreselectsTheCellsOne()
         {
             Ajax(Page, "SetSessionFormulaGuide", new { formulaText = "QM(\"5301\",,年,月)" });
+            const string path = "FormReport/FormulaGuide.aspx?cols=3&rows=4";
 
-            string guide = browser.Text("FormReport/FormulaGuide.aspx?cols=3&rows=4");
+            string guide = browser.Text(path);
+            string found = browser.Text(path, Form(path, "__CALLBACKID=Guider&__CALLBACKPARAM=" + Uri.EscapeDataString("Search:累计")));
 
-            Assert.Contains("<option selected=\"selected\" value=\"10a00000-0000-0000-0000-0000000000f1\">Closing balance[QM]</option>", guide);
-            Assert.Contains("var __DefalutSelFormula = '10a00000-0000-0000-0000-0000000000f1#10a00000-0000-0000-0000-0000000000c1#';", guide);
-            Assert.Equal("\"\"", Ajax(Page, "VerifyFormula", new { formulaText = "QM(\"5301\",,年,月)" }));
+            Assert.Equal(21, Regex.Matches(guide, "<option").Count);
+            Assert.Contains("<option value=\"f0a20000-0000-0000-0000-000000000005\">发生额[FS]</option>", guide);
+            Assert.Contains("<span id=\"lblFuncFormat\">QC(科目编码,[币种],年度,[会计期间],[方向],[取值方式],[截止日期],[是否包含未记账凭证],[辅助核算])</span>", guide);
+            Assert.Contains("var __DefalutSelFormula = 'f0a20000-0000-0000-0000-000000000002#f0a10000-0000-0000-0000-000000000001#';", guide);
+            Assert.Equal(new[] { "LFS", "SLFS", "LXJLL" }, Regex.Matches(found, "\"name\":\"([A-Z]+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+        }
+
+        [Fact]
+        public void TheReportPagesCheckTakesEachShippedFunctionAndRefusesAnUnknownOneAndAnOpenCall()
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            foreach (System.Data.DataRow function in session.findDataTable("select formulaname, example from eap_reportformula order by showindex").Rows)
+                Assert.Equal(function[0] + " \"\"", function[0] + " " + Ajax(Page, "VerifyFormula", new { formulaText = function[1] }));
+
+            Assert.Equal("\"\"", Ajax(Page, "VerifyFormula", new { formulaText = "QM(\"5301\",,年,月)-FS(\"5302\",,年,月,贷)*2" }));
             Assert.Equal("\"QM\"", Ajax(Page, "VerifyFormula", new { formulaText = "QM(\"53a1\",,年,月)" }));
+            Assert.Equal("\"ABC\"", Ajax(Page, "VerifyFormula", new { formulaText = "QM(\"5301\",,年,月)+ABC(1)" }));
+            Assert.Equal("\"QM(5301\"", Ajax(Page, "VerifyFormula", new { formulaText = "QM(5301" }));
         }
     }
 }

@@ -3,35 +3,26 @@ using System.Linq;
 using System.Web;
 using Ufida.T.EAP.Formula;
 using Xunit;
-using static Formula.Tests.LedgerFormulaTests;
 
 namespace Formula.Tests
 {
     [Collection("periods")]
     public class FormulaGuideTests
     {
-        const string Ledger = "9a000000-0000-0000-0000-000000000001", Balance = "9a000000-0000-0000-0000-000000000002";
-        const string Qm = "9a000000-0000-0000-0000-0000000000f1", Fs = "9a000000-0000-0000-0000-0000000000f2";
-
         [Fact]
-        public void TheGuideTreeShowsTheSubsystemsCategoriesThenTheirFunctions()
+        public void TheGuideTreeShowsTheShippedCategoriesThenTheirFunctions()
         {
-            Sql("delete from eap_reportformulatype where typeid like '9a000000%'; delete from eap_reportformula where formulaid like '9a000000%'");
-            Sql("insert into eap_reportformulatype(typeid,idparent,typename,isendnode,typelevel,subsysid) values(@p0,'','账务函数',0,1,4),(@p1,@p0,'余额',0,2,4)", Ledger, Balance);
-            Sql("insert into eap_reportformula(formulaid,typeid,formulacode,formulaname,formulatitle,formulaformat) values(@p0,@p1,'QM','QM','期末余额','QM(科目编码,币种,年度,期间)'),(@p2,@p3,'FS','FS','发生','FS()')", Qm, Ledger, Fs, Balance);
             var guide = new Formula_Guide();
 
-            var roots = guide.LoadTreeNodes("root", "", "Voucher");
-            var ledger = guide.LoadTreeNodes(Ledger, "", "Voucher");
-            Formula_Guide.Formula qm = guide.GetFormula(Qm);
-            // the catalog is the site's too (FormReportSiteTests): it goes back as it was
-            Sql("delete from eap_reportformulatype where typeid like '9a000000%'; delete from eap_reportformula where formulaid like '9a000000%'");
+            var roots = guide.LoadTreeNodes("root", "", "SYSTEM");
+            var balances = guide.LoadTreeNodes(roots[0].Value, "", "SYSTEM");
+            Formula_Guide.Formula fs = guide.GetFormula("f0a20000-0000-0000-0000-000000000005");
 
-            Assert.Equal(new[] { "账务函数" }, roots.Select(n => n.Text));
+            Assert.Equal(new[] { "余额函数", "发生额函数", "现金流量函数", "现金流量补充资料函数" }, roots.Select(n => n.Text));
             Assert.False(roots[0].IsLeaf);
-            Assert.Equal(new[] { "余额", "期末余额(QM)" }, ledger.Select(n => n.Text));
-            Assert.Equal(new[] { false, true }, ledger.Select(n => n.IsLeaf));
-            Assert.Equal("QM(科目编码,币种,年度,期间)", qm.FormulaFormat);
+            Assert.Equal(new[] { "期初余额(QC)", "期末余额(QM)", "数量期初余额(SQC)", "数量期末余额(SQM)" }, balances.Select(n => n.Text));
+            Assert.All(balances, n => Assert.True(n.IsLeaf));
+            Assert.Equal("FS(科目编码,[币种],年度,[会计期间],[方向],[取值方式],[起始日期],[结束日期],[摘要],[摘要匹配方式],[是否包含未记账凭证],[辅助核算])", fs.FormulaFormat);
         }
 
         [Fact]

@@ -43,7 +43,6 @@ namespace Formula.Tests
                 + "insert into aa_cashflowitem(id,code,name) values(9001,'901','sales receipts');"
                 + "insert into gl_doc(id,idperiod,voucherdate,ispost) select 9000 + p, id, make_date(2031,3,p*5), case when p=3 then 0 else 1 end from sm_period, generate_series(1,3) p where currentyear=2031 and currentperiod=3;"
                 + "insert into gl_cashflowinfo(iddocdto,idcashflowitem,amount) values(9001,9001,40),(9002,9001,2),(9003,9001,500)");
-            Sql("delete from gl_keyword where word in ('借','贷'); insert into gl_keyword(code,word) values('debit','借'),('credit','贷')");
             Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,ispost,isperiodbegin,periodbeginamountdr) values(9002,2031,1,'2031-01-01',1,1,100)");
             foreach (var row in new[] { new[] { 9002, 1, 50, 0, 1 }, new[] { 9003, 2, 0, 20, 1 }, new[] { 9002, 3, 7, 0, 1 }, new[] { 9002, 3, 1000, 0, 0 }, new[] { 9002, 4, 300, 0, 1 }, new[] { 9004, 2, 0, 5, 1 } })
                 Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(@p0,2031,@p1,make_date(2031,@p1,15),@p2,@p3,@p4,0)", row[0], row[1], row[2], row[3], row[4]);
@@ -71,13 +70,14 @@ namespace Formula.Tests
             foreach (string[] call in new[] { Call("QM(\"6601\",,年,月)", "6601", "", "年", "月"), Call("QM(\"6602\",,年,月)", "6602", "", "年", "月"),
                 Call("QM(\"6601\",\"USD\",年,月)", "6601", "USD", "年", "月"), Call("QM(\"6602\",\"USD\",年,月)", "6602", "USD", "年", "月"),
                 Call("QC(\"6601\",,年,月)", "6601", "", "年", "月"), Call("FS(\"6601\",,年,月)", "6601", "", "年", "月"),
-                Call("FS(\"6601\",,年,2,贷)", "6601", "", "年", "2", "贷"),
+                Call("FS(\"6601\",,年,2,贷)", "6601", "", "年", "2", "贷"), Call("FS(\"6602\",,年,2,借)", "6602", "", "年", "2", "借"),
                 Call("XJLL(年,月,,,\"901\")", "年", "月", "", "", "901"), Call("XYZ(\"6601\")", "6601") })
                 calls.Add(call[call.Length - 1], call);
 
             Dictionary<string, string> values = new ReportFormulaBP().Invoke(calls, keywords);
 
-            // posted rows only (keyproof), periods up to March (QM), before March (QC), in March (FS), the credit side (贷) in February,
+            // posted rows only (keyproof), periods up to March (QM), before March (QC), in March (FS), the credit side (贷) and the debit
+            // side (借, of a credit account) in February, by the direction words shipped in gl_keyword,
             // the cash flow item in March (XJLL), in US dollars
             Assert.Equal(137m, decimal.Parse(values["QM(\"6601\",,年,月)"]));
             Assert.Equal(5m, decimal.Parse(values["QM(\"6602\",,年,月)"]));
@@ -86,6 +86,7 @@ namespace Formula.Tests
             Assert.Equal(130m, decimal.Parse(values["QC(\"6601\",,年,月)"]));
             Assert.Equal(7m, decimal.Parse(values["FS(\"6601\",,年,月)"]));
             Assert.Equal(20m, decimal.Parse(values["FS(\"6601\",,年,2,贷)"]));
+            Assert.Equal(0m, decimal.Parse(values["FS(\"6602\",,年,2,借)"]));
             Assert.Equal(42m, decimal.Parse(values["XJLL(年,月,,,\"901\")"]));
             Assert.Equal("", values["XYZ(\"6601\")"]);
         }

@@ -7,14 +7,14 @@ namespace Pages2.Tests
     public class FormulaGuideTests
     {
         [Fact]
-        public void VerifyNamesTheFirstFunctionOutsideTheCatalog()
+        public void VerifyTakesTheShippedFunctionsAndNamesAnUnknownOneOrTheOpenCall()
         {
-            SiteFixture.Sql("delete from eap_reportformula where formulaid = 'tst-f1'; insert into eap_reportformula (formulaid, typeid, formulaname, formulatitle) values ('tst-f1', 'tst-type', 'TSTQM', 'Closing balance')");
             Browser browser = Pages.SignedIn();
             const string guide = "FormReport_FormulaGuide,App_Web_formulaguide";
 
-            Assert.Equal("\"\"", browser.Ajax(guide, "VerifyFormula", "{\"formula\":\"TSTQM(\\\"1001\\\",,年,月)*2\",\"curCols\":3,\"curRows\":3}"));
-            Assert.Equal("\"TSTXX\"", browser.Ajax(guide, "VerifyFormula", "{\"formula\":\"TSTQM(\\\"1001\\\")+TSTXX(1)\",\"curCols\":3,\"curRows\":3}"));
+            Assert.Equal("\"\"", browser.Ajax(guide, "VerifyFormula", "{\"formula\":\"QM(\\\"1001\\\",,2026,3)*2\",\"curCols\":3,\"curRows\":3}"));
+            Assert.Equal("\"TSTXX\"", browser.Ajax(guide, "VerifyFormula", "{\"formula\":\"QM(\\\"1001\\\",,2026,3)+TSTXX(1)\",\"curCols\":3,\"curRows\":3}"));
+            Assert.Equal("\"QM(\\\"1001\\\",,年\"", browser.Ajax(guide, "VerifyFormula", "{\"formula\":\"QM(\\\"1001\\\",,年\",\"curCols\":3,\"curRows\":3}"));
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the platform's form-report formula engine (implements Ufida.T.EAP.FormReport.Interface.IReportFormulaEngine): AnalyseFormula
 // splits a cell formula such as QM("1001",,年,月)+QC("1002",,年,月) into its calls, one dictionary a call: call text -> its arguments
-// (quotes taken off), then the function name, then the call text.
+// (quotes taken off), then the function name, then the call text. A call left open (no closing bracket) is refused: FormatException.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -117,8 +117,10 @@ namespace Ufida.T.EAP.FormReport.Interface
                     else
                         arg.Append(c);
                 }
+                if (i >= formula.Length)
+                    throw new System.FormatException("The call " + formula.Substring(start) + " is not closed.");
                 args.Add(arg.ToString().Trim());
-                string call = formula.Substring(start, System.Math.Min(i + 1, formula.Length) - start);
+                string call = formula.Substring(start, i + 1 - start);
                 args.Add(name);
                 args.Add(call);
                 result.Add(new Dictionary<string, string[]> { { call, args.ToArray() } });

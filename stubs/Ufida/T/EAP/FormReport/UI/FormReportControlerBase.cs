@@ -108,21 +108,24 @@ namespace Ufida.T.EAP.FormReport.UI
 
         /// <summary>Checks a cell formula of a sheet (cols x rows): empty when every function it calls is in the function catalog
         /// (IReportFormula) and the project's report functions (098 ReportFormulaBP.VerifyFormula) find its arguments right, else the
-        /// name of the first function that is not in the catalog, or of the first call when its arguments are wrong.</summary>
+        /// name of the first function that is not in the catalog, or of the first call when its arguments are wrong (the report functions'
+        /// parameters throw on an argument they refuse); the formula itself when the engine cannot take it apart (a call left open).</summary>
         public string VeryFormula(string formula, int cols, int rows)
         {
             var engine = (Interface.IReportFormulaEngine)Aop.ServiceFactory.getService(typeof(Interface.IReportFormulaEngine));
             var catalog = (Interface.IReportFormula)Aop.ServiceFactory.getService(typeof(Interface.IReportFormula));
             var known = new HashSet<string>(catalog.GetAllFormula().ConvertAll(f => f.FormulaName ?? ""), StringComparer.OrdinalIgnoreCase);
-            foreach (Dictionary<string, string[]> call in engine.AnalyseFormula(formula ?? ""))
+            List<Dictionary<string, string[]>> calls;
+            try { calls = engine.AnalyseFormula(formula ?? ""); }
+            catch (FormatException) { return formula; }
+            foreach (Dictionary<string, string[]> call in calls)
                 foreach (string[] value in call.Values)
                     if (!known.Contains(value[value.Length - 2]))
                         return value[value.Length - 2];
             object formulaBP = Interface.ReportFormulaEngine.FormulaBP();
             bool right;
             try { right = (bool)formulaBP.GetType().GetMethod("VerifyFormula").Invoke(formulaBP, new object[] { formula ?? "" }); }
-            catch (System.Reflection.TargetInvocationException) { right = true; } // a function of the catalog that the report functions do not hold
-            List<Dictionary<string, string[]>> calls = engine.AnalyseFormula(formula ?? "");
+            catch (System.Reflection.TargetInvocationException) { right = false; }
             return right || calls.Count == 0 ? "" : calls[0].Values.First()[calls[0].Values.First().Length - 2];
         }
 

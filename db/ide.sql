@@ -1,12 +1,14 @@
 -- The metadata designer's own metadata (059/068/088/089), which its code names by id or code: the designer's menu the
 -- "new function" wizard starts from (IDE20), the enumerations its choices come from (menu, archive, voucher and report
--- types, report sources and display defaults, subsystems, view parameters), the view modules with their parameters, and
--- the toolbar templates the wizard copies. Loaded by scripts/db.sh after db/schema.sql; rows already there stay.
+-- types, report sources and display defaults, subsystems, view parameters, view types, the voucher columns' control and field
+-- types, formats and drop-down styles), the view modules with their parameters, the toolbar and entity templates the wizard
+-- copies, the entity card's layout and the control-type templates of query items. Loaded by scripts/db.sh after
+-- db/schema.sql; rows already there stay.
 insert into eap_menu (id, code, name, requesturl, inid, grade, supmenuid, endgrade) values
 ('IDE20', 'IDE20', '新建功能', 'BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE20&pId=CreateNewEdit', '_IDE_IDE20', 1, 'IDE', 1)
 on conflict do nothing;
 insert into eap_enum (id, name, title) values
-('MenuType', 'MenuType', '菜单类型'), ('ArchType', 'ArchType', '档案类型'), ('ReportType', 'ReportType', '报表类型'),
+('MenuType', 'MenuType', '菜单类型'), ('5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40', 'ArchType', '档案类型'), ('ReportType', 'ReportType', '报表类型'),
 ('RptCopyFromType', 'RptCopyFromType', '报表数据源类型'), ('DisplaysStyles', 'DisplaysStyles', '显示方式'),
 ('NegativeFormat', 'NegativeFormat', '负数格式'), ('078E6AF3-105B-476D-8E08-8B8114EF3524', 'SubSystem', '子系统'),
 ('ViewParameterCode', 'ParameterType', '视图参数'), ('VoucherType', 'VoucherType', '单据类型'), ('VoucherState', 'VoucherState', '单据状态')
@@ -14,8 +16,9 @@ on conflict do nothing;
 insert into eap_enumitem (id, idenum, code, name) values
 ('01654e9d-e169-4172-96f6-d8516e245084', 'MenuType', '1', '档案'), ('MenuType2', 'MenuType', '2', '单据'),
 ('D4D0AEC8-0297-4C07-8DA4-6006071008DD', 'MenuType', '3', '报表'),
-('ArchType1', 'ArchType', '1', '单表档案'), ('ArchType2', 'ArchType', '2', '树形档案'),
-('7A2BA4E7-3A20-4224-9225-9172B113C47A', 'ArchType', '3', '左树右表档案'), ('ArchType4', 'ArchType', '4', '平铺档案'),
+('ArchType1', '5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40', '1', '单表档案'), ('ArchType2', '5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40', '2', '树形档案'),
+('7A2BA4E7-3A20-4224-9225-9172B113C47A', '5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40', '3', '左树右表档案'),
+('ArchType4', '5A9E26B0-A6B8-47BA-B7A4-5FF7C76D7F40', '4', '平铺档案'),
 ('ReportType1', 'ReportType', '1', '表格'), ('RptCopyFromType1', 'RptCopyFromType', '1', '单据'), ('RptCopyFromType2', 'RptCopyFromType', '2', 'SQL'),
 ('DisplaysStyles1', 'DisplaysStyles', '1', '表格式显示'), ('NegativeFormat4', 'NegativeFormat', '4', '红字 -加()'),
 ('VoucherType1', 'VoucherType', '1', '普通单据'), ('VoucherState0', 'VoucherState', '0', '未审'), ('VoucherState1', 'VoucherState', '1', '已审'), ('SubSystemIDE', '078E6AF3-105B-476D-8E08-8B8114EF3524', 'IDE', '开发平台'),
@@ -54,10 +57,19 @@ insert into eap_viewparameter (id, parentid, code, name, parametercode) values
 ('VP-vlist-columnset', '2996A66C-92FB-42DE-96A6-0FCD3639FAA2', 'columnsetName', 'columnsetName', '9CB1E186-281E-4122-A215-C879A9A98D7C'),
 ('VP-vlist-search', '2996A66C-92FB-42DE-96A6-0FCD3639FAA2', 'searchName', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD')
 on conflict do nothing;
+-- the view types of the toolbars (068 BusOperationBE, 089 BusOperationDetailEdit, DeleteMetaData): a card's, a list's, a report's
+insert into eap_enum (id, name, title) values ('ViewType', 'ViewType', '视图类型') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values
+('10CBC494-559A-4C38-97E9-CC8523FB906A', 'ViewType', '1', '卡片'), ('E9E4A568-D220-4860-819F-A467337C0EF2', 'ViewType', '2', '列表'),
+('35169287-A366-4362-A622-5DE00014AB5C', 'ViewType', '4', '报表')
+on conflict do nothing;
 insert into eap_busoperationmain (id, code, name, viewtype) values
-('BOM-reportview', 'reportview', '报表', 'reportview'), ('BOM-baseInfoCardView', 'baseInfoCardView', '档案卡片', 'baseInfoCardView'),
-('BOM-baseInfoListView', 'baseInfoListView', '档案列表', 'baseInfoListView'), ('BOM-baseInfoEditList', 'baseInfoEditList', '平铺档案', 'baseInfoEditList'),
-('BOM-voucherView', 'voucherView', '单据', 'voucherView'), ('BOM-voucherListView', 'voucherListView', '单据列表', 'voucherListView')
+('BOM-reportview', 'reportview', '报表', '35169287-A366-4362-A622-5DE00014AB5C'),
+('BOM-baseInfoCardView', 'baseInfoCardView', '档案卡片', '10CBC494-559A-4C38-97E9-CC8523FB906A'),
+('BOM-baseInfoListView', 'baseInfoListView', '档案列表', 'E9E4A568-D220-4860-819F-A467337C0EF2'),
+('BOM-baseInfoEditList', 'baseInfoEditList', '平铺档案', 'E9E4A568-D220-4860-819F-A467337C0EF2'),
+('BOM-voucherView', 'voucherView', '单据', '10CBC494-559A-4C38-97E9-CC8523FB906A'),
+('BOM-voucherListView', 'voucherListView', '单据列表', 'E9E4A568-D220-4860-819F-A467337C0EF2')
 on conflict do nothing;
 insert into eap_busoperation (id, idbusoperationmain, code, name) values
 ('BO-report-query', 'BOM-reportview', 'Query', '查询'), ('BO-card-save', 'BOM-baseInfoCardView', 'Save', '保存'),
@@ -92,6 +104,27 @@ insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlengt
 ('IDESingleDetailVchTpt.Maker', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Maker', '制单人', 'String', 'maker', 50, 0, 0, 6, null, null, null),
 ('IDESingleDetailVchTpt.Auditorid', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Auditorid', '审核人ID', 'ID', 'auditorid', 36, 0, 0, 7, null, null, null),
 ('IDESingleDetailVchTpt.Auditor', 'EE34A50F-ED36-4D1F-85FE-2C333D5CC5AC', 'Auditor', '审核人', 'String', 'auditor', 50, 0, 0, 8, null, null, null)
+on conflict do nothing;
+-- the templates of a tree archive (088 ArchCreateProcess: its parent points at its own entity) and of a left-tree archive (the class
+-- tree, a tree of its own, and the archive pointing at it), with the properties the wizard points at the new entities
+insert into eap_dto (id, name, title, tablename, classname, idpackage) values
+('0550820A-2B16-4144-A22C-EE6BAC77CA46', 'IDELevelArchTpt', '树形档案模板', 'ide_levelarchtpt', 'Ufida.T.Ide.Templates.IDELevelArchTpt', 'IdeTemplates'),
+('E3060205-7DE0-4596-9B6E-6C1A0105AF65', 'IDEClassTreeTpt', '分类模板', 'ide_classtreetpt', 'Ufida.T.Ide.Templates.IDEClassTreeTpt', 'IdeTemplates'),
+('6201A46A-3C2E-48FA-8EBC-EE1103ADA87E', 'IDEClassArchTpt', '左树右表档案模板', 'ide_classarchtpt', 'Ufida.T.Ide.Templates.IDEClassArchTpt', 'IdeTemplates')
+on conflict do nothing;
+insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlength, definelevel, "notnull", sortno, fromproperty, toproperty) values
+('IDELevelArchTpt.ID', '0550820A-2B16-4144-A22C-EE6BAC77CA46', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null),
+('IDELevelArchTpt.Code', '0550820A-2B16-4144-A22C-EE6BAC77CA46', 'Code', '编码', 'String', 'code', 50, 0, 0, 1, null, null),
+('IDELevelArchTpt.Idparent', '0550820A-2B16-4144-A22C-EE6BAC77CA46', 'Idparent', '上级', 'ID', 'idparent', 36, 0, 0, 2, null, null),
+('IDELevelArchTpt.Parent', '0550820A-2B16-4144-A22C-EE6BAC77CA46', 'Parent', '上级', 'DTO', null, 0, 1, 0, 3, 'Idparent', 'ID'),
+('IDEClassTreeTpt.ID', 'E3060205-7DE0-4596-9B6E-6C1A0105AF65', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null),
+('IDEClassTreeTpt.Code', 'E3060205-7DE0-4596-9B6E-6C1A0105AF65', 'Code', '编码', 'String', 'code', 50, 0, 0, 1, null, null),
+('IDEClassTreeTpt.Idparent', 'E3060205-7DE0-4596-9B6E-6C1A0105AF65', 'Idparent', '上级', 'ID', 'idparent', 36, 0, 0, 2, null, null),
+('IDEClassTreeTpt.Parent', 'E3060205-7DE0-4596-9B6E-6C1A0105AF65', 'Parent', '上级', 'DTO', null, 0, 1, 0, 3, 'Idparent', 'ID'),
+('IDEClassArchTpt.ID', '6201A46A-3C2E-48FA-8EBC-EE1103ADA87E', 'ID', 'ID', 'ID', 'id', 36, 0, 1, 0, null, null),
+('IDEClassArchTpt.Code', '6201A46A-3C2E-48FA-8EBC-EE1103ADA87E', 'Code', '编码', 'String', 'code', 50, 0, 0, 1, null, null),
+('IDEClassArchTpt.IdClassArchClass', '6201A46A-3C2E-48FA-8EBC-EE1103ADA87E', 'idClassArchClass', '分类', 'ID', 'idclassarchclass', 36, 0, 0, 2, null, null),
+('IDEClassArchTpt.ClassArchClass', '6201A46A-3C2E-48FA-8EBC-EE1103ADA87E', 'ClassArchClass', '分类', 'DTO', null, 0, 1, 0, 3, 'idClassArchClass', 'ID')
 on conflict do nothing;
 -- the platform's entities the designer relates new vouchers to (department, partner)
 insert into eap_dto (id, name, title, tablename, classname) values
@@ -158,4 +191,59 @@ insert into eap_viewset (id, idmenu, viewcontroller, title, subsystemcode) value
 ('IDE15_card', 'IDE15', 'Ufida.T.IDE.LANVAVIA.DeleteMetaDataEditController', '删除元数据', 'SubSystemIDE'),
 ('IDE16_list', 'IDE16', 'Ufida.T.IDE.LANVAVIA.DTOLogListController', '建表日志', 'SubSystemIDE'),
 ('IDE20_card', 'IDE20', 'Ufida.T.IDE.LANVAVIA.CreateNewEditController', '新建功能', 'SubSystemIDE')
+on conflict do nothing;
+-- the entity card (IDE01, DTOObjEditController): the entity's head fields and the grid of its properties
+insert into eap_voucher (id, code, name, title, dtoname) values ('IDE-DTOObjEdit', 'DTOObjEdit', 'DTOObjEdit', '实体', 'DTOObjDTO')
+on conflict do nothing;
+insert into eap_vouchercontrols (id, voucherid, name, fieldname, controlid, title, ctlindex) values
+('IDE-DTOObjEdit-Package', 'IDE-DTOObjEdit', 'Package', 'Package', 'Package', '实体包', 1),
+('IDE-DTOObjEdit-Name', 'IDE-DTOObjEdit', 'Name', 'Name', 'Name', '名称', 2),
+('IDE-DTOObjEdit-Title', 'IDE-DTOObjEdit', 'Title', 'Title', 'Title', '标题', 3),
+('IDE-DTOObjEdit-TableName', 'IDE-DTOObjEdit', 'TableName', 'TableName', 'TableName', '表名', 4),
+('IDE-DTOObjEdit-ClassName', 'IDE-DTOObjEdit', 'ClassName', 'ClassName', 'ClassName', '类名', 5)
+on conflict do nothing;
+insert into eap_vouchertable (id, voucherid, name, title, dtoname, tabindex) values
+('IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'DTOPropertyDTOs', '属性', 'DTOPropertyDTO', 0)
+on conflict do nothing;
+insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, title, colindex) values
+('IDE-DTOObjEdit-P-Name', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'Name', 'Name', '名称', 1),
+('IDE-DTOObjEdit-P-Title', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'Title', 'Title', '标题', 2),
+('IDE-DTOObjEdit-P-Typeemu', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'Typeemu', 'Typeemu', '类型', 3),
+('IDE-DTOObjEdit-P-FieldName', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'FieldName', 'FieldName', '字段', 4),
+('IDE-DTOObjEdit-P-FieldLength', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'FieldLength', 'FieldLength', '长度', 5),
+('IDE-DTOObjEdit-P-NotNull', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'NotNull', 'NotNull', '必填', 6),
+('IDE-DTOObjEdit-P-DefineLevelEmu', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'DefineLevelEmu', 'DefineLevelEmu', '定义级别', 7)
+on conflict do nothing;
+-- the control-type templates of a query item (ItemId all zeros, 068 SearchItemBE): the bits of its state, its drop-down style and
+-- whether its title may change, as the designer gives them to the items it makes from an entity (088 SearchInfoBP)
+insert into eap_searchitemctrlinfo_ext (id, itemid, controltype, status, status1, dropdownstyle, proptitlecanchange) values
+('SearchCtrl-TextBox', '00000000-0000-0000-0000-000000000000', 'TextBox', 18, 18, 'DropDownList', 1),
+('SearchCtrl-NumTextBox', '00000000-0000-0000-0000-000000000000', 'NumTextBox', 18, 18, 'DropDownList', 1),
+('SearchCtrl-CheckBox', '00000000-0000-0000-0000-000000000000', 'CheckBox', 19, 19, 'DropDownList', 1),
+('SearchCtrl-DateSelectDropDown', '00000000-0000-0000-0000-000000000000', 'DateSelectDropDown', 146, 146, 'DropDownList', 1),
+('SearchCtrl-ComboBox', '00000000-0000-0000-0000-000000000000', 'ComboBox', 148, 148, 'DropDownList', 1),
+('SearchCtrl-MultiRefTextBox', '00000000-0000-0000-0000-000000000000', 'MultiRefTextBox', 18, 18, 'DropDownGrid', 1)
+on conflict do nothing;
+-- the voucher columns' control types, field types, formats and drop-down styles that the voucher card and its field cards
+-- choose from (089 VoucherEditController.GetTableColumns, VoucherFieldEditController, 088 VoucherBP)
+insert into eap_enum (id, name, title) values ('VchColCtlType', 'VchColCtlType', '控件类型'), ('VoucherColFieldType', 'VoucherColFieldType', '字段类型'),
+('VchColFormatEnum', 'VchColFormatEnum', '显示格式'), ('VchColDropDownStyleEnum', 'VchColDropDownStyleEnum', '下拉样式')
+on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values
+('VchColCtlType-TextBox', 'VchColCtlType', 'TextBox', '文本框'), ('VchColCtlType-CheckBox', 'VchColCtlType', 'CheckBox', '复选框'),
+('VchColCtlType-ComboBox', 'VchColCtlType', 'ComboBox', '下拉框'), ('VchColCtlType-DateDropDown', 'VchColCtlType', 'DateDropDown', '日期'),
+('VchColCtlType-RefTextBox', 'VchColCtlType', 'RefTextBox', '参照'), ('VchColCtlType-RefComboBox', 'VchColCtlType', 'RefComboBox', '参照下拉'),
+('VchColCtlType-GridComboBox', 'VchColCtlType', 'GridComboBox', '表格下拉'),
+('VoucherColFieldType-ID', 'VoucherColFieldType', 'ID', 'ID'), ('VoucherColFieldType-String', 'VoucherColFieldType', 'String', 'String'),
+('VoucherColFieldType-Int', 'VoucherColFieldType', 'Int', 'Int'), ('VoucherColFieldType-Long', 'VoucherColFieldType', 'Long', 'Long'),
+('VoucherColFieldType-Decimal', 'VoucherColFieldType', 'Decimal', 'Decimal'), ('VoucherColFieldType-Double', 'VoucherColFieldType', 'Double', 'Double'),
+('VoucherColFieldType-Bool', 'VoucherColFieldType', 'Bool', 'Bool'), ('VoucherColFieldType-Byte', 'VoucherColFieldType', 'Byte', 'Byte'),
+('VoucherColFieldType-Bytes', 'VoucherColFieldType', 'Bytes', 'Bytes'), ('VoucherColFieldType-Date', 'VoucherColFieldType', 'Date', 'Date'),
+('VoucherColFieldType-DateTime', 'VoucherColFieldType', 'DateTime', 'DateTime'), ('VoucherColFieldType-TimeStamp', 'VoucherColFieldType', 'TimeStamp', 'TimeStamp'),
+('VoucherColFieldType-Enum', 'VoucherColFieldType', 'Enum', 'Enum'), ('VoucherColFieldType-DTO', 'VoucherColFieldType', 'DTO', 'DTO'),
+('VoucherColFieldType-DTOCollection', 'VoucherColFieldType', 'DTOCollection', 'DTOCollection'),
+('VchColFormatEnum-Int', 'VchColFormatEnum', 'Int', 'Int'), ('VchColFormatEnum-Percent', 'VchColFormatEnum', 'Percent', 'Percent'),
+('VchColFormatEnum-Mobile', 'VchColFormatEnum', 'Mobile', 'Mobile'),
+('VchColDropDownStyleEnum-DropDownList', 'VchColDropDownStyleEnum', 'DropDownList', 'DropDownList'),
+('VchColDropDownStyleEnum-DropDownGrid', 'VchColDropDownStyleEnum', 'DropDownGrid', 'DropDownGrid')
 on conflict do nothing;

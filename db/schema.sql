@@ -1487,3 +1487,9 @@ insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecisi
 -- a report column's output expressions as a report's run writes them (096 StockAgeRpt's age columns)
 alter table eap_reporttablecol alter column outputvalue type varchar(4000), alter column groupoutputvalue type varchar(4000),
   alter column footoutputvalue type varchar(4000);
+-- the metadata designer: whether a node of a rights tree is a leaf (089 PrivilegeListController), and the state, drop-down style
+-- and title rule of the control-type templates of query items (068 SearchItemBE reads them from the rows whose ItemId is all zeros)
+alter table eap_menutree add column if not exists isendnode smallint;
+alter table eap_searchitemctrlinfo_ext add column if not exists status int;
+alter table eap_searchitemctrlinfo_ext add column if not exists dropdownstyle varchar(50);
+alter table eap_searchitemctrlinfo_ext add column if not exists proptitlecanchange smallint;

@@ -8,7 +8,8 @@
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
 // (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash,
-// count(..) -> cast(count(..) as int) (an int, as SQL Server gives it), master..sysdatabases -> the server's databases from pg_database.
+// count(..) -> cast(count(..) as int) (an int, as SQL Server gives it), master..sysdatabases -> the server's databases from pg_database,
+// a number run into a keyword (1union) -> the two apart.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -599,6 +600,9 @@ namespace Ufida.T.EAP.Dal.Common
                 {
                     while (i < sql.Length && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
                     toks.Add(new Tok(Kind.Other, sql.Substring(start, i - start)));
+                    // a number run into a keyword (1union): set apart, unless it is an exponent (1e5)
+                    if (i < sql.Length && char.IsLetter(sql[i]) && !((sql[i] == 'e' || sql[i] == 'E') && i + 1 < sql.Length && char.IsDigit(sql[i + 1])))
+                        toks.Add(new Tok(Kind.Space, " "));
                 }
                 else
                 {

@@ -27,7 +27,8 @@ namespace Ufida.T.EAP.FormReport.Interface
         /// <summary>Computes a sheet of the template: the cells of its formula XML (sheet, formula elements by type, cell elements with
         /// row, col and formulatext) get the values of their function calls, computed by the project's report functions (098
         /// ReportFormulaBP.Invoke) for the keywords, then the arithmetic between them. The cells of the kinds the pages fill in themselves
-        /// (043: date, getreportdata, assistformula, assist; 047: flagcelldata, flagkeywordsdata, flaegassistformula) keep their formula text. The XML comes back in lower case, as the pages read it.</summary>
+        /// (043: date, getreportdata, assistformula, assist; 047: flagcelldata, flagkeywordsdata, flaegassistformula), and those with a call
+        /// left open, keep their formula text. The XML comes back in lower case, as the pages read it.</summary>
         public string CalculateReport(System.Guid templateId, List<ReportKeyWordsDataDTO> keyWords, int sheet, ref Dictionary<string, string> formulaValues)
         {
             ReportTemplateFormulasDTO formulas = new TemplateService().GetTemplateFormulasByID(templateId).Find(f => f.Sheet == sheet);
@@ -43,7 +44,8 @@ namespace Ufida.T.EAP.FormReport.Interface
                 cell.Value = text;
                 if (new[] { "date", "getreportdata", "assistformula", "assist", "flagcelldata", "flagkeywordsdata", "flaegassistformula" }.Contains(type.ToLower()))
                     continue;
-                cells.Add(cell, AnalyseFormula(text));
+                try { cells.Add(cell, AnalyseFormula(text)); }
+                catch (System.FormatException) { continue; } // a call left open: the cell keeps its text
                 foreach (KeyValuePair<string, string[]> call in cells[cell].SelectMany(c => c))
                     calls[call.Key] = call.Value;
             }

@@ -102,4 +102,25 @@ public class WizardTests
         Assert.Equal(dict.getDtoByName("IdeWizOrig" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n),
             dict.getDtoByName("IdeWizCopy" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n));
     }
+    [Fact]
+    public void CopyingAVoucherMakesItsSumGridSumTheCopysDetailGrid()
+    {
+        MenuInfoDTO original = NewFunction("VO" + run, "2", "IdeWizVchOrig" + run);
+        original.SetDynamicFieldValue("idvouchertype", "VoucherType1");
+        original.SetDynamicFieldValue("IsMessage", false);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
+        var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
+        int count = 0;
+        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='VO" + run + "'", 0);
+
+        MenuInfoDTO copy = NewFunction("VC" + run, "2", "IdeWizVchCopy" + run);
+        copy.SetDynamicFieldValue("idvouchertype", "VoucherType1");
+        copy.SetDynamicFieldValue("IsMessage", false);
+        copy.SetDynamicFieldValue("idcopyoriginal", voucher.ID.ToString());
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
+
+        var tables = ((Ufida.T.EAP.Interface.IVoucherService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService))).getVoucherInfo("VC" + run).Tables;
+        Ufida.T.EAP.SystemObject.TableInfo sum = tables.Single(t => t.Name.EndsWith("_Sum"));
+        Assert.Contains("<Key>SumFrom</Key><Value>" + tables.Single(t => t != sum).Name + "</Value>", sum.DynPropertyString);
+    }
 }

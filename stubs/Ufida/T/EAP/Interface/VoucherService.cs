@@ -158,9 +158,12 @@ namespace Ufida.T.EAP.Interface
             return a != null && b != null && string.Equals(a.ToString(), b.ToString(), StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>Inserts the part (a new one or one written afresh) or updates all its columns.</summary>
+        /// <summary>Inserts the part (a new one or one written afresh) or updates all its columns; a part's dynamic fields, where
+        /// it has any, are kept in its DynPropertyString.</summary>
         private static void Write(NewDTOPersister persister, DTO dto, bool insert)
         {
+            if (dto.DynamicPropertyKeys.Count > 0 && dto.GetType().GetProperty("DynPropertyString") != null)
+                dto.SetFieldValue("DynPropertyString", DynamicFieldsXml.ToXml(dto));
             if (insert)
                 persister.Create(dto);
             else

@@ -24,7 +24,8 @@ namespace Ufida.T.EAP.MetaInfo
         public object ColumnName { get; set; }
         public string CompareSign { get; set; }
         public string ControlType { get; set; }
-        public string DTOProp { get; set; }
+        /// <summary>The item's property path; empty until set (a voucher's copy rewrites it on every item).</summary>
+        public string DTOProp { get; set; } = "";
         public object DropDownPanelID { get; set; }
         public string DropDownStyle { get; set; }
         public string DropDownWhere { get; set; }
@@ -52,7 +53,8 @@ namespace Ufida.T.EAP.MetaInfo
         public bool PropTitleCanChange { get; set; }
         public string RefAddPage { get; set; }
         public string RefDataSource { get; set; }
-        public string RefDtoProp { get; set; }
+        /// <summary>The path of the item's reference; empty until set, as DTOProp.</summary>
+        public string RefDtoProp { get; set; } = "";
         public string RefPage { get; set; }
         public string RefShowField { get; set; }
         public string RefWhere { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Site.Tests;
 using Xunit;
@@ -31,6 +32,36 @@ public class DesignerSiteTests
         return Call(controller, "ExecuteAjaxActionInternal", new { action, data });
     }
 
+    /// <summary>A card opened with its page's query string: New, the fields given, Save; the answer of the save.</summary>
+    private JToken Card(string controller, string query, object fields)
+    {
+        JToken dto = Action(controller + ",Ufida.T.IDE.LANVAVIA.ashx?" + query + "&x=", "New", new { NodeValue = "root" })["Data"];
+        ((JObject)dto).Merge(JObject.FromObject(fields));
+        return Action(controller + ",Ufida.T.IDE.LANVAVIA.ashx?" + query + "&x=", "Save", new { NodeValue = "root", dto });
+    }
+
+    [Fact]
+    public void FieldAndGridColumnCardsAddToAWizardVoucherAndItsSumGrid()
+    {
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = "VF" + run;
+        dto["Name"] = "字段" + run;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idvouchertype", "IsMessage");
+        dto["DynamicPropertyValues"] = new JArray("MenuType2", "IdeVF" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "VoucherType1", false);
+        Action("CreateNewEditController", "Save", new { dto });
+        var text = new { Code = "TextBox", Name = "文本框" };
+
+        JToken field = Card("VoucherFieldEditController", "SourceVoucherName=VF" + run + "&SourceTabName=TabFoot1",
+            new { Name = "Makerid", Title = "制单ID", FieldName = "Makerid", FieldTypeEnu = new { Code = "String", Name = "String" }, ControlTypeEnu = text });
+        Assert.Equal("制单ID", (string)field["Data"]["Title"]);
+        JToken column = Card("VoucherTableColumnEditController", "SourceVoucherName=VF" + run + "&SourceTableName=FirstDetails",
+            new { Name = "Code", Title = "编码", FieldName = "Code", FieldTypeEnu = new { Code = "String", Name = "String" }, ColumnTypeEnu = text,
+                DynPropertyString = "<DynProperty><Item><Key>DefaultTotal</Key><Value>true</Value></Item></DynProperty>" });
+        Assert.Null(column["error"]);
+        Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
+            "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "')"));
+    }
+
     [Fact]
     public void WizardsReportIsListedOnTheTemplatePageAndOpensOnTheReportPage()
     {
@@ -45,6 +76,72 @@ public class DesignerSiteTests
         string list = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList");
         Assert.Contains("\"name\":\"IdeSiteRpt" + run + "\",\"title\":\"站点报表" + run + "\"", list);
         Assert.Matches("W" + run + @"\s*</td>\s*<td[^>]*>\s*站点行", browser.Text("BAPView/ReportBasic.aspx?ReportName=IdeSiteRpt" + run));
+    }
+
+    [Fact]
+    public void EntityCardPageShowsTheShippedLayoutOfTheEntityAndItsProperties()
+    {
+        string page = browser.Text("BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE01&pId=baseInfoCard&NodeValue=IdeTemplates");
+        Assert.Contains("\"ClientObject\":\"Ufida.T.IDE.Client.DTOObjEdit\"", page);
+        Assert.Contains("<title>实体</title>", page); // the shipped layout, whose grid the card sets up
+    }
+
+    [Fact]
+    public void QuerySchemeCardSavesTheItemsItIsGivenEachWithItsControlRow()
+    {
+        JToken dto = NewScheme("SI" + run);
+        dto["SearchItemAAs"] = new JArray(JObject.FromObject(new { FieldName = "Code", FieldTitle = "编码", ControlType = "TextBox" }));
+        string id = (string)Action("SearchInfoEditController", "Save", new { dto })["Data"]["ID"];
+
+        JToken back = Action("SearchInfoEditController", "Load", new { ID = id })["Data"];
+        Assert.Equal("编码", (string)back["SearchItemAAs"].Single()["FieldTitle"]);
+        Assert.Equal("TextBox", (string)back["SearchItemCtrlInfoAAs"].Single()["ControlType"]);
+        Assert.Equal((string)back["SearchItemAAs"][0]["ID"], (string)back["SearchItemCtrlInfoAAs"][0]["ItemId"]);
+    }
+
+    [Fact]
+    public void QueryItemCardTakesTheDefaultsOfItsControlTypesTemplate()
+    {
+        string scheme = (string)Action("SearchInfoEditController", "Save", new { dto = NewScheme("SQ" + run) })["Data"]["ID"];
+        JToken item = Action("SearchItemEditController", "New", new { NodeValue = scheme })["Data"];
+        item["FieldName"] = "Partner.ID";
+        item["FieldTitle"] = "往来单位";
+        item["ControlType"] = "MultiRefTextBox";
+        item["SearchId"] = scheme;
+        JToken saved = Action("SearchItemEditController", "Save", new { dto = item })["Data"];
+        Assert.Equal("DropDownGrid", (string)saved["DropDownStyle"]);
+        Assert.True((bool)saved["PropTitleCanChange"]);
+        Assert.Equal("Partner.ID", (string)Action("SearchInfoEditController", "Load", new { ID = scheme })["Data"]["SearchItemAAs"].Single()["FieldName"]);
+    }
+
+    [Fact]
+    public void QuerySchemeListPageShowsTheCategoryTreeAndTheSchemesOfACategory()
+    {
+        Action("SearchInfoEditController", "Save", new { dto = NewScheme("SL" + run) });
+        string page = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE06&pId=baseInfoList");
+        Assert.Contains("\"Text\":\"单据\",\"Value\":\"2\",\"IsLeaf\":true", page);
+        JToken rows = Action("SearchInfoListController", "TreeNodeClick", new { NodeValue = "1", PageIndex = 1, PageSize = 1000 })["Data"]["DataTable"];
+        Assert.Contains(rows, r => (string)r["name"] == "SL" + run);
+    }
+
+    [Fact]
+    public void RightsListPageShowsThePrivilegeTreesAsBranches()
+    {
+        JToken tree = Action("PrivilegeTreeEditController", "New", new { NodeValue = "root" })["Data"];
+        tree["Code"] = "RT" + run;
+        tree["Name"] = tree["Title"] = "权限页" + run;
+        Action("PrivilegeTreeEditController", "Save", new { dto = tree });
+        string page = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE10&pId=baseInfoList");
+        Assert.Contains("\"Text\":\"权限页" + run + "\",\"Value\":\"" + (string)tree["ID"] + "\",\"IsLeaf\":false", page);
+    }
+
+    /// <summary>A new query scheme of the card, named and titled.</summary>
+    internal JToken NewScheme(string name)
+    {
+        JToken dto = Action("SearchInfoEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Name"] = dto["Code"] = name;
+        dto["Title"] = "查询" + name;
+        return dto;
     }
 
     [Fact]

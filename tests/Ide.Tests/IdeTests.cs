@@ -143,20 +143,17 @@ public class IdeTests
         menu.Code = "X" + run;
         menu.Name = "导出";
         menus.Create(menu);
-        DBSession session = DBSessionFactory.getDBSession();
-        session.addParamenter("id", "ENUM" + run);
-        session.executeNonQuery("insert into eap_enumitem (id, code, name) values (@id, 'ST', '库存')");
         var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
         ViewSetDTO view = views.GetInstance(null);
         view.IDMenu = menu.ID;
-        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "ENUM" + run };
+        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "SubSystemIDE" }; // the designer's own subsystem (db/ide.sql)
         views.Create(view);
 
         var export = (IExportMetaDataService)ServiceFactory.getService(typeof(IExportMetaDataService));
         var choice = new CreateNewDTO();
         choice.SetDynamicFieldValue("MenuMD", true);
         var files = export.ExportFullSql(menu.Code, choice);
-        Assert.Contains("N'" + menu.Code + "'", files["Data_DPRD01_ST_menu_NL.sql"]);
+        Assert.Contains("N'" + menu.Code + "'", files["Data_DPRD01_IDE_menu_NL.sql"]);
         string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ide" + run);
         string zip = export.OutputMetaDataZip(folder, menu, files);
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, zip)));

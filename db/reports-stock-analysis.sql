@@ -117,3 +117,11 @@ select md5(v.report || '|' || v.entity), v.report, v.entity, v.dto, v.main, v.jo
   ) v(report, entity, dto, main, jointype, joinwhere, relation)
 where not exists (select 1 from eap_reportrelationentity r where r.reportname = v.report and r.id <> md5(v.report || '|' || v.entity))
 on conflict (id) do nothing;
+-- the chart views of 097 (the report page opens a report's chart view as its view set, named after the report, names it): capital
+-- occupancy, current stock, obsolete material, and with them the purchase receipt summary's and the inventory total's
+insert into eap_viewset (id, name, title, viewcontroller)
+select md5(v.report || '|chartview'), v.report, v.title, 'Ufida.T.ST.Report.LANVAVIA.' || v.view from (values
+  ('ST_CapitalOccupancyRpt', '资金占用排行图', 'CapitalOccupancyChartViewRpt'), ('ST_CurrentStockRpt', '现存量图', 'CurrentStockChartViewRPT'),
+  ('ST_ObsoleteMaterialRpt', '呆滞料呆废料图', 'ObsoleteMaterialChartViewRPT'), ('ST_PurchaseReceiveSumRpt', '采购入库汇总图', 'PurchaseReceiveSumChartViewRPT'),
+  ('ST_RDSInventoryTotalRpt', '存货收发存汇总图', 'RDSInventoryTotalChartViewRPT')) v(report, title, view)
+on conflict (id) do nothing;

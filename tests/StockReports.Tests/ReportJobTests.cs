@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.Base.Report;
-using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Report.Model;
@@ -72,25 +71,6 @@ namespace StockReports.Tests
             DataTable rows = Rows(result, "code='INV" + k + "'");
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(12m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
-        }
-
-        [Fact]
-        public void CapitalOccupancyChartAsksTheServiceForTheLastQueryRows()
-        {
-            string table = "temp_0_st_cap" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Sql("create table " + table + " (inventorycode varchar(50), amount numeric(28,8)); insert into " + table + " values ('I1',10),('I2',20)");
-            try
-            {
-                // what the capital-occupancy report leaves for the chart page when it runs
-                SessionManager.getSession()["ST_CapitalOccupancyRpt"] = table;
-                DataTable rows = new Ufida.T.ST.Report.LANVAVIA.CapitalOccupancyChartViewRpt().GetChartData();
-                Assert.Equal(2, rows.Rows.Count);
-                Assert.Equal(30m, Convert.ToDecimal(rows.Compute("sum(amount)", null)));
-            }
-            finally
-            {
-                Sql("drop table " + table);
-            }
         }
     }
 }

@@ -162,6 +162,26 @@ namespace StockReports.Tests
                 string.Join(", ", rows));
         }
 
+        [Theory]
+        [InlineData("ST_CapitalOccupancyRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3", "A,B", "sessionname: 'fromreport'")]
+        [InlineData("ST_CurrentStockRpt", "", "A,B,C", "sessionname: 'fromreport'")]
+        [InlineData("ST_ObsoleteMaterialRpt", "&sp:RDRecord_b.VoucherDate=2041-03-31&sp:ObsoleteDays=30", "B", "TotalAmount: 160.0000")]
+        [InlineData("ST_PurchaseReceiveSumRpt", "&sp:RDRecord.VoucherDate=2041-01-01&sp:RDRecord.VoucherDate:end=2041-03-31&sp:Inventory.Code={0}A&sp:Inventory.Code:end={0}C", "A", "sessionname: 'fromreport'")]
+        public void ChartViewOpensFromItsReportOverTheRowsTheReportRan(string report, string search, string items, string parameter)
+        {
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1&sp:Warehouse.Name=W" + k + string.Format(search, "W" + k));
+            string chart = browser.Text(WebUtility.HtmlDecode(Regex.Match(page, "<a id=\"chartView\" href=\"([^\"]*)\"").Groups[1].Value));
+            // the purchase receipts' search keeps its values in its public plan: the next user opens it unsearched
+            browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report, "__SEARCH=1");
+
+            // the parameter the view adds, and the items of the rows it draws
+            Assert.Contains("<div class=\"parameter\">" + WebUtility.HtmlEncode(parameter) + "</div>", chart);
+            string table = Regex.Match(chart, "<table id=\"chartTable\".*?</table>", RegexOptions.Singleline).Value;
+            int code = Array.FindIndex(Regex.Matches(table, "<th>(.*?)</th>").Cast<Match>().ToArray(), h => h.Groups[1].Value == "code");
+            Assert.Equal(items, string.Join(",", Regex.Matches(table, "<tr>(.*?)</tr>").Cast<Match>().Skip(1)
+                .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().ElementAt(code).Groups[1].Value.Replace("W" + k, "")).OrderBy(c => c)));
+        }
+
         [Fact]
         public void StagedReportsWorkOutIdleStockAndTurnoverOfTheQuarter()
         {

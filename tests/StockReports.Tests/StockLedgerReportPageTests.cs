@@ -167,6 +167,10 @@ namespace StockReports.Tests
         {
             // code, name, opening quantity and amount (February), received, dispatched
             Assert.Equal(new[] { code, "item", "4.00", "40.00", "5.00", "50.00", "2.00", "20.00" }, March("ST_RDSInventoryTotalRpt").First());
+            // its chart view over the same rows (not grouped by period)
+            string chart = browser.Text("BAPView/ReportBasic.aspx?ReportName=ST_RDSInventoryTotalRpt&View=Chart");
+            Assert.Contains("<div class=\"parameter\">isPeriodGrouped: False</div>", chart);
+            Assert.Contains("<td>" + code + "</td><td>item</td><td>4.00</td><td>40.00</td><td>5.00</td><td>50.00</td><td>2.00</td><td>20.00</td>", chart);
 
             List<string[]> detail = March("ST_RDSInventoryDetailRpt");
             // the opening row of the month first (its stock 4 worth 40), then March's vouchers by date, then the page's total

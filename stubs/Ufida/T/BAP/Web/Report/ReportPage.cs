@@ -2,7 +2,8 @@
 // it takes ReportName and the drill-down's link parameters, finds the report's page controller and the factory that runs it
 // (ReportClasses; a report only the metadata defines runs as MetadataReportQuery), runs the controller's steps with the report's context (ReportWithSimpleSearch.Execute), and shows the search
 // panel of the report's plan as the report's search dialog sets its filters, the header items, the rows (a column's display formula worked out) with their drill-down links, a total row and the footer items. A search
-// posted from the panel becomes the user's current plan of the report's search.
+// posted from the panel becomes the user's current plan of the report's search. A report whose view set names a chart view links to
+// it (View=Chart): the page runs the report and opens the view over it, and shows the view's parameters and the rows it draws.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -77,7 +78,11 @@ namespace Ufida.T.BAP.Web.Report
                 ClientScript.RegisterStartupScript(GetType(), "error", "TalertOnServer('" + HttpUtility.JavaScriptStringEncode(error.Message) + "',5);", true);
                 return;
             }
-            Show();
+            Type chart = View(reportName, typeof(TReportChartView));
+            if (chart != null && Request.QueryString["View"] == "Chart")
+                ShowChart((TReportChartView)Activator.CreateInstance(chart, true));
+            else
+                Show(chart != null);
         }
 
         /// <summary>The plan a drill-down runs with: the source report's current plan, and the row's values the link names ("Alias.Column=value"),
@@ -122,10 +127,12 @@ namespace Ufida.T.BAP.Web.Report
             return string.IsNullOrEmpty(value) ? null : value;
         }
 
-        private void Show()
+        private void Show(bool chart)
         {
             TReportControllerContext context = Controller.Context;
             report.Controls.Add(new LiteralControl("<h2>" + Encode(context.ReportName) + "</h2>"));
+            if (chart)
+                report.Controls.Add(new LiteralControl("<a id=\"chartView\" href=\"" + Encode(Request.Path + "?ReportName=" + HttpUtility.UrlEncode(context.ReportName) + "&View=Chart") + "\">图表</a>"));
             Controller.SearchControl.Controls.Add(new LiteralControl(SearchPanel(Controller.SearchManager, SearchDialog(context))));
             report.Controls.Add(Controller.SearchControl);
             var html = new StringBuilder();
@@ -171,18 +178,40 @@ namespace Ufida.T.BAP.Web.Report
             report.Controls.Add(new LiteralControl(html.ToString()));
         }
 
+        /// <summary>The chart view over the report the page ran: the parameters it adds, and the rows it draws (the report's own where it
+        /// gives none) as a table of their columns.</summary>
+        private void ShowChart(TReportChartView chart)
+        {
+            int before = Controller.Context.ReportHelper.ReportParameters.Count;
+            DataTable rows = chart.Open(Controller.Context, Controller.QueryResult) ?? Controller.ReportData;
+            var html = new StringBuilder("<h2>" + Encode(Controller.Context.ReportName) + "</h2>");
+            foreach (ReportParameter parameter in Controller.Context.ReportHelper.ReportParameters.Skip(before))
+                html.Append("<div class=\"parameter\">" + Encode(parameter.Name) + ": " + Encode(Convert.ToString(parameter.DefaultValue, CultureInfo.InvariantCulture)) + "</div>");
+            html.Append("<table id=\"chartTable\" border=\"1\"><tr>");
+            foreach (DataColumn column in rows.Columns)
+                html.Append("<th>" + Encode(column.ColumnName) + "</th>");
+            html.Append("</tr>");
+            foreach (DataRow row in rows.Rows)
+                html.Append("<tr>" + string.Concat(row.ItemArray.Select(value => "<td>" + Format(value, null) + "</td>")) + "</tr>");
+            report.Controls.Add(new LiteralControl(html.Append("</table>").ToString()));
+        }
+
+        /// <summary>The class of a view of the report's that the view set named after it names (eap_viewset: the rows of the name), of the
+        /// kind given; null when none does.</summary>
+        private static Type View(string name, Type kind)
+        {
+            Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.addParamenter("name", name);
+            var names = session.findDataTable("select viewcontroller from eap_viewset where name = @name").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+            return Ufida.T.EAP.Aop.ServiceFactory.Classes().FirstOrDefault(t => names.Contains(t.FullName) && kind.IsAssignableFrom(t));
+        }
+
         /// <summary>The report's search dialog (the class named after the report with "Search", else the one the view set of the report's
         /// search names: eap_viewset, the row named after the search), run over the page's search; null when the report has none.</summary>
         private TReportSearchViewBase SearchDialog(TReportControllerContext context)
         {
-            Type type = ReportClasses.Find(context.ReportName + "Search", t => typeof(TReportSearchViewBase).IsAssignableFrom(t));
-            if (type == null)
-            {
-                Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
-                session.addParamenter("name", context.SearchName);
-                string name = Convert.ToString(session.findValue("select viewcontroller from eap_viewset where name = @name and coalesce(viewcontroller, '') <> '' limit 1"));
-                type = Ufida.T.EAP.Aop.ServiceFactory.Classes().FirstOrDefault(t => t.FullName == name && typeof(TReportSearchViewBase).IsAssignableFrom(t));
-            }
+            Type type = ReportClasses.Find(context.ReportName + "Search", t => typeof(TReportSearchViewBase).IsAssignableFrom(t))
+                ?? View(context.SearchName, typeof(TReportSearchViewBase));
             if (type == null)
                 return null;
             var dialog = (TReportSearchViewBase)Activator.CreateInstance(type, true);

@@ -10,47 +10,58 @@ namespace Pages1.Tests
     {
         private const string Designer = "ajaxpro/DragDesign_BaseFilesSet,App_Web_basefilesset.ashx";
 
-        /// <summary>A card template (style 6) of the DTO, with a head tab of two fields (Code, Name) and a grid of two columns; its ids are
-        /// the prefix and 0 to 6.</summary>
-        private static void Card(string prefix, string name)
+        private static readonly string run = System.Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        /// <summary>A card template (style 6) of the DTO made on the designer's voucher card: a head tab of two fields (Code, Name) and a grid
+        /// of two columns, the fields and columns shown.</summary>
+        private static void Card(Browser browser, string name)
         {
-            SiteFixture.Sql("delete from eap_vouchercontrols where voucherid = @p0; delete from eap_vouchertablecolumn where voucherid = @p0;"
-                + " delete from eap_vouchertable where voucherid = @p0; delete from eap_vouchertab where voucherid = @p0; delete from eap_voucher where id = @p0;"
-                + " insert into eap_voucher (id, name, title, dtoname, voucherstyle) values (@p0, @p1, @p1, 'TstCardDTO', 6);"
-                + " insert into eap_vouchertab (id, voucherid, name, title) values (@p2, @p0, 'TabHead1', 'Head');"
-                + " insert into eap_vouchercontrols (id, voucherid, tabid, tabpagename, name, fieldname, dtoprop, title, originaltitle, ctlindex, showsysfield, allowuserdef) values"
-                + " (@p3, @p0, @p2, 'TabHead1', 'Code', 'Code', 'Code', 'Code', 'Code', 1, 1, 1), (@p4, @p0, @p2, 'TabHead1', 'Name', 'Name', 'Name', 'Name', 'Name', 2, 1, 1);"
-                + " insert into eap_vouchertable (id, voucherid, name, title, tabletype) values (@p5, @p0, 'Lines', 'Lines', 'Table');"
-                + " insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, title, colindex) values"
-                + " (@p6, @p5, @p0, 'Qty', 'Qty', 'Quantity', 1), (@p7, @p5, @p0, 'Price', 'Price', 'Price', 2)",
-                prefix + "0", name, prefix + "1", prefix + "2", prefix + "3", prefix + "4", prefix + "5", prefix + "6");
+            const string card = "ajaxpro/Ufida.T.IDE.LANVAVIA.VoucherEditController,Ufida.T.IDE.LANVAVIA.ashx";
+            JToken dto = JObject.Parse(browser.Text(card, "{\"action\":\"New\",\"data\":{\"NodeValue\":\"root\"}}", "ExecuteAjaxActionInternal"))["Data"];
+            dto["Name"] = dto["Title"] = name;
+            dto["DtoName"] = "TstCardDTO";
+            dto["VoucherStyle"] = 6;
+            dto["Tabs"] = new JArray(JObject.FromObject(new { Name = "TabHead1", Title = "Head", LabelControls = new[] {
+                new { Name = "Code", Title = "Code", FieldName = "Code", DtoProp = "Code", OriginalTitle = "Code", CtlIndex = 1, Visible = true, ShowSysField = true, AllowUserDef = true },
+                new { Name = "Name", Title = "Name", FieldName = "Name", DtoProp = "Name", OriginalTitle = "Name", CtlIndex = 2, Visible = true, ShowSysField = true, AllowUserDef = true } } }));
+            dto["Tables"] = new JArray(JObject.FromObject(new { Name = "Lines", Title = "Lines", TableType = "Table", Columns = new[] {
+                new { Name = "Qty", Title = "Quantity", FieldName = "Qty", ColIndex = 1, Visible = true, ShowSysField = true },
+                new { Name = "Price", Title = "Price", FieldName = "Price", ColIndex = 2, Visible = true, ShowSysField = true } } }));
+            Assert.Contains("\"Name\":\"" + name + "\"", browser.Text(card, new JObject { { "action", "Save" }, { "data", new JObject { { "dto", dto } } } }.ToString(), "ExecuteAjaxActionInternal"));
         }
 
         [Fact]
         public void FieldsAreRetitledAndHiddenAndTheTitleGoesToTheOtherCardsOfTheDto()
         {
-            Card("7e500000-0000-0000-0000-00000000001", "TstCard");
-            Card("7e500000-0000-0000-0000-00000000002", "TstCard2");
             Browser browser = Pages.SignedIn();
+            string card = "TstCard" + run, other = "TstCard2" + run;
+            Card(browser, card);
+            Card(browser, other);
 
-            string page = browser.Text("CommonPage/CardDesigner/BaseFilesSet.aspx?VoucherName=TstCard");
+            string page = browser.Text("CommonPage/CardDesigner/BaseFilesSet.aspx?VoucherName=" + card);
             Assert.Contains("<span value=\"TabHead1\">Head</span><span value=\"Lines\">Lines</span>", page);
-            JArray fields = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"TstCard\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
+            JArray fields = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"" + card + "\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
             Assert.Equal(new[] { "Code", "Name" }, new[] { (string)fields[0]["Title"], (string)fields[1]["Title"] });
 
             string save = new JObject
             {
-                { "voucherName", "TstCard" }, { "tabName", "TabHead1" }, { "tabType", "TabInfo" },
+                { "voucherName", card }, { "tabName", "TabHead1" }, { "tabType", "TabInfo" },
                 { "dtAjax", new JObject { { "Columns", Columns() }, { "Rows", new JArray { Row(fields[0], "Item code", true), Row(fields[1], "Name", false) } } } }
             }.ToString();
             Assert.Equal("true", browser.Text(Designer, save, "SaveVoucherMetaData"));
 
-            fields = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"TstCard\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
+            fields = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"" + card + "\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
             Assert.Equal("Item code", (string)fields[0]["Title"]);
             Assert.False((bool)fields[1]["Visible"]);
-            JArray other = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"TstCard2\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
-            Assert.Equal("Item code", (string)other[0]["Title"]);
-            Assert.True((bool)other[1]["Visible"]);
+            JArray others = JArray.Parse(browser.Text(Designer, "{\"voucherName\":\"" + other + "\",\"tabName\":\"TabHead1\",\"tabType\":\"TabInfo\"}", "GetVoucherMetaData"));
+            Assert.Equal("Item code", (string)others[0]["Title"]);
+            Assert.True((bool)others[1]["Visible"]);
+
+            string saved = Pages.PostBack(browser, "CommonPage/CardDesigner/BaseFilesSet.aspx?VoucherName=" + card, page, "rcbBaseFiles=" + card, "btnSave=");
+            Assert.Contains("<span value=\"TabHead1\">Head</span><span value=\"Lines\">Lines</span>", saved);
+            var log = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            log.addParamenter("@p0", "修改单据设置：" + card);
+            Assert.Equal(1, log.findValue("select count(*) from eap_operationlog where menucode = 'SYS0803' and optname = @p0"));
         }
 
         private static JArray Columns()

@@ -24,7 +24,8 @@ namespace Ufida.T.EAP.SystemObject
         public bool FootTab { get; set; }
         public string OriginalTitle { get; set; }
         public string Title { get; set; }
-        public bool Visible { get; set; }
+        /// <summary>Shown on the card; a new tab is (a page that makes one sets only what differs, 009).</summary>
+        public bool Visible { get; set; } = true;
         public object VoucherID { get; set; }
         public bool IsAllowUDI { get; set; }
     }

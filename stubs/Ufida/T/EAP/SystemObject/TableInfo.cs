@@ -49,10 +49,11 @@ namespace Ufida.T.EAP.SystemObject
         public Ufida.T.EAP.Domains.EnumItem TableTypeEnu { get; set; }
         public string Title { get; set; }
         public bool TotalRowVisible { get; set; }
-        public bool Visible { get; set; }
+        /// <summary>Shown on the card; a new grid is (a page that makes one sets only what differs, 009).</summary>
+        public bool Visible { get; set; } = true;
         public object VoucherID { get; set; }
 
-        /// <summary>Keeps the dynamic fields in the named string property, as XML (&lt;Item Key=".." Value=".."/&gt; each).</summary>
+        /// <summary>Keeps the dynamic fields in the named string property, as XML (DynamicFieldsXml).</summary>
         public void SaveDynPropertyToField(string field)
         {
             SetFieldValue(field, DynamicFieldsXml.ToXml(this));

@@ -90,13 +90,13 @@ public class ReportCardTests
     }
 
     [Fact]
-    public void ColumnCardAddsAColumnToItsSolutionAndAGroupItemIsCopiedToThePlansOfItsSearch()
+    public void ColumnCardAddsAColumnNamedAsAShippedReportsToItsSolutionOnceAndAGroupItemIsCopiedToThePlansOfItsSearch()
     {
         var solution = (ReportSolution)Post(new ReportSolutionEditController(), "New", new { NodeValue = "root" }).Data;
         solution.Name = "RptCols" + run;
         Post(new ReportSolutionEditController(), "Save", new { dto = solution });
         var col = (ReportTableCol)Post(new ReportTableColEditController(), "New", new { NodeValue = "root" }).Data;
-        col.FieldName = "Amount" + run;
+        col.FieldName = "SaleQuotation.code"; // a column of a shipped report (db/reports-sales.sql): unique in its own solution only
         col.Title = "金额";
         col.Ideap_reportsolution = solution.ID;
         Post(new ReportTableColEditController(), "Save", new { dto = col });

@@ -115,6 +115,20 @@ namespace Ufida.T.EAP.Dal
             return childKeys.TryGetValue(parent.Name + "." + collection, out key) ? key : null;
         }
 
+        /// <summary>The property by which a row of the type points at the parent whose collection holds it (the collection's child key,
+        /// the parent a type of the same assembly), null when no collection holds the type.</summary>
+        public static string ParentKey(Type child)
+        {
+            foreach (KeyValuePair<string, string> entry in childKeys)
+            {
+                string[] names = entry.Key.Split('.');
+                if (child.Assembly.GetTypes().Where(t => t.Name == names[0]).SelectMany(t => t.GetProperties())
+                    .Any(p => p.Name == names[1] && ItemType(p.PropertyType) == child))
+                    return entry.Value;
+            }
+            return null;
+        }
+
         public static IEnumerable<KeyValuePair<string, string>> ReferencesTo(string table)
         {
             KeyValuePair<string, string>[] list;

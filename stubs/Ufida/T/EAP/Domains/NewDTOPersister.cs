@@ -99,7 +99,8 @@ namespace Ufida.T.EAP.Domains
             return DBSessionFactory.getDBSession().getCount(DTOTables.TableOf(dto.GetType()), whereSql);
         }
 
-        /// <summary>True when another row has the same values in the fields OPathStr names.</summary>
+        /// <summary>True when another row has the same values in the fields OPathStr names; a row that a parent's collection holds (a
+        /// report solution's columns) is unique among its parent's rows.</summary>
         public bool CheckUnqueForCreate(DTO dto, OqlCommand oql)
         {
             return CountSame(dto, oql, false) > 0;
@@ -143,6 +144,14 @@ namespace Ufida.T.EAP.Domains
                 }
                 session.addParamenter("u" + n, ColumnValue(value));
                 where.Add(field + "=@u" + n++);
+            }
+            string parentKey = DTOTables.ParentKey(dto.GetType());
+            if (parentKey != null)
+            {
+                object parent = dto.GetFieldValue(parentKey);
+                if (parent != null)
+                    session.addParamenter("parent", KeyValue(parent));
+                where.Add(parent == null ? parentKey + " is null" : parentKey + "=@parent");
             }
             if (exceptSelf && dto.ID != null)
             {

@@ -157,15 +157,17 @@ create table if not exists re_poskey (
 
 -- Voucher templates and their parts (the voucher DTOs VoucherInfo, TabInfo, LabelControlInfo, WebControlInfo, TableInfo,
 -- TableColumnInfo of the voucher service and the IDE's VoucherBP; VoucherHelper reads them, 087's ExportTableDataToSQL scripts them).
--- Tables of the first, int-keyed shape (with a vouchername column) are replaced.
+-- Tables of the first, int-keyed shape are replaced.
 do $$ begin
-  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'vouchername') then
+  if exists (select 1 from information_schema.columns where table_schema = current_schema() and table_name = 'eap_voucher' and column_name = 'id' and data_type = 'integer') then
     drop table eap_voucher, eap_vouchertab, eap_vouchercontrols, eap_voucherwebcontrols, eap_vouchertable, eap_vouchertablecolumn, eap_vouchertablecolumngroup;
   end if;
 end $$;
 create table if not exists eap_voucher (id varchar(36) primary key, code varchar(100), name varchar(100), title varchar(200), dtoname varchar(100),
   voucherstyle int, colcount int, tflag int, isallowudi smallint, isallowudiformultitabs smallint, showfoot smallint, onrefchanged varchar(500),
   onrefclick varchar(500), onrefclicked varchar(500), onvaluechange varchar(500), dynpropertystring text);
+-- the template's name under the column that 087's ExportReportSQL selects by, whoever writes the row
+alter table eap_voucher add column if not exists vouchername varchar(100) generated always as (name) stored;
 create table if not exists eap_vouchertab (id varchar(36) primary key, voucherid varchar(36), code varchar(100), name varchar(100), title varchar(200),
   originaltitle varchar(200), visible smallint default 1, enable smallint default 1, foottab smallint default 0, autoredeploy smallint, isallowudi smallint);
 create table if not exists eap_vouchercontrols (id varchar(36) primary key, voucherid varchar(36), tabid varchar(36), labelid varchar(36),
@@ -1182,6 +1184,15 @@ create table if not exists st_transvoucher_b (id varchar(36) primary key);
 alter table st_transvoucher_b add column if not exists idtransvoucherdto varchar(36),
   add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
   add column if not exists basequantity numeric(28,8);
+-- (issue 26) the vouchers' state ids compare as SQL Server's collation compares them: 093's business centres name the audited
+-- state in lower case, the reports in upper case (the stock lines' views read st_rdrecord's, so they are made again below)
+do $$ declare t text; begin
+  foreach t in array array['sa_saleorder', 'sa_saleinvoice', 'sa_saledelivery', 'st_rdrecord'] loop
+    if (select collation_name from information_schema.columns where table_name = t and column_name = 'voucherstate') is distinct from 'ufidat_ci' then
+      drop view if exists st_rddetail, st_rdadjust;
+      execute format('alter table %I alter column voucherstate type varchar(200) collate ufidat_ci', t);
+    end if;
+  end loop; end $$;
 -- the receipt and dispatch lines of the stock vouchers, one row a line, in (rddirectionflag 1) or out
 create or replace view st_rddetail as
   select b.id, r.id as idrdrecord, r.code, r.voucherdate, r.idvouchertype, r.voucherstate, r.idpartner, r.iddepartment, r.idclerk,
@@ -1476,3 +1487,9 @@ insert into sm_accinformation (sysid, name, value) select 'UA', 'QuantityPrecisi
 -- a report column's output expressions as a report's run writes them (096 StockAgeRpt's age columns)
 alter table eap_reporttablecol alter column outputvalue type varchar(4000), alter column groupoutputvalue type varchar(4000),
   alter column footoutputvalue type varchar(4000);
+-- the metadata designer: whether a node of a rights tree is a leaf (089 PrivilegeListController), and the state, drop-down style
+-- and title rule of the control-type templates of query items (068 SearchItemBE reads them from the rows whose ItemId is all zeros)
+alter table eap_menutree add column if not exists isendnode smallint;
+alter table eap_searchitemctrlinfo_ext add column if not exists status int;
+alter table eap_searchitemctrlinfo_ext add column if not exists dropdownstyle varchar(50);
+alter table eap_searchitemctrlinfo_ext add column if not exists proptitlecanchange smallint;

@@ -143,20 +143,17 @@ public class IdeTests
         menu.Code = "X" + run;
         menu.Name = "导出";
         menus.Create(menu);
-        DBSession session = DBSessionFactory.getDBSession();
-        session.addParamenter("id", "ENUM" + run);
-        session.executeNonQuery("insert into eap_enumitem (id, code, name) values (@id, 'ST', '库存')");
         var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
         ViewSetDTO view = views.GetInstance(null);
         view.IDMenu = menu.ID;
-        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "ENUM" + run };
+        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "SubSystemIDE" }; // the designer's own subsystem (db/ide.sql)
         views.Create(view);
 
         var export = (IExportMetaDataService)ServiceFactory.getService(typeof(IExportMetaDataService));
         var choice = new CreateNewDTO();
         choice.SetDynamicFieldValue("MenuMD", true);
         var files = export.ExportFullSql(menu.Code, choice);
-        Assert.Contains("N'" + menu.Code + "'", files["Data_DPRD01_ST_menu_NL.sql"]);
+        Assert.Contains("N'" + menu.Code + "'", files["Data_DPRD01_IDE_menu_NL.sql"]);
         string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ide" + run);
         string zip = export.OutputMetaDataZip(folder, menu, files);
         Assert.True(System.IO.File.Exists(System.IO.Path.Combine(folder, zip)));
@@ -167,20 +164,6 @@ public class IdeTests
     public void WizardMakesAnArchiveEntityFromTheTemplate()
     {
         var entities = (IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService));
-        const string template = "E11A4862-66FD-40B3-9554-DC60066E85CC"; // the blank archive the wizard copies
-        if (entities.FindById(template) == null)
-        {
-            var packages = (IDTOPackageService)ServiceFactory.getService(typeof(IDTOPackageService));
-            DTOPackageDTO package = packages.GetInstance(null);
-            package.Name = "IdeTemplates" + run;
-            package.Title = "模板" + run;
-            package.Ns = "Ufida.T.Ide.Templates";
-            packages.Create(package);
-            DTOObjDTO blank = Entity(entities, "IdeArchTemplate");
-            blank.ID = template;
-            blank.IDPackage = package.ID;
-            entities.Create(blank);
-        }
         var pc = new ParamContext
         {
             MenuType = new Ufida.T.EAP.Domains.EnumItem { Id = "01654e9d-e169-4172-96f6-d8516e245084", Code = "1" },
@@ -220,16 +203,6 @@ public class IdeTests
     public void ToolbarsOfAnArchiveAreClonedFromTheTemplates()
     {
         var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
-        foreach (string template in new[] { "baseInfoCardView", "baseInfoListView" })
-        {
-            if (mains.FindList("", "code='" + template + "'").Count > 0)
-                continue;
-            BusOperationMainDTO main = mains.GetInstance(null);
-            main.Code = template;
-            main.ViewType = new Ufida.T.EAP.Domains.EnumItem { Id = template };
-            main.BusOperationDTOs.Add(new BusOperationDTO { Name = "保存" });
-            mains.Create(main);
-        }
         var menus = (IIDEMenuService)ServiceFactory.getService(typeof(IIDEMenuService));
         MenuInfoDTO menu = menus.GetInstance(null);
         menu.Code = "B" + run;

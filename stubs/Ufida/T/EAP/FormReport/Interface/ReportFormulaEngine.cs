@@ -1,6 +1,6 @@
 // Stand-in for the platform's form-report formula engine (implements Ufida.T.EAP.FormReport.Interface.IReportFormulaEngine): AnalyseFormula
 // splits a cell formula such as QM("1001",,年,月)+QC("1002",,年,月) into its calls, one dictionary a call: call text -> its arguments
-// (quotes taken off), then the function name, then the call text.
+// (quotes taken off), then the function name, then the call text. A call left open (no closing bracket) is refused: FormatException.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -27,7 +27,8 @@ namespace Ufida.T.EAP.FormReport.Interface
         /// <summary>Computes a sheet of the template: the cells of its formula XML (sheet, formula elements by type, cell elements with
         /// row, col and formulatext) get the values of their function calls, computed by the project's report functions (098
         /// ReportFormulaBP.Invoke) for the keywords, then the arithmetic between them. The cells of the kinds the pages fill in themselves
-        /// (043: date, getreportdata, assistformula, assist; 047: flagcelldata, flagkeywordsdata, flaegassistformula) keep their formula text. The XML comes back in lower case, as the pages read it.</summary>
+        /// (043: date, getreportdata, assistformula, assist; 047: flagcelldata, flagkeywordsdata, flaegassistformula), and those with a call
+        /// left open, keep their formula text. The XML comes back in lower case, as the pages read it.</summary>
         public string CalculateReport(System.Guid templateId, List<ReportKeyWordsDataDTO> keyWords, int sheet, ref Dictionary<string, string> formulaValues)
         {
             ReportTemplateFormulasDTO formulas = new TemplateService().GetTemplateFormulasByID(templateId).Find(f => f.Sheet == sheet);
@@ -43,7 +44,8 @@ namespace Ufida.T.EAP.FormReport.Interface
                 cell.Value = text;
                 if (new[] { "date", "getreportdata", "assistformula", "assist", "flagcelldata", "flagkeywordsdata", "flaegassistformula" }.Contains(type.ToLower()))
                     continue;
-                cells.Add(cell, AnalyseFormula(text));
+                try { cells.Add(cell, AnalyseFormula(text)); }
+                catch (System.FormatException) { continue; } // a call left open: the cell keeps its text
                 foreach (KeyValuePair<string, string[]> call in cells[cell].SelectMany(c => c))
                     calls[call.Key] = call.Value;
             }
@@ -117,8 +119,10 @@ namespace Ufida.T.EAP.FormReport.Interface
                     else
                         arg.Append(c);
                 }
+                if (i >= formula.Length)
+                    throw new System.FormatException("The call " + formula.Substring(start) + " is not closed.");
                 args.Add(arg.ToString().Trim());
-                string call = formula.Substring(start, System.Math.Min(i + 1, formula.Length) - start);
+                string call = formula.Substring(start, i + 1 - start);
                 args.Add(name);
                 args.Add(call);
                 result.Add(new Dictionary<string, string[]> { { call, args.ToArray() } });

@@ -247,3 +247,61 @@ insert into eap_enumitem (id, idenum, code, name) values
 ('VchColDropDownStyleEnum-DropDownList', 'VchColDropDownStyleEnum', 'DropDownList', 'DropDownList'),
 ('VchColDropDownStyleEnum-DropDownGrid', 'VchColDropDownStyleEnum', 'DropDownGrid', 'DropDownGrid')
 on conflict do nothing;
+-- the platform's own entities of the metadata that the diff export against the standard DB compares (088 StdDbBP: the table of each,
+-- and the collections of its rows' children and grandchildren, each an ID-keyed DTOCollection with its relation to the child's key;
+-- a property's id is the md5 of its entity and name)
+insert into eap_dto (id, name, title, tablename, classname)
+select n, n, t, tb, ns || '.' || n from (values
+  ('MenuInfoDTO', '菜单', 'eap_menu', 'Ufida.T.EAP.MetaInfo'), ('BusOperationMainDTO', '工具栏', 'eap_busoperationmain', 'Ufida.T.EAP.MetaInfo'),
+  ('BusOperationDTO', '工具栏按钮', 'eap_busoperation', 'Ufida.T.EAP.MetaInfo'), ('DTOObjDTO', '实体', 'eap_dto', 'Ufida.T.EAP.MetaInfo'),
+  ('DTOPropertyDTO', '实体属性', 'eap_dtoproperty', 'Ufida.T.EAP.MetaInfo'), ('VoucherInfo', '单据', 'eap_voucher', 'Ufida.T.EAP.SystemObject'),
+  ('TabInfo', '单据页签', 'eap_vouchertab', 'Ufida.T.EAP.SystemObject'), ('LabelControlInfo', '单据字段', 'eap_vouchercontrols', 'Ufida.T.EAP.SystemObject'),
+  ('TableInfo', '单据表格', 'eap_vouchertable', 'Ufida.T.EAP.SystemObject'), ('TableColumnInfo', '表格栏目', 'eap_vouchertablecolumn', 'Ufida.T.EAP.SystemObject'),
+  ('ViewSetDTO', '视图', 'eap_viewset', 'Ufida.T.EAP.MetaInfo'), ('ViewSetItemDTO', '视图参数', 'eap_viewsetitem', 'Ufida.T.EAP.MetaInfo'),
+  ('SearchInfoAA', '查询方案', 'eap_searchinfo_ext', 'Ufida.T.EAP.MetaInfo'), ('SearchItemAA', '查询项', 'eap_searchitem_ext', 'Ufida.T.EAP.MetaInfo'),
+  ('SearchItemCtrlInfoAA', '查询项控件', 'eap_searchitemctrlinfo_ext', 'Ufida.T.EAP.MetaInfo'),
+  ('SearchPlanInfoAA', '查询计划', 'eap_searchplaninfo_ext', 'Ufida.T.EAP.MetaInfo'), ('SearchPlanItemAA', '查询计划项', 'eap_searchplanitem_ext', 'Ufida.T.EAP.MetaInfo'),
+  ('ColumnSetSolutionDTO', '栏目方案', 'eap_columnsetsolution', 'Ufida.T.EAP.MetaInfo'), ('ColumnSetDTO', '栏目', 'eap_columnset', 'Ufida.T.EAP.MetaInfo'),
+  ('RefSetDTO', '参照', 'eap_refset', 'Ufida.T.EAP.MetaInfo'), ('MenuTreeRelationDTO', '权限', 'eap_menutreerelation', 'Ufida.T.EAP.MetaInfo'),
+  ('FunctionAuthDTO', '功能权限', 'eap_functionauth', 'Ufida.T.EAP.Privilege.DTO'), ('FieldAuthDTO', '字段权限', 'eap_fieldauth', 'Ufida.T.EAP.Privilege.DTO'),
+  ('CodingRuleRelationWithPrefixionDTO', '编码方案', 'sm_codingrulerelationwithprefixion', 'Ufida.T.SM.VoucherSetting.DTO'),
+  ('VoucherTypeDTO', '单据类型', 'sm_vouchertype', 'Ufida.T.SM.VoucherSetting.DTO')) v (n, t, tb, ns)
+on conflict do nothing;
+insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlength, definelevel, "notnull", sortno, idtodto)
+select md5(p), d, split_part(p, '.', 2), split_part(p, '.', 2), ty, f, case when f is null then 0 else 36 end, 0, 0, 0, td from (values
+  ('BusOperationMainDTO.ID', 'BusOperationMainDTO', 'ID', 'id', null),
+  ('BusOperationMainDTO.BusOperationDTOs', 'BusOperationMainDTO', 'DTOCollection', null, 'BusOperationDTO'),
+  ('BusOperationDTO.Idbusoperationmain', 'BusOperationDTO', 'ID', 'idbusoperationmain', null), ('DTOObjDTO.ID', 'DTOObjDTO', 'ID', 'id', null),
+  ('DTOObjDTO.DTOPropertyDTOs', 'DTOObjDTO', 'DTOCollection', null, 'DTOPropertyDTO'), ('DTOPropertyDTO.IdDTO', 'DTOPropertyDTO', 'ID', 'iddto', null),
+  ('VoucherInfo.ID', 'VoucherInfo', 'ID', 'id', null), ('VoucherInfo.Tabs', 'VoucherInfo', 'DTOCollection', null, 'TabInfo'),
+  ('VoucherInfo.LabelControls', 'VoucherInfo', 'DTOCollection', null, 'LabelControlInfo'), ('VoucherInfo.Tables', 'VoucherInfo', 'DTOCollection', null, 'TableInfo'),
+  ('TabInfo.VoucherID', 'TabInfo', 'ID', 'voucherid', null), ('LabelControlInfo.VoucherID', 'LabelControlInfo', 'ID', 'voucherid', null),
+  ('TableInfo.ID', 'TableInfo', 'ID', 'id', null), ('TableInfo.VoucherID', 'TableInfo', 'ID', 'voucherid', null),
+  ('TableInfo.Columns', 'TableInfo', 'DTOCollection', null, 'TableColumnInfo'), ('TableColumnInfo.TableID', 'TableColumnInfo', 'ID', 'tableid', null),
+  ('ViewSetDTO.ID', 'ViewSetDTO', 'ID', 'id', null), ('ViewSetDTO.ViewSetItemDTOs', 'ViewSetDTO', 'DTOCollection', null, 'ViewSetItemDTO'),
+  ('ViewSetItemDTO.IDViewSet', 'ViewSetItemDTO', 'ID', 'idviewset', null), ('SearchInfoAA.ID', 'SearchInfoAA', 'ID', 'id', null),
+  ('SearchInfoAA.SearchItemAAs', 'SearchInfoAA', 'DTOCollection', null, 'SearchItemAA'),
+  ('SearchInfoAA.SearchItemCtrlInfoAAs', 'SearchInfoAA', 'DTOCollection', null, 'SearchItemCtrlInfoAA'),
+  ('SearchInfoAA.SearchPlanInfoAAs', 'SearchInfoAA', 'DTOCollection', null, 'SearchPlanInfoAA'), ('SearchItemAA.SearchId', 'SearchItemAA', 'ID', 'searchid', null),
+  ('SearchItemCtrlInfoAA.IdSearchInfo', 'SearchItemCtrlInfoAA', 'ID', 'idsearchinfo', null), ('SearchPlanInfoAA.ID', 'SearchPlanInfoAA', 'ID', 'id', null),
+  ('SearchPlanInfoAA.SearchId', 'SearchPlanInfoAA', 'ID', 'searchid', null), ('SearchPlanInfoAA.PlanItemAAs', 'SearchPlanInfoAA', 'DTOCollection', null, 'SearchPlanItemAA'),
+  ('SearchPlanItemAA.PlanId', 'SearchPlanItemAA', 'ID', 'planid', null), ('ColumnSetSolutionDTO.ID', 'ColumnSetSolutionDTO', 'ID', 'id', null),
+  ('ColumnSetSolutionDTO.ColumnSetDTOs', 'ColumnSetSolutionDTO', 'DTOCollection', null, 'ColumnSetDTO'),
+  ('ColumnSetDTO.SolutionID', 'ColumnSetDTO', 'ID', 'solutionid', null), ('MenuTreeRelationDTO.ID', 'MenuTreeRelationDTO', 'ID', 'id', null),
+  ('MenuTreeRelationDTO.FunctionAuthDTOs', 'MenuTreeRelationDTO', 'DTOCollection', null, 'FunctionAuthDTO'),
+  ('MenuTreeRelationDTO.FieldAuthDTOs', 'MenuTreeRelationDTO', 'DTOCollection', null, 'FieldAuthDTO'),
+  ('FunctionAuthDTO.IdEap_MenuTreeRelation', 'FunctionAuthDTO', 'ID', 'ideap_menutreerelation', null),
+  ('FieldAuthDTO.IdEap_MenuTreeRelation', 'FieldAuthDTO', 'ID', 'ideap_menutreerelation', null)) v (p, d, ty, f, td)
+on conflict do nothing;
+insert into eap_dtorelation (id, idfromdto, idtodto, relationtype, idproperty, idfromproperty, idtoproperty)
+select md5(c), split_part(c, '.', 1), td, 1, md5(c), md5(split_part(c, '.', 1) || '.ID'), md5(k) from (values
+  ('BusOperationMainDTO.BusOperationDTOs', 'BusOperationDTO', 'BusOperationDTO.Idbusoperationmain'),
+  ('DTOObjDTO.DTOPropertyDTOs', 'DTOPropertyDTO', 'DTOPropertyDTO.IdDTO'), ('VoucherInfo.Tabs', 'TabInfo', 'TabInfo.VoucherID'),
+  ('VoucherInfo.LabelControls', 'LabelControlInfo', 'LabelControlInfo.VoucherID'), ('VoucherInfo.Tables', 'TableInfo', 'TableInfo.VoucherID'),
+  ('TableInfo.Columns', 'TableColumnInfo', 'TableColumnInfo.TableID'), ('ViewSetDTO.ViewSetItemDTOs', 'ViewSetItemDTO', 'ViewSetItemDTO.IDViewSet'),
+  ('SearchInfoAA.SearchItemAAs', 'SearchItemAA', 'SearchItemAA.SearchId'), ('SearchInfoAA.SearchItemCtrlInfoAAs', 'SearchItemCtrlInfoAA', 'SearchItemCtrlInfoAA.IdSearchInfo'),
+  ('SearchInfoAA.SearchPlanInfoAAs', 'SearchPlanInfoAA', 'SearchPlanInfoAA.SearchId'), ('SearchPlanInfoAA.PlanItemAAs', 'SearchPlanItemAA', 'SearchPlanItemAA.PlanId'),
+  ('ColumnSetSolutionDTO.ColumnSetDTOs', 'ColumnSetDTO', 'ColumnSetDTO.SolutionID'),
+  ('MenuTreeRelationDTO.FunctionAuthDTOs', 'FunctionAuthDTO', 'FunctionAuthDTO.IdEap_MenuTreeRelation'),
+  ('MenuTreeRelationDTO.FieldAuthDTOs', 'FieldAuthDTO', 'FieldAuthDTO.IdEap_MenuTreeRelation')) v (c, td, k)
+on conflict do nothing;

@@ -90,6 +90,18 @@ create or replace view sysobjects as
   from pg_class c join pg_namespace n on n.oid = c.relnamespace where n.nspname not in ('pg_catalog', 'information_schema');
 create or replace function object_id(name text) returns bigint
   language sql stable as 'select to_regclass(name)::oid::bigint';
+-- the columns of a table and their types (select syscolumns.name ... from syscolumns, systypes where syscolumns.xusertype =
+-- systypes.xusertype and syscolumns.id = object_id('T')), SQL Server's timestamp (a row version) is none of PostgreSQL's, whose
+-- timestamp is SQL Server's datetime; columnproperty(object_id('T'), column, 'isidentity'): an identity or serial column
+create or replace view syscolumns as
+  select a.attrelid::bigint as id, a.attname::varchar as name, a.atttypid::bigint as xusertype, case when a.attnotnull then 0 else 1 end as isnullable,
+    a.attlen::int as length from pg_attribute a where a.attnum > 0 and not a.attisdropped;
+create or replace view systypes as
+  select t.oid::bigint as xusertype, case t.typname when 'timestamp' then 'datetime' else t.typname::varchar end as name from pg_type t;
+create or replace function columnproperty(id bigint, column_name text, property text) returns int
+  language sql stable as
+  $$select case when lower(property) = 'isidentity' then (select case when a.attidentity <> '' or pg_get_serial_sequence(id::oid::regclass::text, column_name) is not null
+    then 1 else 0 end from pg_attribute a where a.attrelid = id::oid and a.attname = column_name) end$$;
 create or replace function objectproperty(id bigint, property text) returns int
   language sql stable as
   $$select case when lower(property) = 'isusertable' then (select case when relkind = 'r' then 1 else 0 end from pg_class where oid = id::oid) end$$;

@@ -153,18 +153,58 @@ public class DesignerSiteTests
         Assert.StartsWith("已使用的记录", (string)refused["error"]["Message"]);
     }
 
-    [Fact]
-    public void StandardDbPageShowsItsSettingsAndTheDiffExportAnswersWithItsFileOfWhatWasChosen()
+    /// <summary>Posts the standard-DB page back as its form does: its hidden fields, the connection's and the fields given.</summary>
+    private string StdDb(string page, string fields)
     {
-        string page = browser.Text("IDE/StdDB.aspx");
-        Assert.Contains("value=\"127.0.0.1\"", page);
+        string hidden = string.Join("&", System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+            .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(System.Net.WebUtility.HtmlDecode(m.Groups[2].Value))));
+        return browser.Text("IDE/StdDB.aspx", hidden + "&txtserver=127.0.0.1&txtusername=postgres&txtpwd=&" + fields);
+    }
 
-        JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode = "IDE20" })["Data"];
-        Assert.Equal("请选择要导出元数据项！", (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "IDE20" })["error"]["Message"]);
-        choice["DynamicPropertyKeys"] = new JArray("MenuMD");
-        choice["DynamicPropertyValues"] = new JArray(true);
-        JToken answer = Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "IDE20" });
-        Assert.Contains("$$ServerExport(", (string)answer["Script"][0]);
+    [Fact]
+    public void DiffExportAgainstAStandardDbChosenOnItsPageHoldsWhatOnlyTheWorkingDbHas()
+    {
+        string repo = AppDomain.CurrentDomain.BaseDirectory;
+        while (!System.IO.File.Exists(System.IO.Path.Combine(repo, "scripts", "db.sh")))
+            repo = System.IO.Path.GetDirectoryName(repo.TrimEnd('/'));
+        var standard = new System.Diagnostics.ProcessStartInfo("bash", "scripts/db.sh start") { WorkingDirectory = repo, UseShellExecute = false };
+        standard.EnvironmentVariables["UFIDAT_DB_NAME"] = "ufidat_std"; // the standard DB: only what ships
+        using (var process = System.Diagnostics.Process.Start(standard))
+            process.WaitForExit();
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = "SD" + run;
+        dto["Name"] = "差异" + run;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idbaseinfotype");
+        dto["DynamicPropertyValues"] = new JArray("01654e9d-e169-4172-96f6-d8516e245084", "IdeSD" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "ArchType1");
+        Action("CreateNewEditController", "Save", new { dto });
+
+        string config = System.IO.Path.Combine(repo, "site/App/lanmeria/lanmeria.IDE/config/stddbconfig.xml");
+        byte[] shipped = System.IO.File.ReadAllBytes(config);
+        try
+        {
+            string page = StdDb(browser.Text("IDE/StdDB.aspx"), "btnconn=x");
+            Assert.Contains("<option value=\"ufidat_std\">", page);
+            Assert.Contains("保存配置成功！", StdDb(page, "ddldb=ufidat_std&btnok=x"));
+
+            JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode = "SD" + run })["Data"];
+            Assert.Equal("请选择要导出元数据项！", (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "SD" + run })["error"]["Message"]);
+            choice["DynamicPropertyKeys"] = new JArray("MenuMD", "ViewSetMD");
+            choice["DynamicPropertyValues"] = new JArray(true, true);
+            string script = (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "SD" + run })["Script"][0];
+            string zip = System.IO.Path.Combine(repo, "site/ListExportTemp", SiteFixture.IdA, script.Split('\'')[1]);
+            using (var file = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+            {
+                string diff = string.Concat(file.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>()
+                    .Select(e => new System.IO.StreamReader(file.GetInputStream(e), System.Text.Encoding.GetEncoding("GB2312")).ReadToEnd()));
+                Assert.Matches(@"insert into eap_menu\([^)]*\)\s*values \([^)]*'SD" + run + "'", diff);
+                Assert.Contains("insert into eap_viewsetitem(", diff);
+                Assert.DoesNotContain("'IDE20'", diff);
+            }
+        }
+        finally
+        {
+            System.IO.File.WriteAllBytes(config, shipped);
+        }
     }
 
     [Fact]

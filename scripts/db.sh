@@ -33,7 +33,7 @@ start)
   if [ -z "$("${PSQL[@]}" -d postgres -tAc "select 1 from pg_database where datname='$NAME'")" ]; then
     "${PSQL[@]}" -d postgres -c "create database \"$NAME\""
   fi
-  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql -f db/retail.sql -f db/formula.sql -f db/pages.sql \
+  "${PSQL[@]}" -d "$NAME" -f stubs/db/sqlserver_functions.sql -f db/schema.sql -f db/resources.sql -f db/ide.sql -f db/retail.sql -f db/formula.sql -f db/pages.sql -f db/lists.sql \
     $(for f in db/reports-*.sql; do [ -f "$f" ] && echo "-f $f"; done)
   echo "PostgreSQL on 127.0.0.1:$PORT, database $NAME"
   ;;

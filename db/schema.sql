@@ -1493,3 +1493,7 @@ alter table eap_menutree add column if not exists isendnode smallint;
 alter table eap_searchitemctrlinfo_ext add column if not exists status int;
 alter table eap_searchitemctrlinfo_ext add column if not exists dropdownstyle varchar(50);
 alter table eap_searchitemctrlinfo_ext add column if not exists proptitlecanchange smallint;
+-- (030/097 InventoryCentreController, 093/096 reports) an item's latest and average cost in each marketing organisation, which the
+-- inventory centre's card shows when the account keeps stock by organisation
+create table if not exists st_marketingorganinvprice (idinventory varchar(36), idmarketingorgan varchar(36), latestcost numeric(28,8),
+  avagcost numeric(28,8));

@@ -4,13 +4,14 @@ using Xunit;
 namespace Pages4.Tests
 {
     /// <summary>053 SM/Privilege/UserCard.aspx on the shipped card template and roles: a new user's card shows its fields, a user's card
-    /// shows the person's name, a missing user is said to be missing, a new user is saved with its person and marketing organisation and
-    /// modified keeping the password, and moving a user with open tasks to another organisation asks first.</summary>
+    /// shows the person's name, a missing user is said to be missing, a new user is saved with its person and marketing organisation, which
+    /// its card shows whatever the case of the organisation's id, and is modified keeping the password, and moving a user with open tasks
+    /// to another organisation asks first.</summary>
     [Collection("site")]
     public class UserCardTests
     {
         private const string Page = "ajaxpro/SM_Privilege_UserCard,App_Web_usercard.ashx";
-        private const string Head = "5e000000-0000-0000-0000-0000000013a1", Branch = "5e000000-0000-0000-0000-0000000013a2", Dora = "5e000000-0000-0000-0000-0000000013a4",
+        private const string Head = "5e000000-0000-0000-0000-0000000013a1", Branch = "5E000000-0000-0000-0000-0000000013A2", Dora = "5e000000-0000-0000-0000-0000000013a4",
             Independent = "A3CEC8DC-257F-4DE9-80B1-D09E2D73135F";
 
         [Fact]
@@ -34,6 +35,7 @@ namespace Pages4.Tests
                 + "\"DynamicPropertyValues\":[\"add\",\"Carla\",\"pw\",\"" + Independent + "\",\"" + Independent + "\",\"Branch\",\"" + Branch + "\"]}}", "SaveCard"));
             string id = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_user where name = 'tstcarla' and personname = 'Carla' and idmarketingorgan = '" + Branch + "'");
             Assert.NotNull(id);
+            Assert.Contains("value=\"Branch\" name=\"IdMarketingOrgan\"", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + id));
             Assert.Equal("\"success\"", browser.Text(Page, "{\"dto\":{\"ID\":\"" + id + "\",\"Name\":\"tstcarla2\",\"DynamicPropertyKeys\":[\"action\",\"code_name\",\"IdGroupDTOs\"],"
                 + "\"DynamicPropertyValues\":[\"modify\",\"Carla\",\"" + Independent + "\"]}}", "SaveCard"));
             Assert.NotNull(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_user where name = 'tstcarla2' and password = md5('pw')"));

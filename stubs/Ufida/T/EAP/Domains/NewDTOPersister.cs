@@ -235,7 +235,8 @@ namespace Ufida.T.EAP.Domains
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("id", KeyValue(id));
-            DataTable table = session.findDataTable("select * from " + DTOTables.TableOf(type) + " where id=@id");
+            // an id compares as SQL Server compares it, whatever its case (a Guid's text is lower case, shipped ids may be upper case)
+            DataTable table = session.findDataTable("select * from " + DTOTables.TableOf(type) + " where lower(id)=lower(@id)");
             return table.Rows.Count == 0 ? null : Fill(type, table.Rows[0], level);
         }
 

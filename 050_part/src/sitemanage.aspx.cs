@@ -74,6 +74,8 @@ public class RuntimeView : BasePage, IRequiresSessionState
             this.Page.ClientScript.RegisterArrayDeclaration("Run_BtnControls", "'" + btnRefresh.ClientID + "'");
             this.Page.ClientScript.RegisterArrayDeclaration("Run_BtnControls", "'" + btnClose.ClientID + "'");
         }
+        // Response.End's abort ends the page: Mono may not raise it again after a catch that swallows it, and keeps it pending on the thread
+        catch (System.Threading.ThreadAbortException) { throw; }
         catch (Exception ex)
         {
             Ufida.T.LANVAVIA.Base.ExceptionHandler.ExceptionHandlerFactory.GetExceptionHandler(ex).Handle(this.Page);

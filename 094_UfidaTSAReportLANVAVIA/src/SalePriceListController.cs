@@ -149,6 +149,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
                         viewPage.Response.Write(js);
                         viewPage.Response.End();
                     }
+                    // Response.End's abort ends the page: Mono may not raise it again after a catch that swallows it, and keeps it pending on the thread
+                    catch (System.Threading.ThreadAbortException) { throw; }
                     catch (Exception)
                     {
                     }

@@ -525,6 +525,7 @@ create table if not exists eap_printdesignfield (vouchername varchar(100), field
 create table if not exists eap_group (id varchar(36) primary key, name varchar(100));
 create table if not exists eap_usergroup (userid varchar(36), groupid varchar(36));
 alter table eap_user add column if not exists isstop int default 0;
+alter table eap_user add column if not exists memo varchar(50), add column if not exists esnaccount varchar(100);
 alter table eap_account add column if not exists masterid varchar(36);
 create table if not exists eap_wftask (id varchar(36) primary key, userid varchar(36), handled int default 0);
 -- (021-045) account sets' state and version (035 CarryForward), backup settings and backups (035, 045: IBack), closed periods

@@ -4,8 +4,8 @@ using Xunit;
 namespace Pages4.Tests
 {
     /// <summary>053 SM/Privilege/UserCard.aspx on the shipped card template and roles: a new user's card shows its fields, a user's card
-    /// shows the person's name, a missing user is said to be missing, a new user is saved with its person and marketing organisation, which
-    /// its card shows whatever the case of the organisation's id, and is modified keeping the password, and moving a user with open tasks
+    /// shows the person's name, a missing user is said to be missing, a new user is saved with its person, marketing organisation and memo,
+    /// which its card shows whatever the case of the organisation's id, and is modified keeping the password, and moving a user with open tasks
     /// to another organisation asks first.</summary>
     [Collection("site")]
     public class UserCardTests
@@ -31,11 +31,13 @@ namespace Pages4.Tests
             Assert.Contains("value=\"Dora\"", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + Dora));
             Assert.Contains("该用户不存在", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=5e000000-0000-0000-0000-0000000013ff"));
 
-            Assert.Equal("\"success\"", browser.Text(Page, "{\"dto\":{\"ID\":\"new\",\"Name\":\"tstcarla\",\"DynamicPropertyKeys\":[\"action\",\"code_name\",\"password\",\"idgroupdtos\",\"IdGroupDTOs\",\"IdMarketingOrgan\",\"IdIdMarketingOrgan\"],"
-                + "\"DynamicPropertyValues\":[\"add\",\"Carla\",\"pw\",\"" + Independent + "\",\"" + Independent + "\",\"Branch\",\"" + Branch + "\"]}}", "SaveCard"));
+            Assert.Equal("\"success\"", browser.Text(Page, "{\"dto\":{\"ID\":\"new\",\"Name\":\"tstcarla\",\"DynamicPropertyKeys\":[\"action\",\"code_name\",\"password\",\"idgroupdtos\",\"IdGroupDTOs\",\"IdMarketingOrgan\",\"IdIdMarketingOrgan\",\"Memo\"],"
+                + "\"DynamicPropertyValues\":[\"add\",\"Carla\",\"pw\",\"" + Independent + "\",\"" + Independent + "\",\"Branch\",\"" + Branch + "\",\"night shift\"]}}", "SaveCard"));
             string id = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_user where name = 'tstcarla' and personname = 'Carla' and idmarketingorgan = '" + Branch + "'");
             Assert.NotNull(id);
-            Assert.Contains("value=\"Branch\" name=\"IdMarketingOrgan\"", browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + id));
+            string card = browser.Text("SM/Privilege/UserCard.aspx?Action=modify&UserID=" + id);
+            Assert.Contains("value=\"Branch\" name=\"IdMarketingOrgan\"", card);
+            Assert.Contains("value=\"night shift\" name=\"Memo\"", card);
             Assert.Equal("\"success\"", browser.Text(Page, "{\"dto\":{\"ID\":\"" + id + "\",\"Name\":\"tstcarla2\",\"DynamicPropertyKeys\":[\"action\",\"code_name\",\"IdGroupDTOs\"],"
                 + "\"DynamicPropertyValues\":[\"modify\",\"Carla\",\"" + Independent + "\"]}}", "SaveCard"));
             Assert.NotNull(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_user where name = 'tstcarla2' and password = md5('pw')"));

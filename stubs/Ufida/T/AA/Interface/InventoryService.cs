@@ -12,7 +12,7 @@ namespace Ufida.T.AA.Interface
         /// <summary>The fields of the items (AA_Inventory) that meet the condition.</summary>
         public Ufida.T.EAP.Data.UFTable FindTable(string fields, string where)
         {
-            return new Ufida.T.EAP.Data.UFTable(DBSessionFactory.getDBSession().findDataTable("select " + fields + " from aa_inventory" + (string.IsNullOrEmpty(where) ? "" : " where " + where)));
+            return new Ufida.T.EAP.Data.UFTable(DBSessionFactory.getDBSession().findDataTable("select " + fields + " from aa_inventory" + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where)));
         }
         /// <summary>The item with its barcodes (aa_invbarcode), null if none.</summary>
         public Ufida.T.AA.DTO.InventoryDTO FindById(object id)

@@ -109,12 +109,12 @@ namespace Ufida.T.EAP.Privilege.Interface
         {
             DBSession session = DBSessionFactory.getDBSession();
             session.addParamenter("@id", id.ToString());
-            DataTable rows = session.findDataTable("select id, name, personname, password, isstop, idmarketingorgan from eap_user where lower(id) = lower(@id)");
+            DataTable rows = session.findDataTable("select id, name, personname, password, isstop, idmarketingorgan, memo, esnaccount from eap_user where lower(id) = lower(@id)");
             if (rows.Rows.Count == 0)
                 return new UserDTO();
             DataRow row = rows.Rows[0];
             var found = new UserDTO { ID = row["id"], Name = row["name"] as string, Code = row["personname"] as string, PersionName = row["personname"] as string,
-                Password = row["password"] as string, IsStoped = Convert.ToInt32(row["isstop"]) == 1 };
+                Password = row["password"] as string, IsStoped = Convert.ToInt32(row["isstop"]) == 1, Memo = row["memo"] as string, EsnAccount = row["esnaccount"] as string };
             MarketingOrgan(found, row["idmarketingorgan"]);
             return found;
         }
@@ -172,13 +172,13 @@ namespace Ufida.T.EAP.Privilege.Interface
 
         public bool Create(Ufida.T.EAP.Privilege.UserDTO user)
         {
-            return Save(user, "insert into eap_user (id, name, personname, password, isstop, idmarketingorgan) values (@id, @name, @personname, @password, @isstop, @organ)");
+            return Save(user, "insert into eap_user (id, name, personname, password, isstop, idmarketingorgan, memo, esnaccount) values (@id, @name, @personname, @password, @isstop, @organ, @memo, @esn)");
         }
 
         public bool Update(Ufida.T.EAP.Privilege.UserDTO user)
         {
             return Save(user, "update eap_user set name = @name, personname = @personname, password = coalesce(@password, password), isstop = @isstop,"
-                + " idmarketingorgan = coalesce(@organ, idmarketingorgan) where lower(id) = lower(@id)");
+                + " idmarketingorgan = coalesce(@organ, idmarketingorgan), memo = @memo, esnaccount = @esn where lower(id) = lower(@id)");
         }
 
         private static bool Save(Ufida.T.EAP.Privilege.UserDTO user, string sql)
@@ -189,6 +189,8 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("@personname", user.PersonName ?? user.PersionName);
             session.addParamenter("@password", (object)user.Password ?? DBNull.Value);
             session.addParamenter("@isstop", user.IsStoped ? 1 : 0);
+            session.addParamenter("@memo", (object)user.Memo ?? DBNull.Value);
+            session.addParamenter("@esn", (object)user.EsnAccount ?? DBNull.Value);
             session.addParamenter("@organ", user.IdMarketingOrgan == null ? (object)DBNull.Value : user.IdMarketingOrgan.ToString());
             return session.executeNonQuery(sql) > 0;
         }

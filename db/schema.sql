@@ -1498,3 +1498,15 @@ alter table eap_searchitemctrlinfo_ext add column if not exists proptitlecanchan
 -- inventory centre's card shows when the account keeps stock by organisation
 create table if not exists st_marketingorganinvprice (idinventory varchar(36), idmarketingorgan varchar(36), latestcost numeric(28,8),
   avagcost numeric(28,8));
+-- (088 StdDbBP, the diff export) the metadata's ids compare as SQL Server's collation compares them: the export lower-cases the ids it
+-- reads and asks each database for them again (id in ('ide02')), the shipped ids are upper case
+do $$ declare t text; begin
+  foreach t in array array['eap_menu', 'eap_busoperationmain', 'eap_busoperation', 'eap_dto', 'eap_dtoproperty', 'eap_voucher', 'eap_vouchertab',
+      'eap_vouchercontrols', 'eap_vouchertable', 'eap_vouchertablecolumn', 'eap_viewset', 'eap_viewsetitem', 'eap_searchinfo_ext',
+      'eap_searchitem_ext', 'eap_searchitemctrlinfo_ext', 'eap_searchplaninfo_ext', 'eap_searchplanitem_ext', 'eap_columnsetsolution',
+      'eap_columnset', 'eap_refset', 'eap_menutreerelation', 'eap_functionauth', 'eap_fieldauth', 'sm_codingrulerelationwithprefixion',
+      'sm_vouchertype'] loop
+    if (select collation_name from information_schema.columns where table_name = t and column_name = 'id') is distinct from 'ufidat_ci' then
+      execute format('alter table %I alter column id type varchar(36) collate ufidat_ci', t);
+    end if;
+  end loop; end $$;

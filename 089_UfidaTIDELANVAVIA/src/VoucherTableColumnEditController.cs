@@ -290,12 +290,12 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public TableInfo GetSumTable(string tableName, string voucherName, TableColumnInfo dto)
         {
-            // When the table is already a summary detail table, the existing table is looked up by
-            // name. Otherwise a summary table is created from the detail table's layout.
+            // When the detail table already has its summary table (<name>_Sum), that table is looked
+            // up by name. Otherwise a summary table is created from the detail table's layout.
             if (HasSumTable(tableName, voucherName))
             {
                 string voucherID = voucherFieldService.GetVoucherIdByVoucherName(voucherName);
-                string tableID = voucherTableService.GetVoucherTableId(voucherID, tableName);
+                string tableID = voucherTableService.GetVoucherTableId(voucherID, tableName + "_Sum");
 
                 return string.IsNullOrEmpty(tableID) ? null : voucherTableService.FindById(tableID);
             }

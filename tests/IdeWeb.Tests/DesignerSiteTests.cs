@@ -58,8 +58,8 @@ public class DesignerSiteTests
             new { Name = "Code", Title = "编码", FieldName = "Code", FieldTypeEnu = new { Code = "String", Name = "String" }, ColumnTypeEnu = text,
                 DynPropertyString = "<DynProperty><Item><Key>DefaultTotal</Key><Value>true</Value></Item></DynProperty>" });
         Assert.Null(column["error"]);
-        Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
-            "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "')"));
+        Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
+            "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "' and t.name='FirstDetails_Sum')"));
     }
 
     [Fact]
@@ -188,23 +188,34 @@ public class DesignerSiteTests
 
             JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode = "SD" + run })["Data"];
             Assert.Equal("请选择要导出元数据项！", (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "SD" + run })["error"]["Message"]);
-            choice["DynamicPropertyKeys"] = new JArray("MenuMD", "ViewSetMD");
-            choice["DynamicPropertyValues"] = new JArray(true, true);
-            string script = (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode = "SD" + run })["Script"][0];
-            string zip = System.IO.Path.Combine(repo, "site/ListExportTemp", SiteFixture.IdA, script.Split('\'')[1]);
-            using (var file = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
-            {
-                string diff = string.Concat(file.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>()
-                    .Select(e => new System.IO.StreamReader(file.GetInputStream(e), System.Text.Encoding.GetEncoding("GB2312")).ReadToEnd()));
-                Assert.Matches(@"insert into eap_menu\([^)]*\)\s*values \([^)]*'SD" + run + "'", diff);
-                Assert.Contains("insert into eap_viewsetitem(", diff);
-                Assert.DoesNotContain("'IDE20'", diff);
-            }
+            string diff = DiffExport(repo, "SD" + run, "MenuMD", "ViewSetMD");
+            Assert.Matches(@"insert into eap_menu\([^)]*\)\s*values \([^)]*'SD" + run + "'", diff);
+            Assert.Contains("insert into eap_viewsetitem(", diff);
+            Assert.DoesNotContain("'IDE20'", diff);
+
+            // a shipped function (upper-case ids in both databases) renamed on the menu card: its row is the update
+            JToken menu = Action("MenuEditController", "Load", new { ID = "IDE02" })["Data"];
+            menu["Name"] = "菜单" + run;
+            Action("MenuEditController", "Save", new { dto = menu });
+            Assert.Matches(@"insert into eap_menu\([^)]*\)\s*values \([^)]*'菜单" + run + "'", DiffExport(repo, "IDE02", "MenuMD"));
         }
         finally
         {
             System.IO.File.WriteAllBytes(config, shipped);
         }
+    }
+
+    /// <summary>The text of the diff export's zip of a function, for the metadata kinds given.</summary>
+    private string DiffExport(string repo, string menuCode, params string[] kinds)
+    {
+        JToken choice = Action("ExportMetaDataEditController", "New", new { menuCode })["Data"];
+        choice["DynamicPropertyKeys"] = new JArray(kinds);
+        choice["DynamicPropertyValues"] = new JArray(kinds.Select(k => (object)true));
+        string script = (string)Action("ExportMetaDataEditController", "ExportDiffMD", new { dto = choice, menuCode })["Script"][0];
+        string zip = System.IO.Path.Combine(repo, "site/ListExportTemp", SiteFixture.IdA, script.Split('\'')[1]);
+        using (var file = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+            return string.Concat(file.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>()
+                .Select(e => new System.IO.StreamReader(file.GetInputStream(e), System.Text.Encoding.GetEncoding("GB2312")).ReadToEnd()));
     }
 
     [Fact]

@@ -110,6 +110,20 @@ public class WizardTests
         Assert.Equal("IdeWizClass" + run, VoucherOf("T" + run + "Class").DtoName);
     }
 
+    [Fact]
+    public void NewFlatEditListArchiveMakesItsEditTableWithTheEntitysColumns()
+    {
+        MenuInfoDTO dto = NewFunction("E" + run, "1", "IdeWizFlat" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "ArchType4");
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+
+        int count = 0;
+        var table = ((IEditTableService)ServiceFactory.getService(typeof(IEditTableService)))
+            .FindFirst(ref count, new Ufida.T.EAP.SystemObject.TongGrid.TableInfo(), "Name='E" + run + "'", 3);
+        Assert.Null(table.VoucherID);
+        Assert.Contains(table.Columns, c => c.FieldName == "Code");
+    }
+
     private static Ufida.T.EAP.Interface.IDTODictService Dict
     {
         get { return (Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService)); }

@@ -18,7 +18,9 @@ insert into eap_vouchercontrols (id, voucherid, tabid, name, fieldname, controli
 ('SM-User-IsStoped', 'SM-User', 'SM-User-Tab', 'IsStoped', 'IsStoped', 'IsStoped', '停用', 'CheckBox', 'Boolean', null, null, 8)
 on conflict do nothing;
 -- the card's roles that the code names by id: the independent users' (every user may be put in it) and the account managers'
-insert into eap_group (id, name) values ('A3CEC8DC-257F-4DE9-80B1-D09E2D73135F', '独立用户'), ('F4CD8148-6B07-4E49-97DA-BC3C97049CA2', '账套主管')
+-- (a head-office role: the card keeps them in the head office)
+insert into eap_group (id, name, isheadquarters) values ('A3CEC8DC-257F-4DE9-80B1-D09E2D73135F', '独立用户', 0),
+  ('F4CD8148-6B07-4E49-97DA-BC3C97049CA2', '账套主管', 1)
 on conflict do nothing;
 -- its toolbar (menu SYS0501, position 1): save, and save and add another
 insert into eap_menuoperation (menucode, position, id, parentid, operationname, title, visibility, sortno) values

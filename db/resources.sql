@@ -2,7 +2,7 @@
 -- literal name, written from the key's use in the code. Loaded by scripts/db.sh after db/schema.sql; rows already there stay.
 insert into eap_resource (module, key, value) values
 ('AA', 'AA11119', '未启用的自由项不能设为必输项'),
-('AA', 'AA_Account_SrcNoChild', '源科目{0}没有下级科目'),
+('AA', 'AA_Account_SrcNoChild', '源科目没有下级科目'),
 ('AA', 'AA_Account_TargetNotEnd', '目标科目不是末级科目'),
 ('AA', 'AA_BatchUpdate_ErrorListTitle', '未更新的记录：'),
 ('AA', 'AA_BatchUpdate_NoData', '没有符合条件的记录'),

@@ -523,6 +523,8 @@ create table if not exists eap_printtemplate (id varchar(36) primary key, vouche
 create table if not exists eap_printdesignfield (vouchername varchar(100), fieldname varchar(100), mustshow int);
 -- (021-045) roles and their users (022 First: IGroupService, IUserService.ConstructUserMenu), users stopped, account masters, workflow tasks
 create table if not exists eap_group (id varchar(36) primary key, name varchar(100));
+-- (053) a role of the head office: its users belong to the head office, the other roles' users to a branch
+alter table eap_group add column if not exists isheadquarters int default 0;
 create table if not exists eap_usergroup (userid varchar(36), groupid varchar(36));
 alter table eap_user add column if not exists isstop int default 0;
 alter table eap_user add column if not exists memo varchar(50), add column if not exists esnaccount varchar(100);

@@ -24,8 +24,9 @@ namespace Ufida.T.EAP.Privilege.Interface
 
         public Ufida.T.EAP.Privilege.GroupDTO FindById(System.Guid id)
         {
-            System.Data.DataTable rows = Session(id.ToString()).findDataTable("select id, name from eap_group where lower(id) = lower(@id)");
-            return rows.Rows.Count == 0 ? null : new Ufida.T.EAP.Privilege.GroupDTO { ID = rows.Rows[0]["id"], Name = rows.Rows[0]["name"] as string };
+            System.Data.DataTable rows = Session(id.ToString()).findDataTable("select id, name, isheadquarters from eap_group where lower(id) = lower(@id)");
+            return rows.Rows.Count == 0 ? null : new Ufida.T.EAP.Privilege.GroupDTO { ID = rows.Rows[0]["id"], Name = rows.Rows[0]["name"] as string,
+                IsHeadQuarters = System.Convert.ToInt32(rows.Rows[0]["isheadquarters"]) == 1 };
         }
 
         public UFTable FindAll()

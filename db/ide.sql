@@ -27,12 +27,12 @@ insert into eap_enumitem (id, idenum, code, name) values
 ('2459037C-69CC-40EA-8C36-91D3CCA74E78', 'ViewParameterCode', 'templateName', 'templateName'),
 ('188EA9AF-F1F1-4E41-8BFD-5EED2D978A98', 'ViewParameterCode', 'DTOName', 'DTOName'),
 ('3EFED776-EBCD-4AF9-BA94-680865E283A7', 'ViewParameterCode', 'VoucherDTOName', 'VoucherDTOName'),
-('PT-ArchType', 'ViewParameterCode', 'ArchType', 'ArchType'), ('PT-ListDTOName', 'ViewParameterCode', 'ListDTOName', 'ListDTOName'),
-('PT-TreeDTOName', 'ViewParameterCode', 'TreeDTOName', 'TreeDTOName'), ('PT-TreeParentField', 'ViewParameterCode', 'TreeParentField', 'TreeParentField'),
-('PT-ListRelaField', 'ViewParameterCode', 'ListRelaField', 'ListRelaField'),
-('PT-LeftClassMenuCode', 'ViewParameterCode', 'LeftClassMenuCode', 'LeftClassMenuCode'),
-('PT-LeftClassMenuCode2', 'ViewParameterCode', 'LeftClassMenuCode2', 'LeftClassMenuCode2'),
-('PT-LeftClassArchWithBtn', 'ViewParameterCode', 'LeftClassArchWithBtn', 'LeftClassArchWithBtn')
+('PT-ArchType', 'ViewParameterCode', 'ArchType', 'ArchType'), ('AB26152A-722B-4D52-B702-962708039356', 'ViewParameterCode', 'ListDTOName', 'ListDTOName'),
+('3917472C-2E4B-4688-8B7C-ECC48743AF48', 'ViewParameterCode', 'TreeDTOName', 'TreeDTOName'), ('A117CDEC-2AC1-4123-BC29-BE61921B54B7', 'ViewParameterCode', 'TreeParentField', 'TreeParentField'),
+('F6219D31-A315-4BE8-BFD7-052D50D19E52', 'ViewParameterCode', 'ListRelaField', 'ListRelaField'),
+('1271846A-8136-4C93-B36F-82B67D3B35A2', 'ViewParameterCode', 'LeftClassMenuCode', 'LeftClassMenuCode'),
+('CFA4C6C7-0378-4CCD-A0E1-180A92E33918', 'ViewParameterCode', 'LeftClassMenuCode2', 'LeftClassMenuCode2'),
+('0924C123-21D7-40D5-9C3D-20BCFDB9BD5E', 'ViewParameterCode', 'LeftClassArchWithBtn', 'LeftClassArchWithBtn')
 on conflict do nothing;
 -- (the view parameters are named as the view sets' items: the copy of a view set finds them by name)
 update eap_enum set name = 'ParameterType' where id = 'ViewParameterCode';

@@ -253,6 +253,15 @@ namespace Ufida.T.IDE.BP
             {
                 item.IdSearchInfo = dto.ID;
             }
+            // An item added without its control row gets a new one, of the item's control type, as in Create;
+            // a new item gets its id here, so that its control row can name it.
+            while (dto.SearchItemCtrlInfoAAs.Count < dto.SearchItemAAs.Count)
+            {
+                SearchItemAA added = dto.SearchItemAAs[dto.SearchItemCtrlInfoAAs.Count];
+                if (added.ID == null)
+                    added.ID = Guid.NewGuid();
+                dto.SearchItemCtrlInfoAAs.Add(new SearchItemCtrlInfoAA { ID = Guid.NewGuid(), ControlType = added.ControlType });
+            }
             // count follows the position of the control row, so a missing ItemId is filled from
             // the item at the same index. Existing ItemIds are kept.
             int count = 0;

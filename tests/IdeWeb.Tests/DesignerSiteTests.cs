@@ -97,6 +97,13 @@ public class DesignerSiteTests
         Assert.Equal("编码", (string)back["SearchItemAAs"].Single()["FieldTitle"]);
         Assert.Equal("TextBox", (string)back["SearchItemCtrlInfoAAs"].Single()["ControlType"]);
         Assert.Equal((string)back["SearchItemAAs"][0]["ID"], (string)back["SearchItemCtrlInfoAAs"][0]["ItemId"]);
+
+        // an item added to the scheme as it stands gets its control row too
+        ((JArray)back["SearchItemAAs"]).Add(JObject.FromObject(new { FieldName = "Qty", FieldTitle = "数量", ControlType = "NumTextBox" }));
+        Action("SearchInfoEditController", "Save", new { dto = back });
+        JToken again = Action("SearchInfoEditController", "Load", new { ID = id })["Data"];
+        Assert.Equal((string)again["SearchItemAAs"].Single(i => (string)i["FieldName"] == "Qty")["ID"],
+            (string)again["SearchItemCtrlInfoAAs"].Single(c => (string)c["ControlType"] == "NumTextBox")["ItemId"]);
     }
 
     [Fact]

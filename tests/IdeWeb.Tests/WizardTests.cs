@@ -42,6 +42,8 @@ public class WizardTests
         Assert.Single(menus.FindList("", "code='A" + run + "'"));
         var entity = ((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizArch" + run + "DTO");
         Assert.NotNull(entity);
+        Assert.True(((Ufida.T.EAP.Interface.IVoucherService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)))
+            .getVoucherInfo("A" + run).LabelControls.Single(l => l.Name == "Code").Visible);
     }
 
     [Fact]
@@ -122,6 +124,25 @@ public class WizardTests
             .FindFirst(ref count, new Ufida.T.EAP.SystemObject.TongGrid.TableInfo(), "Name='E" + run + "'", 3);
         Assert.Null(table.VoucherID);
         Assert.Contains(table.Columns, c => c.FieldName == "Code");
+    }
+
+    [Fact]
+    public void CopyingALeftTreeArchiveCopiesItsClassTreeWithIt()
+    {
+        MenuInfoDTO original = NewFunction("TO" + run, "1", "IdeWizLeftOrig" + run);
+        original.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
+        original.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
+        original.SetDynamicFieldValue("lefttreeentitycode", "IdeWizLeftOrigClass" + run);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
+
+        MenuInfoDTO copy = NewFunction("TC" + run, "1", "IdeWizLeftCopy" + run);
+        copy.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
+        copy.SetDynamicFieldValue("idcopyoriginal", VoucherOf("TO" + run).ID.ToString());
+        copy.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
+        copy.SetDynamicFieldValue("lefttreeentitycode", "IdeWizLeftCopyClass" + run);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
+
+        Assert.Equal("IdeWizLeftCopy" + run + "DTOClass", VoucherOf("TC" + run + "Class").DtoName);
     }
 
     private static Ufida.T.EAP.Interface.IDTODictService Dict

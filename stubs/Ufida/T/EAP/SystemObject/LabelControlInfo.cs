@@ -64,7 +64,8 @@ namespace Ufida.T.EAP.SystemObject
         public string Title { get; set; }
         public int Top { get; set; }
         public string UserCheck { get; set; }
-        public bool Visible { get; set; }
+        /// <summary>Shown on the card; a new field is (a part that makes one sets only the fields it hides, 088 VoucherBP).</summary>
+        public bool Visible { get; set; } = true;
         public object VoucherID { get; set; }
         public int Width { get; set; }
     }

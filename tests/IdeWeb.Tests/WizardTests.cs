@@ -100,11 +100,7 @@ public class WizardTests
     [Fact]
     public void NewLeftTreeArchiveMakesItsClassTreeWithAMenuOfItsOwnAndPointsAtIt()
     {
-        MenuInfoDTO dto = NewFunction("T" + run, "1", "IdeWizList" + run);
-        dto.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
-        dto.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
-        dto.SetDynamicFieldValue("lefttreeentitycode", "IdeWizClass" + run);
-        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+        LeftTreeArchive("T" + run, "IdeWizList" + run, "IdeWizClass" + run);
 
         Ufida.T.EAP.Domains.DTOInfo list = Dict.getDtoByName("IdeWizList" + run + "DTO"), tree = Dict.getDtoByName("IdeWizClass" + run);
         Assert.Contains(Dict.getRelations(list), r => r.IdFromDto == list.Id && r.IdToDto == tree.Id);
@@ -129,20 +125,20 @@ public class WizardTests
     [Fact]
     public void CopyingALeftTreeArchiveCopiesItsClassTreeWithIt()
     {
-        MenuInfoDTO original = NewFunction("TO" + run, "1", "IdeWizLeftOrig" + run);
-        original.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
-        original.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
-        original.SetDynamicFieldValue("lefttreeentitycode", "IdeWizLeftOrigClass" + run);
-        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
-
-        MenuInfoDTO copy = NewFunction("TC" + run, "1", "IdeWizLeftCopy" + run);
-        copy.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
-        copy.SetDynamicFieldValue("idcopyoriginal", VoucherOf("TO" + run).ID.ToString());
-        copy.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
-        copy.SetDynamicFieldValue("lefttreeentitycode", "IdeWizLeftCopyClass" + run);
-        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
-
+        LeftTreeArchive("TO" + run, "IdeWizLeftOrig" + run, "IdeWizLeftOrigClass" + run);
+        LeftTreeArchive("TC" + run, "IdeWizLeftCopy" + run, "IdeWizLeftCopyClass" + run, VoucherOf("TO" + run).ID.ToString());
         Assert.Equal("IdeWizLeftCopy" + run + "DTOClass", VoucherOf("TC" + run + "Class").DtoName);
+    }
+
+    /// <summary>A left-tree archive (archive kind 3) made on the wizard from the original given, its class tree from the blank original.</summary>
+    private static void LeftTreeArchive(string code, string entity, string classEntity, string original = Blank)
+    {
+        MenuInfoDTO dto = NewFunction(code, "1", entity);
+        dto.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
+        dto.SetDynamicFieldValue("idcopyoriginal", original);
+        dto.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
+        dto.SetDynamicFieldValue("lefttreeentitycode", classEntity);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
     }
 
     private static Ufida.T.EAP.Interface.IDTODictService Dict

@@ -42,6 +42,8 @@ public class WizardTests
         Assert.Single(menus.FindList("", "code='A" + run + "'"));
         var entity = ((Ufida.T.EAP.Interface.IDTODictService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IDTODictService))).getDtoByName("IdeWizArch" + run + "DTO");
         Assert.NotNull(entity);
+        Assert.True(((Ufida.T.EAP.Interface.IVoucherService)ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService)))
+            .getVoucherInfo("A" + run).LabelControls.Single(l => l.Name == "Code").Visible);
     }
 
     [Fact]
@@ -98,16 +100,45 @@ public class WizardTests
     [Fact]
     public void NewLeftTreeArchiveMakesItsClassTreeWithAMenuOfItsOwnAndPointsAtIt()
     {
-        MenuInfoDTO dto = NewFunction("T" + run, "1", "IdeWizList" + run);
-        dto.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
-        dto.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
-        dto.SetDynamicFieldValue("lefttreeentitycode", "IdeWizClass" + run);
-        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+        LeftTreeArchive("T" + run, "IdeWizList" + run, "IdeWizClass" + run);
 
         Ufida.T.EAP.Domains.DTOInfo list = Dict.getDtoByName("IdeWizList" + run + "DTO"), tree = Dict.getDtoByName("IdeWizClass" + run);
         Assert.Contains(Dict.getRelations(list), r => r.IdFromDto == list.Id && r.IdToDto == tree.Id);
         Assert.Contains(Dict.getRelations(tree), r => r.IdFromDto == tree.Id && r.IdToDto == tree.Id);
         Assert.Equal("IdeWizClass" + run, VoucherOf("T" + run + "Class").DtoName);
+    }
+
+    [Fact]
+    public void NewFlatEditListArchiveMakesItsEditTableWithTheEntitysColumns()
+    {
+        MenuInfoDTO dto = NewFunction("E" + run, "1", "IdeWizFlat" + run);
+        dto.SetDynamicFieldValue("idbaseinfotype", "ArchType4");
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
+
+        int count = 0;
+        var table = ((IEditTableService)ServiceFactory.getService(typeof(IEditTableService)))
+            .FindFirst(ref count, new Ufida.T.EAP.SystemObject.TongGrid.TableInfo(), "Name='E" + run + "'", 3);
+        Assert.Null(table.VoucherID);
+        Assert.Contains(table.Columns, c => c.FieldName == "Code");
+    }
+
+    [Fact]
+    public void CopyingALeftTreeArchiveCopiesItsClassTreeWithIt()
+    {
+        LeftTreeArchive("TO" + run, "IdeWizLeftOrig" + run, "IdeWizLeftOrigClass" + run);
+        LeftTreeArchive("TC" + run, "IdeWizLeftCopy" + run, "IdeWizLeftCopyClass" + run, VoucherOf("TO" + run).ID.ToString());
+        Assert.Equal("IdeWizLeftCopy" + run + "DTOClass", VoucherOf("TC" + run + "Class").DtoName);
+    }
+
+    /// <summary>A left-tree archive (archive kind 3) made on the wizard from the original given, its class tree from the blank original.</summary>
+    private static void LeftTreeArchive(string code, string entity, string classEntity, string original = Blank)
+    {
+        MenuInfoDTO dto = NewFunction(code, "1", entity);
+        dto.SetDynamicFieldValue("idbaseinfotype", "7A2BA4E7-3A20-4224-9225-9172B113C47A");
+        dto.SetDynamicFieldValue("idcopyoriginal", original);
+        dto.SetDynamicFieldValue("idlefttreecopyoriginal", Blank);
+        dto.SetDynamicFieldValue("lefttreeentitycode", classEntity);
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto });
     }
 
     private static Ufida.T.EAP.Interface.IDTODictService Dict

@@ -11,7 +11,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The designer's cards (089 over 088/068) posted as the ajaxpro handler posts them: vouchers with their tabs, fields and grid
-// columns, privilege trees and their menus' rights, lookups, view modules with their parameters, view sets with their items.
+// columns, privilege trees and their menus' rights, a menu's toolbars and their buttons, lookups, view modules with their
+// parameters, view sets with their items.
 public class DesignerCardTests
 {
     private static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -107,6 +108,53 @@ public class DesignerCardTests
         ReportCardTests.Post(new ViewSetEditController(), "Save", new { dto = view });
         var back = (ViewSetDTO)ReportCardTests.Post(new ViewSetEditController(), "Load", new { ID = view.ID }).Data;
         Assert.Equal("templateName", back.ViewSetItemDTOs.Single().ParameterCode.Name);
+    }
+
+    /// <summary>A toolbar of the view type (the enumeration item's id and code) saved on the toolbar card opened from the menu's node.</summary>
+    private static BusOperationMainDTO Toolbar(MenuInfoDTO menu, string viewTypeId, string viewTypeCode, string button)
+    {
+        var dto = (BusOperationMainDTO)ReportCardTests.Post(new BusOperationEditController(), "New", new { MenuID = menu.ID }).Data;
+        dto.Code = menu.Code;
+        dto.ViewType = new Ufida.T.EAP.Domains.EnumItem { Id = viewTypeId, Code = viewTypeCode };
+        dto.BusOperationDTOs.Add(new BusOperationDTO { Name = button, Code = button });
+        ReportCardTests.Post(new BusOperationEditController(), "Save", new { dto, MenuID = menu.ID });
+        return dto;
+    }
+
+    private static MenuInfoDTO LeafMenu(string code)
+    {
+        var menu = (MenuInfoDTO)ReportCardTests.Post(new MenuEditController(), "New", new { NodeValue = "root" }).Data;
+        menu.Code = code;
+        menu.Name = "工具栏菜单";
+        ReportCardTests.Post(new MenuEditController(), "Save", new { dto = menu });
+        return menu;
+    }
+
+    [Fact]
+    public void ToolbarCardSavesANewMenusCardAndListToolbarsAndRefusesASecondOfOneViewType()
+    {
+        MenuInfoDTO menu = LeafMenu("TB" + run);
+        BusOperationMainDTO card = Toolbar(menu, "10CBC494-559A-4C38-97E9-CC8523FB906A", "1", "Save");
+        Toolbar(menu, "E9E4A568-D220-4860-819F-A467337C0EF2", "2", "Add");
+
+        Assert.Equal(card.ID.ToString(), new BusOperationDetailEditController().GetIDBusoperationmain(menu.Code, "1"));
+        Assert.NotEqual("", new BusOperationDetailEditController().GetIDBusoperationmain(menu.Code, "2"));
+        Assert.Equal("所属菜单、视图类型必须唯一！", Assert.ThrowsAny<Exception>(() => Toolbar(menu, "10CBC494-559A-4C38-97E9-CC8523FB906A", "1", "Add")).InnerException.Message);
+    }
+
+    [Fact]
+    public void DetailCardAddsAButtonToANewMenusCardToolbar()
+    {
+        MenuInfoDTO menu = LeafMenu("TD" + run);
+        BusOperationMainDTO card = Toolbar(menu, "10CBC494-559A-4C38-97E9-CC8523FB906A", "1", "Save");
+        var query = new { menuCode = menu.Code, viewType = "1", action = "" };
+        var dto = (BusOperationDTO)ReportCardTests.Post(new BusOperationDetailEditController(), "New", query).Data;
+        dto.Name = "审核";
+        ReportCardTests.Post(new BusOperationDetailEditController(), "Save", new { query.menuCode, query.viewType, query.action, dto });
+
+        var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
+        Assert.Equal(new[] { "Save", "审核" }, mains.FindListWithLevel("*", "id='" + card.ID + "'", 3).Cast<BusOperationMainDTO>().Single()
+            .BusOperationDTOs.Select(b => b.Name).OrderBy(n => n).ToArray());
     }
 
     [Fact]

@@ -2,7 +2,7 @@
 // the data stand-in. A DTO type has one table (DTOTables); its public scalar properties map to the table's columns of
 // the same name, lower case (only the columns the table has). Child collections of DTOs are saved and read with the
 // parent, joined by the child's key property named in DTOTables. An enumeration item property keeps the item's id; a
-// DTO reference is read by the id in the column "id" + its name.
+// DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,7 +136,7 @@ namespace Ufida.T.EAP.Domains
             int n = 0;
             foreach (string field in (oql.OPathStr ?? "").Split(',').Select(f => f.Trim()).Where(f => f.Length > 0))
             {
-                object value = dto.GetFieldValue(field);
+                object value = FieldValue(dto, field);
                 if (value == null)
                 {
                     where.Add(field + " is null");
@@ -161,6 +161,13 @@ namespace Ufida.T.EAP.Domains
             if (!string.IsNullOrEmpty(oql.WhereOql))
                 where.Add("(" + oql.WhereOql + ")");
             return session.getCount(DTOTables.TableOf(dto.GetType()), string.Join(" and ", where));
+        }
+
+        /// <summary>The field's value; an empty "id" + name field (IdMenu) gives the reference the DTO holds under that name (Menu),
+        /// which is stored as its id.</summary>
+        internal static object FieldValue(DTO dto, string field)
+        {
+            return dto.GetFieldValue(field) ?? (field.StartsWith("id", StringComparison.OrdinalIgnoreCase) ? dto.GetFieldValue(field.Substring(2)) as DTO : null);
         }
 
         private void Save(DTO dto, bool children)

@@ -23,7 +23,7 @@ namespace Ufida.T.EAP.Domains
             foreach (KeyValuePair<string, PropertyInfo> column in DTOTables.Columns(dto.GetType()))
             {
                 columns.Add("\"" + column.Key + "\"");
-                values.Add(Parameter(session, DTOTables.ForColumn(dto.GetType(), column.Key, NewDTOPersister.ColumnValue(column.Value.GetValue(dto, null)))));
+                values.Add(Parameter(session, DTOTables.ForColumn(dto.GetType(), column.Key, NewDTOPersister.ColumnValue(NewDTOPersister.FieldValue(dto, column.Key)))));
             }
             return "insert into " + DTOTables.TableOf(dto.GetType()) + " (" + string.Join(",", columns) + ") values (" + string.Join(",", values) + ");";
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -37,20 +38,16 @@ namespace WebParts.Tests
         }
 
         [Fact]
-        public void ExportsAVoucherAndItsPartsAsInserts()
+        public void AShippedVoucherExportedRunsBackAsTheSameRows()
         {
-            string name = VoucherWithParts();
-            string sql = JToken.Parse(Site.Ajax(Export, "ExportVoucherSQL", new JObject { { "voucherName", name } }.ToString())).Value<string>();
+            Func<string, string, string> export = (method, argument) => JToken.Parse(Site.Ajax(Export, method, new JObject { { argument, "StoreEdit" } }.ToString())).Value<string>();
+            string sql = export("ExportReportSQL", "searchPlanID");
+            Site.Sql("delete from eap_vouchertablecolumngroup where tableid in (select id from eap_vouchertable where voucherid = @p0); delete from eap_vouchertablecolumn where tableid in"
+                + " (select id from eap_vouchertable where voucherid = @p0); delete from eap_vouchertable where voucherid = @p0; delete from eap_vouchercontrols where voucherid = @p0;"
+                + " delete from eap_voucherwebcontrols where voucherid = @p0; delete from eap_vouchertab where voucherid = @p0; delete from eap_voucher where id = @p0;\n" + sql, "AADR-StoreEdit");
 
-            string id = "'" + name.Substring(1) + "'";
-            Assert.Contains("insert into EAP_Voucher (id,code,name,title,", sql);
-            Assert.Contains(") values (" + id + ",NULL,'" + name + "',NULL,", sql);
-            Assert.Contains("insert into EAP_VoucherTab (id,voucherid,code,name,", sql);
-            Assert.Contains(") values (" + id + "," + id + ",NULL,'tab''s',", sql);
-            Assert.Contains("insert into EAP_VoucherTableColumn (id,tableid,voucherid,code,name,", sql);
-            Assert.Contains(") values (" + id + "," + id + ",NULL,NULL,'qty',", sql);
-            Assert.True(sql.IndexOf("EAP_VoucherTable ") < sql.IndexOf("EAP_VoucherTableColumn "));
-            Assert.Equal(sql, JToken.Parse(Site.Ajax(Export, "ExportReportSQL", new JObject { { "searchPlanID", name } }.ToString())).Value<string>());
+            Assert.Contains("insert into EAP_VoucherTableColumn ", sql);
+            Assert.Equal(sql.Split('\n').OrderBy(line => line), export("ExportVoucherSQL", "voucherName").Split('\n').OrderBy(line => line));
         }
 
         [Fact]

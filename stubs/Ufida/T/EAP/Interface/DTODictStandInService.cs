@@ -181,19 +181,22 @@ namespace Ufida.T.EAP.Interface
             }
         }
 
-        /// <summary>The rows of the table that the filter picks: its {n} are the values given, passed as parameters.</summary>
+        /// <summary>The rows of the table that the filter picks: its {n} are the values given, passed as parameters. Only the stored
+        /// columns are scripted, named as the database takes them back (a generated column, as SQL Server's computed ones, takes no value).</summary>
         private static void Export(TableExportSQLInfo table, string where, object[] values, StringBuilder script)
         {
             DBSession session = DBSessionFactory.getDBSession();
+            session.addParamenter("table", table.TableName.ToLowerInvariant());
+            string columns = string.Join(",", session.findDataTable("select quote_ident(column_name) from information_schema.columns where table_schema = current_schema()"
+                + " and table_name = @table and is_generated = 'NEVER' order by ordinal_position").Rows.Cast<DataRow>().Select(c => c[0]));
             for (int i = 0; i < values.Length; i++)
             {
                 where = where.Replace("'{" + i + "}'", "@p" + i).Replace("{" + i + "}", "@p" + i);
                 session.addParamenter("@p" + i, values[i]);
             }
-            DataTable rows = session.findDataTable("select * from " + table.TableName + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where));
+            DataTable rows = session.findDataTable("select " + columns + " from " + table.TableName + (string.IsNullOrWhiteSpace(where) ? "" : " where " + where));
             if (!string.IsNullOrEmpty(table.Memo))
                 script.AppendLine(table.Memo);
-            string columns = string.Join(",", rows.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             foreach (DataRow row in rows.Rows)
             {
                 script.AppendLine("insert into " + table.TableName + " (" + columns + ") values (" + string.Join(",", row.ItemArray.Select(Literal)) + ");");

@@ -246,7 +246,7 @@ insert into eap_resource (module, key, value) values
 ('SM', 'SM_MessageCenter_SMSTemplateDiffVouItemInBraceError', '大括号中不能有不同明细的单据项目'),
 ('SM', 'SM_MessageCenter_SMSTemplateSumItemInBraceError', '合计项目item不能放在大括号中'),
 ('SM', 'SM_MessageCenter_SMSTemplateVouItemNotInBraceError', '明细项目item必须放在大括号中'),
-('SM', 'SM_MessageCenter_VoucherDetail', '明细'),
+('SM', 'SM_MessageCenter_VoucherDetail', '表体'),
 ('SM', 'SM_MessageCenter_VoucherName', '请选择单据'),
 ('SM', 'SM_MessageCenter_WarningMessage', '预警信息'),
 ('SM', 'SM_MessageCenter_WarningName', '预警名称'),

@@ -117,6 +117,21 @@ namespace Pages3.Tests
         }
 
         [Fact]
+        public void MessageTemplateBraceCheckKeepsTheListedDetailItemInBraces()
+        {
+            Browser browser = Order();
+            string item = System.Text.RegularExpressions.Regex.Match(browser.Text("SM/MessageCenter/SMSTemplate.aspx?messageRule=VoucherMessageSetting&MessageObject=tst-vt"),
+                "value=\"Lines.Qty\">([^<]*)<").Groups[1].Value;
+            System.Func<string, string> check = text => browser.Text("ajaxpro/Ufida.T.SM.MessageCenter.UI.SMSTemplate,App_Web_smstemplate.ashx",
+                "{\"str\":\"" + text + "\",\"messageRule\":\"VoucherMessageSetting\",\"messageObject\":\"tst-vt\",\"objList\":[{\"ItemKey\":\"" + item + "\",\"ItemValue\":\"Lines.Qty\"}]}",
+                "GetCheckDetailFormalStr");
+
+            Assert.Equal("\"明细项目" + item + "必须放在大括号中\"", check("{" + item + "}{" + item + "}" + item));
+            Assert.Equal("\"明细项目" + item + "必须放在大括号中\"", check(item));
+            Assert.Equal("\"\"", check("{" + item + "}{" + item + "}"));
+        }
+
+        [Fact]
         public void ManualSendWritesTheInternalMessageToTheUserNamedAsReceiver()
         {
             Browser browser = Order();

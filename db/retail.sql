@@ -85,3 +85,27 @@ insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, col
 on conflict do nothing;
 -- the head office, the marketing organisation that the code names by id (a user the user card saves with no organisation gets it)
 insert into aa_marketingorgan (id, code, name, isheaderquaters) values ('4AD74463-E871-4DC1-BEB0-6E6EAA0A6386', '00', '总部', 1) on conflict do nothing;
+-- the retail archives' menus, whose view sets name the list, card and search controllers the BAPView pages run (a list opens
+-- its card at the same menu): stores (AA1000, the store list's function code), members (AA1060, the member card's rights and code
+-- rule), member levels (AA1070, the level list's and the member tree's code), the member batch add (AA1061: the code names none),
+-- and the marketing organisations (sys0820c, the card the store list's organisation tree adds its nodes with, over MarketingOrganDTO)
+insert into eap_menu (id, code, name, requesturl, supmenuid, inid, grade, endgrade) values
+('AADR', 'AADR', '零售档案', null, null, '_AADR', 0, 0),
+('AA1000', 'AA1000', '门店', 'BAPView/BaseInfoList.aspx?sysId=AADR&mId=AA1000&pId=baseInfoListView', 'AADR', '_AADR_AA1000', 1, 1),
+('AA1060', 'AA1060', '会员', 'BAPView/BaseInfoList.aspx?sysId=AADR&mId=AA1060&pId=baseInfoListView', 'AADR', '_AADR_AA1060', 1, 1),
+('AA1070', 'AA1070', '会员级别', 'BAPView/BaseInfoList.aspx?sysId=AADR&mId=AA1070&pId=baseInfoListView', 'AADR', '_AADR_AA1070', 1, 1),
+('AA1061', 'AA1061', '会员批量新增', 'BAPView/BaseInfoCard.aspx?sysId=AADR&mId=AA1061&pId=baseInfoCardView', 'AADR', '_AADR_AA1061', 1, 1),
+('sys0820c', 'sys0820c', '营销机构', 'BAPView/BaseInfoCard.aspx?sysId=AADR&mId=sys0820c&pId=baseInfoCardView&DTOName=MarketingOrganDTO', 'AADR', '_AADR_sys0820c', 1, 1)
+on conflict do nothing;
+insert into eap_viewset (id, idmenu, viewcontroller, title) values
+('AA1000_list', 'AA1000', 'Ufida.T.AA.DR.LANVAVIA.StoreList', '门店'),
+('AA1000_card', 'AA1000', 'Ufida.T.AA.DR.LANVAVIA.StoreEdit', '门店'),
+('AA1000_search', 'AA1000', 'Ufida.T.AA.DR.LANVAVIA.StoreSearch', '门店'),
+('AA1060_list', 'AA1060', 'Ufida.T.AA.DR.LANVAVIA.MemberListController', '会员'),
+('AA1060_card', 'AA1060', 'Ufida.T.AA.DR.LANVAVIA.MemberEditController', '会员'),
+('AA1060_search', 'AA1060', 'Ufida.T.AA.DR.LANVAVIA.MemberSearch', '会员'),
+('AA1070_list', 'AA1070', 'Ufida.T.AA.DR.LANVAVIA.MemberTypeList', '会员级别'),
+('AA1070_card', 'AA1070', 'Ufida.T.AA.DR.LANVAVIA.MemberTypeEdit', '会员级别'),
+('AA1061_card', 'AA1061', 'Ufida.T.AA.DR.LANVAVIA.MemberBatchAddController', '会员批量新增'),
+('sys0820c_card', 'sys0820c', 'Ufida.T.AA.DR.LANVAVIA.MarketingOrganEdit', '营销机构')
+on conflict do nothing;

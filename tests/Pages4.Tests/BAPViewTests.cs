@@ -53,20 +53,19 @@ namespace Pages4.Tests
             Assert.Contains("\"Functions\":{\"Print\":", linked);
         }
 
-        /// <summary>The member card page of an enabled member, on its shipped template (db/retail.sql): its own steps set the toolbar
+        /// <summary>The member card page of an enabled member, at its shipped menu and on its shipped template (db/retail.sql): its own steps set the toolbar
         /// (enable no more, undo loss hidden).</summary>
         [Fact]
         public void MemberCardPageShowsTheCardsFunctions()
         {
-            SiteFixture.Sql("delete from eap_viewset where idmenu = 'tst-13mc'; delete from aa_member where id = 'tst-13cm';"
+            SiteFixture.Sql("delete from aa_member where id = 'tst-13cm';"
                 + " delete from eap_vouchertable where voucherid = 'tst-13vme'; delete from eap_vouchercontrols where voucherid = 'tst-13vme'; delete from eap_voucher where id = 'tst-13vme';"
                 + " update eap_user set idmarketingorgan = 'tst-13hq' where id = @p0;"
-                + " insert into eap_menu (code, name, id) values ('TST13C', 'Member', 'tst-13mc'); insert into eap_viewset (id, idmenu, viewcontroller) values ('tst-13v6', 'tst-13mc', 'Ufida.T.AA.DR.LANVAVIA.MemberEditController');"
                 + " insert into aa_member (id, code, name, memberstate) values ('tst-13cm', 'T13CM', 'Cleo', 'C6CBFF38-386C-475C-ACAB-B60764F550DB')", SiteFixture.IdA);
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
-            string card = browser.Text("BAPView/BaseInfoCard.aspx?sysId=AADR&mId=TST13C&pId=baseInfoCardView&ID=tst-13cm");
+            string card = browser.Text("BAPView/BaseInfoCard.aspx?sysId=AADR&mId=AA1060&pId=baseInfoCardView&ID=tst-13cm");
             Assert.Contains("\"Code\":\"T13CM\"", card);
             Assert.Contains("\"UnRecordLoss\":4,\"Enabled\":1", card);
         }

@@ -240,7 +240,9 @@ create table if not exists gl_journal (
   periodbeginorigamountdr numeric, periodbeginorigamountcr numeric, periodbeginamountdr numeric,
   periodbeginamountcr numeric, periodbeginquantitydr numeric, periodbeginquantitycr numeric,
   isperiodbegin smallint default 0, bizno varchar(50), bizdate timestamp, billno varchar(50), billdate timestamp,
-  duedate timestamp
+  duedate timestamp, idauxaccperson int, idauxaccinventory int, idauxaccdepartment int, idauxaccproject int, idauxacccustomer int,
+  idauxaccsupplier int, idexauxacc1 int, idexauxacc2 int, idexauxacc3 int, idexauxacc4 int, idexauxacc5 int, idexauxacc6 int,
+  idexauxacc7 int, idexauxacc8 int, idexauxacc9 int, idexauxacc10 int
 );
 create table if not exists sm_period (
   id serial primary key,

@@ -37,9 +37,11 @@ namespace Ufida.T.TUFO.BP.Optimization
                     argv[argvLength - 1] = ReplaceFirst(argv[argvLength - 1], argv[0]);
                     foreach (KeyValuePair<string, string[]> sde in pars)
                     {
-                        if (sde.Value[sde.Value.Length - 1].IndexOf("code") == -1 && FormulaUtil.CompareArrayequals(argv, sde.Value, out strAccounts) && !FormulaUtil.CheckCharInString(strArgv, strAccounts))
+                        if (sde.Value[sde.Value.Length - 1].IndexOf("code") == -1 && FormulaUtil.CompareArrayequals(argv, sde.Value, out strAccounts))
                         {
-                            strArgv = strArgv + sde.Value[0] + ",";
+                            foreach (string strAccount in strAccounts.Split(','))
+                                if (!FormulaUtil.CheckCharInString(strArgv, strAccount))
+                                    strArgv = strArgv + strAccount + ",";
                             sde.Value[sde.Value.Length - 1] = ReplaceFirst(sde.Value[sde.Value.Length - 1], sde.Value[0]); ;
                         }
                     }

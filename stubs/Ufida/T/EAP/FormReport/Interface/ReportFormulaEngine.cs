@@ -56,17 +56,32 @@ namespace Ufida.T.EAP.FormReport.Interface
             foreach (KeyValuePair<XElement, List<Dictionary<string, string[]>>> cell in cells)
             {
                 string expression = cell.Key.Value;
-                foreach (string call in cell.Value.SelectMany(c => c.Keys).OrderByDescending(c => c.Length))
+                foreach (KeyValuePair<string, string[]> call in cell.Value.SelectMany(c => c).OrderByDescending(c => c.Key.Length))
                 {
-                    string value;
-                    if (!values.TryGetValue(call, out value) || value.Length == 0)
-                        value = "0";
-                    formulaValues[call] = value;
-                    expression = expression.Replace(call, value.StartsWith("-") ? "(" + value + ")" : value);
+                    string value = Value(values, call.Key, call.Value[0]);
+                    formulaValues[call.Key] = value;
+                    expression = expression.Replace(call.Key, value.StartsWith("-") ? "(" + value + ")" : value);
                 }
                 cell.Key.Value = CalculateFormula(expression);
             }
             return root.ToString(SaveOptions.DisableFormatting).ToLower();
+        }
+
+        /// <summary>A call's value among those 098 gives: under the call's text; else, for a call naming several accounts (which 098
+        /// answers one value an account, under the call's text with the account in place of the list), the sum of its accounts'
+        /// values; 0 where there is none.</summary>
+        private static string Value(Dictionary<string, string> values, string call, string accounts)
+        {
+            string value;
+            if (values.TryGetValue(call, out value) && value.Length > 0)
+                return value;
+            decimal sum = 0, amount;
+            int at = call.IndexOf(accounts);
+            foreach (string account in at < 0 ? new string[0] : accounts.Split(','))
+                if (values.TryGetValue(call.Substring(0, at) + account + call.Substring(at + accounts.Length), out value)
+                    && decimal.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount))
+                    sum += amount;
+            return sum.ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static bool Is(XElement element, string name)

@@ -109,3 +109,8 @@ insert into eap_viewset (id, idmenu, viewcontroller, title) values
 ('AA1061_card', 'AA1061', 'Ufida.T.AA.DR.LANVAVIA.MemberBatchAddController', '会员批量新增'),
 ('sys0820c_card', 'sys0820c', 'Ufida.T.AA.DR.LANVAVIA.MarketingOrganEdit', '营销机构')
 on conflict do nothing;
+-- the member voucher type (AA1060), whose code rule the member card (IsAutoEncoding, IsEditable) and the member batch add
+-- (GetCodeRule; it makes no member without the rule) read: codes made by the rule, editable, the prefixes the cards give (level,
+-- store, district) and a serial number of 4 digits
+insert into sm_vouchertype (id, code, name, menucode, isautoencoding, iseditable, serialnolength, displayorder)
+select '13E88255-5F8D-4715-AA2E-4C27722C72B7', 'AA1060', '会员', 'AA1060', 1, 1, 4, 0 where not exists (select 1 from sm_vouchertype where menucode = 'AA1060');

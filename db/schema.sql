@@ -798,9 +798,10 @@ alter table sm_vouchertype add column if not exists isautoencoding int default 0
 alter table sm_vouchertype add column if not exists iseditable int default 1;
 alter table sm_vouchertype add column if not exists serialnolength int default 4;
 create or replace function dr_fn_storageencrypt(value varchar, decrypt int) returns varchar as $$ select value $$ language sql immutable;
--- (053 UserCard, 082) the user's marketing organisation, the persons a user is made for (IPersonService), and the organisations
--- above each organisation, itself included (AA_ParentMarketingOrgan: StoreList's tree filter)
-alter table eap_user add column if not exists idmarketingorgan varchar(36);
+-- (053 UserCard, 082) the user's marketing organisation (a user made with none is of the head office, where the user card puts him),
+-- the persons a user is made for (IPersonService), and the organisations above each organisation, itself included
+-- (AA_ParentMarketingOrgan: StoreList's tree filter)
+alter table eap_user add column if not exists idmarketingorgan varchar(36), alter column idmarketingorgan set default '4AD74463-E871-4DC1-BEB0-6E6EAA0A6386';
 create table if not exists aa_person (id varchar(36) primary key, code varchar(50), name varchar(200));
 alter table aa_marketingorgan add column if not exists disabled int default 0;
 alter table aa_marketingorgan add column if not exists isendnode int default 1;

@@ -28,7 +28,7 @@ namespace Formula.Tests
         {
             Sql("delete from gl_journal where idaccount between 9101 and 9104; delete from aa_account where id between 9101 and 9104; delete from aa_parentaccount where idparent between 9101 and 9104;"
                 + "delete from sm_period where currentyear = 2025; delete from sm_accinformation where sysid = 'SM'; delete from eap_reporttype where id like '10a00000%';"
-                + "delete from eap_functionauth where userid = @p0; delete from eap_reporttemplatebasic where typeid = @p1", IdA, Monthly);
+                + "delete from eap_functionauth where userid = @p0; delete from eap_reporttemplatebasic where typeid = @p1", IdB, Monthly);
             Sql("insert into aa_account(id,code,name,dcdirection,isendnode) values(9101,'5301','Bank',@p0,0),(9102,'530101','A',@p0,1),(9103,'530102','B',@p0,1),(9104,'5302','Payables','C',1);"
                 + "insert into aa_parentaccount(idparent,idson) values(9101,9102),(9101,9103),(9102,9102),(9103,9103),(9104,9104);"
                 + "insert into sm_period(code,currentyear,currentperiod,begindate,enddate) select '2025-' || m, 2025, m, make_date(2025,m,1), make_date(2025,m,1) + interval '1 month' - interval '1 day' from generate_series(1,12) m;"
@@ -39,7 +39,7 @@ namespace Formula.Tests
                 + "insert into eap_keyworddef values (1,'KeyYear','Year'),(2,'KeyMonth','Month'),(3,'KeyDeptName','Department'),(4,'KeyProof','Unposted') on conflict do nothing;"
                 + "insert into eap_reporttype values ('10a00000-0000-0000-0000-000000000001', null, 'Reports', 1, 0), (@p1, '10a00000-0000-0000-0000-000000000001', 'Monthly', 0, 0),"
                 + " (@p2, '10a00000-0000-0000-0000-000000000001', 'Empty', 0, 0);"
-                + "insert into eap_functionauth values (@p3, 'FIR20', 'Read');", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdA);
+                + "insert into eap_functionauth values (@p3, 'FIR20', 'Read');", "BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12", Monthly, Empty, IdB);
             foreach (string key in new[] { "Common:CommonNewAdd", "Common:CommonModify", "Common:CommonDelete", "FormReport:FPT0001" })
                 Sql("delete from eap_resource where module = @p0 and key = @p1; insert into eap_resource (module, key, value) values (@p0, @p1, @p2)", key.Split(':')[0], key.Split(':')[1], key.Split(':')[1] + " {0}");
             Assert.True(browser.SignIn(UserA, Password, "2025-03-15"));
@@ -144,9 +144,11 @@ namespace Formula.Tests
             Ajax(Page, "CalcReport", new { templateId = template, sheetIndex = 0, queryString = "<k><KeyYear>2025</KeyYear><KeyMonth>3</KeyMonth></k>", sessionId = "s", rows = 10, cols = 5 });
 
             Assert.Equal("\"2025-3\"", Ajax(Page, "HasSameReport", new { templateId = template, sessionId = "s" }));
-            Assert.Contains("<td>March</td><td>2025</td><td>3</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
-            Sql("delete from eap_functionauth where userid = @p0", IdA);
-            Assert.DoesNotContain("<td>March</td>", browser.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
+            var bob = new Browser();
+            Assert.True(bob.SignIn(UserB, Password, "2025-03-15"));
+            Assert.Contains("<td>March</td><td>2025</td><td>3</td>", bob.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
+            Sql("delete from eap_functionauth where userid = @p0", IdB);
+            Assert.DoesNotContain("<td>March</td>", bob.Text("FormReport/Default.aspx?OperatorType=ReportData&searchType=find&KeyYear=2025&KeyMonth=3"));
         }
 
         [Fact]

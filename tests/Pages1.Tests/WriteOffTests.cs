@@ -9,15 +9,16 @@ namespace Pages1.Tests
     [Collection("site")]
     public class WriteOffTests
     {
-        private const string Zero = "00000000-0000-0000-0000-000000000000";
+        private const string HeadOffice = "4AD74463-E871-4DC1-BEB0-6E6EAA0A6386";
 
-        /// <summary>A partner's AR (ar 1) or AP rows: an advance of 100 on 03-01, then amounts of 60, 70 and 30 on 03-05, 03-08 and 03-12.</summary>
+        /// <summary>A partner's AR (ar 1) or AP rows in the head office, the signed-in user's organisation: an advance of 100 on 03-01, then
+        /// amounts of 60, 70 and 30 on 03-05, 03-08 and 03-12.</summary>
         private static string Partner(int ar)
         {
             string partner = "TSTP-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             SiteFixture.Sql("insert into arap_detail (id, idpartner, voucherdate, idmarketingorgan, isarflag, isadvance, origamount) values"
                 + " (@p0 || 'a', @p0, '2026-03-01', @p1, @p2, 1, 100), (@p0 || 'b', @p0, '2026-03-05', @p1, @p2, 0, 60),"
-                + " (@p0 || 'c', @p0, '2026-03-08', @p1, @p2, 0, 70), (@p0 || 'd', @p0, '2026-03-12', @p1, @p2, 0, 30)", partner, Zero, ar);
+                + " (@p0 || 'c', @p0, '2026-03-08', @p1, @p2, 0, 70), (@p0 || 'd', @p0, '2026-03-12', @p1, @p2, 0, 30)", partner, HeadOffice, ar);
             return partner;
         }
 

@@ -19,7 +19,6 @@ namespace Pages4.Tests
         private static Browser Levels()
         {
             SiteFixture.Sql("delete from aa_member where id like 'tst-13%' or code like 'TG13%' or code like 'TS13%' or code like 'IMP13%'; delete from aa_dr_membertype where id like 'tst-13%'; delete from aa_dr_memberbatchadd where id like 'tst-13%';"
-                + " delete from sm_vouchertype where menucode = 'AA1060'; insert into sm_vouchertype (id, name, menucode, isautoencoding, serialnolength, displayorder) values ('tst-13vt', 'Member', 'AA1060', 1, 3, 0);"
                 + " insert into aa_dr_membertype (id, code, name, issystem) values ('tst-13g', 'TG13', 'Gold', 0), ('tst-13s', 'TS13', 'Silver', 0)");
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
@@ -41,9 +40,9 @@ namespace Pages4.Tests
         public void CardIsSavedAndMovesThroughItsStates()
         {
             Browser browser = Levels();
-            JObject saved = Act(browser, Card, "Save", new { dto = new { ID = "tst-13m1", Code = "TG13001", Name = "Mia", Status = 0, MemberType = new { ID = "tst-13g" }, BalanceStorage = "80" } });
+            JObject saved = Act(browser, Card, "Save", new { dto = new { ID = "tst-13m1", Code = "TG130001", Name = "Mia", Status = 0, MemberType = new { ID = "tst-13g" }, BalanceStorage = "80" } });
             Assert.Equal(NotEnabled, (string)saved["Data"]["MemberState"]["Id"]);
-            Assert.Equal("TG13002", (string)Act(browser, Card, "Load", new { ID = "tst-13m1", AutoEncodingAction = "Add" })["Data"]["Code"]);
+            Assert.Equal("TG130002", (string)Act(browser, Card, "Load", new { ID = "tst-13m1", AutoEncodingAction = "Add" })["Data"]["Code"]);
 
             var member = new { dto = new { ID = "tst-13m1", Status = 1 }, IncomeItem = "tst-13inc" };
             Assert.Equal(Enabled, (string)Act(browser, Card, "Enabled", member)["Data"]["MemberState"]["Id"]);
@@ -86,8 +85,8 @@ namespace Pages4.Tests
             JObject saved = Act(browser, batch, "Save", new { dto = new { ID = "tst-13batch", Status = 0, Quantity = 2, Password = "pw", MemberType = new { ID = "tst-13s" } } });
 
             Assert.Equal("window.close();", (string)saved["Script"][0]);
-            Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_member where idmembertype = 'tst-13s' and code in ('TS13001', 'TS13002')"));
-            Assert.Equal("\"TS13003\"", browser.Text(batch, "{\"codingPrefixions\":[\"TS13\"]}", "GetMemberCode"));
+            Assert.Equal(2, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from aa_member where idmembertype = 'tst-13s' and code in ('TS130001', 'TS130002')"));
+            Assert.Equal("\"TS130003\"", browser.Text(batch, "{\"codingPrefixions\":[\"TS13\"]}", "GetMemberCode"));
         }
 
         [Fact]

@@ -20,6 +20,22 @@ namespace Pages4.Tests
             return browser;
         }
 
+        /// <summary>The address of the retail menu of that name in the portal's menu.</summary>
+        private static string Menu(Browser browser, string name)
+        {
+            JToken retail = JArray.Parse(browser.Portal("GetMenuTable")).Single(m => (string)m["Code"] == "AADR");
+            return (string)retail["Items"].Single(i => (string)i["Text"] == name)["Url"];
+        }
+
+        /// <summary>The card page at the menu of a list, its controller's address and the new DTO it shows.</summary>
+        private static JObject Card(Browser browser, string list, out string controller)
+        {
+            string card = browser.Text(list.Replace("BaseInfoList", "BaseInfoCard").Replace("baseInfoListView", "baseInfoCardView"));
+            Assert.DoesNotContain("TalertOnServer", card);
+            controller = Regex.Match(card, "src=\"/(ajaxpro/[^\"]*,Ufida.T.AA.DR.LANVAVIA.ashx)\"").Groups[1].Value;
+            return (JObject)JObject.Parse(Regex.Match(card, "var BAPView=(.*);</script>").Groups[1].Value)["Data"]["Dto"];
+        }
+
         /// <summary>The member level menu is in the portal's menu; its list opens its card at the same menu, and a level saved
         /// through the card's controller is listed.</summary>
         [Fact]
@@ -28,16 +44,29 @@ namespace Pages4.Tests
             SiteFixture.Sql("delete from aa_dr_membertype where code = 'T32G'");
             Browser browser = SignedIn();
 
-            JToken retail = JArray.Parse(browser.Portal("GetMenuTable")).Single(m => (string)m["Code"] == "AADR");
-            string list = (string)retail["Items"].Single(i => (string)i["Text"] == "会员级别")["Url"];
+            string list = Menu(browser, "会员级别");
             Assert.Contains("src=\"/ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberTypeList,Ufida.T.AA.DR.LANVAVIA.ashx\"", browser.Text(list));
-            string card = browser.Text(list.Replace("BaseInfoList", "BaseInfoCard").Replace("baseInfoListView", "baseInfoCardView"));
-            string controller = Regex.Match(card, "src=\"/(ajaxpro/[^\"]*MemberTypeEdit[^\"]*)\"").Groups[1].Value;
-            JObject dto = (JObject)JObject.Parse(Regex.Match(card, "var BAPView=(.*);</script>").Groups[1].Value)["Data"]["Dto"];
+            JObject dto = Card(browser, list, out string controller);
             dto["Code"] = "T32G";
             dto["Name"] = "Gold 32";
             MemberCardTests.Act(browser, controller, "Save", new { dto });
             Assert.Contains("\"code\":\"T32G\",\"name\":\"Gold 32\"", browser.Text(list));
+        }
+
+        /// <summary>The first user, an administrator made by SQL with no organisation (so of the head office), opens the member card
+        /// at its menu, coded by the shipped member code rule, saves a member through it and finds the member in the member list.</summary>
+        [Fact]
+        public void AdministratorFindsTheMemberHeSavedOnTheCardInTheList()
+        {
+            SiteFixture.Sql("delete from aa_member where name = 'Mia 32'; update eap_user set idmarketingorgan = default where id = @p0", SiteFixture.IdA);
+            Browser browser = SignedIn();
+
+            string list = Menu(browser, "会员");
+            JObject dto = Card(browser, list, out string controller);
+            Assert.Matches("^[0-9]{4}$", (string)dto["Code"]);
+            dto["Name"] = "Mia 32";
+            MemberCardTests.Act(browser, controller, "Save", new { dto });
+            Assert.Contains("\"code\":\"" + dto["Code"] + "\",\"name\":\"Mia 32\"", browser.Text(list));
         }
 
         [Fact]

@@ -12,14 +12,16 @@ namespace Ufida.T.EAP.Privilege.Interface
             return IsHasAuth(userId, menuCode, functionName);
         }
 
-        /// <summary>A right is a row of eap_functionauth (user, menu code, operation), menu code and operation in any case.</summary>
+        /// <summary>An administrator (eap_user.isadmin) has every right, as he sees every menu and button; another user's right is a row of
+        /// eap_functionauth (user, menu code, operation), menu code and operation in any case.</summary>
         public bool IsHasAuth(object userId, string menuCode, string operation)
         {
             Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
             session.addParamenter("@userid", System.Convert.ToString(userId));
             session.addParamenter("@menucode", (menuCode ?? "").ToLower());
             session.addParamenter("@operation", (operation ?? "").ToLower());
-            return session.getCount("eap_functionauth", "userid = @userid and lower(menucode) = @menucode and lower(operation) = @operation") > 0;
+            return (bool)session.findValue("select exists (select 1 from eap_functionauth where userid = @userid and lower(menucode) = @menucode"
+                + " and lower(operation) = @operation) or exists (select 1 from eap_user where id = @userid and isadmin = 1)");
         }
     }
 }

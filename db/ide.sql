@@ -214,6 +214,21 @@ insert into eap_vouchertablecolumn (id, tableid, voucherid, name, fieldname, tit
 ('IDE-DTOObjEdit-P-NotNull', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'NotNull', 'NotNull', '必填', 6),
 ('IDE-DTOObjEdit-P-DefineLevelEmu', 'IDE-DTOObjEdit-Properties', 'IDE-DTOObjEdit', 'DefineLevelEmu', 'DefineLevelEmu', '定义级别', 7)
 on conflict do nothing;
+-- the voucher card (IDE03, VoucherEditController, which sizes five grids): the voucher's head fields and a grid of each of its parts
+insert into eap_voucher (id, code, name, title, dtoname) values ('IDE-VoucherEdit', 'VoucherEdit', 'VoucherEdit', '单据', 'VoucherInfo')
+on conflict do nothing;
+insert into eap_vouchercontrols (id, voucherid, name, fieldname, controlid, title, ctlindex) values
+('IDE-VoucherEdit-Name', 'IDE-VoucherEdit', 'Name', 'Name', 'Name', '名称', 1),
+('IDE-VoucherEdit-Title', 'IDE-VoucherEdit', 'Title', 'Title', 'Title', '标题', 2),
+('IDE-VoucherEdit-DtoName', 'IDE-VoucherEdit', 'DtoName', 'DtoName', 'DtoName', '实体', 3)
+on conflict do nothing;
+insert into eap_vouchertable (id, voucherid, name, title, dtoname, tabindex) values
+('IDE-VoucherEdit-Tabs', 'IDE-VoucherEdit', 'Tabs', '页签', 'TabInfo', 0),
+('IDE-VoucherEdit-Tables', 'IDE-VoucherEdit', 'Tables', '表格', 'TableInfo', 1),
+('IDE-VoucherEdit-LabelControls', 'IDE-VoucherEdit', 'LabelControls', '字段', 'LabelControlInfo', 2),
+('IDE-VoucherEdit-WebControls', 'IDE-VoucherEdit', 'WebControls', '静态控件', 'WebControlInfo', 3),
+('IDE-VoucherEdit-Columns', 'IDE-VoucherEdit', 'Columns', '表格栏目', 'TableColumnInfo', 4)
+on conflict do nothing;
 -- the control-type templates of a query item (ItemId all zeros, 068 SearchItemBE): the bits of its state, its drop-down style and
 -- whether its title may change, as the designer gives them to the items it makes from an entity (088 SearchInfoBP)
 insert into eap_searchitemctrlinfo_ext (id, itemid, controltype, status, status1, dropdownstyle, proptitlecanchange) values

@@ -1258,6 +1258,7 @@ namespace Ufida.T.IDE.BP
 
                 searchctrl.ID = Guid.NewGuid();
                 searchctrl.ItemId = searchitem.ID;
+                searchctrl.IdSearchInfo = searchinfo.ID;
                 searchctrl.AllowEdit = true;
                 searchctrl.DropDownStyle = "DropDownList";
                 searchctrl.RefPage = "";

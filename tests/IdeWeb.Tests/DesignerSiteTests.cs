@@ -40,15 +40,21 @@ public class DesignerSiteTests
         return Action(controller + ",Ufida.T.IDE.LANVAVIA.ashx?" + query + "&x=", "Save", new { NodeValue = "root", dto });
     }
 
+    /// <summary>A voucher the wizard makes from the original given (the blank one unless named): the answer of its save.</summary>
+    private JToken WizardVoucher(string code, string original = "C21D32AB-283F-4D01-813E-0DAD60F37ECF")
+    {
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = code;
+        dto["Name"] = "字段" + code;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idvouchertype", "IsMessage");
+        dto["DynamicPropertyValues"] = new JArray("MenuType2", "Ide" + code, original, "VoucherType1", false);
+        return Action("CreateNewEditController", "Save", new { dto });
+    }
+
     [Fact]
     public void FieldAndGridColumnCardsAddToAWizardVoucherAndItsSumGrid()
     {
-        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
-        dto["Code"] = "VF" + run;
-        dto["Name"] = "字段" + run;
-        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idvouchertype", "IsMessage");
-        dto["DynamicPropertyValues"] = new JArray("MenuType2", "IdeVF" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "VoucherType1", false);
-        Action("CreateNewEditController", "Save", new { dto });
+        WizardVoucher("VF" + run);
         var text = new { Code = "TextBox", Name = "文本框" };
 
         JToken field = Card("VoucherFieldEditController", "SourceVoucherName=VF" + run + "&SourceTabName=TabFoot1",
@@ -60,6 +66,25 @@ public class DesignerSiteTests
         Assert.Null(column["error"]);
         Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
             "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "' and t.name='FirstDetails_Sum')"));
+    }
+
+    [Fact]
+    public void WizardCopiesAVoucherThatGainedAFieldAndAGridColumnOnTheirCards()
+    {
+        WizardVoucher("VK" + run);
+        var text = new { Code = "TextBox", Name = "文本框" };
+        Card("VoucherFieldEditController", "SourceVoucherName=VK" + run + "&SourceTabName=TabFoot1",
+            new { Name = "Makerid", Title = "制单ID", FieldName = "Makerid", FieldTypeEnu = new { Code = "String", Name = "String" }, ControlTypeEnu = text });
+        Card("VoucherTableColumnEditController", "SourceVoucherName=VK" + run + "&SourceTableName=FirstDetails",
+            new { Name = "Code", Title = "编码", FieldName = "Code", FieldTypeEnu = new { Code = "String", Name = "String" }, ColumnTypeEnu = text,
+                DynPropertyString = "<DynProperty><Item><Key>DefaultTotal</Key><Value>false</Value></Item></DynProperty>" });
+        var vouchers = (Ufida.T.EAP.Interface.IVoucherService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.Interface.IVoucherService));
+
+        Assert.Null(WizardVoucher("VL" + run, vouchers.getVoucherInfo("VK" + run).ID.ToString())["error"]);
+        string card = browser.Text("BAPView/BaseInfoCard.aspx?sysId=IDE&mId=IDE03&pId=baseInfoCard&ID=" + vouchers.getVoucherInfo("VL" + run).ID);
+        JToken copy = JToken.Parse(System.Text.RegularExpressions.Regex.Match(card, "var BAPView=(.*);</script>").Groups[1].Value)["Data"]["Dto"];
+        Assert.Contains(copy["LabelControls"], l => (string)l["FieldName"] == "Makerid");
+        Assert.Contains(copy["Tables"].Single(t => !((string)t["Name"]).EndsWith("_Sum"))["Columns"], c => (string)c["FieldName"] == "Code");
     }
 
     [Fact]

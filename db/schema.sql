@@ -240,10 +240,15 @@ create table if not exists gl_journal (
   periodbeginorigamountdr numeric, periodbeginorigamountcr numeric, periodbeginamountdr numeric,
   periodbeginamountcr numeric, periodbeginquantitydr numeric, periodbeginquantitycr numeric,
   isperiodbegin smallint default 0, bizno varchar(50), bizdate timestamp, billno varchar(50), billdate timestamp,
-  duedate timestamp, idauxaccperson int, idauxaccinventory int, idauxaccdepartment int, idauxaccproject int, idauxacccustomer int,
-  idauxaccsupplier int, idexauxacc1 int, idexauxacc2 int, idexauxacc3 int, idexauxacc4 int, idexauxacc5 int, idexauxacc6 int,
-  idexauxacc7 int, idexauxacc8 int, idexauxacc9 int, idexauxacc10 int
+  duedate timestamp
 );
+-- the auxiliary-accounting columns that the cash balance functions' SQL selects (098 XJQM, XJQC)
+alter table gl_journal add column if not exists idauxaccperson int, add column if not exists idauxaccinventory int,
+  add column if not exists idauxaccdepartment int, add column if not exists idauxaccproject int, add column if not exists idauxacccustomer int,
+  add column if not exists idauxaccsupplier int, add column if not exists idexauxacc1 int, add column if not exists idexauxacc2 int,
+  add column if not exists idexauxacc3 int, add column if not exists idexauxacc4 int, add column if not exists idexauxacc5 int,
+  add column if not exists idexauxacc6 int, add column if not exists idexauxacc7 int, add column if not exists idexauxacc8 int,
+  add column if not exists idexauxacc9 int, add column if not exists idexauxacc10 int;
 create table if not exists sm_period (
   id serial primary key,
   code varchar(20),

@@ -320,3 +320,12 @@ select md5(c), split_part(c, '.', 1), td, 1, md5(c), md5(split_part(c, '.', 1) |
   ('MenuTreeRelationDTO.FunctionAuthDTOs', 'FunctionAuthDTO', 'FunctionAuthDTO.IdEap_MenuTreeRelation'),
   ('MenuTreeRelationDTO.FieldAuthDTOs', 'FieldAuthDTO', 'FieldAuthDTO.IdEap_MenuTreeRelation')) v (c, td, k)
 on conflict do nothing;
+-- the display types of a reference (its list, its tree with the list, its tree), which 068 Refer keeps by the item's code in the
+-- field DisplayType of RefSetDTO's property DisplayTypeEnum, and 089 ReferList filters by
+insert into eap_enum (id, name, title) values ('RefDisplayType', 'RefDisplayType', '参照显示方式') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values ('99E8334A-D032-4F18-8D56-8EE640DA97AF', 'RefDisplayType', '0', '列表'),
+('22F0330A-4931-4440-8208-0260C422EFA6', 'RefDisplayType', '1', '树形列表'), ('847C48ED-4BC0-4D40-BABB-F65C2F0C75B4', 'RefDisplayType', '2', '树形')
+on conflict do nothing;
+insert into eap_dtoproperty (id, iddto, name, title, type, fieldname, fieldlength, definelevel, "notnull", sortno, idenum)
+values (md5('RefSetDTO.DisplayTypeEnum'), 'RefSetDTO', 'DisplayTypeEnum', '显示方式', 'Enum', 'displaytype', 0, 0, 0, 0, 'RefDisplayType')
+on conflict do nothing;

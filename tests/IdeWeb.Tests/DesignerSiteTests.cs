@@ -167,6 +167,62 @@ public class DesignerSiteTests
         Assert.Contains("\"Text\":\"权限页" + run + "\",\"Value\":\"" + (string)tree["ID"] + "\",\"IsLeaf\":false", page);
     }
 
+    /// <summary>A menu of the menu card under the parent given, and its id.</summary>
+    private string Menu(string parent, string code)
+    {
+        JToken dto = Action("MenuEditController", "New", new { NodeValue = parent })["Data"];
+        dto["Code"] = dto["Name"] = code;
+        return (string)Action("MenuEditController", "Save", new { NodeValue = parent, dto })["Data"]["ID"];
+    }
+
+    /// <summary>The rows of the list's page after a click on the node of its tree.</summary>
+    private JToken Clicked(string list, string node, string isDTO = "false")
+    {
+        return Action(list, "TreeNodeClick", new { NodeValue = node, isDTO, PageIndex = 1, PageSize = 500 })["Data"]["DataTable"];
+    }
+
+    [Fact]
+    public void ToolbarListClickedOnAMenuListsTheToolbarsOfItAndItsChildren()
+    {
+        Menu("root", "TP" + run);
+        string child = Menu("TP" + run, "TP" + run + "01");
+        Menu("TP" + run, "TP" + run + "02");
+        JToken dto = Action("BusOperationEditController", "New", new { MenuID = child })["Data"];
+        dto["Name"] = dto["Code"] = "TC" + run;
+        dto["ViewType"] = new JObject { ["Id"] = "10CBC494-559A-4C38-97E9-CC8523FB906A" };
+        Action("BusOperationEditController", "Save", new { MenuID = child, dto });
+        Assert.Equal(child, (string)Clicked("BusOperationListController", "TP" + run).Single()["idmenu"]);
+        Assert.Empty(Clicked("BusOperationListController", "TP" + run + "02"));
+    }
+
+    [Fact]
+    public void ViewSetListClickedOnAMenuListsTheViewSetsOfItAndItsChildren()
+    {
+        Menu("root", "VP" + run);
+        string child = Menu("VP" + run, "VP" + run + "01");
+        Menu("VP" + run, "VP" + run + "02");
+        JToken dto = Action("ViewSetEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Title"] = "视图集" + run;
+        dto["IDMenu"] = child;
+        dto["IDViewModule"] = "302A7FFC-E8C5-4FAC-81DF-D4F2B102D75D";
+        Action("ViewSetEditController", "Save", new { NodeValue = "root", dto });
+        Assert.Equal("视图集" + run, (string)Clicked("ViewSetListController", "VP" + run).Single()["title"]);
+        Assert.Empty(Clicked("ViewSetListController", "VP" + run + "02"));
+    }
+
+    [Fact]
+    public void ReferenceListClickedOnAnEntityOrItsPackageListsTheReferenceTheWizardMadeForIt()
+    {
+        JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+        dto["Code"] = dto["Name"] = "RA" + run;
+        dto["DynamicPropertyKeys"] = new JArray("idmenutype", "entitycode", "idcopyoriginal", "idbaseinfotype");
+        dto["DynamicPropertyValues"] = new JArray("01654e9d-e169-4172-96f6-d8516e245084", "IdeRef" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "ArchType1");
+        Action("CreateNewEditController", "Save", new { dto });
+        string entity = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_dto where name='IdeRef" + run + "DTO'");
+        Assert.Equal("RefRA" + run, (string)Clicked("ReferListController", entity, "true").Single()["datasourcekey"]);
+        Assert.Contains(Clicked("ReferListController", "IdeTemplates"), r => (string)r["datasourcekey"] == "RefRA" + run);
+    }
+
     /// <summary>A new query scheme of the card, named and titled.</summary>
     internal JToken NewScheme(string name)
     {

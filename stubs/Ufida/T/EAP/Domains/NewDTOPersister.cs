@@ -2,7 +2,8 @@
 // the data stand-in. A DTO type has one table (DTOTables); its public scalar properties map to the table's columns of
 // the same name, lower case (only the columns the table has). Child collections of DTOs are saved and read with the
 // parent, joined by the child's key property named in DTOTables. An enumeration item property keeps the item's id; a
-// DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty).
+// DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty). A query's
+// "<DTO>.<reference>.<field>" is that field of the row the reference names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -257,10 +258,48 @@ namespace Ufida.T.EAP.Domains
 
         internal static DataTable Table(Type type, string selectFields, string whereOql)
         {
-            // OQL names the entity's own fields "<DTO name>.<field>" (MenuInfoDTO.SupMenuID): the table's columns
-            var own = new System.Text.RegularExpressions.Regex(@"\b" + type.Name + @"\.(?=\w)");
-            return DBSessionFactory.getDBSession().findDataTable("select " + Select(selectFields == null ? null : own.Replace(selectFields, ""))
-                + " from " + DTOTables.TableOf(type) + Where(whereOql == null ? null : own.Replace(whereOql, "")));
+            DBSession session = DBSessionFactory.getDBSession();
+            string table = DTOTables.TableOf(type);
+            int n = 0;
+            Func<object, string> parameter = value => { session.addParamenter("oql" + n, value); return "@oql" + n++; };
+            return session.findDataTable("select " + Select(Fields(parameter, type, table, selectFields)) + " from " + table + Where(Fields(parameter, type, table, whereOql)));
+        }
+
+        /// <summary>OQL names the entity's own fields "&lt;DTO name&gt;.&lt;field&gt;" (MenuInfoDTO.SupMenuID): the table's columns; a field
+        /// of a reference (BusOperationMainDTO.Menu.Code, RefSetDTO.CategoryDataDTO.Package.ID) is that field of the row the reference's
+        /// id column names (null where the table keeps no id of it).</summary>
+        private static string Fields(Func<object, string> parameter, Type type, string table, string oql)
+        {
+            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b" + type.Name + @"\.(\w+(\.\w+)*)",
+                m => Field(parameter, type, table, m.Groups[1].Value.Split('.'), 0) ?? m.Groups[1].Value);
+        }
+
+        /// <summary>The SQL of the path's field of the type's row (the outer row; the row a reference names is aliased rN at depth N), null
+        /// for a name the type has no such property of. An enumeration item property with no column of its own is the item whose code is kept
+        /// in the field its entity's metadata (eap_dtoproperty) gives, of the enumeration given there (RefSetDTO.DisplayTypeEnum).</summary>
+        private static string Field(Func<object, string> parameter, Type type, string outer, string[] path, int depth)
+        {
+            if (path.Length == 1)
+                return depth == 0 ? path[0] : outer + "." + path[0];
+            PropertyInfo property = type.GetProperty(path[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
+            string alias = "r" + (depth + 1);
+            if (property != null && property.PropertyType == typeof(EnumItem) && path.Length == 2)
+            {
+                DBSession session = DBSessionFactory.getDBSession();
+                session.addParamenter("dto", type.Name);
+                session.addParamenter("property", property.Name);
+                DataTable field = session.findDataTable("select p.fieldname, p.idenum from eap_dtoproperty p join eap_dto d on d.id = p.iddto where d.name = @dto and p.name = @property");
+                return field.Rows.Count == 0 ? null : "(select " + alias + "." + path[1] + " from eap_enumitem " + alias + " where " + alias + ".idenum = "
+                    + parameter(field.Rows[0]["idenum"].ToString()) + " and " + alias + ".code = cast(" + outer + "." + field.Rows[0]["fieldname"] + " as varchar))";
+            }
+            string table = property == null ? null : DTOTables.TableOfName(property.PropertyType.Name);
+            string inner = table == null ? null : Field(parameter, property.PropertyType, alias, path.Skip(1).ToArray(), depth + 1);
+            if (inner == null)
+                return null;
+            // the reference's id column: "id" + its name (IdMenu), without its "DTO" (IDPackage), or that name + "id" (CategoryDataID)
+            string bare = property.Name.EndsWith("DTO") ? property.Name.Substring(0, property.Name.Length - 3) : property.Name;
+            string key = new[] { "id" + property.Name, "id" + bare, bare + "id" }.Select(k => k.ToLowerInvariant()).FirstOrDefault(k => DTOTables.Columns(type).Any(c => c.Key == k));
+            return key == null ? "null" : "(select " + inner + " from " + table + " " + alias + " where lower(" + alias + ".id) = lower(" + outer + "." + key + "))";
         }
 
         internal static string Select(string selectFields)

@@ -182,6 +182,22 @@ namespace StockReports.Tests
                 .Select(r => Regex.Matches(r.Groups[1].Value, "<td>(.*?)</td>").Cast<Match>().ElementAt(code).Groups[1].Value.Replace("W" + k, "")).OrderBy(c => c)));
         }
 
+        /// <summary>The idle stock report's header total goes with the field right ST6063 Cost: an administrator holds it; another user
+        /// once a row of eap_fieldauth gives it him.</summary>
+        [Fact]
+        public void IdleStockShowsItsHeaderTotalToWhoHoldsTheCostFieldRight()
+        {
+            Func<Browser, string> header = b => Regex.Match(b.Text("BAPView/ReportBasic.aspx?ReportName=ST_ObsoleteMaterialRpt", "__SEARCH=1&sp:Warehouse.Name=W" + k
+                + "&sp:RDRecord_b.VoucherDate=2041-03-31&sp:ObsoleteDays=30"), "<div class=\"header\">([^<]*)</div>").Groups[1].Value;
+            Assert.Equal("金额合计: 160.00", header(browser));
+            SiteFixture.Sql("delete from eap_fieldauth where userid = @p0", SiteFixture.IdB);
+            var bob = new Browser();
+            Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
+            Assert.Equal("金额合计: ", header(bob));
+            SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'ST6063', 'Cost')", SiteFixture.IdB);
+            Assert.Equal("金额合计: 160.00", header(bob));
+        }
+
         [Fact]
         public void StagedReportsWorkOutIdleStockAndTurnoverOfTheQuarter()
         {

@@ -1,5 +1,6 @@
-// Stand-in implementation of the platform's field-rights service (IHoldFieldAuthService): a right to a field of a business is a row
-// of eap_fieldauth (userid, businesscode, fieldcode), codes in any case; its kind is 1 (granted) or 0 (no row).
+// Stand-in implementation of the platform's field-rights service (IHoldFieldAuthService): an administrator (eap_user.isadmin) has every
+// field right, as every function right; another user's right to a field of a business is a row of eap_fieldauth (userid, businesscode,
+// fieldcode), codes in any case; its kind is 1 (granted) or 0 (none).
 using Ufida.T.EAP.Dal;
 
 namespace Ufida.T.EAP.Privilege.Interface
@@ -12,7 +13,8 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("userid", System.Convert.ToString(userId));
             session.addParamenter("business", (businessCode ?? "").ToLower());
             session.addParamenter("field", (fieldName ?? "").ToLower());
-            return session.getCount("eap_fieldauth", "userid = @userid and lower(businesscode) = @business and lower(fieldcode) = @field") > 0;
+            return (bool)session.findValue("select exists (select 1 from eap_fieldauth where userid = @userid and lower(businesscode) = @business"
+                + " and lower(fieldcode) = @field) or exists (select 1 from eap_user where id = @userid and isadmin = 1)");
         }
 
         public int GetFieldAuthType(object userId, string businessCode, string fieldCode)

@@ -123,16 +123,16 @@ namespace Formula.Tests
         }
 
         [Fact]
-        public void ACallNamingSeveralAccountsGivesTheSumOfTheirsBesideAOneAccountCallOfTheSameFunction()
+        public void ACallNamingSeveralAccountsGivesTheSumOfTheirsBesideOneAccountCallsOfTheSameFunction()
         {
             string template = Template("Several", "<formulas><sheet><formula type=\"calc\"><cell row=\"1\" col=\"2\" formulatext='QM(\"530102,5302\",,年,月)'/>"
                 + "<cell row=\"2\" col=\"2\" formulatext='QM(\"5302\",,年,月)'/><cell row=\"3\" col=\"2\" formulatext='FS(\"5301,5302\",,年,月,借)-FS(\"5301,5302\",,年,月,贷)'/>"
-                + "<cell row=\"4\" col=\"2\" formulatext='XJQM(\"5301,5302\",,年,月)'/></formula></sheet></formulas>");
+                + "<cell row=\"4\" col=\"2\" formulatext='XJQM(\"5301,5302\",,年,月)'/><cell row=\"5\" col=\"2\" formulatext='QM(\"530101\",,年,月)'/></formula></sheet></formulas>");
 
-            // posted rows up to March: 170 + 45 (530102 and 5302), 45 (5302 alone), March's debits 12 + 170 less its credits 45, 762 + 45
+            // posted rows up to March: 170 + 45 (530102 and 5302), 45 (5302 alone), March's debits 12 + 170 less its credits 45, 762 + 45, 592 (530101, after the list)
             string page = browser.Text("FormReport/ReportPage.aspx?OperatorType=ReportData&action=queryCreate&KeyYear=2025&KeyMonth=3&infoId=" + template);
 
-            Assert.Contains("xmlData='[{\"r\":1,\"c\":2,\"v\":\"215\"},{\"r\":2,\"c\":2,\"v\":\"45\"},{\"r\":3,\"c\":2,\"v\":\"137\"},{\"r\":4,\"c\":2,\"v\":\"807\"}]'", page);
+            Assert.Contains("xmlData='[{\"r\":1,\"c\":2,\"v\":\"215\"},{\"r\":2,\"c\":2,\"v\":\"45\"},{\"r\":3,\"c\":2,\"v\":\"137\"},{\"r\":4,\"c\":2,\"v\":\"807\"},{\"r\":5,\"c\":2,\"v\":\"592\"}]'", page);
         }
 
         [Fact]

@@ -47,7 +47,7 @@ namespace Ufida.T.EAP.FormReport.Interface
                 try { cells.Add(cell, AnalyseFormula(text)); }
                 catch (System.FormatException) { continue; } // a call left open: the cell keeps its text
                 foreach (KeyValuePair<string, string[]> call in cells[cell].SelectMany(c => c))
-                    calls[call.Key] = call.Value;
+                    calls[call.Key] = (string[])call.Value.Clone(); // a copy: 098 writes its merged account list into the arrays it is given
             }
             Dictionary<string, string> values = calls.Count == 0 ? new Dictionary<string, string>()
                 : (Dictionary<string, string>)FormulaBP().GetType().GetMethod("Invoke").Invoke(FormulaBP(), new object[] { calls, keyWords ?? new List<ReportKeyWordsDataDTO>() });

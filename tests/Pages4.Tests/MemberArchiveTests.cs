@@ -1,10 +1,12 @@
+using System.Linq;
 using Site.Tests;
 using Xunit;
 
 namespace Pages4.Tests
 {
     /// <summary>082's member controllers: a document found by its code among the retail, sales and member vouchers; a member
-    /// level's stored-value rule that overlaps a saved one (same amount and kind, dates crossing).</summary>
+    /// level's stored-value rule that overlaps a saved one (same amount and kind, dates crossing); the member list's search and export
+    /// refused to a user without its list right.</summary>
     [Collection("site")]
     public class MemberArchiveTests
     {
@@ -35,6 +37,25 @@ namespace Pages4.Tests
 
             Assert.Equal("{\"Disposable\":1}", browser.Text(Edit, rule.Replace("AMOUNT", "100"), "StorageCheck"));
             Assert.Equal("{}", browser.Text(Edit, rule.Replace("AMOUNT", "200"), "StorageCheck"));
+        }
+
+        /// <summary>The list's Search and Export run its own search condition: none of the members for a user who is not an
+        /// administrator and has no right to the member list, the members of the clicked level for an administrator.</summary>
+        [Fact]
+        public void MemberListSearchAndExportGiveNoMemberWithoutTheListRight()
+        {
+            SiteFixture.Sql("delete from aa_member where id like 'tst-35%'; delete from aa_dr_membertype where id like 'tst-35%'; delete from eap_functionauth where userid = @p0;"
+                + " insert into aa_dr_membertype (id, code, name, issystem) values ('tst-35g', 'TG35', 'Gold', 0), ('tst-35s', 'TS35', 'Silver', 0);"
+                + " insert into aa_member (id, code, name, idmembertype) values ('tst-35a', 'TG35A', 'Ann', 'tst-35g'), ('tst-35b', 'TS35B', 'Bo', 'tst-35s')", SiteFixture.IdB);
+            const string list = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberListController,Ufida.T.AA.DR.LANVAVIA.ashx";
+            var admin = new Browser();
+            Assert.True(admin.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            var clerk = new Browser();
+            Assert.True(clerk.SignIn(SiteFixture.UserB, SiteFixture.Password));
+
+            Assert.Equal(new[] { "TS35B" }, MemberCardTests.Act(admin, list, "Search", new { NodeValue = "tst-35s" })["Data"]["DataTable"].Select(r => (string)r["code"]));
+            Assert.Empty(MemberCardTests.Act(clerk, list, "Search", new { NodeValue = "tst-35s" })["Data"]["DataTable"]);
+            Assert.Empty(MemberCardTests.Act(clerk, list, "Export", new { VoucherName = "Member" })["Data"]);
         }
     }
 }

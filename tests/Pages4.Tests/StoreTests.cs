@@ -6,7 +6,7 @@ using Xunit;
 namespace Pages4.Tests
 {
     /// <summary>082's store card and list: a store made under the marketing organisation chosen in the tree, then found by the
-    /// list under that organisation (its own SQL joins the store's detail rows) and not under another.</summary>
+    /// list under that organisation (its own SQL joins the store's detail rows) and not under another; the list's export.</summary>
     [Collection("site")]
     public class StoreTests
     {
@@ -34,6 +34,20 @@ namespace Pages4.Tests
             Assert.Equal(new[] { "T13ST" }, ((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13hq" })["Data"]["DataTable"]).Select(r => (string)r["code"]));
             Assert.Empty((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13other" })["Data"]["DataTable"]);
             Assert.Contains("T13HQ Head", (string)MemberCardTests.Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
+        }
+
+        /// <summary>The list's Export takes the search panel's condition, which with no condition given is the enabled stores.</summary>
+        [Fact]
+        public void ExportGivesTheStoresOfTheSearchPanelsCondition()
+        {
+            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-35%'; insert into aa_dr_store (id, code, name, storetype, disabled) values"
+                + " ('tst-35on', 'T35ON', 'Open', 'Store', 0), ('tst-35off', 'T35OFF', 'Closed', 'Store', 1)");
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            JToken exported = MemberCardTests.Act(browser, List, "Export", new { VoucherName = "Store" })["Data"];
+            Assert.Contains(exported, s => (string)s["Code"] == "T35ON");
+            Assert.DoesNotContain(exported, s => (string)s["Code"] == "T35OFF");
         }
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for the platform's archive list controller (Ufida.T.BAP.Web.BaseInfo.List.BaseInfoListController<TService,TDTO>): the
 // list's filter (DefaultWhereSql, SearchSql, OrderSql), its paging (PageIndex, PageSize) and the page of rows FindPage reads through
-// the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql). On a BAPView page the list runs
-// InitSearchSql and shows the first page of its search. "Import" (the posted "dtos") and "Export" (the rows of the search) go
-// through the archive's import customiser.
+// the entity service; the "Search" action answers that page for SearchSql (else DefaultWhereSql). "Search" and "Export" run the list's
+// InitSearchSql after InitAjaxProcess; on a BAPView page the list shows the first page of its "Search". "Import" (the posted "dtos") and
+// "Export" (the rows of the search) go through the archive's import customiser.
 using System;
 using System.Linq;
 using Ufida.T.BAP.Web.Base.AjaxAction;
@@ -50,6 +50,8 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
 
         protected override void ExecuteAjaxAction(AjaxActionContext ctx)
         {
+            if (Action == "Search" || Action == "Export")
+                InitSearchSql();
             if (Action == "Search")
                 ctx.ResponseData.Data = FindPage("*", Where);
             else if (Action == "Import" || Action == "Export")
@@ -73,7 +75,6 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
 
         protected override void LoadView()
         {
-            InitSearchSql();
             rows = ExecuteAjaxActionInternal("Search", new System.Collections.Generic.Dictionary<string, object>()).Data;
         }
 

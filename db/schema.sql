@@ -1301,10 +1301,11 @@ alter table eap_menu add column if not exists accounttype int;
 alter table eap_menu add column if not exists autoid int;
 alter table eap_menu add column if not exists subid varchar(50);
 alter table eap_menu add column if not exists iscontrol boolean;
--- (issue 14, 040/041 reference pages) a reference's names as the IDE's reference card keeps them (RefSetDTO), and the
--- parent of an inventory class (the class tree of the inventory reference)
+-- (issue 14, 040/041 reference pages) a reference's names as the IDE's reference card keeps them (RefSetDTO) and its tree
+-- entity's id (issue 35, 089 ReferList), and the parent of an inventory class (the class tree of the inventory reference)
 alter table eap_refset add column if not exists categorydata varchar(100);
 alter table eap_refset add column if not exists categorytree varchar(200);
+alter table eap_refset add column if not exists categorytreeid varchar(36);
 alter table eap_refset add column if not exists solutionname varchar(100);
 alter table eap_refset add column if not exists treelevelgradefield varchar(100);
 alter table eap_refset add column if not exists treetitle varchar(100);

@@ -211,7 +211,7 @@ public class DesignerSiteTests
     }
 
     [Fact]
-    public void ReferenceListClickedOnAnEntityOrItsPackageListsTheReferenceTheWizardMadeForIt()
+    public void ReferenceListClickedOnAnEntityOrItsPackageListsTheWizardsReferenceAndATreeReferenceOfTheCard()
     {
         JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
         dto["Code"] = dto["Name"] = "RA" + run;
@@ -219,8 +219,13 @@ public class DesignerSiteTests
         dto["DynamicPropertyValues"] = new JArray("01654e9d-e169-4172-96f6-d8516e245084", "IdeRef" + run, "C21D32AB-283F-4D01-813E-0DAD60F37ECF", "ArchType1");
         Action("CreateNewEditController", "Save", new { dto });
         string entity = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_dto where name='IdeRef" + run + "DTO'");
-        Assert.Equal("RefRA" + run, (string)Clicked("ReferListController", entity, "true").Single()["datasourcekey"]);
-        Assert.Contains(Clicked("ReferListController", "IdeTemplates"), r => (string)r["datasourcekey"] == "RefRA" + run);
+        string columns = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select solutionname from eap_refset where datasourcekey='RefRA" + run + "'");
+        // a tree reference (display type 2) picked on the reference card: the entity is its tree
+        Card("ReferEditController", "mId=IDE05", new { DataSourceKey = "RefRT" + run, SolutionName = columns, DisplayType = 2, CategoryTreeDTO = new { ID = entity } });
+        Assert.Equal(new[] { "RefRA" + run, "RefRT" + run }, Clicked("ReferListController", entity, "true").Select(r => (string)r["datasourcekey"]).OrderBy(k => k));
+        var inPackage = Clicked("ReferListController", "IdeTemplates").Select(r => (string)r["datasourcekey"]).ToList();
+        Assert.Contains("RefRA" + run, inPackage);
+        Assert.Contains("RefRT" + run, inPackage);
     }
 
     /// <summary>A new query scheme of the card, named and titled.</summary>

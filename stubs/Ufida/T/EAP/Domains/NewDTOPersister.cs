@@ -2,7 +2,8 @@
 // the data stand-in. A DTO type has one table (DTOTables); its public scalar properties map to the table's columns of
 // the same name, lower case (only the columns the table has). Child collections of DTOs are saved and read with the
 // parent, joined by the child's key property named in DTOTables. An enumeration item property keeps the item's id; a
-// DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty). A query's
+// DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty), one named
+// "<name>DTO" (CategoryTreeDTO) in the column "<name>id" where that property is left empty. A query's
 // "<DTO>.<reference>.<field>" is that field of the row the reference names.
 using System;
 using System.Collections;
@@ -164,11 +165,12 @@ namespace Ufida.T.EAP.Domains
             return session.getCount(DTOTables.TableOf(dto.GetType()), string.Join(" and ", where));
         }
 
-        /// <summary>The field's value; an empty "id" + name field (IdMenu) gives the reference the DTO holds under that name (Menu),
-        /// which is stored as its id.</summary>
+        /// <summary>The field's value; an empty "id" + name field (IdMenu) gives the reference the DTO holds under that name (Menu), an empty
+        /// name + "id" field (CategoryTreeID) the one it holds under that name + "DTO" (CategoryTreeDTO), which is stored as its id.</summary>
         internal static object FieldValue(DTO dto, string field)
         {
-            return dto.GetFieldValue(field) ?? (field.StartsWith("id", StringComparison.OrdinalIgnoreCase) ? dto.GetFieldValue(field.Substring(2)) as DTO : null);
+            return dto.GetFieldValue(field) ?? (field.StartsWith("id", StringComparison.OrdinalIgnoreCase) ? dto.GetFieldValue(field.Substring(2)) as DTO
+                : field.EndsWith("id", StringComparison.OrdinalIgnoreCase) ? dto.GetFieldValue(field.Substring(0, field.Length - 2) + "DTO") as DTO : null);
         }
 
         private void Save(DTO dto, bool children)

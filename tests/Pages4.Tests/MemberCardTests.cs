@@ -77,20 +77,25 @@ namespace Pages4.Tests
             Assert.Contains("TG13C", (string)Act(browser, List, "Logout", new { data = "[{\"ID\":\"tst-13c\",\"SequenceNumber\":0}]" })["error"]["Message"]);
         }
 
-        /// <summary>The list's three association buttons go with the field right AA1060 ConsumerFieldInfo (and the function right
-        /// ConsumerInfo): an administrator holds it; another user once a row of eap_fieldauth gives it him.</summary>
+        /// <summary>The list's three association buttons and the card's consumer tab (TabHead2 in the template's BodyTabOrder) go
+        /// with the field right AA1060 ConsumerFieldInfo (and the function right ConsumerInfo): an administrator holds it; another
+        /// user once a row of eap_fieldauth gives it him.</summary>
         [Fact]
-        public void ListShowsTheAssociationsToWhoHoldsTheConsumerFieldRight()
+        public void CardAndListShowTheConsumerPartsToWhoHoldsTheConsumerFieldRight()
         {
-            const string page = "BAPView/BaseInfoList.aspx?sysId=AADR&pId=baseInfoListView&mId=AA1060";
+            const string page = "BAPView/BaseInfoList.aspx?sysId=AADR&pId=baseInfoListView&mId=AA1060", card = "BAPView/BaseInfoCard.aspx?sysId=AADR&pId=baseInfoCardView&mId=AA1060";
             SiteFixture.Sql("delete from eap_functionauth where userid = @p0; delete from eap_fieldauth where userid = @p0;"
                 + " insert into eap_functionauth (userid, menucode, operation) values (@p0, 'AA1060', 'ConsumerInfo')", SiteFixture.IdB);
             var bob = new Browser();
             Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
             Assert.Contains("\"AssociateRetail\":5", bob.Text(page));
+            Assert.Contains("\"BodyTabOrder\":\"TabHead0,TabHead3,IntegralDetails\"", bob.Text(card));
             SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'AA1060', 'ConsumerFieldInfo')", SiteFixture.IdB);
             Assert.DoesNotContain("AssociateRetail", bob.Text(page));
-            Assert.DoesNotContain("AssociateRetail", Levels().Text(page));
+            Assert.Contains("\"BodyTabOrder\":\"TabHead0,TabHead2,TabHead3,IntegralDetails\"", bob.Text(card));
+            Browser admin = Levels();
+            Assert.DoesNotContain("AssociateRetail", admin.Text(page));
+            Assert.Contains("\"BodyTabOrder\":\"TabHead0,TabHead2,TabHead3,IntegralDetails\"", admin.Text(card));
         }
 
         [Fact]

@@ -3,6 +3,7 @@
 // the card's "dto" given as the TDTO, a list's "dtos" as TDTOs), the steps the host runs and the voucher template the card or list shows.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using Newtonsoft.Json.Linq;
@@ -239,13 +240,16 @@ namespace Ufida.T.BAP.Web.BaseInfo
             RegisterAjaxMethod();
         }
 
-        /// <summary>The page (BAPView/BaseInfoPage.Write): client object, template, data, toolbar states, tree and scripts to run.</summary>
+        /// <summary>The page (BAPView/BaseInfoPage.Write): client object, template and its dynamic fields (as the controller set them), data,
+        /// toolbar states, tree and scripts to run.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
             Ufida.T.BAP.Web.Base.ITree tree = this as Ufida.T.BAP.Web.Base.ITree;
             Ufida.T.BAP.Web.BAPView.BaseInfoPage.Write(writer, GetType(), JsFiles, VoucherInfo.Title, new Dictionary<string, object>
             {
                 { "ClientObject", Ufida.T.BAP.Web.BAPView.BaseInfoPage.ClientObject(GetType()) }, { "Template", GetTemplateId() }, { "Data", ViewData },
+                { "TemplateFields", Enumerable.Range(0, VoucherInfo.DynamicPropertyKeys.Count).ToDictionary(i => (string)VoucherInfo.DynamicPropertyKeys[i],
+                    i => VoucherInfo.DynamicPropertyValues[i]) },
                 { "Functions", UiFunction.States }, { "Tree", tree == null || !tree.Visible ? null : tree.GetData("root", 0) }, { "Script", JsRender }
             });
         }

@@ -57,6 +57,21 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void StockEstimateOffersItsCostsToTheAdministratorByTheBusinessesFieldRightsAndToAnotherUserByHisOwn()
+        {
+            const string page = "BAPView/ReportBasic.aspx?ReportName=AA_StoctInventoryGrossProfitEstimateRpt", none = "<input name=\"sp:cost\" value=\"\" readonly=\"readonly\" />";
+            SiteFixture.Sql("delete from eap_fieldauth where userid in (@p0, @p1)", SiteFixture.IdA, SiteFixture.IdB);
+            var bob = new Browser();
+            Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
+
+            // the administrator has every cost right of AA1022 (db/reports-sales.sql); Bob none until a row gives him one
+            Assert.Contains("<input name=\"sp:cost\" value=\"01\" />", browser.Text(page));
+            Assert.Contains(none, bob.Text(page));
+            SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'AA1022', 'InvSCost')", SiteFixture.IdB);
+            Assert.DoesNotContain(none, bob.Text(page));
+        }
+
+        [Fact]
         public void SaleSumAnalysisSetsOrdersDeliveriesAndInvoicesOfTheMonthSideBySide()
         {
             Voucher("sa_saleorder", "O1", "2037-04-02", "X", "A", 4, 400);

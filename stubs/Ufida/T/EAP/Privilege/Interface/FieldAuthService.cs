@@ -1,5 +1,7 @@
 // Stand-in for the platform's field-permission service (implements Ufida.T.EAP.Privilege.Interface.IFieldAuthService): a grant is
-// a row of eap_fieldauth (userid, businesscode, fieldcode); a user with no rows is granted no field.
+// a row of eap_fieldauth (userid, businesscode, fieldcode); an administrator (eap_user.isadmin) is granted besides every field right
+// of the business (the rows its menu relation keeps: menucode, name = the field code, codes in any case); another user with no rows
+// is granted no field.
 using System.Data;
 using Ufida.T.EAP.Dal;
 
@@ -13,7 +15,8 @@ namespace Ufida.T.EAP.Privilege.Interface
             session.addParamenter("userid", userId ?? "");
             session.addParamenter("businesscode", businessCode ?? "");
             var list = new FieldAuthList();
-            foreach (DataRow row in session.findDataTable("select fieldcode from eap_fieldauth where userid=@userid and businesscode=@businesscode").Rows)
+            foreach (DataRow row in session.findDataTable("select fieldcode from eap_fieldauth where userid=@userid and businesscode=@businesscode union select name"
+                + " from eap_fieldauth where lower(menucode) = lower(@businesscode) and exists (select 1 from eap_user where id = @userid and isadmin = 1)").Rows)
                 list.Add(row[0].ToString());
             return list;
         }

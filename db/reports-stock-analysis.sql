@@ -103,6 +103,26 @@ insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernu
 select i.id, p.id, i.id, i.fieldname, i.ordernum, '', '', '', '' from eap_searchitem_ext i join eap_searchinfo_ext s on s.id = i.searchid
   join eap_searchplaninfo_ext p on p.id = s.id where i.id = md5(s.name || '|search|' || i.fieldname) on conflict (id) do nothing;
 
+-- the price sources ST_ExpiredRpt's search offers (097 ExpiredRptController, ExpiredRptSearchController: the items its rights allow), ids
+-- and meanings as 096 StockInventoryCost_expired names them
+insert into eap_enum (id, name, title) values ('StockInventoryCostExpired', 'StockInventoryCostExpired', '价格来源') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name, position) values
+('DEF394E4-6694-4DA4-B53D-BD1682CEDFC5', 'StockInventoryCostExpired', '01', '最近售价', 1),
+('68D3B5B9-DEBD-40E2-BF58-4323CAC392EB', 'StockInventoryCostExpired', '02', '零售价', 2),
+('72C5149E-604C-4287-95F3-54061D0E81C7', 'StockInventoryCostExpired', '03', '最近单价', 3),
+('D258A1C3-D3C8-4358-BD15-610217A33074', 'StockInventoryCostExpired', '04', '移动平均平价', 4),
+('E44735C6-59F2-4220-96B5-FC616C0FF7BD', 'StockInventoryCostExpired', '05', '移动平均实价', 5),
+('610D5A65-179C-45A1-ABDE-B3DD92230396', 'StockInventoryCostExpired', '06', '全月平均实价', 6),
+('C68C1C00-6255-48FB-8609-5BF795FAD608', 'StockInventoryCostExpired', '07', '全月平均平价', 7),
+('C5007408-891F-48BF-998A-DF04CDF9ACCF', 'StockInventoryCostExpired', '08', '先进先出计价实价', 8),
+('BB295104-95D5-4BFF-B551-48E90404B691', 'StockInventoryCostExpired', '09', '先进先出计价平价', 9),
+('533E127F-B5B5-41A1-9566-35481BC95E5F', 'StockInventoryCostExpired', '10', '后进先出计价实价', 10),
+('1F22F7A4-3A74-4DB8-8B09-C19A3545C13A', 'StockInventoryCostExpired', '11', '后进先出计价平价', 11),
+('306610DD-DCEC-4522-9866-D8D4BE19ADA9', 'StockInventoryCostExpired', '12', '个别计价平均实价', 12),
+('B12304AD-1C41-4277-89DA-2FE49F0E772B', 'StockInventoryCostExpired', '13', '先进先出个别计价实价', 13),
+('8781B404-6F17-460D-AB5B-F094170F98B5', 'StockInventoryCostExpired', '14', '先进先出个别计价平价', 14)
+on conflict do nothing;
+
 -- the tables of the reports whose code names no root: the current stock and the stock lines (ST_RDDetail, each line's
 -- receipt and dispatch) with their items, warehouses and units
 insert into eap_reportrelationentity (id, reportname, entityname, dtoname, ismainentity, jointype, joinwhere, relationentity)

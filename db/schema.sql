@@ -1521,3 +1521,15 @@ do $$ declare t text; begin
       execute format('alter table %I alter column id type varchar(36) collate ufidat_ci', t);
     end if;
   end loop; end $$;
+-- (096 ExpiredRpt) the prices its price sources read: an item's price of each costing method (InvSCost1..10, which its SQL compares
+-- with '': text), the main unit among an item's units, the latest sale price per unit that the price trace keeps, and
+-- the time a sale voucher was made (the newest voucher of the organisation gives its latest sale price of an item elsewhere)
+alter table aa_inventoryprice add column if not exists invscost1 varchar(50), add column if not exists invscost2 varchar(50),
+  add column if not exists invscost3 varchar(50), add column if not exists invscost4 varchar(50), add column if not exists invscost5 varchar(50),
+  add column if not exists invscost6 varchar(50), add column if not exists invscost7 varchar(50), add column if not exists invscost8 varchar(50),
+  add column if not exists invscost9 varchar(50), add column if not exists invscost10 varchar(50);
+alter table aa_unit add column if not exists ismainunit smallint;
+create table if not exists aa_inventorypricetrace (idinventory varchar(36), idunit varchar(36), latestsaleprice numeric(28,8));
+alter table sa_saledelivery add column if not exists createdtime timestamp;
+alter table sa_saleinvoice add column if not exists createdtime timestamp;
+alter table sa_saleinvoice_b add column if not exists code varchar(50);

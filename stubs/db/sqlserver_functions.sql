@@ -133,3 +133,11 @@ create or replace function isnull(a varchar, b int) returns numeric
   language sql immutable as $$select coalesce(nullif(trim(a), '')::numeric, b)$$;
 create or replace function isnull(a varchar, b text) returns varchar
   language sql immutable as $$select coalesce(a, b)$$;
+
+-- a number times a number kept as text (ExpiredRpt's quantity times InventoryPrice.InvSCost1), as SQL Server converts the text
+create or replace function sqlserver_times(a numeric, b text) returns numeric language sql immutable as 'select a * b::numeric';
+do $$begin
+  if not exists (select 1 from pg_operator where oprname = '*' and oprleft = 'numeric'::regtype and oprright = 'text'::regtype) then
+    create operator * (leftarg = numeric, rightarg = text, function = sqlserver_times);
+  end if;
+end$$;

@@ -96,6 +96,36 @@ namespace StockReports.Tests
             Assert.Equal(new[] { "|A|a|2026-01-05|pcs|11.00|", "合计|||||11.00|" }, Search("ST_ExpiredRpt"));
         }
 
+        /// <summary>The expiry report's price source box offers what the user's ST3014 field rights allow (Price: the latest cost and the
+        /// item's cost; with Amount and the option SM/PS, at the head office all 14), and the amount is the stock valued at the source.</summary>
+        [Fact]
+        public void ExpiredStockIsValuedAtThePriceSourceTheFieldRightsOffer()
+        {
+            // A's prices: the trace's 48 a box of 12, retail 6 a piece, the second cost 60 a box (none a piece), the latest cost 3, its cost 11
+            SiteFixture.Sql("update aa_unit set changerate = 1, ismainunit = 1 where id = @p0; insert into aa_unit (id, name, changerate, ismainunit) values (@p1, 'box', 12, 0);"
+                + " update aa_inventory set latestcost = 3 where id = @p2; insert into aa_inventoryprice (id, idinventory, idunit, retailpricenew, invscost2)"
+                + " values (@p0, @p2, @p0, 6, null), (@p1, @p2, @p1, 50, '60'); insert into aa_inventorypricetrace (idinventory, idunit, latestsaleprice) values (@p2, @p1, 48);"
+                + " delete from sm_accinformation where sysid = 'SM' and name = 'PS'; insert into sm_accinformation (sysid, name, value) values ('SM', 'PS', '1');"
+                + " delete from eap_fieldauth where userid = @p3; insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p3, 'ST3014', 'Price')",
+                "u" + k, "x" + k, "W" + k + "A", SiteFixture.IdB);
+            var bob = new Browser();
+            Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
+            Func<string, string> page = values => bob.Text("BAPView/ReportBasic.aspx?ReportName=ST_ExpiredRpt", "__SEARCH=1&sp:Warehouse.Name=W" + k + values);
+            Func<string, int> offered = p => Regex.Matches(p, "<option value=\"[^\"]+\"").Count;
+            Assert.Equal(2, offered(page("")));
+            SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'ST3014', 'Amount')", SiteFixture.IdB);
+            // a day count that is no number: the page says so above the panel, which still offers the sources
+            string refused = page("&sp:WarningAdvanceDays=x");
+            Assert.Contains("TalertOnServer(", refused);
+            Assert.Equal(14, offered(refused));
+
+            // A's 11 pieces at 48 / 12, 6, 60 / 12, 3 and 11
+            foreach (var source in new[] { "DEF394E4-6694-4DA4-B53D-BD1682CEDFC5:44.00", "68D3B5B9-DEBD-40E2-BF58-4323CAC392EB:66.00",
+                "610D5A65-179C-45A1-ABDE-B3DD92230396:55.00", "72C5149E-604C-4287-95F3-54061D0E81C7:33.00", "D258A1C3-D3C8-4358-BD15-610217A33074:121.00" })
+                Assert.Contains("<td>11.00</td><td>" + source.Split(':')[1] + "</td>", page("&sp:PriceSource=" + source.Split(':')[0]));
+            SiteFixture.Sql("delete from sm_accinformation where sysid = 'SM' and name = 'PS'");
+        }
+
         /// <summary>Items of the test's warehouse (code after the warehouse's, value type), vouchers (code, date, voucher type as the account
         /// has them, direction) and their lines (voucher, item, quantity, amount); then the SQL given.</summary>
         private void Moved(string items, string vouchers, string lines, string more = "")

@@ -27,8 +27,8 @@ namespace Ufida.T.EAP.Interface
         {
             Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
             session.addParamenter("name", enumName);
-            System.Data.DataTable table = session.findDataTable("select i.id, i.code, i.name from eap_enumitem i inner join eap_enum e on i.idenum=e.id where e.name=@name"
-                + (string.IsNullOrEmpty(where) ? "" : " and (" + where + ")") + " order by i.code limit " + count);
+            System.Data.DataTable table = session.findDataTable("select id, code, name from eap_enumitem where idenum in (select id from eap_enum where name=@name)"
+                + (string.IsNullOrEmpty(where) ? "" : " and (" + where + ")") + " order by code limit " + count);
             var items = new System.Collections.Generic.List<EnumItem>();
             foreach (System.Data.DataRow row in table.Rows)
                 items.Add(new EnumItem { Id = row["id"].ToString(), Code = row["code"] as string, Name = row["name"] as string });

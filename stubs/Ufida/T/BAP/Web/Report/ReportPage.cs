@@ -74,7 +74,7 @@ namespace Ufida.T.BAP.Web.Report
             catch (Exception error) when (!(error is System.Threading.ThreadAbortException))
             {
                 // a report that cannot run with the plan's values (one left empty) says why above its search panel, where they are changed
-                report.Controls.Add(new LiteralControl("<h2>" + Encode(reportName) + "</h2>" + SearchPanel(Controller.SearchManager, null)));
+                report.Controls.Add(new LiteralControl("<h2>" + Encode(reportName) + "</h2>" + SearchPanel(Controller.SearchManager, SearchDialog(Controller.Context))));
                 ClientScript.RegisterStartupScript(GetType(), "error", "TalertOnServer('" + HttpUtility.JavaScriptStringEncode(error.Message) + "',5);", true);
                 return;
             }
@@ -240,7 +240,7 @@ namespace Ufida.T.BAP.Web.Report
         }
 
         /// <summary>A filter's input: its editor's value (a check box as a box), read-only as the editor is, with the editor's client handlers
-        /// and the condition on the rows its reference offers.</summary>
+        /// and the condition on the rows its reference offers; a reference box given enumeration items offers them (or none) to choose from.</summary>
         private static string Input(string name, Control editor, string value, bool begin)
         {
             var edit = editor as Ufida.T.EAP.WebControls.EditControl;
@@ -252,6 +252,10 @@ namespace Ufida.T.BAP.Web.Report
             if (begin && text != null)
                 value = text.Text;
             bool readOnly = (edit != null && edit.ReadOnly) || (text != null && text.ReadOnly) || (web != null && !web.Enabled);
+            var combo = editor as Ufida.T.EAP.WebControls.RefComboBox;
+            if (combo != null && combo.EnumItems != null && !readOnly)
+                return "<select name=\"" + Encode(name) + "\"><option value=\"\"></option>" + string.Concat(combo.EnumItems.Select(i => "<option value=\"" + Encode(i.Id) + "\""
+                    + (string.Equals(i.Id, value, StringComparison.OrdinalIgnoreCase) ? " selected=\"selected\"" : "") + ">" + Encode(i.Name) + "</option>")) + "</select>";
             var html = new StringBuilder("<input name=\"" + Encode(name) + "\"");
             html.Append(box != null ? " type=\"checkbox\" value=\"1\"" + (box.Checked ? " checked=\"checked\"" : "") : " value=\"" + Encode(value) + "\"");
             if (readOnly)

@@ -67,8 +67,10 @@ namespace SalesReports.Tests
             // the administrator has every cost right of AA1022 (db/reports-sales.sql); Bob none until a row gives him one
             Assert.Contains("<input name=\"sp:cost\" value=\"01\" />", browser.Text(page));
             Assert.Contains(none, bob.Text(page));
-            SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'AA1022', 'InvSCost')", SiteFixture.IdB);
+            SiteFixture.Sql("insert into eap_fieldauth (userid, businesscode, fieldcode) values (@p0, 'AA1022', 'LatestCost')", SiteFixture.IdB);
             Assert.DoesNotContain(none, bob.Text(page));
+            // the latest cost alone: the comprehensive rank's cost type is that one (02), in a box whose cost types do not ship
+            Assert.Contains("<input name=\"sp:CostPriceType\" value=\"02\" />", bob.Text("BAPView/ReportBasic.aspx?ReportName=SA_SalesComprehensiveRankRpt"));
         }
 
         [Fact]

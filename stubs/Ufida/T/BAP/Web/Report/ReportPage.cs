@@ -240,7 +240,7 @@ namespace Ufida.T.BAP.Web.Report
         }
 
         /// <summary>A filter's input: its editor's value (a check box as a box), read-only as the editor is, with the editor's client handlers
-        /// and the condition on the rows its reference offers; a reference box given enumeration items offers them (or none) to choose from.</summary>
+        /// and the condition on the rows its reference offers; a reference box given enumeration items offers them and an empty choice; given no item it stays a text box.</summary>
         private static string Input(string name, Control editor, string value, bool begin)
         {
             var edit = editor as Ufida.T.EAP.WebControls.EditControl;
@@ -253,7 +253,7 @@ namespace Ufida.T.BAP.Web.Report
                 value = text.Text;
             bool readOnly = (edit != null && edit.ReadOnly) || (text != null && text.ReadOnly) || (web != null && !web.Enabled);
             var combo = editor as Ufida.T.EAP.WebControls.RefComboBox;
-            if (combo != null && combo.EnumItems != null && !readOnly)
+            if (combo != null && combo.EnumItems != null && combo.EnumItems.Count > 0 && !readOnly)
                 return "<select name=\"" + Encode(name) + "\"><option value=\"\"></option>" + string.Concat(combo.EnumItems.Select(i => "<option value=\"" + Encode(i.Id) + "\""
                     + (string.Equals(i.Id, value, StringComparison.OrdinalIgnoreCase) ? " selected=\"selected\"" : "") + ">" + Encode(i.Name) + "</option>")) + "</select>";
             var html = new StringBuilder("<input name=\"" + Encode(name) + "\"");

@@ -195,13 +195,14 @@ with v(r, i, f, c, b, q) as (values
 insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum)
 select md5(r || '|plan|' || f), md5(r || '|plan'), md5(r || '|search|' || f), f, i from v on conflict (id) do nothing;
 
--- the field rights of the businesses (menus) that the sales reports ask (094 SAAuthHelper): the cost prices of AA1022 and the
--- member view of the delivery and invoice reports, each business a menu relation keeping its field rights as the designer does
--- (eap_fieldauth: menucode, name = the field code, title)
+-- the field rights of the businesses (menus) that the report helpers ask (094 SAAuthHelper, 097 ReprotHelper): the cost prices of
+-- AA1022, the member view of the delivery and invoice reports and the amount and price views of the expired stock report (ST3014),
+-- each business a menu relation keeping its field rights as the designer does (eap_fieldauth: menucode, name = the field code, title)
 with v(m, f, t) as (values
   ('AA1022', 'LatestCost', '最新成本'), ('AA1022', 'InvSCost', '存货核算成本'), ('SA4002', 'Member.BalanceIntegral', '会员查看'),
   ('SA4010', 'Member.BalanceIntegral', '会员查看'), ('SA6002', 'Member.BalanceIntegral', '会员查看'), ('SA6010', 'Member.BalanceIntegral', '会员查看'),
-  ('SA6031', 'Member.BalanceIntegral', '会员查看'), ('SA8007', 'Member.BalanceIntegral', '会员查看'), ('SA8009', 'Member.BalanceIntegral', '会员查看')
+  ('SA6031', 'Member.BalanceIntegral', '会员查看'), ('SA8007', 'Member.BalanceIntegral', '会员查看'), ('SA8009', 'Member.BalanceIntegral', '会员查看'),
+  ('ST3014', 'Amount', '查看金额'), ('ST3014', 'Price', '查看单价')
 ), relations as (
   insert into eap_menutreerelation (id, code, name, menucode) select distinct md5(m || '|relation'), m, m, m from v on conflict (id) do nothing
 )

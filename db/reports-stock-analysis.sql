@@ -145,11 +145,3 @@ select md5(v.report || '|chartview'), v.report, v.title, 'Ufida.T.ST.Report.LANV
   ('ST_ObsoleteMaterialRpt', '呆滞料呆废料图', 'ObsoleteMaterialChartViewRPT'), ('ST_PurchaseReceiveSumRpt', '采购入库汇总图', 'PurchaseReceiveSumChartViewRPT'),
   ('ST_RDSInventoryTotalRpt', '存货收发存汇总图', 'RDSInventoryTotalChartViewRPT')) v(report, title, view)
 on conflict (id) do nothing;
--- the field rights of the expired stock report's business ST3014 (097 ReprotHelper): its menu relation and the amount and price
--- views it keeps (eap_fieldauth: menucode, name = the field code, title)
-with v(m, f, t) as (values ('ST3014', 'Amount', '查看金额'), ('ST3014', 'Price', '查看单价')), relations as (
-  insert into eap_menutreerelation (id, code, name, menucode) select distinct md5(m || '|relation'), m, m, m from v on conflict (id) do nothing
-)
-insert into eap_fieldauth (id, name, title, menucode, ideap_menutreerelation)
-select md5(m || '|field|' || f), f, t, m, md5(m || '|relation') from v
-where not exists (select 1 from eap_fieldauth a where a.id = md5(m || '|field|' || f));

@@ -1,15 +1,17 @@
 -- The platform's metadata that list pages and references read, in the fields their code names: the searches of the AR/AP
--- write-off (005, the two dates its code reads and the partner its filter takes) and of order tracking (034, the items its code
--- looks up), the column sets of order tracking (034), the history prices (036) and the shortage grid (039), and the references
--- the pages open CommonPage/RefPage.aspx with (040, 041): the inventory (030's and 038's box, by class) and the partner that the
--- searches name. Loaded by scripts/db.sh after db/schema.sql at every start: fixed ids; a search, column set or reference that
--- exists under its name is kept, and rows already there stay as a user changed them.
+-- write-off (005, the two dates its code reads and the partner its filter takes), of order tracking (034, the items its code
+-- looks up) and of the store and member lists (082, the fields their code names beside the code and name), the column sets of
+-- order tracking (034), the history prices (036) and the shortage grid (039), and the references the pages open
+-- CommonPage/RefPage.aspx with (040, 041): the inventory (030's and 038's box, by class) and the partner that the searches name.
+-- Loaded by scripts/db.sh after db/schema.sql at every start: fixed ids; a search, column set or reference that exists under its
+-- name is kept, and rows already there stay as a user changed them.
 
 -- searches: name, title; their items: order, field, title, control type, range, status1 (16: the item goes into the filter), reference
 drop table if exists pg_temp.list_search;
 create temporary table list_search (id varchar(36), name varchar(100), title varchar(100));
 insert into list_search values ('search-arap-advreceive', 'ARAP_StrikeBalanceAdvReceiveList01', '预收冲应收'),
-  ('search-arap-advpayment', 'ARAP_StrikeBalanceAdvPaymentList01', '预付冲应付'), ('search-pu-ordertracking', 'PU_PurchaseOrderTracking', '采购订单跟踪');
+  ('search-arap-advpayment', 'ARAP_StrikeBalanceAdvPaymentList01', '预付冲应付'), ('search-pu-ordertracking', 'PU_PurchaseOrderTracking', '采购订单跟踪'),
+  ('search-aadr-store', 'StoreList', '门店'), ('search-aadr-member', 'AADR_MemberSearch', '会员');
 drop table if exists pg_temp.list_searchitem;
 create temporary table list_searchitem (searchid varchar(36), i int, field varchar(200), title varchar(100), controltype varchar(50), isbetween int,
   status1 int, refdatasource varchar(200));
@@ -24,7 +26,16 @@ insert into list_searchitem values
   ('search-pu-ordertracking', 2, 'PurchaseOrder.Code', '单据编号', 'TextBox', 0, 16, null),
   ('search-pu-ordertracking', 3, 'PurchaseOrder.Partner.Code', '供应商', 'Reference', 0, 16, 'RefPartnerDTO'),
   ('search-pu-ordertracking', 4, 'PurchaseOrderDetailDTO.Inventory.Code', '存货', 'Reference', 0, 16, 'RefInventoryDTO'),
-  ('search-pu-ordertracking', 5, 'bExecuted', '已执行未关闭', 'CheckBox', 0, 0, null);
+  ('search-pu-ordertracking', 5, 'bExecuted', '已执行未关闭', 'CheckBox', 0, 0, null),
+  ('search-aadr-store', 1, 'StoreDTO.Code', '门店编码', 'TextBox', 0, 16, null),
+  ('search-aadr-store', 2, 'StoreDTO.Name', '门店名称', 'TextBox', 0, 16, null),
+  ('search-aadr-store', 3, 'StoreDTO.BranchDistributionWay.ID', '分店配送方式', 'Reference', 0, 16, null),
+  ('search-aadr-store', 4, 'StoreDTO.Disabled', '含停用门店', 'CheckBox', 0, 16, null),
+  ('search-aadr-member', 1, 'MemberDTO.Code', '会员编码', 'TextBox', 0, 16, null),
+  ('search-aadr-member', 2, 'MemberDTO.Name', '会员名称', 'TextBox', 0, 16, null),
+  ('search-aadr-member', 3, 'MemberDTO.BirthDate', '年龄', 'NumberEdit', 1, 0, null),
+  ('search-aadr-member', 4, 'MemberDTO.BalanceStorage', '储值余额', 'NumberEdit', 1, 16, null),
+  ('search-aadr-member', 5, 'MemberDTO.iswritedcard', '是否写卡', 'EnumComboBox', 0, 16, null);
 insert into eap_searchinfo_ext (id, name, code, title) select id, name, name, title from list_search s
   where not exists (select 1 from eap_searchinfo_ext e where lower(e.name) = lower(s.name)) on conflict (id) do nothing;
 insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween, status1)
@@ -33,6 +44,12 @@ insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, c
 insert into eap_searchitemctrlinfo_ext (id, itemid, idsearchinfo, controltype, refdatasource)
   select i.searchid || '-' || i.i || 'c', i.searchid || '-' || i.i, i.searchid, i.controltype, i.refdatasource from list_searchitem i
   where i.refdatasource is not null and exists (select 1 from eap_searchitem_ext e where e.id = i.searchid || '-' || i.i) on conflict (id) do nothing;
+-- the member list's card-written box: the items whose ids its code turns into the column's 1 and 0
+insert into eap_enum (id, name, title) values ('IsWritedCard', 'IsWritedCard', '是否写卡') on conflict do nothing;
+insert into eap_enumitem (id, idenum, code, name) values ('f3d0f17e-6275-4f6e-810b-4bed9e45f383', 'IsWritedCard', '1', '是'),
+  ('b253fbed-e2f0-4672-b095-845227a29cd7', 'IsWritedCard', '0', '否') on conflict do nothing;
+insert into eap_searchitemctrlinfo_ext (id, itemid, idsearchinfo, controltype, enumname) select 'search-aadr-member-5c', 'search-aadr-member-5',
+  'search-aadr-member', 'EnumComboBox', 'IsWritedCard' where exists (select 1 from eap_searchitem_ext e where e.id = 'search-aadr-member-5') on conflict (id) do nothing;
 -- each search's public default plan, with its items left empty
 insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, isdefault, ispublicplan, searchstyle)
   select s.id || '-plan', s.id, s.name, s.title, 1, 1, 0 from list_search s where exists (select 1 from eap_searchinfo_ext e where e.id = s.id)

@@ -57,5 +57,20 @@ namespace Pages4.Tests
             Assert.Empty(MemberCardTests.Act(clerk, list, "Search", new { NodeValue = "tst-35s" })["Data"]["DataTable"]);
             Assert.Empty(MemberCardTests.Act(clerk, list, "Export", new { VoucherName = "Member" })["Data"]);
         }
+
+        /// <summary>The member search dialog's card-written box posts its item's id, which the member list turns into the column's value.</summary>
+        [Fact]
+        public void MemberSearchByCardWrittenBox()
+        {
+            SiteFixture.Sql("delete from aa_member where id like 'tst-40%'; insert into aa_member (id, code, name, iswritedcard) values ('tst-40w', 'T40W', 'Wes', 1), ('tst-40n', 'T40N', 'Nia', 0)");
+            const string list = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberListController,Ufida.T.AA.DR.LANVAVIA.ashx";
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.Code=&MemberDTO.Name=&MemberDTO.iswritedcard=f3d0f17e-6275-4f6e-810b-4bed9e45f383");
+            Assert.Equal(new[] { "T40W" }, MemberCardTests.Act(browser, list, "Search", new { NodeValue = "root", ClickNode = "false" })["Data"]["DataTable"]
+                .Select(r => (string)r["code"]).Where(c => c.StartsWith("T40")));
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.iswritedcard=");
+        }
     }
 }

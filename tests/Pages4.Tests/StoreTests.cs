@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Site.Tests;
 using Xunit;
@@ -48,6 +50,36 @@ namespace Pages4.Tests
             JToken exported = MemberCardTests.Act(browser, List, "Export", new { VoucherName = "Store" })["Data"];
             Assert.Contains(exported, s => (string)s["Code"] == "T35ON");
             Assert.DoesNotContain(exported, s => (string)s["Code"] == "T35OFF");
+        }
+
+        /// <summary>The store search dialog keeps the code posted to it as its user's current plan: the list's Search and Export give
+        /// that store alone, another user's list all; a posted empty code gives all again.</summary>
+        [Fact]
+        public void SearchDialogKeepsThePostedCodeForItsUser()
+        {
+            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-40%'; insert into aa_dr_store (id, code, name, storetype, disabled) values"
+                + " ('tst-40a', 'T40A', 'Ash', 'Store', 0), ('tst-40b', 'T40B', 'Birch', 'Store', 0)");
+            var alice = new Browser();
+            Assert.True(alice.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            var bob = new Browser();
+            Assert.True(bob.SignIn(SiteFixture.UserB, SiteFixture.Password));
+            Func<Browser, string[]> found = b => ((JArray)MemberCardTests.Act(b, List, "Search", new { NodeValue = "root", ClickNode = "false" })["Data"]["DataTable"])
+                .Select(r => (string)r["code"]).Where(c => c.StartsWith("T40")).ToArray();
+
+            PostSearch(alice, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=&StoreDTO.Code=T40B");
+            Assert.Equal(new[] { "T40B" }, found(alice));
+            Assert.Equal(new[] { "T40B" }, MemberCardTests.Act(alice, List, "Export", new { VoucherName = "Store" })["Data"].Select(r => (string)r["Code"]).Where(c => c.StartsWith("T40")));
+            Assert.Equal(new[] { "T40A", "T40B" }, found(bob));
+            PostSearch(alice, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=&StoreDTO.Code=");
+            Assert.Equal(new[] { "T40A", "T40B" }, found(alice));
+        }
+
+        /// <summary>Posts the search dialog as a browser does: its form's hidden fields with the values given.</summary>
+        internal static void PostSearch(Browser browser, string query, string values)
+        {
+            string dialog = "BAPView/Search.aspx?sysId=AADR&" + query;
+            browser.Text(dialog, string.Concat(Regex.Matches(browser.Text(dialog), "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"").Cast<Match>()
+                .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(m.Groups[2].Value) + "&")) + values);
         }
     }
 }

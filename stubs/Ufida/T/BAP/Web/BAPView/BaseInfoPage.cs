@@ -51,11 +51,12 @@ namespace Ufida.T.BAP.Web.BAPView
                 panel.LoadSearchPlan(panel.SearchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.Advanced);
                 panel.SearchPlan = ((Ufida.T.EAP.QueryExt.Interface.ISearchService)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService)))
                     .GetCurrentSearchPlan(panel.SearchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.Advanced, (string)Ufida.T.BAP.Base.Util.LoginInfoHelper.GetUserID());
-                Controls.Add(panel);
+                // in the page's form, which posts the dialog back to it
+                Controls.Add(new System.Web.UI.HtmlControls.HtmlForm { Controls = { panel } });
                 search = (VoucherSearchController)Activator.CreateInstance(controller);
                 search.View = this;
                 search.RawUrl = Request.RawUrl;
-                search.SearchControl = panel;
+                search.SearchControl = search.SearchManager.SearchControl = panel;
             }
         }
 
@@ -77,7 +78,7 @@ namespace Ufida.T.BAP.Web.BAPView
             Write(writer, search.GetType(), search.JsFiles, "", new Dictionary<string, object>
             {
                 { "ClientObject", ClientObject(search.GetType()) }, { "SearchName", panel.SearchName }, { "Filter", panel.SearchPlanSQLWhere }, { "Script", search.JsRender }
-            }, panel);
+            }, panel.Parent);
         }
 
         /// <summary>The page of a controller: its ajaxpro proxy, its script files, the controls and, as "BAPView", what it shows.</summary>

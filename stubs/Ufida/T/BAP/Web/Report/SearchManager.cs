@@ -67,8 +67,11 @@ namespace Ufida.T.BAP.Web.Report
             return filter;
         }
 
+        /// <summary>Keeps the search panel's plan, with the values given to it, as the user's current plan of the search.</summary>
         public void SaveCommonSearch()
         {
+            if (SearchControl is SimpleSearchControl)
+                ((SimpleSearchControl)SearchControl).SetAsCurrentPlan();
         }
     }
 }

@@ -214,7 +214,7 @@ namespace Ufida.T.EAP.QueryExt.Interface
         {
         }
 
-        /// <summary>" and field = 'v'" (or a range) for each item of the plan that names a column, has a value and whose search
+        /// <summary>" and field='v'" (or a range) for each item of the plan that names a column, has a value and whose search
         /// item, if it has one, may go into the SQL.</summary>
         public string GetSearchPlanSQLWhere(SearchPlanInfo searchPlanInfo)
         {
@@ -226,7 +226,7 @@ namespace Ufida.T.EAP.QueryExt.Interface
                 if (!string.IsNullOrEmpty(item.BeginValue) && !string.IsNullOrEmpty(item.EndValue))
                     sb.Append(" and " + item.FieldName + " >= " + Quote(item.BeginValue) + " and " + item.FieldName + " <= " + Quote(item.EndValue));
                 else if (!string.IsNullOrEmpty(item.BeginValue))
-                    sb.Append(" and " + item.FieldName + " = " + Quote(item.BeginValue));
+                    sb.Append(" and " + item.FieldName + "=" + Quote(item.BeginValue));
             }
             return sb.ToString();
         }

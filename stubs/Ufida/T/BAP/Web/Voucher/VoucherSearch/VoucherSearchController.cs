@@ -1,7 +1,7 @@
 // Stand-in for the platform's voucher search dialog controller (Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchController): the
 // steps the page runs (InitControl, RegisterClientEvent, ImportJsFile, ExecuteAction of the posted action, Search), and the
-// scripts and view it writes to. The platform's own dialog is absent, so the base steps do nothing; BAPView/Search.aspx shows the
-// dialog (Show).
+// scripts and view it writes to. BAPView/Search.aspx shows the dialog (Show); a postback of it is its search (its Cancel is a client
+// script), which keeps the search through the search manager.
 using System.Collections.Generic;
 using System.Web.UI;
 using Ufida.T.BAP.Web.Base.Action;
@@ -47,10 +47,13 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
 
         protected virtual void ExecuteAction(ActionContext ctx)
         {
+            if (ctx.Action == "Search")
+                Search();
         }
 
         protected virtual void Search()
         {
+            SearchManager.SaveCommonSearch();
         }
 
         /// <summary>The dialog's steps when its page shows it (its search panel holds the plan's filters).</summary>
@@ -59,6 +62,8 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
             ImportJsFile();
             InitControl();
             RegisterClientEvent();
+            if (View.IsPostBack)
+                ExecuteAction(new ActionContext { Action = Action = "Search" });
         }
 
         /// <summary>The search control the dialog shows.</summary>

@@ -228,6 +228,25 @@ public class DesignerSiteTests
         Assert.Contains("RefRT" + run, inPackage);
     }
 
+    [Fact]
+    public void ReportSolutionListClickedOnAMenuOrSearchedWithATemplateListsTheSolutionsOfItsReports()
+    {
+        Func<string, string> report = code =>
+        {
+            JToken dto = Action("CreateNewEditController", "New", new { NodeValue = "root" })["Data"];
+            dto["Code"] = dto["Name"] = code;
+            dto["DynamicPropertyKeys"] = new JArray("idmenutype", "idreporttype", "idrptcopyfromtype", "reportsql", "reportname");
+            dto["DynamicPropertyValues"] = new JArray("D4D0AEC8-0297-4C07-8DA4-6006071008DD", "ReportType1", "RptCopyFromType2", "select code from aa_partner", "IdeRS" + code);
+            return (string)Action("CreateNewEditController", "Save", new { dto })["Data"]["ID"];
+        };
+        string first = report("S1" + run), second = report("S2" + run);
+        Assert.Equal("IdeRSS1" + run, (string)Clicked("ReportSolutionListController", first).Single()["name"]);
+        Assert.Equal("IdeRSS2" + run, (string)Clicked("ReportSolutionListController", second).Single()["name"]);
+        Assert.Equal(2, Clicked("ReportSolutionListController", "root").Count(r => new[] { "IdeRSS1" + run, "IdeRSS2" + run }.Contains((string)r["name"])));
+        string template = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_reporttemplate where name='IdeRSS1" + run + "'");
+        Assert.Equal("IdeRSS1" + run, (string)Action("ReportSolutionListController", "Search", new { NodeValue = template })["Data"]["DataTable"].Single()["name"]);
+    }
+
     /// <summary>A new query scheme of the card, named and titled.</summary>
     internal JToken NewScheme(string name)
     {

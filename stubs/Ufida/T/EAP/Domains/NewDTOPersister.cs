@@ -4,7 +4,7 @@
 // parent, joined by the child's key property named in DTOTables. An enumeration item property keeps the item's id; a
 // DTO reference is kept by its id in the column "id" + its name (also where an id property of that name is left empty), one named
 // "<name>DTO" (CategoryTreeDTO) in the column "<name>id" where that property is left empty. A query's
-// "<DTO>.<reference>.<field>" is that field of the row the reference names.
+// "<DTO>.<reference>.<field>" (or "<reference>.<field>") is that field of the row the reference names.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -269,11 +269,11 @@ namespace Ufida.T.EAP.Domains
 
         /// <summary>OQL names the entity's own fields "&lt;DTO name&gt;.&lt;field&gt;" (MenuInfoDTO.SupMenuID): the table's columns; a field
         /// of a reference (BusOperationMainDTO.Menu.Code, RefSetDTO.CategoryDataDTO.Package.ID) is that field of the row the reference's
-        /// id column names (null where the table keeps no id of it).</summary>
+        /// id column names (null where the table keeps no id of it); a path may also start at the reference (ReportSolution's ReportTemplate.id).</summary>
         private static string Fields(Func<object, string> parameter, Type type, string table, string oql)
         {
-            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b" + type.Name + @"\.(\w+(\.\w+)*)",
-                m => Field(parameter, type, table, m.Groups[1].Value.Split('.'), 0) ?? m.Groups[1].Value);
+            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b(\w+)\.(\w+(\.\w+)*)", m => m.Groups[1].Value == type.Name
+                ? Field(parameter, type, table, m.Groups[2].Value.Split('.'), 0) ?? m.Groups[2].Value : Field(parameter, type, table, m.Value.Split('.'), 0) ?? m.Value);
         }
 
         /// <summary>The SQL of the path's field of the type's row (the outer row; the row a reference names is aliased rN at depth N), null
@@ -298,9 +298,10 @@ namespace Ufida.T.EAP.Domains
             string inner = table == null ? null : Field(parameter, property.PropertyType, alias, path.Skip(1).ToArray(), depth + 1);
             if (inner == null)
                 return null;
-            // the reference's id column: "id" + its name (IdMenu), without its "DTO" (IDPackage), or that name + "id" (CategoryDataID)
+            // the reference's id column: "id" + its name (IdMenu), without its "DTO" (IDPackage), that name + "id" (CategoryDataID), or "id" + its
+            // table (Ideap_reporttemplate)
             string bare = property.Name.EndsWith("DTO") ? property.Name.Substring(0, property.Name.Length - 3) : property.Name;
-            string key = new[] { "id" + property.Name, "id" + bare, bare + "id" }.Select(k => k.ToLowerInvariant()).FirstOrDefault(k => DTOTables.Columns(type).Any(c => c.Key == k));
+            string key = new[] { "id" + property.Name, "id" + bare, bare + "id", "id" + table }.Select(k => k.ToLowerInvariant()).FirstOrDefault(k => DTOTables.Columns(type).Any(c => c.Key == k));
             return key == null ? "null" : "(select " + inner + " from " + table + " " + alias + " where lower(" + alias + ".id) = lower(" + outer + "." + key + "))";
         }
 

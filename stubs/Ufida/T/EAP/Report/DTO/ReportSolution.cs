@@ -16,6 +16,8 @@ namespace Ufida.T.EAP.Report.DTO
     {
         public List<CarriedItemInfo> CarriedItemInfos { get; set; } = new List<CarriedItemInfo>();
         public object Ideap_reporttemplate { get; set; }
+        /// <summary>The template, by its id Ideap_reporttemplate (a query's ReportTemplate.id).</summary>
+        public ReportTemplate ReportTemplate { get; set; }
         public string OriginalReportTitle { get; set; }
         public List<ReportFilterItemDTO> ReportFilterItemDTOs { get; set; } = new List<ReportFilterItemDTO>();
         public string ReportTitle { get; set; }

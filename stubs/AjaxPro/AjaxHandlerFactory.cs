@@ -1,6 +1,7 @@
 // Stand-in for AjaxPro's handler factory (ajaxpro/*.ashx): "ajaxpro/<type>,<assembly>.ashx" with the X-AjaxPro-Method header calls that
 // [AjaxMethod] with the arguments of the JSON body and writes its result as JSON, with the session when the method or its type asks for it;
-// without the header it writes the type's client-side proxy, and ajaxpro/core.ashx the call function the proxies use.
+// without the header it writes the type's client-side proxy, and ajaxpro/core.ashx the call function the proxies use (a call carries its
+// page's query string, which the controllers read: SearchStyle=Advanced once the search dialog has reloaded a list).
 using System;
 using System.IO;
 using System.Linq;
@@ -16,7 +17,7 @@ namespace AjaxPro
     public class AjaxHandlerFactory : IHttpHandlerFactory
     {
         private const string Core = "var AjaxPro={call:function(url,method,names,args){var cb=args.length>names.length?args[names.length]:null;"
-            + "var o={};for(var i=0;i<names.length;i++)o[names[i]]=args[i];var x=new XMLHttpRequest();x.open('POST',url,cb!=null);"
+            + "var o={};for(var i=0;i<names.length;i++)o[names[i]]=args[i];var x=new XMLHttpRequest();x.open('POST',url+location.search,cb!=null);"
             + "x.setRequestHeader('X-AjaxPro-Method',method);x.setRequestHeader('Content-Type','text/plain; charset=utf-8');"
             + "var done=function(){var r=JSON.parse(x.responseText);r={value:r&&r.error?null:r,error:r&&r.error?r.error:null};if(cb)cb(r);return r;};"
             + "if(cb){x.onload=done;x.send(JSON.stringify(o));return null;}x.send(JSON.stringify(o));return done();}};";

@@ -74,6 +74,24 @@ namespace Pages4.Tests
             Assert.Equal(new[] { "T40A", "T40B" }, found(alice));
         }
 
+        /// <summary>After the search dialog the list page (SearchStyle=Advanced) sends a tree click with that style: the node's stores that
+        /// the dialog's condition keeps.</summary>
+        [Fact]
+        public void TreeClickAfterTheSearchDialogGivesTheNodesMatchingStores()
+        {
+            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-40t%'; delete from aa_marketingorgan where id = 'tst-40tb';"
+                + " insert into aa_marketingorgan (id, code, name) values ('tst-40tb', 'T40TB', 'Branch');"
+                + " insert into aa_dr_store (id, code, name, storetype, disabled, idmarketingorgan) values ('tst-40t1', 'T40T1', 'Ash', 'Store', 0, 'tst-40tb'),"
+                + " ('tst-40t2', 'T40T2', 'Birch', 'Store', 0, 'tst-40tb'), ('tst-40t3', 'T40T3', 'Birch', 'Store', 0, null)");
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            PostSearch(browser, "mId=AA1000&SearchName=StoreList", "StoreDTO.Code=&StoreDTO.Name=Birch");
+            Assert.Equal(new[] { "T40T2" }, MemberCardTests.Act(browser, List + "?sysId=AADR&mId=AA1000&SearchStyle=Advanced&FinishSearch=true", "TreeNodeClick",
+                new { nodeId = "tst-40tb", searchStyle = "Advanced", PageIndex = 1, PageSize = 20 })["Data"]["DataTable"].Select(r => (string)r["code"]));
+            PostSearch(browser, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=");
+        }
+
         /// <summary>Posts the search dialog as a browser does: its form's hidden fields with the values given.</summary>
         internal static void PostSearch(Browser browser, string query, string values)
         {

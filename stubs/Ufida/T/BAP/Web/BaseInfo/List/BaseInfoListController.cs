@@ -28,8 +28,11 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
         public int TotalCount { get; private set; }
         protected virtual string PageTitle { get { return ""; } }
 
+        /// <summary>After the search dialog (SearchStyle=Advanced): the user's current plan of the list's search.</summary>
         protected virtual void InitSearchSql()
         {
+            if (GetQueryString("SearchStyle") == "Advanced")
+                SearchSql = Ufida.T.BAP.Web.Manager.SearchControlManager.GetSeachSql(SearchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.Advanced);
         }
 
         protected void UpdatePageSize()

@@ -818,6 +818,8 @@ create or replace view aa_parentmarketingorgan as with recursive up(idson, idpar
 -- barcode schemes with their fields and the scheme of an inventory
 create table if not exists aa_dr_store (id varchar(36) primary key, code varchar(50), name varchar(200), storetype varchar(36), idcustomer varchar(36),
   idmarketingorgan varchar(36), disabled int default 0, ts varchar(30));
+-- the store's distribution way (an enumeration item's id, as its type), which the store list's search names
+alter table aa_dr_store add column if not exists branchdistributionway varchar(36);
 create table if not exists aa_dr_store_pos (id varchar(36) primary key, idstoredto varchar(36), code varchar(50), name varchar(200));
 create table if not exists aa_dr_store_settlestyle (id varchar(36) primary key, idstoredto varchar(36), idsettlestyle varchar(36), idbankaccount varchar(36));
 create table if not exists aa_dr_store_cashshield (id varchar(36) primary key, idstoredto varchar(36));

@@ -53,12 +53,12 @@ namespace Pages4.Tests
         }
 
         /// <summary>The store search dialog keeps the code posted to it as its user's current plan: the list's Search and Export give
-        /// that store alone, another user's list all; a posted empty code gives all again.</summary>
+        /// that store alone, another user's list all; a distribution way posted gives its store; posted empty values give all again.</summary>
         [Fact]
         public void SearchDialogKeepsThePostedCodeForItsUser()
         {
-            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-40%'; insert into aa_dr_store (id, code, name, storetype, disabled) values"
-                + " ('tst-40a', 'T40A', 'Ash', 'Store', 0), ('tst-40b', 'T40B', 'Birch', 'Store', 0)");
+            SiteFixture.Sql("delete from aa_dr_store where id like 'tst-40%'; insert into aa_dr_store (id, code, name, storetype, disabled, branchdistributionway) values"
+                + " ('tst-40a', 'T40A', 'Ash', 'Store', 0, 'tst-40way'), ('tst-40b', 'T40B', 'Birch', 'Store', 0, null)");
             var alice = new Browser();
             Assert.True(alice.SignIn(SiteFixture.UserA, SiteFixture.Password));
             var bob = new Browser();
@@ -70,7 +70,9 @@ namespace Pages4.Tests
             Assert.Equal(new[] { "T40B" }, found(alice));
             Assert.Equal(new[] { "T40B" }, MemberCardTests.Act(alice, List, "Export", new { VoucherName = "Store" })["Data"].Select(r => (string)r["Code"]).Where(c => c.StartsWith("T40")));
             Assert.Equal(new[] { "T40A", "T40B" }, found(bob));
-            PostSearch(alice, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=&StoreDTO.Code=");
+            PostSearch(alice, "mId=AA1000&SearchName=StoreList", "StoreDTO.BranchDistributionWay.ID=tst-40way&StoreDTO.Code=");
+            Assert.Equal(new[] { "T40A" }, found(alice));
+            PostSearch(alice, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=&StoreDTO.Code=&StoreDTO.BranchDistributionWay.ID=");
             Assert.Equal(new[] { "T40A", "T40B" }, found(alice));
         }
 

@@ -267,6 +267,16 @@ namespace Ufida.T.EAP.Domains
             return session.findDataTable("select " + Select(Fields(parameter, type, table, selectFields)) + " from " + table + Where(Fields(parameter, type, table, whereOql)));
         }
 
+        /// <summary>The condition over the type's row aliased as its name (StoreDTO), each path through a reference or an enumeration item
+        /// (StoreDTO.BranchDistributionWay.ID) made SQL as in a query; its own fields (StoreDTO.Code) stay.</summary>
+        internal static string References(DBSession session, Type type, string oql)
+        {
+            int n = 0;
+            Func<object, string> parameter = value => { session.addParamenter("oql" + n, value); return "@oql" + n++; };
+            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b" + type.Name + @"(\.\w+){2,}",
+                m => Field(parameter, type, type.Name, m.Value.Split('.').Skip(1).ToArray(), 0) ?? m.Value);
+        }
+
         /// <summary>OQL names the entity's own fields "&lt;DTO name&gt;.&lt;field&gt;" (MenuInfoDTO.SupMenuID): the table's columns; a field
         /// of a reference (BusOperationMainDTO.Menu.Code, RefSetDTO.CategoryDataDTO.Package.ID) is that field of the row the reference's
         /// id column names (null where the table keeps no id of it); a path may also start at the reference (ReportSolution's ReportTemplate.id).</summary>
@@ -285,6 +295,9 @@ namespace Ufida.T.EAP.Domains
                 return depth == 0 ? path[0] : outer + "." + path[0];
             PropertyInfo property = type.GetProperty(path[0], BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);
             string alias = "r" + (depth + 1);
+            // an enumeration item property with a column of its own keeps the item's id there (StoreDTO.BranchDistributionWay.ID)
+            if (property != null && property.PropertyType == typeof(EnumItem) && path.Length == 2 && path[1].ToLowerInvariant() == "id" && DTOTables.Columns(type).Any(c => c.Key == property.Name.ToLowerInvariant()))
+                return outer + "." + property.Name.ToLowerInvariant();
             if (property != null && property.PropertyType == typeof(EnumItem) && path.Length == 2)
             {
                 DBSession session = DBSessionFactory.getDBSession();

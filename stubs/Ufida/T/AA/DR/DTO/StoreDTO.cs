@@ -7,6 +7,8 @@ namespace Ufida.T.AA.DR.DTO
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.EAP.Domains.EnumItem StoreType { get; set; }
+        /// <summary>The branch store's distribution way.</summary>
+        public Ufida.T.EAP.Domains.EnumItem BranchDistributionWay { get; set; }
         public Ufida.T.AA.DTO.PartnerDTO Customer { get; set; }
         /// <summary>The marketing organisation the store belongs to.</summary>
         public object IdmarketingOrgan { get; set; }

@@ -1,7 +1,7 @@
 // Stand-in implementation of the store service (IStore): stores are rows of aa_dr_store under a marketing organisation, read and
 // saved by the persister stand-in. A list page of stores joins each store's POS, settle style, cash shield and shift rows
 // (aa_dr_store_pos, _settlestyle, _cashshield, _shift), which the store list's own SQL names [POSDetails], [SettleStyleDetails],
-// [CashShieldDetails] and [ShiftDetails]; the OQL's StoreDTO is the store's table.
+// [CashShieldDetails] and [ShiftDetails]; the OQL's StoreDTO is the store's table, whose references' paths the persister follows.
 using System;
 using System.Data;
 using System.Linq;
@@ -62,7 +62,9 @@ namespace Ufida.T.AA.DR.Interface
         public override UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectFields, string aggregateField)
         {
             string select = string.IsNullOrEmpty(selectFields) || selectFields.Trim() == "*" ? "StoreDTO.*" : selectFields;
-            DataTable all = DBSessionFactory.getDBSession().findDataTable("select " + select + " from aa_dr_store StoreDTO"
+            DBSession session = DBSessionFactory.getDBSession();
+            whereOql = Ufida.T.EAP.Domains.NewDTOPersister.References(session, typeof(StoreDTO), whereOql);
+            DataTable all = session.findDataTable("select " + select + " from aa_dr_store StoreDTO"
                 + " left join aa_dr_store_pos POSDetails on POSDetails.idstoredto = StoreDTO.id left join aa_dr_store_settlestyle SettleStyleDetails on SettleStyleDetails.idstoredto = StoreDTO.id"
                 + " left join aa_dr_store_cashshield CashShieldDetails on CashShieldDetails.idstoredto = StoreDTO.id left join aa_dr_store_shift ShiftDetails on ShiftDetails.idstoredto = StoreDTO.id"
                 + (string.IsNullOrEmpty(whereOql) ? "" : " where " + whereOql));

@@ -192,6 +192,11 @@ insert into eap_viewset (id, idmenu, viewcontroller, title, subsystemcode) value
 ('IDE16_list', 'IDE16', 'Ufida.T.IDE.LANVAVIA.DTOLogListController', '建表日志', 'SubSystemIDE'),
 ('IDE20_card', 'IDE20', 'Ufida.T.IDE.LANVAVIA.CreateNewEditController', '新建功能', 'SubSystemIDE')
 on conflict do nothing;
+-- the search dialogs (BAPView/Search.aspx) of the designer's lists that read their search's current plan: the platform's own dialog
+insert into eap_viewset (id, idmenu, viewcontroller, title, subsystemcode)
+select m || '_search', m, 'Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchController', '查询', 'SubSystemIDE'
+from unnest(array['IDE02', 'IDE03', 'IDE06', 'IDE08', 'IDE10', 'IDE11']) m
+on conflict do nothing;
 -- the entity card (IDE01, DTOObjEditController): the entity's head fields and the grid of its properties
 insert into eap_voucher (id, code, name, title, dtoname) values ('IDE-DTOObjEdit', 'DTOObjEdit', 'DTOObjEdit', '实体', 'DTOObjDTO')
 on conflict do nothing;

@@ -1,6 +1,6 @@
 -- The platform's metadata that list pages and references read, in the fields their code names: the searches of the AR/AP
 -- write-off (005, the two dates its code reads and the partner its filter takes) and of order tracking (034, the items its code
--- looks up), the column sets of order tracking (034), the history prices (036) and the shortage grid (039), and the references
+-- looks up) and of the designer's lists (089: the field each list's code filters by, and its rows' code and name), the column sets of order tracking (034), the history prices (036) and the shortage grid (039), and the references
 -- the pages open CommonPage/RefPage.aspx with (040, 041): the inventory (030's and 038's box, by class) and the partner that the
 -- searches name. Loaded by scripts/db.sh after db/schema.sql at every start: fixed ids; a search, column set or reference that
 -- exists under its name is kept, and rows already there stay as a user changed them.
@@ -9,7 +9,9 @@
 drop table if exists pg_temp.list_search;
 create temporary table list_search (id varchar(36), name varchar(100), title varchar(100));
 insert into list_search values ('search-arap-advreceive', 'ARAP_StrikeBalanceAdvReceiveList01', '预收冲应收'),
-  ('search-arap-advpayment', 'ARAP_StrikeBalanceAdvPaymentList01', '预付冲应付'), ('search-pu-ordertracking', 'PU_PurchaseOrderTracking', '采购订单跟踪');
+  ('search-arap-advpayment', 'ARAP_StrikeBalanceAdvPaymentList01', '预付冲应付'), ('search-pu-ordertracking', 'PU_PurchaseOrderTracking', '采购订单跟踪'),
+  ('search-ide-menu', 'MenuList', '菜单'), ('search-ide-viewmodule', 'ViewModuleList', '视图模块'), ('search-ide-reporttemplate', 'ReportTemplate', '报表模板'),
+  ('search-ide-privilege', 'PrivilegeList', '功能权限'), ('search-ide-voucher', 'IDE_VoucherSearchCondition', '单据'), ('search-ide-searchinfo', 'SearchInfo', '查询方案');
 drop table if exists pg_temp.list_searchitem;
 create temporary table list_searchitem (searchid varchar(36), i int, field varchar(200), title varchar(100), controltype varchar(50), isbetween int,
   status1 int, refdatasource varchar(200));
@@ -24,7 +26,19 @@ insert into list_searchitem values
   ('search-pu-ordertracking', 2, 'PurchaseOrder.Code', '单据编号', 'TextBox', 0, 16, null),
   ('search-pu-ordertracking', 3, 'PurchaseOrder.Partner.Code', '供应商', 'Reference', 0, 16, 'RefPartnerDTO'),
   ('search-pu-ordertracking', 4, 'PurchaseOrderDetailDTO.Inventory.Code', '存货', 'Reference', 0, 16, 'RefInventoryDTO'),
-  ('search-pu-ordertracking', 5, 'bExecuted', '已执行未关闭', 'CheckBox', 0, 0, null);
+  ('search-pu-ordertracking', 5, 'bExecuted', '已执行未关闭', 'CheckBox', 0, 0, null),
+  ('search-ide-menu', 1, 'MenuInfoDTO.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-menu', 2, 'MenuInfoDTO.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-menu', 3, 'MenuInfoDTO.SupMenuID', '上级菜单', 'TextBox', 0, 16, null),
+  ('search-ide-viewmodule', 1, 'ViewModuleDTO.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-viewmodule', 2, 'ViewModuleDTO.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-viewmodule', 3, 'ViewModuleDTO.iDPackage', '实体包', 'TextBox', 0, 16, null),
+  ('search-ide-reporttemplate', 1, 'ReportTemplate.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-reporttemplate', 2, 'ReportTemplate.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-reporttemplate', 3, 'ReportTemplate.MainEntity', '主实体', 'TextBox', 0, 16, null), ('search-ide-reporttemplate', 4, 'ReportTemplate.idMenu', '菜单', 'TextBox', 0, 16, null),
+  ('search-ide-privilege', 1, 'MenuTreeRelationDTO.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-privilege', 2, 'MenuTreeRelationDTO.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-privilege', 3, 'MenuTreeRelationDTO.TreeID', '权限节点', 'TextBox', 0, 16, null),
+  ('search-ide-voucher', 1, 'VoucherInfo.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-voucher', 2, 'VoucherInfo.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-voucher', 3, 'VoucherInfo.DtoName', '实体', 'TextBox', 0, 16, null),
+  ('search-ide-searchinfo', 1, 'SearchInfoAA.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-searchinfo', 2, 'SearchInfoAA.Name', '名称', 'TextBox', 0, 16, null),
+  ('search-ide-searchinfo', 3, 'SearchInfoAA.SearchType', '查询类型', 'TextBox', 0, 16, null);
 insert into eap_searchinfo_ext (id, name, code, title) select id, name, name, title from list_search s
   where not exists (select 1 from eap_searchinfo_ext e where lower(e.name) = lower(s.name)) on conflict (id) do nothing;
 insert into eap_searchitem_ext (id, searchid, fieldname, fieldtitle, ordernum, controltype, isbetween, status1)

@@ -41,6 +41,7 @@ public class DesignerSearchTests
         }
 
         Assert.Equal(new[] { "QB" + run }, Search("QB" + run, ""));
+        Assert.Equal(new[] { "QB" + run }, Action("MenuListController", "Export", new { VoucherName = "Menu" })["Data"].Select(r => (string)r["Code"]));
         Assert.Equal(new[] { "QA" + run }, Search("", "查询QA" + run));
         Assert.Empty(Search("QX" + run, ""));
         Assert.True(Search("", "").Length > 2);

@@ -59,8 +59,14 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
                 ctx.ResponseData.Data = FindPage("*", Where);
             else if (Action == "Import" || Action == "Export")
             {
-                // the archive's import customiser: "<DTO name less DTO>ImportCustomize" beside the controller
-                Type type = GetType().Assembly.GetTypes().First(t => typeof(BaseIOData).IsAssignableFrom(t) && t.Name == typeof(TDTO).Name.Replace("DTO", "") + "ImportCustomize");
+                // the archive's import customiser: "<DTO name less DTO>ImportCustomize" beside the controller; with none, the export is the
+                // list's rows by its condition
+                Type type = GetType().Assembly.GetTypes().FirstOrDefault(t => typeof(BaseIOData).IsAssignableFrom(t) && t.Name == typeof(TDTO).Name.Replace("DTO", "") + "ImportCustomize");
+                if (type == null && Action == "Export")
+                {
+                    ctx.ResponseData.Data = FindService.FindList("*", Where);
+                    return;
+                }
                 var io = (BaseIOData)Activator.CreateInstance(type);
                 string voucher = ctx.RequestData.ContainsKey("VoucherName") ? (string)ctx.RequestData["VoucherName"] : GetTemplateId();
                 ctx.ResponseData.Data = Action == "Import" ? (object)io.ImportData(voucher, (System.Collections.IList)ctx.RequestData["dtos"]) : io.ConcreteExportData(voucher, Where);

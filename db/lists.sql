@@ -39,6 +39,7 @@ insert into list_searchitem values
   ('search-aadr-member', 3, 'MemberDTO.BirthDate', '年龄', 'NumberEdit', 1, 0, null),
   ('search-aadr-member', 4, 'MemberDTO.BalanceStorage', '储值余额', 'NumberEdit', 1, 16, null),
   ('search-aadr-member', 5, 'MemberDTO.iswritedcard', '是否写卡', 'EnumComboBox', 0, 16, null),
+  ('search-aadr-member', 6, 'MemberDTO.birthdate', '生日', 'DateRangeDropDown', 1, 0, null),
   ('search-ide-menu', 1, 'MenuInfoDTO.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-menu', 2, 'MenuInfoDTO.Name', '名称', 'TextBox', 0, 16, null),
   ('search-ide-menu', 3, 'MenuInfoDTO.SupMenuID', '上级菜单', 'TextBox', 0, 16, null),
   ('search-ide-viewmodule', 1, 'ViewModuleDTO.Code', '编码', 'TextBox', 0, 16, null), ('search-ide-viewmodule', 2, 'ViewModuleDTO.Name', '名称', 'TextBox', 0, 16, null),

@@ -53,6 +53,7 @@ insert into eap_vouchercontrols (id, voucherid, name, fieldname, controlid, titl
 ('AADR-MemberEdit-OpenConsumTimes', 'AADR-MemberEdit', 'OpenConsumTimes', 'OpenConsumTimes', 'OpenConsumTimes', '期初消费次数', 13),
 ('AADR-MemberEdit-TotalConsumTimes', 'AADR-MemberEdit', 'TotalConsumTimes', 'TotalConsumTimes', 'TotalConsumTimes', '累计消费次数', 14),
 ('AADR-MemberEdit-LastConsumDate', 'AADR-MemberEdit', 'LastConsumDate', 'LastConsumDate', 'LastConsumDate', '最后消费日期', 15),
+('AADR-MemberEdit-BirthDate', 'AADR-MemberEdit', 'BirthDate', 'BirthDate', 'BirthDate', '生日', 16),
 ('AADR-MemberTypeEdit-Code', 'AADR-MemberTypeEdit', 'Code', 'Code', 'Code', '编码', 1),
 ('AADR-MemberTypeEdit-Name', 'AADR-MemberTypeEdit', 'Name', 'Name', 'Name', '名称', 2),
 ('AADR-MemberTypeEdit-InitPassword', 'AADR-MemberTypeEdit', 'InitPassword', 'InitPassword', 'InitPassword', '初始密码', 3),
@@ -109,6 +110,9 @@ insert into eap_viewset (id, idmenu, viewcontroller, title) values
 ('AA1061_card', 'AA1061', 'Ufida.T.AA.DR.LANVAVIA.MemberBatchAddController', '会员批量新增'),
 ('sys0820c_card', 'sys0820c', 'Ufida.T.AA.DR.LANVAVIA.MarketingOrganEdit', '营销机构')
 on conflict do nothing;
+-- the member list's search (its searchName parameter): the one its age and birthday conditions are read from
+insert into eap_viewsetitem (id, idviewset, name, parametercode, parametervalue) values
+('AA1060_list-search', 'AA1060_list', 'searchName', '5A1D58AD-3462-49B8-897D-E335F9BBB1AD', 'AADR_MemberSearch') on conflict do nothing;
 -- the member voucher type (AA1060), whose code rule the member card (IsAutoEncoding, IsEditable) and the member batch add
 -- (GetCodeRule; it makes no member without the rule) read: codes made by the rule, editable, the prefixes the cards give (level,
 -- store, district) and a serial number of 4 digits

@@ -784,8 +784,8 @@ create table if not exists eap_reportformat (reportid varchar(36), formatdata by
 create table if not exists eap_reportformulavalue (reportid varchar(36), templateid varchar(36), sheet int, formulavaluexml text);
 create collation if not exists ufidat_ci (provider = icu, locale = 'und-u-ks-level2', deterministic = false);
 alter table eap_reportkeywordsdata alter column keyname type varchar(50) collate ufidat_ci;
--- (082 / 001 retail: IMember, IStore, IMemberBatchAdd, POS sync) a member card's state, balances and written-card flag, its store and
--- the voucher it was made from; the card-state log; the member voucher type's code rule; the database's balance encryption function
+-- (082 / 001 retail: IMember, IStore, IMemberBatchAdd, POS sync) a member card's state, balances and written-card flag, its birth
+-- date (text yyyy-MM-dd, as the member list's age and birthday search reads it), its store and the voucher it was made from; the card-state log; the member voucher type's code rule; the database's balance encryption function
 -- (balances are kept as text here)
 alter table aa_member add column if not exists memberstate varchar(36);
 alter table aa_member add column if not exists balancestorage varchar(100);
@@ -793,6 +793,7 @@ alter table aa_member add column if not exists balanceinteforstorage numeric(28,
 alter table aa_member add column if not exists iswritedcard int default 0;
 alter table aa_member add column if not exists effectivedate timestamp;
 alter table aa_member add column if not exists expirationdate timestamp;
+alter table aa_member add column if not exists birthdate varchar(30);
 alter table aa_member add column if not exists idstore varchar(36);
 alter table aa_member add column if not exists sourcevoucherid varchar(36);
 alter table aa_member add column if not exists sourcevouchertype varchar(36);

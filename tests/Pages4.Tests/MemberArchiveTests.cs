@@ -72,5 +72,28 @@ namespace Pages4.Tests
                 .Select(r => (string)r["code"]).Where(c => c.StartsWith("T40")));
             StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.iswritedcard=");
         }
+
+        /// <summary>Members saved on their card with their birth dates: the search dialog's age range, then its birthday range across the
+        /// year end, give the list's Search (as the page sends it after the dialog) and Export those members alone; cleared, all.</summary>
+        [Fact]
+        public void MemberSearchByAgeAndBirthday()
+        {
+            SiteFixture.Sql("delete from aa_member where code like 'T40G%'");
+            const string list = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberListController,Ufida.T.AA.DR.LANVAVIA.ashx?sysId=AADR&mId=AA1060&SearchStyle=Advanced";
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            // (signed in on 2026-03-15: aged 30, 20 and 10)
+            foreach (var m in new[] { new { c = "T40GA", d = "1996-12-25" }, new { c = "T40GB", d = "2006-01-05" }, new { c = "T40GC", d = "2016-06-15" } })
+                MemberCardTests.Act(browser, "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberEditController,Ufida.T.AA.DR.LANVAVIA.ashx", "Save", new { dto = new { ID = "tst-40" + m.c, Code = m.c, Name = m.c, Status = 0, BirthDate = m.d } });
+            System.Func<string[]> found = () => MemberCardTests.Act(browser, list, "Search", new { })["Data"]["DataTable"].Select(r => (string)r["code"]).Where(c => c.StartsWith("T40G")).ToArray();
+
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.BirthDate=15&MemberDTO.BirthDate_End=25");
+            Assert.Equal(new[] { "T40GB" }, found());
+            Assert.Equal(new[] { "T40GB" }, MemberCardTests.Act(browser, list, "Export", new { VoucherName = "Member" })["Data"].Select(r => (string)r["Code"]).Where(c => c.StartsWith("T40G")));
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.BirthDate=&MemberDTO.BirthDate_End=&MemberDTO.birthdate_6=2000-12-20&MemberDTO.birthdate_6_End=2001-01-10");
+            Assert.Equal(new[] { "T40GA", "T40GB" }, found());
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.birthdate_6=&MemberDTO.birthdate_6_End=");
+            Assert.Equal(new[] { "T40GA", "T40GB", "T40GC" }, found());
+        }
     }
 }

@@ -23,15 +23,17 @@ namespace Ufida.T.EAP.SearchControl
             MakeFilters();
             if (SearchPlan == null || !Page.IsPostBack)
                 return;
-            string prefix = NamingContainer is System.Web.UI.Page ? "" : NamingContainer.UniqueID + IdSeparator;
-            foreach (Ufida.T.EAP.QueryExt.DTO.SearchPlanItem item in SearchPlan.SearchPlanItems)
+            for (int n = 0; n < SearchPlan.SearchPlanItems.Count; n++)
             {
-                string value = Page.Request.Form[prefix + item.SearchItem.FieldName];
+                // posted under the name of the item's editor (the filters are the plan's items in order)
+                Ufida.T.EAP.QueryExt.DTO.SearchPlanItem item = SearchPlan.SearchPlanItems[n];
+                string name = FilterControls[n].BeginControl.UniqueID;
+                string value = Page.Request.Form[name];
                 if (item.SearchItem.CtrlInfo.ControlType == Ufida.T.EAP.QueryExt.DTO.ControlType.CheckBox)
                     item.BeginValue = value == null ? "0" : "1";
                 else if (value != null)
                     item.BeginValue = item.BeginText = value;
-                string end = Page.Request.Form[prefix + item.SearchItem.FieldName + "_End"];
+                string end = Page.Request.Form[name + "_End"];
                 if (end != null)
                     item.EndValue = item.EndText = end;
             }
@@ -48,7 +50,7 @@ namespace Ufida.T.EAP.SearchControl
         }
 
         /// <summary>The plan's filters, made once the plan is known: one a plan item, its kind and editor as the item's control type
-        /// says, showing the item's value; a reference box of an enumeration lists the enumeration's items.</summary>
+        /// says (a range's end in a second editor), showing the item's value; a reference box of an enumeration lists the enumeration's items.</summary>
         private void MakeFilters()
         {
             if (SearchPlan == null || FilterControls.Count > 0)
@@ -62,7 +64,8 @@ namespace Ufida.T.EAP.SearchControl
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.MultiRefTextBox) editor = new Ufida.T.EAP.WebControls.MultiRefTextBox();
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) editor = new Ufida.T.EAP.WebControls.DateDropDown();
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.PersonNameTextBox) editor = new Ufida.T.EAP.WebControls.TextComboBox();
-                editor.ID = item.SearchItem.FieldName;
+                // a field that an earlier item's differs from in case alone (ids and posted names ignore case) is told apart by its order
+                editor.ID = FilterControls[item.SearchItem.FieldName] == null ? item.SearchItem.FieldName : item.SearchItem.FieldName + "_" + item.OrderNum;
                 var combo = editor as Ufida.T.EAP.WebControls.RefComboBox;
                 if (editor is CheckBox)
                     ((CheckBox)editor).Checked = item.BeginValue == "1" || string.Equals(item.BeginValue, "true", StringComparison.OrdinalIgnoreCase);
@@ -85,6 +88,7 @@ namespace Ufida.T.EAP.SearchControl
                 filter.PlanItem = item;
                 filter.BeginControl = editor;
                 if (type == Ufida.T.EAP.QueryExt.DTO.ControlType.DateRangeDropDown) filter.EndControl = new Ufida.T.EAP.WebControls.DateDropDown { ID = editor.ID + "_End" };
+                else if (item.SearchItem.IsBetween) filter.EndControl = new TextBox { ID = editor.ID + "_End", Text = item.EndValue };
                 filter.Controls.Add(new System.Web.UI.LiteralControl(System.Web.HttpUtility.HtmlEncode(item.SearchItem.FieldTitle)));
                 filter.Controls.Add(editor);
                 if (filter.EndControl != null) filter.Controls.Add(filter.EndControl);

@@ -14,6 +14,8 @@ namespace Ufida.T.AA.DR.DTO
         public Ufida.T.AA.DTO.DistrictDTO District { get; set; }
         public DateTime EffectiveDate { get; set; }
         public DateTime ExpirationDate { get; set; }
+        /// <summary>The birth date, as text (yyyy-MM-dd).</summary>
+        public string BirthDate { get; set; }
         /// <summary>The stored balance, kept encrypted.</summary>
         public string BalanceStorage { get; set; }
         public decimal? BalanceInteForStorage { get; set; }

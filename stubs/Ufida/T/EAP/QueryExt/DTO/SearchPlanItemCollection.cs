@@ -1,4 +1,4 @@
-// Stand-in for the platform's search plan items (Ufida.T.EAP.QueryExt.DTO.SearchPlanItemCollection): looked up by field name, null when absent.
+// Stand-in for the platform's search plan items (Ufida.T.EAP.QueryExt.DTO.SearchPlanItemCollection): looked up by field name (the exact name, else one in another case), null when absent.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
     {
         public SearchPlanItem this[string fieldName]
         {
-            get { return Find(item => string.Equals(item.FieldName, fieldName, StringComparison.OrdinalIgnoreCase)); }
+            get { return Find(item => item.FieldName == fieldName) ?? Find(item => string.Equals(item.FieldName, fieldName, StringComparison.OrdinalIgnoreCase)); }
         }
     }
 }

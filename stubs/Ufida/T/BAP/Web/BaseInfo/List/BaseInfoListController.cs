@@ -98,10 +98,20 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             get { return Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.QueryExt.Interface.ISearchService)); }
         }
 
-        /// <summary>The name of the list's search: the page's template id unless set.</summary>
+        /// <summary>The name of the list's search unless set: the searchName parameter of the view set that names the list's controller,
+        /// else the page's template id.</summary>
         public string SearchName
         {
-            get { return searchName ?? GetTemplateId(); }
+            get
+            {
+                if (searchName != null)
+                    return searchName;
+                Ufida.T.EAP.Dal.DBSession session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+                session.addParamenter("controller", GetType().FullName);
+                session.addParamenter("code", Ufida.T.BAP.Web.Base.ControllerContext.SearchNameParameter);
+                return session.findValue("select i.parametervalue from eap_viewsetitem i join eap_viewset v on v.id = i.idviewset"
+                    + " where v.viewcontroller = @controller and i.parametercode = @code") as string ?? GetTemplateId();
+            }
             set { searchName = value; }
         }
 

@@ -20,9 +20,7 @@ public class DesignerSearchTests
     /// <summary>The menu list's codes after its dialog is posted (its form's hidden fields) with the code and name given.</summary>
     private string[] Search(string code, string name)
     {
-        string dialog = "BAPView/Search.aspx?sysId=IDE&mId=IDE02&SearchName=MenuList";
-        browser.Text(dialog, string.Concat(System.Text.RegularExpressions.Regex.Matches(browser.Text(dialog), "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"").Cast<System.Text.RegularExpressions.Match>()
-            .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(m.Groups[2].Value) + "&")) + "MenuInfoDTO.Code=" + Uri.EscapeDataString(code)
+        browser.PostBack("BAPView/Search.aspx?sysId=IDE&mId=IDE02&SearchName=MenuList", "MenuInfoDTO.Code=" + Uri.EscapeDataString(code)
             + "&MenuInfoDTO.Name=" + Uri.EscapeDataString(name));
         return Action("MenuListController,Ufida.T.IDE.LANVAVIA.ashx?searchStyle=Advanced&x=", "Search", new { NodeValue = "root", ClickNode = "false" })
             ["Data"]["DataTable"].Select(r => (string)r["code"]).ToArray();

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Site.Tests;
 using Xunit;
@@ -94,12 +93,10 @@ namespace Pages4.Tests
             PostSearch(browser, "mId=AA1000&SearchName=StoreList", "StoreDTO.Name=");
         }
 
-        /// <summary>Posts the search dialog as a browser does: its form's hidden fields with the values given.</summary>
+        /// <summary>Posts the search dialog as a browser does.</summary>
         internal static void PostSearch(Browser browser, string query, string values)
         {
-            string dialog = "BAPView/Search.aspx?sysId=AADR&" + query;
-            browser.Text(dialog, string.Concat(Regex.Matches(browser.Text(dialog), "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"").Cast<Match>()
-                .Select(m => m.Groups[1].Value + "=" + Uri.EscapeDataString(m.Groups[2].Value) + "&")) + values);
+            browser.PostBack("BAPView/Search.aspx?sysId=AADR&" + query, values);
         }
     }
 }

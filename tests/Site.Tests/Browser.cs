@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 
@@ -60,6 +61,13 @@ namespace Site.Tests
         {
             using (HttpWebResponse response = Send("login.aspx", "account=" + SiteFixture.Account + "&userName=" + user + "&password=" + password + "&loginDate=" + date))
                 return response.StatusCode == HttpStatusCode.Found && response.Headers["Location"].EndsWith("/default.aspx");
+        }
+
+        /// <summary>Posts the page's form back as a browser does: its hidden fields (__VIEWSTATE, ...) with the values given.</summary>
+        public string PostBack(string path, string values)
+        {
+            return Text(path, string.Concat(System.Text.RegularExpressions.Regex.Matches(Text(path), "name=\"(__\\w+)\" id=\"\\w+\" value=\"([^\"]*)\"")
+                .Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value + "=" + System.Uri.EscapeDataString(m.Groups[2].Value) + "&")) + values);
         }
 
         /// <summary>Calls an [AjaxMethod] of the portal page (AjaxPro "_Default") through the ajaxpro handler.</summary>

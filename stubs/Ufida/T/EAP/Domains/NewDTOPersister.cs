@@ -262,8 +262,7 @@ namespace Ufida.T.EAP.Domains
         {
             DBSession session = DBSessionFactory.getDBSession();
             string table = DTOTables.TableOf(type);
-            int n = 0;
-            Func<object, string> parameter = value => { session.addParamenter("oql" + n, value); return "@oql" + n++; };
+            Func<object, string> parameter = Parameters(session);
             return session.findDataTable("select " + Select(Fields(parameter, type, table, selectFields)) + " from " + table + Where(Fields(parameter, type, table, whereOql)));
         }
 
@@ -271,10 +270,16 @@ namespace Ufida.T.EAP.Domains
         /// (StoreDTO.BranchDistributionWay.ID) made SQL as in a query; its own fields (StoreDTO.Code) stay.</summary>
         internal static string References(DBSession session, Type type, string oql)
         {
-            int n = 0;
-            Func<object, string> parameter = value => { session.addParamenter("oql" + n, value); return "@oql" + n++; };
+            Func<object, string> parameter = Parameters(session);
             return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b" + type.Name + @"(\.\w+){2,}",
                 m => Field(parameter, type, type.Name, m.Value.Split('.').Skip(1).ToArray(), 0) ?? m.Value);
+        }
+
+        /// <summary>A query's values as the session's parameters (@oql0, @oql1, ...).</summary>
+        private static Func<object, string> Parameters(DBSession session)
+        {
+            int n = 0;
+            return value => { session.addParamenter("oql" + n, value); return "@oql" + n++; };
         }
 
         /// <summary>OQL names the entity's own fields "&lt;DTO name&gt;.&lt;field&gt;" (MenuInfoDTO.SupMenuID): the table's columns; a field

@@ -73,6 +73,27 @@ namespace Pages4.Tests
             StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.iswritedcard=");
         }
 
+        /// <summary>A name posted on the member dialog is data, though it reads as a path of MemberDTO's reference (Store.North): each
+        /// name gives its own member by Search and Export, a name no member has gives none.</summary>
+        [Fact]
+        public void MemberSearchByNameHoldingADot()
+        {
+            SiteFixture.Sql("delete from aa_member where code like 'T44%'");
+            const string list = "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberListController,Ufida.T.AA.DR.LANVAVIA.ashx?sysId=AADR&mId=AA1060&SearchStyle=Advanced";
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+            foreach (var m in new[] { new { c = "T44A", n = "Store.North" }, new { c = "T44B", n = "J.Smith" } })
+                MemberCardTests.Act(browser, "ajaxpro/Ufida.T.AA.DR.LANVAVIA.MemberEditController,Ufida.T.AA.DR.LANVAVIA.ashx", "Save", new { dto = new { ID = "tst-44" + m.c, Code = m.c, Name = m.n, Status = 0 } });
+
+            foreach (var m in new[] { new { n = "Store.North", c = new[] { "T44A" } }, new { n = "J.Smith", c = new[] { "T44B" } }, new { n = "Store.South", c = new string[0] } })
+            {
+                StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.Code=&MemberDTO.Name=" + m.n);
+                Assert.Equal(m.c, MemberCardTests.Act(browser, list, "Search", new { NodeValue = "root", ClickNode = "false" })["Data"]["DataTable"].Select(r => (string)r["code"]).Where(c => c.StartsWith("T44")));
+                Assert.Equal(m.c, MemberCardTests.Act(browser, list, "Export", new { VoucherName = "Member" })["Data"].Select(r => (string)r["Code"]).Where(c => c.StartsWith("T44")));
+            }
+            StoreTests.PostSearch(browser, "mId=AA1060&SearchName=AADR_MemberSearch", "MemberDTO.Name=");
+        }
+
         /// <summary>Members saved on their card with their birth dates: the search dialog's age range, then its birthday range across the
         /// year end, give the list's Search (as the page sends it after the dialog) and Export those members alone; cleared, all.</summary>
         [Fact]

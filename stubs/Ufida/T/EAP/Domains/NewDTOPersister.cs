@@ -271,9 +271,12 @@ namespace Ufida.T.EAP.Domains
         internal static string References(DBSession session, Type type, string oql)
         {
             Func<object, string> parameter = Parameters(session);
-            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b" + type.Name + @"(\.\w+){2,}",
-                m => Field(parameter, type, type.Name, m.Value.Split('.').Skip(1).ToArray(), 0) ?? m.Value);
+            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, Quoted + @"|\b" + type.Name + @"(\.\w+){2,}",
+                m => m.Value.StartsWith("'") ? m.Value : Field(parameter, type, type.Name, m.Value.Split('.').Skip(1).ToArray(), 0) ?? m.Value);
         }
+
+        /// <summary>A value between quotes ('Store.North', with '' inside): data, which no path is read in.</summary>
+        private const string Quoted = @"'(?:[^']|'')*'";
 
         /// <summary>A query's values as the session's parameters (@oql0, @oql1, ...).</summary>
         private static Func<object, string> Parameters(DBSession session)
@@ -287,7 +290,7 @@ namespace Ufida.T.EAP.Domains
         /// id column names (null where the table keeps no id of it); a path may also start at the reference (ReportSolution's ReportTemplate.id).</summary>
         private static string Fields(Func<object, string> parameter, Type type, string table, string oql)
         {
-            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, @"\b(\w+)\.(\w+(\.\w+)*)", m => m.Groups[1].Value == type.Name
+            return oql == null ? null : System.Text.RegularExpressions.Regex.Replace(oql, Quoted + @"|\b(\w+)\.(\w+(\.\w+)*)", m => !m.Groups[1].Success ? m.Value : m.Groups[1].Value == type.Name
                 ? Field(parameter, type, table, m.Groups[2].Value.Split('.'), 0) ?? m.Groups[2].Value : Field(parameter, type, table, m.Value.Split('.'), 0) ?? m.Value);
         }
 

@@ -54,6 +54,16 @@ namespace Pages2.Tests
             Assert.DoesNotContain(k + "-I2", page);
         }
 
+        /// <summary>040: the search text is data: one holding a quote and a dot gives the item whose code holds it.</summary>
+        [Fact]
+        public void DataSelectFindsTheItemWhoseCodeHoldsTheSearchTextsQuote()
+        {
+            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0 || 'q1', @p0 || '.O''Neil', 'Neil bolt'), (@p0 || 'q2', @p0 || '.ONeil', 'Plain bolt')", k);
+            string page = Pages.SignedIn().Text("CommonPage/RefPage.aspx?refDataSource=RefInventoryDTO&refDisplayMode=TreeList&refText=" + Uri.EscapeDataString(k + ".O'Neil"));
+            Assert.Contains("<td>" + k + ".O&#39;Neil</td>", page);
+            Assert.DoesNotContain("Plain bolt", page);
+        }
+
         /// <summary>041: the reference as a tree gives the root classes, then the classes under one, then the items of a class.</summary>
         [Fact]
         public void TreeSelectGivesTheClassesThenTheItemsOfAClass()

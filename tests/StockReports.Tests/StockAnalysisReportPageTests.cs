@@ -96,6 +96,17 @@ namespace StockReports.Tests
             Assert.Equal(new[] { "|A|a|2026-01-05|pcs|11.00|", "合计|||||11.00|" }, Search("ST_ExpiredRpt"));
         }
 
+        /// <summary>A code searched is data: one that starts with an alias of the report's tables (Unit) gives its item's row.</summary>
+        [Fact]
+        public void ExpiredStockIsFoundByACodeThatStartsWithATablesAlias()
+        {
+            SiteFixture.Sql("insert into aa_inventory (id, code, name, isqualityperiod, expired, expiredunit) values (@p0 || 'U', 'Unit.' || @p0, 'u', 1, 10,"
+                + " 'd899f707-67fe-477d-b664-a31700b44d86'); insert into st_currentstock (idinventory, idwarehouse, idbaseunit, basequantity, productiondate)"
+                + " values (@p0 || 'U', @p0, @p1, 4, '2026-01-01')", "W" + k, "u" + k);
+            Assert.Equal(new[] { "|Unit.|u|2026-01-01|pcs|4.00|", "合计|||||4.00|" },
+                Search("ST_ExpiredRpt", "&sp:Inventory.Code=Unit.W" + k + "&sp:Inventory.Code:end=Unit.W" + k));
+        }
+
         /// <summary>The expiry report's price source box offers what the user's ST3014 field rights allow (Price: the latest cost and the
         /// item's cost; with Amount and the option SM/PS, at the head office all 14), and the amount is the stock valued at the source.</summary>
         [Fact]

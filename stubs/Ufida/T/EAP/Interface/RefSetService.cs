@@ -82,7 +82,7 @@ namespace Ufida.T.EAP.Interface
                 conditions.Add(entity + "." + pointer + " in (" + Under(treeTable, paras.EndCodeValues) + ")");
             string[] search = (paras.RefControlText ?? "").Split(new[] { ',' }, 2);
             if (search.Length == 2 && search[1] != "")
-                conditions.Add("(" + string.Join(" or ", search[0].Split('#').Where(columns.Contains).Select(f => "cast(" + entity + "." + f + " as varchar) like '%" + search[1].Replace("'", "''") + "%'")) + ")");
+                conditions.Add("(" + string.Join(" or ", search[0].Split('#').Where(columns.Contains).Select(f => "cast(" + entity + "." + f + " as varchar) like '%" + search[1] + "%'")) + ")");
             DataTable rows = OqlQuery.Find(table + " " + entity, string.Join(",", fields.Select(f => entity + "." + f)), string.Join(" and ", conditions.Where(c => c != "()")), "order by " + entity + ".id");
             foreach (DataColumn column in rows.Columns)
                 column.ColumnName = column.ColumnName.Substring(entity.Length + 1);

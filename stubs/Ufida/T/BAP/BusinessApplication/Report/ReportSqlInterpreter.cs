@@ -97,7 +97,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             return where.ToString();
         }
 
-        /// <summary>" from root" and, parents first, the joins of every alias the given SQL names or the report's own expressions
+        /// <summary>" from root" and, parents first, the joins of every alias the given SQL names outside its quoted values or the report's own expressions
         /// (its SpecialFields, which its SQL reads beside the columns) name as the map writes them, and the inner joins whose
         /// condition filters rows.</summary>
         private static string GetJoinSql(ReportSqlContext context, string sql, string reportSql)
@@ -105,8 +105,9 @@ namespace Ufida.T.BAP.BusinessApplication.Report
             var map = context.FieldsAndLeftTablesMappingInfo;
             string root = Root(map);
             var needed = new List<string>();
-            foreach (Match m in Regex.Matches(sql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
-                Need(map, AliasOf(map, m.Groups[1].Value), needed);
+            foreach (Match m in Regex.Matches(sql, @"'(?:[^']|'')*'|\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
+                if (m.Groups[1].Success)
+                    Need(map, AliasOf(map, m.Groups[1].Value), needed);
             foreach (Match m in Regex.Matches(reportSql, @"\b([A-Za-z_][A-Za-z0-9_]*)\s*\."))
                 if (map.ContainsKey(m.Groups[1].Value))
                     Need(map, m.Groups[1].Value, needed);

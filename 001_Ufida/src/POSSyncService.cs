@@ -175,7 +175,7 @@ public class POSSyncService : System.Web.Services.WebService
             }
             else
             {
-                result = string.Compare(updateVersion.Trim(), POSVersion.Trim()) > 0 ? 1 : 0;
+                result = CompareVersion(updateVersion.Trim(), POSVersion.Trim()) > 0 ? 1 : 0;
             }
         }
         catch (Exception)
@@ -320,6 +320,21 @@ public class POSSyncService : System.Web.Services.WebService
      
     }
     #region 辅助方法
+    private static int CompareVersion(string a, string b)
+    {
+        string[] pa = a.Split('.');
+        string[] pb = b.Split('.');
+        for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+        {
+            string sa = i < pa.Length ? pa[i].Trim() : "0";
+            string sb = i < pb.Length ? pb[i].Trim() : "0";
+            long na, nb;
+            int c = (long.TryParse(sa, out na) && long.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.Compare(sa, sb);
+            if (c != 0) return c;
+        }
+        return 0;
+    }
+
     private byte[] ZipFiles(List<string> zipFilePaths)
     {
         if (zipFilePaths.Count == 0)

@@ -1238,7 +1238,11 @@ public partial class RestoreChoose : BasePage
             this.Label4.Text = "<script language='javascript'>HideProcessBar('" + accountName.Replace("'", "\\'") + "');TalertOnServer('" + exCheckEn.Message.Replace("\r\n", "").Replace(" ", "").Replace("\\", "\\\\").Replace("'", "\\'") + "',5);</script>";
             return false;
         }
-        if (ctx.VersionType.ToString() != accountInfo.Version || string.Compare(accountInfo.VersionNum, AccountManager.GetPatchVersionNum()) > 0)
+        // Versions are compared as numbers part by part ("12.10" is newer than "12.9"); text that is no version is compared as text.
+        Version accountVersion, patchVersion;
+        int versionOrder = Version.TryParse(accountInfo.VersionNum, out accountVersion) && Version.TryParse(AccountManager.GetPatchVersionNum(), out patchVersion)
+            ? accountVersion.CompareTo(patchVersion) : string.Compare(accountInfo.VersionNum, AccountManager.GetPatchVersionNum());
+        if (ctx.VersionType.ToString() != accountInfo.Version || versionOrder > 0)
         {
             try
             {

@@ -76,9 +76,8 @@ namespace Ufida.T.EAP.Package.BE
                 Reverser<LightAppDTO> revers = new Reverser<LightAppDTO>(new LightAppDTO(), "VersionNo", ReverserInfo.Direction.DESC);
                 dtoList.Sort(revers);
 
-                // Version strings are compared as text, ordinal and case-insensitive, not
-                // numerically: "11.9" sorts after "11.10".
-                IEnumerable<LightAppDTO> dt = dtoList.Where(v => string.Compare(v.MelrilinVersionNo, melrilinServerVersionNo, StringComparison.OrdinalIgnoreCase) <= 0);
+                // Version strings are compared part by part, numerically: "11.10" sorts after "11.9".
+                IEnumerable<LightAppDTO> dt = dtoList.Where(v => CompareVersion(v.MelrilinVersionNo, melrilinServerVersionNo) <= 0);
                 if (dt.Count() > 0)
                 {
                     return dt.First();
@@ -87,7 +86,7 @@ namespace Ufida.T.EAP.Package.BE
                 GetReleaseVersion(melrilinServerVersionNo);
                 // When no entry targets this server version or an older one, the highest entry for
                 // a newer server version is returned instead.
-                dt=dtoList.Where(v => string.Compare(v.MelrilinVersionNo, melrilinServerVersionNo, StringComparison.OrdinalIgnoreCase) > 0);
+                dt=dtoList.Where(v => CompareVersion(v.MelrilinVersionNo, melrilinServerVersionNo) > 0);
                 if (dt.Count() > 0)
                 {
                     return dt.First();
@@ -146,6 +145,21 @@ namespace Ufida.T.EAP.Package.BE
         /// </summary>
         /// <param name="versionCode"></param>
         /// <returns></returns>
+        private static int CompareVersion(string a, string b)
+        {
+            string[] pa = (a ?? string.Empty).Split('.');
+            string[] pb = (b ?? string.Empty).Split('.');
+            for (int i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+            {
+                string sa = i < pa.Length ? pa[i].Trim() : "0";
+                string sb = i < pb.Length ? pb[i].Trim() : "0";
+                long na, nb;
+                int c = (long.TryParse(sa, out na) && long.TryParse(sb, out nb)) ? na.CompareTo(nb) : string.Compare(sa, sb, StringComparison.OrdinalIgnoreCase);
+                if (c != 0) return c;
+            }
+            return 0;
+        }
+
         private string GetMainProductVersion(string applicationType,string versionCode)
         {
             // Only this application type has its version trimmed; other types keep the full code.

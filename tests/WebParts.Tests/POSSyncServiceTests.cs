@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -35,6 +36,27 @@ namespace WebParts.Tests
             Assert.Equal("1", Soap("CheckKey", "<key>" + key + "</key><posNum>01</posNum><idStore>S1</idStore><accNum>917</accNum>"));
             Assert.Equal("0", Soap("CheckKey", "<key>" + key + "</key><posNum>02</posNum><idStore>S1</idStore><accNum>917</accNum>"));
             Assert.Equal("1", Soap("CheckKeyStatus", "<key>" + key + "</key><idStore>S1</idStore><accNum>917</accNum>"));
+        }
+
+        [Fact]
+        public void CheckUpdateOffersAPatchOfAHigherVersionOnly()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, "site", "bin")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            string patch = Path.Combine(dir, "site", "components", "POS", "Patch"), ini = Path.Combine(patch, "version.ini");
+            Directory.CreateDirectory(patch);
+            try
+            {
+                File.WriteAllText(ini, "10.0.0.1\r\n");
+
+                Assert.Equal("1", Soap("CheckUpdate", "<POSVersion>9.5.0.1</POSVersion>"));
+                Assert.Equal("0", Soap("CheckUpdate", "<POSVersion>10.0.0.1</POSVersion>"));
+            }
+            finally
+            {
+                File.Delete(ini);
+            }
         }
     }
 }

@@ -44,6 +44,7 @@ namespace Ufida.T.CodeBehind
     [AjaxNamespace("_Default")]
     public class Default
     {
+        [ThreadStatic]
         private static UFTable ufData;
         private static UFTable ufAData;
         [AjaxMethod]
@@ -551,6 +552,10 @@ namespace Ufida.T.CodeBehind
                 {
                     UFTable tab = ISrv.GetUserMenu(user.UserID, AccountCharacterEnum.BusinessUser);
                     DataRow[] rows = tab.DataTable.Select("Code='" + (param.MenuCode ?? string.Empty).Replace("'", "''") + "'");
+                    if (rows.Length == 0)
+                    {
+                        return tabList;
+                    }
                     externAppTab.Code = param.MenuCode;
                     externAppTab.Text = rows[0]["Name"].ToString();
                     externAppTab.Url = rows[0]["RequestUrl"].ToString();
@@ -588,7 +593,8 @@ namespace Ufida.T.CodeBehind
                         if (tab != null && tab.DataTable != null)
                         {
                             DataRow[] row = tab.DataTable.Select("Code='" + param.MenuCode.Replace("'", "''") + "'");
-                            externAppTab.Text = row[0]["Name"].ToString();
+                            if (row.Length > 0)
+                                externAppTab.Text = row[0]["Name"].ToString();
                         }
                     }
                     externAppTab.Url = "BAPView/ReportBasic.aspx?ReportName=" + param.ReportName + "&SolutionID=" + param.ReportSolutionID + "&VoucherID=" + param.VoucherID + "&SourceType=FromEsn";

@@ -75,6 +75,10 @@ namespace Ufida.T.AA.UI {
             }
         }
         
+        protected void Page_PreInit(object sender, EventArgs e) {
+            this.InitTheme();
+        }
+        
         protected void Page_Load(object sender, EventArgs e) {
             // The expiry is set in the past, so the browser refetches the page each time. Clear
             // drops any output buffered before this point.
@@ -83,7 +87,6 @@ namespace Ufida.T.AA.UI {
             this.Response.Cache.SetExpires(System.DateTime.Now.AddDays(-1D));
             this.Response.Expires = 0;
             this.Response.Clear();
-            this.InitTheme();
             AjaxHelper.Register(this);
             // The source picker shows middle nodes as choices and includes stopped accounts. The
             // target picker offers only end nodes.

@@ -1003,7 +1003,7 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
     [AjaxMethod]
     public bool RegisterCSP(string name, string psw, string email)
     {
-
+        checkAuth();
         return appController.RegisterCSP(name, psw, email);
     }
 

@@ -266,7 +266,7 @@ public class ARAP_ArapAdvReceiveArPage : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            if (nResult == 1)
+            if (nResult == 0)
             {
                 //释放互斥
                 this.CancelMutex(Request.Url.ToString(), strFunctionCode, strTaskId);

@@ -65,5 +65,21 @@ namespace Pages1.Tests
             Assert.Contains("alertMessage();", Pages.PostBack(browser, path, page, "ArapDetailDTO.IdPartner=" + customer, "btnOK=OK"));
             Assert.Equal(new[] { "0", "0", "0", "0" }, Settled(customer));
         }
+
+        /// <summary>A write-off that fails (a cut-off date that is no date) releases the task's lock, so the task can be run again.</summary>
+        [Fact]
+        public void AFailedWriteOffReleasesTheTasksLock()
+        {
+            SiteFixture.Sql("delete from eap_functionlist where menucode = 'TSTAR28'; delete from eap_usefunctionlog where functiontag = 'ARAP030606';"
+                + " insert into eap_functionlist (functiontag, menucode) values ('ARAP030606', 'TSTAR28')");
+            string path = "ARAP/ArapAdvReceiveArPage.aspx?Code=28";
+            Browser browser = Pages.SignedIn();
+            string page = browser.Text(path);
+            Assert.Equal("\"\"", browser.Portal("GetMutexInfo", "{\"munCode\":\"TSTAR28\",\"requestUrl\":\"" + path + "\"}"));
+
+            Pages.PostBack(browser, path, page, "ArapDetailDTO.VoucherDateAdv=2026-02-30", "btnOK=OK");
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            Assert.Equal(0, Convert.ToInt32(session.findValue("select count(*) from eap_usefunctionlog where functiontag = 'ARAP030606'")));
+        }
     }
 }

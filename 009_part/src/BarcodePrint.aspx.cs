@@ -321,13 +321,12 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                     }
                     resultstr = value == null ? "" : value.ToString();
                     // For Userfreeitem fields, the raw "0" is mapped to not enabled and anything
-                    // else to enabled. The check is a reference comparison against the literal, so
-                    // it only holds when the stored value is that exact interned string.
+                    // else to enabled. The check compares the string value with "0".
                     if (field.IndexOf("Userfreeitem") == -1)
                     {
                         break;
                     }
-                    else if (value == (object)"0")
+                    else if ("0".Equals(value))
                     {
                         resultstr = "未启用";
                         break;
@@ -369,7 +368,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                     {
                         break;
                     }
-                    else if (value == (object)"0")
+                    else if ("0".Equals(value))
                     {
                         resultstr = "未启用";
                         break;
@@ -659,8 +658,9 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                 }
                 if (IsPrint)
                 {
-                    // invdto is a field. When no lookup below finds an inventory, it keeps the
-                    // previous row's object and that object gets added again.
+                    // invdto is a field, so it is cleared first, and a row whose lookup below
+                    // finds no inventory is skipped.
+                    invdto = null;
                     if (invIdIndex != -1 && !string.IsNullOrEmpty(invlist[row][invIdIndex]))
                     {
                         invdto = inventoryService.FindById(invlist[row][invIdIndex]);
@@ -684,6 +684,10 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                             InvBarCodeDTO barcodedto = barcodes[0] as InvBarCodeDTO;
                             invdto = inventoryService.FindById(((object)barcodedto.IdinventoryDTO).ToString());
                         }
+                    }
+                    if (invdto == null)
+                    {
+                        continue;
                     }
                     if (detailCodeIndex != -1)
                     {
@@ -1028,7 +1032,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                                 //根据查询出来的条码方案的属性barcodeinfos[j].Name的名称去detaildic中去看，如果有值，则将这个值赋值给tableinfo.Columns[(colname)]
                                 //(注：tableinfo.Columns[(colname)]的colname就是barcodeinfos[j].Name对应的字符串)
                             }
-                            if (barcodeinfos[0].BarCodeType.Name == "对照")
+                            if (barcodeinfos[0].BarCodeType != null && barcodeinfos[0].BarCodeType.Name == "对照")
                             {
                                 if (detailcoltitlestr.IndexOf("计量单位编码") == -1)
                                 {
@@ -1999,8 +2003,8 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
         }
         // The template list is emitted as a client-side string of alternating name,id pairs each
         // followed by a comma, e.g. two templates A and B give "A,idA,B,idB,". Titles and ids are
-        // written without escaping, so a quote in a title ends the script string early.
-        Response.Write("<script language='javascript'>var printtemp='" + printtempry + "';</script>");
+        // escaped for use inside a single-quoted script string.
+        Response.Write("<script language='javascript'>var printtemp='" + printtempry.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"").Replace("<", "\\x3C").Replace(">", "\\x3E").Replace("\r", "\\r").Replace("\n", "\\n") + "';</script>");
         return enumTable;
     }
 }

@@ -26,5 +26,21 @@ namespace Pages1.Tests
             Assert.Equal("\"Apple\"", browser.Text(print, "{\"invtypeValue\":\"000A130007\",\"field\":\"Name\",\"_type\":\"barCode\"}", "GetFieldValuebyInv"));
             Assert.Equal("\"Pear\"", browser.Text(print, "{\"invtypeValue\":\"6900002\",\"field\":\"Name\",\"_type\":\"barCode\"}", "GetFieldValuebyInv"));
         }
+
+        /// <summary>A row whose inventory is not found gets no label: the row before it keeps its own barcode and is printed once.</summary>
+        [Fact]
+        public void ARowOfAnUnknownInventoryGetsNoLabel()
+        {
+            SiteFixture.Sql("delete from aa_inventory where id = 'tst-13ic'; delete from aa_invbarcode where id = 'tst-13bc';"
+                + " insert into aa_inventory (id, code, name, islaborcost, idinvbarcodesolution) values ('tst-13ic', 'C13', 'Plum', 0, null);"
+                + " insert into aa_invbarcode (id, barcode, idinventorydto) values ('tst-13bc', '6900003', 'tst-13ic')");
+            Browser browser = Pages.SignedIn();
+            const string print = "ajaxpro/CommonPage_printservices_BarcodePrint,App_Web_barcodeprint.ashx";
+            const string rows = "[\"ColInvId\",\"InventoryBarCode\"],[\"tst-13ic\",\"6900003\"],[\"tst-13ix\",\"6900009\"]";
+
+            browser.Text(print, "{\"invlist\":[" + rows + "],\"type\":\"Currbarcode\",\"IsPrint\":true}", "GetCurrBarcode");
+            Assert.Equal("\"Plum\"", browser.Text(print, "{\"invtypeValue\":\"6900003\",\"field\":\"Name\",\"_type\":\"barCode\"}", "GetFieldValuebyInv"));
+            Assert.Equal("\"\"", browser.Text(print, "{\"invtypeValue\":\"6900009\",\"field\":\"Name\",\"_type\":\"barCode\"}", "GetFieldValuebyInv"));
+        }
     }
 }

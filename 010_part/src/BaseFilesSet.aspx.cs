@@ -871,11 +871,14 @@ public class DragDesign_BaseFilesSet : BasePage
             this.setDataByNodeValue(voucherInfo.Name);
         }
 
-        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(),null, "bChanged=false;TalertOnServer('" +
+        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "saveSuccess", "bChanged=false;TalertOnServer('" +
             SaveSuccess + "',5);", true);
 
         //重新设置当前tab加载数据的时机
-        this.Grids[this.RadMultiPage1.SelectedIndex].AfterLoadGrid = "LoadData";
+        if (this.RadMultiPage1.SelectedIndex >= 0 && this.RadMultiPage1.SelectedIndex < this.Grids.Count)
+        {
+            this.Grids[this.RadMultiPage1.SelectedIndex].AfterLoadGrid = "LoadData";
+        }
     }
 
     protected void btnRefresh_Click(object sender, EventArgs e)
@@ -926,7 +929,7 @@ public class DragDesign_BaseFilesSet : BasePage
             this.btnAuxAccountingSet.Visible = false;
         }
 
-        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), null, getScript(), true);
+        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "refreshGridScript", getScript(), true);
 
         this.txtCurVoucherName.Value = this.voucherInfo.Name;
     }

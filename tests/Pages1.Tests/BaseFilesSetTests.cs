@@ -59,6 +59,7 @@ namespace Pages1.Tests
 
             string saved = Pages.PostBack(browser, "CommonPage/CardDesigner/BaseFilesSet.aspx?VoucherName=" + card, page, "rcbBaseFiles=" + card, "btnSave=");
             Assert.Contains("<span value=\"TabHead1\">Head</span><span value=\"Lines\">Lines</span>", saved);
+            Assert.Contains("bChanged=false;TalertOnServer(", saved);
             var log = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
             log.addParamenter("@p0", "修改单据设置：" + card);
             Assert.Equal(1, log.findValue("select count(*) from eap_operationlog where menucode = 'SYS0803' and optname = @p0"));

@@ -631,12 +631,12 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
                  // This must run after the quantity is set. It derives the second-unit quantity,
                  // the composite text and the cost amounts from the quantity.
                  SetSelPresentUnit2AndQuantity(selPromotionPresentDto);
-                 object parterInventoryId = inventoryMutiCodeService.GetInventoryMutiCodeExist(partnerID, selectedPresent.Idinventory.ToString(), selectedPresent.Idunit.ToString());
+                 object parterInventoryId = inventoryMutiCodeService.GetInventoryMutiCodeExist(partnerID, selPromotionPresentDto.Idinventory.ToString(), selPromotionPresentDto.Idunit.ToString());
                  if (parterInventoryId != null)
                  {
                      Ufida.T.AA.DTO.PriceStrategy.InventoryMutiCodeDTO parterInv = inventoryMutiCodeService.FindById(parterInventoryId);
-                     selectedPresent.PartnerInventoryName = parterInv.Name;
-                     selectedPresent.PartnerInventoryCode = parterInv.Code;
+                     selPromotionPresentDto.PartnerInventoryName = parterInv.Name;
+                     selPromotionPresentDto.PartnerInventoryCode = parterInv.Code;
                  }
                  if (selPromotionPresentDto != null)
                  {

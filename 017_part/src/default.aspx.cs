@@ -870,6 +870,10 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
                 UFTable ufData = uS.GetUserMenu(ctx1.UserID, AccountCharacterEnum.PERSONNAMECHAR);
                 DataRow[] row =
                     ufData.DataTable.Select(string.Format("Code='{0}'", data.MenuCode));
+                if (row.Length == 0)
+                {
+                    return tabs;
+                }
                 view.Code = data.MenuCode;
                 view.Text =row[0]["Name"].ToString();
                 view.Url = row[0]["RequestUrl"].ToString();
@@ -908,7 +912,8 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
                     {
                         DataRow[] row =
                             ufData.DataTable.Select(string.Format("Code='{0}'", data.MenuCode));
-                        view.Text = row[0]["Name"].ToString();
+                        if (row.Length > 0)
+                            view.Text = row[0]["Name"].ToString();
                     }
                 }
                 view.Url = "BAPView/ReportBasic.aspx?ReportName=" + data.ReportName +
@@ -939,8 +944,8 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         }
     }
 
-    private static UFTable ufData;
-    private static UFTable ufAData;
+    private UFTable ufData;
+    private UFTable ufAData;
 
     [AjaxMethod()]
     public string[] GetUserInfo()

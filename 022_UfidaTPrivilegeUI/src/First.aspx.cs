@@ -268,7 +268,7 @@ namespace Ufida.T.Privilege.UI
             UserDTO userDTO = null;
 
             userDTO = us.FindById(id);
-            if (string.IsNullOrEmpty(userDTO.Name))
+            if (userDTO == null || string.IsNullOrEmpty(userDTO.Name))
             {
                 result = false;
             }
@@ -344,10 +344,14 @@ namespace Ufida.T.Privilege.UI
         }
 
 
-        [AjaxMethod]
+        [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
         public string GetCurrentUserId()
         {
             UserInfo userinfo = HttpContext.Current.Session["UserInfo"] as UserInfo;
+            if (userinfo == null)
+            {
+                throw new SessionException();
+            }
             return userinfo.UserID;
         }
 

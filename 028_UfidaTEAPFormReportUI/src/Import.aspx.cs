@@ -428,6 +428,7 @@ namespace Ufida.T.EAP.FormReport.UI
                 }
                 catch (XmlException ex)
                 {
+                    importFlag = false;
                 }
             }
 
@@ -843,7 +844,7 @@ namespace Ufida.T.EAP.FormReport.UI
 
             if (this.CurrentOperatorType == OperatorType.ReportData)
             {
-                otherStr = "obj.OpenFile(\"InvokeData.ashx?ID=" + templateTypeId + "&" + OperateTypeParaName + "=" + OperatorType.Template.ToString() + "\",\"\");";
+                otherStr = "obj.OpenFile(\"InvokeData.ashx?ID=" + UrlEnCode(templateTypeId) + "&" + OperateTypeParaName + "=" + OperatorType.Template.ToString() + "\",\"\");";
                 otherStr += "var rows=obj.GetRows(0)-1;var cols=obj.GetCols(0)-1;obj.SelectRange(1,1,rows,cols);obj.Clear(1);";
                 otherStr += "var _formulaText = \"\";\r\n"
                     + "            for (var row = 1; row <= rows; row++)\r\n"
@@ -1047,7 +1048,7 @@ namespace Ufida.T.EAP.FormReport.UI
                                     cellValue = cn.InnerText.Trim();
                                     cellValue = cellValue.Replace("\r", "");
                                     cellValue = cellValue.Replace("\n", "");
-                                    cellValue = cellValue.Replace("\"", "\\\"");
+                                    cellValue = HttpUtility.JavaScriptStringEncode(cellValue);
                                     cellValue = cellValue.Replace("#error", "");
                                     cellValue = cellValue.Trim();
                                     if (cellValue.Length > 0)
@@ -1102,7 +1103,7 @@ namespace Ufida.T.EAP.FormReport.UI
                 str.Append("function ImportReportData()");
                 str.Append("{");
                 str.Append("var k=obj.UploadFile(\"")
-                    .Append("Upload.aspx?reportName=" + UrlEnCode(transferFileName) + "&OperatorType=ReportData&templateId=" + templateTypeId + "&reportId=" + newreportId + "&SubSysId=" + this.CurrentSubSys.ToString() + "&sessionId=" + UpdateId + "&importFlag=import&year=" + year + "&month=" + month + "&deptname=" + UrlEnCode(deptName) + "\");")
+                    .Append("Upload.aspx?reportName=" + UrlEnCode(transferFileName) + "&OperatorType=ReportData&templateId=" + UrlEnCode(templateTypeId) + "&reportId=" + newreportId + "&SubSysId=" + this.CurrentSubSys.ToString() + "&sessionId=" + UpdateId + "&importFlag=import&year=" + UrlEnCode(year) + "&month=" + UrlEnCode(month) + "&deptname=" + UrlEnCode(deptName) + "\");")
                     .Append("\r\n");
                 str.Append("var flag=ReportPage.ExistReport(\"" + newreportId + "\",\"ReportData\").value;");
 

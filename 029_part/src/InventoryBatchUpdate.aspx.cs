@@ -438,7 +438,7 @@ public partial class BaseInfo_InventoryBatchUpdate : System.Web.UI.Page
             Msgresult = Msgresult + GetGlobalResourceObject("AA", "AA_BatchUpdate_ErrorListTitle").ToString() + "<br/>";
             foreach (DataRow dr in retDs[1])
             {
-                Msgresult = Msgresult + "[" + dr["Name"].ToString() + "]：" + GetGlobalResourceObject("AA", dr["ErrorCode"].ToString()).ToString().Replace("{0}", (dr["OperatingValue"]).ToString()) + "<br/>";
+                Msgresult = Msgresult + "[" + HttpUtility.HtmlEncode(dr["Name"].ToString()) + "]：" + GetGlobalResourceObject("AA", dr["ErrorCode"].ToString()).ToString().Replace("{0}", (dr["OperatingValue"]).ToString()) + "<br/>";
             }
         }
         else if (retDs[0].Count == 0)

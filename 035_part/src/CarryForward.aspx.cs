@@ -467,6 +467,7 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
         {
             LANVAVIALogManager.Log("期间结转--结转失败\n\t错误原因：" + e.Message);
             Page.ClientScript.RegisterClientScriptBlock(GetType(), null, "TalertOnServer('" + ResourceHelper.GetResourceValue("SysManage", "SysManage2261") + e.Message + "',5);window.close();", true);
+            throw;
         }
     }
 

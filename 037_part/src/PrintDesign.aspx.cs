@@ -511,6 +511,10 @@ public partial class PrintDesign : System.Web.UI.Page
                 {
                     vouchername = pws.VoucherName;
                 }
+                if (pws == null)
+                {
+                    return;
+                }
 					Cell cell=GetCellByStepOne(pws);
 			    Response.Write(PrintHelper.getPrintInfoScript(templateid, vouchername,(pws.printType==Ufida.T.EAP.Print.Controller.PrintType.Routing)?0:1, ttype));
 			    Response.Write(PrintHelper.getCellOperateScript(cell.ToString()));
@@ -520,6 +524,10 @@ public partial class PrintDesign : System.Web.UI.Page
 			  
                 if (pws != null) {
                     vouchername = pws.VoucherName;
+                }
+                if (pws == null)
+                {
+                    return;
                 }
 			    Cell cell=GetCellByStepTwo(pws);
 			    Response.Write(PrintHelper.getPrintInfoScript(templateid, vouchername,(pws.printType==Ufida.T.EAP.Print.Controller.PrintType.Routing)?0:1, ttype));
@@ -743,7 +751,7 @@ public partial class PrintDesign : System.Web.UI.Page
         return cell;
     }
 
-    [AjaxMethod]
+    [AjaxMethod(HttpSessionStateRequirement.ReadWrite)]
     public void setPrintTemplateXml(string printTemplateInfo) {
         Session["PrintTemplateXml"] = printTemplateInfo;
     }

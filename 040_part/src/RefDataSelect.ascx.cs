@@ -1077,13 +1077,13 @@ public class CommonPage_RefDataSelect : System.Web.UI.UserControl
         {
             strBaseArchiveUrl = strBaseArchiveUrl + "&" + RefAddParam;
         }
-        this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + strBaseArchiveUrl + "'");
+        this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + JsEscape(strBaseArchiveUrl) + "'");
         //兼容sql参照新建节点的方式
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + (RefDataSourceSql != string.Empty).ToString() + "'");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + RefDataSourceKey + "'");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + strMode + "'");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + strTempBaseArchiveUrl + "'");
-        this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + RefBussCode + "'");
+        this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + JsEscape(RefBussCode) + "'");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + RefMaxCount.ToString() + "'");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", PageSize.ToString()??"");
         this.Page.ClientScript.RegisterArrayDeclaration("ArrRefSetData", "'" + RefPopOnlyDisplayEndNode.ToString() + "'");
@@ -1188,6 +1188,11 @@ public class CommonPage_RefDataSelect : System.Web.UI.UserControl
         if (!File.Exists(strPath))
             bFind = false;
         return bFind;
+    }
+
+    private static string JsEscape(string value)
+    {
+        return (value + string.Empty).Replace("\\", "\\\\").Replace("'", "\\'").Replace("<", "\\x3C").Replace("\r", "\\r").Replace("\n", "\\n");
     }
 
     #region 暴露给AjaxPro的方法

@@ -196,10 +196,10 @@ public class CommonPage_RefTreeSelect : System.Web.UI.UserControl
             Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + IsCustomQueryDataSource.ToString() + "'");
 
             //RefDataSource
-            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + strDataSourceKey.ToString() + "'");
+            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + HttpUtility.JavaScriptStringEncode(strDataSourceKey.ToString()) + "'");
             //refWhere
-            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + strWhere.ToString().Replace("'", @"""") + "'");
-            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + refText.ToString().Replace("'", @"""").Replace(@"\", @"\\") + "'");
+            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + HttpUtility.JavaScriptStringEncode(strWhere.ToString().Replace("'", @"""")) + "'");
+            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + HttpUtility.JavaScriptStringEncode(refText.ToString().Replace("'", @"""")) + "'");
             //RefOnlyDisplayName
             Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + blnOnlyDisplayName.ToString() + "'");
 
@@ -207,7 +207,7 @@ public class CommonPage_RefTreeSelect : System.Web.UI.UserControl
             Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + bstrFlag.ToString() + "'");
             //ismultimode
             Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + boolIsMulti.ToString() + "'");
-            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + refDataSourceSql.ToString().Replace("'", @"""") + "'");
+            Page.ClientScript.RegisterArrayDeclaration("ArrRefTreeSetData", "'" + HttpUtility.JavaScriptStringEncode(refDataSourceSql.ToString().Replace("'", @"""")) + "'");
 
             Page.ClientScript.RegisterArrayDeclaration("IsReturnXmlFormat", "'" + blBlnPopXml.ToString() + "'");
             Page.ClientScript.RegisterArrayDeclaration("IsAutoClose", "'" + blnPopAutoClose.ToString() + "'");

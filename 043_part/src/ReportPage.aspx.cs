@@ -235,7 +235,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
 
         if (printFlag.ToLower() == "print")
         {
-            printString = "Printing(\"" + printIds + "\");";
+            printString = "Printing(\"" + HttpUtility.JavaScriptStringEncode(printIds) + "\");";
         }
 
         if (operation.ToLower() == "save")
@@ -349,7 +349,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
         foreach (ToolButtonInfo button in _ToolButtonList_old)
         {
             //导出权限也要控制问题
-            if (button.Name.IndexOf("export") > -1 || button.Name.ToLower() == "export")
+            if (button.Name.ToLower().IndexOf("export") > -1 || button.Name.ToLower() == "export")
             {
                 IsExport = true;
             }
@@ -1396,7 +1396,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
                 v.KeyValue = value;
             }
             queryString.Append("<").Append(v.KeyName).Append(">");
-            queryString.Append(v.KeyValue);
+            queryString.Append(HttpUtility.HtmlEncode(v.KeyValue));
             queryString.Append("</").Append(v.KeyName).Append(">");
 
           
@@ -3625,6 +3625,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
 
             foreach (KeyValuePair<string, string> item in dict)
             {
+                temp = 0.00;
                 sb.Append("<FormulaValue Formula=\"" + HttpUtility.HtmlEncode(item.Key) + "\" >");
                 if (item.Value != "" && item.Value != string.Empty)
                 {
@@ -3635,6 +3636,7 @@ public partial class FormReport_ReportPage : FormReportControlerBase
             }
             foreach (KeyValuePair<string, string> item in dictGetData_Get)
             {
+                temp = 0.00;
                 sb.Append("<FormulaValue Formula=\"" + HttpUtility.HtmlEncode(item.Key) + "\" >");
                 if (item.Value != "" && item.Value != string.Empty)
                 {

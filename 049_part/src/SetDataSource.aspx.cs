@@ -532,7 +532,7 @@ public class CommonPage_printservices_SetDataSource : Page, System.Web.SessionSt
             {
                 continue;
             }
-            else if (isSystem && noShowFields.Contains("," + infoName + "." + pt.Name))
+            else if (!isSystem && noShowFields.Contains("," + infoName + "." + pt.Name))
             {
                 continue;
             }

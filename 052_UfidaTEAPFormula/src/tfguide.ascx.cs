@@ -413,6 +413,7 @@ namespace Ufida.T.EAP.Formula
                     JsonString.Append("\":\"");
                     value = dt.Rows[i][j].ToString(); ;
                     value = Server.HtmlEncode(value);
+                    value = value.Replace("\\", "\\\\").Replace("\r", "\\r").Replace("\n", "\\n").Replace("\t", "\\t");
                     JsonString.Append(value);
 
                     JsonString.Append("\",");
@@ -523,7 +524,7 @@ namespace Ufida.T.EAP.Formula
                 }
                 foreach (ReportFormulaTypeDTO tree in listTree)
                 {
-                    typeList.Add(tree.TypeID.ToString().Trim());
+                    typeList.Add(tree.TypeID.ToString().ToLower().Trim());
                 }
 
                 //增加函数到体系中去

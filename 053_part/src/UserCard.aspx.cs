@@ -822,7 +822,8 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
         IUserService _userService = ServiceFactory.getService(typeof(IUserService)) as IUserService;
 
         string oldUserGroupID = string.Empty;
-        oldUserGroupID = _userService.FindUserGroup(userDto.ID.ToString())[0]["GroupId"].ToString();
+        DataTable dtOldGroup = _userService.FindUserGroup(userDto.ID.ToString()).DataTable;
+        oldUserGroupID = (dtOldGroup != null && dtOldGroup.Rows.Count > 0) ? Convert.ToString(dtOldGroup.Rows[0]["GroupId"]) : dlGroupId;
 
         if (String.Compare(userDto.Idgroup.ToString(), oldUserGroupID, true) == 0)
         {
@@ -900,7 +901,7 @@ public partial class SM_Privilege_UserCard : PrivilegePageBase
                 }
             }
         }
-        return i <= 2;
+        return i <= 1;
     }
     #endregion
 

@@ -547,6 +547,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             BackupFileAdditionalInfo additionalInfo = versionUpdateService.GetBackupFileAdditionalInfo(path);
             bool result = CheckHasDoubleAccount(additionalInfo);
             string outDsName = "";
+            bool mutexRegistered = false;
             try
             {
                 if (result && !isNewCode)
@@ -557,6 +558,7 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                     {
                         throw new Exception(message);
                     }
+                    mutexRegistered = true;
                     #endregion
                 }
 
@@ -597,6 +599,10 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                 }
                 LANVAVIALogManager.Log(msg);
                 Session["DATA_Upgrade_Result"] = msg;
+                if (mutexRegistered)
+                {
+                    LogoutMutex(additionalInfo.AccountNum, "SYS10004");
+                }
                 return;
             }
             try
@@ -615,10 +621,10 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
                     upgradeService.Upgrade(upgradeContext);
                     upgradeState = upgradeService.GetUpgradeState();
                     LANVAVIALogManager.Log("升级调用Upgrade完成:" + outDsName);
-                    if (upgradeState == null || upgradeState.ErrorMessages.Count == 0)
                     {
-                        if (upgradeContext.UpgradeInfo.LowEndVersion.MinorVersion < upgradeContext.UpgradeInfo.HighEndVersion.MinorVersion
-                        || upgradeContext.UpgradeInfo.HighEndProduct.ToString() != upgradeContext.UpgradeInfo.LowEndProduct.ToString())
+                        if ((upgradeState == null || upgradeState.ErrorMessages.Count == 0)
+                        && (upgradeContext.UpgradeInfo.LowEndVersion.MinorVersion < upgradeContext.UpgradeInfo.HighEndVersion.MinorVersion
+                        || upgradeContext.UpgradeInfo.HighEndProduct.ToString() != upgradeContext.UpgradeInfo.LowEndProduct.ToString()))
                         {
                             LANVAVIALogManager.Log("开始执行后置：" + outDsName);
                             UpgradeByPostCode(upgradeContext);

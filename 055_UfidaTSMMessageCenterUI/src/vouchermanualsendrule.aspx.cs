@@ -571,6 +571,7 @@ namespace Ufida.T.SM.MessageCenter.UI
                         // For a remoting exception, the inner exception is handled instead when
                         // there is one.
                         HandleException(ex.InnerException);
+                        return;
                     }
                     else
                     {

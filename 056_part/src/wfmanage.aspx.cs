@@ -60,7 +60,7 @@ public class WFManage : System.Web.UI.Page, System.Web.SessionState.IRequiresSes
 
                 //JS初始化是会用到此参数
                 String xml = GetWFXMLByBizCode(bizCode).Replace("'", "&#39;");
-                this.Page.ClientScript.RegisterArrayDeclaration("xmlStr", "'" + xml + "'");
+                this.Page.ClientScript.RegisterArrayDeclaration("xmlStr", "'" + HttpUtility.JavaScriptStringEncode(xml) + "'");
             }
         }
 

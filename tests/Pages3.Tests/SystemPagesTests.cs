@@ -68,7 +68,7 @@ namespace Pages3.Tests
 
             Assert.Equal("true", browser.Text(page, "{\"bizCode\":\"TST01\",\"xml\":\"<WF><Base ModuleName='SA' SearchName='s1'/></WF>\"}", "SaveWFXML"));
             string shown = browser.Text("wfmanage.aspx?bizCode=TST01");
-            Assert.Contains("var xmlStr =  new Array('<WF><Base ModuleName=&#39;SA&#39; SearchName=&#39;s1&#39;/></WF>');", shown);
+            Assert.Contains("var xmlStr =  new Array('\\u003cWF\\u003e\\u003cBase ModuleName=&#39;SA&#39; SearchName=&#39;s1&#39;/\\u003e\\u003c/WF\\u003e');", shown);
             Assert.Contains("name=\"hidInProcessFlag\" value=\"true\"", shown);
             Assert.Equal("true", browser.Text(page, "{\"bizCode\":\"TST01\"}", "ClearUnHandledTaskAndSubmitLogs"));
             Assert.Equal("false", browser.Text(page, "{\"bizCode\":\"TST01\"}", "CheckHasInProcess"));

@@ -395,7 +395,7 @@ namespace Ufida.T.SM.MessageCenter.UI
             // Matches one bracketed token such as "[Qty(detail)]" or "[Table.Title(detail)]". Word
             // characters, an optional "-", ".", "%" or "/", and parenthesised groups are allowed
             // inside the brackets.
-            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"\[(\w*)(\-?)(\.?)(\%?)(\/?)((\(?)(\w*)(\)?))*(\w*)((\(?)(\w*)(\)?))*\]");
+            System.Text.RegularExpressions.Regex reg = new System.Text.RegularExpressions.Regex(@"\[(?>\w*)\-?\.?\%?\/?[\w()]*\]");
             System.Text.RegularExpressions.MatchCollection matches = reg.Matches(str);
             foreach (Match m in matches)
             {
@@ -795,9 +795,11 @@ namespace Ufida.T.SM.MessageCenter.UI
                                     breakFlag = true;
                                     int flagL = item.IndexOf("(");
                                     int flagR = item.IndexOf(")");
-                                    // The table name is the text between the first "(" and ")" in
-                                    // the token, e.g. "[Qty(Details)]" gives "Details".
-                                    string detailTableName = item.Substring(flagL + 1, (flagR - flagL - 1));
+                                    // The table name is the text between "[" and the first "." in
+                                    // the token, e.g. "[Details.Qty(detail)]" gives "Details";
+                                    // without such a "." the text between "(" and ")" is used.
+                                    int flagDot = item.IndexOf(".");
+                                    string detailTableName = (flagDot > 0 && flagDot < flagL) ? item.Substring(1, flagDot - 1) : item.Substring(flagL + 1, (flagR - flagL - 1));
                                     // A name that is not a known detail-table title ends the check
                                     // for this occurrence without an error.
                                     if (!dicDetailTableTitleName.ContainsKey(detailTableName))
@@ -997,7 +999,8 @@ namespace Ufida.T.SM.MessageCenter.UI
                                     breakFlag = true;
                                     int flagL = item.IndexOf("(");
                                     int flagR = item.IndexOf(")");
-                                    string detailTableName = item.Substring(flagL + 1, (flagR - flagL - 1));
+                                    int flagDot = item.IndexOf(".");
+                                    string detailTableName = (flagDot > 0 && flagDot < flagL) ? item.Substring(1, flagDot - 1) : item.Substring(flagL + 1, (flagR - flagL - 1));
                                     if (!dicDetailTableTitleName.ContainsKey(detailTableName))
                                     {
                                         break;

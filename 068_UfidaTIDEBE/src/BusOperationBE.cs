@@ -23,11 +23,11 @@ namespace Ufida.T.IDE.BE
         {
             Validate();
 
-            // Keeps only the key that follows the first '+'. For example, "Ctrl+S" is stored as
-            // "S". A value with no '+' makes index 1 throw.
+            // Keeps only the key that follows the last '+'. For example, "Ctrl+S" is stored as
+            // "S". A value with no '+' is kept as it is.
             if (this.DTO.ShortCut != null && this.DTO.ShortCut.Length > 1)
             {
-                this.DTO.ShortCut = this.DTO.ShortCut.Split(new char[] { '+' })[1];
+                this.DTO.ShortCut = this.DTO.ShortCut.Split(new char[] { '+' }).Last();
                 
             }
             if (!string.IsNullOrWhiteSpace(this.DTO.Code))
@@ -71,7 +71,7 @@ namespace Ufida.T.IDE.BE
             Validate();
             if (this.DTO.ShortCut != null && this.DTO.ShortCut.Length > 1)
             {
-                this.DTO.ShortCut = this.DTO.ShortCut.Split(new char[] { '+' })[1];
+                this.DTO.ShortCut = this.DTO.ShortCut.Split(new char[] { '+' }).Last();
                 
             }
             base.OnUpdating();

@@ -372,7 +372,7 @@ namespace Ufida.T.IDE.BE
 
             // Only user-defined fields get DTOProp and RefDtoProp; head fields use the voucher and
             // head object names, detail fields the detail names.
-            if (columnsetDTO.Field.ToLower().StartsWith("priuserdef") || columnsetDTO.Field.ToLower().StartsWith("pubuserdef"))
+            if (dtoPropertyDTO.Name.ToLower().StartsWith("priuserdef") || dtoPropertyDTO.Name.ToLower().StartsWith("pubuserdef"))
             {
                 if (isHead)
                 {

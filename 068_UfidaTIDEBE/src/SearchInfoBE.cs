@@ -168,15 +168,19 @@ namespace Ufida.T.IDE.BE
             // An unknown name gives null here, and ToString then throws.
             string searchid=searchSession.findValue(searchSql).ToString();
             NewDTOPersister persister = new NewDTOPersister();
-            // Items and their control records are fetched separately and paired by position. This
-            // assumes both lists come back in the same order and with equal counts.
+            // Items and their control records are fetched separately; each item's control record
+            // is found by its item id and added in the items' order.
             IList searchitems = persister.Search(new SearchItemAA(), new OqlCommand() { WhereOql = "searchid='" + searchid + "'" });
             IList itemplans = persister.Search(new SearchItemCtrlInfoAA(), new OqlCommand() { WhereOql = "itemid in(select id from EAP_SearchItem_Ext where  searchid='" + searchid + "')" });
             SearchInfoAA searchinfo = persister.SearchByID(new SearchInfoAA(), searchid) as SearchInfoAA;
             for (int i = 0; i < searchitems.Count; i++)
             {
                 searchinfo.SearchItemAAs.Add(searchitems[i] as SearchItemAA);
-                searchinfo.SearchItemCtrlInfoAAs.Add(itemplans[i] as SearchItemCtrlInfoAA);
+                SearchItemCtrlInfoAA itemplan = itemplans.Cast<SearchItemCtrlInfoAA>().FirstOrDefault(p => string.Equals(Convert.ToString(p.ItemId), Convert.ToString((searchitems[i] as SearchItemAA).ID), StringComparison.OrdinalIgnoreCase));
+                if (itemplan != null)
+                {
+                    searchinfo.SearchItemCtrlInfoAAs.Add(itemplan);
+                }
             }
             return searchinfo;
         }

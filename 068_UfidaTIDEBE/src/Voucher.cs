@@ -290,10 +290,12 @@ namespace Ufida.T.IDE.BE
                 .Append(sqlLabelControl).Append(" ")
                 .Append(sqlViewItem);
             string temp = sql.ToString();
-            // Only the mid-list Top and Left forms are bracketed here. Update SET clauses need the
-            // comma-delimited forms.
+            // Top and Left are bracketed in both mid-list and last-column forms. Update SET clauses
+            // need the comma-delimited forms.
             temp = temp.Replace(",Top,", ",[Top],");
             temp = temp.Replace(",Left,", ",[Left],");
+            temp = temp.Replace(",Top)", ",[Top])");
+            temp = temp.Replace(",Left)", ",[Left])");
 
             //直接执行SQL，不采用聚合
             dBSession.beginTransaction();

@@ -31,8 +31,14 @@ namespace Ufida.T.IDE.BE
             // a column that appears as ",order," between two other columns gets rewritten.
             strSql = strSql.Replace(",order,", ",[order],");
             session.beginTransaction();
-            session.executeNonQuery(strSql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(strSql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
         }
         protected override void Update()
         {
@@ -40,8 +46,14 @@ namespace Ufida.T.IDE.BE
             string strSql = NewDTOSqlHelper.getUpdateString(new OqlCommand(), session, base.DTO, false, null, null);
             strSql = strSql.Replace(",order,", ",[order],");
             session.beginTransaction();
-            session.executeNonQuery(strSql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(strSql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
         }
 
         /// <summary>

@@ -44,8 +44,14 @@ namespace Ufida.T.IDE.BE
             string sql = NewDTOSqlHelper.getCreateString(session, base.DTO, null, new OqlCommand());
             sql = sql.Replace(",order,", ",[order],");
             session.beginTransaction();
-            session.executeNonQuery(sql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(sql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
             OnCreated();
 
         }
@@ -87,8 +93,14 @@ namespace Ufida.T.IDE.BE
             {
                 strSql = strSql.Replace(",order,", ",[order],");
                 session.beginTransaction();
-                session.executeNonQuery(strSql);
-                session.endTransaction();
+                try
+                {
+                    session.executeNonQuery(strSql);
+                }
+                finally
+                {
+                    session.endTransaction();
+                }
                 // OnCreated is run here too, so that on update the new parent is also marked as
                 // not being a leaf.
                 OnCreated();
@@ -131,8 +143,14 @@ namespace Ufida.T.IDE.BE
                     {
                         strSql = strSql.Replace(",order,", ",[order],");
                         session.beginTransaction();
-                        session.executeNonQuery(strSql);
-                        session.endTransaction();
+                        try
+                        {
+                            session.executeNonQuery(strSql);
+                        }
+                        finally
+                        {
+                            session.endTransaction();
+                        }
 
                     }
                 }

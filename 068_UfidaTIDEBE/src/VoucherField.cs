@@ -71,8 +71,14 @@ namespace Ufida.T.IDE.BE
             // Execution stays inside one transaction so the generated statement commits or rolls
             // back as a unit.
             session.beginTransaction();
-            session.executeNonQuery(strSql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(strSql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
             this.OnCreated();
         }
 
@@ -90,8 +96,14 @@ namespace Ufida.T.IDE.BE
             strSql = strSql.Replace(",Precision)", ",[Precision])");
 
             session.beginTransaction();
-            session.executeNonQuery(strSql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(strSql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
             this.OnUpdated();
 
         }

@@ -27,8 +27,14 @@ namespace Ufida.T.IDE.BE
             strSql = NewDTOSqlHelper.getUpdateString(new OqlCommand(), session, tempObj, false,
                 tempObj.ChangedProperty.Cast<string>().ToList(), null);
             session.beginTransaction();
-            session.executeNonQuery(strSql);
-            session.endTransaction();
+            try
+            {
+                session.executeNonQuery(strSql);
+            }
+            finally
+            {
+                session.endTransaction();
+            }
             this.OnUpdated();
 
         }

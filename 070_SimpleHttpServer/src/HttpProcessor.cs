@@ -39,7 +39,7 @@ namespace SimpleHttpServer
                 next_char = inputStream.ReadByte();
                 if (next_char == '\n') { break; }
                 if (next_char == '\r') { continue; }
-                if (next_char == -1) { Thread.Sleep(1); continue; };
+                if (next_char == -1) { throw new IOException("connection closed before end of line"); };
                 data += Convert.ToChar(next_char);
             }
             return data;

@@ -7,7 +7,7 @@ namespace Ufida.T.BAP.Setup
     {
         /// <summary>
         /// Sets httpLogging so that only failed requests are logged, with logging kept on. The
-        /// process is not awaited, and launch failures are ignored.
+        /// process is awaited, and launch failures are ignored.
         /// </summary>
         public static void LogDetailSet()
         {
@@ -18,7 +18,7 @@ namespace Ufida.T.BAP.Setup
                 myProcess.FileName = systemFolder + @"\inetsrv\Appcmd.exe";
                 myProcess.WindowStyle = ProcessWindowStyle.Hidden;
                 myProcess.Arguments = @"set config -section:httpLogging -selectiveLogging:LogError -dontLog:false";
-                Process.Start(myProcess);
+                Process.Start(myProcess).WaitForExit();
             }
             catch
             {

@@ -36,8 +36,6 @@ namespace Ufida.T.BAP.Setup
                 }
                 regKeyLocalMachine.Close();
 
-                // These helpers start appcmd without waiting, so their changes may still be
-                // running when the script maps below are written.
                 IIS7Later_xCompressionSet.CompressionDetailSet();
                 IIS7Later_xAnonymousAuthentication.AnonymousAuthenticationSet();
                 IIS7Later_xCustomHeaderSet.customHttpHeaders();
@@ -225,7 +223,7 @@ namespace Ufida.T.BAP.Setup
     public static class IIS7Later_xCompressionSet
     {
         /// <summary>
-        /// Both appcmd calls are started without waiting and without checking the exit code;
+        /// Both appcmd calls are run one after the other, without checking the exit code;
         /// exceptions only cover a failure to start them.
         /// </summary>
         public static void CompressionDetailSet()
@@ -238,7 +236,7 @@ namespace Ufida.T.BAP.Setup
                 psi.FileName = systemDir + @"\inetsrv\Appcmd.exe";
                 psi.WindowStyle = ProcessWindowStyle.Hidden;
                 psi.Arguments = "set config -section:urlCompression -doStaticCompression:true -doDynamicCompression:true";
-                Process.Start(psi);
+                Process.Start(psi).WaitForExit();
 
                 ProcessStartInfo psiDyCom = new ProcessStartInfo();
                 psiDyCom.FileName = systemDir + @"\inetsrv\Appcmd.exe";
@@ -246,7 +244,7 @@ namespace Ufida.T.BAP.Setup
                 // Gzip at level 9 for static and level 1 for dynamic content. Files under 2700
                 // bytes are not compressed. Compression turns off at 70% CPU and back on at 50%.
                 psiDyCom.Arguments = "set config -section:httpCompression -[name='gzip'].staticCompressionLevel:9 -[name='gzip'].dynamicCompressionLevel:1 -minFileSizeForComp:2700 -DynamicCompressionEnableCpuUsage:50 -DynamicCompressionDisableCpuUsage:70 -staticCompressionEnableCpuUsage:50 -staticCompressionDisableCpuUsage:70";
-                Process.Start(psiDyCom);
+                Process.Start(psiDyCom).WaitForExit();
 
             }
             catch
@@ -267,13 +265,13 @@ namespace Ufida.T.BAP.Setup
                 // The /+ syntax appends to the customHeaders collection. If the header already
                 // exists, appcmd reports an error, which is ignored here.
                 psi.Arguments = " set config \"Default Web Site/Melrilin\" -section:system.webServer/httpProtocol /+\"customHeaders.[name='X-Powered-By',value='ASP.NET']\"";
-                Process.Start(psi);
+                Process.Start(psi).WaitForExit();
 
                 // The same ProcessStartInfo is reused with new arguments. This targets a site
                 // named Melrilin, while the call above targets the application under Default Web
                 // Site.
                 psi.Arguments = " set config \"Melrilin/Melrilin\" -section:system.webServer/httpProtocol /+\"customHeaders.[name='X-Powered-By',value='ASP.NET']\"";
-                Process.Start(psi);
+                Process.Start(psi).WaitForExit();
 
                 
             }

@@ -56,7 +56,7 @@ namespace Ufida.T.BAP.Setup
                     // With /e, cacls edits the existing ACL instead of replacing it, and /t
                     // recurses. Neither cacls run is awaited, so they can overlap the
                     // ServerManager work that follows.
-                    myProcess.Arguments = "/C cacls %systemroot%/system32/inetsrv/config /t /e /g users:r";
+                    myProcess.Arguments = "/C cacls %systemroot%/system32/inetsrv/config /t /e /g IIS_IUSRS:r";
                     Process.Start(myProcess);
 
                     ProcessStartInfo myProcess2 = new ProcessStartInfo();

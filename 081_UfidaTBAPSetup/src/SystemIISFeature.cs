@@ -85,6 +85,45 @@ namespace Ufida.T.BAP.Setup
         private static string m_restartFile="\\restart.flag";
         [DllImport("user32.dll", EntryPoint = "ExitWindowsEx")]
         static extern bool ExitWindowsEx(ExitWindows uFlags, ShutdownReason dwReason);
+        [StructLayout(LayoutKind.Sequential, Pack = 1)]
+        private struct TokPriv1Luid
+        {
+            public int Count;
+            public long Luid;
+            public int Attr;
+        }
+        [DllImport("advapi32.dll", SetLastError = true)]
+        static extern bool OpenProcessToken(IntPtr processHandle, int desiredAccess, ref IntPtr tokenHandle);
+        [DllImport("advapi32.dll", SetLastError = true)]
+        static extern bool LookupPrivilegeValue(string systemName, string name, ref long luid);
+        [DllImport("advapi32.dll", SetLastError = true)]
+        static extern bool AdjustTokenPrivileges(IntPtr tokenHandle, bool disableAll, ref TokPriv1Luid newState, int bufferLength, IntPtr previousState, IntPtr returnLength);
+        [DllImport("kernel32.dll")]
+        static extern bool CloseHandle(IntPtr handle);
+
+        private static bool EnableShutdownPrivilege()
+        {
+            IntPtr hToken = IntPtr.Zero;
+            // TOKEN_ADJUST_PRIVILEGES | TOKEN_QUERY
+            if (!OpenProcessToken(Process.GetCurrentProcess().Handle, 0x28, ref hToken))
+                return false;
+            try
+            {
+                TokPriv1Luid tp;
+                tp.Count = 1;
+                tp.Luid = 0;
+                tp.Attr = 2; // SE_PRIVILEGE_ENABLED
+                if (!LookupPrivilegeValue(null, "SeShutdownPrivilege", ref tp.Luid))
+                    return false;
+                if (!AdjustTokenPrivileges(hToken, false, ref tp, 0, IntPtr.Zero, IntPtr.Zero))
+                    return false;
+                return Marshal.GetLastWin32Error() == 0;
+            }
+            finally
+            {
+                CloseHandle(hToken);
+            }
+        }
         /// <summary>
         /// Acts only on OS 6.1 or 6.2. It enables each missing feature with DISM, one at a time and
         /// waiting for each. It then offers a reboot if the flag file exists.
@@ -268,15 +307,21 @@ namespace Ufida.T.BAP.Setup
 
 
                 // The flag can also come from an earlier run. It is deleted only when the user
-                // clicks OK, so Cancel keeps the prompt for the next run.
+                // clicks OK and the reboot starts, so Cancel or a failed reboot keeps the prompt for the next run.
                 if(System.IO.File.Exists(m_restartFile))
                 {
                     //restart os if required
                     if (System.Windows.Forms.MessageBox.Show("Should restart computer", "Confirm Message", System.Windows.Forms.MessageBoxButtons.OKCancel) == System.Windows.Forms.DialogResult.OK)
                     {
-                        System.IO.File.Delete(m_restartFile);
                         // Force closes applications without asking them to save.
-                        SystemIISFeature.ExitWindowsEx(ExitWindows.Reboot | ExitWindows.Force, ShutdownReason.MajorOther);
+                        if (EnableShutdownPrivilege() && SystemIISFeature.ExitWindowsEx(ExitWindows.Reboot | ExitWindows.Force, ShutdownReason.MajorOther))
+                        {
+                            System.IO.File.Delete(m_restartFile);
+                        }
+                        else
+                        {
+                            System.Windows.Forms.MessageBox.Show("Restart failed, please restart computer manually", "Confirm Message");
+                        }
                     }
                 }
             }

@@ -672,9 +672,11 @@ namespace Ufida.T.AA.DR.LANVAVIA
         {
             if (datetimeList.Count > 1)
             {
-                DateTime currentDate1 = datetimeList[0][0];
-                DateTime currentDate2 = datetimeList[0][1];
-                for (int i = 1; i < datetimeList.Count; i++)
+                for (int j = 0; j < datetimeList.Count - 1; j++)
+                {
+                DateTime currentDate1 = datetimeList[j][0];
+                DateTime currentDate2 = datetimeList[j][1];
+                for (int i = j + 1; i < datetimeList.Count; i++)
                 {
                     DateTime chackDate1 = datetimeList[i][0];
                     DateTime chackDate2 = datetimeList[i][1];
@@ -712,6 +714,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
                             dic[error] = 1;
                         }
                     }
+                }
                 }
             }
             return dic;

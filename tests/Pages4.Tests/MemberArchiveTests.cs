@@ -37,6 +37,13 @@ namespace Pages4.Tests
 
             Assert.Equal("{\"Disposable\":1}", browser.Text(Edit, rule.Replace("AMOUNT", "100"), "StorageCheck"));
             Assert.Equal("{}", browser.Text(Edit, rule.Replace("AMOUNT", "200"), "StorageCheck"));
+
+            // three new rules of one amount: the second and third overlap, the first crosses neither
+            System.Func<string, string, string> newRule = (from, to) => "{\"ID\":\"r" + from + "\",\"Status\":0,\"FullAmount\":300,\"EffectiveDate\":\"2026-" + from
+                + "T00:00:00\",\"ExpirationDate\":\"2026-" + to + "T00:00:00\",\"StorageType\":{\"Id\":\"9B68B274-2010-43B9-BFE9-13CD5527ED8A\"}}";
+            string rules = "{\"dto\":{\"ID\":\"5e000000-0000-0000-0000-000000000824\",\"StorageRuleDetails\":["
+                + newRule("01-01", "01-31") + "," + newRule("03-01", "05-31") + "," + newRule("04-01", "06-30") + "]}}";
+            Assert.Equal("{\"Disposable\":2}", browser.Text(Edit, rules, "StorageCheck"));
         }
 
         /// <summary>The list's Search and Export run its own search condition: none of the members for a user who is not an

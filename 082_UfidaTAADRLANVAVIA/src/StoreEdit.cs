@@ -114,7 +114,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
             VoucherInfo.FindLabelControl("Warehouse").RefWhere += " and hasPosition = 0 ";   //虚拟财务仓
 
             // The store type drop-down offers only the codes 01 and 02.
-            VoucherInfo.FindLabelControl("StoreType").DropDownWhere += "  Code in ('01','02') ";
+            VoucherInfo.FindLabelControl("StoreType").DropDownWhere += " and Code in ('01','02') ";
             
         }
 

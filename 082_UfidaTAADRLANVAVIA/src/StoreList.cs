@@ -142,7 +142,7 @@ namespace Ufida.T.AA.DR.LANVAVIA
                 });
                 whereOql = Regex.Replace(whereOql, @"\(StoreDTO.SettleStyleDetails.BankAccount.Currency.ExchangeRate like '%([^%]*)%' ESCAPE '/'\)", delegate(Match match)
                 {
-                    return string.Format("(StoreDTO.ShiftDetails.idStoreDTO in (select distinct idStoreDTO from AA_DR_Store_Shift where StoreDTO.SettleStyleDetails.BankAccount.Currency.ExchangeRate like '%{0}%' ESCAPE '/'))", match.Groups[1].Value);
+                    return string.Format("(StoreDTO.SettleStyleDetails.idStoreDTO in (select distinct idStoreDTO from AA_DR_Store_SettleStyle where StoreDTO.SettleStyleDetails.BankAccount.Currency.ExchangeRate like '%{0}%' ESCAPE '/'))", match.Groups[1].Value);
                 });
                 GetSettleStyleSql(ref whereOql);
                 whereOql = Regex.Replace(whereOql, @"\(StoreDTO.ShiftDetails.([\w]+) like '%([^%]*)%' ESCAPE '/'\)", delegate(Match match)

@@ -26,6 +26,7 @@ namespace Ufida.T.EAP.Package.BE
         /// cleared, so reloading adds duplicate entries.
         /// </summary>
         private static List<LightAppDTO> dtoList=new List<LightAppDTO>();
+        private static readonly object dtoListLock = new object();
         private static string dataSource = string.Empty;
         private INetJoinChannel channelSrv = Aop.ServiceFactory.getService<INetJoinChannel>();
        
@@ -43,6 +44,8 @@ namespace Ufida.T.EAP.Package.BE
 
         public LightAppDTO GetLightAppUrl(int lightAppVersionNo, string melrilinServerVersionNo,string productVersion)
         {
+            lock (dtoListLock)
+            {
             // An empty cache triggers the first load; note that rows are loaded for whichever
             // product version the first caller passes.
             if (dtoList.Count < 1)
@@ -60,6 +63,7 @@ namespace Ufida.T.EAP.Package.BE
                 lightAppDto = GetLatestApp(lightAppVersionNo, melrilinServerVersionNo);
             }
             return lightAppDto;
+            }
 
         }
 

@@ -9,7 +9,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
     {
         public System.Web.IHttpHandler GetHandler(System.Web.HttpContext context, string requestType, string url, string pathTranslated)
         {
-            if (context.Request.Url.ToString().ToLower().IndexOf("host") > 0)
+            if (context.Request.Url.PathAndQuery.ToLower().IndexOf("host") > 0)
             {
                 return new HostRegistHandle();
             }

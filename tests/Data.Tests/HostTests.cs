@@ -17,6 +17,8 @@ namespace Data.Tests
                 var register = new Dictionary<string, string> { { "authInfo", TSecurity.EndMD5("HOST_REGISTER_SECRET_PLACEHOLDER") }, { "tplusserver", org } };
                 Assert.Equal("true", Http.Send("/TPCloud/host", register));
                 Assert.Equal("http://127.0.0.1:8081", Http.Send("/TPCloud/serverurl", LightAppTests.Auth(org)));
+                // a site reached by a host name holding the word host still answers the other addresses
+                Assert.Equal("http://127.0.0.1:8081", Http.Send("/TPCloud/serverurl", LightAppTests.Auth(org), null, "localhost"));
 
                 // a wrong key: the registration is ignored, and the URL asked with a forged token is refused
                 LightAppTests.Sql("update aa_project set host=null where code=@p0", org);

@@ -15,6 +15,7 @@ namespace Data.Tests
         private readonly string verb;
         private readonly byte[] body;
         private readonly Dictionary<string, string> headers;
+        private readonly string server;
 
         static Http()
         {
@@ -23,15 +24,16 @@ namespace Data.Tests
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
         }
 
-        private Http(string path, string verb, string body, Dictionary<string, string> headers, TextWriter output)
+        private Http(string path, string verb, string body, Dictionary<string, string> headers, TextWriter output, string server)
             : base("/", Path.GetTempPath(), path.TrimStart('/'), "", output)
         {
+            this.server = server;
             this.verb = verb;
             this.body = Encoding.UTF8.GetBytes(body ?? "");
             this.headers = headers;
         }
 
-        public static string Send(string path, Dictionary<string, string> headers, string formBody = null)
+        public static string Send(string path, Dictionary<string, string> headers, string formBody = null, string server = "127.0.0.1")
         {
             var output = new StringWriter();
             headers = new Dictionary<string, string>(headers);
@@ -40,7 +42,7 @@ namespace Data.Tests
                 headers["Content-Type"] = "application/x-www-form-urlencoded";
                 headers["Content-Length"] = Encoding.UTF8.GetByteCount(formBody).ToString();
             }
-            var request = new Http(path, formBody == null ? "GET" : "POST", formBody, headers, output);
+            var request = new Http(path, formBody == null ? "GET" : "POST", formBody, headers, output, server);
             var context = new HttpContext(request);
             IHttpHandler handler = new HttpHandleFactory().GetHandler(context, request.verb, context.Request.RawUrl, null);
             HttpContext.Current = context;
@@ -58,7 +60,7 @@ namespace Data.Tests
 
         public override string GetHttpVerbName() { return verb; }
         public override string MapPath(string virtualPath) { return Path.Combine(Path.GetTempPath(), virtualPath.TrimStart('/')); }
-        public override string GetServerName() { return "127.0.0.1"; }
+        public override string GetServerName() { return server; }
         public override byte[] GetPreloadedEntityBody() { return body; }
         public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 

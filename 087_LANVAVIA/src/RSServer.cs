@@ -23,12 +23,26 @@ public static class RSServer
         string jsRSURL = null;
         if (HttpContext.Current.Request.QueryString["JSRSURL"] != null)
             jsRSURL = HttpContext.Current.Server.UrlDecode(HttpContext.Current.Request.QueryString["JSRSURL"] ?? "");
+        if (!IsAllowedServer(rsUrl))
+            rsUrl = null;
+        if (!IsAllowedServer(jsRSURL))
+            jsRSURL = null;
         if (jsRSURL == null)
             jsRSURL = rsUrl;
 
         string ajaxJSRSURL = null;
         ajaxJSRSURL = jsRSURL;
         InitResourceServer(rsUrl, jsRSURL, ajaxJSRSURL);
+    }
+
+    private static bool IsAllowedServer(string url)
+    {
+        if (url == null)
+            return true;
+        if (url.StartsWith("/") && !url.StartsWith("//") && !url.StartsWith("/\\"))
+            return true;
+        string configured = GetRSURL();
+        return configured.Length != 0 && string.Equals(url, configured, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -124,7 +138,8 @@ public static class RSServer
                 }
                 else
                     rootPath = (HttpContext.Current.Request.ApplicationPath + "/");
-                _rootPath = rootPath;
+                if (page != null)
+                    _rootPath = rootPath;
             }
             return rootPath;
         }

@@ -58,7 +58,7 @@ namespace Ufida.T.EAP.LANVAVIA
                             }
 
                         }
-                        if (columnItem.DataType.ToString() == "System.Guid")
+                        if (columnItem.DataType.ToString() == "System.Guid" && !string.IsNullOrEmpty(value))
                         {
                             dr[columnItem.ColumnName] = new Guid(value);
 
@@ -134,7 +134,7 @@ namespace Ufida.T.EAP.LANVAVIA
                             }
 
                         }
-                        if (columnItem.DataType.ToString() == "System.Guid")
+                        if (columnItem.DataType.ToString() == "System.Guid" && !string.IsNullOrEmpty(value))
                         {
                             dr[columnItem.ColumnName] = new Guid(value);
 
@@ -193,7 +193,7 @@ namespace Ufida.T.EAP.LANVAVIA
                                 value = "false";
                             }
                         }
-                        if (columnItem.DataType.ToString() == "System.Guid")
+                        if (columnItem.DataType.ToString() == "System.Guid" && !string.IsNullOrEmpty(value))
                         {
                             dr[columnItem.ColumnName] = new Guid(value);
 
@@ -241,7 +241,7 @@ namespace Ufida.T.EAP.LANVAVIA
                             string value = null;
                             if (rowItem[columnItem.ColumnName] == null)
                             {
-                                dr[columnItem.ColumnName] = null;
+                                dr[columnItem.ColumnName] = DBNull.Value;
                                 continue;
                             }
                             value = rowItem[columnItem.ColumnName].Value;
@@ -260,7 +260,7 @@ namespace Ufida.T.EAP.LANVAVIA
                                     value = "false";
                                 }
                             }
-                            if (columnItem.DataType.ToString() == "System.Guid")
+                            if (columnItem.DataType.ToString() == "System.Guid" && !string.IsNullOrEmpty(value))
                             {
                                 dr[columnItem.ColumnName] = new Guid(value);
 

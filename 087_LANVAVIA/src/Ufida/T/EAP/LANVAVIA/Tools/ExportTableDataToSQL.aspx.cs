@@ -155,7 +155,7 @@ namespace Ufida.T.EAP.LANVAVIA.Tools
 
 
             TableExportSQLInfo tableVchInfo = tableVoucher;
-            tableVchInfo.Where = " VoucherName='" + (searchPlanID ?? "").Replace("'", "''") + "' ";
+            tableVchInfo.Where = " Name='" + (searchPlanID ?? "").Replace("'", "''") + "' ";
 
             IDTODictService dtoDictService = ServiceFactory.getService<IDTODictService>();
 

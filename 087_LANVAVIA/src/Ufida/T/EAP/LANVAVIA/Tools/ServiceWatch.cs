@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.LANVAVIA.Tools
 		{
 			string jsonGameField = ServiceInvokeHandler.Current.SerializeLogs();
 			//打开文件流
-			File.WriteAllText(file, jsonGameField);
+			File.WriteAllText(Path.Combine(Path.GetTempPath(), Path.GetFileName(file)), jsonGameField);
 			}
 
 		/// <summary>
@@ -54,7 +54,7 @@ namespace Ufida.T.EAP.LANVAVIA.Tools
 		[AjaxPro.AjaxMethod]
 		public static void Open(String file)
 		{
-			string text = File.ReadAllText(file);
+			string text = File.ReadAllText(Path.Combine(Path.GetTempPath(), Path.GetFileName(file)));
 			ServiceInvokeHandler.Current.DeserializeLogsJson(text);
 			}
 

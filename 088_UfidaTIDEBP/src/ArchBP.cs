@@ -218,7 +218,8 @@ namespace Ufida.T.IDE.BP
                         }
                     }
                 }
-                _detailDtoName = masterTable.DtoName;
+                if (masterTable != null)
+                    _detailDtoName = masterTable.DtoName;
             }
 
             if (!string.IsNullOrEmpty(_detailDtoName))
@@ -444,10 +445,10 @@ namespace Ufida.T.IDE.BP
 
         public override void Update()
         {
+            LabelControlInfo oldFieldInfo = _fieldInfo.ChangedProperty.Contains("FieldName") ? new VoucherFieldBP().FindById(_fieldInfo.ID) : null;
             fieldSvc.Update(_fieldInfo);
             if (_fieldInfo.ChangedProperty.Contains("FieldName"))
             {
-                LabelControlInfo oldFieldInfo = new VoucherFieldBP().FindById(_fieldInfo.ID);
                 searchSvc.DeleteSearchItem(_ctx.SearchName, _ctx.ObjDTO, oldFieldInfo.FieldName, false, _ctx.VInfo.Name);
                 searchSvc.InsertVoucherSearchItem(_ctx.SearchName, _ctx.ObjDTO, _fieldInfo.FieldName, false, _ctx.VInfo.Name);
             }
@@ -498,16 +499,16 @@ namespace Ufida.T.IDE.BP
 
         public override void Update()
         {
+            TableColumnInfo oldColumnInfo = _columnInfo.ChangedProperty.Contains("FieldName") ? new VoucherTableColumnBP().FindById(_columnInfo.ID) : null;
             voucherTableColumnSvc.Update(_columnInfo);
             if (_columnInfo.ChangedProperty.Contains("FieldName"))
             {
-                TableColumnInfo oldColumnInfo = new VoucherTableColumnBP().FindById(_columnInfo.ID);
                 searchSvc.DeleteSearchItem(_ctx.SearchName, _ctx.ObjDTO, oldColumnInfo.FieldName, true, _ctx.VInfo.Name);
                 searchSvc.InsertVoucherSearchItem(_ctx.SearchName, _ctx.ObjDTO, _columnInfo.FieldName, true, _ctx.VInfo.Name);
             }
             else
             {
-                searchSvc.UpdateSearchItemTitle(_ctx.SearchName, _ctx.ObjDTO, _columnInfo.DtoProp, true, _columnInfo.Title, _ctx.VInfo.Name);
+                searchSvc.UpdateSearchItemTitle(_ctx.SearchName, _ctx.ObjDTO, _columnInfo.FieldName, true, _columnInfo.Title, _ctx.VInfo.Name);
             }
             columnSetSvc.UpdateColumnSetInfo(_ctx.ColumnSetName, _columnInfo);
         }

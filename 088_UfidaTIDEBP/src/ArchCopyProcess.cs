@@ -57,7 +57,7 @@ namespace Ufida.T.IDE.BP
                 string dtoname = String.IsNullOrEmpty(pc.LeftClassArchDtoName) ? pc.LeftClassEntityCode : pc.LeftClassArchDtoName;
                 // The result is read only for the key "leftTreeDTOPropertyId", the property the
                 // category tree links through; a null result leaves ListRelaField empty.
-                Hashtable hss = ProcessHelper.FindIddtoAndRelField(pc.LeftClassArchDtoName, pc.EntityCode);
+                Hashtable hss = ProcessHelper.FindIddtoAndRelField(dtoname, pc.EntityCode);
                 if (hss != null)
                 {
                     pc.ListRelaField = hss["leftTreeDTOPropertyId"] as string;

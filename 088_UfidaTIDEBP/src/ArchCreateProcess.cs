@@ -400,13 +400,13 @@ namespace Ufida.T.IDE.BP
             toPropertyInfo.Title = aa.Title + "分类";
             toPropertyInfo.Type = FieldType.Obj;
             toPropertyInfo.SupportMutiLanguage = true;
-            // A failure to add the property is swallowed, so the relation below is still created
-            // with the new property ids.
+            // A failure to add the property is passed on, so no relation is created with the new
+            // property ids.
             try
             {
                 ser.createNewDtoProperty(aa, toPropertyInfo, fieldSort);
             }
-            catch { }
+            catch { throw; }
 
             fieldSort++;
             DTOPropertyInfo fromPropertyInfo = new DTOPropertyInfo();
@@ -423,7 +423,7 @@ namespace Ufida.T.IDE.BP
             {
                 ser.createNewDtoProperty(aa, fromPropertyInfo, fieldSort);
             }
-            catch { }
+            catch { throw; }
 
             // The relation joins the new id property (from) and object property to the tree
             // entity's "id" field. If the tree entity has no field named "id", IdToProperty stays

@@ -73,25 +73,25 @@ namespace Ufida.T.IDE.BP
             CopyProcInit(pc);
 
             //拷贝单据模版
-            CopyVch(pc);                
+            rtnFlag &= CopyVch(pc);                
             
             //拷贝列集方案
-            CopyColumnSolution(pc);
+            rtnFlag &= CopyColumnSolution(pc);
             
             //拷贝过滤方案
-            CopySearch(pc);
+            rtnFlag &= CopySearch(pc);
 
             //拷贝引用SM的信息
-            CopyRefSet(pc);
+            rtnFlag &= CopyRefSet(pc);
 
             //拷贝表单方案
-            CopyViewSet(pc);
+            rtnFlag &= CopyViewSet(pc);
             
             //拷贝业务提示
-            CopyBusOperation(pc);
+            rtnFlag &= CopyBusOperation(pc);
 
             //拷贝功能权限
-            CopyAuth(pc);
+            rtnFlag &= CopyAuth(pc);
 
             //拷贝流程结束
             CopyProcEnd(pc);

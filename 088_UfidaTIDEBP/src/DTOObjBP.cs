@@ -192,7 +192,7 @@ namespace Ufida.T.IDE.BP
                         throw new Exception("表字段不允许为空！");
                     }
                 }
-                if (d.Type == "DTO" && d.Type == "DTOCollection")
+                if (d.Type == "DTO" || d.Type == "DTOCollection")
                 {
                     if (d.ToDTO == null)
                     {

@@ -144,6 +144,9 @@ namespace Ufida.T.IDE.BP
             if (dto.IdParent != null && dto.Parent == null)
             {
                 dto.Parent = FindById(dto.IdParent);
+            }
+            if (dto.IdParent != null && dto.Parent != null)
+            {
                 inID = dto.Parent.InID.ToString();
             }
 
@@ -164,8 +167,10 @@ namespace Ufida.T.IDE.BP
 
         public override void Update(DTOPackageDTO dto)
         {
+            DTOPackageDTO oldDto = FindById(dto.ID.ToString());
+            DTOPackageDTO oldParent = (oldDto != null && oldDto.IdParent != null) ? FindById(oldDto.IdParent) : null;
             base.Update(dto);
-
+            Updated(dto, oldParent);
         }
 
         public override void Delete(DTOPackageDTO dto)

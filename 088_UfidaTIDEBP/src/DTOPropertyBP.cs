@@ -182,6 +182,7 @@ namespace Ufida.T.IDE.BP
                 DTOPropertyDTO idPropertyDto = GetPropertyDtoByName(mainDto, "id" + propertyDto.Name);
                 DTODictService dtoDictService = new DTODictService();
                 dtoDictService.deleteRelation(propertyDto);
+                Delete(propertyDto);
                 Delete(idPropertyDto);
                 DeleteTableColumn(mainDto, idPropertyDto);
             }

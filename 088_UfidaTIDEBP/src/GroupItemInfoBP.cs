@@ -293,10 +293,8 @@ namespace Ufida.T.IDE.BP
                             for (int i = 0; i < tb1.Count; i++)
                             {
                                 string pId = tb1.DataTable.Rows[i]["id"].ToString();
-                                // This compares plan IDs with groupId, which is a group item ID,
-                                // so the exclusion only applies when the two values happen to be
-                                // equal.
-                                if (isSelf == false && pId.ToLower() == groupId.ToLower())
+                                // Skips the item's own plan when isSelf is false.
+                                if (isSelf == false && pId.ToLower() == t.DataTable.Rows[0]["PlanId"].ToString().ToLower())
                                     continue;
                                 whereSql.AppendFormat("'{0}',", Quote(pId));
                             }
@@ -310,9 +308,9 @@ namespace Ufida.T.IDE.BP
                             persister.Delete(new GroupItemInfo(), oql);
                         
                     }
+                    //删除矩阵表
+                    DeleteMatrixItem(tb.DataTable.Rows[0]["SearchName"].ToString(),t.DataTable.Rows[0]["ColumnName"].ToString());
                 }
-                //删除矩阵表
-                DeleteMatrixItem(tb.DataTable.Rows[0]["SearchName"].ToString(),t.DataTable.Rows[0]["ColumnName"].ToString());
             }
         }
 	}

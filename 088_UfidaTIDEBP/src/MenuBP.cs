@@ -156,9 +156,8 @@ order by inID ";
                     dto.Grade = dr["Grade"] != null && dr["Grade"] != DBNull.Value ? int.Parse(dr["Grade"].ToString()) : 0;
                     dto.SupMenuID = dr["SupMenuID"] != null && dr["SupMenuID"] != DBNull.Value ? dr["SupMenuID"].ToString() : "";
                     dto.SubID = dr["SubID"] != null && dr["SubID"] != DBNull.Value ? dr["SubID"].ToString() : "";
-                    // Visibility is taken from the Grade column, so only grade-1 rows become
-                    // visible here.
-                    dto.Visibility = dr["Grade"] != null && dr["Grade"] != DBNull.Value ? int.Parse(dr["Grade"].ToString()) == 1 : false;
+                    // Visibility is taken from the Visibility column; a value of 1 means visible.
+                    dto.Visibility = dr["Visibility"] != null && dr["Visibility"] != DBNull.Value ? Convert.ToInt32(dr["Visibility"]) == 1 : false;
                     // The cast requires IsControl to be stored as a bit column; any other type
                     // throws.
                     dto.IsControl = dr["IsControl"] != null && dr["IsControl"] != DBNull.Value ? (bool)dr["IsControl"] : false;

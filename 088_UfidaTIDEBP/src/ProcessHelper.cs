@@ -924,8 +924,9 @@ namespace Ufida.T.IDE.BP
 
             var sql = "select max(OrderIndex) from eap_printcountset";
             // The new print setting is ordered one past the highest existing OrderIndex; for
-            // example, 7 gives 8.
-            var maxIndex = (int)FindValue(sql);
+            // example, 7 gives 8. An empty table gives 0.
+            var maxValue = FindValue(sql);
+            var maxIndex = (maxValue == null || Convert.IsDBNull(maxValue)) ? -1 : (int)maxValue;
             var sqlInsert = "Insert into eap_printcountset(ID,voucherInfoID,isControl,isSystem,description,orderIndex,printOccasion) values('{0}','{1}','{2}','{3}','{4}','{5}','{6}')";
             var sqlTemp = string.Format(sqlInsert, ObjectID.NewObjectID().ToString(), EscapeSqlValue(voucherID), 0, 0, EscapeSqlValue(voucherTitle), maxIndex + 1, "FA661C3A-34C8-4596-978C-1E9F3678D2A9");
             ExecuteSql(sqlTemp);

@@ -37,6 +37,7 @@ namespace Ufida.T.IDE.BP {
             oql.SelectOql = "id";
             oql.WhereOql = "name='" + EscapeQuotes(rsTable.DataTable.Rows[0]["name"].ToString()) + "' and isPublic=1 and isDefault=1";
             UFTable sysSolutionTable = persiter.SearchTable(new ReportSolution(), oql);
+            if (sysSolutionTable.DataTable.Rows.Count == 0) return;
             string sysSoluton = sysSolutionTable.DataTable.Rows[0]["id"].ToString();
             if (!sysSoluton.Equals(col.Ideap_reportsolution.ToString(), System.StringComparison.OrdinalIgnoreCase)) {
                 ReportTableCol sameCol = (ReportTableCol)col.Clone();
@@ -56,11 +57,14 @@ namespace Ufida.T.IDE.BP {
             oql.SelectOql = "id";
             oql.WhereOql = "name='" + EscapeQuotes(rsTable.DataTable.Rows[0]["name"].ToString()) + "' and isPublic=1 and isDefault=1";
             UFTable sysSolutionTable = persiter.SearchTable(new ReportSolution(), oql);
+            if (sysSolutionTable.DataTable.Rows.Count == 0) return;
             string sysSoluton = sysSolutionTable.DataTable.Rows[0]["id"].ToString();
             if (!sysSoluton.Equals(col.Ideap_reportsolution.ToString(), System.StringComparison.OrdinalIgnoreCase)) {
                 OqlCommand queryOql = new OqlCommand();
                 queryOql.WhereOql = string.Format("ideap_reportsolution='{0}' and fieldName='{1}'", EscapeQuotes(sysSoluton), EscapeQuotes(col.FieldName));
-                persiter.Delete((ReportTableCol)persiter.Search(new ReportTableCol(), queryOql)[0]);
+                var sysCols = persiter.Search(new ReportTableCol(), queryOql);
+                if (sysCols.Count > 0)
+                    persiter.Delete((ReportTableCol)sysCols[0]);
             }
         }
 

@@ -115,5 +115,14 @@ public class ReportCardTests
         group.PlanID = "P1" + run;
         Post(new GroupItemInfoEditController(), "Save", new { dto = group });
         Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_searchplanitemgroupinfo_ext", "planid='P2" + run + "' and columnname='Amount" + run + "'"));
+
+        // A solution that is not its report's public default one takes a column too.
+        session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        session.addParamenter("id", solution.ID.ToString());
+        session.executeNonQuery("update eap_reportsolution set isdefault=0 where id=@id");
+        col.FieldName = "SaleQuotation.name";
+        col.Title = "名称";
+        Post(new ReportTableColEditController(), "Save", new { dto = col });
+        Assert.Equal(2, ((ReportSolution)Post(new ReportSolutionEditController(), "Load", new { ID = solution.ID }).Data).TableCols.Count);
     }
 }

@@ -379,9 +379,9 @@ namespace Ufida.T.IDE.BP
             SearchInfoAA aa = base.Be.GetSearchinfoByName(searchname);
             aa.Code = searchname;
             aa.Title = searchname;
-            // The scheme and its changed items and controls are marked Unchanged before
+            // The scheme and its changed items and controls are marked Modified before
             // base.Update is called.
-            aa.Status = DTOStatus.Unchanged;
+            aa.Status = DTOStatus.Modified;
             IList<SearchItemAA> searchItemAAs = aa.SearchItemAAs;
             IList<SearchItemCtrlInfoAA> searchctrl = aa.SearchItemCtrlInfoAAs;
             string tablename = itemservice.GetVoucherDetailDto(NewMainDTO.Name, newVchName);
@@ -396,18 +396,18 @@ namespace Ufida.T.IDE.BP
             {
                 if (searchItemAAs[i].FieldName.IndexOf(oldtablename + ".") > -1)
                 {
-                    // FieldName is replaced first. Name and ColumnName are then derived from the
-                    // FieldName that has already been updated, so all three end up with the same
-                    // text.
+                    // FieldName is replaced first. Name is then derived from the FieldName that
+                    // has already been updated, so both end up with the same text. ColumnName is
+                    // renamed from its own value.
                     searchItemAAs[i].FieldName = searchItemAAs[i].FieldName.Replace(oldtablename, tablename);
                     searchItemAAs[i].Name = searchItemAAs[i].FieldName.Replace(oldtablename, tablename);
-                    searchItemAAs[i].ColumnName =searchItemAAs[i].FieldName.Replace(oldtablename, tablename);
+                    searchItemAAs[i].ColumnName =Convert.ToString(searchItemAAs[i].ColumnName).Replace(oldtablename, tablename);
                 }
                 if (searchItemAAs[i].FieldName.IndexOf(olddetailsearchstr + ".") > -1)
                 {
                     searchItemAAs[i].FieldName = searchItemAAs[i].FieldName.Replace(olddetailsearchstr, detailsearchstr);
                     searchItemAAs[i].Name = searchItemAAs[i].FieldName.Replace(olddetailsearchstr, detailsearchstr);
-                    searchItemAAs[i].ColumnName = searchItemAAs[i].FieldName.Replace(olddetailsearchstr, detailsearchstr);
+                    searchItemAAs[i].ColumnName = Convert.ToString(searchItemAAs[i].ColumnName).Replace(olddetailsearchstr.Replace(".", "_"), detailsearchstr.Replace(".", "_"));
                 }
                 // The longest prefix, detail plus table, is tried first. The shorter detail-only
                 // prefix and the main-DTO prefix apply only when the longer one is absent, so a
@@ -425,15 +425,14 @@ namespace Ufida.T.IDE.BP
                     searchItemAAs[i].DTOProp = searchItemAAs[i].DTOProp.Replace(OldMainDTO.Name ,  NewMainDTO.Name);
                 }
 
-                // RefDtoProp is rebuilt from DTOProp, which has already been rewritten above, and
-                // is not built from its own old value.
+                // RefDtoProp is rewritten from its own old value, independently of DTOProp.
                 if (searchItemAAs[i].RefDtoProp.IndexOf(olddetailsearchstr + "." + OldMainDTO.Name + ".") > -1)
                 {
-                    searchItemAAs[i].RefDtoProp = searchItemAAs[i].DTOProp.Replace(olddetailsearchstr + "." + OldMainDTO.Name, detailsearchstr + "." + NewMainDTO.Name);
+                    searchItemAAs[i].RefDtoProp = searchItemAAs[i].RefDtoProp.Replace(olddetailsearchstr + "." + OldMainDTO.Name, detailsearchstr + "." + NewMainDTO.Name);
                 }
                 else if (searchItemAAs[i].RefDtoProp.IndexOf(olddetailsearchstr + "." + oldtablename + ".") > -1)
                 {
-                    searchItemAAs[i].RefDtoProp = searchItemAAs[i].DTOProp.Replace(olddetailsearchstr + "." + oldtablename, detailsearchstr + "." + tablename);
+                    searchItemAAs[i].RefDtoProp = searchItemAAs[i].RefDtoProp.Replace(olddetailsearchstr + "." + oldtablename, detailsearchstr + "." + tablename);
                 }
                 // The control settings are copied onto the item before the control row's own
                 // DtoName is rewritten. The comparison with the old name inside the copy therefore
@@ -442,9 +441,9 @@ namespace Ufida.T.IDE.BP
                 if (aa.SearchItemCtrlInfoAAs[i].DtoName == OldMainDTO.Name)
                 {
                     UpdateSearchItemCtrl(aa.SearchItemCtrlInfoAAs[i], NewMainDTO.Name, OldMainDTO.Name);
-                    aa.SearchItemCtrlInfoAAs[i].Status = DTOStatus.Unchanged;
+                    aa.SearchItemCtrlInfoAAs[i].Status = DTOStatus.Modified;
                 }
-                searchItemAAs[i].Status = DTOStatus.Unchanged;
+                searchItemAAs[i].Status = DTOStatus.Modified;
             }
 
             base.Update(aa);
@@ -497,9 +496,9 @@ namespace Ufida.T.IDE.BP
             item.PropTitleCanChange = itemctrl.PropTitleCanChange;
             item.ControlType = itemctrl.ControlType;
             item.EnumName = itemctrl.EnumName;
-            // This assignment runs after the branch above, so RefDataSource always ends up as the
-            // control's original value, even when the branch renamed it.
-            item.RefDataSource = itemctrl.RefDataSource;
+            // This assignment runs after the branch above and applies the same renaming, so
+            // RefDataSource follows the control's DTO name.
+            item.RefDataSource = itemctrl.DtoName == olddtoname ? itemctrl.RefDataSource.Replace(olddtoname, newdtoname) : itemctrl.RefDataSource;
             item.DropDownPanelID = itemctrl.DropDownPanelID;
             item.MaxLength = itemctrl.MaxLength;
             item.SelectButtonItems = itemctrl.SelectButtonItems;
@@ -819,7 +818,8 @@ namespace Ufida.T.IDE.BP
                             {
                                 ndto = GetDtoByID(relation.IdToDTO.ToString());
                             }
-                            CreateVoucherSearchItem(_search, ndto, dto.Name);
+                            if (ndto != null)
+                                CreateVoucherSearchItem(_search, ndto, dto.Name);
                         }
                         continue;
                     case "String":
@@ -1079,7 +1079,8 @@ namespace Ufida.T.IDE.BP
                             {
                                 ndto = GetDtoByID(relation.IdToDTO.ToString());
                             }
-                            CreateReportSearchItem(_search, ndto, dto.Name);
+                            if (ndto != null)
+                                CreateReportSearchItem(_search, ndto, dto.Name);
                         }
                         continue;
                     case "String":
@@ -1323,6 +1324,18 @@ namespace Ufida.T.IDE.BP
 
                         break;
                     case "DTO":
+                        if (dto.DTOPropertyDTOs[i].ToDTO == null)
+                        {
+                            DTORelationDTO relation = GetRelationByIdProperty(dto.DTOPropertyDTOs[i].ID.ToString());
+                            if (relation != null)
+                            {
+                                dto.DTOPropertyDTOs[i].ToDTO = GetDtoByID(relation.IdToDTO.ToString());
+                            }
+                            else
+                            {
+                                continue;
+                            }
+                        }
                         searchctrl.ControlType = "MultiRefTextBox";
                         if (searchinfo.SearchType == SearchType.FiledCondition && !IsDetail)
                         {

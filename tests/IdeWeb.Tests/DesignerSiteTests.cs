@@ -85,6 +85,9 @@ public class DesignerSiteTests
         JToken copy = JToken.Parse(System.Text.RegularExpressions.Regex.Match(card, "var BAPView=(.*);</script>").Groups[1].Value)["Data"]["Dto"];
         Assert.Contains(copy["LabelControls"], l => (string)l["FieldName"] == "Makerid");
         Assert.Contains(copy["Tables"].Single(t => !((string)t["Name"]).EndsWith("_Sum"))["Columns"], c => (string)c["FieldName"] == "Code");
+        // The copy's query scheme names its items after the copy's entities, the column name with underscores.
+        Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_searchitem_ext", "fieldname='IdeVL" + run + "DetailDTO.IdeVL" + run
+            + ".voucherdate' and columnname='IdeVL" + run + "DetailDTO_IdeVL" + run + "_voucherdate' and searchid in (select id from eap_searchinfo_ext where name='VL" + run + "')"));
     }
 
     [Fact]

@@ -75,7 +75,7 @@ public class SearchPlanInfoBP : BusinessEntityBpBase<SearchPlanInfoBE, SearchPla
                     break;
                 default:
                   dto.LayoutStyle = 1;
-                  dto.LayoutStylename = "垂直布局";
+                  dto.LayoutStylename = "水平布局";
                     break;
             }
             foreach (SearchPlanItemAA i in dto.PlanItemAAs)
@@ -120,7 +120,7 @@ public class SearchPlanInfoBP : BusinessEntityBpBase<SearchPlanInfoBE, SearchPla
 					break;
 				default:
 					dto.LayoutStyle = 1;
-					dto.LayoutStylename = "垂直布局";
+					dto.LayoutStylename = "水平布局";
 					break;
 			}
 			foreach (SearchPlanItemAA i in dto.PlanItemAAs)

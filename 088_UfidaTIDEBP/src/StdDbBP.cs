@@ -842,7 +842,7 @@ namespace Ufida.T.IDE.BP
                                 || stdtable.DataTable.Columns[j].DataType.Name == "String"
                                 || stdtable.DataTable.Columns[j].DataType.Name == "DateTime")
                             {
-                                cursyscolvalues = cursyscolvalues + "'" + stdtable.DataTable.Rows[i][j] + "',";
+                                cursyscolvalues = cursyscolvalues + "'" + stdtable.DataTable.Rows[i][j].ToString().Replace("'", "''") + "',";
                             }
                             else
                             {
@@ -1026,7 +1026,7 @@ namespace Ufida.T.IDE.BP
                         }
                         else
                         {
-                            return TableIds;
+                            continue;
                         }
                         strIdsGrandson = strIdsGrandson.Substring(0, strIdsGrandson.Length - 1);
                         strIdsGrandson = " in (" + strIdsGrandson + ")";
@@ -1170,7 +1170,7 @@ namespace Ufida.T.IDE.BP
                                 || stdtable.DataTable.Columns[j].DataType.Name == "String"
                                 || stdtable.DataTable.Columns[j].DataType.Name == "DateTime")
                             {
-                                colvalues = colvalues + "'" + stdtable.DataTable.Rows[i][j] + "',";
+                                colvalues = colvalues + "'" + stdtable.DataTable.Rows[i][j].ToString().Replace("'", "''") + "',";
                             }
                             else
                             {

@@ -187,7 +187,7 @@ namespace Ufida.T.EAP.Dal
                     // a default. This query finds all of them for the column so they can be
                     // dropped first. It uses the legacy sysconstraints, syscolumns and sysobjects
                     // views.
-                    string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' ";
+                    string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid and a.id=b.id   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' ";
                     UFDataTable ufdt = session.search(sql_default);
                     if (ufdt != null && ufdt.Count > 0)
                     {
@@ -261,7 +261,7 @@ namespace Ufida.T.EAP.Dal
                        //先删除缺省值
                         bool is_has_default = false;
                         //删除字段的defalut约束
-                        string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' ";
+                        string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid and a.id=b.id   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' ";
                         UFDataTable ufdt = session.search(sql_default);
                         if (ufdt != null && ufdt.Count > 0)
                         { 

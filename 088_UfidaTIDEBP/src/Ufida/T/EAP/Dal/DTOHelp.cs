@@ -317,7 +317,7 @@ namespace Ufida.T.EAP.Dal
                 }
                 else
                 {
-                    return " default " + defaultValue;
+                    return dpi.Type.ToLower() == "String".ToLower() ? " default '" + defaultValue + "'" : " default " + defaultValue;
                 }
             }
             else
@@ -328,7 +328,7 @@ namespace Ufida.T.EAP.Dal
                 }
                 else
                 {
-                    return " default " + defaultValue;
+                    return dpi.Type.ToLower() == "String".ToLower() ? " default '" + defaultValue + "'" : " default " + defaultValue;
                 }
             }
             return "";
@@ -339,7 +339,7 @@ namespace Ufida.T.EAP.Dal
             string str = "";
             if (isAccess)
             {
-                str = "alter table [" + di.TableName + "] alter column " + getUpdatedTableColumnDefaultValueString(dpi,isAccess);
+                str = "alter table [" + di.TableName + "] alter column [" + dpi.FieldName + "] " + getUpdatedTableColumnDefaultValueString(dpi,isAccess);
                 return str;
             }
             else
@@ -352,7 +352,7 @@ namespace Ufida.T.EAP.Dal
         public static string getUpdateTableColumnStringBy(DTOObjDTO di, DTOPropertyDTO dpi, bool isAccess)
         {
             string str = "alter table [" + di.TableName + "] alter column [" + dpi.FieldName + "] " + getUpdateTableColumnString(dpi,isAccess);
-            if (isAccess)
+            if (isAccess && getUpdateTableColumnString(dpi, isAccess).IndexOf(" default ") < 0)
             {
                 str += getDefaultString(dpi);
             }

@@ -212,8 +212,8 @@ namespace Ufida.T.IDE.BP
             
             //<<-----------------------------------复制态明细dto元数据处理
             DTOObjDTO newVchDetailDto = null;
-            // If no detail DTO with that name exists, newVchDetailDto stays null, and line 215
-            // then throws.
+            // If no detail DTO with that name exists, newVchDetailDto stays null, and the new
+            // master-to-detail relation name is left empty.
             IList list = objService.FindList("", "name='" + newVchDetailDtoName + "'");
             if (list.Count > 0)
             {
@@ -226,8 +226,8 @@ namespace Ufida.T.IDE.BP
             DTOInfo baseDto = dtoDictService.getDtoByName(originalVchDetailDtoName);
             //<<-----------------------------------原单据的相关链接信息处理
             //Link_Master_DetailName字段代表的是 分录到表头的属性名
-            string originalDtoLinkDetailPropName = ProcessHelper.GetRelationPropName(oldVch.DtoName, baseDto.Id);
-            string newDtoLinkDetailPropName = ProcessHelper.GetRelationPropName(newVchDto.Name, newVchDetailDto.ID.ToString());
+            string originalDtoLinkDetailPropName = baseDto == null ? string.Empty : ProcessHelper.GetRelationPropName(oldVch.DtoName, baseDto.Id);
+            string newDtoLinkDetailPropName = newVchDetailDto == null ? string.Empty : ProcessHelper.GetRelationPropName(newVchDto.Name, newVchDetailDto.ID.ToString());
 
             //增加一个动态属性，存储的是所引用的前台TDetail上下文
             newVchDto.SetDynamicFieldValue("oldVchDetailDtoName", originalVchDetailDtoName);

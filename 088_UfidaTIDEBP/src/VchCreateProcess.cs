@@ -391,6 +391,7 @@ namespace Ufida.T.IDE.BP
                     // entities exist.
                     relationProperty = ((DTO)propertyDtoSecond).Clone() as DTOPropertyDTO;
                     newObjdtoSecond.DTOPropertyDTOs.RemoveAt(i);
+                    i--;
                     num++;
                 }
                 else if (string.Compare(((DTO)propertyDtoSecond).Name, "idIDESingleDetailVchTpt", true) == 0)
@@ -471,7 +472,7 @@ namespace Ufida.T.IDE.BP
                 "140C8473-6E0E-4B46-AF9B-4FE0D2FDB348",
                 "1CF686D5-6EFD-4B20-A4A2-CBB2D85F866E" };
             // The first-detail entity is needed by the last three association types. Those three
-            // cases dereference it directly.
+            // cases leave the field empty when it is missing.
             DTOObjDTO dtoobj = pc.Dtoobjdto.GetDynamicFieldValue("firstdetaildto") as DTOObjDTO;
             foreach (string t in typelist)
             {
@@ -523,7 +524,7 @@ namespace Ufida.T.IDE.BP
                                     break;
                                 }
                             }
-                            if (string.IsNullOrEmpty(relationName))
+                            if (string.IsNullOrEmpty(relationName) && dtoobj != null)
                             {
                                 relationName = ProcessHelper.GetRelationPropName(pc.Dtoobjdto.Name, dtoobj.ID.ToString());
                             }
@@ -534,13 +535,13 @@ namespace Ufida.T.IDE.BP
                     #endregion
                     case "140C8473-6E0E-4B46-AF9B-4FE0D2FDB348":
                         {
-                            string strProName = ProcessHelper.GetRelationPropName(dtoobj.Name, pc.Dtoobjdto.ID.ToString());
+                            string strProName = dtoobj == null ? null : ProcessHelper.GetRelationPropName(dtoobj.Name, pc.Dtoobjdto.ID.ToString());
                             messageassociateInfo.AssociateField = strProName;
                             messageassociateInfo.AssociateSelectField = messageassociateInfo.AssociateField;
                         }
                         break;
                     case "1CF686D5-6EFD-4B20-A4A2-CBB2D85F866E":
-                        messageassociateInfo.AssociateField = dtoobj.Name;
+                        messageassociateInfo.AssociateField = dtoobj == null ? null : dtoobj.Name;
                         messageassociateInfo.AssociateSelectField = messageassociateInfo.AssociateField;
                         break;
                 }

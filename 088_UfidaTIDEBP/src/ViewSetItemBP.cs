@@ -29,7 +29,9 @@ namespace Ufida.T.IDE.BP
         /// whitespace, commas, brackets, dots and asterisks may appear; quotes, semicolons,
         /// parentheses and hyphens all fail the match.
         /// </summary>
-        private static readonly Regex SelectedFieldsPattern = new Regex(@"^[\w\s,\[\]\.\*]+$");
+        private static readonly Regex SelectedFieldsPattern = new Regex(
+            @"^\s*[\w\[\]\.\*]+(?:\s+(?:as\s+)?[\w\[\]]+)?(?:\s*,\s*[\w\[\]\.\*]+(?:\s+(?:as\s+)?[\w\[\]]+)?)*\s*$",
+            RegexOptions.IgnoreCase);
 
         public UFTable FindTableByParent(string selectedFields, string parentCode)
         {

@@ -364,9 +364,8 @@ namespace Ufida.T.IDE.BP
                         foreach (var item in tableInfoSum.Columns)
                         {
                             item.ID = ObjectID.NewObjectID();
-                            // Each summary column gets a fresh TableID of its own, not the summary
-                            // grid's ID.
-                            item.TableID = ObjectID.NewObjectID();
+                            // Each summary column points at the summary grid's ID.
+                            item.TableID = tableInfoSum.ID;
                         }
                     }
 

@@ -132,7 +132,7 @@ public partial class CheckCode : System.Web.UI.Page
             sender_last_ac = sender_last_ac.Substring(1, sender_last_ac.IndexOf("]") - 1);
         }
 
-        sender_host = Request.UrlReferrer.Host;
+        sender_host = Request.UrlReferrer != null ? Request.UrlReferrer.Host : string.Empty;
         sender_path = this.Page.TemplateSourceDirectory;
         if (sender_path.StartsWith("/"))
         {

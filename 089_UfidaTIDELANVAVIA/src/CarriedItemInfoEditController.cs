@@ -132,9 +132,9 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 string solutionID = string.Empty;
                 string id = string.Empty;
-                // The parameters are read from the referring page's query string, so a request
-                // without a referrer throws.
-                string url = Request.UrlReferrer.Query;
+                // The parameters are read from the referring page's query string; a request
+                // without a referrer has none.
+                string url = Request.UrlReferrer != null ? Request.UrlReferrer.Query : string.Empty;
                 if (url.IndexOf("ID=") != -1)
                 {
                     // Takes the text after "ID=" up to the next "&". IndexOf is case-sensitive and

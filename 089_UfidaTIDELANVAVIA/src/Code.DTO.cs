@@ -122,7 +122,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         /// <summary>
         /// Registers two generated source files in a project file, adding each only if no existing
-        /// Compile entry already ends with its path. The file is rewritten in place even when
+        /// Compile entry already names the same file. The file is rewritten in place even when
         /// nothing was added.
         /// </summary>
         private static void updateCsprojFile(string projectFile, string file1, string file2, string dependUp)
@@ -183,9 +183,9 @@ namespace Ufida.T.IDE.LANVAVIA
                         // Assumes every Compile element carries an Include attribute; one without
                         // it makes this line throw.
                         string inc = xn.Attributes["Include"].Value;
-                        // Matching is by suffix: an existing Include of "Foo.cs" also counts as a
-                        // match for a new file named "MyFoo.cs", so that file is not added.
-                        if (file1.EndsWith(inc))
+                        // Matching is by whole file name or by path suffix starting at a backslash,
+                        // so an existing Include of "Foo.cs" does not match "MyFoo.cs".
+                        if (file1 == inc || file1.EndsWith("\\" + inc))
                         {
                             f1 = true;
                             break;
@@ -208,7 +208,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     if (xn.Name == "Compile")
                     {
                         string inc = xn.Attributes["Include"].Value;
-                        if (file2.EndsWith(inc))
+                        if (file2 == inc || file2.EndsWith("\\" + inc))
                         {
                             f2 = true;
                             break;

@@ -253,6 +253,8 @@ namespace Ufida.T.IDE.LANVAVIA
                         voucherName = viewSetItemDto.ParameterValue;
                         int totalCount = 0;
                         VoucherInfo voucherInfo = (voucherService.FindFirst(ref totalCount,new VoucherInfo(), "Name='" + (voucherName ?? string.Empty).Replace("'", "''") + "'", 0));
+                        if (voucherInfo == null)
+                            return string.Empty;
                         voucherDtoName = voucherInfo.DtoName;
                         // The detail table is the non "_sum" table with the lowest TabIndex. For
                         // example, tables at tab 2 and tab 1 give the tab-1 table.

@@ -188,7 +188,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 return dto.Code + "5";
             try
             {
-                return subStr[0] + (int.Parse(subStr[1]) + 5);
+                return subStr[0] + (int.Parse(subStr[1]) + 5).ToString().PadLeft(subStr[1].Length, '0');
             }
             catch
             {

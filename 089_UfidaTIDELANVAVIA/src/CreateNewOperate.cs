@@ -179,7 +179,7 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 throw new Exception("实体编码不能为空");
             }
-            else
+            else if (!string.IsNullOrEmpty(_context.EntityCode))
             { 
                 if (!_context.EntityCode.EndsWith("dto",StringComparison.CurrentCultureIgnoreCase))
                 {

@@ -131,6 +131,13 @@ namespace Ufida.T.IDE.LANVAVIA
                 dto.RelationType = "关联关系";
                 if (string.IsNullOrEmpty(dto.ToProperty))
                     dto.ToProperty = CurrentService.FindById(dto.GetDynamicFieldValue("idtoproperty")).Name;
+                else
+                {
+                    int count = 0;
+                    DTOPropertyDTO propertyDto = CurrentService.FindFirst(ref count, new DTOPropertyDTO(), "IDDto='" + dto.IdToDTO + "' and Title='" + dto.ToProperty.Replace("'", "''") + "'", 0);
+                    if (propertyDto != null)
+                        dto.ToProperty = propertyDto.Name;
+                }
             }
             else
             {
@@ -147,7 +154,7 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             if (dto.Typeemu.Code == "Enum")
             {
-                if (dto.IdEnum == null || string.IsNullOrEmpty(dto.IdEnum.ToString()))
+                if ((dto.IdEnum == null || string.IsNullOrEmpty(dto.IdEnum.ToString())) && dto.EnumDTO == null)
                     throw new Exception("请设置“可枚举项”得值");
             }
             else if (dto.Typeemu.Code == "DTO")

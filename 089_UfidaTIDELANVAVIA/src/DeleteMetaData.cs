@@ -177,11 +177,11 @@ namespace Ufida.T.IDE.LANVAVIA
                 int count = 0;
                 SearchInfoAA searchDTO = searchService.FindFirst(ref count, new SearchInfoAA(), "Name='" + EscapeSql(searchName) + "'", 0);
                 if (searchDTO == null)
-                    return;
+                    continue;
                 searchService.Delete(searchDTO);
                 System.Collections.IList searchPlanLst = searchPlanService.FindList("*", " searchName='" + EscapeSql(searchName) + "'");
                 if (searchPlanLst == null || searchPlanLst.Count == 0)
-                    return;
+                    continue;
                 foreach (SearchPlanInfoAA spDto in searchPlanLst)
                 {
                     searchPlanService.Delete(spDto);

@@ -344,6 +344,10 @@ namespace Ufida.T.IDE.LANVAVIA
                     return "uint";
                 case DbType.UInt64:
                     return "ulong";
+                case DbType.DateTime2:
+                    return "DateTime";
+                case DbType.DateTimeOffset:
+                    return "DateTimeOffset";
                 default:
                     return "string";
             }

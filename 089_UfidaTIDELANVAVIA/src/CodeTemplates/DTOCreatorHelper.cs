@@ -92,6 +92,10 @@ namespace CodeTemplates
                     return "uint";
                 case System.Data.DbType.UInt64:
                     return "ulong";
+                case System.Data.DbType.DateTime2:
+                    return "DateTime";
+                case System.Data.DbType.DateTimeOffset:
+                    return "DateTimeOffset";
                 default:
                     return "string";
 

@@ -82,9 +82,8 @@ namespace Ufida.T.IDE.LANVAVIA
             string parentID = value.ToString() == "root" ? null : value.ToString();
             UFTable table = service.FindTableByParent("id,Title,isEndNode", parentID);
             IList<TreeNodeInfo> tnodeInfo = new List<TreeNodeInfo>();
-            // Count is read before the null check, so a null table throws here rather than
-            // returning an empty list.
-            int count = table.Count;
+            // A null table yields a count of zero, so an empty list is returned.
+            int count = table == null ? 0 : table.Count;
             if (table != null && count > 0)
             {
                 for (int i = 0; i < count; i++)

@@ -124,8 +124,8 @@ namespace Ufida.T.IDE.LANVAVIA.Report
 
 
             #region 对关系实体 进行批量自动处理
-            // This is null when the field is empty or has no ';'. A single name typed without a
-            // trailing ';' therefore yields null, and the loop would throw.
+            // This is empty when the field is empty. A single name typed without a trailing ';'
+            // yields that one name.
             string[] dtoNames = GetSelMainEntityNames();
             //自动处理 保存全部的关联信息
             foreach (string dtoName in dtoNames)
@@ -146,13 +146,13 @@ namespace Ufida.T.IDE.LANVAVIA.Report
         /// <returns></returns>
         private string[] GetSelMainEntityNames()
         {
-            string[] result = null;
+            string[] result = new string[0];
             object obj = _orgDto.GetDynamicFieldValue("SelMainDto");
             if (obj == null) return result;
             string ret = obj.ToString();
-            // At least one ';' is required. For example, "A;" gives ["A"] and "A;B" gives
+            // Names are separated by ';'. For example, "A" or "A;" gives ["A"] and "A;B" gives
             // ["A","B"].
-            if (string.IsNullOrEmpty(ret) || ret.IndexOf(";")==-1) return result;
+            if (string.IsNullOrEmpty(ret)) return result;
 
             result = ret.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
             return result;

@@ -67,12 +67,23 @@ namespace Ufida.T.IDE.LANVAVIA
             if (data.ContainsKey("NodeValue"))//树型单击
             {
                 string moduleCode = data["NodeValue"].ToString();
-                // On a node click, templates are filtered by the package of their main entity.
-                // This filter differs from AjaxClickEvent, which filters by menu.
-                SearchSql = moduleCode == "root" ? "1=1 " : "ReportTemplate.MainEntity in(select name from eap_DTO where IDPackage ='" + moduleCode.Replace("'", "''") + "')";
+                // On a node click, templates are filtered by the selected menu and its descendants,
+                // as in AjaxClickEvent.
+                SearchSql = moduleCode == "root" ? "1=1 " : GetMenuWhere(moduleCode);
                 SearchSql += OrderSql;
             }
             
+        }
+
+        private string GetMenuWhere(string code)
+        {
+            var menuSer = ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
+            List<MenuInfoDTO> menuList = menuSer.FindListWithAll() as List<MenuInfoDTO>;
+            MenuInfoDTO node = menuList == null ? null : menuList.Find(o => o.ID.ToString().Equals(code, StringComparison.CurrentCultureIgnoreCase));
+            if (node == null)
+                return "(1=2)";
+            string[] ids = menuList.FindAll(o => o.InID.Contains(node.Code + "_") || o.ID.ToString().Equals(node.ID.ToString(), StringComparison.CurrentCultureIgnoreCase)).Select(o => "'" + o.ID.ToString() + "'").ToArray();
+            return string.Format("ReportTemplate.idMenu in ({0})", string.Join(",", ids));
         }
 
         public string AddUrl

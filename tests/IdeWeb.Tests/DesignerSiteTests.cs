@@ -101,6 +101,9 @@ public class DesignerSiteTests
             "select code, name from aa_partner union all select 'W" + run + "', '站点行'", "IdeSiteRpt" + run);
         Assert.Equal("RS" + run, (string)Action("CreateNewEditController", "Save", new { dto })["Data"]["Code"]);
 
+        string menu = (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from eap_menu where code='RS" + run + "'");
+        Assert.Equal("IdeSiteRpt" + run, (string)Action("ReportTemplateListController", "Search", new { NodeValue = menu })["Data"]["DataTable"].Single()["name"]);
+
         string list = browser.Text("BAPView/BaseInfoList.aspx?sysId=IDE&mId=IDE11&pId=baseInfoList");
         Assert.Contains("\"name\":\"IdeSiteRpt" + run + "\",\"title\":\"站点报表" + run + "\"", list);
         Assert.Matches("W" + run + @"\s*</td>\s*<td[^>]*>\s*站点行", browser.Text("BAPView/ReportBasic.aspx?ReportName=IdeSiteRpt" + run));

@@ -101,9 +101,9 @@ namespace Ufida.T.IDE.LANVAVIA
         public Ufida.T.BAP.Web.Base.AjaxAction.ResponseData AjaxClickEvent(Dictionary<string, object> data)
         {
             string nodeValue = data["NodeValue"].ToString();
-            // The root here uses "1=1", so a root click also lists the four built-in categories
-            // that the other paths hide.
-            string whereSql = nodeValue == "root" ? "1=1 " : "SearchInfoAA.SearchType ='" + EscapeSql(nodeValue) + "' and  SearchInfoAA.Name not in('基础档案','选单列表','单据','报表') ";
+            // The root here uses the same exclusion, so a root click hides the four built-in categories
+            // as the other paths do.
+            string whereSql = nodeValue == "root" ? defaultWhere : "SearchInfoAA.SearchType ='" + EscapeSql(nodeValue) + "' and  SearchInfoAA.Name not in('基础档案','选单列表','单据','报表') ";
             whereSql += OrderSql;
             string selectFields = ColumnSetHelp.GetSelectFieldsByColumnSet("SearchInfoAA", "SearchInfoAA", this.BusinessCode); 
             // Page index and size come straight from the request. Convert throws if they are

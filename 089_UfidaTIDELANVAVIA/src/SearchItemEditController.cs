@@ -155,7 +155,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 return;
             ICarriedItemInfo itemservice = ServiceFactory.getService(typeof(ICarriedItemInfo)) as ICarriedItemInfo;
             bool IsCarried = itemservice.GetIsSearchCarriedItem(searchname, fieldname, fieldtitle);
-            if (true != IsCarried)
+            if (true != IsCarried || isDelete)
             {
                 carriedItemInfoService.SetIsSearchCarriedItem(searchname, fieldname, fieldtitle,isDelete);
             }

@@ -60,7 +60,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 { 
                      // Quotes are doubled so a code stays inside the literal; for example, O'B
                      // becomes 'O''B'.
-                     this.SearchSql = nodeCode == "root" ? "1=1 " : "ViewModuleDTO.iDPackage ='" + nodeCode.Replace("'", "''") + "') ";
+                     this.SearchSql = nodeCode == "root" ? "1=1 " : "ViewModuleDTO.iDPackage ='" + nodeCode.Replace("'", "''") + "' ";
                      this.SearchSql += this.OrderSql;
                 }
 

@@ -122,7 +122,14 @@ namespace Ufida.T.IDE.LANVAVIA
 
             String cond = nodeValue == "root" ? " 1=1 " : "VoucherInfo.DtoName in " + condDTO;
             // Column-set ordering comes before the base OrderSql.
-            cond += " order by " + ColumnSetOrderSql + " " + OrderSql;
+            String baseOrder = (OrderSql ?? "").Trim();
+            if (baseOrder.StartsWith("order by", StringComparison.OrdinalIgnoreCase))
+            {
+                baseOrder = baseOrder.Substring("order by".Length).Trim();
+            }
+            String order = String.Join(", ", new[] { ColumnSetOrderSql, baseOrder }.Where(o => !String.IsNullOrEmpty(o)));
+            if (order.Length > 0)
+                cond += " order by " + order;
 
             String fields = ColumnSetHelp.GetSelectFieldsByColumnSet("VoucherInfo", "VoucherDTO", BusinessCode);
 

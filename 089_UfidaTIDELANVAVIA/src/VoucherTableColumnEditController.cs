@@ -34,12 +34,11 @@ namespace Ufida.T.IDE.LANVAVIA
     {
 
         /// <summary>
-        /// voucherName and tableName are static, so every request on every instance shares them.
-        /// Each entry point must call InitCardInfo before reading them, or it will use the names
-        /// left by the last request.
+        /// voucherName and tableName belong to this instance and are not shared between requests.
+        /// Each entry point must call InitCardInfo before reading them, or they will still be null.
         /// </summary>
-        private static string voucherName = null;
-        private static string tableName = null;
+        private string voucherName = null;
+        private string tableName = null;
         private IVoucherFieldService voucherFieldService = ServiceFactory.getService(typeof(IVoucherFieldService)) as IVoucherFieldService;
         private IVoucherTableService voucherTableService = ServiceFactory.getService(typeof(IVoucherTableService)) as IVoucherTableService;
         private IReferService refSetService = ServiceFactory.getService(typeof(IReferService)) as IReferService;
@@ -50,7 +49,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         #region InitController
         /// <summary>
-        /// Reads the source voucher and table names from the query string into the shared static
+        /// Reads the source voucher and table names from the query string into the instance
         /// fields. Create, Update and InitStaticVoucherTemplate rely on this running first.
         /// </summary>
         private void InitCardInfo()
@@ -157,15 +156,15 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public override void Update(TableColumnInfo dto)
         {
-            // RefreshDTO runs before InitCardInfo here, so the summary-table handling reads
-            // tableName and voucherName as left by the previous request.
-            RefreshDTO(dto);
+            // InitCardInfo and the IDs are set before RefreshDTO, so the summary-table handling
+            // reads the names and table of this request.
             InitCardInfo();
             string voucherID = GetVoucherIdByVoucherName(voucherName);
             dto.VoucherID = new Guid(voucherID);
             string tableID = voucherTableService.GetVoucherTableId(voucherID, tableName);
             dto.TableID = new Guid(tableID);
             CheckBeforeUpdate(dto);
+            RefreshDTO(dto);
 
             archService.UpdateVoucherDetailField(voucherID.ToString(), tableID, dto);
         }
@@ -225,8 +224,11 @@ namespace Ufida.T.IDE.LANVAVIA
                 return true;
 
             // The result is never null because GetPropertyFromField returns string.Empty when the
-            // key is absent. The null branch below is only reached through that value.
+            // key is absent. An empty value leaves the summary column as it is.
             object isSum = GetPropertyFromField("DefaultTotal", dto.DynPropertyString);
+
+            if (string.IsNullOrEmpty(Convert.ToString(isSum)))
+                return true;
 
             if (isSum != null)
             {
@@ -375,6 +377,7 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxMethod]
         public bool IsDefaultTotal(string tableColumnName)
         {
+            InitCardInfo();
             return GetTotalColumn(tableColumnName) == null ? false : true;
         }
 

@@ -66,6 +66,14 @@ public class DesignerSiteTests
         Assert.Null(column["error"]);
         Assert.Equal(1, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
             "name='Code' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "' and t.name='FirstDetails_Sum')"));
+
+        // a column whose properties say nothing of a total is saved, and its sum grid is left as it is
+        column = Card("VoucherTableColumnEditController", "SourceVoucherName=VF" + run + "&SourceTableName=FirstDetails",
+            new { Name = "Memo", Title = "备注", FieldName = "Memo", FieldTypeEnu = new { Code = "String", Name = "String" }, ColumnTypeEnu = text,
+                DynPropertyString = "<DynProperty></DynProperty>" });
+        Assert.Null(column["error"]);
+        Assert.Equal(0, Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().getCount("eap_vouchertablecolumn",
+            "name='Memo' and tableid in (select t.id from eap_vouchertable t join eap_voucher v on v.id=t.voucherid where v.name='VF" + run + "' and t.name='FirstDetails_Sum')"));
     }
 
     [Fact]

@@ -50,6 +50,7 @@ namespace Ufida.T.IDE.Voucher
                 {
                     if (objTab.Visible)
                     {
+                        objTempDelId = null;
                         if (objVoucherInfo.Tabs != null && objVoucherInfo.Tabs.Count>0)
                         {
                             // Tab IDs must contain an underscore; the part after the first one is
@@ -66,8 +67,8 @@ namespace Ufida.T.IDE.Voucher
                             }
                         }
 
-                        // objTempDelId is not cleared between tabs, so a tab with no matching name
-                        // gets the identifier of the last tab that matched.
+                        // objTempDelId is cleared for each tab, so a tab with no matching name
+                        // gets no identifier.
                         if (objTempDelId != null)
                         {
                             objTab.Attributes.Add("delid", objTempDelId.ToString());
@@ -84,6 +85,7 @@ namespace Ufida.T.IDE.Voucher
                 {
                     if (objTab.Visible)
                     {
+                        objTempDelId = null;
                         if (objVoucherInfo.Tabs != null && objVoucherInfo.Tabs.Count > 0)
                         {
                             string strTabName = objTab.ID.Split('_')[1];

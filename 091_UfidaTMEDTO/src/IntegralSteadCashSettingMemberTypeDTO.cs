@@ -74,8 +74,8 @@ namespace Ufida.T.ME.DTO {
         }
 
         /// <summary>
-        /// Deep copy. The ids are copied as values, and the related objects are cloned only when
-        /// they are non-null.
+        /// Deep copy. The ids are copied as values, the member type is cloned only when it is
+        /// non-null, and the parent setting is shared.
         /// </summary>
         public override object Clone() {
             var v = new IntegralSteadCashSettingMemberTypeDTO();
@@ -90,9 +90,9 @@ namespace Ufida.T.ME.DTO {
             v.sequenceNumber = this.sequenceNumber;
             v.idintegralSteadCashSettingDTO = this.idintegralSteadCashSettingDTO;
             v.idmemberType = this.idmemberType;
-            // The parent setting object is cloned in full rather than shared.
+            // The parent setting object is shared rather than cloned.
             if (null != this.integralSteadCashSetting) {
-                v.integralSteadCashSetting = (IntegralSteadCashSettingDTO)this.integralSteadCashSetting.Clone();
+                v.integralSteadCashSetting = this.integralSteadCashSetting;
             }
             if (null != this.memberType) {
                 v.memberType = (MemberTypeDTO)this.memberType.Clone();

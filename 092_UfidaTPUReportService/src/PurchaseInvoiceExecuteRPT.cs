@@ -630,6 +630,12 @@ namespace Ufida.T.PU.Report.Service
                 _sql = _sql + " " + strWhereSql;
             }
 
+            string groupSql;
+            if (dict.TryGetValue("groupSql", out groupSql) && !string.IsNullOrEmpty(groupSql))
+            {
+                _sql = _sql + " and " + groupSql;
+            }
+
             //这里是通过searchplan的参数isLaborCost的过滤,需要associate一下getsearchoption和getassociatesql的逻辑
             if (sqlText.SearchPlanInfo.SearchPlanItems["IsLaborCost"] != null)
             {

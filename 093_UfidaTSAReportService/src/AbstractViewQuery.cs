@@ -72,7 +72,7 @@ namespace Ufida.T.SA.Report.Service
             if (whereSql.Contains(">="))
             {                
                 string temp = "'";
-                string[] arr = whereSql.Split(temp.ToCharArray());
+                string[] arr = whereSql.Substring(whereSql.IndexOf(">=")).Split(temp.ToCharArray());
                 if (arr.Length > 1)
                 {
                     beginDate = arr[1];
@@ -148,14 +148,14 @@ namespace Ufida.T.SA.Report.Service
         /// <returns>sql串</returns>
         public string SecondLayerWhereSql(Dictionary<string, object> queryParameters, string voucherTypeCode, out string joinSql, params string[] specialField)
         {
-            string whereSql = queryParameters["whereSql"] as string;
-            if (!string.IsNullOrEmpty(whereSql))
+            string whereSql = queryParameters.ContainsKey("whereSql") ? queryParameters["whereSql"] as string : string.Empty;
+            if (string.IsNullOrEmpty(whereSql))
             {
-                whereSql += "and";
+                whereSql = " 1=1 ";
             }
             if (queryParameters.ContainsKey("begDate") && !string.IsNullOrEmpty(queryParameters["begDate"] as string))
             {
-                whereSql += " VoucherDate>='" + (queryParameters["begDate"] as string).Replace("'", "''") + "' ";
+                whereSql += " and VoucherDate>='" + (queryParameters["begDate"] as string).Replace("'", "''") + "' ";
             }
             if (queryParameters.ContainsKey("endDate") && !string.IsNullOrEmpty(queryParameters["endDate"] as string))
             {

@@ -46,7 +46,7 @@ sum(isnull(RDRecordDetailDTO.Amount,0)) as DispatchAmount";
                         LEFT OUTER JOIN [ST_RDRecord_b] [RDRecordDetailDTO] on [RDRecordDetailDTO].id=[Trace].idRDRecordDetailDTO
                         LEFT OUTER JOIN [ST_RDRecord] [RDRecord] on [RDRecord].id = [RDRecordDetailDTO].idRDRecordDTO
                         LEFT OUTER JOIN [AA_Inventory] [Inventory] on [Inventory].id = [RDRecordDetailDTO].idInventory 
-                        LEFT OUTER JOIN [AA_Unit] [BaseUnit] on [Inventory].idUnit = [BaseUnit].id
+                        LEFT OUTER JOIN [AA_Unit] [BaseUnit] on [RDRecordDetailDTO].idBaseUnit = [BaseUnit].id
                         ";
 
             List<string> whereOqlList = new List<string>();
@@ -68,7 +68,7 @@ sum(isnull(RDRecordDetailDTO.Amount,0)) as DispatchAmount";
                 queryStr += " WHERE " + string.Join(" AND ", whereOqlList.ToArray());
             }
 
-            queryStr += @" GROUP BY SaleOrderDetailDTO.id,Inventory.id,Inventory.Code,Inventory.Name,Inventory.Specification,RDRecordDetailDTO.idBaseUnit,
+            queryStr += @" GROUP BY Inventory.id,Inventory.Code,Inventory.Name,Inventory.Specification,RDRecordDetailDTO.idBaseUnit,BaseUnit.Name,
 RDRecordDetailDTO.freeItem0,RDRecordDetailDTO.freeItem1,RDRecordDetailDTO.freeItem2,RDRecordDetailDTO.freeItem3,RDRecordDetailDTO.freeItem4,
 RDRecordDetailDTO.freeItem5,RDRecordDetailDTO.freeItem6,RDRecordDetailDTO.freeItem7,RDRecordDetailDTO.freeItem8,RDRecordDetailDTO.freeItem9,
 Inventory.priuserdefnvc1,Inventory.priuserdefdecm1,Inventory.priuserdefnvc2,Inventory.priuserdefdecm2,Inventory.priuserdefnvc3,

@@ -108,13 +108,14 @@ namespace Ufida.T.SA.Report.Service
                     }
                     else
                     {
-                        // A negative entry is turned into a positive offset, which moves the start
-                        // date forward past the login date, capped at the same day count.
+                        // A negative entry is capped by its absolute value and keeps its minus sign,
+                        // so it also looks back from the login date.
                         numberdays = Math.Abs(parseNum) + "";
                         if (Math.Abs(parseNum) > totalDays)
                         {
                             numberdays = totalDays + "";
                         }
+                        numberdays = "-" + numberdays;
                     }
                     if (!string.IsNullOrEmpty(numberdays))
                     {
@@ -230,6 +231,7 @@ namespace Ufida.T.SA.Report.Service
             string djlx = orderTableName.Substring(3);
 
             string condition = string.Empty;
+            string havingPrefix = string.Empty;
             //汇总统计条件
             if (searchPlanCollection["Condition"] != null)
             {
@@ -259,9 +261,12 @@ namespace Ufida.T.SA.Report.Service
                     }
 
 
-                    // The HAVING clause is finished by the amount appended below; if no amount is
-                    // given or it does not parse, the comparison has no right-hand side.
-                    strBuilderHaving.Append(" having sum(isnull(detail." + totalColumnName + ",0))" + conditionFilter);
+                    // The HAVING clause is written together with the amount below, and only when an
+                    // amount is given that parses.
+                    if (conditionFilter != "")
+                    {
+                        havingPrefix = " having sum(isnull(detail." + totalColumnName + ",0))" + conditionFilter;
+                    }
                 }
             }
 
@@ -283,7 +288,10 @@ namespace Ufida.T.SA.Report.Service
                     {
                         amount = string.Empty;
                     }
-                    strBuilderHaving.Append(amount + " ");
+                    if (havingPrefix != "" && amount != "")
+                    {
+                        strBuilderHaving.Append(havingPrefix + amount + " ");
+                    }
                 }
             }
 

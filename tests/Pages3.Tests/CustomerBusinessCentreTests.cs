@@ -37,6 +37,38 @@ namespace Pages3.Tests
         }
 
         [Fact]
+        public void CentresLookBackTheDaysEnteredAsANegativeNumberAndCompareOnlyWithAnAmount()
+        {
+            // an audited order of ten days before the login date (2026-03-15); the user's plans of both centres look back 30 days, entered as -30, and pick a
+            // comparison ("not less than") but leave its amount empty
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string plans = "select id from eap_searchplaninfo_ext where userid = @p0 and searchid in ('search-sa-customercentre', 'search-sa-inventorycentre')";
+            SiteFixture.Sql("insert into aa_partner (id, code, name) values (@p0, @p0, 'recent'); insert into aa_inventory (id, code) values (@p1, @p1);"
+                + " insert into aa_unit (id, name) values (@p1, 'pcs'); insert into st_currentstock (idinventory, idbaseunit, basequantity) values (@p1, @p1, 4);"
+                + " insert into sa_saleorder (id, code, voucherdate, idcustomer, voucherstate) values (@p2, @p2, '2026-03-05', @p0, 'CB61249F-8222-44E0-B177-61FBC108AB61');"
+                + " insert into sa_saleorder_b (id, idsaleorderdto, idinventory, idbaseunit, basequantity, discountamount, taxamount) values (@p2, @p2, @p1, @p1, 3, 60, 66)",
+                "c" + k, "i" + k, "o" + k);
+            SiteFixture.Sql("delete from eap_searchcurrentplan where searchname in ('SA_CustomerBusinessCentre', 'SA_InventoryBusinessCentre') and userid = @p0;"
+                + " insert into eap_searchplaninfo_ext (id, searchid, searchname, planname, userid) select @p1 || s.id, s.id, s.name, 'recent', @p0 from eap_searchinfo_ext s"
+                + " where s.id in ('search-sa-customercentre', 'search-sa-inventorycentre');"
+                + " insert into eap_searchplanitem_ext (id, planid, searchitemid, fieldname, ordernum, beginvalue, endvalue) select @p1 || i.id, @p1 || i.searchid, i.id, i.fieldname,"
+                + " i.ordernum, case i.fieldname when 'Numberdays' then '-30' when 'Condition' then '00' else '' end, '' from eap_searchitem_ext i"
+                + " where i.searchid in ('search-sa-customercentre', 'search-sa-inventorycentre')", SiteFixture.IdA, k);
+            try
+            {
+                var browser = new Browser();
+                Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+                Assert.Contains("<td>c" + k + "</td><td>c" + k + "</td><td>recent</td><td></td><td></td><td></td><td></td><td></td><td>3.00000000</td><td>60.00000000</td>",
+                    browser.Text("SA/CharacterCentre/CustomerBusinessCentre.aspx"));
+                Assert.Matches("<td>i" + k + "</td>(<td>[^<]*</td>){9}<td>4.00000000</td><td>66.00000000</td>", browser.Text("SA/CharacterCentre/InventoryBusinessCentre.aspx"));
+            }
+            finally
+            {
+                SiteFixture.Sql("delete from eap_searchplanitem_ext where planid in (" + plans + "); delete from eap_searchplaninfo_ext where id in (" + plans + ")", SiteFixture.IdA);
+            }
+        }
+
+        [Fact]
         public void SalesCentreViewsRunTheControllersTheirViewSetsName()
         {
             var browser = new Browser();

@@ -112,9 +112,8 @@ Inventory.ID,
 
         protected override string Where
         {
-            // This filter uses the RDRecord alias, while the aliases generated from the generic
-            // types here come from the sale delivery DTOs.
-            get { return "where RDRecord.idVoucherType in ('BB007F33-C0F0-4A19-8588-1E0E314D1F56','8D7408AD-00B4-4B5B-A2EB-1E3E19386C0A','21EA9921-40C1-46EB-BF55-2DF64C7CDDFB','9A2C7C5A-A428-4669-AA40-0AA07758241B','5BC94E04-28DF-4B00-B809-198E3943BE16','71778230-49C1-4C8A-8AFB-1C462CDFB3ED')"; }
+            // This filter uses the header alias generated from the generic header type.
+            get { return "where <headerRole>.idVoucherType in ('BB007F33-C0F0-4A19-8588-1E0E314D1F56','8D7408AD-00B4-4B5B-A2EB-1E3E19386C0A','21EA9921-40C1-46EB-BF55-2DF64C7CDDFB','9A2C7C5A-A428-4669-AA40-0AA07758241B','5BC94E04-28DF-4B00-B809-198E3943BE16','71778230-49C1-4C8A-8AFB-1C462CDFB3ED')"; }
         }
 
         protected override string WarehouseJoin

@@ -148,13 +148,14 @@ namespace Ufida.T.SA.Report.Service
                 }
                 else//表示往前的天数
                 {
-                    // A negative entry is turned into its absolute value without a minus sign, so
-                    // in this branch the offset reaches dateadd as a positive number.
+                    // A negative entry is clamped by its absolute value and keeps its minus sign,
+                    // so the offset reaches dateadd as a look-back.
                     numberDayStr = Math.Abs(numberDayInt).ToString();
                     if (Math.Abs(numberDayInt) > cunntAllDate)
                     {
                         numberDayStr = cunntAllDate.ToString();
                     }
+                    numberDayStr = "-" + numberDayStr;
                 }
                 #endregion
                 if (!string.IsNullOrEmpty(numberDayStr))
@@ -262,9 +263,10 @@ namespace Ufida.T.SA.Report.Service
             string DetailDto = SDRecord.Substring(3);
 
             string numberCondition = string.Empty;//用来判断怎么匹配
-            // The comparison applies only to 04 and 06; for 05 and 07 setAmount holds only the
-            // amount value, with no having clause.
-            if (planItems["Condition"] != null && SASQLBusiType!="05"&&SASQLBusiType!="07" && planItems["Condition"].BeginValue != "")
+            string havingPrefix = string.Empty;
+            // The comparison applies to every business type; for 05 and 07 the having clause
+            // filters the voucher subquery in place of {amount}.
+            if (planItems["Condition"] != null && planItems["Condition"].BeginValue != "")
             {
                 numberCondition = planItems["Condition"].BeginValue;
                 string numberConditionStr = string.Empty;
@@ -288,9 +290,12 @@ namespace Ufida.T.SA.Report.Service
                 {
                     numberConditionStr = "<";
                 }
-                // The operator is followed by the amount appended below; an unknown code leaves
-                // the operator empty and the clause incomplete.
-                setAmount.Append(" having sum(isnull(abs(detail." + TaxAmount + "),0))" + numberConditionStr);
+                // The having clause is written together with the amount below, and only for a
+                // known code.
+                if (numberConditionStr != "")
+                {
+                    havingPrefix = " having sum(isnull(abs(detail." + TaxAmount + "),0))" + numberConditionStr;
+                }
                 //订单金额
             }
             string numberValue = string.Empty;
@@ -303,7 +308,10 @@ namespace Ufida.T.SA.Report.Service
                 numberValue = decimal.TryParse(numberValue, NumberStyles.Number, CultureInfo.InvariantCulture, out amountValue)
                     ? amountValue.ToString(CultureInfo.InvariantCulture)
                     : "0";
-                setAmount.Append(numberValue + " ");
+                if (havingPrefix != "")
+                {
+                    setAmount.Append(havingPrefix + numberValue + " ");
+                }
             }
             
             //以下为sql语句

@@ -86,7 +86,7 @@ namespace Ufida.T.SA.Report.Service
                          FROM [ST_RDRecord_b] [RDRecordDetailDTO]
                              LEFT OUTER JOIN [ST_RDRecord] [RDRecord] on [RDRecord].id=[RDRecordDetailDTO].idRDRecordDTO
                              LEFT OUTER JOIN [AA_Inventory] [Inventory] on [Inventory].id=[RDRecordDetailDTO].idinventory
-                             LEFT OUTER JOIN [AA_Unit] [BaseUnit] on [BaseUnit].id=[Inventory].idunit ";
+                             LEFT OUTER JOIN [AA_Unit] [BaseUnit] on [BaseUnit].id=[RDRecordDetailDTO].idbaseunit ";
 
 
             // TreeNodeType must be present, or the indexer throws KeyNotFoundException.
@@ -145,7 +145,9 @@ Inventory.Priuserdefdecm4,Inventory.Priuserdefnvc5,Inventory.Priuserdefdecm5,Bas
             //“含未审核”不选、“含关闭”选中时， 未审核状态下的其他收发单据不统计数量和金额
             //“含未审核”和“含关闭”都选中时， 所有状态下的其他收发单据统计数量和金额
             if (!queryParameters.ContainsKey("ContainsUnAudit")) {
-                sql = sql.Replace("{CommonVoucherWhere}", " and (RDRecord.VoucherState='cb61249f-8222-44e0-b177-61fbc108ab61' OR RDRecord.VoucherState='fddc74ed-4027-4575-9cbb-7bf27965ee9b')");
+                sql = sql.Replace("{CommonVoucherWhere}", queryParameters.ContainsKey("ContainsClose")
+                    ? " and (RDRecord.VoucherState='cb61249f-8222-44e0-b177-61fbc108ab61' OR RDRecord.VoucherState='fddc74ed-4027-4575-9cbb-7bf27965ee9b')"
+                    : " and RDRecord.VoucherState='cb61249f-8222-44e0-b177-61fbc108ab61'");
             }
 
             if (!queryParameters.ContainsKey("ContainsClose")) {

@@ -173,23 +173,22 @@ namespace Ufida.T.SA.Report.Service
             // set.
             if (!queryParameters.ContainsKey("ContainsUnAudit"))
             {
-                // Replace changes every copy of the placeholder. Once the unaudited filter is
-                // written, the closed filter below finds nothing to replace and is dropped. So
-                // when only ContainsClose is missing, closed vouchers still appear.
-                oql = oql.Replace("{CommonVoucherWhere}", " and ( RDRecord.VoucherState <> 'D6C5E975-900D-40D3-AEF0-5D189D230FB1'  ) ");
-                oql = oql.Replace("{CommonVoucherWhereForMp}", " and ManufactureOrder.VoucherState <> 'D6C5E975-900D-40D3-AEF0-5D189D230FB1' ");
+                // Replace changes every copy of the placeholder. The placeholder is written back
+                // after the unaudited filter so the closed filter below can still be applied.
+                oql = oql.Replace("{CommonVoucherWhere}", " and ( RDRecord.VoucherState <> 'D6C5E975-900D-40D3-AEF0-5D189D230FB1'  ) {CommonVoucherWhere} ");
+                oql = oql.Replace("{CommonVoucherWhereForMp}", " and ManufactureOrder.VoucherState <> 'D6C5E975-900D-40D3-AEF0-5D189D230FB1' {CommonVoucherWhereForMp} ");
             }
 
-            // This only takes effect when ContainsUnAudit is present and ContainsClose is absent.
+            // This takes effect whenever ContainsClose is absent.
             if (!queryParameters.ContainsKey("ContainsClose"))
             {
                 oql = oql.Replace("{CommonVoucherWhere}", " and RDRecord.VoucherState <>'fddc74ed-4027-4575-9cbb-7bf27965ee9b' ");
                 oql = oql.Replace("{CommonVoucherWhereForMp}", " and ManufactureOrder.VoucherState <>'fddc74ed-4027-4575-9cbb-7bf27965ee9b' ");
             }
 
-            // When both keys are present, no earlier branch has run. The placeholders are filled
-            // with a no-op so the "and" before them stays valid.
-            if (queryParameters.ContainsKey("ContainsUnAudit") && queryParameters.ContainsKey("ContainsClose"))
+            // When ContainsClose is present, the placeholders are still in the text. They are
+            // filled with a no-op so the "and" before them stays valid.
+            if (queryParameters.ContainsKey("ContainsClose"))
             {
                 oql = oql.Replace("{CommonVoucherWhere}", " and 1 = 1  ");
                 oql = oql.Replace("{CommonVoucherWhereForMp}", " and 1 = 1  ");

@@ -389,7 +389,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
             }
             else
             {
-                project.Append(" and f2.idproject in(" + options["projectValue"] + ") ");
+                project.Append(" and f2.idproject in(" + ToSqlInList(options["projectValue"]) + ") ");
             }
 
             StringBuilder sbMarketingOrgan = new StringBuilder();
@@ -1918,7 +1918,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
             ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             searchService.GetCurrentSearchPlan(sqlText.ReportName, SearchStyle.SearchCondition, sqlText.UserID);
 
-            options.Add("hasUnAudit", sqlText.SearchPlanItems["hasUnAudit"] == null ? "0" : sqlText.SearchPlanInfo.SearchPlanItems["hasUnAudit"].BeginValue);
+            options.Add("hasUnAudit", sqlText.SearchPlanItems["hasUnAudit"] == null ? "0" : ToSqlInList(sqlText.SearchPlanInfo.SearchPlanItems["hasUnAudit"].BeginValue));
             options.Add("IsLaborCost",sqlText.SearchPlanItems["IsLaborCost"] == null ? "01" : sqlText.SearchPlanInfo.SearchPlanItems["IsLaborCost"].BeginValue);
             
 
@@ -1952,7 +1952,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
             {
                 if (!string.IsNullOrEmpty(sqlText.SearchPlanInfo.SearchPlanItems["department.code"].BeginValue))
                 {
-                    options.Add("department", sqlText.SearchPlanInfo.SearchPlanItems["department.code"].BeginValue);
+                    options.Add("department", ToSqlInList(sqlText.SearchPlanInfo.SearchPlanItems["department.code"].BeginValue));
                 }
                 else
                 {
@@ -1968,7 +1968,7 @@ or ((f2.voucherdate>='{SystemBeginDate}' ) or f2.idvouchertype='AC3E4CA8-18ED-4E
             {
                 if (!string.IsNullOrEmpty(sqlText.SearchPlanInfo.SearchPlanItems["warehouse.code"].BeginValue))
                 {
-                    options.Add("warehouse", sqlText.SearchPlanInfo.SearchPlanItems["warehouse.code"].BeginValue);
+                    options.Add("warehouse", ToSqlInList(sqlText.SearchPlanInfo.SearchPlanItems["warehouse.code"].BeginValue));
                 }
                 else
                 {
@@ -2135,6 +2135,18 @@ and temInventory.IsLaborCost=1) ";
   
             options.Add("orderSql", "");
             return options;
+        }
+
+        /// <summary>
+        /// 将逗号分隔的值转换为带引号的SQL值列表
+        /// </summary>
+        private static string ToSqlInList(string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            return string.Join(",", value.Split(',').Select(v => "'" + v.Trim().Trim('\'').Replace("'", "''") + "'").ToArray());
         }
         /// <summary>
         /// 数据权限条件，是报表模板中固定关键字到业务要素的映射关系

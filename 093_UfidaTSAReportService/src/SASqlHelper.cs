@@ -1071,7 +1071,7 @@ namespace Ufida.T.SA.Report.Service
         }
 
         /// <summary>
-        /// Splits the where text on single quotes to find quoted dates. Two parts mean one bound: a
+        /// Splits the where text on single quotes to find quoted dates. Two or three parts mean one bound: a
         /// missing "&gt;" means only the end is given, and a missing "&lt;" means only the start.
         /// Four or more parts take the first two quoted values. Anything else falls back to the
         /// period range from the first period's start to the end of the first period that has not
@@ -1085,7 +1085,7 @@ namespace Ufida.T.SA.Report.Service
             char a = '\'';
             string[] results = new string[2];
             string[] array = whereSql.Split(new char[] { a });
-            if (array.Length > 1 && array.Length < 3)
+            if (array.Length > 1 && array.Length < 4)
             {
                 if (!whereSql.Contains(">"))
                 {
@@ -1234,15 +1234,15 @@ namespace Ufida.T.SA.Report.Service
         {
             // Adds each lookup join only when the select list uses that alias and the existing
             // join text does not already join it. The existing join is searched in lower case with
-            // exactly two spaces after "on", but the pattern includes mixed-case names.
+            // exactly two spaces after "on", and the pattern is lowered to match.
             if (sqlResult.SelectSql.Contains("PriceStrategyType.")
-                &&!sqlResult.JoinSql.ToLower().Contains("on  " + tablename + ".idPriceStrategyType=PriceStrategyType.id"))
+                &&!sqlResult.JoinSql.ToLower().Contains(("on  " + tablename + ".idPriceStrategyType=PriceStrategyType.id").ToLower()))
             {
                 sql.Append(" left join AA_SalePriceSource as PriceStrategyType "
                     + "on  " + tablename + ".PriceStrategyTypeId=PriceStrategyType.id ");
             }
             if (sqlResult.SelectSql.Contains("PromotionSingleType.")
-                &&!sqlResult.JoinSql.ToLower().Contains("on  " + tablename + ".idPromotionSingleType=PromotionSingleType.id"))
+                &&!sqlResult.JoinSql.ToLower().Contains(("on  " + tablename + ".idPromotionSingleType=PromotionSingleType.id").ToLower()))
             {
                 // Both promotion-type aliases read the same enum set from eap_EnumItem, filtered
                 // by a single fixed enum id.
@@ -1251,20 +1251,20 @@ namespace Ufida.T.SA.Report.Service
                     + "on  " + tablename + ".PromotionSingleTypeID=PromotionSingleType.id ");
             }
             if (sqlResult.SelectSql.Contains("PromotionPresentType.")
-                &&!sqlResult.JoinSql.ToLower().Contains("on  " + tablename + ".idPromotionPresentType=PromotionPresentType.id"))
+                &&!sqlResult.JoinSql.ToLower().Contains(("on  " + tablename + ".idPromotionPresentType=PromotionPresentType.id").ToLower()))
             {
                 sql.Append(" left join (select id,name from eap_EnumItem "
                     + "where  idEnum = '82FF5245-D4F7-49D8-A32B-003E4FED786F') as PromotionPresentType "
                     + "on  " + tablename + ".PromotionPresentTypeID=PromotionPresentType.id ");
             }
             if (sqlResult.SelectSql.Contains("PromotionSingleVoucher.")
-                &&!sqlResult.JoinSql.ToLower().Contains("on  " + tablename + ".idPromotionSingleVoucher=PromotionSingleVoucher.id"))
+                &&!sqlResult.JoinSql.ToLower().Contains(("on  " + tablename + ".idPromotionSingleVoucher=PromotionSingleVoucher.id").ToLower()))
             {
                 sql.Append(" left join (select id,code from PR_SalesPromotion) as PromotionSingleVoucher "
                     + "on  " + tablename + ".PromotionSingleVoucherID=PromotionSingleVoucher.id ");
             }
             if (sqlResult.SelectSql.Contains("PromotionPresentVoucher.")
-                &&!sqlResult.JoinSql.ToLower().Contains("on  " + tablename + ".idPromotionPresentVoucher=PromotionPresentVoucher.id"))
+                &&!sqlResult.JoinSql.ToLower().Contains(("on  " + tablename + ".idPromotionPresentVoucher=PromotionPresentVoucher.id").ToLower()))
             {
                 sql.Append(" left join (select id,code from PR_SalesPromotion) as PromotionPresentVoucher "
                     + "on  " + tablename + ".PromotionPresentVoucherID=PromotionPresentVoucher.id ");
@@ -1298,18 +1298,18 @@ namespace Ufida.T.SA.Report.Service
                 value = value.TrimEnd(',').TrimStart(',').Replace(",,,", ",").Replace(",,", ",");
                 if (!string.IsNullOrEmpty(value)&&!flag)
                 {
-                    sql.Append(" AND PriceStrategyTypeId in (" + EscapeSqlInList(value) + ") ");
+                    sql.Append(" AND (PriceStrategyTypeId in (" + EscapeSqlInList(value) + ") " + wholeSql + ") ");
+                    wholeSql = "";
                 }
                 //如果检索方案和辅助检索条件同时存在，但markvalue为空字符的时候，去掉OR的语义。
                 else if (wholeSql != ""&&!flag)
                 {
                     // When only 'nullvalue' was chosen, the "OR" becomes "AND", so the filter
                     // means "strategy is null" instead of widening an earlier condition. If
-                    // 'wholevalue' is also present, the original "OR ... is null" is appended
-                    // unchanged.
+                    // 'wholevalue' is also present, every strategy is kept and nothing is appended.
                     wholeSql = wholeSql.Replace("OR", "AND");
                 }
-                sql.Append(wholeSql);
+                sql.Append(flag ? "" : wholeSql);
 
             }
             if (sqlContext.SearchPlanItems["PriceStrategyScheme"] != null)
@@ -1358,14 +1358,15 @@ namespace Ufida.T.SA.Report.Service
                 value = value.TrimEnd(',').TrimStart(',').Replace(",,,", ",").Replace(",,", ",");
                 if (!string.IsNullOrEmpty(value) && !flag)
                 {
-                    sql.Append(" AND PriceStrategyTypeId in (" + EscapeSqlInList(value) + ") ");
+                    sql.Append(" AND (PriceStrategyTypeId in (" + EscapeSqlInList(value) + ") " + wholeSql + ") ");
+                    wholeSql = "";
                 }
                     //如果检索方案和辅助检索条件同时存在，但markvalue为空字符的时候，去掉OR的语义。
                 else if (wholeSql != "" && !flag)
                 {
                     wholeSql = wholeSql.Replace("OR", "AND");
                 }
-                sql.Append(wholeSql);
+                sql.Append(flag ? "" : wholeSql);
 
             }
             if (sqlContext.SearchPlanItems["PriceStrategyScheme"] != null)

@@ -13,7 +13,7 @@ namespace Ufida.T.SA.Report.Service
         public override System.Data.DataTable Query(Dictionary<string, object> queryParameters)
         {
             string[] selectFields = {
-                    "null as VoucherDetailID",
+                    "[ExpenseVoucherDetailDTO].ID as VoucherDetailID",
                     "ExpenseVoucher.ID as VoucherID",
                     "MenuCode='cs02'",
                     "VoucherType='" + VoucherType.ExpenseVoucher.Name + "'",

@@ -195,7 +195,7 @@ namespace Ufida.T.SA.Report.Service
                         whereSql = whereSql + " and isnull(SaleDelivery.iddepartment,'00000000-0000-0000-0000-000000000000') in(" + departmentIDs + ")";
                     }
 
-                    marketingOrgan = marketingOrgan.ToUpper();
+                    marketingOrgan = (marketingOrgan ?? "").ToUpper();
                     if (marketingOrgan != "" && isSubMarketingOrgan == "0" && OnlySearchChild == "0")
                     {
                         whereSql = whereSql + " and SaleDelivery.idmarketingorgan in(" + marketingOrgan + ")";
@@ -262,7 +262,7 @@ namespace Ufida.T.SA.Report.Service
 
                     if (sqlContext.SearchPlanItems["ContainRetailCustomer"] != null)
                     {
-                        if (!sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue.Equals("1"))
+                        if (!"1".Equals(sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue))
                         {
                             string rule5Sql = " AND ( not exists " +
                                               " (select id from aa_partner where SellCustomer=1 and SaleDelivery.idcustomer = aa_partner.id) )";

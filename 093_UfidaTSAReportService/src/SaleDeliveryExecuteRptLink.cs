@@ -28,6 +28,7 @@ namespace Ufida.T.SA.Report.Service
         /// </summary>
         public static string currentReportName = "SA_SaleDeliveryExecuteRpt";
         public static string currentSearchName = "SA_SaleDeliveryExecuteRpt";
+        [ThreadStatic]
         public static string whereSql = string.Empty;
 
         /// <summary>
@@ -57,7 +58,7 @@ namespace Ufida.T.SA.Report.Service
             StringBuilder asspciateIds = new StringBuilder();
 
             NameValueCollection nvc = HttpUtility.ParseQueryString(c.UrlString);
-            // The shared whereSql is rebuilt from the current context at the start of every call,
+            // The per-thread whereSql is rebuilt from the current context at the start of every call,
             // before any customer-relation substitution uses it.
             whereSql = ReportSqlBuilder.GetWhereSql(sqlContext);
             string strState = "";
@@ -198,7 +199,7 @@ namespace Ufida.T.SA.Report.Service
                             // quantity minus absolute sale-out quantity is <= 0, plus counteract
                             // deliveries. For example, base 10 and out 10 give 0 and match, while
                             // base 10 and out 4 give 6 and do not.
-                            asspciateIds.Append("and ((abs(isnull(SaleDeliveryDetailDTO.baseQuantity,0))-abs(isnull(SaleDeliveryDetailDTO.saleOutQuantity,0))))<=0 or (SaleDelivery.isCounteractDelivery=1 ) ");
+                            asspciateIds.Append("and (((abs(isnull(SaleDeliveryDetailDTO.baseQuantity,0))-abs(isnull(SaleDeliveryDetailDTO.saleOutQuantity,0))))<=0 or (SaleDelivery.isCounteractDelivery=1 )) ");
                         }
                         else
                             //完全发货
@@ -373,7 +374,7 @@ namespace Ufida.T.SA.Report.Service
                     asspciateIds.Append(@" select idSaleInvoiceDetailDTO from SA_SaleInvoiceSourceRelation where sourceVoucherDetailId in 
                                         (select id from SA_SaleDelivery_b SaleDeliveryDetailDTO
                         ");
-                    asspciateIds.Append(AppendCustomerRalation(whereSql, sqlContext) + ") ");
+                    asspciateIds.Append(AppendCustomerRalation(whereSql, sqlContext) + AppendLaborCostInventoryWhere(sqlContext) + ") ");
                 }
                 else
                 {//应收核算按发货单联查
@@ -384,10 +385,10 @@ namespace Ufida.T.SA.Report.Service
                 from SA_SaleDelivery_b SaleDeliveryDetailDTO
                 ");
                     asspciateIds.AppendLine(AppendCustomerRalation(whereSql, sqlContext));
+                    // The labour-cost condition refers to SaleDeliveryDetailDTO, the delivery line
+                    // alias, so each branch appends it where that alias is in scope.
+                    asspciateIds.Append(AppendLaborCostInventoryWhere(sqlContext));
                 }
-                // The labour-cost condition refers to SaleDeliveryDetailDTO, the delivery line
-                // alias, and is appended after either branch.
-                asspciateIds.Append(AppendLaborCostInventoryWhere(sqlContext));
             }
 
             return asspciateIds.ToString();
@@ -545,7 +546,7 @@ namespace Ufida.T.SA.Report.Service
                 // stock-record source relation, with the listed source types handled by this
                 // condition instead.
                 asspciateIds.Append(AppendCustomerRalation(whereSql, sqlContext)
-                + " and (SaleDeliveryDetailDTO.idsourcevouchertype<>'BB007F33-C0F0-4A19-8588-1E0E314D1F56' or SaleDeliveryDetailDTO.idsourcevouchertype is null or SaleDeliveryDetailDTO.idsourcevouchertype<>'EB475F0D-3379-4568-BB37-77877E830594') ");
+                + " and (SaleDeliveryDetailDTO.idsourcevouchertype is null or (SaleDeliveryDetailDTO.idsourcevouchertype<>'BB007F33-C0F0-4A19-8588-1E0E314D1F56' and SaleDeliveryDetailDTO.idsourcevouchertype<>'EB475F0D-3379-4568-BB37-77877E830594')) ");
                 // With the default state "0", only stock records in one voucher state are
                 // returned. Any other state leaves voucher state unfiltered.
                 if (strState == "0")

@@ -238,7 +238,7 @@ namespace Ufida.T.SA.Report.Service
                     string ContainRetailCustomer = this.sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                     // Any value other than "1" excludes customers flagged SellCustomer=1. If the
                     // item is absent, no such filter is added.
-                    if (!ContainRetailCustomer.Equals("1"))
+                    if (!"1".Equals(ContainRetailCustomer))
                     {
                         whereSql += " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleDelivery.idcustomer = aa_partner.id) )";
                     }
@@ -583,7 +583,7 @@ namespace Ufida.T.SA.Report.Service
                 }
 
                 sql = " select SaleDeliveryDetailDTO.id from SA_SaleDelivery_b SaleDeliveryDetailDTO left join SA_SaleDelivery SaleDelivery on SaleDeliveryDetailDTO.idSaleDeliveryDTO=SaleDelivery.id "
-                        + " left join AA_Inventory as Inventory on Inventory.id= SaleDeliveryDetailDTO.idinventory"
+                        + " left join AA_Inventory as Inventory on Inventory.id= SaleDeliveryDetailDTO.idinventory "
                           + joinSql + whereSql + GetOptionSql(sqlContext.SearchPlanItems);
             }
 
@@ -1031,8 +1031,8 @@ namespace Ufida.T.SA.Report.Service
               "SaleDeliveryDetailDTO.id=RDRecordQuantity.sourceVoucherDetailId ",
               "false");
 
-            // Keyed by delivery detail id. The rd columns sum every line of each linked RDRecord,
-            // and only RDRecords whose code equals the delivery line's sourceVoucherCode, or lines
+            // Keyed by delivery detail id. The rd columns sum the RDRecord lines the relation rows
+            // point to, and only RDRecords whose code equals the delivery line's sourceVoucherCode, or lines
             // with no source code, are counted.
             sqlContext.FieldsAndLeftTablesMappingInfo["SaleDispatchStatus"] =
                                                           ReportSqlBuilder.GetLeftTableMapping(
@@ -1045,7 +1045,7 @@ namespace Ufida.T.SA.Report.Service
                   from ST_RDRecord RDRecord
                       inner join SA_SaleDeliverySourceRelation RDRecordSR on RDRecordSR.sourceVoucherId = RDRecord.id
                       inner join SA_SaleDelivery_b SD on SD.id = RDRecordSR.idSaleDeliveryDetailDTO
-                      inner join ST_RDRecord_b RDRecordDetail on RDRecordDetail.idRDRecordDTO = RDRecord.id
+                      inner join ST_RDRecord_b RDRecordDetail on RDRecordDetail.idRDRecordDTO = RDRecord.id and RDRecordDetail.id = RDRecordSR.sourceVoucherDetailId
                   where (SD.sourceVoucherCode = RDRecord.code or  SD.sourceVoucherCode is null)
                   group by RDRecordSR.idSaleDeliveryDetailDTO)", "left join", "SaleDeliveryDetailDTO", "SaleDeliveryDetailDTO.id=SaleDispatchStatus.idRDRecordDetailDTO", "false"
                                                               );

@@ -81,7 +81,7 @@ namespace Ufida.T.SA.Report.Service
                 this.queryContext.ReportName = this.sqlContext.QueryString["SourceReportName"];
                 var sourceResult = reportService.ExecuteAssociate(this.queryContext);
                 string sql = sourceResult.DetailIDSql;
-                if (!sql.Contains("isNull(cast(SaleInvoice_b.IDProject as varchar(100))"))
+                if (sql.Contains("isNull(cast(SaleInvoice_b.IDProject as varchar(100))"))
                 {
                     sql = sql.Replace("isNull(cast(SaleInvoice_b.IDProject as varchar(100))", " and isNull(cast(SaleInvoice_b.IDProject as varchar(100)) ");
                 }

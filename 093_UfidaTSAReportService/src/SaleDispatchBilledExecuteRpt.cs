@@ -369,7 +369,7 @@ WHERE SaleDelivery.voucherState='CB61249F-8222-44E0-B177-61FBC108AB61'  and (Sal
                     {
                         string retailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                         string retailsql = string.Empty;
-                        if (!retailCustomer.Equals("1"))
+                        if (!"1".Equals(retailCustomer))
                         {
                             retailsql = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleDelivery.idcustomer = aa_partner.id) )";
                             tempStr.AppendLine(retailsql);
@@ -415,7 +415,7 @@ or(SISR.quantity>0  and RDRecord.idbusitype='DB58A9E1-D6AD-4C7A-8D07-23FDDDC51D9
                     {
                         string retailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                         string retailsql = string.Empty;
-                        if (!retailCustomer.Equals("1"))
+                        if (!"1".Equals(retailCustomer))
                         {
                             retailsql = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleInvoice.idcustomer = aa_partner.id) )";
                             tempStr.AppendLine(retailsql);
@@ -442,7 +442,7 @@ WHERE (SaleDelivery.idbusinesstype =RDRecord.idbusitype)");
                     {
                         string retailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                         string retailsql = string.Empty;
-                        if (!retailCustomer.Equals("1"))
+                        if (!"1".Equals(retailCustomer))
                         {
                             retailsql = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleDelivery.idcustomer = aa_partner.id) )";
                             tempStr.AppendLine(retailsql);
@@ -477,7 +477,7 @@ where ( (SISR.quantity < 0 and RDRecord.idbusitype='23FBABAD-1697-41AB-9FAC-8BA8
                     {
                         string retailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                         string retailsql = string.Empty;
-                        if (!retailCustomer.Equals("1"))
+                        if (!"1".Equals(retailCustomer))
                         {
                             retailsql = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleInvoice.idcustomer = aa_partner.id) )";
                             tempStr.AppendLine(retailsql);

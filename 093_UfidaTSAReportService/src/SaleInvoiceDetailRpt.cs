@@ -126,7 +126,7 @@ namespace Ufida.T.SA.Report.Service
                     var sqlFilterRetailCustomer = string.Empty;
                     // Any value other than "1" excludes invoices whose customer is flagged as a
                     // retail customer (SellCustomer=1); a missing search item leaves them in.
-                    if (!isContainRetailCustomer.Equals("1"))
+                    if (!"1".Equals(isContainRetailCustomer))
                     {
                         sqlFilterRetailCustomer = @" AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleInvoice.idcustomer = aa_partner.id) )";
                         whereSql += sqlFilterRetailCustomer;

@@ -177,7 +177,7 @@ namespace Ufida.T.SA.Report.Service
             if (((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"] != null)
             {
                 string containRetailCustomer = ((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"].BeginValue;
-                if (!containRetailCustomer.Equals("1"))
+                if (!"1".Equals(containRetailCustomer))
                 {
 
                     string retailSql = @" AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleInvoice.idcustomer = aa_partner.id) )";

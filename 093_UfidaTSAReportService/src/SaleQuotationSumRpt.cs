@@ -105,7 +105,7 @@ namespace Ufida.T.SA.Report.Service
                 string ContainRetailCustomerWhere = string.Empty;
                 // Any value other than "1" hides retail customers: quotations whose customer has
                 // SellCustomer=1 are excluded. "1" keeps them.
-                if (!beginValue.Equals("1"))
+                if (!"1".Equals(beginValue))
                 {
                     ContainRetailCustomerWhere = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleQuotation.idcustomer = aa_partner.id) )";
                     reportSql.Append(ContainRetailCustomerWhere);

@@ -155,7 +155,7 @@ namespace Ufida.T.ST.Report.Service
 				{
 					string containsRetailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
 					var containsRetailCustomerSql = string.Empty;
-					if (!containsRetailCustomer.Equals("1"))
+					if (!"1".Equals(containsRetailCustomer))
 					{
 						containsRetailCustomerSql = " AND (RDRecord.idpartner NOT IN (SELECT id FROM AA_Partner WHERE SellCustomer=1))";
 						whereSql.Append(containsRetailCustomerSql);

@@ -106,7 +106,7 @@ namespace Ufida.T.ST.Report.Service {
 				// other value also excludes them.
 				var includeRetail = ((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"].BeginValue;
 				var strSql = string.Empty;
-				if (!includeRetail.Equals("1")) {
+				if (!"1".Equals(includeRetail)) {
 					strSql = " AND (RDRecord.idpartner  NOT IN (SELECT id FROM AA_Partner WHERE SellCustomer=1))";
 					sb.Append(strSql);
 				}

@@ -40,7 +40,7 @@ namespace Ufida.T.SA.Report.Service
             // The expiry filter also needs the inventory alias. This check looks for the exact
             // join condition rather than just the table name.
             if (sqlContext.SearchPlanItems["Inventory.expired"] != null &&
-                !sqlResult.JoinSql.ToLower().Contains("SaleInvoice_b.idinventory=inventory.id".ToLower()))
+                !sql.ToString().ToLower().Contains("SaleInvoice_b.idinventory=inventory.id".ToLower()))
             {
                 sql.Append(
                     " inner join aa_inventory  as inventory on SaleInvoice_b.idinventory=inventory.id ");
@@ -118,7 +118,7 @@ namespace Ufida.T.SA.Report.Service
                 // The full-view condition may refer to Customer columns. Add the partner join only
                 // when those columns are used and the generated joins do not already bring
                 // Customer in.
-                if (AddCustomer && !sqlResult.JoinSql.ToLower().Contains("customer."))
+                if (AddCustomer && !sqlResult.JoinSql.ToLower().Contains("=customer.id"))
                 {
                     sql.Append(@" left join AA_Partner as Customer on SaleInvoice.idcustomer=Customer.id ");
                 }
@@ -132,6 +132,7 @@ namespace Ufida.T.SA.Report.Service
                                         LEFT JOIN SA_SaleInvoice as SaleInvoice
                                             ON SaleInvoice_b.idSaleInvoiceDTO = SaleInvoice.id
                                         inner join aa_inventory  as inventory on SaleInvoice_b.idinventory=inventory.id
+                                " + (AddCustomer ? @" left join AA_Partner as Customer on SaleInvoice.idcustomer=Customer.id " : "") + @"
                                 WHERE  1=1 " + manageFullViewSql;
             }
             else if (SASqlHelper.GetInventoryCentreArgu(sqlContext))
@@ -151,7 +152,7 @@ namespace Ufida.T.SA.Report.Service
                     var retailCustomorWhere = string.Empty;
                     // Only the value "1" keeps retail customers. Any other value drops invoices
                     // whose customer is flagged SellCustomer=1.
-                    if (!containRetailCustomer.Equals("1"))
+                    if (!"1".Equals(containRetailCustomer))
                     {
                         retailCustomorWhere = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleInvoice.idcustomer = aa_partner.id) )";
                         sqlResult.WhereSql += retailCustomorWhere;
@@ -272,10 +273,10 @@ namespace Ufida.T.SA.Report.Service
             //获取所在的营销机构替换generaltable相关的营销机构包括所属营销机构
             where = SASqlHelper.GetChildMarketingOrganSqlByLink("SaleInvoice.IdMarketingOrgan", @where, sqlContext.SearchPlanInfo, "SA_SaleInvoice", "SaleInvoice_b.idSaleInvoiceDTO = SaleDeliveryDTO.id");
 
-            // The drill-down starts from detail rows joined to their header. Its where text may
+            // The drill-down starts from detail rows joined to their header and item. Its where text may
             // still hold {CustomerRelativities}, which is resolved below the same way as in
             // GetReportSql.
-            string strRelateOrderBusinessIDSql = @" select SaleInvoice_b.id from SA_SaleInvoice_b SaleInvoice_b left join SA_SaleInvoice SaleInvoice on SaleInvoice_b.idSaleInvoiceDTO=SaleInvoice.id " + where;
+            string strRelateOrderBusinessIDSql = @" select SaleInvoice_b.id from SA_SaleInvoice_b SaleInvoice_b left join SA_SaleInvoice SaleInvoice on SaleInvoice_b.idSaleInvoiceDTO=SaleInvoice.id left join AA_Inventory Inventory on SaleInvoice_b.idinventory=Inventory.id " + where;
 
             if (this.sqlContext.SearchPlanInfo.SearchPlanItems["SaleInvoice_Relativities.id"] != null)
             {
@@ -315,13 +316,14 @@ namespace Ufida.T.SA.Report.Service
             }
             #endregion
 
-            // In the drill-down only the value "1" adds the labour-cost condition. The summary
-            // uses "02" and "03" instead.
+            // The drill-down applies the labour-cost values "02" and "03" the same way as the
+            // summary.
             if (this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"] != null &&
-                this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "1")
+                (this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "02" ||
+                 this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "03"))
             {
 
-                strRelateOrderBusinessIDSql += " and Inventory.isLaborCost=1 ";
+                strRelateOrderBusinessIDSql += " and Inventory.isLaborCost=" + (this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "03" ? "1" : "0") + " ";
 
             }
 

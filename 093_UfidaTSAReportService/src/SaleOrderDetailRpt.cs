@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.Dal;
@@ -43,7 +44,7 @@ namespace Ufida.T.SA.Report.Service
             // The detail id is always added as detailID; the order id is added as voucherID only
             // when the select list does not already mention SaleOrder.id, so the column is not
             // selected twice.
-            if(sb.ToString().Contains("SaleOrder.id"))
+            if(Regex.IsMatch(sb.ToString(), @"\bSaleOrder\.id\b"))
             {
                 sb.Append(",SaleOrderDetailDTO.id detailID");
             }
@@ -122,7 +123,7 @@ namespace Ufida.T.SA.Report.Service
                     string strContainRetailCustomer = this.sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                     string whereRShotCustomer = string.Empty;
                     // Any value except "1" drops lines whose customer is marked SellCustomer=1.
-                    if (!strContainRetailCustomer.Equals("1"))//不包含所有商城散客
+                    if (!"1".Equals(strContainRetailCustomer))//不包含所有商城散客
                     {
                         whereRShotCustomer = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleOrder.idcustomer = aa_partner.id) )";
                         sbWhereSql.Append(whereRShotCustomer);
@@ -359,9 +360,9 @@ namespace Ufida.T.SA.Report.Service
             {
                 string value = dict["HasPRA"];
 
-                // The connector is added before the value is checked, so an empty HasPRA value
-                // after a HasMRP condition leaves a trailing " and ".
-                if (result.Length > 0)
+                // The connector is added only when a HasMRP condition exists and the HasPRA value
+                // is not empty.
+                if (result.Length > 0 && !string.IsNullOrEmpty(value))
                 {
                     result += " and ";
                 }

@@ -462,10 +462,11 @@ namespace Ufida.T.SA.Report.Service
         public string currentSearchName = "SA_SaleOrderExecuteRpt";
 
         /// <summary>
-        /// This is a single static field shared by every call. Each public method reassigns it from
+        /// This is a static field with a separate copy per thread. Each public method reassigns it from
         /// GetWhereSql before reading it, and that reassignment is what keeps a previous call's
         /// text out of the current one.
         /// </summary>
+        [ThreadStatic]
         public static string whereSql = string.Empty;
     }
 }

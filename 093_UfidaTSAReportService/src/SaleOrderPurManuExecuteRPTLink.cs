@@ -15,16 +15,19 @@ namespace Ufida.T.SA.Report.Service
     
 
     /// <summary>
-    /// Every method here writes the shared static fields whereSql, backVoucherState and
-    /// IsCludeAudit. The values left by one call are what the next call starts from, and all
-    /// requests share them.
+    /// Every method here writes the static fields whereSql, backVoucherState and
+    /// IsCludeAudit. The values left by one call on a thread are what the next call on that
+    /// thread starts from, and each thread keeps its own copy.
     /// </summary>
     public class SaleOrderPurManuExecuteRPTLink
     {
         public static string currentReportName = "SA_SaleOrderPurManuExecuteRPT";
         public static string currentSearchName = "SA_SaleOrderPurManuExecuteRPT";
+        [ThreadStatic]
         public static string whereSql = string.Empty;
+        [ThreadStatic]
         public static string backVoucherState = "0";
+        [ThreadStatic]
         public static bool IsCludeAudit = false;
         /// <summary>
         /// Returns SQL text that yields sale order detail ids. With isDetail it returns a single
@@ -834,12 +837,12 @@ namespace Ufida.T.SA.Report.Service
             }
             else if (selectValue == "02")
             {
-                str = @" and exists(select id from AA_Inventory  temInventory where sa_saleorder_b.idinventory=temInventory.id 
+                str = @" and exists(select id from AA_Inventory  temInventory where SaleOrder_b.idinventory=temInventory.id 
 and temInventory.IsLaborCost=0) ";
             }
             else if (selectValue == "03")
             {
-                str = @" and exists(select id from AA_Inventory  temInventory where sa_saleorder_b.idinventory=temInventory.id 
+                str = @" and exists(select id from AA_Inventory  temInventory where SaleOrder_b.idinventory=temInventory.id 
 and temInventory.IsLaborCost=1) ";
             }
             // Any code other than 01, 02 or 03 falls through to this single space, which means no

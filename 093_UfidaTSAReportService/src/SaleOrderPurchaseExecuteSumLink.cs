@@ -38,7 +38,7 @@ namespace Ufida.T.SA.Report.Service
     public class SaleOrderPurchaseExecuteSumLink
     {
         /// <summary>
-        /// Shared static state: every Get* method below overwrites whereSql, backVoucherState and
+        /// Per-thread static state: every Get* method below overwrites whereSql, backVoucherState and
         /// IsCludeAudit, so a value read after a call reflects only the most recent call.
         /// </summary>
         public static string currentReportName = "SA_SaleOrderPurchaseExecuteSumRpt";
@@ -48,17 +48,20 @@ namespace Ufida.T.SA.Report.Service
         /// straight after the FROM text, so it is expected to begin with its own WHERE keyword or
         /// be empty.
         /// </summary>
+        [ThreadStatic]
         public static string whereSql = string.Empty;
         /// <summary>
         /// Holds the raw "bincludeunaudit" value from the saved search plan. It is substituted
         /// unquoted into the SQL as {flag}, so it has to stay a bare numeric literal such as "0" or
         /// "1".
         /// </summary>
+        [ThreadStatic]
         public static string backVoucherState = "0";
         /// <summary>
         /// True means the audit wrapper is added to the non-detail query. Each method recomputes it
         /// from backVoucherState and sets it back to false once it has used it.
         /// </summary>
+        [ThreadStatic]
         public static bool IsCludeAudit = false;
 
         /// <summary>
@@ -166,7 +169,7 @@ namespace Ufida.T.SA.Report.Service
                  pu_purchaseorder.id=PU_PurchaseOrder_SourceRelation.voucherid and ( ({flag}=0 and pu_purchaseorder.voucherState<>'d6c5e975-900d-40d3-aef0-5d189d230fb1') or ({flag}=1)))");
                 // The substitution has to run after both Append calls, because the placeholder
                 // sits in the second fragment.
-                sql.Replace("{flag}", backVoucherState);
+                sql.Replace("{flag}", String.IsNullOrEmpty(backVoucherState) ? "1" : backVoucherState);
 
                 return sql.ToString();
             }
@@ -270,7 +273,7 @@ namespace Ufida.T.SA.Report.Service
                  pu_purchasearrival.id=PU_PurchaseArrival_SourceRelation.voucherid and ( ({flag}=0 and pu_purchasearrival.voucherState<>'d6c5e975-900d-40d3-aef0-5d189d230fb1') or ({flag}=1)))");
                 // Fills both {flag} occurrences in one call. StringBuilder.Replace swaps every
                 // match.
-                sql.Replace("{flag}", backVoucherState);
+                sql.Replace("{flag}", String.IsNullOrEmpty(backVoucherState) ? "1" : backVoucherState);
 
                 return sql.ToString();
             }
@@ -361,7 +364,7 @@ namespace Ufida.T.SA.Report.Service
                 select id from  sa_saledelivery
                 where 
                 sa_saledelivery.id=sa_saledelivery_b.idSaleDeliveryDTO and ( ({flag}=0 and sa_saledelivery.voucherState<>'d6c5e975-900d-40d3-aef0-5d189d230fb1') or ({flag}=1)))");
-                sql.Replace("{flag}", backVoucherState);
+                sql.Replace("{flag}", String.IsNullOrEmpty(backVoucherState) ? "1" : backVoucherState);
                 return sql.ToString();
             }
 
@@ -462,7 +465,7 @@ namespace Ufida.T.SA.Report.Service
                 select id from  st_rdrecord
                 where (st_rdrecord.idbusitype='0F086323-DC1F-40C4-8084-799E062AB8B2' or st_rdrecord.idbusitype='D6B6DEEB-88FB-4E28-BACC-A8F2BB3B449C')
                 and  st_rdrecord.id=ST_RDRecordSourceRelation.voucherid and ( ({flag}=0 and st_rdrecord.voucherState<>'d6c5e975-900d-40d3-aef0-5d189d230fb1') or ({flag}=1)))");
-                sql.Replace("{flag}", backVoucherState);
+                sql.Replace("{flag}", String.IsNullOrEmpty(backVoucherState) ? "1" : backVoucherState);
                 return sql.ToString();
             }
 
@@ -553,7 +556,7 @@ namespace Ufida.T.SA.Report.Service
                 select id from  st_rdrecord
                 where (st_rdrecord.idbusitype='DB58A9E1-D6AD-4C7A-8D07-23FDDDC51D98' or st_rdrecord.idbusitype='23FBABAD-1697-41AB-9FAC-8BA86B38FF01')
                 and  st_rdrecord.id=ST_RDRecordSourceRelation.voucherid and ( ({flag}=0 and st_rdrecord.voucherState<>'d6c5e975-900d-40d3-aef0-5d189d230fb1') or ({flag}=1)))");
-                sql.Replace("{flag}", backVoucherState);
+                sql.Replace("{flag}", String.IsNullOrEmpty(backVoucherState) ? "1" : backVoucherState);
                 return sql.ToString();
             }
 

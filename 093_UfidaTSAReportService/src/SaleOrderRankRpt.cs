@@ -205,7 +205,7 @@ namespace Ufida.T.SA.Report.Service
             }
 
             // 启用客户参照其它中心查看权限
-            if (SASqlHelper.GetCustomerCentreArgu(sqlContext) && !IsDeliveryInvoice && !sqlResult.JoinSql.ToLower().Contains("saledelivery.id"))
+            if (SASqlHelper.GetCustomerCentreArgu(sqlContext) && !IsDeliveryInvoice && leftTables.ContainsKey("SaleDelivery") && !sqlResult.JoinSql.ToLower().Contains("saledelivery.id"))
             {
                 sbSql.Append(" inner join   SA_SaleDelivery  as SaleDelivery on SaleDeliveryDetailDTO.idSaleDeliveryDTO=SaleDelivery.id ");
             }
@@ -231,8 +231,8 @@ namespace Ufida.T.SA.Report.Service
                 owhereSql = SASqlHelper.GetChildMarketingOrganSql("SaleDelivery.IdmarketingOrgan", owhereSql, ((ReportSqlContext)sqlContext).SearchPlanInfo);
             }
             //是否含零售客户
-            if (((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"] != null && !((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"]
-                .BeginValue.Equals("1"))
+            if (((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"] != null && !"1".Equals(((ReportSqlContext)sqlContext).SearchPlanItems["ContainRetailCustomer"]
+                .BeginValue))
                 owhereSql = owhereSql + @" AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleDelivery.idcustomer = aa_partner.id) )";
 
             // The inventory filter always begins with " and", so owhereSql is expected to already
@@ -343,7 +343,7 @@ namespace Ufida.T.SA.Report.Service
             }
 
             // 启用客户参照其它中心查看权限
-            if (SASqlHelper.GetCustomerCentreArgu(sqlContext) && !IsDeliveryInvoice && !sqlResult.JoinSql.ToLower().Contains("saledelivery.id"))
+            if (SASqlHelper.GetCustomerCentreArgu(sqlContext) && !IsDeliveryInvoice && leftTables.ContainsKey("SaleDelivery") && !sqlResult.JoinSql.ToLower().Contains("saledelivery.id"))
             {
                 sbSql.Append(" inner join   SA_SaleDelivery  as SaleDelivery on SaleDeliveryDetailDTO.idSaleDeliveryDTO=SaleDelivery.id ");
             }

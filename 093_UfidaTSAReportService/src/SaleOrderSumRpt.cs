@@ -137,6 +137,7 @@ namespace Ufida.T.SA.Report.Service
               @"  select SaleOrderDetailDTO.id 
                             from SA_SaleOrder_b SaleOrderDetailDTO
                              LEFT JOIN SA_SaleOrder SaleOrder ON SaleOrderDetailDTO.idSaleOrderDTO = SaleOrder.id 
+                             LEFT JOIN AA_Partner SaleOrder_Customer ON SaleOrder.idcustomer = SaleOrder_Customer.id 
                              LEFT JOIN (SELECT   Sum(sa_saledeliverysourcerelation.basequantity) basequantity,
                                                  Sum(" + SCMHelper.GetReportSubQuantity(QuantityPrecision, "BaseUnit", "sa_saledeliverysourcerelation.idbaseunit", "sa_saledeliverysourcerelation.basequantity", "sa_saledeliverysourcerelation.subquantity") + @") subquantity,
                                                  sa_saledeliverysourcerelation.sourcevoucherdetailid sourcevoucherdetailid
@@ -197,7 +198,7 @@ namespace Ufida.T.SA.Report.Service
                     string ContainRetailCustomer = sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                     string retailCustomerSql = string.Empty;
                     // 不包含
-                    if (!ContainRetailCustomer.Equals("1"))
+                    if (!"1".Equals(ContainRetailCustomer))
                     {
                         
                         retailCustomerSql = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleOrder.idcustomer = aa_partner.id) )";

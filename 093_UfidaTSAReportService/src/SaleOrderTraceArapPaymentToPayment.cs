@@ -80,7 +80,7 @@ namespace Ufida.T.SA.Report.Service
             whereOqlList.Add(tempQueryWhere1);
 
             //未签字
-            string strUnAuditWhereString = this.GetUnAuditWhereString(VoucherType.ArapReciveToPayment, "ArapStrikeBalance", queryParameters);
+            string strUnAuditWhereString = this.GetUnAuditWhereString(VoucherType.ArapPaymentToPayment, "ArapStrikeBalance", queryParameters);
             if (!string.IsNullOrEmpty(strUnAuditWhereString))
             {
                 whereOqlList.Add(strUnAuditWhereString);

@@ -1536,3 +1536,13 @@ create table if not exists aa_inventorypricetrace (idinventory varchar(36), idun
 alter table sa_saledelivery add column if not exists createdtime timestamp;
 alter table sa_saleinvoice add column if not exists createdtime timestamp;
 alter table sa_saleinvoice_b add column if not exists code varchar(50);
+-- (093 sales order trace) the receivable-to-payable offsets that the trace lists: their code, date, organisation and total, the lines'
+-- item code and name, and the partners' own fields
+alter table arap_strikebalance add column if not exists code varchar(50), add column if not exists voucherdate timestamp,
+  add column if not exists idmarketingorgan varchar(36), add column if not exists origcurrenttotalamount numeric(28,8);
+alter table arap_strikebalance_firstdetail add column if not exists detailcode varchar(200), add column if not exists detailname varchar(200);
+alter table aa_partner add column if not exists priuserdefnvc1 varchar(200), add column if not exists priuserdefnvc2 varchar(200),
+  add column if not exists priuserdefnvc3 varchar(200), add column if not exists priuserdefnvc4 varchar(200),
+  add column if not exists priuserdefnvc5 varchar(200), add column if not exists priuserdefdecm1 numeric(28,8),
+  add column if not exists priuserdefdecm2 numeric(28,8), add column if not exists priuserdefdecm3 numeric(28,8),
+  add column if not exists priuserdefdecm4 numeric(28,8), add column if not exists priuserdefdecm5 numeric(28,8);

@@ -69,8 +69,8 @@ namespace Ufida.T.SA.Report.Service
                     ,"null as Quantity"
                     ,"ARAPStrikeBalanceFirstDetailDTO.origCurrentAmount as Amount"
                     , "0  as OrigAllowances"
-                    ,"isnull([ArapStrikeBalance].origCurrentTotalAmount,0) as CancelOrigAmount"
-                    ,"isnull(ARAPStrikeBalanceFirstDetailDTO.OrigCurrentAmount,0) - ISNULL([ArapStrikeBalance].origCurrentTotalAmount,0) as NotCancelOrigAmount"
+                    ,"isnull(ARAPStrikeBalanceFirstDetailDTO.origCurrentAmount,0) as CancelOrigAmount"
+                    ,"isnull(ARAPStrikeBalanceFirstDetailDTO.OrigCurrentAmount,0) - ISNULL(ARAPStrikeBalanceFirstDetailDTO.origCurrentAmount,0) as NotCancelOrigAmount"
                     ,"null as IdCustomer"
                     ,"Inventory.id as IdInventory"
                 };

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -91,6 +92,27 @@ namespace SalesReports.Tests
             Assert.Equal("PO1", rows.Rows[0]["Code"]);
             Assert.Equal("PU02", rows.Rows[0]["MenuCode"]);
             Assert.Equal(90m, Convert.ToDecimal(rows.Rows[0]["Amount"]));
+        }
+
+        [Fact]
+        public void TraceShowsEachLineOfAReceivableToPayableOffsetCancellingItsOwnAmount()
+        {
+            string order = Id(), line = Id(), delivery = Id(), d1 = Id(), d2 = Id(), offset = Id();
+            Sql("insert into sa_saleorder(id,code,voucherstate) values(@p0,'SO2',@p1)", order, VoucherState.Effective.Id);
+            Sql("insert into sa_saleorder_b(id,idsaleorderdto) values(@p0,@p1)", line, order);
+            // two delivery lines of the order line, offset against payables by one voucher: 60 of the first, 40 of the second
+            Sql("insert into sa_saledelivery_b(id,idsaledeliverydto) values(@p0,@p2),(@p1,@p2)", d1, d2, delivery);
+            Sql("insert into sa_saledeliverysourcerelation(id,idsaledeliverydetaildto,sourcevoucherdetailid) values(@p0,@p0,@p2),(@p1,@p1,@p2)", d1, d2, line);
+            Sql("insert into arap_strikebalance(id,code,voucherdate,voucherstate,idbusitype,origcurrenttotalamount) values(@p0,'SB1','2031-04-02',@p1,@p2,100)", offset, VoucherState.Effective.Id, BusinessType.ArapReciveToPayment.ID.ToString());
+            Sql("insert into arap_strikebalance_firstdetail(id,idarapstrikebalancedto,voucherdetailid,origcurrentamount) values(@p0,@p2,@p0,60),(@p1,@p2,@p1,40)", d1, d2, offset);
+            var parameters = new Dictionary<string, object> { { "TreeNodeType", "SaleOrder" }, { "ID", order }, { "TreeWhereOql", "1=1" }, { "IsLaborCost", "01" } };
+            int pageCount, totalCount;
+
+            DataTable rows = new SaleOrderTraceToolService().FindSaleVoucher(VoucherType.ArapReciveToPayment.ID.ToString(), parameters, 10, 1, out pageCount, out totalCount, "");
+
+            // amount, cancelled, not cancelled: each line its own
+            Assert.Equal(new[] { "40|40|0", "60|60|0" }, rows.Rows.Cast<DataRow>()
+                .Select(r => string.Join("|", new[] { "Amount", "CancelOrigAmount", "NotCancelOrigAmount" }.Select(c => Convert.ToDecimal(r[c]).ToString("0")))).OrderBy(r => r));
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Ufida.T.SA.Report.Service
             String condition1="ArapStrikeBalance.idfirstpartner=ArapStrikeBalance.idsecondpartner";
             conditions.Add(condition1);			
             //条件
-            String conditionUnAuditRed = GetUnAuditWhereString(Ufida.T.SA.DTO.VoucherType.ArapPreReciveToRecive, 
+            String conditionUnAuditRed = GetUnAuditWhereString(Ufida.T.SA.DTO.VoucherType.ArapReciveToRecive, 
                                                               "ArapStrikeBalance", 
                                                               queryParameters);
             if (!string.IsNullOrEmpty(conditionUnAuditRed))

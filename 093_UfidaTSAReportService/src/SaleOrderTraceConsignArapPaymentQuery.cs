@@ -19,14 +19,14 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         public override DataTable Query(Dictionary<string, object> queryParameters)
         {
-            // Columns for receipt voucher lines traced back through outsourced settlement lines.
+            // Columns for payment voucher lines traced back through outsourced settlement lines.
             // MenuCode and VoucherType are fixed literals so each row names the voucher it links
             // to.
             string[] selectFieldArr ={
                                          "ArapReceivePaymentDetailDTO.ID as VoucherDetailID"
                                          ,"ArapReceivePayment.ID as VoucherID"
-                                         ,"MenuCode='ARAP01'"
-                                         ,"VoucherType='" + VoucherType.ArapReceive.Name + "'"
+                                         ,"MenuCode='ARAP02'"
+                                         ,"VoucherType='" + VoucherType.ArapPayment.Name + "'"
                                          ,"ArapReceivePayment.VoucherDate as VoucherDate"
                                          ,"ArapReceivePayment.Code as Code"
                                          ,"ArapReceivePaymentDetailDTO.DetailCode as InventoryCode"
@@ -67,10 +67,10 @@ namespace Ufida.T.SA.Report.Service
             whereStrList.Add(saleOrderInWhere);
 
             //构造收款标志条件
-            string ReceiveFlagWhere = "ArapReceivePayment.IsReceiveFlag=1";
+            string ReceiveFlagWhere = "ArapReceivePayment.IsReceiveFlag=0";
             whereStrList.Add(ReceiveFlagWhere);
             string unAuditWhere = string.Empty;
-            unAuditWhere = base.GetUnAuditWhereString(VoucherType.ArapReceive, "ArapReceivePayment", queryParameters);
+            unAuditWhere = base.GetUnAuditWhereString(VoucherType.ArapPayment, "ArapReceivePayment", queryParameters);
 
 
             // An empty string means unaudited vouchers are included, so no condition is added;
@@ -92,7 +92,7 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         private DataTable FindDetailTable(string selectFields, string whereOql)
         {
-            // Chain: receipt line -> settlement line -> inbound line -> outsourced order trace ->
+            // Chain: payment line -> settlement line -> inbound line -> outsourced order trace ->
             // outsourced order line. Inventory comes from the settlement line, not the order line.
             string fromString = @"[ARAP_ReceivePayment_b] [ArapReceivePaymentDetailDTO]
                             left join [ARAP_ReceivePayment] [ArapReceivePayment] on [ArapReceivePayment].id=[ArapReceivePaymentDetailDTO].idArapReceivePaymentDTO
@@ -103,11 +103,11 @@ namespace Ufida.T.SA.Report.Service
                             left join [AA_Inventory] [Inventory] on [Inventory].id = [ConsignManufactureSettleVoucherDetailDTO].idInventory
                             left join [AA_Unit] [BaseUnit] on [BaseUnit].id=[Inventory].idUnit";
             // Trace can hold several rows per outsourced order line, which would repeat the same
-            // receipt line. Distinct collapses those repeats.
+            // payment line. Distinct collapses those repeats.
             string sql = "select distinct " + selectFields + " from " + fromString;
             if (whereOql != string.Empty)
             {
-                // These not-null tests drop receipt lines that do not reach an inbound line
+                // These not-null tests drop payment lines that do not reach an inbound line
                 // through a settlement. That turns the first left joins into required links.
                 sql = sql + @" where [ArapReceivePaymentDetailDTO].voucherDetailID is not null
                           and [ConsignManufactureSettleVoucherDetailDTO].sourceVoucherDetailId is not null

@@ -66,6 +66,7 @@ namespace Ufida.T.SA.Report.Service
             // Chain: settlement line -> inbound line -> trace -> outsourced order line. Inventory
             // and unit come from the outsourced order line.
             string fromString = @"[MP_ConsignManufactureSettleVoucher_b] [ConsignManufactureSettleVoucherDetailDTO]
+            left join [MP_ConsignManufactureSettleVoucher] [ConsignManufactureSettleVoucher] on [ConsignManufactureSettleVoucher].id = [ConsignManufactureSettleVoucherDetailDTO].idConsignManufactureSettleVoucherDTO
             left join [ST_RDRecord_b] [RDRecordDetailDTO] on [RDRecordDetailDTO].id = [ConsignManufactureSettleVoucherDetailDTO].sourceVoucherDetailId
             left join [ST_RDRecord] [RDRecord] on [RDRecord].id = [RDRecordDetailDTO].idRDRecordDTO
             left join [MP_ConsignManufactureOrder_Trace] [Trace] on [Trace].idConsignManufactureOrderDetailDTO=[RDRecordDetailDTO].sourceVoucherDetailId
@@ -78,7 +79,7 @@ namespace Ufida.T.SA.Report.Service
                 // These null checks keep only settlement lines whose inbound source leads on to an
                 // outsourced order line. The where clause is always added because the sale-order
                 // condition is always present.
-                sql = sql + @" where [ConsignManufactureSettleVoucher].sourceVoucherDetailId is not null
+                sql = sql + @" where [ConsignManufactureSettleVoucherDetailDTO].sourceVoucherDetailId is not null
                           and [RDRecordDetailDTO].sourceVoucherDetailId is not null
                           and " + whereOql;
 

@@ -15,7 +15,7 @@ namespace Ufida.T.SA.Report.Service
         public override DataTable Query(Dictionary<string, object> queryParameters)
         {
             string[] columns = new string[]{
-                "null as VoucherDetailID",
+                "ExpenseVoucherDetailDTO.id as VoucherDetailID",
                 "ExpenseVoucher.ID as VoucherID",
                 "MenuCode='cs02'",
                 "VoucherType='" + VoucherType.ExpenseVoucher.Name + "'",

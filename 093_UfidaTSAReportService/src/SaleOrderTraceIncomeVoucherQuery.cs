@@ -14,7 +14,7 @@ namespace Ufida.T.SA.Report.Service
         {
             //获取当前的已审核的sql
             string[] selectFields = {
-                    "null as VoucherDetailID"
+                    "IncomeVoucherDetailDTO.ID as VoucherDetailID"
                     , "IncomeVoucher.ID as VoucherID"
                     , "MenuCode='cs03'"
                     , "VoucherType='" + VoucherType.IncomeVoucher.Name + "'"

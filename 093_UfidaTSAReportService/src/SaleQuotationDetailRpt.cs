@@ -37,10 +37,11 @@ namespace Ufida.T.SA.Report.Service
 
             sb.Append(sqlResult.JoinSql);
             sb = SASqlHelper.SetJoin(sqlResult, sb, "SaleQuotationDetailDTO");
-            // Adds an inventory join only when isLaborCost is "1" and no inventory join exists
+            // Adds an inventory join only when isLaborCost is "02" or "03" and no inventory join exists
             // yet, so the alias is never joined twice.
             if (this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"] != null
-                && this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "1" &&
+                && (this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "02"
+                    || this.sqlContext.SearchPlanInfo.SearchPlanItems["isLaborCost"].BeginValue == "03") &&
                 !sqlResult.JoinSql.ToLower().Contains("aa_inventory"))
             {
                 // There is no leading space, so this relies on the join text before it ending in
@@ -69,7 +70,7 @@ namespace Ufida.T.SA.Report.Service
                     string strContainRetailCustomer = this.sqlContext.SearchPlanItems["ContainRetailCustomer"].BeginValue;
                     string whereRShotCustomer = string.Empty;
                     // Any value except "1" drops lines whose customer is marked SellCustomer=1.
-                    if (!strContainRetailCustomer.Equals("1"))//不包含所有商城散客
+                    if (!"1".Equals(strContainRetailCustomer))//不包含所有商城散客
                     {
                         whereRShotCustomer = " AND ( not exists  (select id from aa_partner where SellCustomer=1 and SaleQuotation.idcustomer = aa_partner.id) )";
                         whereSql = whereSql + whereRShotCustomer;

@@ -28,9 +28,10 @@ namespace Ufida.T.SA.Report.Service
         public string currentReportName = "SA_SaleSumAnalysisRpt";//对应报表模板
         public string currentSearchName = "SA_SaleSumAnalysisRpt";//对应报表筛选方案模板
         /// <summary>
-        /// This is static and is reassigned on every call, so all instances and concurrent requests
-        /// share one value. Each Get method rebuilds it from the sqlContext before it is read.
+        /// This is static per thread and is reassigned on every call, so concurrent requests on
+        /// different threads each keep their own value. Each Get method rebuilds it from the sqlContext before it is read.
         /// </summary>
+        [ThreadStatic]
         public static string whereSql = string.Empty;
         private int intType = 1;//1为销售订单报表，2为销售发货单报表，3为即时出库单
         

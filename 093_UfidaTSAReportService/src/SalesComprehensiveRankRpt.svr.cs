@@ -236,9 +236,9 @@ namespace Ufida.T.SA.Report.Service
             //加入在线发货单查询条件
             sbSaleSql.Append(strOnline);
             if ((!sqlContext.CurrentLeftTablesCollection.ContainsKey("SaleDeliveryDTO"))
-                && retailOnWhereSQL.Contains("BB007F33-C0F0-4A19-8588-1E0E314D1F56"))
+                && saleOnWhereSQL.Contains("BB007F33-C0F0-4A19-8588-1E0E314D1F56"))
             {
-                sbSaleSql.Append("and exists (select id from SA_SaleDelivery SaleDeliveryDTO where SaleDeliveryDetailDTO.IDRDRecordDTO=SaleDeliveryDTO.ID and SaleDeliveryDTO.IDVoucherType='BB007F33-C0F0-4A19-8588-1E0E314D1F56')");
+                sbSaleSql.Append("and exists (select id from ST_RDRecord SaleDeliveryDTO where SaleDeliveryDetailDTO.IDRDRecordDTO=SaleDeliveryDTO.ID and SaleDeliveryDTO.IDVoucherType='BB007F33-C0F0-4A19-8588-1E0E314D1F56')");
             }
             if ((saleMainTable == "ST_RDRecord") && sqlResult.GroupBySql.Contains("SaleDeliveryDTO.MemberAddress"))
             {
@@ -442,7 +442,7 @@ namespace Ufida.T.SA.Report.Service
             {
                 if (!sqlResult.GroupBySql.Contains("InventoryPrice.retailPriceNew"))
                 {
-                    sqlResult.GroupBySql += ",InventoryPrice.retailPriceNew ";
+                    sqlResult.GroupBySql += (sqlResult.GroupBySql.Length == 0 ? " " : ",") + "InventoryPrice.retailPriceNew ";
                 }
                 if (retailMainTable == "RE_Retail")
                 {

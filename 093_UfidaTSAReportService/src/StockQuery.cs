@@ -166,18 +166,18 @@ namespace Ufida.T.SA.Report.Service
             String[] strArray = whereSql.Split(Delimiter);
             if (whereSql.Contains("VoucherDate>") && whereSql.Contains("VoucherDate<"))
             {
-                sArray[0] = strArray[1];
-                sArray[1] = strArray[3];
+                sArray[0] = GetQuotedValueAfter(whereSql, "VoucherDate>");
+                sArray[1] = GetQuotedValueAfter(whereSql, "VoucherDate<");
             }
             else if (whereSql.Contains("VoucherDate>") && !whereSql.Contains("VoucherDate<"))
             {
-                sArray[0] = strArray[1];
+                sArray[0] = GetQuotedValueAfter(whereSql, "VoucherDate>");
                 sArray[1] = sysEndDate.DEnd.ToString("yyyy-MM-dd 00:00:00");
             }
             else if (!whereSql.Contains("VoucherDate>") && whereSql.Contains("VoucherDate<"))
             {
                 sArray[0] = sysBeginDate.DBegin.ToString("yyyy-MM-dd 00:00:00");
-                sArray[1] = strArray[1];
+                sArray[1] = GetQuotedValueAfter(whereSql, "VoucherDate<");
             }
             else
             {
@@ -185,6 +185,14 @@ namespace Ufida.T.SA.Report.Service
                 sArray[1] = sysEndDate.DEnd.ToString("yyyy-MM-dd 00:00:00");
             }
             return sArray;
+        }
+
+        private static string GetQuotedValueAfter(string whereSql, string marker)
+        {
+            int pos = whereSql.IndexOf(marker, StringComparison.Ordinal);
+            int start = whereSql.IndexOf('\'', pos) + 1;
+            int end = whereSql.IndexOf('\'', start);
+            return whereSql.Substring(start, end - start);
         }
     }
 }

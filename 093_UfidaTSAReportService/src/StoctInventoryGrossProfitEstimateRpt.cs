@@ -64,7 +64,8 @@ namespace Ufida.T.SA.Report.Service
                 if (!((ReportSqlContext)sqlContext).CurrentLeftTablesCollection.ContainsKey("InventoryUnitPrice"))
                 {
                     ((ReportSqlContext)sqlContext).CurrentLeftTablesCollection["InventoryUnitPrice"] = "";
-                    sqlResult.JoinSql += " left join " + inventoryPriceByUnit + " as InventoryUnitPrice on (InventoryUnitPrice.idinventory=Inventory.id and InventoryUnitPrice.idunit=" + saleOrBaseUnitFieldName + ")";
+                    string priceTable = salePriceFieldName != "latestSalePrice" ? "AA_InventoryPrice" : (IsMultiMarketing ? inventoryPriceByUnit.Replace("{0}", this.mo.ID.ToString()) : inventoryPriceByUnit);
+                    sqlResult.JoinSql += " left join " + priceTable + " as InventoryUnitPrice on (InventoryUnitPrice.idinventory=Inventory.id and InventoryUnitPrice.idunit=" + saleOrBaseUnitFieldName + ")";
                 }
             }
 

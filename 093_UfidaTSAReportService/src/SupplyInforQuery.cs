@@ -16,7 +16,7 @@ namespace Ufida.T.SA.Report.Service
     {
         /// <summary>
         /// Material dispatches are summed per item, free items and custom fields. The unit shown is
-        /// the item's own unit taken from the item record.
+        /// the line's base unit, the unit in which the quantity is summed.
         /// </summary>
         public override DataTable Query(Dictionary<string, object> queryParameters)
         {
@@ -53,7 +53,7 @@ namespace Ufida.T.SA.Report.Service
                 from [ST_RDRecord_b] [RDRecordDetailDTO] 
                 LEFT OUTER JOIN [ST_RDRecord] [RDRecord] on RDRecord.id = RDRecordDetailDTO.idRDRecordDTO
                 LEFT OUTER JOIN [AA_Inventory] [Inventory] on Inventory.id = RDRecordDetailDTO.idInventory 
-                LEFT OUTER JOIN [AA_Unit] [BaseUnit] on [Inventory].idUnit = [BaseUnit].id
+                LEFT OUTER JOIN [AA_Unit] [BaseUnit] on RDRecordDetailDTO.idBaseUnit = [BaseUnit].id
                 ";
 
             List<string> whereList = new List<string>();

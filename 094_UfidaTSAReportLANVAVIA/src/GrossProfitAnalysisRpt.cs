@@ -74,12 +74,12 @@ namespace Ufida.T.SA.Report.LANVAVIA
             {
                 if (groupInfos.GroupColumnInfos[0].FieldName.ToLower() == "idpuorder")
                 {
-                    // This sets the default on the last entry of ReportParameters, so the order of
-                    // the AddParameterDefinition calls above decides which parameter gets 1.
+                    // This sets the default on the second-to-last entry of ReportParameters,
+                    // groupByOnlyOrderCode, which is added just before reporttype above.
                     int count = this.Context.ReportHelper.ReportParameters.Count;
-                    if (count > 0)
+                    if (count > 1)
                     {
-                        this.Context.ReportHelper.ReportParameters[count - 1].DefaultValue = 1;
+                        this.Context.ReportHelper.ReportParameters[count - 2].DefaultValue = 1;
                     }
                 }
             }
@@ -335,7 +335,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
         
         /// <summary>
         /// retailPrice is shown only when the solution is ungrouped, or grouped by inventoryCode
-        /// alone. Unlike InitColumn, this does not check groupInfos for null.
+        /// alone. A null groupInfos counts as ungrouped.
         /// </summary>
         private IList<string> GetControlCols()
         {
@@ -343,7 +343,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
             bool bIs = false;
             GroupColumnInfoCollection groupInfos = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(this.Context.ReportSolution);
-            if (groupInfos.GroupColumnInfos.Count == 0 || (groupInfos.IsExistGroup("inventoryCode") && groupInfos.GroupColumnInfos.Count == 1))
+            if (groupInfos == null || groupInfos.GroupColumnInfos.Count == 0 || (groupInfos.IsExistGroup("inventoryCode") && groupInfos.GroupColumnInfos.Count == 1))
             {
                 bIs = true;
             }

@@ -132,7 +132,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
             bool isSmartReplenish = false;
             Ufida.T.SM.AccountInfo.DTO.AccInformationDTO SmartReplenish = AccountOptionService.GetAccountInfo("APP", "App_lanmeria_SmartReplenish") as Ufida.T.SM.AccountInfo.DTO.AccInformationDTO;
-            if (SmartReplenish.Value == "1")
+            if (SmartReplenish != null && SmartReplenish.Value == "1")
             {
                 isSmartReplenish = true;
             }
@@ -235,7 +235,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             }
             else if (code.ToLower() == "st1021")
             {
-                NameValueCollection queryValues = HttpUtility.ParseQueryString(url.ToString());
+                NameValueCollection queryValues = url.QueryString;
                 // A dispatch link is rerouted only when the voucher type in the query matches the
                 // localised dispatch edit title resource. Convert.ToDateTime gives
                 // DateTime.MinValue when the date parameter is absent.
@@ -283,14 +283,14 @@ namespace Ufida.T.SA.Report.LANVAVIA
         }
         /// <summary>
         /// Adds the group-by parameters. When grouping only by order code, the last parameter
-        /// defined is set to 1; this depends on "reporttype" being added last.
+        /// defined is set to 1; this depends on "groupByOnlyOrderCode" being added last.
         /// </summary>
         protected override void AddAndSetReportParameterDefine()
         {
             base.AddAndSetReportParameterDefine();
             GroupColumnInfoCollection columnInfos = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(Context.ReportSolution);
-            Context.ReportHelper.AddParameterDefinition("groupByOnlyOrderCode", 0, TDataType.Int);  //不仅按照订单编号分组
             Context.ReportHelper.AddParameterDefinition("reporttype", Context.ReportHelper.ReportType, TDataType.Int);
+            Context.ReportHelper.AddParameterDefinition("groupByOnlyOrderCode", 0, TDataType.Int);  //不仅按照订单编号分组
             ReportParameter parameter = new ReportParameter();
             if (columnInfos != null && columnInfos.GroupColumnInfos.Count == 1)
             {

@@ -50,16 +50,15 @@ namespace Ufida.T.SA.Report.LANVAVIA
             {
                 if (groupInfoCollection.GroupColumnInfos[0].FieldName.ToLower() == "idpuorder")
                 {//添加参数名，为删列作准备
-                    // This relies on the last parameter in the list being the one just added. If a
-                    // parameter definition is inserted after "reporttype", the flag is set on the
-                    // wrong parameter. As written, the last entry is "reporttype", not
-                    // "groupByOnlyOrderCode".
+                    // This relies on "groupByOnlyOrderCode" being second-to-last, just before
+                    // "reporttype". If a parameter definition is inserted after either, the flag
+                    // is set on the wrong parameter.
                     int paraCount = Context.ReportHelper.ReportParameters.Count;
-                    if (paraCount > 0)
+                    if (paraCount > 1)
                     {
                         // The value 1 marks the report as grouped by order only, so the columns
                         // carried in by other group columns can be dropped.
-                        Context.ReportHelper.ReportParameters[paraCount - 1].DefaultValue = 1;
+                        Context.ReportHelper.ReportParameters[paraCount - 2].DefaultValue = 1;
                     }
                 }
             }

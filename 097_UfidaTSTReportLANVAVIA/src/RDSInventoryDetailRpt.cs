@@ -421,13 +421,13 @@ namespace Ufida.T.ST.Report.LANVAVIA
                 if (groupColumnInfoCollection.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int i = Context.ReportHelper.ReportParameters.Count;
-                    if (i > 0)
+                    if (i > 1)
                     {
 
-                        // This sets the last report parameter, which after
-                        // AddAndSetReportParameterDefine is "reporttype", not
-                        // "groupByOnlyOrderCode"; adding parameters changes which one is hit.
-                        Context.ReportHelper.ReportParameters[i - 1].DefaultValue = 1;
+                        // This sets the second-to-last report parameter, which after
+                        // AddAndSetReportParameterDefine is "groupByOnlyOrderCode", just before
+                        // "reporttype"; adding parameters changes which one is hit.
+                        Context.ReportHelper.ReportParameters[i - 2].DefaultValue = 1;
                     }
                 }
             }

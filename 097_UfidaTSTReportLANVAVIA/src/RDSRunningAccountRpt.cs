@@ -157,16 +157,16 @@ namespace Ufida.T.ST.Report.LANVAVIA
             //6221201_HA财务日志表跳转时传递的groupByOnlyOrderCode参数为0时会不出数据，原因是将用作单据下联参数的groupByOnlyOrderCode做为参数绑定到数据集，可参考基础资料的另外 类似情景
             GroupColumnInfoCollection groupCols = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(this.Context.ReportSolution);
             ReportParameter rpTemp = new ReportParameter();
-            // With a single group on SaleOrder.code, sets the default of the last report parameter
-            // to 1; this relies on groupByOnlyOrderCode being the last one defined.
+            // With a single group on SaleOrder.code, sets the default of the second-to-last report
+            // parameter to 1; this relies on groupByOnlyOrderCode being defined just before reporttype.
             if (groupCols != null && groupCols.GroupColumnInfos.Count == 1)
             {
                 if (groupCols.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int nParam = this.Context.ReportHelper.ReportParameters.Count;
-                    if (nParam > 0)
+                    if (nParam > 1)
                     {
-                        this.Context.ReportHelper.ReportParameters[nParam - 1].DefaultValue = 1;
+                        this.Context.ReportHelper.ReportParameters[nParam - 2].DefaultValue = 1;
                     }
                 }
             }

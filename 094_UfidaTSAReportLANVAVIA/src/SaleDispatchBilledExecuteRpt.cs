@@ -63,8 +63,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
         #endregion
         /// <summary>
         /// Unlike the delivery report, the base parameters are not added here. When grouping only
-        /// by order code, the last parameter is set to 1, which relies on "reporttype" being added
-        /// last.
+        /// by order code, the second-to-last parameter is set to 1, which relies on
+        /// "groupByOnlyOrderCode" being added just before "reporttype".
         /// </summary>
         protected override void AddAndSetReportParameterDefine()
         {
@@ -77,9 +77,9 @@ namespace Ufida.T.SA.Report.LANVAVIA
                 if (columnInfos.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int defLength = Context.ReportHelper.ReportParameters.Count;
-                    if (defLength > 0)
+                    if (defLength > 1)
                     {
-                        Context.ReportHelper.ReportParameters[defLength - 1].DefaultValue = 1;
+                        Context.ReportHelper.ReportParameters[defLength - 2].DefaultValue = 1;
                     }
                 }
             }

@@ -50,8 +50,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
                 if (collection.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int i = Context.ReportHelper.ReportParameters.Count;
-                    if (i > 0)
-                        Context.ReportHelper.ReportParameters[i - 1].DefaultValue = 1;
+                    if (i > 1)
+                        Context.ReportHelper.ReportParameters[i - 2].DefaultValue = 1;
                 }
             }
             else

@@ -164,9 +164,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
         /// </summary>
         public string[] BeforeAssociate(UrlInfo url, string code, string title)
         {
-            // Parses the whole URL text as a query string, so "ID" is only found when it appears
-            // as its own key in that text.
-            NameValueCollection nameValues = System.Web.HttpUtility.ParseQueryString(url.ToString());
+            // The link's query string, so "ID" is found wherever it stands in it.
+            NameValueCollection nameValues = url.QueryString;
             string formId = nameValues["ID"];
             if (!string.IsNullOrEmpty(formId))
             {

@@ -117,7 +117,9 @@ namespace Ufida.T.SA.Report.LANVAVIA
         public string[] BeforeAssociate(UrlInfo url, string code, string title)
         {
             //如果点击了期初单据，则需要将URL中的菜单ID改成对应期初单据的菜单ID
-            NameValueCollection nvc = HttpUtility.ParseQueryString(url.ToString());
+            string urlText = url.ToString();
+            int queryStart = urlText.IndexOf('?');
+            NameValueCollection nvc = HttpUtility.ParseQueryString(queryStart >= 0 ? urlText.Substring(queryStart + 1) : urlText);
             // Without an ID in the query string, the link is returned unchanged.
             string id = nvc["ID"];
             if (!string.IsNullOrEmpty(id))
@@ -242,12 +244,11 @@ namespace Ufida.T.SA.Report.LANVAVIA
                 if (groupFields.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int paraIndex = base.Context.ReportHelper.ReportParameters.Count;
-                    if (paraIndex > 0)
+                    if (paraIndex > 1)
                     {
                         // When the saved solution groups by SaleOrder.code alone, this sets
-                        // DefaultValue to 1 on whatever parameter is last in ReportParameters at
-                        // this point.
-                        base.Context.ReportHelper.ReportParameters[paraIndex - 1].DefaultValue = 1;
+                        // DefaultValue to 1 on groupByOnlyOrderCode, added just before reporttype.
+                        base.Context.ReportHelper.ReportParameters[paraIndex - 2].DefaultValue = 1;
                     }
                 }
             }

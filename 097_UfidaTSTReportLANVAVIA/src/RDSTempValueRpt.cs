@@ -203,7 +203,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
                 string url2 = string.Empty;
                 // The payment code comes from the link URL and is looked up to get the payment
                 // voucher ID needed by the voucher view page.
-                System.Collections.Specialized.NameValueCollection urlQueryString = System.Web.HttpUtility.ParseQueryString(url.ToString());
+                System.Collections.Specialized.NameValueCollection urlQueryString = url.QueryString;
                 String paymentVoucherCode = urlQueryString["paymentVoucherCode"].ToString();
                 Ufida.T.ARAP.Interface.IArapReceivePayment openReceivePaymentService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.ARAP.Interface.IArapReceivePayment)) as Ufida.T.ARAP.Interface.IArapReceivePayment;
                 // Single quotes are doubled because the code is placed inside a quoted SQL

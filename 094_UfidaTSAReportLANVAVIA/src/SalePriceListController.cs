@@ -201,7 +201,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
                         String dateStart, dateEnd;
                         //对日期的处理
                         dateStart = dt1.AddDays(-dt1.Day + 1).ToString("yyyy-MM-dd");
-                        dateEnd = dt1.AddMonths(1).AddDays(-dt1.AddMonths(1).Day).ToString("yyyy-MM-dd HH-mm-ss");
+                        dateEnd = dt1.AddMonths(1).AddDays(-dt1.AddMonths(1).Day).ToString("yyyy-MM-dd HH:mm:ss");
                         this.rowWhereOql += " and SaleDelivery.VoucherDate >= '" + dateStart + "' and SaleDelivery.VoucherDate <= '" + dateEnd + "'";
                     }
                 }

@@ -68,12 +68,12 @@ namespace Ufida.T.SA.Report.LANVAVIA
                 if (groupcols.GroupColumnInfos[0].FieldName == "SaleOrder.code")
                 {
                     int paraIndex = base.Context.ReportHelper.ReportParameters.Count;
-                    if (paraIndex > 0)
+                    if (paraIndex > 1)
                     {
                         // When the saved solution groups by SaleOrder.code alone, this sets
-                        // DefaultValue to 1 on whatever parameter is last in ReportParameters at
-                        // this point.
-                        base.Context.ReportHelper.ReportParameters[paraIndex - 1].DefaultValue = 1;
+                        // DefaultValue to 1 on groupByOnlyOrderCode, which sits just before
+                        // reporttype in ReportParameters at this point.
+                        base.Context.ReportHelper.ReportParameters[paraIndex - 2].DefaultValue = 1;
                     }
                 }
             }

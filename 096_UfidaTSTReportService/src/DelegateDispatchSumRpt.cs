@@ -37,8 +37,9 @@ namespace Ufida.T.ST.Report.Service
             // start date.
             sqlBuilder.Append(" and RDRecord.IDVoucherType='C3BE052D-F6CE-4D17-970F-270111C59518' ");
             sqlBuilder.Append(" and RDRecord.VoucherDate>='" + ReportDateHelper.GetSysBeginDate() + "'");
-            // The expiry clause is computed here but not appended to the query.
+            // The expiry clause is computed here and appended to the query.
             string strExpiry = SCMHelper.GetExpiryWhereSql(sqlContext);
+            sqlBuilder.Append(strExpiry);
             // Group by and order by must stay last.
             sqlBuilder.Append(" group by " + sqlResult.GroupBySql);
             sqlBuilder.Append(" " + sqlResult.OrderBySql);

@@ -55,7 +55,7 @@ namespace Ufida.T.ST.Report.Service
             sqlContext.DataAuthFieldMapping = GetDataAuthFieldMapping();
             sqlContext.SpecialFields.Add("IDVendor", @"RDRecord.IDPartner");
             sqlContext.SpecialFields.Add("IDDepartment", @"RDRecord.IDDepartment");
-            sqlContext.SpecialFields.Add("VendorInventoryCode", @"RDRecord_b.VendorInventoryPrice");
+            sqlContext.SpecialFields.Add("VendorInventoryCode", @"RDRecord_b.VendorInventoryCode");
             sqlContext.SpecialFields.Add("isVoucherSettleState", @"RDRecord.SettleStatus");
 
             return sqlContext;

@@ -30,9 +30,7 @@ namespace Ufida.T.ST.Report.Service
             {
                 #region 是否显示剩余信息 -结算未结算视图
                 query.Append(",(RDRecord_b.Quantity - DelegateSettleView.DelegateSettleQuantity) as UnDelegateSettleQuantity,(RDRecord_b.SubQuantity - DelegateSettleView.DelegateSettleSubQuantity) as UnDelegateSettleSubQuantity,(RDRecord_b.BaseQuantity - DelegateSettleView.DelegateSettleBaseQuantity) as UnDelegateSettleBaseQuantity ");
-                query.Append(" ,RDRecord_b.OrigTaxManuAmount as UnDelegateSettleOrigTaxAmount,RDRecord_b.TaxManuAmount as UnDelegateSettleTaxAmount ");
-                // This repeats the aliases UnDelegateSettleOrigTaxAmount and
-                // UnDelegateSettleTaxAmount from the previous line, recomputed as remaining
+                // UnDelegateSettleOrigTaxAmount and UnDelegateSettleTaxAmount are the remaining
                 // quantity times tax price. For example, quantity 10 with 4 settled at price 5
                 // gives 30.
                 query.Append(",(RDRecord_b.Quantity - DelegateSettleView.DelegateSettleQuantity) * RDRecord_b.OrigTaxManuPrice as UnDelegateSettleOrigTaxAmount,(RDRecord_b.Quantity - DelegateSettleView.DelegateSettleQuantity) * RDRecord_b.TaxManuPrice as UnDelegateSettleTaxAmount ");
@@ -44,8 +42,7 @@ namespace Ufida.T.ST.Report.Service
             {
                 #region 是否显示剩余信息 -结算视图 未结算金额=已结算金额-结算单原币含税金额
                 query.Append(",(DelegateSettleView.DelegateSettleOrigTaxAmount-PaymentView.OrigSettleAmount) as UnOrigSettleAmount,(DelegateSettleView.DelegateSettleTaxAmount-PaymentView.SettleAmount) as UnSettleAmount ");
-                query.Append(",RDRecord_b.OrigTaxManuAmount as ReceiveUnOrigPayAmount,RDRecord_b.TaxManuAmount as ReceiveUnPayAmount ");
-                // This repeats the ReceiveUnOrig/UnPay aliases: the remaining unsettled value,
+                // ReceiveUnOrigPayAmount and ReceiveUnPayAmount are the remaining unsettled value,
                 // less the settled amount still unpaid.
                 query.Append(",((RDRecord_b.Quantity - DelegateSettleView.DelegateSettleQuantity) * RDRecord_b.OrigTaxPrice - (DelegateSettleView.DelegateSettleOrigTaxAmount-PaymentView.OrigSettleAmount)) as ReceiveUnOrigPayAmount,((RDRecord_b.Quantity - DelegateSettleView.DelegateSettleQuantity) * RDRecord_b.TaxPrice - (DelegateSettleView.DelegateSettleTaxAmount-PaymentView.SettleAmount)) as ReceiveUnPayAmount ");
 
@@ -62,7 +59,7 @@ namespace Ufida.T.ST.Report.Service
             // order by clause.
             if (this.sqlContext.ReportType == ReportType.ListReport)
             {
-                query.Append(" order by " + sqlResult.OrderBySql);
+                query.Append(" " + sqlResult.OrderBySql);
             }
             else
             {

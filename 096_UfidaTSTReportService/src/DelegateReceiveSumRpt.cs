@@ -25,10 +25,10 @@ namespace Ufida.T.ST.Report.Service
 
 
             sqlBuilder.Append(sqlResult.JoinSql);
-            // The permission joins here receive sqlResult.ToString() rather than JoinSql, as the
+            // The permission joins here receive JoinSql, as the
             // other reports use.
-            sqlBuilder.Append(STSqlHelper.AddLeftJoinForBaseUnitRecordAuth(sqlResult.ToString()));
-            sqlBuilder.Append(STSqlHelper.AddLeftJoinForSubUnitRecordAuth(sqlResult.ToString()));
+            sqlBuilder.Append(STSqlHelper.AddLeftJoinForBaseUnitRecordAuth(sqlResult.JoinSql));
+            sqlBuilder.Append(STSqlHelper.AddLeftJoinForSubUnitRecordAuth(sqlResult.JoinSql));
             sqlBuilder.Append(sqlResult.WhereSql);
             sqlBuilder.Append(" " + strWhereAndOrderby);
             sqlBuilder.Append(sqlResult.DataAuthSql);
@@ -39,8 +39,9 @@ namespace Ufida.T.ST.Report.Service
             sqlBuilder.Append(" and  IDVoucherType='D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6' ");
 
 
-            // Computed but not appended, so no expiry filter reaches this query.
+            // Expiry filter from the query plan.
             string strExpiry = SCMHelper.GetExpiryWhereSql(sqlContext);
+            sqlBuilder.Append(strExpiry);
             sqlBuilder.Append(" group by " + sqlResult.GroupBySql);
             sqlBuilder.Append(" " + sqlResult.OrderBySql);
 
@@ -56,9 +57,8 @@ namespace Ufida.T.ST.Report.Service
 
             sqlContext.DataAuthFieldMapping = GetDataAuthFieldMapping();
             sqlContext.SpecialFields.Add("IDVendor", "RDRecord.idPartner");
-            // VendorInventoryCode is mapped to the VendorInventoryPrice alias, which must exist in
-            // the join dictionary.
-            sqlContext.SpecialFields.Add("VendorInventoryCode", "VendorInventoryPrice");
+            // VendorInventoryCode is mapped to the line's VendorInventoryCode column.
+            sqlContext.SpecialFields.Add("VendorInventoryCode", "VendorInventoryCode");
             sqlContext.SpecialFields.Add("IDDepartment", "RDRecord.IDDepartment");
 
             return sqlContext;

@@ -41,7 +41,7 @@ namespace Ufida.T.ST.Report.Service
         protected override string GetReportSql(ReportSqlResult sqlResult)
         {
             //报表语句
-            StringBuilder SBD = new StringBuilder("select sum(isNull(ArrivalBaseQuantity,0)-(Inventory.TopQuantity)) as  OverReserves ,"
+            StringBuilder SBD = new StringBuilder("select sum(isNull(RDRecord_b.ArrivalBaseQuantity,0)-isNull(RDRecord_b.DispatchBaseQuantity,0))-(Inventory.TopQuantity) as  OverReserves ,"
                 + "Inventory.TopQuantity as TopQuantity "
                 + ",CAST(0.00 as numeric(24,8)) ObsoleteRate, ");
             string marketingOrganSql = "";
@@ -429,7 +429,7 @@ namespace Ufida.T.ST.Report.Service
                 {
                     sbdVarFirstCheck.Append(",isnull(RDRecord_b.FreeItem9,'') as FreeItem9");
                 }
-                if (!sqlContext.CurrentLeftTablesCollection.ContainsKey("Inventory"))
+                if (!sqlContext.CurrentLeftTablesCollection.ContainsKey("Inventory") && !sqlResult.JoinSql.Contains("AA_Inventory   as Inventory on"))
                 {
                     sqlResult.JoinSql += "inner join  AA_Inventory   as Inventory on RDRecord_b.idinventory=Inventory.id ";//需要链接到这张表，不然整个语句无法运行
                 }
@@ -457,7 +457,7 @@ namespace Ufida.T.ST.Report.Service
                 }
                 if (groupByBatch)
                 {
-                    sbdVarFirstCheck.Append(",RDRecord_b.Batch ");
+                    sbdVarFirstCheck.Append(",isnull(RDRecord_b.Batch,'') ");
                 }
                 if (groupByBrand)
                 {
@@ -563,7 +563,7 @@ namespace Ufida.T.ST.Report.Service
             }
             if (groupByBatch)
             {
-                sbdVarCheck.Append(",RDRecord_b.Batch ");
+                sbdVarCheck.Append(",isnull(RDRecord_b.Batch,'') ");
             }
             if (groupByBrand)
             {

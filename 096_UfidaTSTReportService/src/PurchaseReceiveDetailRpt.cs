@@ -130,7 +130,7 @@ namespace Ufida.T.ST.Report.Service
             sqlContext = this.sqlContext;
             ((ReportSqlContext)sqlContext).SpecialFields.Add("ReceiveQuantity", "RDRecord_b.Quantity");
             ((ReportSqlContext)sqlContext).SpecialFields.Add("Amount", "RDRecord_b.Amount");
-            ((ReportSqlContext)sqlContext).SpecialFields.Add("VendorInventoryCode", "RDRecord_b.VendorInventoryPrice");
+            ((ReportSqlContext)sqlContext).SpecialFields.Add("VendorInventoryCode", "RDRecord_b.VendorInventoryCode");
             ((ReportSqlContext)sqlContext).SpecialFields.Add("OrigRate", "RDRecord_b.taxRate");
             ((ReportSqlContext)sqlContext).SpecialFields.Add("ChangeRate", "RDRecord_b.ChangeRate");
             ((ReportSqlContext)sqlContext).SpecialFields.Add("SourceVoucherCode", "RDRecord_b.SourceVoucherCode");

@@ -468,8 +468,8 @@ namespace Ufida.T.ST.Report.Service
                     if (sqlDict["ReceiveVoucherCodeBeginValue"].ToString().Length > 0)
                     {
                         IndRecord = true;
-                        IndWhereSql = IndWhereSql + " and ReceiveVoucherCode>='" + sqlDict["ReceiveVoucherCodeBeginValue"].ToString() + "' ";
-                        IndWhereSql = IndWhereSql + "and ReceiveVoucherCode<='" + sqlDict["ReceiveVoucherCodeEndValue"].ToString() + "' ";
+                        IndWhereSql = IndWhereSql + " and ReceiveVoucherCode>='" + EscapeSql(sqlDict["ReceiveVoucherCodeBeginValue"].ToString()) + "' ";
+                        IndWhereSql = IndWhereSql + "and ReceiveVoucherCode<='" + EscapeSql(sqlDict["ReceiveVoucherCodeEndValue"].ToString()) + "' ";
                     }
                 }
             }
@@ -734,7 +734,7 @@ namespace Ufida.T.ST.Report.Service
 
             StringBuilder totalSql = new StringBuilder(" SELECT distinct 0 eap_reportrowtype ,IDInventory,");
 
-            sqlResult.GroupBySql = sqlResult.GroupBySql + "group by "
+            sqlResult.GroupBySql = "group by "
                                             + sqlResult.GroupBySql;
             if (GroupBatch)
             {
@@ -1000,6 +1000,7 @@ namespace Ufida.T.ST.Report.Service
                 }
 
                 totalSql = new StringBuilder(totalSql.ToString().Replace("null as IDInventoryClass,", groupBuilder.ToString()));
+                groupBuilder.Clear();
 
                 for (int i = 1; i <= 15; i++)
                 {
@@ -1010,6 +1011,7 @@ namespace Ufida.T.ST.Report.Service
                 }
 
                 totalSql = new StringBuilder(totalSql.ToString().Replace("null as InventoryClass,", groupBuilder.ToString()));
+                groupBuilder.Clear();
 
                 for (int i = 1; i <= 15; i++)
                 {
@@ -1353,7 +1355,7 @@ namespace Ufida.T.ST.Report.Service
                     this.queryContext.ReportName = ((ReportSqlContext)sqlContext).QueryString["SourceReportName"];
 
                     SerializableDictionary<string, string> sqlDict = _reportAssociate.ExecuteAssociate(this.queryContext).DetailIDSqlOfDict;
-                    QueryContextWhereSQL = sqlDict["linkwheresql"].ToString();
+                    QueryContextWhereSQL = QueryContextWhereSQL + sqlDict["linkwheresql"].ToString();
 
 
                 }

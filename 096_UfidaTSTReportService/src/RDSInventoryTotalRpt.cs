@@ -40,7 +40,6 @@ namespace Ufida.T.ST.Report.Service
         //数量显示位数
         private int QuantityPrecision = BusinessContext.Current.AccountInfo.QuantityPrecision;
         private string priceMode = "Inventory";
-        private static string linkwheresql;
         /// <summary>
         /// AccountInfo服务接口
         /// </summary>
@@ -478,7 +477,7 @@ namespace Ufida.T.ST.Report.Service
                 unionSb.Append(" Union All " + adjustPriceWarehouseSet2.ToString());
             }
             // The placeholder is filled with the inventory and warehouse filter-search conditions,
-            // and this also refreshes linkwheresql.
+            // and this also refreshes the drill-down filter kept in the user's session.
             unionSb = unionSb.Replace("$_WhereSqlForFilter$", GetQueryContextWhereSQL(queryContext.FilterContext));
             Ufida.T.EAP.Dal.DBSession sessionTemp = Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession();
             string tempTableName = "TEMP_0_ST_" + ((ReportSqlContext)sqlContext).DbTempTableName;
@@ -549,16 +548,16 @@ namespace Ufida.T.ST.Report.Service
                         }
                     }
                 }
-                // linkwheresql is static and shared by all instances. It keeps the last filter for
-                // ExecuteAssociate to pass on, and it is reset when there is no filter context.
+                // The user's session keeps the last filter for ExecuteAssociate to pass on, and
+                // it is reset when there is no filter context.
                 if (filterContext.ActionClass == string.Empty)
                 {
-                    linkwheresql = whereSql;
+                    SessionManager.getSession()["ST_RDSInventoryTotalRpt_linkwheresql"] = whereSql;
                 }
             }
             else
             {
-                linkwheresql = string.Empty;
+                SessionManager.getSession()["ST_RDSInventoryTotalRpt_linkwheresql"] = string.Empty;
             }
             whereSql = AddFilterOpe(whereSql);
 
@@ -894,7 +893,7 @@ namespace Ufida.T.ST.Report.Service
                 }
                 tempStr = tempStr + ' ' + lst[i];
             }
-            result.DetailIDSqlOfDict.Add("linkwheresql", linkwheresql);
+            result.DetailIDSqlOfDict.Add("linkwheresql", session["ST_RDSInventoryTotalRpt_linkwheresql"] as string);
             result.DetailIDSql = tempStr;
             return result;
         }

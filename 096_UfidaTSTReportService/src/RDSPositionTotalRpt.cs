@@ -1370,14 +1370,14 @@ namespace Ufida.T.ST.Report.Service
                 wheresqlPOSPeriodPositionAdjustOutDetail = wheresqlPOSPeriodPositionAdjustOutDetail.Replace("isNull(cast(RDRecord_b.IDProject as varchar(100)),'') = ''", " ");
                 wheresqlPOSPeriodPositionAdjustOutDetail = wheresqlPOSPeriodPositionAdjustOutDetail.Replace("and isNull(cast(RDRecord_b.InvBarCode as varchar(100)),'') = ''", "");
             }
-            // Adjustment-outs for the opening part are limited to dates before the end bound.
-            wheresqlPOSPeriodPositionAdjustOutDetail = wheresqlPOSPeriodPositionAdjustOutDetail + " and VoucherDate<'" + BusinessService.Common.ReportDateHelper.GetEndDate(endDate) + "'";
+            // Adjustment-outs for the opening part are limited to dates before the begin bound.
+            wheresqlPOSPeriodPositionAdjustOutDetail = wheresqlPOSPeriodPositionAdjustOutDetail + " and VoucherDate<'" + BusinessService.Common.ReportDateHelper.GetBeginDate(beginDate) + "'";
             if (wheresqlPOPeriodSPositionAdjustInDetail.Contains("isNull(cast(RDRecord_b.IDProject as varchar(100)),'') = ''") || wheresqlPOPeriodSPositionAdjustInDetail.Contains("and isNull(cast(RDRecord_b.InvBarCode as varchar(100)),'') = ''"))
             {
                 wheresqlPOPeriodSPositionAdjustInDetail = wheresqlPOPeriodSPositionAdjustInDetail.Replace("isNull(cast(RDRecord_b.IDProject as varchar(100)),'') = ''", " ");
                 wheresqlPOPeriodSPositionAdjustInDetail = wheresqlPOPeriodSPositionAdjustInDetail.Replace("and isNull(cast(RDRecord_b.InvBarCode as varchar(100)),'') = ''", "");
             }
-            wheresqlPOPeriodSPositionAdjustInDetail = wheresqlPOPeriodSPositionAdjustInDetail + " and VoucherDate<'" + BusinessService.Common.ReportDateHelper.GetEndDate(endDate) + "'";
+            wheresqlPOPeriodSPositionAdjustInDetail = wheresqlPOPeriodSPositionAdjustInDetail + " and VoucherDate<'" + BusinessService.Common.ReportDateHelper.GetBeginDate(beginDate) + "'";
             if (wheresqlPOSPositionAdjustOutDetail.Contains("isNull(cast(RDRecord_b.IDProject as varchar(100)),'') = ''") || wheresqlPOSPositionAdjustOutDetail.Contains("and isNull(cast(RDRecord_b.InvBarCode as varchar(100)),'') = ''"))
             {
                 wheresqlPOSPositionAdjustOutDetail = wheresqlPOSPositionAdjustOutDetail.Replace("isNull(cast(RDRecord_b.IDProject as varchar(100)),'') = ''", " ");

@@ -293,7 +293,7 @@ namespace Ufida.T.ST.Report.Service
             {
                 reportSqlResult1.JoinSql = reportSqlResult1.JoinSql.Replace("ST_RDDetail", "ST_RDAdjust");
             }
-            sqlResult.WhereSql = AddFilterOpe(sqlResult.WhereSql);
+            reportSqlResult1.WhereSql = AddFilterOpe(reportSqlResult1.WhereSql);
             reportSqlResult1.WhereSql += strMarketingOrgan;
 
             reportSql1.Append(reportSqlResult1.SelectSql);

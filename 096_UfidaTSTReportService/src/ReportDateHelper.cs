@@ -193,9 +193,9 @@ public class ReportDateHelper
         Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
         Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period = (Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO;
-        // With no format string, IID 10 prints as "<year>.1", not "<year>.10". This text does not
-        // match GetSysBeginPeriod or GetSysEndPeriod when compared as strings.
-        return ((decimal)(period.IYear + 0.01 * period.IID)).ToString();
+        // The two-decimal format keeps IID 10 as "<year>.10", so this text matches
+        // GetSysBeginPeriod and GetSysEndPeriod when compared as strings.
+        return ((decimal)(period.IYear + 0.01 * period.IID)).ToString("0.00");
     }
 
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysBeginPeriodDTO()

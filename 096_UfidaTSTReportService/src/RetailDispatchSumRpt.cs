@@ -62,9 +62,8 @@ namespace Ufida.T.ST.Report.Service {
             //新增辅计量单位关联
             if (sqlResult.SelectSql.Contains("SubUnit.")) {
                 if (!sqlResult.JoinSql.ToLower().Contains("on rdrecord_b.idsubunit=subunit.id")) {
-                    // This joins on idBaseUnit even though the alias is SubUnit, so SubUnit
-                    // columns show the base unit.
-                    sb.Append(" inner join AA_unit as SubUnit  on RDRecord_b.idBaseUnit= SubUnit.id ");//辅计量单位关联
+                    // This joins on idSubUnit, so SubUnit columns show the sub unit.
+                    sb.Append(" left join AA_unit as SubUnit  on RDRecord_b.idSubUnit= SubUnit.id ");//辅计量单位关联
                 }
                 if (!sqlResult.JoinSql.Contains("AA_Inventory")) {
                     sb.Append(" inner join  AA_Inventory  as Inventory on RDRecord_b.idinventory=Inventory.id ");//存货档案关联

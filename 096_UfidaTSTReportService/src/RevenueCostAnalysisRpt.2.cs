@@ -41,10 +41,10 @@ namespace Ufida.T.ST.Report.Service
              ", " from", "", "", "true");
 
             // For each stock line, sums the base quantity of delivery lines sourced from it whose
-            // delivery is not in the listed voucher state and is dated before {$EndDate}. The
+            // delivery is not in the listed voucher state and is dated on or before {$EndDate}. The
             // {$EndDate} token must stay spelled exactly as written. The left join gives null, not
             // zero, when no such delivery exists.
-            leftTable["noauitd"] = ReportSqlBuilder.GetLeftTableMapping(@"( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleDelivery_b INNER JOIN SA_SaleDelivery AS SaleDelivery ON  (SA_SaleDelivery_b.idSaleDeliveryDTO=SaleDelivery.id AND SaleDelivery.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleDelivery.voucherdate < {$EndDate} ) GROUP BY sourceVoucherDetailId)  ", " left join ", "RDRecord_b", "noauitd.sourceVoucherDetailId = RDRecord_b.id", "false");
+            leftTable["noauitd"] = ReportSqlBuilder.GetLeftTableMapping(@"( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleDelivery_b INNER JOIN SA_SaleDelivery AS SaleDelivery ON  (SA_SaleDelivery_b.idSaleDeliveryDTO=SaleDelivery.id AND SaleDelivery.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleDelivery.voucherdate <= {$EndDate} ) GROUP BY sourceVoucherDetailId)  ", " left join ", "RDRecord_b", "noauitd.sourceVoucherDetailId = RDRecord_b.id", "false");
 
             // Sums the base quantity of delivery lines sourced from this stock line whose delivery
             // is dated strictly after {$EndDate}, with no state filter. Null when there are none.
@@ -85,8 +85,8 @@ namespace Ufida.T.ST.Report.Service
 
             leftTable["SaleMan"] = ReportSqlBuilder.GetLeftTableMapping("AA_Person ", " left join ", "Customer", "Customer.IDSaleman=SaleMan.id", "false");
 
-            // Inventory and the three unit joins below are inner joins. A line missing its item,
-            // unit, second unit (idUnit2) or base unit is excluded rather than shown with blanks.
+            // Inventory and the unit and base-unit joins below are inner joins. A line missing its item,
+            // unit or base unit is excluded rather than shown with blanks; a missing second unit (idUnit2) leaves blanks.
             leftTable["Inventory"] = ReportSqlBuilder.GetLeftTableMapping("AA_Inventory  ", " inner join ", "RDRecord_b", "RDRecord_b.idinventory=Inventory.id", "false");
 
             leftTable["Brand"] = ReportSqlBuilder.GetLeftTableMapping("(select * from eap_EnumItem where idEnum='EF52800F-15D8-4154-9434-3E749B00FD37' )  ", " left join ", "Inventory", "Brand.ID=Inventory.productInfo", "false");
@@ -96,7 +96,7 @@ namespace Ufida.T.ST.Report.Service
             leftTable["VoucherType"] = ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RDRecord", "RDRecord.idVoucherType=VoucherType.id", "false");
 
             leftTable["Unit"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idunit=Unit.id", "false");
-            leftTable["Unit2"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false");
+            leftTable["Unit2"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false");
             leftTable["InventoryBaseUnit"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "Inventory", "Inventory.idunit=InventoryBaseUnit.id", "false");
 
             leftTable["Currency"] = ReportSqlBuilder.GetLeftTableMapping("AA_Currency  ", " left join ", "RDRecord", "RDRecord.idcurrency=Currency.id", "false");
@@ -219,9 +219,9 @@ namespace Ufida.T.ST.Report.Service
              left join SA_SaleInvoice_b SaleInvoice_b on  1=2 ", " from", "", "", "true");
 
             // For each delivery line, sums the base quantity of stock lines sourced from it whose
-            // stock record is not in the listed state and is dated before {$EndDate}. Null when
+            // stock record is not in the listed state and is dated on or before {$EndDate}. Null when
             // there are none.
-            leftTable["noauitd"] = ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.ST_RDRecord_b INNER JOIN ST_RDRecord AS RDRecord ON  (ST_RDRecord_b.idRDRecordDTO=RDRecord.id AND RDRecord.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND RDRecord.voucherdate < {$EndDate}) GROUP BY sourceVoucherDetailId )", " left join ", "SaleDelivery_b", "noauitd.sourceVoucherDetailId = SaleDelivery_b.id", "false");
+            leftTable["noauitd"] = ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.ST_RDRecord_b INNER JOIN ST_RDRecord AS RDRecord ON  (ST_RDRecord_b.idRDRecordDTO=RDRecord.id AND RDRecord.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND RDRecord.voucherdate <= {$EndDate}) GROUP BY sourceVoucherDetailId )", " left join ", "SaleDelivery_b", "noauitd.sourceVoucherDetailId = SaleDelivery_b.id", "false");
 
             // Sums the base quantity of stock lines sourced from this delivery line whose record
             // is dated strictly after {$EndDate}, whatever its state.

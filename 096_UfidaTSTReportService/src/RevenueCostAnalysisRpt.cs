@@ -230,7 +230,7 @@ namespace Ufida.T.ST.Report.Service
             FieldsAndLeftTablesMappingInfo["Brand"] = UFReportSqlBuilder.GetLeftTableMapping("(select * from eap_EnumItem where idEnum='EF52800F-15D8-4154-9434-3E749B00FD37' )  ", " left join ", "Inventory", "Brand.ID=Inventory.productInfo", "false");
             FieldsAndLeftTablesMappingInfo["InventoryClass"] = UFReportSqlBuilder.GetLeftTableMapping("AA_InventoryClass  ", " left join ", "Inventory", "InventoryClass.id=Inventory.idInventoryClass", "false");
             FieldsAndLeftTablesMappingInfo["Unit"] = UFReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idunit=Unit.id", "false");
-            FieldsAndLeftTablesMappingInfo["Unit2"] = UFReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false");
+            FieldsAndLeftTablesMappingInfo["Unit2"] = UFReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false");
             FieldsAndLeftTablesMappingInfo["InventoryBaseUnit"] = UFReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "Inventory", "Inventory.idunit=InventoryBaseUnit.id", "false");
             FieldsAndLeftTablesMappingInfo["Currency"] = UFReportSqlBuilder.GetLeftTableMapping("AA_Currency  ", " left join ", "RDRecord", "RDRecord.idcurrency=Currency.id", "false");
             FieldsAndLeftTablesMappingInfo["VoucherType"] = UFReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RDRecord", "RDRecord.idVoucherType=VoucherType.id", "false");

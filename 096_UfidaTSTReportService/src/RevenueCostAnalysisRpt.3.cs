@@ -47,10 +47,10 @@ namespace Ufida.T.ST.Report.Service
             dic.Add("InventoryClass", ReportSqlBuilder.GetLeftTableMapping("AA_InventoryClass  ", " left join ", "Inventory", "InventoryClass.id=Inventory.idInventoryClass", "false"));
             dic.Add("VoucherType", ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RDRecord", "RDRecord.idVoucherType=VoucherType.id", "false"));
             dic.Add("Unit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idunit=Unit.id", "false"));
-            // Unit2 is an inner join, so an outbound line with no matching second unit is excluded
-            // from the report. The same holds for Warehouse, Inventory, Unit and
-            // InventoryBaseUnit.
-            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
+            // Unit2 is a left join, so an outbound line with no second unit stays in the report.
+            // Warehouse, Inventory, Unit and InventoryBaseUnit are inner joins, so a line missing
+            // one of them is excluded.
+            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
             dic.Add("InventoryBaseUnit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "Inventory", "Inventory.idunit=InventoryBaseUnit.id", "false"));
             dic.Add("Currency", ReportSqlBuilder.GetLeftTableMapping("AA_Currency  ", " left join ", "RDRecord", "RDRecord.idcurrency=Currency.id", "false"));
             dic.Add("RD_MarketingOrgan", ReportSqlBuilder.GetLeftTableMapping("AA_MarketingOrgan  ", " left join ", "RDRecord", "RDRecord.idmarketingOrgan=RD_MarketingOrgan.id", "false"));
@@ -125,7 +125,7 @@ namespace Ufida.T.ST.Report.Service
             dic.Add("InventoryClass", ReportSqlBuilder.GetLeftTableMapping("AA_InventoryClass  ", " left join ", "Inventory", "InventoryClass.id=Inventory.idInventoryClass", "false"));
             dic.Add("VoucherType", ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RDRecord", "RDRecord.idVoucherType=VoucherType.id", "false"));
             dic.Add("Unit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idunit=Unit.id", "false"));
-            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
+            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
             dic.Add("InventoryBaseUnit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "Inventory", "Inventory.idunit=InventoryBaseUnit.id", "false"));
             dic.Add("Currency", ReportSqlBuilder.GetLeftTableMapping("AA_Currency  ", " left join ", "RDRecord", "RDRecord.idcurrency=Currency.id", "false"));
             dic.Add("RD_MarketingOrgan", ReportSqlBuilder.GetLeftTableMapping("AA_MarketingOrgan  ", " left join ", "RDRecord", "RDRecord.idmarketingOrgan=RD_MarketingOrgan.id", "false"));
@@ -138,13 +138,13 @@ namespace Ufida.T.ST.Report.Service
             dic.Add("SaleDelivery", ReportSqlBuilder.GetLeftTableMapping("SA_SaleDelivery", " inner join ", "SaleDeliverySRelation", "( SaleDeliverySRelation.VoucherId=SaleDelivery.id AND SaleDelivery.voucherState='CB61249F-8222-44E0-B177-61FBC108AB61')", "false"));
             dic.Add("SaleDelivery_b", ReportSqlBuilder.GetLeftTableMapping("SA_SaleDelivery_b", " inner join ", "SaleDeliverySRelation", "SaleDeliverySRelation.idSaleDeliveryDetailDTO=SaleDelivery_b.id", "false"));
             // For each delivery line, this totals the base quantity already invoiced on invoices
-            // dated before {$EndDate} whose state is not the accepted one. Invoices in the
+            // dated on or before {$EndDate} whose state is not the accepted one. Invoices in the
             // accepted state are left out. The left join keeps delivery lines that have no such
             // invoices, and for those BaseQuantity is NULL rather than 0.
-            dic.Add("noauitd", ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleInvoice_b INNER JOIN SA_SaleInvoice AS SaleInvoice ON  (SA_SaleInvoice_b.idSaleInvoiceDTO=SaleInvoice.id AND SaleInvoice.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleInvoice.voucherdate < {$EndDate}) GROUP BY sourceVoucherDetailId)", " left join ", "SaleDelivery_b", "noauitd.sourceVoucherDetailId = SaleDelivery_b.id", "false"));
+            dic.Add("noauitd", ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleInvoice_b INNER JOIN SA_SaleInvoice AS SaleInvoice ON  (SA_SaleInvoice_b.idSaleInvoiceDTO=SaleInvoice.id AND SaleInvoice.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleInvoice.voucherdate <= {$EndDate}) GROUP BY sourceVoucherDetailId)", " left join ", "SaleDelivery_b", "noauitd.sourceVoucherDetailId = SaleDelivery_b.id", "false"));
             // This totals the base quantity invoiced after {$EndDate} in any state. The comparison
-            // is strict, so an invoice dated exactly on {$EndDate} falls in neither this total nor
-            // noauitd's. A NULL BaseQuantity means no later invoice exists.
+            // is strict, so an invoice dated exactly on {$EndDate} is not counted in this total; an
+            // unaudited one is counted in noauitd's. A NULL BaseQuantity means no later invoice exists.
             dic.Add("SpreadSaleInvoice", ReportSqlBuilder.GetLeftTableMapping("( SELECT SUM(BaseQuantity) AS BaseQuantity ,sourceVoucherDetailId FROM dbo.SA_SaleInvoice_b INNER JOIN SA_SaleInvoice AS SaleInvoice ON ( SA_SaleInvoice_b.idSaleInvoiceDTO=SaleInvoice.id AND SaleInvoice.voucherdate > {$EndDate}) GROUP BY sourceVoucherDetailId)", " left join ", "SaleDelivery_b", "SpreadSaleInvoice.sourceVoucherDetailId = SaleDelivery_b.id ", "false"));
             // Because 1=2 never matches, every SADepartment column is NULL in this case. The alias
             // is declared here rather than inside the base-table string.
@@ -180,12 +180,12 @@ namespace Ufida.T.ST.Report.Service
              ", " from", "", "", "true"));
             // This is the same pattern one step earlier in the chain: it totals delivery-note
             // quantity per outbound line, counting only notes not in the accepted state that are
-            // dated before {$EndDate}. It is a left join, so outbound lines with no such note
+            // dated on or before {$EndDate}. It is a left join, so outbound lines with no such note
             // still appear, with NULL totals.
-            dic.Add("noauitd", ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleDelivery_b INNER JOIN SA_SaleDelivery AS SaleDelivery ON  (SA_SaleDelivery_b.idSaleDeliveryDTO=SaleDelivery.id AND SaleDelivery.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleDelivery.voucherdate < {$EndDate}) GROUP BY sourceVoucherDetailId)  ", " left join ", "RDRecord_b", "noauitd.sourceVoucherDetailId = RDRecord_b.id", "false"));
+            dic.Add("noauitd", ReportSqlBuilder.GetLeftTableMapping("( SELECT  SUM(BaseQuantity) AS BaseQuantity,sourceVoucherDetailId FROM dbo.SA_SaleDelivery_b INNER JOIN SA_SaleDelivery AS SaleDelivery ON  (SA_SaleDelivery_b.idSaleDeliveryDTO=SaleDelivery.id AND SaleDelivery.voucherState<>'CB61249F-8222-44E0-B177-61FBC108AB61' AND SaleDelivery.voucherdate <= {$EndDate}) GROUP BY sourceVoucherDetailId)  ", " left join ", "RDRecord_b", "noauitd.sourceVoucherDetailId = RDRecord_b.id", "false"));
             // This totals delivery-note quantity dated strictly after {$EndDate} for each outbound
-            // line, whatever the note's state. A note dated exactly on {$EndDate} is counted by
-            // neither this subquery nor noauitd.
+            // line, whatever the note's state. A note dated exactly on {$EndDate} is not counted by
+            // this subquery; an unaudited one is counted by noauitd.
             dic.Add("SpreadSaleDelivery", ReportSqlBuilder.GetLeftTableMapping("( SELECT SUM(BaseQuantity) AS BaseQuantity ,sourceVoucherDetailId FROM   dbo.SA_SaleDelivery_b INNER JOIN SA_SaleDelivery AS SaleDelivery ON ( SA_SaleDelivery_b.idSaleDeliveryDTO = SaleDelivery.id AND SaleDelivery.voucherdate > {$EndDate}) GROUP BY sourceVoucherDetailId)  ", " left join ", "RDRecord_b", "SpreadSaleDelivery.sourceVoucherDetailId = RDRecord_b.id ", "false"));
             dic.Add("RDRecord", ReportSqlBuilder.GetLeftTableMapping("ST_RDRecord  ", " inner join ", "RDRecord_b", "(RDRecord_b.idRDRecordDTO = RDRecord.id AND RDRecord.voucherState = 'CB61249F-8222-44E0-B177-61FBC108AB61' AND RDRecord.idvouchertype IN ('BB007F33-C0F0-4A19-8588-1E0E314D1F56','EB475F0D-3379-4568-BB37-77877E830594') AND ( RDRecord.idsourcevouchertype IS NULL OR RDRecord.idsourcevouchertype NOT in ('5794D3DD-7FE4-4B5C-AF53-D21DDC13BF16','201720E7-82F9-4C1F-AEA9-0892A121EACD')))", "false"));
             dic.Add("BusinessType", ReportSqlBuilder.GetLeftTableMapping("AA_BusiType  ", " left join ", "RDRecord", "RDRecord.idBusiType=BusinessType.id", "false"));
@@ -208,7 +208,7 @@ namespace Ufida.T.ST.Report.Service
             dic.Add("InventoryClass", ReportSqlBuilder.GetLeftTableMapping("AA_InventoryClass  ", " left join ", "Inventory", "InventoryClass.id=Inventory.idInventoryClass", "false"));
             dic.Add("VoucherType", ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RDRecord", "RDRecord.idVoucherType=VoucherType.id", "false"));
             dic.Add("Unit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idunit=Unit.id", "false"));
-            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
+            dic.Add("Unit2", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join ", "RDRecord_b", "RDRecord_b.idUnit2=Unit2.id", "false"));
             dic.Add("InventoryBaseUnit", ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " inner join ", "Inventory", "Inventory.idunit=InventoryBaseUnit.id", "false"));
             dic.Add("Currency", ReportSqlBuilder.GetLeftTableMapping("AA_Currency  ", " left join ", "RDRecord", "RDRecord.idcurrency=Currency.id", "false"));
             dic.Add("RD_MarketingOrgan", ReportSqlBuilder.GetLeftTableMapping("AA_MarketingOrgan  ", " left join ", "RDRecord", "RDRecord.idmarketingOrgan=RD_MarketingOrgan.id", "false"));

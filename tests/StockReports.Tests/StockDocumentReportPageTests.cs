@@ -123,6 +123,31 @@ namespace StockReports.Tests
             }
         }
 
+        [Fact]
+        public void DelegatedReceiptLineSettledByTwoSettlementsShowsOnceWithBothSettled()
+        {
+            const string type = "D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6", page = "BAPView/ReportBasic.aspx?ReportName=ST_DelegateReceiveExecuteRpt", search = "__SEARCH=1&sp:RDRecord.IDVoucherType=" + type;
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+            // a receipt of A 5, settled 2 by one settlement and 1 by another
+            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0, @p0, 'a'); insert into st_rdrecord (id, code, voucherdate, idvouchertype)"
+                + " values (@p0, @p0, '2037-03-05', @p1); insert into st_rdrecord_b (id, idrdrecorddto, idinventory, basequantity) values (@p0, @p0, @p0, 5);"
+                + " insert into mp_consignmanufacturesettlevoucher (id, code) values (@p0 || 's', @p0 || 's'), (@p0 || 't', @p0 || 't');"
+                + " insert into mp_consignmanufacturesettlevoucher_b (id, idconsignmanufacturesettlevoucherdto, sourcevoucherdetailid, idsourcevouchertype, basequantity)"
+                + " values (@p0 || 's', @p0 || 's', @p0, @p1, 2), (@p0 || 't', @p0 || 't', @p0, @p1, 1)", k, type);
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            try
+            {
+                string lines = browser.Text(page, search + "&sp:Inventory.Code=" + k + "&sp:Inventory.Code:end=" + k);
+                Assert.Equal(new[] { k + ":5.00:3.00", "合计:5.00:3.00" }, Rows(lines, "存货编码", "数量", "结算数量"));
+            }
+            finally
+            {
+                browser.Text(page, search);
+            }
+        }
+
         [Theory]
         [InlineData("AssemDetach", "AssemDetachVoucher", "30B3E62A-9EB0-4D81-87A6-49EA5F1F5891", "idassemdetachvoucherdto", "type")]
         [InlineData("ShapeVoucher", "ShapeVoucher", "6D6FB7AD-D9B3-4AFA-81F5-527EF430927E", "idshapevoucher", "transformtype")]

@@ -132,10 +132,9 @@ public partial class ST_ReportJoinDictionary
 		dictionary["Inventory"] = ReportSqlBuilder.GetLeftTableMapping("AA_Inventory  ", " inner join  ", "RDRecord", "RDRecord.idinventory=Inventory.id", "false");
 		dictionary["InventoryClass"] = ReportSqlBuilder.GetLeftTableMapping("AA_InventoryClass  ", " left join  ", "Inventory", "Inventory.idInventoryClass=InventoryClass.id", "false");
 		dictionary["Partner"] = ReportSqlBuilder.GetLeftTableMapping("AA_Partner  ", " left join  ", "RDRecord", "RDRecord.idpartner=Partner.id", "false");
-		// This is an inner join onto a left-joined partner. When the partner is null, the class
-		// join condition fails and the whole row is removed, so records without a partner
-		// disappear once this alias is used.
-		dictionary["PartnerClass"] = ReportSqlBuilder.GetLeftTableMapping("AA_PartnerClass ", " inner join  ", "Partner", "Partner.idpartnerClass=PartnerClass.id", "false");
+		// This is a left join onto a left-joined partner. When the partner is null, the class
+		// columns are null and the row is kept, so records without a partner still appear.
+		dictionary["PartnerClass"] = ReportSqlBuilder.GetLeftTableMapping("AA_PartnerClass ", " left join  ", "Partner", "Partner.idpartnerClass=PartnerClass.id", "false");
 		dictionary["BaseUnit"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join  ", "RDRecord", "RDRecord.idBaseUnit=BaseUnit.id", "false");
 		dictionary["SubUnit"] = ReportSqlBuilder.GetLeftTableMapping("AA_Unit  ", " left join  ", "RDRecord", "RDRecord.idSubUnit=SubUnit.id", "false");
 		dictionary["Warehouse"] = ReportSqlBuilder.GetLeftTableMapping("AA_Warehouse ", " inner join  ", "RDRecord", "RDRecord.idwarehouse=Warehouse.id", "false");
@@ -143,7 +142,8 @@ public partial class ST_ReportJoinDictionary
 		dictionary["SourceVoucherType"] = ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join  ", "RDRecord", "RDRecord.idSourceVoucherType=SourceVoucherType.id", "false");
 		dictionary["BusinessType"] = ReportSqlBuilder.GetLeftTableMapping("AA_BusiType  ", " left join  ", "RDRecord", "RDRecord.idBusiType=BusinessType.id", "false");
 		dictionary["State"] = ReportSqlBuilder.GetLeftTableMapping("(select * from eap_EnumItem where idEnum='5FAFB816-D4EC-4A04-883B-C45F7B8AB846' )  ", " left join  ", "RDRecord", "RDRecord.VoucherState=State.id", "false");
-		// This entry hangs off the alias Project, which this map does not define.
+		dictionary["Project"] = ReportSqlBuilder.GetLeftTableMapping("AA_Project", " left join  ", "RDRecord", "RDRecord.idProject=Project.id", "false");
+		// This entry hangs off the alias Project, so it can only be joined when Project is joined.
 		dictionary["Project_ProjectClass"] = ReportSqlBuilder.GetLeftTableMapping("AA_ProjectClass ", " left join ", "Project", "Project.idclass=Project_ProjectClass.id", "false");
 		return dictionary;
 	}
@@ -180,9 +180,9 @@ public partial class ST_ReportJoinDictionary
 		dictionary["VendorClass"] = ReportSqlBuilder.GetLeftTableMapping("AA_PartnerClass ", " left join ", "Vendor", "Vendor.idpartnerClass=VendorClass.id", "false");
 		dictionary["Department"] = ReportSqlBuilder.GetLeftTableMapping("AA_Department", " left join ", "RRecord", "RRecord.iddepartment=Department.id", "false");
 		dictionary["SourceVoucherType"] = ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RRecord_b", "RRecord_b.idsourceVoucherTypeByMergedFlow=SourceVouchertype.ID", "false");
-		// The alias depends on RRecord_b, but the condition reads RRecord. RRecord is already
-		// joined earlier, through RDSTrace.
-		dictionary["XVoucherType"] = ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RRecord_b", "RRecord.idVoucherType=XVoucherType.id ", "false");
+		// The alias depends on RRecord, which its condition reads. RRecord itself is joined
+		// through RDSTrace.
+		dictionary["XVoucherType"] = ReportSqlBuilder.GetLeftTableMapping("SM_VoucherType  ", " left join ", "RRecord", "RRecord.idVoucherType=XVoucherType.id ", "false");
 		// Picks the receipt-side voucher type by comparing the trace row's voucher date with the
 		// system begin date from GetSysBeginDate. On or after that date, ismergedflow decides
 		// between the record's own type and the merged-flow type. Before it, the merged-flow type

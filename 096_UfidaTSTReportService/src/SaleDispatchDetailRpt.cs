@@ -230,7 +230,7 @@ namespace Ufida.T.ST.Report.Service
 			base.InitReportSqlContext(c);
 			sqlContext.SpecialFields.Add("DeliveryQuantity", "RDRecord_b.ArrivalQuantity");
 			sqlContext.SpecialFields.Add("Amount", "RDRecord_b.Amount");
-			sqlContext.SpecialFields.Add("CustomerInventoryCode", "RDRecord_b.CustomerInventoryPrice");
+			sqlContext.SpecialFields.Add("CustomerInventoryCode", "RDRecord_b.CustomerInventoryCode");
 			sqlContext.SpecialFields.Add("DeliveryQuantity2", "ArrivalQuantity2");
 			sqlContext.SpecialFields.Add("ChangeRate", "rdrecord_b.ChangeRate");
 

@@ -56,9 +56,8 @@ namespace Ufida.T.ST.Report.Service {
 			//新增辅计量单位关联
 			if (sqlResult.SelectSql.Contains("SubUnit.")) {
 				if (!sqlResult.JoinSql.ToLower().Contains("on rdrecord_b.idsubunit=subunit.id")) {
-					// This joins on idBaseUnit even though the alias is SubUnit, so SubUnit
-					// columns show the base unit.
-					sb.Append(" inner join AA_unit as SubUnit  on RDRecord_b.idBaseUnit= SubUnit.id ");//辅计量单位关联
+					// Joins the SubUnit alias on the line's sub unit column.
+					sb.Append(" left join AA_unit as SubUnit  on RDRecord_b.idSubUnit= SubUnit.id ");//辅计量单位关联
 				}
 				if (!sqlResult.JoinSql.Contains("AA_Inventory")) {
 					sb.Append(" inner join  AA_Inventory  as Inventory on RDRecord_b.idinventory=Inventory.id ");//存货档案关联
@@ -204,7 +203,7 @@ namespace Ufida.T.ST.Report.Service {
 																	" end");
 			//累计请货辅数量
 			((ReportSqlContext)sqlContext).SpecialFields.Add("CumulativeSaleDispatchSubQuantity", SCMHelper.GetReportSubQuantity(QuantityPrecision, "BaseUnit", "RDRecord_b.idbaseunit", "RDRecord_b", "cumulativeSaleDispatchQuantity", "cumulativeSaleDispatchQuantity2"));//累计请货辅计量单位数量
-			((ReportSqlContext)sqlContext).SpecialFields.Add("CustomerInventoryCode", "RDRecord_b.CustomerInventoryPrice");//客户存货编码
+			((ReportSqlContext)sqlContext).SpecialFields.Add("CustomerInventoryCode", "RDRecord_b.CustomerInventoryCode");//客户存货编码
 			((ReportSqlContext)sqlContext).SpecialFields.Add("SourceVoucherCode", "ISNULL(RDRecord_b.SourceVoucherCode,'')");//来源单据号，没有显示为空
 			((ReportSqlContext)sqlContext).SpecialFields.Add("BoxNumber", "isnull(RDRecord_b.BoxNumber,'')");
 			((ReportSqlContext)sqlContext).DataAuthFieldMapping = GetDataAuthFieldMapping();

@@ -1546,3 +1546,4 @@ alter table aa_partner add column if not exists priuserdefnvc1 varchar(200), add
   add column if not exists priuserdefnvc5 varchar(200), add column if not exists priuserdefdecm1 numeric(28,8),
   add column if not exists priuserdefdecm2 numeric(28,8), add column if not exists priuserdefdecm3 numeric(28,8),
   add column if not exists priuserdefdecm4 numeric(28,8), add column if not exists priuserdefdecm5 numeric(28,8);
+alter table eap_reportcarrieditem add column if not exists updatedby varchar(50);

@@ -41,16 +41,23 @@ public class ReportCardTests
         Assert.Equal("报表名称已存在，请重新输入!", Assert.ThrowsAny<Exception>(() => Post(new ReportSolutionEditController(), "Save", new { dto })).Message);
     }
 
-    [Fact]
-    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumnsAndNeedsItsName()
+    /// <summary>The wizard's card of a new report menu over a query of the partners, filled in but for the report's name.</summary>
+    private static Ufida.T.EAP.MetaInfo.MenuInfoDTO WizardReportCard(string code, string name)
     {
         var dto = (Ufida.T.EAP.MetaInfo.MenuInfoDTO)Post(new CreateNewEditController(), "New", new { NodeValue = "root" }).Data;
-        dto.Code = "R" + run;
-        dto.Name = "向导报表" + run;
+        dto.Code = code;
+        dto.Name = name;
         dto.SetDynamicFieldValue("idmenutype", "D4D0AEC8-0297-4C07-8DA4-6006071008DD");
         dto.SetDynamicFieldValue("idreporttype", "ReportType1");
         dto.SetDynamicFieldValue("idrptcopyfromtype", "RptCopyFromType2");
         dto.SetDynamicFieldValue("reportsql", "select code, name from aa_partner");
+        return dto;
+    }
+
+    [Fact]
+    public void WizardMakesAReportFromAQueryWithItsTemplateSolutionAndColumnsAndNeedsItsName()
+    {
+        var dto = WizardReportCard("R" + run, "向导报表" + run);
         Assert.Equal("请设置报表名称", Assert.ThrowsAny<Exception>(() => Post(new CreateNewEditController(), "Save", new { dto })).Message);
         dto.SetDynamicFieldValue("reportname", "IdeRpt" + run);
         Post(new CreateNewEditController(), "Save", new { dto });
@@ -59,6 +66,22 @@ public class ReportCardTests
         Assert.Equal("R" + run, template.MenuCode);
         var solution = new Ufida.T.IDE.BP.ReportSolutionBP().FindByNamePublicDefault("IdeRpt" + run);
         Assert.Equal(new[] { "code", "name" }, new Ufida.T.IDE.BP.ReportSolutionBP().FindById(solution.ID).TableCols.Select(c => c.FieldName).OrderBy(n => n).ToArray());
+    }
+
+    [Fact]
+    public void SearchItemCardCarriesAWizardReportsFilterItemAndTakesItOffAgain()
+    {
+        var dto = WizardReportCard("C" + run, "携带报表" + run);
+        dto.SetDynamicFieldValue("reportname", "IdeCarry" + run);
+        Post(new CreateNewEditController(), "Save", new { dto });
+
+        new SearchItemEditController().SetIsReportFilterItem("IdeCarry" + run, "code", "编码", false);
+        var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+        string id = (string)session.findValue("select id from eap_reportcarrieditem where reportname='IdeCarry" + run + "' and columnname='code'");
+        Assert.Equal("编码", new Ufida.T.IDE.BP.CarriedItemInfoBP().FindById(id).DisplayName);
+
+        new SearchItemEditController().SetIsReportFilterItem("IdeCarry" + run, "code", "编码", true);
+        Assert.Equal(0, session.getCount("eap_reportcarrieditem", "reportname='IdeCarry" + run + "'"));
     }
 
     [Fact]

@@ -150,27 +150,12 @@ public class DesignerCardTests
         var query = new { menuCode = menu.Code, viewType = "1", action = "" };
         var dto = (BusOperationDTO)ReportCardTests.Post(new BusOperationDetailEditController(), "New", query).Data;
         dto.Name = "审核";
+        dto.ShortCut = "F5";
         ReportCardTests.Post(new BusOperationDetailEditController(), "Save", new { query.menuCode, query.viewType, query.action, dto });
 
         var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
         Assert.Equal(new[] { "Save", "审核" }, mains.FindListWithLevel("*", "id='" + card.ID + "'", 3).Cast<BusOperationMainDTO>().Single()
             .BusOperationDTOs.Select(b => b.Name).OrderBy(n => n).ToArray());
-    }
-
-    [Fact]
-    public void DetailCardSavesAButtonWhoseShortcutIsOneKey()
-    {
-        MenuInfoDTO menu = LeafMenu("TK" + run);
-        BusOperationMainDTO card = Toolbar(menu, "10CBC494-559A-4C38-97E9-CC8523FB906A", "1", "Save");
-        var query = new { menuCode = menu.Code, viewType = "1", action = "" };
-        var dto = (BusOperationDTO)ReportCardTests.Post(new BusOperationDetailEditController(), "New", query).Data;
-        dto.Name = "刷新";
-        dto.ShortCut = "F5";
-        ReportCardTests.Post(new BusOperationDetailEditController(), "Save", new { query.menuCode, query.viewType, query.action, dto });
-
-        var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));
-        Assert.Contains("刷新", mains.FindListWithLevel("*", "id='" + card.ID + "'", 3).Cast<BusOperationMainDTO>().Single()
-            .BusOperationDTOs.Select(b => b.Name));
     }
 
     [Fact]

@@ -101,14 +101,14 @@ namespace StockReports.Tests
         {
             const string type = "D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6", page = "BAPView/ReportBasic.aspx?ReportName=ST_DelegateReceiveExecuteRpt", search = "__SEARCH=1&sp:RDRecord.IDVoucherType=" + type;
             string k = Guid.NewGuid().ToString("N").Substring(0, 8);
-            // receipts in March (A 5 of which 2 and 1 settled, B 7) and May (A 100), and another voucher in March (A 40)
+            // receipts in March (A 5 of which 2 and 1 settled by two settlements, B 7) and May (A 100), and another voucher in March (A 40)
             SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0 || 'A', @p0 || 'A', 'a'), (@p0 || 'B', @p0 || 'B', 'b');"
                 + " insert into st_rdrecord (id, code, voucherdate, idvouchertype) values (@p0 || '1', @p0 || '1', '2037-03-05', @p1), (@p0 || '3', @p0 || '3', '2037-05-02', @p1),"
                 + " (@p0 || '4', @p0 || '4', '2037-03-10', 'tst-other'); insert into st_rdrecord_b (id, idrdrecorddto, idinventory, basequantity) values"
                 + " (@p0 || '1A', @p0 || '1', @p0 || 'A', 5), (@p0 || '1B', @p0 || '1', @p0 || 'B', 7), (@p0 || '3A', @p0 || '3', @p0 || 'A', 100), (@p0 || '4A', @p0 || '4', @p0 || 'A', 40);"
-                + " insert into mp_consignmanufacturesettlevoucher (id, code) values (@p0, @p0); insert into mp_consignmanufacturesettlevoucher_b (id,"
+                + " insert into mp_consignmanufacturesettlevoucher (id, code) values (@p0, @p0), (@p0 || 't', @p0 || 't'); insert into mp_consignmanufacturesettlevoucher_b (id,"
                 + " idconsignmanufacturesettlevoucherdto, sourcevoucherdetailid, idsourcevouchertype, basequantity) values (@p0 || 's1', @p0, @p0 || '1A', @p1, 2),"
-                + " (@p0 || 's2', @p0, @p0 || '1A', @p1, 1)", k, type);
+                + " (@p0 || 's2', @p0 || 't', @p0 || '1A', @p1, 1)", k, type);
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
@@ -116,31 +116,6 @@ namespace StockReports.Tests
             {
                 string lines = browser.Text(page, search + "&sp:RDRecord.VoucherDate=2037-03-01&sp:RDRecord.VoucherDate:end=2037-03-31&sp:Inventory.Code=" + k + "A&sp:Inventory.Code:end=" + k + "B");
                 Assert.Equal(new[] { k + "A:5.00:3.00", k + "B:7.00:", "合计:12.00:3.00" }, Rows(lines, "存货编码", "数量", "结算数量"));
-            }
-            finally
-            {
-                browser.Text(page, search);
-            }
-        }
-
-        [Fact]
-        public void DelegatedReceiptLineSettledByTwoSettlementsShowsOnceWithBothSettled()
-        {
-            const string type = "D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6", page = "BAPView/ReportBasic.aspx?ReportName=ST_DelegateReceiveExecuteRpt", search = "__SEARCH=1&sp:RDRecord.IDVoucherType=" + type;
-            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
-            // a receipt of A 5, settled 2 by one settlement and 1 by another
-            SiteFixture.Sql("insert into aa_inventory (id, code, name) values (@p0, @p0, 'a'); insert into st_rdrecord (id, code, voucherdate, idvouchertype)"
-                + " values (@p0, @p0, '2037-03-05', @p1); insert into st_rdrecord_b (id, idrdrecorddto, idinventory, basequantity) values (@p0, @p0, @p0, 5);"
-                + " insert into mp_consignmanufacturesettlevoucher (id, code) values (@p0 || 's', @p0 || 's'), (@p0 || 't', @p0 || 't');"
-                + " insert into mp_consignmanufacturesettlevoucher_b (id, idconsignmanufacturesettlevoucherdto, sourcevoucherdetailid, idsourcevouchertype, basequantity)"
-                + " values (@p0 || 's', @p0 || 's', @p0, @p1, 2), (@p0 || 't', @p0 || 't', @p0, @p1, 1)", k, type);
-            var browser = new Browser();
-            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
-
-            try
-            {
-                string lines = browser.Text(page, search + "&sp:Inventory.Code=" + k + "&sp:Inventory.Code:end=" + k);
-                Assert.Equal(new[] { k + ":5.00:3.00", "合计:5.00:3.00" }, Rows(lines, "存货编码", "数量", "结算数量"));
             }
             finally
             {

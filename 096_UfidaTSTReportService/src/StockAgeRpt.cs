@@ -97,7 +97,7 @@ namespace Ufida.T.ST.Report.Service
                     searchNameE = EscapeSqlLiteral(sqlContext.SearchPlanItems["Inventory.Code"].EndValue);
                 }
             if (sqlContext.SearchPlanItems["IsIncludeRedVoucher"] != null)
-                if (sqlContext.SearchPlanItems["RDRecord.VoucherDate"].BeginValue.Length > 0)
+                if (sqlContext.SearchPlanItems["IsIncludeRedVoucher"].BeginValue.Length > 0)
                     isIncludeRedVoucher = sqlContext.SearchPlanItems["IsIncludeRedVoucher"].BeginValue == "1" ? true : false;
             if (STSqlHelper.GetManageFullViewArgu(sqlContext))
             {

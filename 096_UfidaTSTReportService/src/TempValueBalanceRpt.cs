@@ -73,12 +73,6 @@ namespace Ufida.T.ST.Report.Service
 
             }
 
-            ///含有单据类型，一定需要加入单据类型的left and right 关联表。
-            if (isGatherByVoucher || ((ReportSqlContext)sqlContext).ReportType == ReportType.FilterTable)
-            {
-                sqlResult.JoinSql += " left join  SM_VoucherType   as VoucherType on RDRecord.idVoucherType=VoucherType.id";
-            }
-
             sqlResult.WhereSql += STSqlHelper.GetChildMarketingOrganSql("RDRecord.IdmarketingOrgan", "", sqlContext.SearchPlanInfo);
 
             #endregion
@@ -121,13 +115,19 @@ namespace Ufida.T.ST.Report.Service
 
 
 
-            // RDRecord is joined last here, but the voucher type join added earlier already
+            // RDRecord is joined here, before the voucher type join that
             // references it. Together with the "Group by" step and the
             // CUMPS.Begin_CumulativeSettlementBaseQuantity filter, this suggests the generated SQL
             // relies on the base builder's join order. Keep the alias names unchanged.
             if (!((ReportSqlContext)sqlContext).CurrentLeftTablesCollection.ContainsKey("RDRecord"))
             {
                 sqlResult.JoinSql += " Left JOIN ST_RDRecord AS RDRecord ON RDRecord_b.idRDRecordDTO=RDRecord.id ";
+            }
+
+            ///含有单据类型，一定需要加入单据类型的left and right 关联表。
+            if (isGatherByVoucher || ((ReportSqlContext)sqlContext).ReportType == ReportType.FilterTable)
+            {
+                sqlResult.JoinSql += " left join  SM_VoucherType   as VoucherType on RDRecord.idVoucherType=VoucherType.id";
             }
 
             // The {$isAudit$} placeholder sits inside the CUMPS subquery, so the audit filter
@@ -343,7 +343,7 @@ namespace Ufida.T.ST.Report.Service
             #region 第三个模块期初余额数值集
             //期初余额数量的特殊字段
             this.sqlContext.SpecialFields.Add("BeginBalanceQuantity", "(case when RDRecord.VoucherDate<'" + "{$BeginDate$}" +
-                "' then RDRecord_b.Quantity-isnull((case when RDRecord_b.iDBaseUnit = ReportSubunitName.id then CUMPS.Begin_cumulativeSettlementBaseQuantity else (case when Unit.Changetype1='" +
+                "' then RDRecord_b.Quantity-isnull((case when RDRecord_b.iDBaseUnit = RDRecord_b.idunit then CUMPS.Begin_cumulativeSettlementBaseQuantity else (case when Unit.Changetype1='" +
                 "2B546B32-645F-4194-9D60-095680384982".ToLower() + "' then CUMPS.Begin_cumulativeSettlementBaseQuantity/UnitPrice.rateOfExchange else CUMPS.Begin_cumulativeSettlementBaseQuantity/RDRecord_b.changeRate end) end),0) else 0 end)");
 
             if (this.isHaveMultiUnit)//多计量单位
@@ -428,7 +428,7 @@ namespace Ufida.T.ST.Report.Service
 
             #region   第五个模块期末数值集
             //期末余额数量的特殊字段
-            this.sqlContext.SpecialFields.Add("EndBalanceQuantity", "(case when RDRecord_b.iDBaseUnit = ReportSubunitName.id then (isnull(BaseQuantity,0)-isnull(CUMPS.Begin_CumulativeSettlementBaseQuantity,0)-isnull(CUMPS.Cur_cumulativeSettlementBaseQuantity,0)) else (case when Unit.Changetype1='" +
+            this.sqlContext.SpecialFields.Add("EndBalanceQuantity", "(case when RDRecord_b.iDBaseUnit = RDRecord_b.idunit then (isnull(BaseQuantity,0)-isnull(CUMPS.Begin_CumulativeSettlementBaseQuantity,0)-isnull(CUMPS.Cur_cumulativeSettlementBaseQuantity,0)) else (case when Unit.Changetype1='" +
                   "2B546B32-645F-4194-9D60-095680384982".ToLower() + "' then (isnull(BaseQuantity,0)-isnull(CUMPS.Begin_CumulativeSettlementBaseQuantity,0)-isnull(CUMPS.Cur_cumulativeSettlementBaseQuantity,0))/UnitPrice.rateOfExchange else (isnull(BaseQuantity,0)-isnull(CUMPS.Begin_CumulativeSettlementBaseQuantity,0)-isnull(CUMPS.Cur_cumulativeSettlementBaseQuantity,0))/RDRecord_b.changeRate end) end)");
 
             if (isHaveMultiUnit)

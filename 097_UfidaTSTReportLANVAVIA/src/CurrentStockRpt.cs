@@ -255,6 +255,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
             IReportService ircBackServices = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution rs = TReportControler.GetReportSolutionFromName(solutionCode, userId);
             this.Context.ReportSolution.Userdefined = "";
+            rs.Userdefined = "";
             ircBackServices.EditReportSolution(rs);
         }
         /// <summary>

@@ -921,9 +921,8 @@ namespace Ufida.T.ST.Report.LANVAVIA
             object userID = LoginInfoHelper.GetUserID();
             IReportService service = ServiceFactory.getService(typeof(IReportService)) as IReportService;
             ReportSolution solution = TReportControler.GetReportSolutionFromName(reportName, userID);
-            // The user-defined part is cleared on the context's report solution, while the
-            // solution that is saved is the one fetched by name.
             this.Context.ReportSolution.Userdefined = "";
+            solution.Userdefined = "";
             service.EditReportSolution(solution);
         }
     }

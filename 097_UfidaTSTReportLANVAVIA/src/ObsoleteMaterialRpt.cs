@@ -123,16 +123,12 @@ namespace Ufida.T.ST.Report.LANVAVIA
         }
 
         /// <summary>
-        /// The explicit interface version returns the URL, code and title unchanged, while the
-        /// public method transforms the URL into a voucher URL.
+        /// The explicit interface version delegates to the public method, which transforms the
+        /// URL into a voucher URL.
         /// </summary>
         string[] IBeforeAssociate.BeforeAssociate(UrlInfo url, string code, string title)
         {
-            string[] result = new string[3];
-            result[0] = url.ToString();
-            result[1] = code;
-            result[2] = title;
-            return result;
+            return BeforeAssociate(url, code, title);
         }
         #endregion
 

@@ -38,7 +38,7 @@ namespace Ufida.T.ST.Report.LANVAVIA
         {
             // This marker is written by SetSpecialReportColumn after the user picks columns in the
             // grid; skipping here keeps those choices from being overwritten by the search plan.
-            if (Context.ReportSolution.Userdefined == "EapReport_Userdefined:NoClear;ReportColumnClick")
+            if (Context.ReportSolution.Userdefined != null && Context.ReportSolution.Userdefined.StartsWith("EapReport_Userdefined:NoClear;ReportColumnClick", StringComparison.Ordinal))
             {
                 return;
             }

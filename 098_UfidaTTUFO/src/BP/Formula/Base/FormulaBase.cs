@@ -178,7 +178,7 @@ namespace Ufida.T.TUFO.BP.Formula.Base
         {
             Verify();
             UFTable result = null;
-            if (this.Tablename != null && Tablename.Length < 0)
+            if (this.Tablename != null && Tablename.Length > 0)
             {
                 string strsql = "select * from " + Tablename;
                 strsql += " where 1=1 ";

@@ -111,7 +111,7 @@ namespace Ufida.T.TUFO.BP.Formula
             // as DBNull.
             if (strValue != null && strValue.Length > 0)
             {
-                additionalWhere += "and a.idcurrency = @currency";
+                additionalWhere += "and a.idcurrency = @currency ";
             }
             DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "currency", (object)(Argslists[1] as CurrencyBase).CurrencyCode ?? DBNull.Value));
           

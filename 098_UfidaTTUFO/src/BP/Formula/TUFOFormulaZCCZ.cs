@@ -49,9 +49,9 @@ namespace Ufida.T.TUFO.BP.Formula
             paramList.Add(periodBase);
 
             var getType = "本币";
-            // The value mode comes from args[5] only when exactly eight arguments are passed. Any
-            // other count falls back to "本币" even if args[5] exists.
-            if (args.Length == 8)//是否有此参数
+            // The value mode comes from args[5] when it is passed (args ends with the function name
+            // and the call text). Otherwise it falls back to "本币".
+            if (args.Length > 7)//是否有此参数
             {
                 getType = args[5];
             }

@@ -92,7 +92,7 @@ namespace Ufida.T.TUFO.BP.Optimization
             // 如果结果为空话，则所有公式为0
             if (tab == null || tab.DataTable.Rows.Count == 0)
             {
-                for (int i = 0, j = accounts.Length; i < j; i++)
+                for (int i = 0, j = accountsLength; i < j; i++)
                 {
                     rs.Add(key.Replace("code", accounts[i]), "0");
                 }
@@ -122,7 +122,7 @@ namespace Ufida.T.TUFO.BP.Optimization
                 //在结果集里查找该科目,如果没有找到则加入一条新纪录,值为0
                 for (int i = 0; i < accountsLength; i++)
                 {
-                    if (!CheckAccountIsInResult(accounts[i], rs))
+                    if (!rs.ContainsKey(key.Replace("code", accounts[i])))
                     {
                         // 如果账套中没有该科目，则需找公式的key中相同科目并替换为0
                         rs.Add(key.Replace("code", accounts[i]), "0");

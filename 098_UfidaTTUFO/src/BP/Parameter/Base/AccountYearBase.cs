@@ -149,7 +149,7 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
                 return string.Empty;
             }
             // The year is compared as a quoted string literal.
-            return " year='" + AccountYear + "'";
+            return " year='" + AccountYear.Replace("'", "''") + "'";
 
         }
     }

@@ -45,14 +45,15 @@ namespace Ufida.T.TUFO.BP.Parameter.Base
                 // defaults to "1".
                 if (keyWordsList != null && keyWordsList.Count > 0)
                 {
+                    _isContain = "1";
                     foreach (Ufida.T.EAP.FormReport.DTO.ReportKeyWordsDataDTO groupText in keyWordsList)
                     {
                         if (string.Equals(groupText.KeyName, "keyproof", StringComparison.OrdinalIgnoreCase))
                         {
                             if (string.IsNullOrEmpty(groupText.KeyValue))
                             {
-                                // If keywords exist but none is keyproof, _isContain stays null.
-                                // The "1" default applies only when the list is null or empty.
+                                // If keywords exist but none is keyproof, _isContain stays "1".
+                                // The "1" default also applies when the list is null or empty.
                                 _isContain = "1";
                             }
                             else

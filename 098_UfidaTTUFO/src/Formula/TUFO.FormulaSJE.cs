@@ -31,7 +31,7 @@ namespace Ufida.T.TUFO.Formula
             AccountYearBase year = new AccountYearBase(args[2], keyWordsList);
             argslists.Add(year);
             string period = string.Empty;
-            // Both the period and the posted flag are read only when args has more than 5 entries.
+            // The period is read only when args has more than 5 entries, the posted flag only when it has more than 6.
             // Shorter calls leave both empty.
             if (args.Length > 5)
             {
@@ -40,7 +40,7 @@ namespace Ufida.T.TUFO.Formula
             PeriodBase period1 = new PeriodBase(period, keyWordsList,year,false);
             argslists.Add(period1);
             string isPost = string.Empty;
-            if (args.Length > 5)
+            if (args.Length > 6)
             {
                 isPost = args[4];
             }

@@ -77,7 +77,7 @@ namespace Ufida.T.TUFO.Formula
             string isContain = string.Empty;
             // The posted-only flag sits at args[7]; shorter calls pass an empty string, and the
             // IsContainBase is always added last so Result can find it at the final index.
-            if (args.Length >= 9)
+            if (args.Length >= 10)
             {
                 isContain = args[7];
             }

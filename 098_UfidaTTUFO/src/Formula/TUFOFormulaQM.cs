@@ -70,9 +70,9 @@ namespace Ufida.T.TUFO.Formula
                 Pargs.Add(auxItem);
             }
             string isContain = string.Empty;
-            // Calls shorter than 9 entries get an empty posted-only flag, so unposted rows are
-            // included.
-            if (args.Length >= 9)
+            // Calls shorter than 10 entries get an empty posted-only flag, so the report's
+            // keyproof keyword decides.
+            if (args.Length >= 10)
             {
                 isContain = args[7];
             }

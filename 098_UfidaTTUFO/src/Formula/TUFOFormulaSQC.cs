@@ -125,7 +125,7 @@ namespace Ufida.T.TUFO.Formula
             }
 
             string s0 = string.Empty;
-            if (args.Length >= 8)
+            if (args.Length >= 9)
             {
                 s0 = args[6];
             }

@@ -38,16 +38,16 @@ namespace Ufida.T.TUFO.Formula
             AccountYearBase obj4 = new AccountYearBase(args[3], keyWordsList);//年度
             IParameterList.Add(obj4);
                 
-            // Each optional parameter is added only when args has at least two more elements than
-            // its index, so the list stays contiguous and later code can find parameters by
-            // position.
-            if (args.Length > 5)
+            // Each optional parameter is added only when args is longer than its index plus two
+            // (the function name and the call text follow the arguments), so the list stays
+            // contiguous and later code can find parameters by position.
+            if (args.Length > 6)
             {
                 PeriodBase obj5 = new PeriodBase(args[4], keyWordsList, obj4, false);
                 IParameterList.Add(obj5);
             }
 
-            if (args.Length > 6)//借贷方向
+            if (args.Length > 7)//借贷方向
             {
                 DCDirectionBase obj6 = new DCDirectionBase(args[5]);
                 IParameterList.Add(obj6);
@@ -148,19 +148,19 @@ namespace Ufida.T.TUFO.Formula
             // Every named parameter is added even when its argument is absent, because the SQL
             // references each one; absent values are sent as null, which the SQL treats as no
             // filter.
-            if (mParacount > 5) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "period", (object)((PeriodBase)Argslists[4]).PeriodCode ?? DBNull.Value));
+            if (mParacount > 4) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "period", (object)((PeriodBase)Argslists[4]).PeriodCode ?? DBNull.Value));
             else DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "period", DBNull.Value));
-            if (mParacount > 6) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "direction", (object)((DCDirectionBase)Argslists[5]).DCDircetion ?? DBNull.Value));
+            if (mParacount > 5) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "direction", (object)((DCDirectionBase)Argslists[5]).DCDircetion ?? DBNull.Value));
             else DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "direction", DBNull.Value));
-            if (mParacount > 7) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "getvalue", (object)((GetValueBase)Argslists[6]).GetValueInfo ?? DBNull.Value));
+            if (mParacount > 6) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "getvalue", (object)((GetValueBase)Argslists[6]).GetValueInfo ?? DBNull.Value));
             else DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "getvalue", DBNull.Value));
-            if (mParacount > 8) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summary", (object)((SummaryBase)Argslists[7]).SummaryName ?? DBNull.Value));
+            if (mParacount > 7) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summary", (object)((SummaryBase)Argslists[7]).SummaryName ?? DBNull.Value));
             else DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summary", DBNull.Value));
-            if (mParacount > 9) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summarymatchingtype", (object)((SummaryMatchingTypeBase)Argslists[8]).SummaryMatchingType ?? DBNull.Value));
+            if (mParacount > 8) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summarymatchingtype", (object)((SummaryMatchingTypeBase)Argslists[8]).SummaryMatchingType ?? DBNull.Value));
             else DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "summarymatchingtype", DBNull.Value));
             
             //是否过账
-            if (mParacount > 10) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "ispost", (object)((IsContainBase)Argslists[9]).IsContain ?? DBNull.Value));
+            if (mParacount > 9) DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "ispost", (object)((IsContainBase)Argslists[9]).IsContain ?? DBNull.Value));
             else
             {
                 // Without an explicit posting argument, the last entry is the default posting
@@ -222,7 +222,7 @@ namespace Ufida.T.TUFO.Formula
                         AND isPeriodBegin <> 1 AND isEndNode = 1 
                         AND currentperiod = case when @period  is null or @period = '' then currentperiod else @period end
                         AND ispost like @ispost
-                        AND summary like case when @summarymatchingtype = '=' then '%' + @summary + '%'
+                        AND isnull(summary,'') like case when @summarymatchingtype = '=' then '%' + @summary + '%'
 					                        when @summarymatchingtype = '==' then @summary else '%%' end
             {1} {2}";
 

@@ -145,7 +145,7 @@ namespace Ufida.T.TUFO.Formula
             // already in the SQL.
             if (!string.IsNullOrEmpty(strValue) && strValue.Length > 0)
             {
-                additionalWhere += "and currentperiod between @period and 99 ";
+                additionalWhere += " and currentperiod between @period and 99 ";
             }
             DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "period", (object)(Argslists[3] as PeriodBase).PeriodCode ?? DBNull.Value));
             

@@ -115,7 +115,7 @@ namespace Ufida.T.TUFO.Formula
                         AND isPeriodBegin <> 1 AND isEndNode = 1 
                         AND currentperiod = case when @period  is null or @period = '' then currentperiod else @period end
                         AND ispost like @ispost
-                        AND summary like case when @summarymatchingtype = '=' then '%' + @summary + '%'
+                        AND isnull(summary,'') like case when @summarymatchingtype = '=' then '%' + @summary + '%'
 					                        when @summarymatchingtype = '==' then @summary else '%%' end
             {1} {2}";
 

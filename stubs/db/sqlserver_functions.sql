@@ -141,3 +141,11 @@ do $$begin
     create operator * (leftarg = numeric, rightarg = text, function = sqlserver_times);
   end if;
 end$$;
+
+-- a number between a text parameter and a number (currentperiod between @period and 99): SQL Server converts the text
+create or replace function sqlserver_ge(a int, b text) returns boolean language sql immutable as 'select a >= b::int';
+do $$begin
+  if not exists (select 1 from pg_operator where oprname = '>=' and oprleft = 'int'::regtype and oprright = 'text'::regtype) then
+    create operator >= (leftarg = int, rightarg = text, function = sqlserver_ge);
+  end if;
+end$$;

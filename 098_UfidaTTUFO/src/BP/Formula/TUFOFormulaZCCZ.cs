@@ -198,6 +198,7 @@ namespace Ufida.T.TUFO.BP.Formula
         private static readonly String TUFOSQL =
             @"--资产处置的报废损失-收益（ZCCZ）
             select {0}
+             b.code,
             sum(case when @getvalue is null or @getvalue = '' then
                 --本币						
                 case when @direction is null then  --借

@@ -47,6 +47,9 @@ namespace Formula.Tests
             foreach (var row in new[] { new[] { 9002, 1, 50, 0, 1 }, new[] { 9003, 2, 0, 20, 1 }, new[] { 9002, 3, 7, 0, 1 }, new[] { 9002, 3, 1000, 0, 0 }, new[] { 9002, 4, 300, 0, 1 }, new[] { 9004, 2, 0, 5, 1 } })
                 Sql("insert into gl_journal(idaccount,year,currentperiod,madedate,amountdr,amountcr,ispost,isperiodbegin) values(@p0,2031,@p1,make_date(2031,@p1,15),@p2,@p3,@p4,0)", row[0], row[1], row[2], row[3], row[4]);
             Sql("delete from aa_currency where id=9001; insert into aa_currency(id,code,name) values(9001,'USD','US dollar'); update gl_journal set idcurrency=9001 where idaccount=9004");
+            // 2032, period 5: two vouchers of 660101 against 6602 with quantities and no summary, the second not posted
+            Sql("delete from gl_journal where year=2032; insert into gl_journal(idaccount,docid,direction,amountdr,amountcr,quantitydr,quantitycr,ispost,idcurrency,year,currentperiod,madedate,isperiodbegin)"
+                + " select *, 1, 2032, 5, '2032-05-15', 0 from (values (9002,9201,@p0,8,0,2,0,1), (9004,9201,'C',0,8,0,2,1), (9002,9202,@p0,50,0,5,0,0), (9004,9202,'C',0,50,0,5,0)) v", Debit);
         }
 
         static string[] Call(string text, params string[] args)
@@ -71,7 +74,12 @@ namespace Formula.Tests
                 Call("QM(\"6601\",\"USD\",年,月)", "6601", "USD", "年", "月"), Call("QM(\"6602\",\"USD\",年,月)", "6602", "USD", "年", "月"),
                 Call("QC(\"6601\",,年,月)", "6601", "", "年", "月"), Call("FS(\"6601\",,年,月)", "6601", "", "年", "月"),
                 Call("FS(\"6601\",,年,2,贷)", "6601", "", "年", "2", "贷"), Call("FS(\"6602\",,年,2,借)", "6602", "", "年", "2", "借"),
-                Call("XJLL(年,月,,,\"901\")", "年", "月", "", "", "901"), Call("XYZ(\"6601\")", "6601") })
+                Call("XJLL(年,月,,,\"901\")", "年", "月", "", "", "901"), Call("XYZ(\"6601\")", "6601"),
+                Call("SJE(\"6601\",,2032,5)", "6601", "", "2032", "5"), Call("SDFS(\"6601\",\"6602\",,2032,5)", "6601", "6602", "", "2032", "5"),
+                Call("DFS(\"6602\",\"6601\",,2032,5,借)", "6602", "6601", "", "2032", "5", "借"), Call("DFS(\"6601\",\"6602\",,2032)", "6601", "6602", "", "2032"),
+                Call("QM(\"6601\",,年,月,,,2031-12-31)", "6601", "", "年", "月", "", "", "2031-12-31"), Call("FZZJ(\"6602\",\"USD\",年,2)", "6602", "USD", "年", "2"),
+                Call("FJYFS(\"6602\",\"USD\",年,2,贷)", "6602", "USD", "年", "2", "贷"),
+                Call("ZCCZ(\"6601\",\"6602\",,年,月)", "6601", "6602", "", "年", "月") })
                 calls.Add(call[call.Length - 1], call);
 
             Dictionary<string, string> values = new ReportFormulaBP().Invoke(calls, keywords);
@@ -89,6 +97,20 @@ namespace Formula.Tests
             Assert.Equal(0m, decimal.Parse(values["FS(\"6602\",,年,2,借)"]));
             Assert.Equal(42m, decimal.Parse(values["XJLL(年,月,,,\"901\")"]));
             Assert.Equal("", values["XYZ(\"6601\")"]);
+
+            // a liability's increase in a currency in a period (FZZJ); with no KeyProof keyword, posted rows only (XJLL)
+            Assert.Equal(5m, decimal.Parse(values["FZZJ(\"6602\",\"USD\",年,2)"]));
+            Assert.Equal(5m, decimal.Parse(values["FJYFS(\"6602\",\"USD\",年,2,贷)"]));
+            Assert.Equal(7m, decimal.Parse(values["ZCCZ(\"6601\",\"6602\",,年,月)"]));
+            string xjll = "XJLL(年,月,,,\"901\")";
+            Assert.Equal(42m, decimal.Parse(new ReportFormulaBP().Invoke(new Dictionary<string, string[]> { { xjll, Call(xjll, "年", "月", "", "", "901") } }, keywords.GetRange(0, 2))[xjll]));
+            // posted rows only (keyproof) in 2032 too: the net quantity of 6601 (SJE) and its quantity against 6602 (SDFS), the debit
+            // side of 6602 against 6601 (DFS, 借) and the year of 6601 against 6602 (DFS); QM up to March with an end date
+            Assert.Equal(2m, decimal.Parse(values["SJE(\"6601\",,2032,5)"]));
+            Assert.Equal(2m, decimal.Parse(values["SDFS(\"6601\",\"6602\",,2032,5)"]));
+            Assert.Equal(0m, decimal.Parse(values["DFS(\"6602\",\"6601\",,2032,5,借)"]));
+            Assert.Equal(8m, decimal.Parse(values["DFS(\"6601\",\"6602\",,2032)"]));
+            Assert.Equal(137m, decimal.Parse(values["QM(\"6601\",,年,月,,,2031-12-31)"]));
         }
     }
 }

@@ -179,7 +179,7 @@ namespace Ufida.T.CodeBehind
         [AjaxMethod]
         public List<Array> GetHistroyTable()
         {
-            List<Array> a = new List<Array>();
+            List<Array> histories = new List<Array>();
             IPortalSet PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
             DataSet ds = PortalSetServ.GetHistoryTable();
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
@@ -189,9 +189,9 @@ namespace Ufida.T.CodeBehind
                     ds.Tables[0].Rows[i]["Name"].ToString().Trim());
                 string code = ds.Tables[0].Rows[i]["Code"].ToString().Trim();
                 string[] strs = new string[] { url, text, code };
-                a.Add(strs);
+                histories.Add(strs);
             }
-            return a;
+            return histories;
         }
 
         /// <summary>
@@ -500,8 +500,8 @@ namespace Ufida.T.CodeBehind
         {
             List<MenuView> tabList = new List<MenuView>();
 
-            IPortalSet tt = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
-            var dInt = tt.GetSystemIsShow();
+            IPortalSet PortalSetServ = ServiceFactory.getService(typeof(IPortalSet)) as IPortalSet;
+            var dInt = PortalSetServ.GetSystemIsShow();
             UserInfo ctx = HttpContext.Current.Session["UserInfo"] as UserInfo;
             //第一个tab--首页
             MenuView menu = new MenuView();
@@ -706,11 +706,11 @@ namespace Ufida.T.CodeBehind
         {
             MD5 md5 = MD5.Create();
             byte[] bytes = Encoding.UTF8.GetBytes(s);
-            byte[] fsfs = md5.ComputeHash(bytes, 0, bytes.Length);
+            byte[] hashedDataBytes = md5.ComputeHash(bytes, 0, bytes.Length);
             StringBuilder sb = new StringBuilder();
-            for (int i = 0; i < fsfs.Length; i++)
+            for (int i = 0; i < hashedDataBytes.Length; i++)
             {
-                sb.AppendFormat("{0:x2}", fsfs[i]); //X大写，x小写
+                sb.AppendFormat("{0:x2}", hashedDataBytes[i]); //X大写，x小写
             }
             string result = sb.ToString();
             return result;

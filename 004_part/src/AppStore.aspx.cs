@@ -884,8 +884,8 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
         {
             throw new BusinessException();
         }
-        IOperationAuthService apth = ServiceFactory.getService(typeof(IOperationAuthService)) as IOperationAuthService;
-        if (!apth.IsHasAuth(userInfo.UserID, "APPSTORE", "Management"))
+        IOperationAuthService authService = ServiceFactory.getService(typeof(IOperationAuthService)) as IOperationAuthService;
+        if (!authService.IsHasAuth(userInfo.UserID, "APPSTORE", "Management"))
         {
             throw new Exception("您没有应用商店管理权限！");
         }

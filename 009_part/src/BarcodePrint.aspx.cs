@@ -139,8 +139,8 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                     // sBillIdentity null, which shows the missing-template alert.
                     Voucherdto = (Session["printDataDtoList"] as IList<DTO>)[0];
                     string voucherDtoName = Voucherdto.DtoClassName;
-                    int iGuid = voucherDtoName.LastIndexOf('.');
-                    string voucherType = voucherDtoName.Substring(iGuid + 1);
+                    int lastDotIndex = voucherDtoName.LastIndexOf('.');
+                    string voucherType = voucherDtoName.Substring(lastDotIndex + 1);
                     string sBillIdentity = null;
                     string[] arrlistPara = Session["parameterStr"].ToString().Split(';');
                     if (arrlistPara.Length == 2)
@@ -462,24 +462,24 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
     [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
     public string GetsysInfo(string fieldname)
     {
-        string str1 = "";
+        string sysInfo = "";
         if (fieldname == "SystemInfo.Printer")
         {
             UserInfo userinfo = ((UserInfo)Session["UserInfo"]);
-            str1 = userinfo.PersonName;
+            sysInfo = userinfo.PersonName;
         }
         if (fieldname == "SystemInfo.DateTime")
         {
             UserInfo userinfo = ((UserInfo)Session["UserInfo"]);
             // The date uses the server's short date format with "/" replaced by "-".
-            str1 = userinfo.LoginDate.ToShortDateString().Replace('/', '-');
+            sysInfo = userinfo.LoginDate.ToShortDateString().Replace('/', '-');
         }
         if (fieldname == "SystemInfo.Company")
         {
             string[] arr = new AccountHandler().GetAttachInfo();
-            str1 = arr[0];
+            sysInfo = arr[0];
         }
-        return str1;
+        return sysInfo;
     }
     [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.ReadWrite)]
     public string GetFreeItemName(string enumName, string itemcode)

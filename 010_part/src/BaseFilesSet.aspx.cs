@@ -856,8 +856,8 @@ public class DragDesign_BaseFilesSet : BasePage
         VoucherHelper.ResetVoucher(voucherInfo.Name);
 
         IOperationLogService lvService = (IOperationLogService)ServiceFactory.getService(typeof(IOperationLogService));
-        string dd = ResourceHelper.GetResourceValue("Voucher", "Voucher8009") + voucherInfo.Title;
-        lvService.AddLog(Ufida.T.EAP.CommonDTO.BringType.Normal, "SYS", "SYS0803",dd , Ufida.T.EAP.CommonDTO.Status.Success, "", "");
+        string logText = ResourceHelper.GetResourceValue("Voucher", "Voucher8009") + voucherInfo.Title;
+        lvService.AddLog(Ufida.T.EAP.CommonDTO.BringType.Normal, "SYS", "SYS0803",logText , Ufida.T.EAP.CommonDTO.Status.Success, "", "");
 
         this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), null, getScript(), true);
         

@@ -104,10 +104,10 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         {
             try
             {
-                string ss = Request.QueryString["screenwidth"].ToString();               
-                if (!string.IsNullOrEmpty(ss))
+                string screenWidth = Request.QueryString["screenwidth"].ToString();               
+                if (!string.IsNullOrEmpty(screenWidth))
                 {
-                    Session["ScreenWidth"] = ss;
+                    Session["ScreenWidth"] = screenWidth;
                 }              
 
             }
@@ -1042,12 +1042,12 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         byte[] hashedDataBytes;
         UTF8Encoding encoder = new UTF8Encoding();
         hashedDataBytes = md5.ComputeHash(encoder.GetBytes(s));
-        StringBuilder emallo = new StringBuilder();
+        StringBuilder sb = new StringBuilder();
         for (int i = 0; i < hashedDataBytes.Length; i++)
         {
-            emallo.AppendFormat("{0:x2}", hashedDataBytes[i]);
+            sb.AppendFormat("{0:x2}", hashedDataBytes[i]);
         }
-        string pwd = emallo.ToString();
+        string pwd = sb.ToString();
         return pwd;
     }
 

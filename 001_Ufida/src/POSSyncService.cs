@@ -373,8 +373,7 @@ public class POSSyncService : System.Web.Services.WebService
                     strmZIP.Close();
                 }
 
-                byte[] buffer = strmZipMem.ToArray();
-                return buffer;
+                return strmZipMem.ToArray();
             }
         }
         catch (Exception)

@@ -657,8 +657,7 @@ namespace Ufida.T.CodeBehind
             Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService MessageCenter = ServiceFactory.getService(typeof(Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService)) as Ufida.T.EAP.MessageCenter.Interface.IMessageCenterService;
             UserInfo user = HttpContext.Current.Session["UserInfo"] as UserInfo;
             string strWhere = string.Format("EAP_MessageBox.[IsUnread]=1 and EAP_MessageBox.[Direction]=1 and EAP_MessageBox.[UserId]='{0}'", user.UserID);
-            int c = MessageCenter.GetMessageCount(strWhere);
-            return c;
+            return MessageCenter.GetMessageCount(strWhere);
         }
 
         /// <summary>
@@ -712,8 +711,7 @@ namespace Ufida.T.CodeBehind
             {
                 sb.AppendFormat("{0:x2}", hashedDataBytes[i]); //X大写，x小写
             }
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         private string GetTaskIDByUrl(string url)

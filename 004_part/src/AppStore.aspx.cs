@@ -950,8 +950,7 @@ public partial class AppStore : Page, System.Web.SessionState.IRequiresSessionSt
     [AjaxMethod]
     public string GetAutoLoginUrl(string url)
     {
-        string loginUserUrl = appController.GetAutoLoginUrl(url);
-        return loginUserUrl;
+        return appController.GetAutoLoginUrl(url);
     }
 
     /// <summary>

@@ -1162,8 +1162,7 @@ public class DragDesign_BaseFilesSet : BasePage
         columnNames.Add("Status");
         columnNames.Add("EditState");
 
-        DataTable dt = Ufida.T.EAP.LANVAVIA.ConvertJSON.ConvertJSONObjectToDataTable(dtAjax, columnNames);
-        return dt;
+        return Ufida.T.EAP.LANVAVIA.ConvertJSON.ConvertJSONObjectToDataTable(dtAjax, columnNames);
     }
 
     [AjaxPro.AjaxMethod()]

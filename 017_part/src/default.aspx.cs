@@ -951,8 +951,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
     public string[] GetUserInfo()
     {
         var data = (UserInfo)Session["UserInfo"];
-        string[] returnValue = new string[] { data.UserName, data.AccountID };
-        return returnValue;
+        return new string[] { data.UserName, data.AccountID };
     }
 
     /// <summary>
@@ -980,8 +979,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
     {
         Ufida.T.EAP.DataStruct.Context.UserInfo ctx1 = System.Web.HttpContext.Current.Session["UserInfo"] as Ufida.T.EAP.DataStruct.Context.UserInfo;
         string whereString = string.Format("EAP_MessageBox.[IsUnread]=1 and EAP_MessageBox.[Direction]=1 and EAP_MessageBox.[UserId]='{0}'", ctx1.UserID);
-        var messgeCount = messageService.GetMessageCount(whereString);
-        return messgeCount;
+        return messageService.GetMessageCount(whereString);
     }
 
     [AjaxMethod()]
@@ -1047,8 +1045,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         {
             sb.AppendFormat("{0:x2}", hashedDataBytes[i]);
         }
-        string pwd = sb.ToString();
-        return pwd;
+        return sb.ToString();
     }
 
     /// <summary>

@@ -1046,8 +1046,7 @@ using Ufida.T.EAP.Domains;
         {
             try
             {
-                bool results = templateService.RestoreTemplate(templateIds);
-                return results;
+                return templateService.RestoreTemplate(templateIds);
             }
             catch (Exception)
             {
@@ -1363,8 +1362,7 @@ using Ufida.T.EAP.Domains;
         private bool HasReportAuth(string menucode)
         {
           IHoldFunctionAuthService holdFuncService = ServiceFactory.getService(typeof(IHoldFunctionAuthService)) as IHoldFunctionAuthService;
-          bool auth = holdFuncService.IsHasAuth(CurrentUser.UserID, menucode, "Read");
-          return auth;
+          return holdFuncService.IsHasAuth(CurrentUser.UserID, menucode, "Read");
         }
          
         /// <summary>

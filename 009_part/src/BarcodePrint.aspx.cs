@@ -682,7 +682,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                         if (barcodes.Count > 0)
                         {
                             InvBarCodeDTO barcodedto = barcodes[0] as InvBarCodeDTO;
-                            invdto = inventoryService.FindById(((object)barcodedto.IdinventoryDTO).ToString());
+                            invdto = inventoryService.FindById(barcodedto.IdinventoryDTO.ToString());
                         }
                     }
                     if (invdto == null)

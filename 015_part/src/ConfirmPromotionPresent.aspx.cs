@@ -365,7 +365,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
              System.Collections.Generic.Dictionary<string, SalePromotionInvsDTO> promotionInvsDic = System.Web.HttpContext.Current.Session["PromotionInvsDic_" + userId] as System.Collections.Generic.Dictionary<string, SalePromotionInvsDTO>;
              if (promotionInvsDic != null && promotionInvsDic.ContainsKey(inventoryKey))
              {
-                 SalePromotionInvsDTO tempInv = promotionInvsDic[inventoryKey] as SalePromotionInvsDTO;
+                 SalePromotionInvsDTO tempInv = promotionInvsDic[inventoryKey];
                 if (tempInv.PromotionSchemes != null && tempInv.PromotionSchemes.Count > 0)
                 {                    
                     
@@ -421,7 +421,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
              if (promotionSchemeDic.ContainsKey(invSchemeKey))
              {
                  #region 促销方案基本信息
-                 PromotionSchemesDTO promotionScheme = promotionSchemeDic[invSchemeKey] as PromotionSchemesDTO;
+                 PromotionSchemesDTO promotionScheme = promotionSchemeDic[invSchemeKey];
                  // 促销方案基本信息
 
                  //促销赠品基本信息-促销赠品汇总数据Grid
@@ -600,7 +600,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
 
              if (promotionSchemeDic.ContainsKey(invSchemeKey))
              {
-                 PromotionSchemesDTO promotionScheme = promotionSchemeDic[invSchemeKey] as PromotionSchemesDTO;
+                 PromotionSchemesDTO promotionScheme = promotionSchemeDic[invSchemeKey];
                  DigitsPrecision digitsPrecision = new DigitsPrecision();
 
                  //赠送数量
@@ -648,7 +648,7 @@ using Ufida.T.LANVAVIA.UA.Algorithm;
                      // and the product exists in the product dictionary.
                      if (isSetInvRowSel && promotionInvsDic.ContainsKey(invTableKey))
                      {
-                         SalePromotionInvsDTO promotionInvsDto = promotionInvsDic[invTableKey] as SalePromotionInvsDTO;
+                         SalePromotionInvsDTO promotionInvsDto = promotionInvsDic[invTableKey];
                          promotionInvsDto.IsSelectPresent = invRowSelState;
                          #region 更改选择状态
 

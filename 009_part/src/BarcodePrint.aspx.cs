@@ -956,9 +956,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
             {
                 try
                 { 
-                    Dictionary<string, string> tempdict = _detailDic[i];
-
-                    detaildic = tempdict;
+                    detaildic = _detailDic[i];
                     if (detaildic != null && detaildic.ContainsKey("Inventory_ID"))
                     {
                         string invid = detaildic["Inventory_ID"];
@@ -1500,9 +1498,7 @@ public partial class CommonPage_printservices_BarcodePrint : System.Web.UI.Page,
                 {
                     //存货ID
 
-                    DTO temp = (dtolist[j] as DTO);
-                    
-                    voucherdetailedto = temp;
+                    voucherdetailedto = dtolist[j] as DTO;
                     if (voucherdetailedto != null && voucherdetailedto.GetFieldValue("Inventory.Id") != null)
                     {
                         dr = DetaileDatatable.NewRow();

@@ -327,7 +327,7 @@ using Ufida.T.EAP.Domains;
             }
             catch (Exception ex)
             {
-                ExceptionHandlerFactory.GetExceptionHandler(ex).Handle(Page as Page);
+                ExceptionHandlerFactory.GetExceptionHandler(ex).Handle(Page);
             }
         }
 

@@ -678,10 +678,10 @@ namespace Ufida.T.CodeBehind
             ExternalAccountBindingDTO dto = this.GetOriginalDTO();
             if (dto != null)
             {
-                string eb = "http://merchant.pay-portal.example/merqryaction.do?action=toPostProfitPage";
-                eb = eb + "&merchantId=" + dto.Account;
-                eb = eb + "&merPasswd=" + this.GettMD5(dto.Password);
-                return eb;
+                string url = "http://merchant.pay-portal.example/merqryaction.do?action=toPostProfitPage";
+                url = url + "&merchantId=" + dto.Account;
+                url = url + "&merPasswd=" + this.GettMD5(dto.Password);
+                return url;
             }
             return "http://merchant.pay-portal.example/login.jsp";
         }

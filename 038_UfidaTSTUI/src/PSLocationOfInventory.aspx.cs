@@ -86,13 +86,13 @@ namespace Ufida.T.ST.UI
                     this.txtInventory.RefWhere = STUtil.GetInventorySQL();
                 }
                 // Initial value is overwritten by the permission check on the next line.
-                bool flag = false;
-                flag = this.operationAuthService.IsHasAuth(Ufida.T.AA.LANVAVIA.Privilige.PreviligeControl.GetUserID(), "AA1081", "Add");
+                bool hasAddAuth = false;
+                hasAddAuth = this.operationAuthService.IsHasAuth(Ufida.T.AA.LANVAVIA.Privilige.PreviligeControl.GetUserID(), "AA1081", "Add");
                 Ufida.T.EAP.WebControls.RefComboBox control = this.FindControl("txtInventory") as Ufida.T.EAP.WebControls.RefComboBox;
                 Ufida.T.EAP.WebControls.DropDownGrid grid1 = this.FindControl("DropDownGrid1") as Ufida.T.EAP.WebControls.DropDownGrid;
                 // Without the "Add" right on "AA1081", both adding and the add button are turned
                 // off on the item picker.
-                if (!flag)
+                if (!hasAddAuth)
                 {
                     if (control != null)
                     {
@@ -118,45 +118,45 @@ namespace Ufida.T.ST.UI
                 }
                 // control is dereferenced here without the null check used above, so a missing
                 // txtInventory throws and is routed to the page's exception handler.
-                string str = ("DropDownGrid_" + control.RefObject).ToLower();
+                string dropDownGridKey = ("DropDownGrid_" + control.RefObject).ToLower();
                 // Column settings are initialised before the cache dictionaries are read from.
                 VoucherHelper.InitDropDownGridColumns();
                 Dictionary<string, string> refDropDownColumns = null;
                 Dictionary<string, string> refDropDownMatchModes = null;
                 refDropDownColumns = Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.RefDropDownColumns;
                 refDropDownMatchModes = Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.RefDropDownMatchModes;
-                if (refDropDownColumns.ContainsKey(str))
+                if (refDropDownColumns.ContainsKey(dropDownGridKey))
                 {
-                    control.RefDropDownFields = refDropDownColumns[str];
+                    control.RefDropDownFields = refDropDownColumns[dropDownGridKey];
                 }
                 // A match mode of "2" is never passed to the control, so the control keeps its own
                 // default for that case.
-                if (refDropDownMatchModes.ContainsKey(str) && (refDropDownMatchModes[str] != "2"))
+                if (refDropDownMatchModes.ContainsKey(dropDownGridKey) && (refDropDownMatchModes[dropDownGridKey] != "2"))
                 {
-                    control.AddExtendAttribute("dropDownGridMatchMode", refDropDownMatchModes[str]);
+                    control.AddExtendAttribute("dropDownGridMatchMode", refDropDownMatchModes[dropDownGridKey]);
                 }
                 string refDropDownFields = control.RefDropDownFields;
-                string str3 = "";
+                string allRefDropDownFields = "";
                 if (!string.IsNullOrEmpty(refDropDownFields))
                 {
                     char[] separator = new char[] { ',' };
-                    foreach (string str4 in refDropDownFields.Split(separator))
+                    foreach (string refDropDownField in refDropDownFields.Split(separator))
                     {
-                        char[] chArray2 = new char[] { ':' };
+                        char[] nameSeparator = new char[] { ':' };
                         // Only the part before the first colon of each entry is kept, and each
                         // kept name ends with a comma.
-                        string str5 = str4.Split(chArray2)[0] + ",";
+                        string fieldName = refDropDownField.Split(nameSeparator)[0] + ",";
                         // A field is appended only if ",name," is not already present. Because the
                         // check prefixes a comma, the first entry (which has no leading comma) is
                         // not matched, so it can be appended a second time. Example:
                         // "Code:a,Name:b,Code:c" gives "Code,Name,Code,".
-                        if (str3.IndexOf("," + str5) < 0)
+                        if (allRefDropDownFields.IndexOf("," + fieldName) < 0)
                         {
-                            str3 = str3 + str5;
+                            allRefDropDownFields = allRefDropDownFields + fieldName;
                         }
                     }
                 }
-                grid1.AllRefDropDownFields = str3;
+                grid1.AllRefDropDownFields = allRefDropDownFields;
             }
             catch (Exception exception)
             {
@@ -168,29 +168,29 @@ namespace Ufida.T.ST.UI
 
         private void InitControls()
         {
-            object obj2 = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSLocationTitle");
-            if (obj2 != null)
+            object titleText = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSLocationTitle");
+            if (titleText != null)
             {
-                this.Title = obj2.ToString();
+                this.Title = titleText.ToString();
             }
-            object obj3 = base.GetGlobalResourceObject("ST", "ClientTip_Common_RatioDispatchInventory");
-            if (obj3 != null)
+            object inventoryLabelText = base.GetGlobalResourceObject("ST", "ClientTip_Common_RatioDispatchInventory");
+            if (inventoryLabelText != null)
             {
-                this.LabInventory.Text = obj3.ToString();
+                this.LabInventory.Text = inventoryLabelText.ToString();
             }
-            object obj4 = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSLocationInventoryCode");
-            if (obj4 != null)
+            object codeLabelText = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSLocationInventoryCode");
+            if (codeLabelText != null)
             {
-                this.LabCode.Text = obj4.ToString();
+                this.LabCode.Text = codeLabelText.ToString();
             }
             // Unlike the other resources, these three are used without a null check, so a missing
             // entry throws when the audit-status filter exists.
-            object obj5 = base.GetGlobalResourceObject("ST", "ClientTip_Common_CompleteAudited");
-            object obj6 = base.GetGlobalResourceObject("ST", "ClientTip_Common_NotCompleteAudited");
-            object obj7 = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSAuditStatus");
+            object auditedText = base.GetGlobalResourceObject("ST", "ClientTip_Common_CompleteAudited");
+            object notAuditedText = base.GetGlobalResourceObject("ST", "ClientTip_Common_NotCompleteAudited");
+            object auditStatusText = base.GetGlobalResourceObject("ST", "ClientTip_Common_PSAuditStatus");
             if (this.rcbAuditStatus != null)
             {
-                this.LabAuditStatus.Text = obj7.ToString();
+                this.LabAuditStatus.Text = auditStatusText.ToString();
                 // A new list is assigned on every load, so items are not added twice on postback.
                 // The Clear that follows has no effect on the empty list.
                 this.rcbAuditStatus.EnumItems = new List<EnumItem>();
@@ -210,26 +210,26 @@ namespace Ufida.T.ST.UI
                 // The fixed Ids are also used as the codes, so a selected status posts this Id.
                 item.Id = "CB61249F-8222-44E0-B177-61FBC108AB61";
                 item.Code = item.Id;
-                item.Name = obj5.ToString();
+                item.Name = auditedText.ToString();
                 this.rcbAuditStatus.EnumItems.Add(item);
                 item = new EnumItem();
                 item.Id = "D6C5E975-900D-40D3-AEF0-5D189D230FB1";
                 item.Code = item.Id;
-                item.Name = obj6.ToString();
+                item.Name = notAuditedText.ToString();
                 this.rcbAuditStatus.EnumItems.Add(item);
             }
-            object obj8 = base.GetGlobalResourceObject("ST", "ClientTip_Common_OK");
-            if (obj8 != null)
+            object okText = base.GetGlobalResourceObject("ST", "ClientTip_Common_OK");
+            if (okText != null)
             {
-                this.btnOK.Text = obj8.ToString();
+                this.btnOK.Text = okText.ToString();
                 // The tooltip shows the access-key hint next to the localised text.
-                this.btnOK.ToolTip = obj8.ToString() + "(Alt+O)";
+                this.btnOK.ToolTip = okText.ToString() + "(Alt+O)";
             }
-            object obj9 = base.GetGlobalResourceObject("ST", "ClientTip_Common_Cancel");
-            if (obj9 != null)
+            object cancelText = base.GetGlobalResourceObject("ST", "ClientTip_Common_Cancel");
+            if (cancelText != null)
             {
-                this.btnCancel.Text = obj9.ToString();
-                this.btnCancel.ToolTip = obj9.ToString() + "(Alt+C)";
+                this.btnCancel.Text = cancelText.ToString();
+                this.btnCancel.ToolTip = cancelText.ToString() + "(Alt+C)";
             }
             // This names the client-side function that runs when the selected inventory item
             // changes.

@@ -60,7 +60,7 @@ namespace Ufida.T.ST.UI
     {
       // Control CSS is registered before the try block, so a failure here is not handled by the
       // page's exception handler.
-      new Ufida.T.SM.LANVAVIA.Base.BasePage().RegCtlCss(((Page) this));
+      new Ufida.T.SM.LANVAVIA.Base.BasePage().RegCtlCss(this);
       try
       {
                 // Expiry and no-store headers keep browsers and proxies from serving a cached copy

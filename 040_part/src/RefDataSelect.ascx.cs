@@ -617,13 +617,13 @@ public class CommonPage_RefDataSelect : System.Web.UI.UserControl
                         if (parentid + string.Empty != string.Empty)
                         {
                             //获取当前节点
-                            string parentnode2 = (string)parentid;
+                            string parentnode2 = parentid;
                             if (parentnode2.IndexOf(":") > 0)
                             {
                                 parentnode2 = parentnode2.Split(':')[1];
                             }
-                            if (string.Compare(drRow["RelationCodeField"].ToString(), (string)parentnode2, true) == 0
-                                || string.Compare((string)drRow["RelationCodeField"].ToString().Replace("{", "").Replace("}", ""), (string)parentnode2, true) == 0)
+                            if (string.Compare(drRow["RelationCodeField"].ToString(), parentnode2, true) == 0
+                                || string.Compare(drRow["RelationCodeField"].ToString().Replace("{", "").Replace("}", ""), parentnode2, true) == 0)
                             {
                                 string strValue = (drRow["Value"] + string.Empty != string.Empty) ? drRow["Value"].ToString() : "";
                                 string strText = (drRow["Text"] + string.Empty != string.Empty) ? drRow["Text"].ToString() : "";

@@ -85,8 +85,8 @@ namespace Ufida.T.AA.UI
             {
                 ListBox_DataBind();
             }
-            Ufida.T.EAP.BasePage b = new Ufida.T.EAP.BasePage();
-            ((Ufida.T.EAP.LANVAVIA.Base.BasePage)b).RegCtlCss(this);
+            Ufida.T.EAP.BasePage basePage = new Ufida.T.EAP.BasePage();
+            ((Ufida.T.EAP.LANVAVIA.Base.BasePage)basePage).RegCtlCss(this);
         }
 
         [AjaxPro.AjaxMethod]

@@ -339,9 +339,9 @@ public partial class FormReport_ReportPage : FormReportControlerBase
         List<ToolButtonInfo> _ToolButtonList_old = GetListToolBar();
 
         List<ToolButtonInfo> _ToolButtonList  = _IOperationService.GetButtons(menuCode, MenuPosition.MenuBar) as List<ToolButtonInfo>;
-        StringBuilder _truelist = new StringBuilder();
-        StringBuilder _truelist2 = new StringBuilder();
-        StringBuilder _truelist3 = new StringBuilder();
+        StringBuilder _generalButtons = new StringBuilder();
+        StringBuilder _formatButtons = new StringBuilder();
+        StringBuilder _designButtons = new StringBuilder();
 
         string btnHtml = "";
         int n = 0;
@@ -374,22 +374,22 @@ public partial class FormReport_ReportPage : FormReportControlerBase
                 //判断类型
                 if (button.ToolTip.ToLower().Contains("general"))
                 {
-                    _truelist.Append(btnHtml);
+                    _generalButtons.Append(btnHtml);
                 }
                 if (button.ToolTip.ToLower().Contains("format"))
                 {
-                    _truelist2.Append(btnHtml);
+                    _formatButtons.Append(btnHtml);
                 }
                 if (button.ToolTip.ToLower().Contains("design"))
                 {
-                    _truelist3.Append(btnHtml);
+                    _designButtons.Append(btnHtml);
                 }
             }
         
         }
-        generalToolBar = _truelist.ToString();
-        designToolBar = _truelist3.ToString();
-        formatToolBar = _truelist2.ToString();
+        generalToolBar = _generalButtons.ToString();
+        designToolBar = _designButtons.ToString();
+        formatToolBar = _formatButtons.ToString();
     }
 
     private string CreateSelectControl(string controlName, string id, string name, string title)
@@ -2349,8 +2349,8 @@ public partial class FormReport_ReportPage : FormReportControlerBase
 
         string source = "";
         Dictionary<int, string> result = new Dictionary<int, string>();
-        string tmp2 = "";
-        string tmp3 = "";
+        string formulaKey = "";
+        string encodedFormulaKey = "";
         //替换实际显示的公式！
         foreach (KeyValuePair<int, string> keyValuePair in resultDict)
         {
@@ -2363,12 +2363,12 @@ public partial class FormReport_ReportPage : FormReportControlerBase
                 Array.Sort(sKey2);
                 for (int k = sKey2.Length - 1; k >= 0; k--) //从下标最大的字符串开始替换！
                 {
-                    tmp2 = sKey2[k].ToString();                    
-                    tmp3 = Server.HtmlEncode(tmp2);
-                    source = source.Replace(tmp2, reDict[tmp2]);
-                    source = source.Replace(tmp3, reDict[tmp2]);
-                    assistFormulaString = assistFormulaString.Replace(tmp2, reDict[tmp2]);
-                    assistFormulaString = assistFormulaString.Replace(tmp3, reDict[tmp2]);
+                    formulaKey = sKey2[k].ToString();                    
+                    encodedFormulaKey = Server.HtmlEncode(formulaKey);
+                    source = source.Replace(formulaKey, reDict[formulaKey]);
+                    source = source.Replace(encodedFormulaKey, reDict[formulaKey]);
+                    assistFormulaString = assistFormulaString.Replace(formulaKey, reDict[formulaKey]);
+                    assistFormulaString = assistFormulaString.Replace(encodedFormulaKey, reDict[formulaKey]);
                     
                 }
                 

@@ -2383,15 +2383,13 @@ public partial class FormReport_ReportPage : FormReportControlerBase
 
             }
         }
-        string item2 = "";
 
         //某一种类型的格式替换
         foreach (KeyValuePair<int, string> keyValuePair in result)
         {
             if (resultDict.ContainsKey(keyValuePair.Key))
             {
-                item2 = keyValuePair.Value;
-                resultDict[keyValuePair.Key] = item2;
+                resultDict[keyValuePair.Key] = keyValuePair.Value;
             }
         }
 

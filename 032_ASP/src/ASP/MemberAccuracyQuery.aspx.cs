@@ -76,13 +76,13 @@ namespace ASP {
                     btnReadCard.Visible = false;
                 }
            
-                bool flag = GetHoldFunctionAuth("ME06", "AccuracyQuery");
-                bool flag1 = GetHoldFunctionAuth("aa1060", "Add");
-                if (!flag)
+                bool canQuery = GetHoldFunctionAuth("ME06", "AccuracyQuery");
+                bool canAdd = GetHoldFunctionAuth("aa1060", "Add");
+                if (!canQuery)
                 {
                     btnSearch.Visible = false;
                 }
-                if (!flag1)
+                if (!canAdd)
                 {
                     btnAdd.Visible = false;
                 }

@@ -114,9 +114,8 @@ namespace ASP {
                     }
                     else
                     {
-                        foreach (MemberDTO memberDTO2 in lstList)
+                        foreach (MemberDTO memberDTO in lstList)
                         {
-                            MemberDTO memberDTO = memberDTO2 as MemberDTO;
                             MemberAccuracyQueryRes mqr = new MemberAccuracyQueryRes();
                             mqr.Id = memberDTO.ID.ToString();
                             mqr.Name = memberDTO.Name;

@@ -17,7 +17,7 @@ namespace OA
 		{
 			get
 			{
-				return ((global::System.Web.HttpApplication)(this.Context.ApplicationInstance));
+				return this.Context.ApplicationInstance;
 			}
 		}
 

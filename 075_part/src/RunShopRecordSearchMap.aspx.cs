@@ -3,7 +3,7 @@ public class RunShopRecordSearchMap : System.Web.UI.Page, System.Web.SessionStat
     protected System.Web.UI.HtmlControls.HtmlForm form1;
     protected System.Web.Profile.DefaultProfile Profile {
         get {
-            return (System.Web.Profile.DefaultProfile)(object)this.Context.Profile;
+            return (System.Web.Profile.DefaultProfile)this.Context.Profile;
         }
     }
     protected System.Web.HttpApplication ApplicationInstance {
@@ -18,7 +18,7 @@ public class RunShopRecordSearchMap : System.Web.UI.Page, System.Web.SessionStat
         string applicationPath = System.Web.HttpContext.Current.Request.ApplicationPath;
         // ApplicationPath is prepended so the script resolves under a virtual directory; the fixed
         // key registers the include once per page.
-        System.Web.UI.ScriptManager.RegisterClientScriptInclude((System.Web.UI.Page)this, this.GetType(), "RunShopRecordSearchMap", applicationPath.TrimEnd('/') + scriptPath);
+        System.Web.UI.ScriptManager.RegisterClientScriptInclude(this, this.GetType(), "RunShopRecordSearchMap", applicationPath.TrimEnd('/') + scriptPath);
     }
     public RunShopRecordSearchMap() {
     }

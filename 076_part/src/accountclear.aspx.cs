@@ -29,6 +29,6 @@ public partial class Tool_AccountClear : AccountClearControler
 		// A new BasePage instance is used only as a helper to register the stylesheets this page's
 		// controls need.
 		BasePage basePage = new BasePage();
-		((Ufida.T.EAP.LANVAVIA.Base.BasePage)basePage).RegCtlCss(this.Page);
+		basePage.RegCtlCss(this.Page);
 	}
 }

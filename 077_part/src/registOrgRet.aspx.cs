@@ -37,7 +37,7 @@ public class RegistOrgRetT : RegistOrgRetPageBase, System.Web.SessionState.IRequ
     {
         get
         {
-            return ((HttpContext)Context).ApplicationInstance;
+            return Context.ApplicationInstance;
         }
     }
 

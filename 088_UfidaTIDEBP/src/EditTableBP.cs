@@ -83,7 +83,7 @@ namespace Ufida.T.IDE.BP
                         SortDirection = 1,
                         DefaultValue = null,
 
-                        DefineLevel = (int)0,
+                        DefineLevel = 0,
                         ShowSysField = true,
                         OriginalTitle = entityField.Name,
                         Width = 100,

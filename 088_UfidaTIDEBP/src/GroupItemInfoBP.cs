@@ -117,7 +117,7 @@ namespace Ufida.T.IDE.BP
                            continue;
                        GroupItemInfo groupItemInfo = dto.Clone() as GroupItemInfo;
                        // Each copy needs its own new ID, because the clone carries the source ID.
-                       groupItemInfo.ID=(object) ObjectID.NewObjectID().ToString();
+                       groupItemInfo.ID=ObjectID.NewObjectID().ToString();
                        groupItemInfo.PlanID = pId;
                        oql = new OqlCommand();
                         oql.SelectOql = "ideap_reportsolution";
@@ -219,7 +219,7 @@ namespace Ufida.T.IDE.BP
         {
             NewDTOPersister persister = new NewDTOPersister();
             ReportMatrixItemDTO matrixItem = new ReportMatrixItemDTO();
-            matrixItem.ID = (object)ObjectID.NewObjectID().ToString();
+            matrixItem.ID = ObjectID.NewObjectID().ToString();
             matrixItem.Ideap_reportsolution = dto.Ideap_reportsolution;
              ISearchService searchService = ServiceFactory.getService(typeof(ISearchService)) as ISearchService;
             SearchPlanInfo plan = searchService.GetSearchPlanInfoByID(dto.PlanID);

@@ -196,7 +196,7 @@ namespace Ufida.T.IDE.BP
                 }
                 // The parameter code is resolved by its item name in the "ParameterType" enum.
                 // Keys with no matching item are dropped.
-                viewsetItemDto.ParameterCode = (EnumItem)enumservice.getEnumItembyEnumNameItemName("ParameterType", pkey);
+                viewsetItemDto.ParameterCode = enumservice.getEnumItembyEnumNameItemName("ParameterType", pkey);
 
                 if (viewsetItemDto.ParameterCode == null)
                     continue;
@@ -923,7 +923,7 @@ namespace Ufida.T.IDE.BP
                     IEnumService enumservice = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                     // Unlike CreateListByDtoInfo, this path has no null check on the looked-up
                     // code. The code is dereferenced only when the value is non-empty.
-                    viewsetItemDto.ParameterCode = (EnumItem)enumservice.getEnumItembyEnumNameItemName("ParameterType", pkey);
+                    viewsetItemDto.ParameterCode = enumservice.getEnumItembyEnumNameItemName("ParameterType", pkey);
 
                     viewsetItemDto.IDViewSet = newdto.ID;
                     viewsetItemDto.Memo = pkey;

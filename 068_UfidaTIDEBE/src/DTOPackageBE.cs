@@ -188,7 +188,7 @@ namespace Ufida.T.IDE.BE
             {
                 // The IDs are compared as strings, so a package that names itself as parent is
                 // rejected; deeper cycles are not detected here.
-                if (((DTOPackageDTO)this.DTO.Parent).ID.ToString() == ((DTOPackageDTO)this.DTO).ID.ToString())
+                if (((DTOPackageDTO)this.DTO.Parent).ID.ToString() == this.DTO.ID.ToString())
                 {
                     throw new BusinessException("自己不能设为自己的上级！", new Exception("自己不能设为自己的上级！"));
                 }

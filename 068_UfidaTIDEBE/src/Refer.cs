@@ -147,7 +147,7 @@ namespace Ufida.T.IDE.BE
         public bool CopyRefSetDTO(ParamContext pc)
         {
             bool flag = false;
-            DTOObjDTO dto = (DTOObjDTO)pc.Dtoobjdto;
+            DTOObjDTO dto = pc.Dtoobjdto;
             // The lookup is found by the key "Ref" + entity name, the same pattern that
             // CreateByDtoInfo builds from the menu code.
             string DataSourceKey = "Ref" + dto.Name;

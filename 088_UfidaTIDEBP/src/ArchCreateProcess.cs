@@ -350,22 +350,22 @@ namespace Ufida.T.IDE.BP
         private string CreateRelationWithEntityAndLeftClass(string leftTreeDTOName, string entityCode, bool isCreate)
         {
             IDTODictService ser = ServiceFactory.getService(typeof(IDTODictService)) as IDTODictService;
-            DTOInfo aa = ser.getDtoByName(entityCode);
-            if (aa == null) throw new Exception("不存在实体" + entityCode);
-            DTOInfo bb = ser.getDtoByName(leftTreeDTOName);
-            if (bb == null) throw new Exception("不存在实体" + leftTreeDTOName);
+            DTOInfo entityDtoInfo = ser.getDtoByName(entityCode);
+            if (entityDtoInfo == null) throw new Exception("不存在实体" + entityCode);
+            DTOInfo leftTreeDtoInfo = ser.getDtoByName(leftTreeDTOName);
+            if (leftTreeDtoInfo == null) throw new Exception("不存在实体" + leftTreeDTOName);
 
-            DTORelation[] dtoRelations = ser.getRelations(aa);
+            DTORelation[] dtoRelations = ser.getRelations(entityDtoInfo);
             foreach (DTORelation dtoRelation in dtoRelations)
             {
                 // Reuses an existing link only when all three match: from this entity, to the tree
                 // entity, and of type Bse2ClassType. Ids are compared ignoring case. The field
                 // name of the from-property is returned, so a repeat run adds no second relation.
-                if (string.Compare(aa.Id, dtoRelation.IdFromDto, true) == 0 && string.Compare(bb.Id, dtoRelation.IdToDto, true) == 0 && dtoRelation.RelationType == RelationType.Bse2ClassType)
+                if (string.Compare(entityDtoInfo.Id, dtoRelation.IdFromDto, true) == 0 && string.Compare(leftTreeDtoInfo.Id, dtoRelation.IdToDto, true) == 0 && dtoRelation.RelationType == RelationType.Bse2ClassType)
                 {
                     string anr = dtoRelation.IdFromProperty;
-                    DTOPropertyInfo[] pros = ser.getDtoProperties(aa);
-                    if (pros == null || pros.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + aa.Title + "的属性！");
+                    DTOPropertyInfo[] pros = ser.getDtoProperties(entityDtoInfo);
+                    if (pros == null || pros.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + entityDtoInfo.Title + "的属性！");
                     foreach (DTOPropertyInfo pro in pros)
                     {
                         if (string.Compare(dtoRelation.IdFromProperty, pro.Id, true) == 0)
@@ -384,69 +384,69 @@ namespace Ufida.T.IDE.BP
             bool flag = string.Compare(leftTreeDTOName, entityCode, true) == 0;
             string idFromPropertyName = flag ? "Idparent" : "IdClassArchClass";
             string fromPropertyName = flag ? "Parent" : "ClassArchClass";
-            DTOPropertyInfo[] propInfos = ser.getDtoProperties(aa);
-            if (propInfos == null || propInfos.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + aa.Title + "的属性！");
+            DTOPropertyInfo[] propInfos = ser.getDtoProperties(entityDtoInfo);
+            if (propInfos == null || propInfos.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + entityDtoInfo.Title + "的属性！");
             // New properties go after the existing ones. With 12 properties the object property
             // takes sort 12 and the id property takes 13.
             int fieldSort = propInfos.Length;
 
             DTOPropertyInfo toPropertyInfo = new DTOPropertyInfo();
             toPropertyInfo.Id = ObjectID.NewObjectID().ToString();
-            toPropertyInfo.IdDto = aa.Id;
+            toPropertyInfo.IdDto = entityDtoInfo.Id;
             toPropertyInfo.Name = fromPropertyName;
             toPropertyInfo.FieldName = null;
             toPropertyInfo.DefineLevel = DefineLevel.Custom;
             toPropertyInfo.NotNull = false;
-            toPropertyInfo.Title = aa.Title + "分类";
+            toPropertyInfo.Title = entityDtoInfo.Title + "分类";
             toPropertyInfo.Type = FieldType.Obj;
             toPropertyInfo.SupportMutiLanguage = true;
             // A failure to add the property is passed on, so no relation is created with the new
             // property ids.
             try
             {
-                ser.createNewDtoProperty(aa, toPropertyInfo, fieldSort);
+                ser.createNewDtoProperty(entityDtoInfo, toPropertyInfo, fieldSort);
             }
             catch { throw; }
 
             fieldSort++;
             DTOPropertyInfo fromPropertyInfo = new DTOPropertyInfo();
             fromPropertyInfo.Id = ObjectID.NewObjectID().ToString();
-            fromPropertyInfo.IdDto = aa.Id;
+            fromPropertyInfo.IdDto = entityDtoInfo.Id;
             fromPropertyInfo.Name = idFromPropertyName;
             fromPropertyInfo.FieldName = idFromPropertyName;
             fromPropertyInfo.DefineLevel = DefineLevel.Sys;
             fromPropertyInfo.NotNull = false;
-            fromPropertyInfo.Title = "上级" + aa.Title;
+            fromPropertyInfo.Title = "上级" + entityDtoInfo.Title;
             fromPropertyInfo.Type = FieldType.String;
             fromPropertyInfo.SupportMutiLanguage = true;
             try
             {
-                ser.createNewDtoProperty(aa, fromPropertyInfo, fieldSort);
+                ser.createNewDtoProperty(entityDtoInfo, fromPropertyInfo, fieldSort);
             }
             catch { throw; }
 
             // The relation joins the new id property (from) and object property to the tree
             // entity's "id" field. If the tree entity has no field named "id", IdToProperty stays
             // unset.
-            DTORelation anr1 = new DTORelation();
-            anr1.Id = ObjectID.NewObjectID().ToString();
-            anr1.IdFromDto = aa.Id;
-            anr1.IdFromProperty = fromPropertyInfo.Id;
-            anr1.IdProperty = toPropertyInfo.Id;
-            anr1.RelationType = RelationType.Bse2ClassType;
-            anr1.IdToDto = bb.Id;
+            DTORelation newRelation = new DTORelation();
+            newRelation.Id = ObjectID.NewObjectID().ToString();
+            newRelation.IdFromDto = entityDtoInfo.Id;
+            newRelation.IdFromProperty = fromPropertyInfo.Id;
+            newRelation.IdProperty = toPropertyInfo.Id;
+            newRelation.RelationType = RelationType.Bse2ClassType;
+            newRelation.IdToDto = leftTreeDtoInfo.Id;
 
-            DTOPropertyInfo[] pros1 = ser.getDtoProperties(bb);
-            if (pros1 == null || pros1.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + bb.Title + "的属性！");
-            foreach (DTOPropertyInfo pro in pros1)
+            DTOPropertyInfo[] leftTreeProperties = ser.getDtoProperties(leftTreeDtoInfo);
+            if (leftTreeProperties == null || leftTreeProperties.Length == 0) throw new Exception("对应的eap_Dtoproperty表中不存在该实体" + leftTreeDtoInfo.Title + "的属性！");
+            foreach (DTOPropertyInfo pro in leftTreeProperties)
             {
                 if (string.Compare(pro.FieldName, "id", true) == 0)
                 {
-                    anr1.IdToProperty = pro.Id;
+                    newRelation.IdToProperty = pro.Id;
                     break;
                 }
             }
-            ser.CreateNewOnlyRelation(anr1);
+            ser.CreateNewOnlyRelation(newRelation);
             return idFromPropertyName;
         }
 
@@ -456,8 +456,8 @@ namespace Ufida.T.IDE.BP
         /// <param name="pc"></param>
         private void CreateNoLevelNoClassArch1(ParamContext pc)
         {
-            DTOObjDTO dto1 = ProcessHelper.GetDtoObjDto("E11A4862-66FD-40B3-9554-DC60066E85CC");
-            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(dto1, pc);
+            DTOObjDTO templateDto = ProcessHelper.GetDtoObjDto("E11A4862-66FD-40B3-9554-DC60066E85CC");
+            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(templateDto, pc);
             ProcessHelper.PersistDtoObjDto(dto);
         }
         /// <summary>
@@ -466,8 +466,8 @@ namespace Ufida.T.IDE.BP
         /// <param name="pc"></param>
         private void CreateLevelArch1(ParamContext pc)
         {
-            DTOObjDTO dto1 = ProcessHelper.GetDtoObjDto("0550820A-2B16-4144-A22C-EE6BAC77CA46");
-            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(dto1, pc);
+            DTOObjDTO templateDto = ProcessHelper.GetDtoObjDto("0550820A-2B16-4144-A22C-EE6BAC77CA46");
+            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(templateDto, pc);
 
             // On a level archive, both parent properties are pointed back at the new entity
             // itself, so the hierarchy is self-referencing.
@@ -497,8 +497,8 @@ namespace Ufida.T.IDE.BP
             // the left class entity code.
             if (string.IsNullOrEmpty(pc.LeftClassArchDtoName))//说明选择的是新的档案菜单
             {
-                DTOObjDTO dto3 = ProcessHelper.GetDtoObjDto("E3060205-7DE0-4596-9B6E-6C1A0105AF65");
-                leftTreeInstDto = ProcessHelper.GetBaseChangedDtoObjDto(dto3, pc);
+                DTOObjDTO leftTreeTemplateDto = ProcessHelper.GetDtoObjDto("E3060205-7DE0-4596-9B6E-6C1A0105AF65");
+                leftTreeInstDto = ProcessHelper.GetBaseChangedDtoObjDto(leftTreeTemplateDto, pc);
                 foreach (DTOPropertyDTO dtoProperty in leftTreeInstDto.DTOPropertyDTOs)
                 {
                     DTOPropertyDTO leftTreeDtoProp = dtoProperty;
@@ -530,8 +530,8 @@ namespace Ufida.T.IDE.BP
                 leftTreeInstDto = dtoObjservice.FindFirst(ref recordCount, new DTOObjDTO(), "name='" + pc.LeftClassArchDtoName.Replace("'", "''") + "'");
             }
 
-            DTOObjDTO dto1 = ProcessHelper.GetDtoObjDto("6201A46A-3C2E-48FA-8EBC-EE1103ADA87E");
-            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(dto1, pc);
+            DTOObjDTO templateDto = ProcessHelper.GetDtoObjDto("6201A46A-3C2E-48FA-8EBC-EE1103ADA87E");
+            DTOObjDTO dto = ProcessHelper.GetBaseChangedDtoObjDto(templateDto, pc);
 
 
             // The archive's class properties are pointed at the tree entity, whether it was newly

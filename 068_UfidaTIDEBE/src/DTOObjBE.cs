@@ -66,7 +66,7 @@ namespace Ufida.T.IDE.BE
             Dictionary<string, string> dircolset = new Dictionary<string, string>();
             Dictionary<string, string> fieldname = new Dictionary<string, string>();
             Dictionary<string, string> fieldcode = new Dictionary<string, string>();
-            string aa = "";
+            string duplicateNameMessage = "";
             foreach (DTOPropertyDTO pro in this.DTO.DTOPropertyDTOs)
             {
                 if (pro.Status != DTOStatus.Deleted)
@@ -78,7 +78,7 @@ namespace Ufida.T.IDE.BE
                     }
                     catch (Exception ex)
                     {
-                        aa = "字段名称不允许重复！存在重复名称：" + pro.Name ;
+                        duplicateNameMessage = "字段名称不允许重复！存在重复名称：" + pro.Name ;
                         throw new BusinessException("字段名称不允许重复！", new Exception("字段名称不允许重复！"));
                         
                     }

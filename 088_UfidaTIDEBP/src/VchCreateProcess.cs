@@ -408,11 +408,11 @@ namespace Ufida.T.IDE.BP
             ProcessHelper.PersistDtoObjDto(newObjdtoMaster);
             if (relationProperty != null)
             {
-                IDTOPropertyService perator = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
+                IDTOPropertyService propertyService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IDTOPropertyService)) as IDTOPropertyService;
                 relationProperty.Status = DTOStatus.New;
                 // The property is created first and then given ToDTO, so that createNewRelation
                 // can link it to the persisted master.
-                perator.Create(relationProperty);
+                propertyService.Create(relationProperty);
                 relationProperty.ToDTO = newObjdtoMaster;
                 DTODictService _objService = new DTODictService();
                 _objService.createNewRelation(newObjdtoSecond, relationProperty);
@@ -547,9 +547,9 @@ namespace Ufida.T.IDE.BP
                 }
                 cmds.Add(messageassociateInfo);
             }
-            NewDTOPersister perator = new NewDTOPersister();
+            NewDTOPersister persister = new NewDTOPersister();
             // All ten association records are persisted together in one batch call.
-            perator.BatchExcute(cmds);
+            persister.BatchExcute(cmds);
             pc.Dtoobjdto.SetDynamicFieldValue("IsExistMessageAssociateInfo", "1");
         }
 

@@ -459,19 +459,19 @@ namespace Ufida.T.BAP.Setup
                 //解析出该脚本映射对应的标志
                 //1(script) - 表示是否可以执行,值一定要包含，否则会导致 “脚本内存映射” 窗体打开异常
                 //4(checkExists) - 表示是否校验如果文件不存在，则没有执行的能力
-                int falgs = 0;
+                int flags = 0;
                 // Flags are a bit mask: 1 = script, 4 = check that the file exists. Both set gives
                 // 5.
                 if (script && checkExists != false)
-                    falgs = 5;
+                    flags = 5;
                 else if (script)
-                    falgs = 1;
+                    flags = 1;
                 else if (checkExists)
-                    falgs = 4;
+                    flags = 4;
 
                 //生成新的脚本映射: 扩展名 执行脚本 执行行为 flag
                 //如果设置了执行行为,则"扩展名 执行脚本 执行行为 flag",否则 "扩展名 执行脚本 flag"
-                string scriptMap = null == method || method.Trim().Length <= 0 ? string.Format("{0},{1},{2}", ext, app, falgs) : string.Format("{0},{1},{2},{3}", ext, app, falgs, method);
+                string scriptMap = null == method || method.Trim().Length <= 0 ? string.Format("{0},{1},{2}", ext, app, flags) : string.Format("{0},{1},{2},{3}", ext, app, flags, method);
 
                 //获取当前脚本映射列表
                 object cur = GetProperty(name, "ScriptMaps", rootDirectory);

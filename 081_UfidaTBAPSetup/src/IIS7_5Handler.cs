@@ -234,14 +234,14 @@ namespace Ufida.T.BAP.Setup
                 string strExScript = val;
                 // ADSI returns a property with a single entry as a plain string rather than an
                 // array. Both that case and null leave the maps unchanged.
-                object aScritpMaps = GetProperty(name, "ScriptMaps", rootDirectory);
+                object aScriptMaps = GetProperty(name, "ScriptMaps", rootDirectory);
 
-                if (aScritpMaps == null || aScritpMaps.GetType().Equals(typeof(string)))
+                if (aScriptMaps == null || aScriptMaps.GetType().Equals(typeof(string)))
                 {
                     return;
                 }
 
-                System.Collections.ArrayList oscriptlist = new System.Collections.ArrayList((object[])aScritpMaps);
+                System.Collections.ArrayList oscriptlist = new System.Collections.ArrayList((object[])aScriptMaps);
 
                 //删除有重复扩展名映射关系
                 string strkey = ext + "," + app;

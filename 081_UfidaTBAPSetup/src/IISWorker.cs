@@ -10,7 +10,7 @@ namespace Ufida.T.BAP.Setup
         /// </summary>
         public static string GetWebsitePhysicalPath(DirectoryEntry rootEntry)//网站目录节;
         {
-            string strRerturn="";
+            string strReturn="";
 
             foreach (DirectoryEntry subEntry in rootEntry.Children)
             {
@@ -19,16 +19,16 @@ namespace Ufida.T.BAP.Setup
 
                     if(subEntry.Properties["Path"].Value!=null)
                     {
-                        strRerturn=subEntry.Properties["Path"].Value.ToString();
+                        strReturn=subEntry.Properties["Path"].Value.ToString();
                     }
                     else
                     {
-                        strRerturn="";
+                        strReturn="";
                     }
                 }
             }
 
-            return strRerturn;
+            return strReturn;
 
         }
     }

@@ -59,20 +59,20 @@ namespace Ufida.T.BAP.Setup
                     ext = "." + ext;
                 }
                 ext = ext.ToLower();
-                int num;
+                int flags;
                 if (script && checkExists != false)
                 {
-                    num = 5;
+                    flags = 5;
                 }
                 else
                 {
                     if (script)
                     {
-                        num = 1;
+                        flags = 1;
                     }
                     else
                     {
-                        num = (checkExists ? 4 : 0);
+                        flags = (checkExists ? 4 : 0);
                     }
                 }
                 string newValue;
@@ -85,22 +85,22 @@ namespace Ufida.T.BAP.Setup
                     {
                         ext,
                         app,
-                        num,
+                        flags,
                         method
                     });
                 }
                 else
                 {
-                    newValue = string.Format("{0},{1},{2}", ext, app, num);
+                    newValue = string.Format("{0},{1},{2}", ext, app, flags);
                 }
                 ArrayList arrayList = new ArrayList((object[])IIS5_1Handler.GetProperty(name, "ScriptMaps", rootDirectory));
                 // Existing entries for the same extension and handler are matched on this
                 // case-insensitive prefix and dropped before the new entry is appended. This keeps
                 // repeated runs from stacking duplicates with stale flags or verbs.
-                string text = ext + "," + app;
+                string extAndApp = ext + "," + app;
                 for (int i = 0; i < arrayList.Count; i++)
                 {
-                    if (((string)arrayList[i]).ToLower().StartsWith(text.ToLower()))
+                    if (((string)arrayList[i]).ToLower().StartsWith(extAndApp.ToLower()))
                     {
                         arrayList.RemoveAt(i);
                     }
@@ -162,13 +162,13 @@ namespace Ufida.T.BAP.Setup
         {
             // Find throws when no child has this name, and the empty catch turns that into false.
             // A null root also ends up as false.
-            bool b = false;
+            bool returnvalue = false;
             try
             {
                 if (rootDirectory != null)
                 {
-                    DirectoryEntry ddf = rootDirectory.Children.Find(dirname, "IIsWebVirtualDir");
-                    b = (ddf != null);
+                    DirectoryEntry directory = rootDirectory.Children.Find(dirname, "IIsWebVirtualDir");
+                    returnvalue = (directory != null);
                 }
                 rootDirectory.CommitChanges();
                 rootDirectory.Close();
@@ -176,7 +176,7 @@ namespace Ufida.T.BAP.Setup
             catch
             {
             }
-            return b;
+            return returnvalue;
         }
         /// <summary>
         /// 按照规范配置IIS

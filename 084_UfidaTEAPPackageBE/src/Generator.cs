@@ -15,8 +15,8 @@ namespace Ufida.T.EAP.Package.BE
        public Generator()
        {
            //轻应用的节点
-           string strLigthAppHost = ConfigManager.GetInstance().GetConfig().LightAppHost;
-           fileUrl = fileUrl.Replace("$lightapphost$", strLigthAppHost);
+           string strLightAppHost = ConfigManager.GetInstance().GetConfig().LightAppHost;
+           fileUrl = fileUrl.Replace("$lightapphost$", strLightAppHost);
        }
 
          /// <summary>

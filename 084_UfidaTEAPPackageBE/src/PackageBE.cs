@@ -144,11 +144,6 @@ namespace Ufida.T.EAP.Package.BE
                 ctrldbSession.close();
             }
         }
-        /// <summary>
-        /// 一个产品存在N个版本
-        /// </summary>
-        /// <param name="versionCode"></param>
-        /// <returns></returns>
         private static int CompareVersion(string a, string b)
         {
             string[] pa = (a ?? string.Empty).Split('.');
@@ -164,6 +159,11 @@ namespace Ufida.T.EAP.Package.BE
             return 0;
         }
 
+        /// <summary>
+        /// 一个产品存在N个版本
+        /// </summary>
+        /// <param name="versionCode"></param>
+        /// <returns></returns>
         private string GetMainProductVersion(string applicationType,string versionCode)
         {
             // Only this application type has its version trimmed; other types keep the full code.

@@ -156,7 +156,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
 
         private static byte[] GetPostInput(System.Web.HttpContext context)
         {
-            System.IO.Stream sm = (System.IO.Stream)context.Request.InputStream;
+            System.IO.Stream sm = context.Request.InputStream;
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             byte[] buffer = new byte[65536];
             int bytesWereRead = 0;

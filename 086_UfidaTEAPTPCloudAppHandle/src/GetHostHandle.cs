@@ -27,7 +27,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
 
         #region IHttpHandler 成员
 
-        private static object o = new object();
+        private static object configLock = new object();
 
         public bool IsReusable
         {
@@ -41,7 +41,7 @@ namespace Ufida.T.EAP.TPCloudAppHandle
             {
                 if (string.IsNullOrEmpty(item.DataHttp))
                 {
-                    lock (o)
+                    lock (configLock)
                     {
                         if (null == channel)
                         {

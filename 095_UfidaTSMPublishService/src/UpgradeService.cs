@@ -88,8 +88,8 @@ namespace Ufida.T.SM.PublishService
             try
             {
                 // Shutdown runs on its own thread, so OnStop returns without waiting for it.
-                Thread ttttt = new Thread(new ThreadStart(server.shutdown));
-                ttttt.Start();
+                Thread shutdownThread = new Thread(new ThreadStart(server.shutdown));
+                shutdownThread.Start();
                 server = null;
 
             }

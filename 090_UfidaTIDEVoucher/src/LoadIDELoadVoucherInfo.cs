@@ -111,7 +111,7 @@ namespace Ufida.T.IDE.Voucher
             if (objSender.Grids !=null && objSender.Grids.Count>0)
             {
                 TongGrid objGrid = new TongGrid();
-                foreach (TongGrid objG in (objSender as WebVoucher).Grids)
+                foreach (TongGrid objG in objSender.Grids)
                 {
                     objTempDelId = objG.TableInfo.DeleteID;
                     if (objTempDelId != null)

@@ -64,9 +64,9 @@ namespace Ufida.T.IDE.LANVAVIA
             string sql = "operationName='{0}' and code='{1}' and viewType='{2}'";
             sql = string.Format(sql, EscapeSql(opName), EscapeSql(menuCode), EscapeSql(viewType));
 
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
+            IBusOperationService service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
 
-            UFTable tb = serivce.FindTable("id", sql);
+            UFTable tb = service.FindTable("id", sql);
 
             // Rows[0] throws when nothing matches; with several matches only the first row's id is
             // returned.
@@ -127,10 +127,10 @@ namespace Ufida.T.IDE.LANVAVIA
             // The mapped value is a constant from the branches above, so only the menu code needs
             // escaping.
             sql = string.Format(sql, EscapeSql(menuCode), idBusoperationmain);
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
+            IBusOperationService service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
             // FindValue's result is converted with ToString, so a query with no matching row fails
             // here instead of returning an empty string.
-            return (serivce.FindValue(sql)).ToString();
+            return (service.FindValue(sql)).ToString();
 
         }
 
@@ -185,8 +185,8 @@ namespace Ufida.T.IDE.LANVAVIA
 
             // An unknown tag leaves strSql empty, and the query below then runs with no SQL text.
             strSql = string.Format(strSql, EscapeSql(menuCode));
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
-            DataTable dt = serivce.FindDataTable(strSql);
+            IBusOperationService service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
+            DataTable dt = service.FindDataTable(strSql);
             if (tag != "refset_multi")
             {
                 // Only the first column of the first row is returned, and an empty result throws.
@@ -215,14 +215,14 @@ namespace Ufida.T.IDE.LANVAVIA
         [AjaxPro.AjaxMethod]
         public string DeleteVoucherSetting(string voucherTypeID)
         {
-            IBusOperationService serivce = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
+            IBusOperationService service = (Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBusOperationService))) as IBusOperationService;
             // Hides coding for the voucher type, then removes its prefix coding rules, as one
             // batch. Both statements use the same escaped id.
             string strSqlDel = @"update SM_VoucherType set isCodingVisible=0 where id='{0}' 
                               delete from SM_CodingRuleRelationWithPrefixion where idvouchertype='{0}'";
             strSqlDel = string.Format(strSqlDel, EscapeSql(voucherTypeID));
             // Returns the affected-row count reported by the service, as a string.
-            return serivce.ExcuteNoneQuery(strSqlDel).ToString();
+            return service.ExcuteNoneQuery(strSqlDel).ToString();
         }
 
         protected override void ImportJsFile()

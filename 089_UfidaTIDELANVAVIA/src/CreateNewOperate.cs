@@ -155,9 +155,9 @@ namespace Ufida.T.IDE.LANVAVIA
             //详情支持
             if (_context.MenuType.Code == "2" && _orgMenuDto.GetDynamicFieldValue("detailentitycode") != null)
             {
-                string vouhcherJson = _orgMenuDto.GetDynamicFieldValue("detailentitycode").ToString();
+                string voucherJson = _orgMenuDto.GetDynamicFieldValue("detailentitycode").ToString();
                 //[\"Code\",\"Gr_PayACRActVouch_SS\"],[\"Name\",\"
-                int len = vouhcherJson.IndexOf("[\"Code\",\"");
+                int len = voucherJson.IndexOf("[\"Code\",\"");
                 if (len > -1)
                 { 
                     // 9 is the length of the marker ["Code"," so len moves to the first character
@@ -165,8 +165,8 @@ namespace Ufida.T.IDE.LANVAVIA
                     // name marker must follow the code value for the substring length to be
                     // positive.
                     len = len + 9;
-                    int len1 = vouhcherJson.IndexOf("\"],[\"Name\",");
-                    _context.FirstDetailDtoName=vouhcherJson.Substring(len,len1-len);
+                    int len1 = voucherJson.IndexOf("\"],[\"Name\",");
+                    _context.FirstDetailDtoName=voucherJson.Substring(len,len1-len);
                 }
             }
 
@@ -844,8 +844,8 @@ namespace Ufida.T.IDE.LANVAVIA
         {
             Hashtable table = new Hashtable();
             #region 左侧分类菜单赋值
-            IProcessService proess = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
-            ViewSetDTO viewSetDTO = proess.FindViewSetDTOByVoucherID(voucherId);
+            IProcessService processService = ServiceFactory.getService(typeof(IProcessService)) as IProcessService;
+            ViewSetDTO viewSetDTO = processService.FindViewSetDTOByVoucherID(voucherId);
             // The view set's IDMenu is inserted into the filter without escaping.
             IList menuList = _menuInfoDtoOperator.FindMenuInfoDtoList("Id='" + viewSetDTO.IDMenu + "'");
             if (menuList != null && menuList.Count > 0)

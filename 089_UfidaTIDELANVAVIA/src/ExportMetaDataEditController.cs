@@ -195,9 +195,9 @@ namespace Ufida.T.IDE.LANVAVIA
                 // overwrite each other's files.
                 string path = System.Web.HttpContext.Current.Server.MapPath("~/ListExportTemp/" + userid);
                 //输出压缩包
-                string fileNambe = ss.OutputMetaDataZip(path, menuDto, dicSql);
+                string fileName = ss.OutputMetaDataZip(path, menuDto, dicSql);
                 //最终的压缩包内容输出        
-                string script = "$$ServerExport('" + fileNambe + "');";
+                string script = "$$ServerExport('" + fileName + "');";
                 // The client script receives the file name from the service and starts the
                 // download. The name is placed inside single quotes in the script.
                 ctx.ResponseData.Script.Add(script);

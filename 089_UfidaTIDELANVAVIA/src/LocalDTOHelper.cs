@@ -135,18 +135,18 @@ namespace Ufida.T.IDE.LANVAVIA
             try
             {
                 //1.根据类型[根据空类型条目，考虑default]
-                string pirvateFiled = FieldTypeToCS(dpinfo) + " " + LowerNameForFirstCharacter(dpinfo.Name);
+                string privateField = FieldTypeToCS(dpinfo) + " " + LowerNameForFirstCharacter(dpinfo.Name);
                 //2.集合类型的设置
                 if (dpinfo.Type.Equals("DTOCollection"))
                 {
                     DTOObjDTO todto = dpinfo.ToDTO;
-                    pirvateFiled += "=new List<" + todto.Name + ">()";
+                    privateField += "=new List<" + todto.Name + ">()";
                 }
                 else
                 {
-                    pirvateFiled += GetDefaultValue(dpinfo);
+                    privateField += GetDefaultValue(dpinfo);
                 } 
-                return pirvateFiled;
+                return privateField;
             }
             catch (Exception e)
             {
@@ -454,24 +454,24 @@ namespace Ufida.T.IDE.LANVAVIA
 
         public static string getDtoPropTitle(DTOPropertyDTO into) 
         {
-            string realtionTypeName = "";
+            string relationTypeName = "";
             if (into != null)
             {
                 if (into.RelationType == "关联关系")
                 {
-                    realtionTypeName = "关联关系对象";
+                    relationTypeName = "关联关系对象";
                 }
                 else if (into.RelationType == "聚合关系")
                 {
-                    realtionTypeName = "聚合关系对象";
+                    relationTypeName = "聚合关系对象";
                 }
                 else if (into.RelationType == "组合关系")
                 {
-                    realtionTypeName = "组合关系对象";
+                    relationTypeName = "组合关系对象";
                 }
             }
             // If into is null, this line throws even though the block above checks for null.
-            string title = into.Title + "  "+realtionTypeName;
+            string title = into.Title + "  "+relationTypeName;
             
             return title;
         }

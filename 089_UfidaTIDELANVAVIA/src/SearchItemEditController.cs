@@ -173,8 +173,8 @@ namespace Ufida.T.IDE.LANVAVIA
             if (string.IsNullOrEmpty(searchname) & string.IsNullOrEmpty(fieldname))
                 return false;
             ISearchItemService searchitemservice = ServiceFactory.getService(typeof(ISearchItemService)) as ISearchItemService;
-            bool flage= searchitemservice.GetIsExistSearchItem(searchname, fieldname);
-            return flage;
+            bool flag= searchitemservice.GetIsExistSearchItem(searchname, fieldname);
+            return flag;
             
         }
         /// <summary>

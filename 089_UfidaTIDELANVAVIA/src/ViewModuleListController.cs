@@ -94,14 +94,14 @@ namespace Ufida.T.IDE.LANVAVIA
             // NodeValue, PageIndex and PageSize must all be present in data. The condition lists
             // every view module in OrderSql order, whatever node was clicked.
             string nodeCode = data["NodeValue"].ToString();
-            string childCondiction ="1=1";
-            childCondiction += this.OrderSql;
+            string childCondition ="1=1";
+            childCondition += this.OrderSql;
             string selectFields = ColumnSetHelp.GetSelectFieldsByColumnSet("ViewModuleDTO", "ViewModuleDTO", this.BusinessCode);
             // Both paging values are set before UpdatePageSize so it sees the client's values.
             this.PageIndex = Convert.ToInt32(data["PageIndex"]);
             this.PageSize = Convert.ToInt32(data["PageSize"]);
             this.UpdatePageSize();
-            UFTable viewModules = FindPage(selectFields, childCondiction);
+            UFTable viewModules = FindPage(selectFields, childCondition);
             return new ResponseData() { Data = viewModules };
         }
 

@@ -76,8 +76,8 @@ namespace Ufida.T.IDE.LANVAVIA
 
                 IEnumService enumSer = ServiceFactory.getService(typeof(IEnumService)) as IEnumService;
                 // The subsystem is the SubsystemID enum item named by that prefix.
-                EnumItem enmuItem = enumSer.getEnumItembyEnumNameItemName("SubsystemID", subSystemCode);
-                viewSetDto.SubsystemCode = enmuItem;
+                EnumItem enumItem = enumSer.getEnumItembyEnumNameItemName("SubsystemID", subSystemCode);
+                viewSetDto.SubsystemCode = enumItem;
             }
 
             return viewSetDto;

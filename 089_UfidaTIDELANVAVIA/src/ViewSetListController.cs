@@ -84,7 +84,7 @@ namespace Ufida.T.IDE.LANVAVIA
                             // This is a prefix match on the menu code: node "AB01" also lists view
                             // sets under "AB0101", "AB0102" and so on. The root node lists
                             // everything.
-                            string childCondiction = nodeCode=="root"?"1=1 ": "ViewSetDTO.Menu.Code like '"+nodeCode.Replace("'", "''")+"%'";
+                            string childCondition = nodeCode=="root"?"1=1 ": "ViewSetDTO.Menu.Code like '"+nodeCode.Replace("'", "''")+"%'";
 
 
                             string ordersql = "";
@@ -99,12 +99,12 @@ namespace Ufida.T.IDE.LANVAVIA
                                 ordersql = " order by " + this.ColumnSetOrderSql;
                             }
 
-                            childCondiction += ordersql;
+                            childCondition += ordersql;
                             string selectFields = ColumnSetHelp.GetSelectFieldsByColumnSet("ViewSetDTO", "ViewSetDTO", this.BusinessCode);
                             this.PageIndex = Convert.ToInt32(data["PageIndex"]);
                             this.PageSize = Convert.ToInt32(data["PageSize"]);
                             this.UpdatePageSize();
-                            UFTable viewSets = FindPage(selectFields, childCondiction);
+                            UFTable viewSets = FindPage(selectFields, childCondition);
                             return new ResponseData() { Data = viewSets };
                         }
 

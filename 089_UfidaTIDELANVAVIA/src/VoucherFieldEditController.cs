@@ -237,9 +237,9 @@ namespace Ufida.T.IDE.LANVAVIA
         /// Quotes are doubled before the values go into the condition, so a name such as O'Brien
         /// becomes O''Brien and stays inside the literal.
         /// </summary>
-        private void CommonCheck(string voucerID, string fieldName)
+        private void CommonCheck(string voucherID, string fieldName)
         {
-            String cond = string.Format("VoucherID='{0}' AND FieldName='{1}'", EscapeSqlValue(voucerID), EscapeSqlValue(fieldName));
+            String cond = string.Format("VoucherID='{0}' AND FieldName='{1}'", EscapeSqlValue(voucherID), EscapeSqlValue(fieldName));
             int cc = CurrentService.FindTotalCount(new LabelControlInfo(), cond);
             if (cc > 0)
                 throw new Exception("该单据的明细栏目中已使用了此实体字段，请选择其他实体字段");

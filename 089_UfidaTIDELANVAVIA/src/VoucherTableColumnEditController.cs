@@ -96,10 +96,10 @@ namespace Ufida.T.IDE.LANVAVIA
         /// Throws when the voucher table already has a column bound to this field name, so a table
         /// never holds two columns for the same entity field.
         /// </summary>
-        private void CommonCheck(string voucerID, string tableID, string fieldName)
+        private void CommonCheck(string voucherID, string tableID, string fieldName)
         {
             //检查本次添加的栏目实体所对应的栏目名是否已经使用在该表头中了
-            string where = string.Format("VoucherID='{0}' AND TableID='{1}' AND FieldName='{2}'", EscapeSqlValue(voucerID), EscapeSqlValue(tableID), EscapeSqlValue(fieldName));
+            string where = string.Format("VoucherID='{0}' AND TableID='{1}' AND FieldName='{2}'", EscapeSqlValue(voucherID), EscapeSqlValue(tableID), EscapeSqlValue(fieldName));
             var count = base.CurrentService.FindTotalCount(new TableColumnInfo(), where);
 
             if (count > 0)
@@ -144,13 +144,13 @@ namespace Ufida.T.IDE.LANVAVIA
             // The metadata cache and the whole default MemoryCache are cleared after the add, so
             // later reads see the new column.
             processService.ResetMetaDataCache();
-            ObjectCache objectChache = MemoryCache.Default;
+            ObjectCache objectCache = MemoryCache.Default;
 
             // Enumerating MemoryCache returns a snapshot, so removing entries inside this loop
             // does not invalidate the enumeration.
-            foreach (KeyValuePair<string, object> item in objectChache)
+            foreach (KeyValuePair<string, object> item in objectCache)
             {
-                objectChache.Remove(item.Key);
+                objectCache.Remove(item.Key);
             }
         }
 

@@ -274,11 +274,11 @@ namespace Ufida.T.IDE.LANVAVIA
                 {
                     if (p.Type == "DTO" || p.Type == "DTOCollection")
                     {
-                        IDTOPackageService sold = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService)) as Ufida.T.IDE.Interface.IDTOPackageService;
-                        DTOPackageDTO sset = sold.FindById(p.ToDTO.IDPackage.ToString());
-                        if (!setsu.Contains(sset.Ns))
+                        IDTOPackageService packageService = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.IDE.Interface.IDTOPackageService)) as Ufida.T.IDE.Interface.IDTOPackageService;
+                        DTOPackageDTO packageDto = packageService.FindById(p.ToDTO.IDPackage.ToString());
+                        if (!setsu.Contains(packageDto.Ns))
                         {
-                            setsu.Add(sset.Ns);
+                            setsu.Add(packageDto.Ns);
                         }
                     }
                 }

@@ -615,13 +615,13 @@ namespace Ufida.T.IDE.LANVAVIA
         /// <param name="menuId"></param>
         void DeleteViewSet(string menuId)
         {
-            IViewSetService vvset = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
+            IViewSetService viewSetService = ServiceFactory.getService(typeof(IViewSetService)) as IViewSetService;
             // A level of 2 loads view sets with their items, so Delete receives complete objects.
-            System.Collections.IList setlist = vvset.FindListWithLevel("*", string.Format("IDMenu='{0}'", EscapeSql(menuId)), 2);
+            System.Collections.IList setlist = viewSetService.FindListWithLevel("*", string.Format("IDMenu='{0}'", EscapeSql(menuId)), 2);
             if (setlist == null || setlist.Count == 0) return;
             foreach (ViewSetDTO view in setlist)
             {
-                vvset.Delete(view);
+                viewSetService.Delete(view);
             }
         }
         #endregion

@@ -156,20 +156,20 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 CreateNewDTO dto = ctx.RequestData["dto"] as CreateNewDTO;
                 string menucode = ctx.RequestData["menuCode"].ToString();
-                IIDEMenuService ang=ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
+                IIDEMenuService menuService=ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
                 int count = 0;
                 // Single quotes are doubled before the code goes into the filter, so a code like
                 // O'K becomes O''K and stays one literal. FindFirst's result is used without a
                 // null check, so an unknown menu code fails on the next line.
-                MenuInfoDTO menuDto = ang.FindFirst(ref count,new MenuInfoDTO(),string.Format("code='{0}'",menucode.Replace("'", "''")), 0);
+                MenuInfoDTO menuDto = menuService.FindFirst(ref count,new MenuInfoDTO(),string.Format("code='{0}'",menucode.Replace("'", "''")), 0);
                 //获取元数据导出的服务
-                IExportMetaDataService ss=ServiceFactory.getService(typeof(IExportMetaDataService)) as IExportMetaDataService;
+                IExportMetaDataService exportService=ServiceFactory.getService(typeof(IExportMetaDataService)) as IExportMetaDataService;
                 //Key:元数据Key(数据库表名称)，Value:SQL脚本
                 Dictionary<string, string> dicSql=null;
                 if (Action == "ExportMD")
                 {
                     //生成完全脚本(不连接数据库)
-                    dicSql = ss.ExportFullSql(menuDto.Code,dto);
+                    dicSql = exportService.ExportFullSql(menuDto.Code,dto);
                 }
                 else if (Action == "ExportDiffMD")
                 {
@@ -180,7 +180,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     if (!dbService.IsConnSuccess())//如果失败那么直接抛出异常告诉连接失败
                         throw new Exception("连接数据库失败，请重新设置数据库连接");
                     //生成区别SQL脚本                    
-                    dicSql = ss.ExportDiffSql(menuDto.Code,dto);
+                    dicSql = exportService.ExportDiffSql(menuDto.Code,dto);
                 }
 
                 // An empty dictionary means no metadata item produced a script, typically because
@@ -195,7 +195,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 // overwrite each other's files.
                 string path = System.Web.HttpContext.Current.Server.MapPath("~/ListExportTemp/" + userid);
                 //输出压缩包
-                string fileName = ss.OutputMetaDataZip(path, menuDto, dicSql);
+                string fileName = exportService.OutputMetaDataZip(path, menuDto, dicSql);
                 //最终的压缩包内容输出        
                 string script = "$$ServerExport('" + fileName + "');";
                 // The client script receives the file name from the service and starts the

@@ -71,9 +71,9 @@ namespace Ufida.T.IDE.LANVAVIA
         {           
            // The tree root is sent as the value "root" and maps to an empty parent code, which
            // asks for the top-level menus. Any other value is a parent menu code.
-           IIDEMenuService IS= ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
+           IIDEMenuService menuService= ServiceFactory.getService(typeof(IIDEMenuService)) as IIDEMenuService;
             //获取下级菜单
-           UFTable ut=IS.FindTableByParent("ID,Code,Name,EndGrade",value.ToString()=="root"?"":value.ToString());
+           UFTable ut=menuService.FindTableByParent("ID,Code,Name,EndGrade",value.ToString()=="root"?"":value.ToString());
            IList<TreeNodeInfo> dtoList = new List<TreeNodeInfo>();
             if (ut != null && ut.Count > 0)
             {

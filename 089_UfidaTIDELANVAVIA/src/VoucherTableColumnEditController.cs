@@ -183,7 +183,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
             // When the table has a data source, the FieldName reference and drop-down are limited
             // to properties of that data source's DTO.
-            string dtoId = (CurrentService as IVoucherTableColumnService).GetTableDataSourceDtoId(voucherName, tableName);
+            string dtoId = CurrentService.GetTableDataSourceDtoId(voucherName, tableName);
 
             if (!string.IsNullOrEmpty(dtoId))
             {
@@ -324,7 +324,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         private bool DeleteSumTableColumn(TableColumnInfo tableColumnInfo)
         {
-            return (CurrentService as IVoucherTableColumnService).DeleteSumTableColumn(tableColumnInfo);
+            return CurrentService.DeleteSumTableColumn(tableColumnInfo);
         }
 
 

@@ -51,8 +51,7 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 // When the client sends a "dto" key, its value is returned as is. If it is not a
                 // CreateNewDTO the result is null, and ViewDto is not set on this path.
-                CreateNewDTO d1 = AjaxActionContext.RequestData["dto"] as CreateNewDTO;
-                return d1;
+                return AjaxActionContext.RequestData["dto"] as CreateNewDTO;
             }
             // 实例化DTO
             CreateNewDTO dto = new CreateNewDTO();

@@ -226,10 +226,10 @@ namespace Ufida.T.IDE.LANVAVIA
                 //分组
                 if (_context.CopyOriginal.Equals("C21D32AB-283F-4D01-813E-0DAD60F37ECF", StringComparison.CurrentCultureIgnoreCase)) 
                 { 
-                    string orgsinalId = _orgMenuDto.GetDynamicFieldValue("idlefttreecopyoriginal") as string;
+                    string originalId = _orgMenuDto.GetDynamicFieldValue("idlefttreecopyoriginal") as string;
                     // Both the main copy source and the left-tree source are the same id here. The
                     // left tree is then created fresh, with its own entity code and a hidden menu.
-                    if (orgsinalId.Equals("C21D32AB-283F-4D01-813E-0DAD60F37ECF",StringComparison.CurrentCultureIgnoreCase))
+                    if (originalId.Equals("C21D32AB-283F-4D01-813E-0DAD60F37ECF",StringComparison.CurrentCultureIgnoreCase))
                     {
                         _context.LeftClassArchDtoName = string.Empty;
                         _context.LeftClassEntityCode = _orgMenuDto.GetDynamicFieldValue("lefttreeentitycode").ToString();
@@ -240,7 +240,7 @@ namespace Ufida.T.IDE.LANVAVIA
                     {
                         // The left tree reuses an existing voucher's DTO, so no left-tree menu is
                         // created. If the voucher is not found, the name is empty.
-                        _context.LeftClassArchDtoName = GetDtoNameByVoucherId(orgsinalId);
+                        _context.LeftClassArchDtoName = GetDtoNameByVoucherId(originalId);
                         _context.LeftClassEntityCode = string.Empty;
                         _context.LeftClassArchWithBtn = "0";
                     }

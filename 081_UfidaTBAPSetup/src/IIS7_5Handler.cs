@@ -16,28 +16,28 @@ namespace Ufida.T.BAP.Setup
         {
             try
             {
-                RegistryKey hkml = Registry.LocalMachine;
+                RegistryKey hklm = Registry.LocalMachine;
                 // The key is opened writable. If it is missing, OpenSubKey returns null and the
                 // value is skipped.
-                RegistryKey hkmlsofemc = hkml.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
-                if (hkmlsofemc != null)
+                RegistryKey lsaKey = hklm.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\Lsa", true);
+                if (lsaKey != null)
                 {
-                    hkmlsofemc.SetValue("restrictanonymous", 1, RegistryValueKind.DWord);
-                    hkmlsofemc.Close();
+                    lsaKey.SetValue("restrictanonymous", 1, RegistryValueKind.DWord);
+                    lsaKey.Close();
                 }
 
-                RegistryKey hkmlsofemc4 = hkml.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\lanmanserver\parameters", true);
+                RegistryKey lanmanServerKey = hklm.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\lanmanserver\parameters", true);
 
-                if (hkmlsofemc4 != null)
+                if (lanmanServerKey != null)
                 {
                     // Zero for both values stops Windows from recreating the administrative shares
                     // automatically.
-                    hkmlsofemc4.SetValue("AutoShareWks", 0, RegistryValueKind.DWord);
-                    hkmlsofemc4.SetValue("AutoShareServer", 0, RegistryValueKind.DWord);
-                    hkmlsofemc4.Close();
+                    lanmanServerKey.SetValue("AutoShareWks", 0, RegistryValueKind.DWord);
+                    lanmanServerKey.SetValue("AutoShareServer", 0, RegistryValueKind.DWord);
+                    lanmanServerKey.Close();
                 }
 
-                hkml.Close();
+                hklm.Close();
 
 
             }

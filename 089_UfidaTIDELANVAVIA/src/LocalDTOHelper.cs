@@ -167,7 +167,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 string cloneContext = "";
                 if (dpinfo.Type.Equals("DTO"))
                 {
-                    DTOObjDTO subCloneDto = (DTOObjDTO)dpinfo.ToDTO;
+                    DTOObjDTO subCloneDto = dpinfo.ToDTO;
                     // A nested DTO is cloned only when it is set, so a null child stays null in
                     // the copy.
                     cloneContext += "if(this." + LowerNameForFirstCharacter(dpinfo.Name) + " != null)\r\n";
@@ -177,7 +177,7 @@ namespace Ufida.T.IDE.LANVAVIA
                 }
                 else if (dpinfo.Type.Equals("DTOCollection"))
                 {
-                    DTOObjDTO subCloneDto = (DTOObjDTO)dpinfo.ToDTO;
+                    DTOObjDTO subCloneDto = dpinfo.ToDTO;
                     // This Add relies on the copy's list already existing, which the field
                     // initializer from getPrivateFieldString provides.
                     cloneContext += "foreach(" + UpperNameForFirstCharacter(subCloneDto.Name) + " d in this." + LowerNameForFirstCharacter(dpinfo.Name) + ")\r\n";

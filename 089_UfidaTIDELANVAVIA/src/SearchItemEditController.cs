@@ -32,7 +32,7 @@ namespace Ufida.T.IDE.LANVAVIA
             IDTOPropertyService entityService = ServiceFactory.getService<IDTOPropertyService>();
             DTOPropertyDTO dtoAttr = entityService.FindById(DtoPropertyId);
             IDTOObjService dtoService = ServiceFactory.getService<IDTOObjService>();
-            DTOObjDTO dto = (DTOObjDTO)dtoService.FindById(dtoAttr.IdDTO);
+            DTOObjDTO dto = dtoService.FindById(dtoAttr.IdDTO);
             return dto.Name;
         }
         [AjaxPro.AjaxMethod]

@@ -73,10 +73,10 @@ namespace Ufida.T.IDE.LANVAVIA
             // handlers are attached to its fields and columns.
             base.RegisterClientEvent();
             //参照数据
-            ((LabelControlInfo)base.VoucherInfo.FindLabelControl("ReportTemplate")).SetFieldValue("OnRefChanged", "OnRefReportChangedHandler");
-            ((LabelControlInfo)base.VoucherInfo.FindLabelControl("searchPlanName")).SetFieldValue("OnRefChanged", "OnRefSearchPlanChangedHandler");
-            ((LabelControlInfo)base.VoucherInfo.FindLabelControl("searchPlanName")).SetFieldValue("OnRefClick", "OnRefSearchPlanClickHandler");
-            ((LabelControlInfo)base.VoucherInfo.FindLabelControl("searchPlanName")).SetFieldValue("beforeDropDown", "BeforeBodyDropDownHandler");
+            base.VoucherInfo.FindLabelControl("ReportTemplate").SetFieldValue("OnRefChanged", "OnRefReportChangedHandler");
+            base.VoucherInfo.FindLabelControl("searchPlanName").SetFieldValue("OnRefChanged", "OnRefSearchPlanChangedHandler");
+            base.VoucherInfo.FindLabelControl("searchPlanName").SetFieldValue("OnRefClick", "OnRefSearchPlanClickHandler");
+            base.VoucherInfo.FindLabelControl("searchPlanName").SetFieldValue("beforeDropDown", "BeforeBodyDropDownHandler");
             //已承接信息
             ((VoucherColumn)base.VoucherInfo.FindTable("CarriedItemInfos").FindColumn("Name")).SetFieldValue("OnRefClick", "OnBodyRefCarriedAndFilterClick");
             //过滤字段

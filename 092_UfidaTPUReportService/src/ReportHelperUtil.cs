@@ -219,8 +219,8 @@ namespace Ufida.T.PU.Report.Service
         /// <param name="dtoName">数据库表</param>
         public static string GetDataAuthSql(string userId,Dictionary<string,string> dtoName)
         {
-            IHoldRowAuthService IAuthHelper = ServiceFactory.getService(typeof(IHoldRowAuthService)) as IHoldRowAuthService;
-            var result = IAuthHelper.GetDataAuth(userId, dtoName);
+            IHoldRowAuthService holdRowAuthService = ServiceFactory.getService(typeof(IHoldRowAuthService)) as IHoldRowAuthService;
+            var result = holdRowAuthService.GetDataAuth(userId, dtoName);
             return result;
         }
 

@@ -290,8 +290,8 @@ select sum (ArapStrikeBalanceSecondDetailDTO.OrigCurrentAmount) as amount from S
         }
         protected virtual string GetUnAuditWhereString(VoucherTypeDTO voucherType, string voucherHeader, Dictionary<string, object> queryParameters)
         {
-            Ufida.T.SA.Interface.ISaleOptionService ooo = ServiceFactory.getService(typeof(Ufida.T.SA.Interface.ISaleOptionService)) as Ufida.T.SA.Interface.ISaleOptionService;
-            if (ooo.NeedAudit(voucherType))
+            Ufida.T.SA.Interface.ISaleOptionService optionService = ServiceFactory.getService(typeof(Ufida.T.SA.Interface.ISaleOptionService)) as Ufida.T.SA.Interface.ISaleOptionService;
+            if (optionService.NeedAudit(voucherType))
             {
                 if (queryParameters.ContainsKey("ContainsUnAudit"))
                     return "(" + voucherHeader + ".VoucherState='" + VoucherState.Effective.Id + "' OR " + voucherHeader + ".VoucherState='" + VoucherState.Unaudit.Id + "' OR " + voucherHeader + ".VoucherState='" + VoucherState.Closed.Id + "') ";

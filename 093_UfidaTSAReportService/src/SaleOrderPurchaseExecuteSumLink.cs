@@ -80,15 +80,15 @@ namespace Ufida.T.SA.Report.Service
             // list. Summary mode returns a full SELECT of sales-order line ids.
             if (isDetail)
             {
-                string id3 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id3))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
                     // A missing voucherDetailID is replaced with a fixed well-formed GUID literal,
                     // so the quoted value and the IN list never end up empty.
-                    id3 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Single quotes are doubled before the id goes between quotes in the SQL text.
-                sql.Append("'" + EscapeSqlLiteral(id3) + "'");
+                sql.Append("'" + EscapeSqlLiteral(voucherDetailId) + "'");
             }
             else
             {
@@ -153,14 +153,14 @@ namespace Ufida.T.SA.Report.Service
             // test inside the SQL, and IsCludeAudit is left as it was set above.
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Starts from the source-relation rows of one sales-order line and returns the
                 // purchase-order line ids linked to it.
-                sql.Append("select idPurchaseOrderDetailDTO   from PU_PurchaseOrder_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "') ");
+                sql.Append("select idPurchaseOrderDetailDTO   from PU_PurchaseOrder_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "') ");
                 // With flag 0, purchase orders in one fixed voucher state are left out. With flag
                 // 1, no state test is applied.
                 sql.Append(@" and exists (
@@ -259,14 +259,14 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Arrival lines linked to one sales-order line. The header state test uses the
                 // same flag rule as the purchase-order drill-down.
-                sql.Append("select  idPurchaseArrivalDetailDTO  from   PU_PurchaseArrival_SourceRelation where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "') ");
+                sql.Append("select  idPurchaseArrivalDetailDTO  from   PU_PurchaseArrival_SourceRelation where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "') ");
                 sql.Append(@" and exists (
                 select id from  pu_purchasearrival
                 where 
@@ -352,14 +352,14 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Deliveries are linked straight through sa_saledelivery_b.saleorderdetailid, not
                 // through the source-relation table used in the summary branch.
-                sql.Append(" select  id  from   sa_saledelivery_b  where saleorderdetailid in ('" + EscapeSqlLiteral(id4) + "') ");
+                sql.Append(" select  id  from   sa_saledelivery_b  where saleorderdetailid in ('" + EscapeSqlLiteral(voucherDetailId) + "') ");
                 sql.Append(@" and exists (
                 select id from  sa_saledelivery
                 where 
@@ -453,14 +453,14 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Stock records are narrowed by two fixed business-type ids. The sales-issue
                 // method uses a different pair on the same tables.
-                sql.Append("select idRDRecordDetailDTO  from ST_RDRecordSourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "')");
+                sql.Append("select idRDRecordDetailDTO  from ST_RDRecordSourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "')");
                 sql.Append(@" and exists (
                 select id from  st_rdrecord
                 where (st_rdrecord.idbusitype='0F086323-DC1F-40C4-8084-799E062AB8B2' or st_rdrecord.idbusitype='D6B6DEEB-88FB-4E28-BACC-A8F2BB3B449C')
@@ -544,14 +544,14 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // The same relation table as the receipt drill-down, told apart only by the two
                 // business-type ids in the EXISTS clause.
-                sql.Append("select idRDRecordDetailDTO  from ST_RDRecordSourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "')");
+                sql.Append("select idRDRecordDetailDTO  from ST_RDRecordSourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "')");
                 sql.Append(@" and exists (
                 select id from  st_rdrecord
                 where (st_rdrecord.idbusitype='DB58A9E1-D6AD-4C7A-8D07-23FDDDC51D98' or st_rdrecord.idbusitype='23FBABAD-1697-41AB-9FAC-8BA86B38FF01')
@@ -631,15 +631,15 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // For requisitions, detail mode applies the wrapper filter itself instead of the
                 // {flag} test. When the wrapper is on, only lines whose header has the fixed
                 // voucher-state id are returned.
-                sql.Append("select idPurchaseRequisitionDetailDTO  from Pu_PurchaseRequisition_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "')");
+                sql.Append("select idPurchaseRequisitionDetailDTO  from Pu_PurchaseRequisition_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "')");
                 string detailAuditFliter = " ";
                 if (IsCludeAudit)
                 {
@@ -726,14 +726,14 @@ namespace Ufida.T.SA.Report.Service
 
             if (isDetail)
             {
-                string id4 = parameters["voucherDetailID"];
-                if (string.IsNullOrEmpty(id4))
+                string voucherDetailId = parameters["voucherDetailID"];
+                if (string.IsNullOrEmpty(voucherDetailId))
                 {
-                    id4 = "00000000-0000-0000-0000-000000000000";
+                    voucherDetailId = "00000000-0000-0000-0000-000000000000";
                 }
                 // Manufacturing orders follow the requisition pattern: in detail mode the audit
                 // filter comes from the wrapper, not from {flag}.
-                sql.Append("select idManufactureOrderDetailDTO  from MP_ManufactureOrder_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(id4) + "')");
+                sql.Append("select idManufactureOrderDetailDTO  from MP_ManufactureOrder_SourceRelation  where sourceVoucherDetailId in ('" + EscapeSqlLiteral(voucherDetailId) + "')");
                 string detailAuditFliter = " ";
                 if (IsCludeAudit)
                 {

@@ -289,8 +289,8 @@ namespace Ufida.T.SA.Report.Service
         public bool IsSAWorkflow()
         {           
             var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
-            var resutl = service.GetAccountInfo("SA", "SAWorkflow");
-            if (resutl.Value == "1")
+            var result = service.GetAccountInfo("SA", "SAWorkflow");
+            if (result.Value == "1")
                 return true;
             return false;
 
@@ -304,8 +304,8 @@ namespace Ufida.T.SA.Report.Service
         public bool IsSADeliveryAccount()
         {
             var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
-            var resutl = service.GetAccountInfo("SA", "SAAccount");
-            if (resutl.Value == "0")
+            var result = service.GetAccountInfo("SA", "SAAccount");
+            if (result.Value == "0")
                 return true;
             return false;
         }
@@ -318,8 +318,8 @@ namespace Ufida.T.SA.Report.Service
         public bool IsPUArrivalAccount()
         {
             var service = EAP.Aop.ServiceFactory.getService(typeof(SM.AccountOption.Interface.IAccountOptionService)) as SM.AccountOption.Interface.IAccountOptionService;
-            var resutl = service.GetAccountInfo("PU", "PUAccount");
-            if (resutl.Value == "0")
+            var result = service.GetAccountInfo("PU", "PUAccount");
+            if (result.Value == "0")
                 return true;
             return false;
         }

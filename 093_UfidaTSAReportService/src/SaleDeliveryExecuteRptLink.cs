@@ -802,11 +802,11 @@ namespace Ufida.T.SA.Report.Service
         /// <returns></returns>
         private static Boolean HasVoucherAudit(string menuCode)
         {
-            IVoucherTypeService serive1 = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService(typeof(IVoucherTypeService)) as IVoucherTypeService;
             bool hasAudit = false;
             // The menu code passed in decides which voucher type's audit setting is read. The
             // callers pass ARAP01.
-            hasAudit = serive1.IsNeedAudit(menuCode);
+            hasAudit = voucherTypeService.IsNeedAudit(menuCode);
             return hasAudit;
         }
 

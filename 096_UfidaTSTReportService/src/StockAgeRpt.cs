@@ -1541,8 +1541,8 @@ namespace Ufida.T.ST.Report.Service
             {
                 return desArList;
             }
-            string stSRG = BapResourceHelper.GetGlobalResourceText("ST", "ClientTip_Common_Day");
-            string stSRGG = BapResourceHelper.GetGlobalResourceText("ST", "ClientTip_Common_OverDay");
+            string dayText = BapResourceHelper.GetGlobalResourceText("ST", "ClientTip_Common_Day");
+            string overDayText = BapResourceHelper.GetGlobalResourceText("ST", "ClientTip_Common_OverDay");
             //账龄区间
             for (int i = 0; i < daysList.Count; i++)
             {
@@ -1554,7 +1554,7 @@ namespace Ufida.T.ST.Report.Service
                     endDat = daysList[i].ToString();
                     // Labels chain: each bracket starts one day after the previous end. Example:
                     // days 30,60,"" give "0-30", "31-60" and then "60" with the over-days text.
-                    desArList.Add(beginDat + "-" + endDat + stSRG);
+                    desArList.Add(beginDat + "-" + endDat + dayText);
                     // Convert.ToInt32 throws on a non-numeric saved value, so every stored day
                     // entry must be an integer string.
                     newWeekday = Convert.ToInt32(endDat) + 1;
@@ -1563,7 +1563,7 @@ namespace Ufida.T.ST.Report.Service
                 }
             }
             //最后天以上 期初数量=(累计日期之前日期所有入库（进仓类转储单、进仓入库类单据等的）数量-所有出库（出仓类转储单.出仓出库类单据等的）数量）大于0的
-            desArList.Add(endDat + stSRGG);
+            desArList.Add(endDat + overDayText);
             return desArList;
         }
 
@@ -1594,9 +1594,9 @@ namespace Ufida.T.ST.Report.Service
         {
             // Rebuilds the bracket list from storage on every call. The number of cloned columns
             // therefore follows the user's saved brackets.
-            ArrayList youAlName = GetIntervalName(GetInterval(isArFlag));
+            ArrayList intervalNames = GetIntervalName(GetInterval(isArFlag));
 
-            for (int i = 0; i < youAlName.Count; i++)
+            for (int i = 0; i < intervalNames.Count; i++)
             {
                 ReportTableColumnInfo newCol = col.Clone();
                 newCol.id = Guid.NewGuid().ToString();
@@ -1604,7 +1604,7 @@ namespace Ufida.T.ST.Report.Service
                 // GetReportSql are 0-based.
                 newCol.FieldName = "interval" + (i + 1);
                 newCol.SelectFieldName = newCol.FieldName;
-                newCol.Title = youAlName[i].ToString();
+                newCol.Title = intervalNames[i].ToString();
                 newCol.OriginalTitle = newCol.Title;
 
                 for (int j = 0; j < newCol.Childs.Count; j++)

@@ -23,7 +23,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             string tip2 = System.Web.HttpContext.GetGlobalResourceObject("SA", "ClientTip_Common_ACCOUNTING_COST").ToString();
             string tip4 = System.Web.HttpContext.GetGlobalResourceObject("SA", "ClientTip_InvSCost").ToString();
             string tip5 = System.Web.HttpContext.GetGlobalResourceObject("SA", "ClientTip_LatestCost").ToString();
-            bool isAAa = SAAuthHelper.IsInvoiceAccount();
+            bool isInvoiceAccount = SAAuthHelper.IsInvoiceAccount();
             // The result of this call is not read in this method, but the account option is still
             // looked up every time a control is set.
             bool costControl = GrossProfitRptCostControl();

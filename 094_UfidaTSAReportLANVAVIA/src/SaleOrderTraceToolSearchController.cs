@@ -132,7 +132,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             // Changes a simple search to advanced and adds FinishSearch=true once, using '?' or
             // '&' depending on whether the URL already has a query string. Reloading the parent
             // then shows the results.
-            string strIfa1 = @"
+            string reloadScript = @"
                 (function(){
                 if(parent && parent.TWindow){
                     parent.TWindow.GetActiveWindow().Hide();
@@ -157,7 +157,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             ";
 
 
-            this.JsRender.Add(strIfa1);
+            this.JsRender.Add(reloadScript);
             // Saves the current conditions so the reloaded page can read them.
             this.SearchManager.SaveCommonSearch();
 

@@ -23,7 +23,7 @@ namespace Ufida.T.ST.Report.Service
         /// Resolved once per instance; IdMarketingOrgan reads the current marketing organ through
         /// it on every access.
         /// </summary>
-        private ICommonOfStock s = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
+        private ICommonOfStock commonOfStock = ServiceFactory.getService(typeof(ICommonOfStock)) as ICommonOfStock;
         /// <summary>
         /// 是否为连锁版
         /// </summary>
@@ -33,7 +33,7 @@ namespace Ufida.T.ST.Report.Service
         /// </summary>
         public string IdMarketingOrgan
         {
-            get { return s.GetCurrentMarketingOrgan().ID.ToString().ToUpper(); }
+            get { return commonOfStock.GetCurrentMarketingOrgan().ID.ToString().ToUpper(); }
         }
 
         /// <summary>

@@ -140,8 +140,7 @@ public class ReportDateHelper
     {
         Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
         Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetLastPeriodInfo();
-        string returnResult = ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO).DEnd.ToString("yyyy-MM-dd 23:59:59");
-        return returnResult;
+        return ((Ufida.T.SM.PeriodSetting.DTO.PeriodDTO)objPeriodDTO).DEnd.ToString("yyyy-MM-dd 23:59:59");
     }
     #endregion
 
@@ -201,8 +200,7 @@ public class ReportDateHelper
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysBeginPeriodDTO()
     {
         Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
-        Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstPeriodInfo();
-        return objPeriodDTO;
+        return iAccountInfo.GetFirstPeriodInfo();
     }
 
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysEndPeriodDTO()
@@ -225,8 +223,7 @@ public class ReportDateHelper
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysFirstNoTerminalPeriodDTO()
     {
         Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
-        Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
-        return objPeriodDTO;
+        return iAccountInfo.GetFirstNoTerminalProcessedPeriod();
     }
     #endregion
 
@@ -237,7 +234,6 @@ public class ReportDateHelper
     {
         // The login date comes from the stock service, not the system clock.
         Ufida.T.ST.Interface.ICommonOfStock iCommonData = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.ST.Interface.ICommonOfStock)) as Ufida.T.ST.Interface.ICommonOfStock;
-        DateTime dt = iCommonData.GetLoginDate();
-        return dt;
+        return iCommonData.GetLoginDate();
     }
 }

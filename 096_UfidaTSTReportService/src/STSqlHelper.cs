@@ -720,8 +720,7 @@ namespace Ufida.T.ST.Report.Service
         {
             IPeriodService periodService = ServiceFactory.getService(typeof(IPeriodService)) as IPeriodService;
             // Returns null when the date falls in no period. An unparsable date throws.
-            Ufida.T.SM.PeriodSetting.DTO.PeriodDTO dto = periodService.GetPeriodInfo(DateTime.Parse(date));
-            return dto;
+            return periodService.GetPeriodInfo(DateTime.Parse(date));
         }
         public static void GetManageFullViewPeriod(string date,ref Ufida.T.EAP.DataStruct.Context.PeriodDTO queryBeginPeriodDTO)
         {

@@ -36,8 +36,7 @@ namespace Ufida.T.ST.Report.LANVAVIA.Util
         public static AccInformationDTO GetAccountInfo(string sysId, string name)
         {
             IAccountOptionService aos = ServiceFactory.getService(typeof(IAccountOptionService)) as IAccountOptionService;
-            var d = aos.GetAccountInfo(sysId, name);
-            return d;
+            return aos.GetAccountInfo(sysId, name);
         }
     }
 }

@@ -67,8 +67,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
         public IList<String> GetControlCols()
         {
-            IList<String> controledCols = new List<String>();
-            return controledCols;
+            return new List<String>();
         }
 
         public string[] BeforeAssociate(Ufida.T.LANVAVIA.Util.UrlInfo url, string code, string tabText)

@@ -594,7 +594,7 @@ create table if not exists aa_dr_membertype_integralforstoragerule (id varchar(3
 -- (053 UserCard) the buttons of a menu at a position (IOperationService.GetButtons / GetOperation)
 create table if not exists eap_menuoperation (menucode varchar(50), position int, id varchar(36) primary key, parentid varchar(36),
   operationname varchar(50), title varchar(100), visibility int default 1, sortno int);
--- (issue 14) search plans by name and id as the IDE's query-scheme and plan cards write them (the runtime search service):
+-- search plans by name and id as the IDE's query-scheme and plan cards write them (the runtime search service):
 -- the items' fields and editors, the plans' owners and values, a plan kept under a search that has no scheme, and each
 -- user's current plan of a search
 alter table eap_searchitem_ext add column if not exists controltype varchar(50);
@@ -621,7 +621,7 @@ alter table eap_searchplanitem_ext add column if not exists begintext varchar(50
 alter table eap_searchplanitem_ext add column if not exists endtext varchar(500);
 alter table eap_searchplanitem_ext add column if not exists selected smallint default 0;
 create table if not exists eap_searchcurrentplan (searchname varchar(100), userid varchar(36), planid varchar(36));
--- (issue 14, 005 advance write-off) the AR/AP ledger rows the write-off reads: partner, date, organisation, side, advance or not, amount
+-- (005 advance write-off) the AR/AP ledger rows the write-off reads: partner, date, organisation, side, advance or not, amount
 alter table arap_detail add column if not exists idpartner varchar(36);
 alter table arap_detail add column if not exists voucherdate timestamp;
 alter table arap_detail add column if not exists idmarketingorgan varchar(36);
@@ -763,7 +763,7 @@ do $$ begin create domain tinyint as smallint; exception when duplicate_object t
 alter table eap_dtorelation alter column relationtype type tinyint;
 alter table eap_dtorelation alter column dependency type tinyint;
 alter table eap_dtoproperty add column if not exists idenum varchar(36);
--- (issue 10) the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
+-- the form-report store (ITemplateInterface, IReportInterface, IReportFormulaValue stand-ins): templates (basic, sheets,
 -- Cell file, cell formulas, check formulas; isdeleted: deleted and restorable), reports made from them (basic, sheets' data, Cell
 -- file, computed formula values). Keyword names compare as SQL Server's collation does (018 GetQuery: KeyName='keyyear').
 create table if not exists eap_reporttemplatebasic (templateid varchar(36) primary key, subsysid varchar(20), templatename varchar(200),
@@ -850,7 +850,7 @@ create table if not exists re_possave (id varchar(36) primary key, storagekey va
   amount numeric(28,8), idvoucher varchar(36), created timestamp, done int default 0);
 create table if not exists re_promotionlimit (idsalespromotion_b varchar(36) primary key, limitquantity numeric(28,8));
 alter table aa_person add column if not exists iddepartment varchar(36);
--- (issue 14) column sets: what a column shows and how (the IDE's column-set card, ColumnSetDTO), and each user's own widths
+-- column sets: what a column shows and how (the IDE's column-set card, ColumnSetDTO), and each user's own widths
 -- and order of a column set's columns
 alter table eap_columnset add column if not exists align smallint;
 alter table eap_columnset add column if not exists fixed1 smallint default 0;
@@ -864,7 +864,7 @@ alter table eap_columnset add column if not exists idparent varchar(36);
 alter table eap_columnset add column if not exists ismergecolumn smallint default 0;
 alter table eap_columnset add column if not exists ordermode varchar(10);
 create table if not exists eap_usercolumnset (userid varchar(100), solutionid varchar(36), field varchar(200), width int, colpos int);
--- (issue 14, 036 price query and 034 order tracking) the vouchers' lines that history prices and order tracking read, the
+-- (036 price query and 034 order tracking) the vouchers' lines that history prices and order tracking read, the
 -- inventory price list, and the archives' disabled flags the tracking filter names
 alter table sa_saledelivery add column if not exists voucherdate timestamp;
 alter table sa_saledelivery add column if not exists idcustomer varchar(36);
@@ -1198,7 +1198,7 @@ create table if not exists st_transvoucher_b (id varchar(36) primary key);
 alter table st_transvoucher_b add column if not exists idtransvoucherdto varchar(36),
   add column if not exists idinventory varchar(36), add column if not exists idbaseunit varchar(36),
   add column if not exists basequantity numeric(28,8);
--- (issue 26) the vouchers' state ids compare as SQL Server's collation compares them: 093's business centres name the audited
+-- the vouchers' state ids compare as SQL Server's collation compares them: 093's business centres name the audited
 -- state in lower case, the reports in upper case (the stock lines' views read st_rdrecord's, so they are made again below)
 do $$ declare t text; begin
   foreach t in array array['sa_saleorder', 'sa_saleinvoice', 'sa_saledelivery', 'st_rdrecord'] loop
@@ -1219,7 +1219,7 @@ create or replace view st_rddetail as
     case when r.rddirectionflag = 1 then 0 else b.subquantity end as dispatchsubquantity,
     case when r.rddirectionflag = 1 then 0 else b.amount end as dispatchamount
   from st_rdrecord_b b join st_rdrecord r on r.id = b.idrdrecorddto;
--- (issue 8, the report page) a report column's drill-down link (the report model's link expression) and the settings a report
+-- the report page: a report column's drill-down link (the report model's link expression) and the settings a report
 -- page keeps in its solution
 alter table eap_reporttablecol add column if not exists linkurl varchar(1000);
 alter table eap_reportsolution add column if not exists userdefined varchar(1000);
@@ -1304,8 +1304,8 @@ alter table eap_menu add column if not exists accounttype int;
 alter table eap_menu add column if not exists autoid int;
 alter table eap_menu add column if not exists subid varchar(50);
 alter table eap_menu add column if not exists iscontrol boolean;
--- (issue 14, 040/041 reference pages) a reference's names as the IDE's reference card keeps them (RefSetDTO) and its tree
--- entity's id (issue 35, 089 ReferList), and the parent of an inventory class (the class tree of the inventory reference)
+-- (040/041 reference pages) a reference's names as the IDE's reference card keeps them (RefSetDTO) and its tree
+-- entity's id (089 ReferList), and the parent of an inventory class (the class tree of the inventory reference)
 alter table eap_refset add column if not exists categorydata varchar(100);
 alter table eap_refset add column if not exists categorytree varchar(200);
 alter table eap_refset add column if not exists categorytreeid varchar(36);
@@ -1313,7 +1313,7 @@ alter table eap_refset add column if not exists solutionname varchar(100);
 alter table eap_refset add column if not exists treelevelgradefield varchar(100);
 alter table eap_refset add column if not exists treetitle varchar(100);
 alter table aa_inventoryclass add column if not exists idparent varchar(36);
--- (issue 14, 044 restart costing) the warehouses and production receipts chosen for the next cost recalculation, and the production
+-- (044 restart costing) the warehouses and production receipts chosen for the next cost recalculation, and the production
 -- order a receipt comes from
 create table if not exists st_costingchoice (position int, id varchar(36));
 alter table st_rdrecord add column if not exists idproductionorder varchar(36);
@@ -1430,7 +1430,7 @@ alter table st_rdrecord_b add column if not exists dispatchadjust numeric(28,8);
 alter table sa_saledelivery_b add column if not exists sourcevouchercode varchar(100);
 alter table st_rdrecordsourcerelation add column if not exists quantity numeric(28,8);
 alter table sa_saleinvoice add column if not exists iscancel varchar(36);
--- (issue 8, the report page's views) the sale price list (094 SalePriceListController at SA/SalePriceQuery/SalePriceDetailRpt.aspx):
+-- the report page's views: the sale price list (094 SalePriceListController at SA/SalePriceQuery/SalePriceDetailRpt.aspx):
 -- the columns of the delivery lines it lists (the column set SalePriceDetail; the line's id is the one its price detail takes) and
 -- the search dialog (094 SalePriceSearch) of the menu AA5020 that the list opens (BAPView/Search.aspx?sysId=SA&mId=AA5020)
 insert into eap_columnsetsolution (id, name, title, dtoname) values ('columnset-sa-pricedetail', 'SalePriceDetail', '销售价格明细',
@@ -1457,7 +1457,7 @@ insert into eap_viewset (id, name, title, viewcontroller) values
   ('viewset-sa-customercredit-search', 'SA_CustomerCreditQueryRpt', '客户信用查询', 'Ufida.T.SA.Report.LANVAVIA.CustomerCreditQuerySeach'),
   ('viewset-sa-pricefluct-search', 'SA_PriceFluctuationRpt', '销售价格波动分析查询', 'Ufida.T.SA.Report.LANVAVIA.SalePriceFluctuationSearch')
   on conflict do nothing;
--- (issue 9, 096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
+-- (096 stock document reports) the items' barcodes as the delegated dispatch detail report joins them (AA_InventoryBarCode):
 -- the barcodes of aa_invbarcode
 create or replace view aa_inventorybarcode as select id, barcode, idinventorydto, idunit from aa_invbarcode;
 -- the lines' quantities in their sub unit, which the assembly, shape and transfer sum reports show in the report sub-unit

@@ -26,59 +26,59 @@ namespace Ufida.T.TUFO.Formula
         {
             List<IParameter> IParameterList = new List<IParameter>();
 
-            AccountBase obj1 = new AccountBase(args[0],true);//科目
-            IParameterList.Add(obj1);
+            AccountBase account = new AccountBase(args[0],true);//科目
+            IParameterList.Add(account);
 
-            AccountBase obj2 = new AccountBase(args[1],true);//对方科目
-            IParameterList.Add(obj2);
+            AccountBase adverseAccount = new AccountBase(args[1],true);//对方科目
+            IParameterList.Add(adverseAccount);
 
-            CurrencyBase obj3 = new CurrencyBase(args[2]);//币种
-            IParameterList.Add(obj3);
+            CurrencyBase currency = new CurrencyBase(args[2]);//币种
+            IParameterList.Add(currency);
 
-            AccountYearBase obj4 = new AccountYearBase(args[3], keyWordsList);//年度
-            IParameterList.Add(obj4);
+            AccountYearBase accountYear = new AccountYearBase(args[3], keyWordsList);//年度
+            IParameterList.Add(accountYear);
                 
             // Each optional parameter is added only when args is longer than its index plus two
             // (the function name and the call text follow the arguments), so the list stays
             // contiguous and later code can find parameters by position.
             if (args.Length > 6)
             {
-                PeriodBase obj5 = new PeriodBase(args[4], keyWordsList, obj4, false);
-                IParameterList.Add(obj5);
+                PeriodBase period = new PeriodBase(args[4], keyWordsList, accountYear, false);
+                IParameterList.Add(period);
             }
 
             if (args.Length > 7)//借贷方向
             {
-                DCDirectionBase obj6 = new DCDirectionBase(args[5]);
-                IParameterList.Add(obj6);
+                DCDirectionBase direction = new DCDirectionBase(args[5]);
+                IParameterList.Add(direction);
             }
 
             if (args.Length > 8)//取值方式
             {
                 // An empty value mode defaults to local currency.
                 if (args[6] == string.Empty) { args[6] = "本币"; }
-                GetValueBase obj7 = new GetValueBase(args[6]);
-                IParameterList.Add(obj7);
+                GetValueBase getValue = new GetValueBase(args[6]);
+                IParameterList.Add(getValue);
             }
 
             if (args.Length > 9)//摘要
             {
-                SummaryBase obj8 = new SummaryBase(args[7]);
-                IParameterList.Add(obj8);
+                SummaryBase summary = new SummaryBase(args[7]);
+                IParameterList.Add(summary);
             }
 
             if (args.Length > 10)//摘要匹配方式
             {
                 // Matching type receives the summary text too, so it depends on args[7] being
                 // present.
-                SummaryMatchingTypeBase obj9 = new SummaryMatchingTypeBase(args[8],args[7]);
-                IParameterList.Add(obj9);
+                SummaryMatchingTypeBase summaryMatchingType = new SummaryMatchingTypeBase(args[8],args[7]);
+                IParameterList.Add(summaryMatchingType);
             }
 
             if (args.Length > 11)//是否过账
             {
-                IsContainBase obj10 = new IsContainBase(args[9],keyWordsList);
-                IParameterList.Add(obj10);
+                IsContainBase isContain = new IsContainBase(args[9],keyWordsList);
+                IParameterList.Add(isContain);
             }
 
             string vAuxAcc = string.Empty;
@@ -91,9 +91,9 @@ namespace Ufida.T.TUFO.Formula
             }
 
             //是否过账（默认）
-            IsContainBase obj11 = new IsContainBase(string.Empty,keyWordsList);
+            IsContainBase defaultIsContain = new IsContainBase(string.Empty,keyWordsList);
 
-            IParameterList.Add(obj11);
+            IParameterList.Add(defaultIsContain);
 
             Argslists = IParameterList;
         }

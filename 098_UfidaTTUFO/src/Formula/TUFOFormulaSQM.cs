@@ -121,15 +121,15 @@ namespace Ufida.T.TUFO.Formula
                 auxAcc = new AuxAccBase(auxAccitem);
                 argsPList.Add(auxAcc);
             }
-            string s0 = string.Empty;
+            string isPost = string.Empty;
             if (args.Length >= 9)
             {
-                s0 = args[6];
+                isPost = args[6];
             }
 
             //公式参数：是否含未记账
 
-            IsContainBase isContain = new IsContainBase(s0, keyWordsList);
+            IsContainBase isContain = new IsContainBase(isPost, keyWordsList);
             argsPList.Add(isContain);
 
 
@@ -146,22 +146,22 @@ namespace Ufida.T.TUFO.Formula
             int ct = Argslists.Count - 1;
             string sql = SQLTUFOSQM;
 
-            string condi1 = string.Empty;
-            string condi2 = string.Empty;
-            string condi3 = string.Empty;
-            string condi4 = string.Empty;
-            string condi5 = string.Empty;
-            string condi6 = string.Empty;
+            string sqlJoin = string.Empty;
+            string sqlSearch = string.Empty;
+            string sqlWhere = string.Empty;
+            string sqlCurrency = string.Empty;
+            string sqlIsContain = string.Empty;
+            string currency = string.Empty;
 
             if (Argslists.Count == 8)
             {
                 // 科目辅助核算条件执行 
-                FormulaUtil.GetAuxaccSearchContion(((AuxAccBase)Argslists[6]).AuxAcc, out condi1, out condi2, out condi3);
+                FormulaUtil.GetAuxaccSearchContion(((AuxAccBase)Argslists[6]).AuxAcc, out sqlJoin, out sqlSearch, out sqlWhere);
             }
-            condi6 = ((CurrencyBase)Argslists[1]).CurrencyCode;
-            if (condi6 != null && condi6.Length > 0)
+            currency = ((CurrencyBase)Argslists[1]).CurrencyCode;
+            if (currency != null && currency.Length > 0)
             {
-                condi4 = "and a.idcurrency = @currency";
+                sqlCurrency = "and a.idcurrency = @currency";
             }
 
             //过滤参数传入
@@ -199,13 +199,13 @@ namespace Ufida.T.TUFO.Formula
             IsContainBase isContain = (IsContainBase)(Argslists[ct0]);
             if (isContain.IsContain == "1")
             {
-                condi5 = "and a.ispost ='1'";
+                sqlIsContain = "and a.ispost ='1'";
             }
             DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "ispost", (Object)isContain.IsContain ?? DBNull.Value));
 
             string[] arrayAccCode = ((AccountBase)Argslists[0]).AccountCodes.Split(',');
 
-            sql = string.Format(SQLTUFOSQM, condi1, condi3, condi2, condi4, condi5);
+            sql = string.Format(SQLTUFOSQM, sqlJoin, sqlWhere, sqlSearch, sqlCurrency, sqlIsContain);
             sql = sql.Replace("#", "{0}");
 
             return Result(DB, sql, arrayAccCode, "SUM(quantity)");

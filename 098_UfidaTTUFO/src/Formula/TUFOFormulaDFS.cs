@@ -165,8 +165,7 @@ namespace Ufida.T.TUFO.Formula
             {
                 // Without an explicit posting argument, the last entry is the default posting
                 // parameter built from an empty string, so the default applies.
-                int index = mParacount;
-                IsContainBase isContainBase = ((IsContainBase)Argslists[index]);
+                IsContainBase isContainBase = ((IsContainBase)Argslists[mParacount]);
                 DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "ispost", (object)isContainBase.IsContain ?? DBNull.Value));
             }
 

@@ -217,8 +217,7 @@ namespace Ufida.T.TUFO.Formula
             {
                 DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "enddate", DBNull.Value));
             }
-            int index = iWhere;
-            IsContainBase isContain = (IsContainBase)Argslists[index];
+            IsContainBase isContain = (IsContainBase)Argslists[iWhere];
             // Only the value "1" limits the query to posted rows; any other value, empty included,
             // counts unposted ones as well.
             if (isContain.IsContain == "1")

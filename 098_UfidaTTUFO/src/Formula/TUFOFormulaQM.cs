@@ -207,8 +207,7 @@ namespace Ufida.T.TUFO.Formula
             {
                 DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "enddate", DBNull.Value));
             }
-            int index = iWhere;
-            IsContainBase isContain = (IsContainBase)Argslists[index];
+            IsContainBase isContain = (IsContainBase)Argslists[iWhere];
             // Only "1" restricts the query to posted rows.
             if (isContain.IsContain == "1")
             {

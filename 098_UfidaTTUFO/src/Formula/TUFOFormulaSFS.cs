@@ -250,9 +250,7 @@ namespace Ufida.T.TUFO.Formula
 
 
                 // ParaIndex points at the trailing default status entry here.
-                int index = ParaIndex;
-
-                IsContainBase isContain = (IsContainBase)Argslists[index];
+                IsContainBase isContain = (IsContainBase)Argslists[ParaIndex];
                 if (isContain.IsContain == "1")
                 {
                     condition += " and ispost ='1'";

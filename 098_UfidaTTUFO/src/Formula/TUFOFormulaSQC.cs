@@ -198,8 +198,7 @@ namespace Ufida.T.TUFO.Formula
                 DB.addParamenter(DbParameterHelper.CreateParameter(DB.Command, "enddate", DBNull.Value));
             }
 
-            int ct0 = ct;
-            IsContainBase isContain = (IsContainBase)(Argslists[ct0]);
+            IsContainBase isContain = (IsContainBase)(Argslists[ct]);
             if (isContain.IsContain == "1")
             {
                 sqlIsContain = "and a.ispost ='1'";

@@ -178,7 +178,7 @@ namespace Ufida.T.EAP.Formula
                 RefDropDownMatchModes = Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.RefDropDownMatchModes;
                 if (dropDownColumns.ContainsKey(refKey))
                 {
-                    this.txtInputOrSelectCode.RefDropDownFields = (string)dropDownColumns[refKey];
+                    this.txtInputOrSelectCode.RefDropDownFields = dropDownColumns[refKey];
                 }
                 //赋值刷新匹配方式
                 if (RefDropDownMatchModes.ContainsKey(refKey))
@@ -212,7 +212,7 @@ namespace Ufida.T.EAP.Formula
                 Dictionary<string, string> sortFields = Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.RefSortFields;
                 if (sortFields.ContainsKey(refKey))
                 {
-                    this.txtInputOrSelectCode.AddExtendAttribute("RefSortField", (string)sortFields[refKey]);
+                    this.txtInputOrSelectCode.AddExtendAttribute("RefSortField", sortFields[refKey]);
                 }
 
                 // If any resource is missing, ToString throws and the remaining titles and labels

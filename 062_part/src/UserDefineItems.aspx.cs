@@ -1525,7 +1525,7 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
             if (!Convert.ToBoolean(row["dpCustom_use"]))
             {
                 string fieldName = row["dpFieldName"].ToString();
-                isApply = Convert.ToBoolean(dtDataBase.Select("dpFieldName='" + fieldName.Replace("'", "''") + "'")[0]["Apply"]);//Bug #10018
+                isApply = Convert.ToBoolean(dtDataBase.Select("dpFieldName='" + fieldName.Replace("'", "''") + "'")[0]["Apply"]);
                 if (isApply)//只要有一个也可返回是
                 {
                     break;
@@ -1610,7 +1610,7 @@ public partial class CommonPage_CardDesigner_UserDefineItems : Ufida.T.EAP.BaseP
             int itype = (udtType == "TableInfo") ? 2 : 1;
             bool isDtoPri = false;
 
-            //Bug9349 工业供应链单据的明细1、明细2是表体自定义项,但范围指派的时候是表头，导致了视图中只显示明细1的默认自定义项，不能显示明细2的默认自定义项。
+            // 工业供应链单据的明细1、明细2是表体自定义项,但范围指派的时候是表头，导致了视图中只显示明细1的默认自定义项，不能显示明细2的默认自定义项。
             if (voucherInfo.Name.Equals("ManufactureOrder", StringComparison.CurrentCultureIgnoreCase))
             {
                 isDtoPri = (tableIndex == "0" || tableIndex == "1") ? true : false;

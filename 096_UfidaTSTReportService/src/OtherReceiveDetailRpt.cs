@@ -40,7 +40,7 @@ namespace Ufida.T.ST.Report.Service
             }
             whereSql = whereSql + " and RDRecord.VoucherDate>='" + ReportDateHelper.GetSysBeginDate()+ "'";
             reportSql.Append(whereSql);
-            //bug49729 过滤单据来源为订单且状态为审核的记录
+            // 过滤单据来源为订单且状态为审核的记录
             reportSql.Append(" and ( RDRecord_b.idSourceVoucherType is null or(not RDRecord_b.idSourceVoucherType is null and RDRecord_b.idSourceVoucherType<>");
             reportSql.Append("'9CDE6B76-266C-47F3-AAF6-347D3B23F10B'");
             reportSql.Append(")) ");

@@ -30,7 +30,7 @@ namespace Ufida.T.ST.Report.Service
         protected override string GetReportSql(ReportSqlResult sqlResult)
         {
             StringBuilder sqlstr = new StringBuilder("select ");
-            //BUG56377 报表取不到采购入库单来源单据的时候，等于现供现销单的暂估分摊金额会为0
+            // 报表取不到采购入库单来源单据的时候，等于现供现销单的暂估分摊金额会为0
             if (!sqlResult.SelectSql.Contains("origBasePrice"))
             {
                 sqlResult.SelectSql = sqlResult.SelectSql + " ,null as origBasePrice";

@@ -59,7 +59,7 @@ public class WizardTests
         Assert.NotNull(dict.getDtoByName("IdeWizVch" + run + "_b"));
         var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
         int count = 0;
-        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='V" + run + "'", 0);
+        var voucher = vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='V" + run + "'", 0);
         Assert.Equal("IdeWizVch" + run + "DTO", voucher.DtoName);
     }
 
@@ -150,7 +150,7 @@ public class WizardTests
     private static Ufida.T.EAP.SystemObject.VoucherInfo VoucherOf(string name)
     {
         int count = 0;
-        return (Ufida.T.EAP.SystemObject.VoucherInfo)((IVoucherService)ServiceFactory.getService(typeof(IVoucherService)))
+        return ((IVoucherService)ServiceFactory.getService(typeof(IVoucherService)))
             .FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='" + name + "'", 0);
     }
 
@@ -162,7 +162,7 @@ public class WizardTests
         ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
         var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
         int count = 0;
-        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='CO" + run + "'", 0);
+        var voucher = vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='CO" + run + "'", 0);
 
         MenuInfoDTO copy = NewFunction("CC" + run, "1", "IdeWizCopy" + run);
         copy.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
@@ -185,7 +185,7 @@ public class WizardTests
         ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
         var vouchers = (IVoucherService)ServiceFactory.getService(typeof(IVoucherService));
         int count = 0;
-        var voucher = (Ufida.T.EAP.SystemObject.VoucherInfo)vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='VO" + run + "'", 0);
+        var voucher = vouchers.FindFirst(ref count, new Ufida.T.EAP.SystemObject.VoucherInfo(), "Name='VO" + run + "'", 0);
 
         MenuInfoDTO copy = NewFunction("VC" + run, "2", "IdeWizVchCopy" + run);
         copy.SetDynamicFieldValue("idvouchertype", "VoucherType1");

@@ -34,7 +34,7 @@ namespace Pages4.Tests
 
             Assert.Equal(new[] { "T13ST" }, ((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13hq" })["Data"]["DataTable"]).Select(r => (string)r["code"]));
             Assert.Empty((JArray)MemberCardTests.Act(browser, List, "Search", new { NodeValue = "tst-13other" })["Data"]["DataTable"]);
-            Assert.Contains("T13HQ Head", (string)MemberCardTests.Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
+            Assert.Contains("T13HQ Head", MemberCardTests.Act(browser, List, "GetTreeData", new { value = "root", level = 0 })["Data"].ToString());
         }
 
         /// <summary>The list's Export takes the search panel's condition, which with no condition given is the enabled stores.</summary>

@@ -52,7 +52,7 @@ public partial class CheckCode : System.Web.UI.Page
             }
         }
 
-        Response.Cookies.Add(new HttpCookie("CheckCode", strCheckCode));
+        Session["CheckCode"] = strCheckCode;
         return strCheckCode;
     }
 

@@ -33,7 +33,8 @@ namespace Site.Tests
             {
                 Assert.Equal(HttpStatusCode.OK, captcha.StatusCode);
                 Assert.Equal("image/Gif", captcha.ContentType);
-                Assert.Matches("^[0-9A-Z]{5}$", captcha.Cookies["CheckCode"].Value);
+                Assert.NotNull(browser.Cookies.GetCookies(new Uri(SiteFixture.Root))["ASP.NET_SessionId"]);
+                Assert.Null(captcha.Cookies["CheckCode"]);
             }
         }
 

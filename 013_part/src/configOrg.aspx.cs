@@ -28,12 +28,10 @@ public class ConfigOrg : ConfigOrgPageBase, IRequiresSessionState {
     }
 
     protected void Page_Load (object sender, EventArgs e) {
-        if (!IsPostBack) {
-            // Registration runs only on the first load; postbacks skip it and keep the rendered
-            // page state.
-            Utility.RegisterTypeForAjax(typeof(ConfigOrg));
-            InitPage();
-        }
+        // The Ajax proxy scripts and the url array are written into each response, so they are
+        // registered on every load, postbacks included.
+        Utility.RegisterTypeForAjax(typeof(ConfigOrg));
+        InitPage();
     }
 
     private void InitPage () {

@@ -27,6 +27,14 @@ namespace Pages1.Tests
         }
 
         [Fact]
+        public void ConfigOrgKeepsItsAjaxScriptsAndUrlArrayOnPostBack()
+        {
+            string posted = Pages.SignedIn().PostBack("GZQ/configOrg.aspx", "");
+            Assert.Contains("ajaxpro/ConfigOrg,App_Web_configorg.ashx", posted);
+            Assert.Contains("var url =  new Array('');", posted);
+        }
+
+        [Fact]
         public void MarketPagesShowTheUserUnboundAndRefuseTheUrlWithoutAConnection()
         {
             Browser browser = Pages.SignedIn();

@@ -1020,7 +1020,7 @@ public partial class Default : System.Web.UI.Page, System.Web.SessionState.IRequ
         var dto = GetOriginalDTO();
         if (dto != null)
         {
-            string url = "http://cm.melvivo.com/merqryaction.do?action=toPostProfitPage";
+            string url = "https://cm.melvivo.com/merqryaction.do?action=toPostProfitPage";
             url += "&merchantId=" + dto.Account;
             url += "&merPasswd=" + GettMD5(dto.Password);
             return url;

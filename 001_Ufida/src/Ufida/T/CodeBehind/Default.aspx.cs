@@ -678,7 +678,7 @@ namespace Ufida.T.CodeBehind
             ExternalAccountBindingDTO dto = this.GetOriginalDTO();
             if (dto != null)
             {
-                string url = "http://merchant.pay-portal.example/merqryaction.do?action=toPostProfitPage";
+                string url = "https://merchant.pay-portal.example/merqryaction.do?action=toPostProfitPage";
                 url = url + "&merchantId=" + dto.Account;
                 url = url + "&merPasswd=" + this.GettMD5(dto.Password);
                 return url;

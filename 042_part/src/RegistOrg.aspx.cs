@@ -31,24 +31,22 @@ using Ufida.T.EAP.GZQ.DTO;
         /// <param name="e"></param>
         protected void Page_Load(object sender, EventArgs e)
         {
-            // Ajax registration and the script arrays happen on first load only, not on postbacks.
-            if (!Page.IsPostBack)
-            {
-                AjaxPro.Utility.RegisterTypeForAjax(typeof(RegistOrg));
+            // Ajax registration and the script arrays are written into each response, so they run
+            // on every load, postbacks included.
+            AjaxPro.Utility.RegisterTypeForAjax(typeof(RegistOrg));
 
-                #region 绑定前端JS
-                CSPOrgRelationDTO bindOrg = this.OrgRelationObj;
-                // The organization name is sent only while the bind state is UNDIFINED; otherwise
-                // the browser gets no orgName array.
-                if (bindOrg.BindState == CSPOrgBindState.UNDIFINED)
-                {
-                    // The name is JavaScript-encoded and wrapped in single quotes so it lands as
-                    // one string literal in the array declaration.
-                    Page.ClientScript.RegisterArrayDeclaration("orgName", "'" + HttpUtility.JavaScriptStringEncode(bindOrg.CSPOrgObj.OrgName) + "'");
-                }
-                Page.ClientScript.RegisterArrayDeclaration("isJoined", "'" + (IsJoined() ? "1" : "0") + "'");
-                #endregion
+            #region 绑定前端JS
+            CSPOrgRelationDTO bindOrg = this.OrgRelationObj;
+            // The organization name is sent only while the bind state is UNDIFINED; otherwise
+            // the browser gets no orgName array.
+            if (bindOrg.BindState == CSPOrgBindState.UNDIFINED)
+            {
+                // The name is JavaScript-encoded and wrapped in single quotes so it lands as
+                // one string literal in the array declaration.
+                Page.ClientScript.RegisterArrayDeclaration("orgName", "'" + HttpUtility.JavaScriptStringEncode(bindOrg.CSPOrgObj.OrgName) + "'");
             }
+            Page.ClientScript.RegisterArrayDeclaration("isJoined", "'" + (IsJoined() ? "1" : "0") + "'");
+            #endregion
         }
         #endregion Page事件
 

@@ -53,6 +53,15 @@ namespace Pages2.Tests
         }
 
         [Fact]
+        public void RegistOrgKeepsItsAjaxScriptsAndArraysOnPostBack()
+        {
+            string posted = Pages.SignedIn().PostBack("GZQ/RegistOrg.aspx", "");
+            Assert.Contains("ajaxpro/RegistOrg,App_Web_registorg.ashx", posted);
+            Assert.Contains("var orgName =  new Array('Test account');", posted);
+            Assert.Contains("var isJoined =  new Array('0');", posted);
+        }
+
+        [Fact]
         public void QuantityControlChecksTheStockControlPassword()
         {
             SiteFixture.Sql("delete from sm_accinformation where name = 'HLStockControlPassword'; insert into sm_accinformation (sysid, name, value) values ('ST', 'HLStockControlPassword', 'p4ss')");

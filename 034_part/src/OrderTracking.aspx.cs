@@ -118,7 +118,7 @@ public class Purchase_Common_OrderTracking : Page, System.Web.SessionState.IRequ
 
             string marketingOrganID = Request.QueryString["IdmarketingOrgan"] != null ? Request.QueryString["IdmarketingOrgan"].ToString() : "4AD74463-E871-4DC1-BEB0-6E6EAA0A6386";
 
-            defaultWhereOql = (Request.QueryString["WhereOql"] != null ? Request.QueryString["WhereOql"].ToString() : "");
+            defaultWhereOql = (Request.QueryString["WhereOql"] != null ? "(" + Request.QueryString["WhereOql"].ToString() + ")" : "");
             if (defaultWhereOql != string.Empty)
             {
                 defaultWhereOql += " and ";

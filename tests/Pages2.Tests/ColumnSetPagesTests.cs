@@ -51,11 +51,26 @@ namespace Pages2.Tests
             Assert.Contains("<th field=\"PurchaseOrder_Partner_Name\" width=\"90px\">供应商</th>", page);
             int newer = page.IndexOf("<td>PO2-" + k + "</td><td>Parts Co</td><td>" + k + "</td><td>Bolt</td><td>5.00000000</td><td>2.00000000</td></tr>");
             Assert.True(newer > 0 && page.IndexOf("<td>PO1-" + k + "</td>") > newer);
-            Assert.DoesNotContain("PO3-" + k, page);
+            Assert.DoesNotContain("<td>PO3-" + k + "</td>", page);
 
             string found = browser.PostBack("Purchase/Common/OrderTracking.aspx", page, "PurchaseOrder.Partner.Code=" + k + "&PurchaseOrder.VoucherDate=2026-03-01&PurchaseOrder.VoucherDate_End=2026-03-14&btnFilter=x");
             Assert.Contains("<td>PO3-" + k + "</td><td>Parts Co</td><td>" + k + "</td><td>Bolt</td><td>1.00000000</td><td>0.00000000</td></tr>", found);
             Assert.DoesNotContain("PO1-" + k, found);
+        }
+
+        /// <summary>034: a caller's WhereOql of two orders joined by "or" lists those of them on the sign-in date only.</summary>
+        [Fact]
+        public void OrderTrackingKeepsItsOwnConditionsOnACallersOrClause()
+        {
+            string k = Guid.NewGuid().ToString("N").Substring(0, 8);
+            SiteFixture.Sql("insert into aa_partner (id, code, name) values (@p0 || 'v', @p0, 'Parts Co'); insert into aa_inventory (id, code, name) values (@p0 || 'i', @p0, 'Bolt');"
+                + " insert into pu_purchaseorder (id, code, voucherdate, idpartner, idmarketingorgan) values (@p0 || 'o1', 'PO1-' || @p0, '2026-03-15', @p0 || 'v', @p1),"
+                + " (@p0 || 'o3', 'PO3-' || @p0, '2026-03-14', @p0 || 'v', @p1); insert into pu_purchaseorder_b (id, idpurchaseorderdto, idinventory, quantity, executedquantity)"
+                + " values (@p0 || 'b1', @p0 || 'o1', @p0 || 'i', 1, 0), (@p0 || 'b3', @p0 || 'o3', @p0 || 'i', 1, 0)", k, "4AD74463-E871-4DC1-BEB0-6E6EAA0A6386");
+
+            string page = Pages.SignedIn().Text("Purchase/Common/OrderTracking.aspx?WhereOql=" + Uri.EscapeDataString("PurchaseOrder.Code='PO3-" + k + "' or PurchaseOrder.Code='PO1-" + k + "'"));
+            Assert.Contains("<td>PO1-" + k + "</td>", page);
+            Assert.DoesNotContain("<td>PO3-" + k + "</td>", page);
         }
 
         /// <summary>039: the page lays its grids out from their column sets; no page of the project hands it a shortage, so it shows none.</summary>

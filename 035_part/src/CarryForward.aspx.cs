@@ -621,25 +621,30 @@ public partial class CommonPage_CarryForward_CarryForward : Ufida.T.EAP.BasePage
         }
 
         IBack backBe = (IBack)Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(IBack));
+        string folder = Ufida.T.EAP.Login.AccountManager.GPath;
+        DataTable dtConfig = new DataTable();
+        dtConfig = backBe.GetConfigTable();
+        bool bLocal = true;
+        if (dtConfig.Rows.Count > 0)
+        {
+            bLocal = Convert.ToBoolean(dtConfig.Rows[0]["IsLocal"]);
+            if (!bLocal)
+            {
+                string serverName = Convert.ToString(dtConfig.Rows[0]["DatabaseServer"]);
+                folder = "\\\\" + serverName + "\\Data\\";
+            }
+        }
         if (backPath == null)
         {
-            backPath = Ufida.T.EAP.Login.AccountManager.GPath;
-            DataTable dtConfig = new DataTable();
-            dtConfig = backBe.GetConfigTable();
-            bool bLocal = true;
-            if (dtConfig.Rows.Count > 0)
-            {
-                bLocal = Convert.ToBoolean(dtConfig.Rows[0]["IsLocal"]);
-                if (!bLocal)
-                {
-                    string serverName = Convert.ToString(dtConfig.Rows[0]["DatabaseServer"]);
-                    backPath = "\\\\" + serverName + "\\Data\\";
-                }
-            }
+            backPath = folder;
         }
 
         string mydate = DateTime.Now.ToString("yyyyMMddHHmmss");
         string myLastPath = backPath + AccNum + AccName + mydate;
+        if (!System.IO.Path.GetFullPath(myLastPath).StartsWith(System.IO.Path.GetFullPath(folder)))
+        {
+            throw new Exception(ResourceHelper.GetResourceValue("Account", "Account1455")); //备份只写在备份文件夹内
+        }
         string myName = AccNum + AccName + mydate;
         AccountManager acm = new AccountManager();
         string dsName = acm.GetDsName(AccNum);

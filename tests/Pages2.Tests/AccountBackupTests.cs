@@ -77,6 +77,21 @@ namespace Pages2.Tests
             Assert.Equal(3, Data("select count(*) from t_rows"));
         }
 
+        /// <summary>A backup path the call names is taken within the backup folder only; a folder outside it makes no backup.</summary>
+        [Fact]
+        public void BackAccountWritesOnlyInTheBackupFolder()
+        {
+            AccountSet();
+            Browser browser = Pages.SignedIn();
+            Assert.Equal("true", browser.Ajax(CarryForward, "BackAccount", "{\"AccNum\":\"915\",\"AccName\":\"Acc915\"}"));
+            string folder = (string)Data("select backpath from eap_backup where dsname = 'ufidat_t915'", DBSessionFactory.DefaultDataBase);
+            string json = "{\"AccNum\":\"915\",\"AccName\":\"Acc915\",\"backPath\":\"";
+
+            Assert.Contains(ResourceHelper.GetResourceValue("Account", "Account1455"), browser.Ajax(CarryForward, "BackAccount", json + HttpUtility.JavaScriptStringEncode(Path.GetTempPath()) + "\"}"));
+            Assert.Equal("true", browser.Ajax(CarryForward, "BackAccount", json + HttpUtility.JavaScriptStringEncode(folder) + "\"}"));
+            Assert.Equal(folder, Data("select string_agg(distinct backpath, ',') from eap_backup where dsname = 'ufidat_t915'", DBSessionFactory.DefaultDataBase));
+        }
+
         [Fact]
         public void CheckFileAndDeleteBackupActOnTheBackupFile()
         {

@@ -86,13 +86,14 @@ namespace Ufida.T.SM.Upgrade.LANVAVIA
             get { return Context.ApplicationInstance; }
         }
 
-        private static UserInfo currentUser=null;
-        private static string hostWithPort = string.Empty;
-        private static string dsName = string.Empty;
-        private static string accountNum = string.Empty;
-        private static string accountName = string.Empty;
-        private static Product currentProduct;
-        private static TongVersion currentVersion;
+        //用户、服务地址、产品和版本按本次请求的用户取，升级的账套按会话保存，不在各用户间共用
+        private static UserInfo currentUser { get { return (UserInfo)HttpContext.Current.Items["VersionUpgrade.currentUser"]; } set { HttpContext.Current.Items["VersionUpgrade.currentUser"] = value; } }
+        private static string hostWithPort { get { return (string)HttpContext.Current.Items["VersionUpgrade.hostWithPort"] ?? string.Empty; } set { HttpContext.Current.Items["VersionUpgrade.hostWithPort"] = value; } }
+        private static string dsName { get { return (string)HttpContext.Current.Session["VersionUpgrade.dsName"] ?? string.Empty; } set { HttpContext.Current.Session["VersionUpgrade.dsName"] = value; } }
+        private static string accountNum { get { return (string)HttpContext.Current.Session["VersionUpgrade.accountNum"] ?? string.Empty; } set { HttpContext.Current.Session["VersionUpgrade.accountNum"] = value; } }
+        private static string accountName { get { return (string)HttpContext.Current.Session["VersionUpgrade.accountName"] ?? string.Empty; } set { HttpContext.Current.Session["VersionUpgrade.accountName"] = value; } }
+        private static Product currentProduct { get { return (Product)(HttpContext.Current.Items["VersionUpgrade.currentProduct"] ?? default(Product)); } set { HttpContext.Current.Items["VersionUpgrade.currentProduct"] = value; } }
+        private static TongVersion currentVersion { get { return (TongVersion)(HttpContext.Current.Items["VersionUpgrade.currentVersion"] ?? default(TongVersion)); } set { HttpContext.Current.Items["VersionUpgrade.currentVersion"] = value; } }
 
         private IBack backService;
         private IAccount accountService;

@@ -24,8 +24,7 @@ namespace Pages3.Tests
             return browser;
         }
 
-        /// <summary>The page keeps the edition of the first user who opens it for the site's process (VersionUpgrade.HostWithPort): this
-        /// test runs before Pages4's VersionUpgradeTests, whose user has no upgradable edition.</summary>
+        /// <summary>The upgrade takes its product from the edition of the session's user (TONGYINGWU), the account set's own.</summary>
         [Fact]
         public void DirectUpgradeStampsTheInstalledVersionAfterTheBackupPathChecks()
         {

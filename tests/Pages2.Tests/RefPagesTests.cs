@@ -35,7 +35,7 @@ namespace Pages2.Tests
         [Fact]
         public void DataSelectListsAClassesItemsAndKeepsTheUsersColumnWidthAndOrder()
         {
-            SiteFixture.Sql("delete from eap_usercolumnset where userid = @p0 and solutionid = 'columnset-ref-inventory'", SiteFixture.IdB);
+            SiteFixture.Sql("delete from eap_usercolumnset where userid = @p0 and solutionid = 'columnset-ref-inventory'", SiteFixture.UserB);
             Browser browser = Pages.SignedIn(SiteFixture.UserB);
             Assert.Contains("\"Text\":\"Hardware\",\"Value\":\"" + k + "\",\"IsLeaf\":false", browser.Text(Data, "{\"value\":\"root\",\"vDataSourceKey\":\"RefInventoryDTO\","
                 + "\"vCategoryTree\":\"InventoryClassDTO\",\"vWhere\":\"\",\"vstrMode\":\"1.S\",\"strCategoryData\":\"InventoryDTO\"}", "LoadTreeNodes"));

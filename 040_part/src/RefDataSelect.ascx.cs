@@ -1266,7 +1266,7 @@ public class CommonPage_RefDataSelect : System.Web.UI.UserControl
         paras.ColumnKey=refColumnKey;
         paras.MustShowField=strMustShowField;
         paras.CodeFilterValue=strCode;
-        paras.RefControlText=strRefText;
+        paras.RefControlText=strRefText == null ? null : strRefText.Replace("'", "''");
         if (!string.IsNullOrEmpty(strWhere))
         {
             strWhere = strWhere.Replace("\"", "'");

@@ -64,6 +64,19 @@ namespace Pages2.Tests
             Assert.DoesNotContain("Plain bolt", page);
         }
 
+        /// <summary>040: the popup's quick search is data too: a text holding a quote gives the item whose name holds it.</summary>
+        [Fact]
+        public void DataSelectsQuickSearchFindsTheItemWhoseNameHoldsTheTextsQuote()
+        {
+            SiteFixture.Sql("insert into aa_inventory (id, code, name, idinventoryclass) values (@p0 || 'q1', @p0 || '-Q1', 'O''Neil bolt', @p0 || 'k2')", k);
+            string items = Pages.SignedIn().Text(Data, "{\"strDataSourceKey\":\"RefInventoryDTO\",\"strCategoryData\":\"InventoryDTO\",\"strCategoryTree\":\"InventoryClassDTO\",\"refColumnKey\":\"RefInventoryDTO\","
+                + "\"strMustShowField\":\"\",\"strCode\":\"\",\"strRefText\":\"shorthand#CODE#NAME,O'Neil\",\"strWhere\":\"\",\"blnLoadAll\":false,\"page\":1,\"pageSize\":20,\"blnIsFirst\":false,"
+                + "\"strDBAccount\":\"\",\"strSearch\":\"\",\"strMode\":\"1.S\",\"strEndCodeValues\":\"" + k + "k1\",\"strBussCode\":\"\",\"strDisabledControlVale\":\"false\","
+                + "\"strRefPopOnlyDisplayEndNode\":\"true\",\"blnRefPopMidNodeAsOpe\":false,\"menuCode\":\"\"}", "GetCategoryData");
+            Assert.Contains("TotalCount=\\\"1\\\"", items);
+            Assert.Contains("<Code>" + k + "-Q1</Code>", items);
+        }
+
         /// <summary>041: the reference as a tree gives the root classes, then the classes under one, then the items of a class.</summary>
         [Fact]
         public void TreeSelectGivesTheClassesThenTheItemsOfAClass()

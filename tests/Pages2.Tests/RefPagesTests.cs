@@ -35,7 +35,7 @@ namespace Pages2.Tests
         [Fact]
         public void DataSelectListsAClassesItemsAndKeepsTheUsersColumnWidthAndOrder()
         {
-            SiteFixture.Sql("delete from eap_usercolumnset where userid = @p0 and solutionid = 'columnset-ref-inventory'", SiteFixture.IdB);
+            SiteFixture.Sql("delete from eap_usercolumnset where userid = @p0 and solutionid = 'columnset-ref-inventory'", SiteFixture.UserB);
             Browser browser = Pages.SignedIn(SiteFixture.UserB);
             Assert.Contains("\"Text\":\"Hardware\",\"Value\":\"" + k + "\",\"IsLeaf\":false", browser.Text(Data, "{\"value\":\"root\",\"vDataSourceKey\":\"RefInventoryDTO\","
                 + "\"vCategoryTree\":\"InventoryClassDTO\",\"vWhere\":\"\",\"vstrMode\":\"1.S\",\"strCategoryData\":\"InventoryDTO\"}", "LoadTreeNodes"));
@@ -62,6 +62,19 @@ namespace Pages2.Tests
             string page = Pages.SignedIn().Text("CommonPage/RefPage.aspx?refDataSource=RefInventoryDTO&refDisplayMode=TreeList&refText=" + Uri.EscapeDataString(k + ".O'Neil"));
             Assert.Contains("<td>" + k + ".O&#39;Neil</td>", page);
             Assert.DoesNotContain("Plain bolt", page);
+        }
+
+        /// <summary>040: the popup's quick search is data too: a text holding a quote gives the item whose name holds it.</summary>
+        [Fact]
+        public void DataSelectsQuickSearchFindsTheItemWhoseNameHoldsTheTextsQuote()
+        {
+            SiteFixture.Sql("insert into aa_inventory (id, code, name, idinventoryclass) values (@p0 || 'q1', @p0 || '-Q1', 'O''Neil bolt', @p0 || 'k2')", k);
+            string items = Pages.SignedIn().Text(Data, "{\"strDataSourceKey\":\"RefInventoryDTO\",\"strCategoryData\":\"InventoryDTO\",\"strCategoryTree\":\"InventoryClassDTO\",\"refColumnKey\":\"RefInventoryDTO\","
+                + "\"strMustShowField\":\"\",\"strCode\":\"\",\"strRefText\":\"shorthand#CODE#NAME,O'Neil\",\"strWhere\":\"\",\"blnLoadAll\":false,\"page\":1,\"pageSize\":20,\"blnIsFirst\":false,"
+                + "\"strDBAccount\":\"\",\"strSearch\":\"\",\"strMode\":\"1.S\",\"strEndCodeValues\":\"" + k + "k1\",\"strBussCode\":\"\",\"strDisabledControlVale\":\"false\","
+                + "\"strRefPopOnlyDisplayEndNode\":\"true\",\"blnRefPopMidNodeAsOpe\":false,\"menuCode\":\"\"}", "GetCategoryData");
+            Assert.Contains("TotalCount=\\\"1\\\"", items);
+            Assert.Contains("<Code>" + k + "-Q1</Code>", items);
         }
 
         /// <summary>041: the reference as a tree gives the root classes, then the classes under one, then the items of a class.</summary>

@@ -84,10 +84,14 @@ do $$begin
 end$$;
 
 -- The catalogue the given SQL asks whether a table exists (if exists (select name from sysobjects where id = object_id(N'T')
--- and OBJECTPROPERTY(id, N'IsUserTable') = 1) ...): the relations of this database
+-- and OBJECTPROPERTY(id, N'IsUserTable') = 1) ...): the relations of this database, and their constraints (a column's default is
+-- none in PostgreSQL)
 create or replace view sysobjects as
   select c.oid::bigint as id, c.relname::varchar as name, case c.relkind when 'r' then 'U' when 'v' then 'V' else c.relkind::text end as xtype
-  from pg_class c join pg_namespace n on n.oid = c.relnamespace where n.nspname not in ('pg_catalog', 'information_schema');
+  from pg_class c join pg_namespace n on n.oid = c.relnamespace where n.nspname not in ('pg_catalog', 'information_schema')
+  union all
+  select k.oid::bigint, k.conname::varchar, case k.contype when 'p' then 'PK' when 'u' then 'UQ' when 'f' then 'F' when 'c' then 'C' else k.contype::text end
+  from pg_constraint k join pg_namespace n on n.oid = k.connamespace where k.conrelid <> 0 and n.nspname not in ('pg_catalog', 'information_schema');
 create or replace function object_id(name text) returns bigint
   language sql stable as 'select to_regclass(name)::oid::bigint';
 -- the columns of a table and their types (select syscolumns.name ... from syscolumns, systypes where syscolumns.xusertype =
@@ -95,7 +99,12 @@ create or replace function object_id(name text) returns bigint
 -- timestamp is SQL Server's datetime; columnproperty(object_id('T'), column, 'isidentity'): an identity or serial column
 create or replace view syscolumns as
   select a.attrelid::bigint as id, a.attname::varchar as name, a.atttypid::bigint as xusertype, case when a.attnotnull then 0 else 1 end as isnullable,
-    a.attlen::int as length from pg_attribute a where a.attnum > 0 and not a.attisdropped;
+    a.attlen::int as length, a.attnum::int as colid from pg_attribute a where a.attnum > 0 and not a.attisdropped;
+-- the constraints of a table (select c.name from sysconstraints a join syscolumns b on a.colid = b.colid and a.id = b.id join sysobjects c
+-- on a.constid = c.id where a.id = object_id('T')): each with its column, 0 for one over several columns
+create or replace view sysconstraints as
+  select k.oid::bigint as constid, k.conrelid::bigint as id, case when array_length(k.conkey, 1) = 1 then k.conkey[1]::int else 0 end as colid
+  from pg_constraint k where k.conrelid <> 0;
 create or replace view systypes as
   select t.oid::bigint as xusertype, case t.typname when 'timestamp' then 'datetime' else t.typname::varchar end as name from pg_type t;
 create or replace function columnproperty(id bigint, column_name text, property text) returns int

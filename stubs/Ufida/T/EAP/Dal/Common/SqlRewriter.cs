@@ -9,7 +9,7 @@
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
 // (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash,
 // count(..) -> cast(count(..) as int) (an int, as SQL Server gives it), master..sysdatabases -> the server's databases from pg_database,
-// a number run into a keyword (1union) -> the two apart.
+// a number run into a keyword (1union) -> the two apart, alter table ... alter column C type [not null] and add default (x) for C -> PostgreSQL's.
 // The functions (isnull, getdate, len, ...) and + between strings are defined by stubs/db/sqlserver_functions.sql.
 using System;
 using System.Collections.Generic;
@@ -201,6 +201,7 @@ namespace Ufida.T.EAP.Dal.Common
                 }
             }
             Conditions(toks);
+            AlterColumn(toks);
             var sb = new StringBuilder();
             foreach (Tok t in toks)
                 sb.Append(t.Text);
@@ -354,6 +355,41 @@ namespace Ufida.T.EAP.Dal.Common
                 string condition = string.Concat(toks.GetRange(Next(toks, i), condEnd - Next(toks, i) + 1).Select(x => x.Text));
                 toks.RemoveRange(i, end - i + 1);
                 toks.Insert(i, new Tok(Kind.Other, "do $$begin if " + condition + " then " + statements + "; end if; end$$;"));
+            }
+        }
+
+        /// <summary>alter table T alter column C type [not null] -> alter table T alter column C type type using C::type, alter column C
+        /// set (or drop) not null, as SQL Server gives the column its type and nullability; alter table T add default (x) for C [with values]
+        /// -> alter table T alter column C set default (x).</summary>
+        private static void AlterColumn(List<Tok> toks)
+        {
+            int first = Next(toks, -1), action = Next(toks, Next(toks, Next(toks, first)));
+            if (!IsWord(toks, first, "alter") || !IsWord(toks, Next(toks, first), "table") || action >= toks.Count)
+                return;
+            if (IsWord(toks, action, "alter") && IsWord(toks, Next(toks, action), "column"))
+            {
+                int column = Next(toks, Next(toks, action)), end = Prev(toks, toks.Count);
+                bool notNull = IsWord(toks, end, "null") && IsWord(toks, Prev(toks, end), "not");
+                if (IsWord(toks, end, "null"))
+                    end = notNull ? Prev(toks, Prev(toks, end)) : Prev(toks, end);
+                if (column >= end)
+                    return;
+                string name = toks[column].Text, type = string.Concat(toks.GetRange(column + 1, end - column).Select(x => x.Text)).Trim();
+                toks.RemoveRange(column + 1, toks.Count - column - 1);
+                toks.Add(new Tok(Kind.Other, " type " + type + " using " + name + "::" + type + ", alter column " + name + (notNull ? " set" : " drop") + " not null"));
+            }
+            else if (IsWord(toks, action, "add") && IsWord(toks, Next(toks, action), "default"))
+            {
+                int at = Next(toks, action);
+                while (at < toks.Count && !IsWord(toks, at, "for"))
+                    at = IsOther(toks, at, "(") ? Close(toks, at) + 1 : at + 1;
+                int column = Next(toks, at);
+                if (column >= toks.Count)
+                    return;
+                string value = string.Concat(toks.GetRange(Next(toks, action) + 1, at - Next(toks, action) - 1).Select(x => x.Text)).Trim();
+                string name = toks[column].Text;
+                toks.RemoveRange(action, toks.Count - action);
+                toks.Add(new Tok(Kind.Other, "alter column " + name + " set default " + value));
             }
         }
 

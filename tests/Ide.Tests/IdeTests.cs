@@ -101,6 +101,23 @@ public class IdeTests
     }
 
     [Fact]
+    public void LengtheningAColumnKeepsItsCheckConstraint()
+    {
+        var svc = (IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService));
+        DTOObjDTO dto = Entity(svc, "IdeLonger" + run);
+        svc.Create(dto);
+        DBSessionFactory.getDBSession().executeNonQuery("alter table " + dto.TableName + " add constraint " + dto.TableName + "_code check (code <> '')");
+        dto = svc.FindById(dto.ID);
+        DTOPropertyDTO code = dto.DTOPropertyDTOs.Single(p => p.Name == "Code");
+        code.FieldLength = 80;
+        code.DefineLevelEmu = new Ufida.T.EAP.Domains.EnumItem { Id = "custom" };
+        ((IDTOPropertyService)ServiceFactory.getService(typeof(IDTOPropertyService))).UpdateDTOAndTableColumn(dto, code);
+
+        Assert.Equal(80, Convert.ToInt32(DBSessionFactory.getDBSession().TableFieldInfo(dto.TableName).Rows.Cast<System.Data.DataRow>().Single(r => (string)r["columnname"] == "code")["length"]));
+        Assert.Equal(1, DBSessionFactory.getDBSession().getCount("information_schema.check_constraints", "constraint_name='" + dto.TableName + "_code'"));
+    }
+
+    [Fact]
     public void QuerySchemeIsBuiltFromEntity()
     {
         DTOObjDTO entity = Entity((IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService)), "IdeQuery" + run);

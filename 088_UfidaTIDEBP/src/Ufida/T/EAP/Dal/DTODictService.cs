@@ -252,16 +252,16 @@ namespace Ufida.T.EAP.Dal
                             isExist = true;
                         }
                     }
-                    // Every constraint on the column, default ones included, is dropped before the
-                    // ALTER, because SQL Server rejects altering a column that is bound to a
-                    // default. The new default is re-added below only when DefaultValue is
+                    // The column's default constraint is dropped before the ALTER, because SQL
+                    // Server rejects altering a column that is bound to a default. Its other
+                    // constraints stay. The new default is re-added below only when DefaultValue is
                     // non-blank, so a blank value leaves the column with no default.
                     if (isExist)
                     {
                        //先删除缺省值
                         bool is_has_default = false;
                         //删除字段的defalut约束
-                        string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid and a.id=b.id   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' ";
+                        string sql_default = "select  c.name from sysconstraints a  inner  join syscolumns b  on a.colid=b.colid and a.id=b.id   inner   join   sysobjects   c   on   a.constid=c.id   where   a.id=object_id('" + escapeSql(dto.TableName) + "')  and   b.name='" + escapeSql(dpi.FieldName) + "' and c.xtype='D' ";
                         UFDataTable ufdt = session.search(sql_default);
                         if (ufdt != null && ufdt.Count > 0)
                         { 

@@ -30,8 +30,14 @@ namespace Ufida.T.IDE.BP
             string SQL = "";
 
             DBSession dbSession = DBSessionFactory.getDBSession();
-            
-            
+            if (string.IsNullOrEmpty(parentCode))
+                SQL = " 1=1 ";
+            else
+            {
+                SQL = "idpackage=@parentcode";
+                dbSession.addParamenter("parentcode", parentCode);
+            }
+
             return dbSession.findTable(string.Format("select {0} from {1} where {2} order by [name]", string.IsNullOrEmpty(selectedFields) ? "*" : selectedFields, "eap_viewmodule", SQL));
         }
 

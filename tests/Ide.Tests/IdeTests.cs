@@ -234,4 +234,12 @@ public class IdeTests
         Assert.Equal(2, made.Count);
         Assert.All(made, m => Assert.Equal("IdeBar" + run, m.BusOperationDTOs.Single().SourceKey));
     }
+
+    [Fact]
+    public void ViewModulesAreListedByTheirPackage()
+    {
+        var svc = (IViewModuleService)ServiceFactory.getService(typeof(IViewModuleService));
+        Assert.Contains("baseInfoList", svc.FindTableByParent("code", "").DataTable.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["code"]));
+        Assert.Equal(0, svc.FindTableByParent("code", "IdeTemplates").DataTable.Rows.Count); // the shipped modules are in no package
+    }
 }

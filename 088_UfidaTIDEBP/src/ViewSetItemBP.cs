@@ -42,8 +42,13 @@ namespace Ufida.T.IDE.BP
                 throw new ArgumentException("Invalid field list.", "selectedFields");
             }
             DBSession session = DBSessionFactory.getDBSession();
-            // For example, "code,name" gives "select code,name from eap_viewsetitem order by
-            // [name]".
+            if (!String.IsNullOrEmpty(parentCode))
+            {
+                strWhere = "idviewset=@parentcode";
+                session.addParamenter("parentcode", parentCode);
+            }
+            // For example, "code,name" and the view set's id give "select code,name from
+            // eap_viewsetitem where idviewset=@parentcode order by [name]".
             return session.findTable(String.Format("select {0} from eap_viewsetitem{1} order by [name]",
                                                     String.IsNullOrEmpty(selectedFields) ? "*" : selectedFields, 
                                                     String.IsNullOrEmpty(strWhere) ? "" : " where " + strWhere));

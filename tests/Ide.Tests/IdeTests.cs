@@ -242,4 +242,18 @@ public class IdeTests
         Assert.Contains("baseInfoList", svc.FindTableByParent("code", "").DataTable.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["code"]));
         Assert.Equal(0, svc.FindTableByParent("code", "IdeTemplates").DataTable.Rows.Count); // the shipped modules are in no package
     }
+
+    [Fact]
+    public void ViewSetItemsAreListedByTheirViewSet()
+    {
+        var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
+        ViewSetDTO view = views.GetInstance(null);
+        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "SubSystemIDE" };
+        view.ViewSetItemDTOs.Add(new ViewSetItemDTO { ID = Ufida.T.EAP.Domains.ObjectID.NewObjectID().ToString(), Name = "IdeItem" + run, IDViewSet = view.ID,
+            ParameterValue = "IdeList" + run, ParameterCode = new Ufida.T.EAP.Domains.EnumItem { Id = "9CB1E186-281E-4122-A215-C879A9A98D7C" } });
+        views.Create(view);
+
+        var rows = ((IViewSetItemService)ServiceFactory.getService(typeof(IViewSetItemService))).FindTableByParent("name", view.ID.ToString()).DataTable.Rows;
+        Assert.Equal("IdeItem" + run, (string)rows.Cast<System.Data.DataRow>().Single()["name"]);
+    }
 }

@@ -236,8 +236,10 @@ namespace Ufida.T.IDE.BP
                             ColumnSetSolutionDTO solutiondto = columnsetsolutonSvr.Copy(orginalDtoName, pc);
 
                             // Keyed by the view set item id, so each matching item records the
-                            // name of its own copied column scheme.
-                            pc.DynamicPropertys.Add("columnsetsolution_" + ((DTO)itemdto).ID.ToString(), ((DTO)solutiondto).Name);
+                            // name of its own copied column scheme. With no scheme of that name
+                            // nothing is copied, and the item keeps its value.
+                            if (solutiondto != null)
+                                pc.DynamicPropertys.Add("columnsetsolution_" + ((DTO)itemdto).ID.ToString(), ((DTO)solutiondto).Name);
                         }
                     }
                 }

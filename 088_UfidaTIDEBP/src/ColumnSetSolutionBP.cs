@@ -126,6 +126,10 @@ namespace Ufida.T.IDE.BP
 
                 //根据原方案名查找出原来对应的列集方案
                 IList list = bussService.FindList("", "name='" + (sourceSolutionName ?? string.Empty).Replace("'", "''") + "'");
+                if (list.Count == 0)
+                {
+                    return null;
+                }
 
                 solutionDto = (list[0] as ColumnSetSolutionDTO).Clone() as ColumnSetSolutionDTO;
                 solutionDto.ID = solutionId;
@@ -213,6 +217,10 @@ namespace Ufida.T.IDE.BP
 
                 //根据原方案名查找出原来对应的列集方案
                 IList list = bussService.FindList("", "name='" + (sourceSolutionName ?? string.Empty).Replace("'", "''") + "'");
+                if (list.Count == 0)
+                {
+                    return null;
+                }
 
                 solutionDto = (list[0] as ColumnSetSolutionDTO).Clone() as ColumnSetSolutionDTO;
                 solutionDto.ID = solutionId;

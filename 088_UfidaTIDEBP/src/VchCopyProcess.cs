@@ -293,8 +293,10 @@ namespace Ufida.T.IDE.BP
                         {
                             string originalDtoName = string.IsNullOrEmpty(vsdetaildto.ParameterValue) ? pc.SourceVoucherInfo.DtoName : vsdetaildto.ParameterValue;
                             // Only the first matching parameter is copied. The result is false if
-                            // none is found.
+                            // none is found, or if no column scheme has the name it gives.
                             ColumnSetSolutionDTO dto = columnSolutionService.Copy(originalDtoName , pc);
+                            if (dto == null)
+                                return false;
 
                             dto.TFlag = allowCustomerDevelop ? 0 : 1;
                             // Its name is published as "columnsetsolution" for later steps. Add

@@ -177,6 +177,24 @@ public class WizardTests
             dict.getDtoByName("IdeWizCopy" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n));
     }
     [Fact]
+    public void CopyingAnArchiveWhoseColumnLayoutWasDeletedMakesTheCopy()
+    {
+        MenuInfoDTO original = NewFunction("CN" + run, "1", "IdeWizNoCols" + run);
+        original.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = original });
+        var columns = (IColumnSetSolutionService)ServiceFactory.getService(typeof(IColumnSetSolutionService));
+        int count = 0;
+        columns.Delete(columns.FindFirst(ref count, new ColumnSetSolutionDTO(), "name='IdeWizNoCols" + run + "DTO'"));
+
+        MenuInfoDTO copy = NewFunction("CM" + run, "1", "IdeWizNoColsCopy" + run);
+        copy.SetDynamicFieldValue("idbaseinfotype", "ArchType1");
+        copy.SetDynamicFieldValue("idcopyoriginal", VoucherOf("CN" + run).ID.ToString());
+        ReportCardTests.Post(new CreateNewEditController(), "Save", new { dto = copy });
+
+        Assert.NotNull(Dict.getDtoByName("IdeWizNoColsCopy" + run + "DTO"));
+    }
+
+    [Fact]
     public void CopyingAVoucherMakesItsSumGridSumTheCopysDetailGrid()
     {
         MenuInfoDTO original = NewFunction("VO" + run, "2", "IdeWizVchOrig" + run);

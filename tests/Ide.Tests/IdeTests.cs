@@ -101,6 +101,23 @@ public class IdeTests
     }
 
     [Fact]
+    public void LengtheningAColumnKeepsItsCheckConstraint()
+    {
+        var svc = (IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService));
+        DTOObjDTO dto = Entity(svc, "IdeLonger" + run);
+        svc.Create(dto);
+        DBSessionFactory.getDBSession().executeNonQuery("alter table " + dto.TableName + " add constraint " + dto.TableName + "_code check (code <> '')");
+        dto = svc.FindById(dto.ID);
+        DTOPropertyDTO code = dto.DTOPropertyDTOs.Single(p => p.Name == "Code");
+        code.FieldLength = 80;
+        code.DefineLevelEmu = new Ufida.T.EAP.Domains.EnumItem { Id = "custom" };
+        ((IDTOPropertyService)ServiceFactory.getService(typeof(IDTOPropertyService))).UpdateDTOAndTableColumn(dto, code);
+
+        Assert.Equal(80, Convert.ToInt32(DBSessionFactory.getDBSession().TableFieldInfo(dto.TableName).Rows.Cast<System.Data.DataRow>().Single(r => (string)r["columnname"] == "code")["length"]));
+        Assert.Equal(1, DBSessionFactory.getDBSession().getCount("information_schema.check_constraints", "constraint_name='" + dto.TableName + "_code'"));
+    }
+
+    [Fact]
     public void QuerySchemeIsBuiltFromEntity()
     {
         DTOObjDTO entity = Entity((IDTOObjService)ServiceFactory.getService(typeof(IDTOObjService)), "IdeQuery" + run);
@@ -216,5 +233,27 @@ public class IdeTests
         var made = mains.FindListWithLevel("*", "code='" + menu.Code + "'", 3).Cast<BusOperationMainDTO>().ToList();
         Assert.Equal(2, made.Count);
         Assert.All(made, m => Assert.Equal("IdeBar" + run, m.BusOperationDTOs.Single().SourceKey));
+    }
+
+    [Fact]
+    public void ViewModulesAreListedByTheirPackage()
+    {
+        var svc = (IViewModuleService)ServiceFactory.getService(typeof(IViewModuleService));
+        Assert.Contains("baseInfoList", svc.FindTableByParent("code", "").DataTable.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["code"]));
+        Assert.Equal(0, svc.FindTableByParent("code", "IdeTemplates").DataTable.Rows.Count); // the shipped modules are in no package
+    }
+
+    [Fact]
+    public void ViewSetItemsAreListedByTheirViewSet()
+    {
+        var views = (IViewSetService)ServiceFactory.getService(typeof(IViewSetService));
+        ViewSetDTO view = views.GetInstance(null);
+        view.SubsystemCode = new Ufida.T.EAP.Domains.EnumItem { Id = "SubSystemIDE" };
+        view.ViewSetItemDTOs.Add(new ViewSetItemDTO { ID = Ufida.T.EAP.Domains.ObjectID.NewObjectID().ToString(), Name = "IdeItem" + run, IDViewSet = view.ID,
+            ParameterValue = "IdeList" + run, ParameterCode = new Ufida.T.EAP.Domains.EnumItem { Id = "9CB1E186-281E-4122-A215-C879A9A98D7C" } });
+        views.Create(view);
+
+        var rows = ((IViewSetItemService)ServiceFactory.getService(typeof(IViewSetItemService))).FindTableByParent("name", view.ID.ToString()).DataTable.Rows;
+        Assert.Equal("IdeItem" + run, (string)rows.Cast<System.Data.DataRow>().Single()["name"]);
     }
 }

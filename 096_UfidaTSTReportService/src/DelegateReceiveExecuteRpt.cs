@@ -54,6 +54,7 @@ namespace Ufida.T.ST.Report.Service
             query.Append(" " + sqlResult.JoinSql.ToString());
             wheresql = sqlResult.WhereSql;
             query.Append(wheresql);
+            query.Append(sqlResult.DataAuthSql);
 
             // List reports are ordered. Other report types are grouped instead, so they get no
             // order by clause.

@@ -74,6 +74,18 @@ namespace StockReports.Tests
             return new ReportTableColumnInfo { FieldName = field, CanSum = AggregateType.Sum };
         }
 
+        /// <summary>The delegated receipt execution report, run for a user whose row rights are the given clause.</summary>
+        private class DelegateReceiveExecuteForUser : Ufida.T.ST.Report.Service.DelegateReceiveExecuteRpt
+        {
+            public string RowRights;
+
+            protected override string GetReportSql(Ufida.T.BAP.BusinessApplication.Report.ReportSqlResult sqlResult)
+            {
+                sqlResult.DataAuthSql = RowRights;
+                return base.GetReportSql(sqlResult);
+            }
+        }
+
         [Fact]
         public void StagedReportRunsItsTSqlIntoTheWorkTable()
         {
@@ -138,6 +150,22 @@ namespace StockReports.Tests
             DataTable rows = ReportJobTests.Rows(result, "true");
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(new[] { 7m, 5m, 2m }, new[] { "beginbasequantity", "arrivalbasequantity", "dispatchbasequantity" }.Select(c => Convert.ToDecimal(rows.Rows[0][c])));
+        }
+
+        [Fact]
+        public void DelegatedReceiptExecutionListsOnlyTheReceiptsOfTheUsersRowRights()
+        {
+            string code = "D" + Id().Substring(0, 8), item = Item(code);
+            Stock("D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6", "2031-03-10", item, 5m);
+            Stock("D4BCB761-85B3-4F2B-9F8A-1B2A28C78AC6", "2031-03-12", item, 7m);
+            Sql("update st_rdrecord set idclerk = case when voucherdate = '2031-03-10' then 'mine' else 'other' end where id in (select idrdrecorddto from st_rdrecord_b where idinventory = @p0)", item);
+            var report = new DelegateReceiveExecuteForUser { RowRights = " and RDRecord.idclerk = 'mine' " };
+
+            ReportQueryResult result = report.Execute(Query("ST_DelegateReceiveExecuteRpt", "RDRecord.VoucherDate", code,
+                new ReportTableColumnInfo { FieldName = "Inventory.Code" }, new ReportTableColumnInfo { FieldName = "RDRecord_b.BaseQuantity" }));
+
+            DataTable rows = ReportJobTests.Rows(result, "true");
+            Assert.Equal(new[] { 5m }, rows.Rows.Cast<DataRow>().Select(r => Convert.ToDecimal(r["basequantity"])));
         }
 
         [Fact]

@@ -1546,4 +1546,16 @@ alter table aa_partner add column if not exists priuserdefnvc1 varchar(200), add
   add column if not exists priuserdefnvc5 varchar(200), add column if not exists priuserdefdecm1 numeric(28,8),
   add column if not exists priuserdefdecm2 numeric(28,8), add column if not exists priuserdefdecm3 numeric(28,8),
   add column if not exists priuserdefdecm4 numeric(28,8), add column if not exists priuserdefdecm5 numeric(28,8);
+-- the receipts that the trace lists through a delivery, an invoice or the order, and the product receipts through their trace
+alter table arap_receivepayment add column if not exists voucherdate timestamp, add column if not exists idpartner varchar(36),
+  add column if not exists idmarketingorgan varchar(36), add column if not exists idbusitype varchar(36),
+  add column if not exists isreceiveflag smallint, add column if not exists sourcevoucherid varchar(36),
+  add column if not exists saleorderid varchar(36), add column if not exists origamount numeric(28,8),
+  add column if not exists origallowances numeric(28,8), add column if not exists cancelorigamount numeric(28,8);
+alter table arap_detail add column if not exists voucherid varchar(36), add column if not exists businesscode varchar(50);
+alter table sa_saledelivery_b add column if not exists saleorderdetailid varchar(36);
+alter table sa_saleinvoice_b add column if not exists saleorderdetailid varchar(36);
+create table if not exists st_rdrecord_trace (id varchar(36) primary key, idrdrecorddetaildto varchar(36), sourcevoucherdetailid varchar(36));
+alter table st_rdrecord_b add column if not exists saleorderdetailid varchar(36), add column if not exists manhour numeric(28,8);
+alter table aa_department add column if not exists name varchar(200);
 alter table eap_reportcarrieditem add column if not exists updatedby varchar(50);

@@ -95,6 +95,26 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void TraceShowsEachReceiptOnceWhateverItemsItsDeliveryOrOrderHolds()
+        {
+            string order = Id(), l1 = Id(), l2 = Id(), delivery = Id(), a = Id(), b = Id();
+            Sql("insert into aa_inventory(id,code,priuserdefnvc1) values(@p0,'A','red'),(@p1,'B','blue')", a, b);
+            Sql("insert into sa_saleorder(id,code,voucherstate) values(@p0,'SO3',@p1)", order, VoucherState.Effective.Id);
+            Sql("insert into sa_saleorder_b(id,idsaleorderdto,idinventory) values(@p0,@p2,@p3),(@p1,@p2,@p4)", l1, l2, order, a, b);
+            // a delivery of both lines, with one receipt of it, and one receipt of the order itself
+            Sql("insert into sa_saledelivery(id,code) values(@p0,'SD3')", delivery);
+            Sql("insert into sa_saledelivery_b(id,idsaledeliverydto,idinventory,saleorderdetailid) values(@p0,@p2,@p3,@p4),(@p1,@p2,@p5,@p6)", Id(), Id(), delivery, a, l1, b, l2);
+            Sql("insert into arap_receivepayment(id,code,voucherdate,voucherstate,isreceiveflag,sourcevoucherid,saleorderid,origamount) values"
+                + "(@p0,'RC1','2031-04-03',@p2,1,@p3,null,100),(@p1,'RC2','2031-04-04',@p2,1,null,@p4,30)", Id(), Id(), VoucherState.Effective.Id, delivery, order);
+            var parameters = new Dictionary<string, object> { { "TreeNodeType", "SaleOrder" }, { "ID", order }, { "TreeWhereOql", "1=1" }, { "IsLaborCost", "01" } };
+            int pageCount, totalCount;
+
+            DataTable rows = new SaleOrderTraceToolService().FindSaleVoucher(VoucherType.ArapReceive.ID.ToString(), parameters, 10, 1, out pageCount, out totalCount, "");
+
+            Assert.Equal(new[] { "RC1|100", "RC2|30" }, rows.Rows.Cast<DataRow>().Select(r => r["Code"] + "|" + Convert.ToDecimal(r["Amount"]).ToString("0")).OrderBy(r => r));
+        }
+
+        [Fact]
         public void TraceShowsEachLineOfAReceivableToPayableOffsetCancellingItsOwnAmount()
         {
             string order = Id(), line = Id(), delivery = Id(), d1 = Id(), d2 = Id(), offset = Id();

@@ -70,10 +70,9 @@ namespace Ufida.T.SA.Report.Service
 
             List<string> sqlWhereList = new List<string>();
 
-            // The shared condition refers to [Trace].SourceVoucherDetailId. This rewrites it to
-            // the line's own link. The union half below tries the same rewrite once more.
+            // The shared condition refers to [Trace].SourceVoucherDetailId. The trace half keeps
+            // it; the union half below rewrites it to the line's own link.
             string traceSaleOrderWhere = GetSaleOrderInWhereString(queryParameters);
-            traceSaleOrderWhere = traceSaleOrderWhere.Replace("[Trace].SourceVoucherDetailId", "RDRecordDetailDTO.saleOrderDetailId");
             sqlWhereList.Add(traceSaleOrderWhere);
 
 

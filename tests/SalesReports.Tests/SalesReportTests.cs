@@ -115,6 +115,24 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void TraceFindsTheProductReceiptsOfASaleOrderThroughTheirTraceOrTheirOwnLink()
+        {
+            string order = Id(), line = Id(), traced = Id(), linked = Id();
+            Sql("insert into sa_saleorder(id,code,voucherstate) values(@p0,'SO4',@p1)", order, VoucherState.Effective.Id);
+            Sql("insert into sa_saleorder_b(id,idsaleorderdto) values(@p0,@p1)", line, order);
+            // one receipt line traced to the order line, one linked to it on the line itself
+            Sql("insert into st_rdrecord(id,code,idvouchertype,voucherstate) values(@p0,'PR1',@p2,@p3),(@p1,'PR2',@p2,@p3)", traced, linked, VoucherType.ProductReceive.ID.ToString(), VoucherState.Effective.Id);
+            Sql("insert into st_rdrecord_b(id,idrdrecorddto,basequantity,saleorderdetailid) values(@p0,@p0,4,null),(@p1,@p1,6,@p2)", traced, linked, line);
+            Sql("insert into st_rdrecord_trace(id,idrdrecorddetaildto,sourcevoucherdetailid) values(@p0,@p1,@p2)", Id(), traced, line);
+            var parameters = new Dictionary<string, object> { { "TreeNodeType", "SaleOrder" }, { "ID", order }, { "TreeWhereOql", "1=1" }, { "IsLaborCost", "01" } };
+            int pageCount, totalCount;
+
+            DataTable rows = new SaleOrderTraceToolService().FindProductVoucher(VoucherType.ProductReceive.ID.ToString(), parameters, 10, 1, out pageCount, out totalCount, "");
+
+            Assert.Equal(new[] { "PR1|4", "PR2|6" }, rows.Rows.Cast<DataRow>().Select(r => r["Code"] + "|" + Convert.ToDecimal(r["Quantity"]).ToString("0")).OrderBy(r => r));
+        }
+
+        [Fact]
         public void TraceShowsEachLineOfAReceivableToPayableOffsetCancellingItsOwnAmount()
         {
             string order = Id(), line = Id(), delivery = Id(), d1 = Id(), d2 = Id(), offset = Id();

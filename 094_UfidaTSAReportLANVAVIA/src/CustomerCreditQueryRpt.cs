@@ -249,8 +249,8 @@ namespace Ufida.T.SA.Report.LANVAVIA
                     {
                         // A plan owned by another user is copied under a new ID for the current
                         // user, so changing it leaves the shared plan untouched.
-                        searchplan.ID = ObjectID.NewObjectID();
                         searchplan.Attributes["OldPlanId"] = searchplan.ID;
+                        searchplan.ID = ObjectID.NewObjectID();
                         searchplan.Attributes["ReportDisplayStyle"] = "0";
                         searchplan.Attributes["IsDirectSearch"] = "0";
                         searchplan.Attributes["ReportFilterItem"] = null;

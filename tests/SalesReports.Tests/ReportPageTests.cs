@@ -27,6 +27,50 @@ namespace SalesReports.Tests
             }
         }
 
+        /// <summary>The search service, whose default plan is the one the test gives; it keeps the plan the page adds.</summary>
+        private class PlanCopySearchService : Ufida.T.EAP.QueryExt.Interface.SearchService, Ufida.T.EAP.QueryExt.Interface.ISearchService
+        {
+            public SearchPlanInfo DefaultPlan, Added;
+
+            SearchPlanInfo Ufida.T.EAP.QueryExt.Interface.ISearchService.GetDefaultSearchPlan(string searchName, SearchStyle style, object userId)
+            {
+                return DefaultPlan;
+            }
+
+            void Ufida.T.EAP.QueryExt.Interface.ISearchService.AddSearchPlanInfo(SearchPlanInfo searchPlanInfo)
+            {
+                Added = searchPlanInfo;
+            }
+
+            void Ufida.T.EAP.QueryExt.Interface.ISearchService.SetCurrentSearchPlan(string searchName, SearchStyle style, SearchPlanInfo searchPlanInfo, object userId)
+            {
+            }
+        }
+
+        [Fact]
+        public void CustomerCreditPageOpenedFromACustomerCopiesAnotherUsersDefaultPlanKeepingItsId()
+        {
+            var search = new PlanCopySearchService { DefaultPlan = new SearchPlanInfo { ID = "shared", UserID = "u2" } };
+            var context = new TReportControllerContext { ReportName = "SA_CustomerCreditQueryRpt", UserID = "u1", SearchService = search,
+                ReportSolution = new Ufida.T.EAP.ReportModel.ReportSolution { ReportName = "SA_CustomerCreditQueryRpt" } };
+            context.QueryString["customerid"] = "c1";
+            context.SearchPlanInfo.SearchPlanItems.Add(new SearchPlanItem { FieldName = "AnalysisBy" });
+            // the page reads its request's form: a request with none
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/", ""), new System.Web.HttpResponse(System.IO.TextWriter.Null));
+            try
+            {
+                new Ufida.T.SA.Report.LANVAVIA.CustomerCreditQueryRpt().Init(context);
+            }
+            finally
+            {
+                System.Web.HttpContext.Current = null;
+            }
+
+            Assert.Equal("u1", search.Added.UserID);
+            Assert.NotEqual("shared", search.Added.ID);
+            Assert.Equal("shared", search.Added.Attributes["OldPlanId"]);
+        }
+
         [Fact]
         public void SalesReportPagesPresetTheLabourCostFilterFromItsEnumeration()
         {

@@ -179,10 +179,9 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
                 if (!spi.UserID.Equals(reportContext.UserID))
                 {
-                    spi.ID = ObjectID.NewObjectID();
-                    // This is set after the new ID, so OldPlanId holds the new id and not the
-                    // source plan's id.
+                    // This is set before the new ID, so OldPlanId holds the source plan's id.
                     spi.Attributes["OldPlanId"] = spi.ID;
+                    spi.ID = ObjectID.NewObjectID();
                     spi.Attributes["ReportDisplayStyle"] = "0";
                     spi.Attributes["IsDirectSearch"] = "0";
                     spi.Attributes["ReportFilterItem"] = null;

@@ -72,6 +72,23 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void VatReportPageOpenedFromAnotherReportCopiesAnotherUsersDefaultPlanKeepingItsId()
+        {
+            var search = new PlanCopySearchService { DefaultPlan = new SearchPlanInfo { ID = "shared", UserID = "u2" } };
+            // the page saves the solution it regroups: one of the test's own
+            var context = new TReportControllerContext { ReportName = "SA_InOutTaxContrastQueryRpt", UserID = "u1", SearchService = search,
+                ReportSolution = new Ufida.T.EAP.ReportModel.ReportSolution { ReportName = "tst" + Guid.NewGuid().ToString("N").Substring(0, 8) } };
+            context.QueryString["SourceReportName"] = "SA_SaleInvoiceDetailRpt";
+            context.SearchPlanInfo.SearchPlanItems.Add(new SearchPlanItem { FieldName = "VoucherDate" });
+
+            new InOutTaxPage().Init(context);
+
+            Assert.Equal("u1", search.Added.UserID);
+            Assert.NotEqual("shared", search.Added.ID);
+            Assert.Equal("shared", search.Added.Attributes["OldPlanId"]);
+        }
+
+        [Fact]
         public void SalesReportPagesPresetTheLabourCostFilterFromItsEnumeration()
         {
             SalesReportTests.Sql("insert into eap_enum(id,name) values('SearchLaborCostInventory','SearchLaborCostInventory') on conflict do nothing");

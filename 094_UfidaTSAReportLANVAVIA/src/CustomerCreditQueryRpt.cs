@@ -245,7 +245,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
                 if (Request.Form["__SEARCHSTYLE"] == null)
                 {
                     SearchPlanInfo searchplan = reportContext.SearchService.GetDefaultSearchPlan(reportContext.ReportName, SearchStyle.Advance, reportContext.UserID);
-                    if (!searchplan.UserID.Equals(reportContext.UserID))
+                    if (!reportContext.UserID.Equals(searchplan.UserID))
                     {
                         // A plan owned by another user is copied under a new ID for the current
                         // user, so changing it leaves the shared plan untouched.

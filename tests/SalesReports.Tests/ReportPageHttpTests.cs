@@ -199,6 +199,22 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void CustomerCreditReportOpensFromACustomerLinkOnThePublicPlan()
+        {
+            const string report = "SA_CustomerCreditQueryRpt";
+            Solution(report, new string[0][]);
+            Plan(report, new[] { "AnalysisBy", "Reference" });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            // the page copies the plan, which is no user's, for the user
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&customerid=c1");
+
+            Assert.DoesNotContain("TalertOnServer", page);
+            Assert.Contains("reportTable", page);
+        }
+
+        [Fact]
         public void ReportThatOnlyTheMetadataDefinesRunsOverItsEntity()
         {
             string k = Guid.NewGuid().ToString("N").Substring(0, 8), report = "TSTR" + k;

@@ -177,7 +177,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
                 SearchPlanInfo spi = reportContext.SearchService.GetDefaultSearchPlan(reportContext.ReportName, SearchStyle.Advanced, reportContext.UserID);
 
-                if (!spi.UserID.Equals(reportContext.UserID))
+                if (!reportContext.UserID.Equals(spi.UserID))
                 {
                     // This is set before the new ID, so OldPlanId holds the source plan's id.
                     spi.Attributes["OldPlanId"] = spi.ID;

@@ -215,6 +215,22 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void VatReportOpensFromAnotherReportOnThePublicPlan()
+        {
+            const string report = "SA_InOutTaxContrastQueryRpt";
+            Solution(report, new[] { new[] { "Inventory.code", "存货编码" } });
+            Plan(report, new[] { "VoucherDate", "DateTime", "between" });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            // the page copies the plan, which is no user's, for the user
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&SourceReportName=SA_SaleInvoiceDetailRpt");
+
+            Assert.DoesNotContain("TalertOnServer", page);
+            Assert.Contains("reportTable", page);
+        }
+
+        [Fact]
         public void ReportThatOnlyTheMetadataDefinesRunsOverItsEntity()
         {
             string k = Guid.NewGuid().ToString("N").Substring(0, 8), report = "TSTR" + k;

@@ -198,33 +198,18 @@ namespace SalesReports.Tests
             Assert.Contains("ReportColumnClick", (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select userdefined from eap_reportsolution where name = 'ST_RDSSummaryRpt'"));
         }
 
-        [Fact]
-        public void CustomerCreditReportOpensFromACustomerLinkOnThePublicPlan()
+        [Theory]
+        [InlineData("SA_CustomerCreditQueryRpt", "customerid=c1", "AnalysisBy", "Reference")]
+        [InlineData("SA_InOutTaxContrastQueryRpt", "SourceReportName=SA_SaleInvoiceDetailRpt", "VoucherDate", "DateTime")]
+        public void ReportOpensFromALinkOnThePublicPlan(string report, string link, string planField, string planControl)
         {
-            const string report = "SA_CustomerCreditQueryRpt";
             Solution(report, new string[0][]);
-            Plan(report, new[] { "AnalysisBy", "Reference" });
+            Plan(report, new[] { planField, planControl });
             var browser = new Browser();
             Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
 
             // the page copies the plan, which is no user's, for the user
-            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&customerid=c1");
-
-            Assert.DoesNotContain("TalertOnServer", page);
-            Assert.Contains("reportTable", page);
-        }
-
-        [Fact]
-        public void VatReportOpensFromAnotherReportOnThePublicPlan()
-        {
-            const string report = "SA_InOutTaxContrastQueryRpt";
-            Solution(report, new[] { new[] { "Inventory.code", "存货编码" } });
-            Plan(report, new[] { "VoucherDate", "DateTime", "between" });
-            var browser = new Browser();
-            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
-
-            // the page copies the plan, which is no user's, for the user
-            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&SourceReportName=SA_SaleInvoiceDetailRpt");
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&" + link);
 
             Assert.DoesNotContain("TalertOnServer", page);
             Assert.Contains("reportTable", page);

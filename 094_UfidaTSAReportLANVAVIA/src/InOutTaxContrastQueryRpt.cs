@@ -177,12 +177,11 @@ namespace Ufida.T.SA.Report.LANVAVIA
 
                 SearchPlanInfo spi = reportContext.SearchService.GetDefaultSearchPlan(reportContext.ReportName, SearchStyle.Advanced, reportContext.UserID);
 
-                if (!spi.UserID.Equals(reportContext.UserID))
+                if (!reportContext.UserID.Equals(spi.UserID))
                 {
-                    spi.ID = ObjectID.NewObjectID();
-                    // This is set after the new ID, so OldPlanId holds the new id and not the
-                    // source plan's id.
+                    // This is set before the new ID, so OldPlanId holds the source plan's id.
                     spi.Attributes["OldPlanId"] = spi.ID;
+                    spi.ID = ObjectID.NewObjectID();
                     spi.Attributes["ReportDisplayStyle"] = "0";
                     spi.Attributes["IsDirectSearch"] = "0";
                     spi.Attributes["ReportFilterItem"] = null;

@@ -198,6 +198,23 @@ namespace SalesReports.Tests
             Assert.Contains("ReportColumnClick", (string)Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select userdefined from eap_reportsolution where name = 'ST_RDSSummaryRpt'"));
         }
 
+        [Theory]
+        [InlineData("SA_CustomerCreditQueryRpt", "customerid=c1", "AnalysisBy", "Reference")]
+        [InlineData("SA_InOutTaxContrastQueryRpt", "SourceReportName=SA_SaleInvoiceDetailRpt", "VoucherDate", "DateTime")]
+        public void ReportOpensFromALinkOnThePublicPlan(string report, string link, string planField, string planControl)
+        {
+            Solution(report, new string[0][]);
+            Plan(report, new[] { planField, planControl });
+            var browser = new Browser();
+            Assert.True(browser.SignIn(SiteFixture.UserA, SiteFixture.Password));
+
+            // the page copies the plan, which is no user's, for the user
+            string page = browser.Text("BAPView/ReportBasic.aspx?ReportName=" + report + "&" + link);
+
+            Assert.DoesNotContain("TalertOnServer", page);
+            Assert.Contains("reportTable", page);
+        }
+
         [Fact]
         public void ReportThatOnlyTheMetadataDefinesRunsOverItsEntity()
         {

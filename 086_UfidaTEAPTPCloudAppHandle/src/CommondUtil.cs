@@ -141,7 +141,8 @@ namespace Ufida.T.EAP.TPCloudAppHandle
                 //校验逻辑
                 if (string.Compare(TSecurity.EndMD5(orstr), originalSecurityCode, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    return true;
+                    string appKey = string.Empty, signedOrgId = string.Empty;
+                    return CheckSec(data, ref appKey, ref signedOrgId) && signedOrgId == orgId;
                 }
                 else
                 {

@@ -68,5 +68,14 @@ namespace Data.Tests
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void TokenOfOneEnterpriseIsRefusedForAnother()
+        {
+            string org = "org" + Guid.NewGuid().ToString("N");
+            var answer = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(
+                Http.Send("/TPCloud/lightappurl", Auth(org), "orgId=no" + org + "&versionno=1"));
+            Assert.Equal("Enterprise Not Exist!", answer["Message"]);
+        }
     }
 }

@@ -189,9 +189,20 @@ namespace SimpleHttpServer
                 }
 
                 tag = LoadCard(icdev, sbError, b);
+                if (tag == false)
+                {
+                    returnvalue = 2;
+                    throw new Exception();
+                }
 
                 byte[] pwd = System.Text.Encoding.Default.GetBytes(password);
                 tag = LoadKey(icdev, sbError, pwd);
+                if (tag == false)
+                {
+                    returnvalue = 3;
+                    throw new Exception();
+                }
+
                 tag = CheckKey(icdev, sbError, 13);
                 if (tag == false)
                 {
@@ -200,6 +211,11 @@ namespace SimpleHttpServer
                 }
 
                 tag = Read(icdev, sbError, 52, ref cardcode);
+                if (tag == false)
+                {
+                    returnvalue = 5;
+                    throw new Exception();
+                }
 
                 if (tag == true)
                 {
@@ -453,7 +469,7 @@ namespace SimpleHttpServer
                     cardcode += System.Text.Encoding.Default.GetString(datebuff);
                 }
 
-                cardcode = cardcode.Substring(0, cardcode.IndexOf('\0'));
+                cardcode = cardcode.Split('\0')[0];
 
                 if (status != 0)
                 {

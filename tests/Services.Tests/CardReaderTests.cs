@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using Xunit;
 
@@ -10,6 +11,13 @@ namespace Services.Tests
         public class Service : MonoService
         {
             public Service() : base("070_SimpleHttpServer", "SimpleHttpServer.exe", 5332, "MWRF32_CARD", "{0}/card.bin") { }
+        }
+
+        private readonly Service service;
+
+        public CardReaderTests(Service service)
+        {
+            this.service = service;
         }
 
         private static string Get(string query)
@@ -25,10 +33,33 @@ namespace Services.Tests
         }
 
         [Fact]
+        public void CodeFillingAllThreeBlocksReadsBack()
+        {
+            string code = "M00000000000000000000000000000000000000000000048";
+            Get("optype=write&cardcode=" + code + "&password=pw1234&cardtype=001");
+            Assert.Equal("jsonpcallback({status:200,responseText:0,reponseCardCode:\"" + code + "\"})", Get("optype=read&cardcode=&password=pw1234&cardtype=001"));
+        }
+
+        [Fact]
         public void ReadWithWrongPasswordFailsKeyCheck()
         {
             Get("optype=write&cardcode=M000456&password=pw1234&cardtype=001");
             Assert.Equal("jsonpcallback({status:999,responseText:4})", Get("optype=read&cardcode=&password=zz9999&cardtype=001"));
+        }
+
+        [Fact]
+        public void ReadWithNoCardFailsCardStep()
+        {
+            // a card file the reader cannot read: no card on the reader
+            File.WriteAllText(service.Folder + "/card.bin", "");
+            try
+            {
+                Assert.Equal("jsonpcallback({status:999,responseText:2})", Get("optype=read&cardcode=&password=pw1234&cardtype=001"));
+            }
+            finally
+            {
+                File.Delete(service.Folder + "/card.bin");
+            }
         }
     }
 }

@@ -427,7 +427,7 @@ namespace SimpleHttpServer
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (16 * (i + 1) < code.Length)
+                    if (16 * (i + 1) <= code.Length)
                     {
                         strCode = code.Substring(i * 16, 16);
                         _desDatabuff = System.Text.Encoding.Default.GetBytes(strCode);
@@ -435,7 +435,7 @@ namespace SimpleHttpServer
                     }
                     else
                     {
-                        strCode = code.Substring(i * 16, code.Length - i * 16);
+                        strCode = code.Substring(i * 16, code.Length - i * 16).PadRight(16, '\0');
                         _desDatabuff = System.Text.Encoding.Default.GetBytes(strCode);
                         status += rf_write(icdev, sector + i, _desDatabuff);
                         break;

@@ -41,6 +41,14 @@ namespace Services.Tests
         }
 
         [Fact]
+        public void ShorterCodeFillingOneBlockReadsBackAlone()
+        {
+            Get("optype=write&cardcode=M0000000000000000000000000000032&password=pw1234&cardtype=001");
+            Assert.Equal("jsonpcallback({status:200,responseText:0,reponseCardCode:\"M000000000000016\"})", Get("optype=write&cardcode=M000000000000016&password=pw1234&cardtype=001"));
+            Assert.Equal("jsonpcallback({status:200,responseText:0,reponseCardCode:\"M000000000000016\"})", Get("optype=read&cardcode=&password=pw1234&cardtype=001"));
+        }
+
+        [Fact]
         public void ReadWithWrongPasswordFailsKeyCheck()
         {
             Get("optype=write&cardcode=M000456&password=pw1234&cardtype=001");

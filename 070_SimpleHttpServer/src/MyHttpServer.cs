@@ -189,9 +189,20 @@ namespace SimpleHttpServer
                 }
 
                 tag = LoadCard(icdev, sbError, b);
+                if (tag == false)
+                {
+                    returnvalue = 2;
+                    throw new Exception();
+                }
 
                 byte[] pwd = System.Text.Encoding.Default.GetBytes(password);
                 tag = LoadKey(icdev, sbError, pwd);
+                if (tag == false)
+                {
+                    returnvalue = 3;
+                    throw new Exception();
+                }
+
                 tag = CheckKey(icdev, sbError, 13);
                 if (tag == false)
                 {
@@ -200,6 +211,11 @@ namespace SimpleHttpServer
                 }
 
                 tag = Read(icdev, sbError, 52, ref cardcode);
+                if (tag == false)
+                {
+                    returnvalue = 5;
+                    throw new Exception();
+                }
 
                 if (tag == true)
                 {
@@ -411,7 +427,7 @@ namespace SimpleHttpServer
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (16 * (i + 1) < code.Length)
+                    if (16 * (i + 1) <= code.Length)
                     {
                         strCode = code.Substring(i * 16, 16);
                         _desDatabuff = System.Text.Encoding.Default.GetBytes(strCode);
@@ -419,7 +435,7 @@ namespace SimpleHttpServer
                     }
                     else
                     {
-                        strCode = code.Substring(i * 16, code.Length - i * 16);
+                        strCode = code.Substring(i * 16, code.Length - i * 16).PadRight(16, '\0');
                         _desDatabuff = System.Text.Encoding.Default.GetBytes(strCode);
                         status += rf_write(icdev, sector + i, _desDatabuff);
                         break;
@@ -453,7 +469,7 @@ namespace SimpleHttpServer
                     cardcode += System.Text.Encoding.Default.GetString(datebuff);
                 }
 
-                cardcode = cardcode.Substring(0, cardcode.IndexOf('\0'));
+                cardcode = cardcode.Split('\0')[0];
 
                 if (status != 0)
                 {

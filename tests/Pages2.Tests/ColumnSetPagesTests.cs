@@ -51,7 +51,7 @@ namespace Pages2.Tests
             Assert.Contains("<th field=\"PurchaseOrder_Partner_Name\" width=\"90px\">供应商</th>", page);
             int newer = page.IndexOf("<td>PO2-" + k + "</td><td>Parts Co</td><td>" + k + "</td><td>Bolt</td><td>5.00000000</td><td>2.00000000</td></tr>");
             Assert.True(newer > 0 && page.IndexOf("<td>PO1-" + k + "</td>") > newer);
-            Assert.DoesNotContain("<td>PO3-" + k + "</td>", page);
+            Assert.DoesNotContain("PO3-" + k, page);
 
             string found = browser.PostBack("Purchase/Common/OrderTracking.aspx", page, "PurchaseOrder.Partner.Code=" + k + "&PurchaseOrder.VoucherDate=2026-03-01&PurchaseOrder.VoucherDate_End=2026-03-14&btnFilter=x");
             Assert.Contains("<td>PO3-" + k + "</td><td>Parts Co</td><td>" + k + "</td><td>Bolt</td><td>1.00000000</td><td>0.00000000</td></tr>", found);

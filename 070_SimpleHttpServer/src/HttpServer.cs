@@ -38,6 +38,12 @@ namespace SimpleHttpServer
             }
         }
 
+        public void stop()
+        {
+            is_active = false;
+            listener.Stop();
+        }
+
         public abstract void handleGETRequest(HttpProcessor p);
         public abstract void handlePOSTRequest(HttpProcessor p, StreamReader inputData);
     }

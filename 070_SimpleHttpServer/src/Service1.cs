@@ -7,6 +7,7 @@ namespace SimpleHttpServer
     class Service1 : ServiceBase
     {
         private IContainer components = null;
+        private HttpServer server;
 
         public Service1()
         {
@@ -15,7 +16,7 @@ namespace SimpleHttpServer
 
         protected override void OnStart(string[] args)
         {
-            HttpServer server = new MyHttpServer(5332);
+            server = new MyHttpServer(5332);
             Thread thread = new Thread(new ThreadStart(server.listen));
             thread.IsBackground = true;
             thread.Start();
@@ -23,6 +24,7 @@ namespace SimpleHttpServer
 
         protected override void OnStop()
         {
+            server.stop();
         }
 
         protected override void Dispose(bool disposing)

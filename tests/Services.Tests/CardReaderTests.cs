@@ -1,11 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 namespace Services.Tests
 {
     /// <summary>070: the member-card reader service over HTTP, with the RF reader stand-in's card in a file of its own.</summary>
+    [Collection("card reader")]
     public class CardReaderTests : IClassFixture<CardReaderTests.Service>
     {
         public class Service : MonoService
@@ -20,7 +24,7 @@ namespace Services.Tests
             this.service = service;
         }
 
-        private static string Get(string query)
+        internal static string Get(string query)
         {
             return new WebClient().DownloadString("http://127.0.0.1:5332/?" + query).Trim();
         }
@@ -67,6 +71,36 @@ namespace Services.Tests
             finally
             {
                 File.Delete(service.Folder + "/card.bin");
+            }
+        }
+    }
+
+    /// <summary>070 stopped and started again, as the service manager does, on the same port as CardReaderTests.</summary>
+    [Collection("card reader")]
+    public class CardReaderStopTests
+    {
+        [Fact]
+        public void StopFreesThePortWhileAClientIsConnectedAndStartServesAgain()
+        {
+            var stopped = new CardReaderTests.Service();
+            // a client (a browser's connection) that connected and has not sent its request yet
+            var client = new TcpClient("127.0.0.1", 5332);
+            try
+            {
+                Process.Start("kill", File.ReadAllText(stopped.Folder + "/lock").Trim()).WaitForExit();
+                for (int i = 0; i < 50 && MonoService.Listens(5332); i++)
+                    Thread.Sleep(200);
+                Assert.False(MonoService.Listens(5332));
+                using (new CardReaderTests.Service())
+                {
+                    CardReaderTests.Get("optype=write&cardcode=M000789&password=pw1234&cardtype=001");
+                    Assert.Equal("jsonpcallback({status:200,responseText:0,reponseCardCode:\"M000789\"})", CardReaderTests.Get("optype=read&cardcode=&password=pw1234&cardtype=001"));
+                }
+            }
+            finally
+            {
+                client.Close();
+                stopped.Dispose();
             }
         }
     }

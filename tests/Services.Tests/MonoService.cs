@@ -28,7 +28,7 @@ namespace Services.Tests
         }
 
         /// <summary>Whether a socket listens on the port (read from /proc, so that no connection is made to the service).</summary>
-        private static bool Listens(int port)
+        public static bool Listens(int port)
         {
             return File.ReadAllLines("/proc/net/tcp").Skip(1).Select(l => l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 .Any(f => f[3] == "0A" && f[1].EndsWith(":" + port.ToString("X4")));

@@ -183,9 +183,9 @@ namespace Ufida.T.BAP.Setup
 
                     manager.CommitChanges();
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    Console.WriteLine(ex.ToString());
                 }
             }
         }

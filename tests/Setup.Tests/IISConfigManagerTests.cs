@@ -24,5 +24,23 @@ namespace Setup.Tests
             Assert.Equal("0.0", IISConfigManager.GetIISServerVersion().ToString());
             Assert.Contains("不支持此IIS版本", output.ToString());
         }
+
+        [Fact]
+        public void IIS75HandlerThatCannotConfigureWritesWhy()
+        {
+            // here the handler's first step, cmd.exe from the system folder, cannot start (a Win32Exception), so nothing is configured
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                IIS7_5Handler.Hander();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Win32Exception", output.ToString());
+        }
     }
 }

@@ -97,7 +97,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
             {
                 // Example: with both rights cb offers ('01','02','03') and keeps its text. With
                 // LatestCost only it offers ('02','03') and shows "02". With only InvSCost, or
-                // with neither right, the list is never assigned.
+                // with neither right, it offers ('01').
                 bool bLatestCost = SAAuthHelper.IsHaveLatestAndInvSCostGroupAuth("AA1022", "LatestCost");
                 bool bInvSCost = SAAuthHelper.IsHaveLatestAndInvSCostGroupAuth("AA1022", "InvSCost");
                 StringBuilder strWhere = new StringBuilder(" code in (");
@@ -118,10 +118,10 @@ namespace Ufida.T.SA.Report.LANVAVIA
                         cb.Code = "02";
                         cb.Value = "02";  
                     }
-                    strWhere.Append(@")");
-                    cb.DropDownWhere = strWhere.Replace("()", "('01')").ToString();
-                    cb.EnumItems = enService.getEnumValues("89C48D2F-08C4-4DE3-9802-5A310FF862FB", cb.DropDownWhere);
                 }
+                strWhere.Append(@")");
+                cb.DropDownWhere = strWhere.Replace("()", "('01')").ToString();
+                cb.EnumItems = enService.getEnumValues("89C48D2F-08C4-4DE3-9802-5A310FF862FB", cb.DropDownWhere);
             }
 
             if (cb1 != null)

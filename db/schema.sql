@@ -1559,3 +1559,4 @@ create table if not exists st_rdrecord_trace (id varchar(36) primary key, idrdre
 alter table st_rdrecord_b add column if not exists saleorderdetailid varchar(36), add column if not exists manhour numeric(28,8);
 alter table aa_department add column if not exists name varchar(200);
 alter table eap_reportcarrieditem add column if not exists updatedby varchar(50);
+alter table pu_purchaseorder_sourcerelation add column if not exists voucherid varchar(36), add column if not exists sourcevoucherid varchar(36);

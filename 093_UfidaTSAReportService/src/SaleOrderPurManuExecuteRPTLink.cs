@@ -155,7 +155,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -246,7 +246,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -341,7 +341,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -429,7 +429,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -516,7 +516,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -607,7 +607,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -700,7 +700,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }
@@ -788,7 +788,7 @@ namespace Ufida.T.SA.Report.Service
                 strSql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
                 if (!string.IsNullOrEmpty(voucherId))
                 {
-                    if (isDetail)
+                    if (!isDetail)
                     {
                         strSql.Append(@" and " + str.ToString());
                     }

@@ -200,7 +200,7 @@ namespace Ufida.T.SA.Report.Service
             // reached.
             if (!string.IsNullOrEmpty(tmpvoucherID))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -300,7 +300,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(tmpvoucherID))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -401,7 +401,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(tmpvoucherID))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -492,7 +492,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(voucherci))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -582,7 +582,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(voucherci))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -676,7 +676,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(voucherci))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }
@@ -768,7 +768,7 @@ namespace Ufida.T.SA.Report.Service
             sql.AppendLine(AppendLaborCostInventoryWhere(sqlContext));
             if (!string.IsNullOrEmpty(voucherci))
             {
-                if (isDetail)
+                if (!isDetail)
                 {
                     sql.Append(" and " + orderCondition.ToString());
                 }

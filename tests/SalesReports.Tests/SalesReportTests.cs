@@ -95,6 +95,26 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void OrderPurchaseExecutionLinkOfAPurchaseOrderKeepsThePurchaseLinesOfItsOwnSaleOrders()
+        {
+            // two sale orders, each with an audited purchase order made from its line
+            string[] orders = { Id(), Id() }, lines = { Id(), Id() }, pos = { Id(), Id() }, poLines = { Id(), Id() };
+            for (int i = 0; i < 2; i++)
+            {
+                Sql("insert into sa_saleorder(id,code) values(@p0,@p0); insert into sa_saleorder_b(id,idsaleorderdto) values(@p1,@p0)", orders[i], lines[i]);
+                Sql("insert into pu_purchaseorder(id,code,voucherstate) values(@p0,@p0,@p2); insert into pu_purchaseorder_b(id,idpurchaseorderdto) values(@p1,@p0)", pos[i], poLines[i], "CB61249F-8222-44E0-B177-61FBC108AB61");
+                Sql("insert into pu_purchaseorder_sourcerelation(idpurchaseorderdetaildto,sourcevoucherdetailid,voucherid,sourcevoucherid) values(@p0,@p1,@p2,@p3)", poLines[i], lines[i], pos[i], orders[i]);
+            }
+            var sqlContext = new Ufida.T.BAP.BusinessApplication.Report.ReportSqlContext { ReportName = "SA_SaleOrderPurManuExecuteRPT", UserID = "u" + Id() };
+
+            string sql = SaleOrderPurManuExecuteRPTLink.GetAssociatePurchaseOrderDetailIds(new ReportQueryContext { UrlString = "voucherID=" + pos[0] }, sqlContext, false);
+
+            List<string> ids = DBSessionFactory.getDBSession().findDataTable(sql).Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToList();
+            Assert.Contains(poLines[0], ids);
+            Assert.DoesNotContain(poLines[1], ids);
+        }
+
+        [Fact]
         public void TraceShowsEachReceiptOnceWhateverItemsItsDeliveryOrOrderHolds()
         {
             string order = Id(), l1 = Id(), l2 = Id(), delivery = Id(), a = Id(), b = Id();

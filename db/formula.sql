@@ -2,8 +2,9 @@
 -- EnumFormulaCodeList), in four categories of the system subsystem, with the arguments each function's class reads (their
 -- order and the parameter classes of 098 BP/Parameter), for the formula guides (023, 052) and the formula check; and the words
 -- of gl_keyword that 098 ParamerUtil.ReturnKeyValueByWord turns into the codes its parameter classes take (DCDirectionBase:
--- debit / credit; GetValueBase: localCurrency / originalCurrency). Loaded by scripts/db.sh after db/schema.sql; rows already
--- there stay.
+-- debit / credit; GetValueBase: localCurrency / originalCurrency), with the auxiliary-accounting words, coded by the item
+-- names that 098 AuxAccBase reads, whose used flag 098 KeyWordBP.Update sets. Loaded by scripts/db.sh after db/schema.sql;
+-- rows already there stay.
 insert into eap_reportformulatype (typeid, idparent, typename, isendnode, typelevel, subsysid, isvisible) values
 ('f0a10000-0000-0000-0000-000000000001', '', '余额函数', 0, 1, 0, 1),
 ('f0a10000-0000-0000-0000-000000000002', '', '发生额函数', 0, 1, 0, 1),
@@ -127,4 +128,8 @@ insert into eap_reportformula (formulaid, typeid, formulacode, formulaname, form
 on conflict do nothing;
 insert into gl_keyword (code, word, isused, isauxacc)
 select code, word, 1, 0 from (values ('debit', '借'), ('credit', '贷'), ('localCurrency', '本币'), ('originalCurrency', '原币')) w(code, word)
+where not exists (select 1 from gl_keyword k where k.word = w.word);
+insert into gl_keyword (code, word, isused, isauxacc)
+select code, word, 1, 1 from (values ('AuxAccDepartment', '部门'), ('AuxAccPerson', '个人'), ('AuxAccCustomer', '客户'), ('AuxAccSupplier', '供应商'),
+ ('AuxAccInventory', '存货'), ('AuxAccProject', '项目')) w(code, word)
 where not exists (select 1 from gl_keyword k where k.word = w.word);

@@ -112,5 +112,30 @@ namespace Formula.Tests
             Assert.Equal(8m, decimal.Parse(values["DFS(\"6601\",\"6602\",,2032)"]));
             Assert.Equal(137m, decimal.Parse(values["QM(\"6601\",,年,月,,,2031-12-31)"]));
         }
+
+        [Fact]
+        public void SavingTheAuxiliaryItemsInUseMarksTheirKeywordsUsedAndStopsTheOthers()
+        {
+            try
+            {
+                new Ufida.T.TUFO.BP.Common.KeyWordBP().Update(new List<Ufida.T.SM.AuxAccounting.DTO.AuxiliaryAccountingDTO>
+                {
+                    new Ufida.T.SM.AuxAccounting.DTO.AuxiliaryAccountingDTO { Name = "AuxAccDepartment", Title = "部门" },
+                    new Ufida.T.SM.AuxAccounting.DTO.AuxiliaryAccountingDTO { Name = "AuxAccPerson", Title = "个人" }
+                });
+
+                var used = new Dictionary<string, int>();
+                foreach (System.Data.DataRow row in DBSessionFactory.getDBSession().findDataTable("select code, isused from gl_keyword").Rows)
+                    used[(string)row["code"]] = Convert.ToInt32(row["isused"]);
+                Assert.Equal(1, used["AuxAccDepartment"]);
+                Assert.Equal(1, used["AuxAccPerson"]);
+                Assert.Equal(0, used["AuxAccCustomer"]);
+                Assert.Equal(1, used["debit"]);
+            }
+            finally
+            {
+                Sql("update gl_keyword set isused = 1 where isauxacc = 1");
+            }
+        }
     }
 }

@@ -25,28 +25,28 @@ namespace Ufida.T.TUFO.BP.Common
             //将辅助核算关键字Is标记全部停用
             StopAllAuxAccWord();
 
-           // Item names are joined with commas and passed straight to FindList as the where text;
-           // an empty list gives an empty filter, which FindList treats as no condition.
+           // Item names, quoted with their quotes doubled, are joined with commas into the list of
+           // keyword codes to find; an empty list finds no keyword.
            string whereoql = string.Empty;
             //停用开启的辅助核算关键字
             foreach (AuxiliaryAccountingDTO item in auxAccList)
             {
                 if (string.IsNullOrEmpty(whereoql))
                 {
-                    whereoql = item.Name;
+                    whereoql = "'" + item.Name.Replace("'", "''") + "'";
                 }
                 else
                 {
-                    whereoql = whereoql + "," + item.Name;
+                    whereoql = whereoql + ",'" + item.Name.Replace("'", "''") + "'";
                 }
             }
 
-            // Every keyword returned is saved as updated; the loop does not change any of its
-            // fields.
-            IList list = FindList(whereoql);
+            // Every keyword returned is marked used again and saved as updated.
+            IList list = FindList(string.IsNullOrEmpty(whereoql) ? "1<>1" : "code in (" + whereoql + ")");
 
             foreach (KeyWordDTO item in list)
             {
+              item.IsUsed = 1;
               UpdateAuxAccWord(item);
             }
         }

@@ -114,6 +114,31 @@ namespace Formula.Tests
         }
 
         [Fact]
+        public void TheTrailingPostingAndAuxiliaryArgumentsOfZCCZAndSDFSFilterTheirRows()
+        {
+            Ledger();
+            BusinessContext.Current.UserInfo = new UserInfo { AccountantYear = 2031, LoginDate = new DateTime(2031, 3, 10) };
+            var keywords = new List<ReportKeyWordsDataDTO>
+            {
+                new ReportKeyWordsDataDTO { KeyName = "keyyear", KeyValue = "2031" },
+                new ReportKeyWordsDataDTO { KeyName = "keymonth", KeyValue = "3" },
+                new ReportKeyWordsDataDTO { KeyName = "keyproof", KeyValue = "" }
+            };
+            string zccz = "ZCCZ(\"6601\",\"6602\",,年,月,本币,Y)";
+
+            // the seventh argument Y takes the unposted 1000 of March in, whatever KeyProof says
+            Assert.Equal(1007m, decimal.Parse(new ReportFormulaBP().Invoke(new Dictionary<string, string[]> { { zccz, Call(zccz, "6601", "6602", "", "年", "月", "本币", "Y") } }, keywords)[zccz]));
+
+            // SDFS with every argument, unposted rows too (Y), and the person that the auxiliary argument names (its item and id, as
+            // AuxAccBase reads 个人=code): the first voucher's 2 and not the second's 5
+            Sql("update gl_journal set idauxaccperson = 77 where year = 2032 and docid = 9201");
+            var sdfs = (Ufida.T.TUFO.BP.Formula.Base.FormulaBase)Ufida.T.TUFO.BP.Formula.FormulFactory.GetFotmulsObject("SDFS",
+                Call("SDFS(\"6601\",\"6602\",,2032,5,,,,Y,)", "6601", "6602", "", "2032", "5", "", "", "", "Y", ""), keywords);
+            ((Ufida.T.TUFO.BP.Parameter.Base.AuxAccBase)sdfs.Argslists[9]).AuxAcc.Add(new KeyValuePair<string, string>("auxaccperson", "77"));
+            Assert.Equal(2m, Convert.ToDecimal(sdfs.Result().DataTable.Rows[0][0]));
+        }
+
+        [Fact]
         public void SavingTheAuxiliaryItemsInUseMarksTheirKeywordsUsedAndStopsTheOthers()
         {
             try

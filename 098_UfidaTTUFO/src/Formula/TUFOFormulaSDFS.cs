@@ -92,10 +92,10 @@ namespace Ufida.T.TUFO.Formula
         /// no direction given, the debit quantity is summed when the account's balance direction
         /// equals the listed id, otherwise the credit quantity.
         /// </summary>
-        private static string TUFOSQL = @"select {0} sum(
+        private static string TUFOSQL = @"select sum(
                 case when @direction is null or @direction = '' then  --借
                    case when dcdirection = 'BCB904BB-5154-4B1F-8A46-6ECAF2BE4E12' then quantityDr else quantityCr end
-                else case when @direction = 'debit' then quantityDr else quantityCr end end) quantity
+                else case when @direction = 'debit' then quantityDr else quantityCr end end) quantity {0}
             from 
                 (select distinct a.*,b.adverdirection,b.adverseaccountcode
                     from
@@ -133,11 +133,12 @@ namespace Ufida.T.TUFO.Formula
 
                 FormulaUtil.GetAuxaccSearchContion(((AuxAccBase)Argslists[9]).AuxAcc, out auxCond, out auxSet, out auxExist);
 
-                // Both the condition and the set text are needed; if either is empty all
-                // placeholders are cleared so the statement stays well formed.
+                // Both the columns and the condition text are needed; if either is empty all
+                // placeholders are cleared so the statement stays well formed. The columns follow
+                // the quantity and are grouped by, so the quantity stays the first column.
                 if (auxCond!=String.Empty && auxSet!=String.Empty)
                 {
-                    SQL = string.Format(SQL, auxCond, auxSet, auxCond);
+                    SQL = string.Format(SQL, auxCond, auxSet, " group by " + auxCond.Trim(','));
                 }
                 else
                 {

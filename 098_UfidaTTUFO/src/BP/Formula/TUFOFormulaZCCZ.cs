@@ -58,9 +58,9 @@ namespace Ufida.T.TUFO.BP.Formula
             var getValueBase = new GetValueBase(getType);
             paramList.Add(getValueBase);
 
-            // The posting flag is built from an empty string and the report keywords, not from an
-            // argument.
-            var isContainBase = new IsContainBase(string.Empty, keyWordsList);
+            // The posting flag comes from args[6] when it is passed; otherwise the report keywords
+            // (KeyProof) decide.
+            var isContainBase = new IsContainBase(args.Length > 8 ? args[6] : string.Empty, keyWordsList);
             paramList.Add(isContainBase);
 
             this.Argslists = paramList;

@@ -20,6 +20,9 @@ namespace Formula.Tests
 
             Assert.True(functions.VerifyFormula("QM(\"1002\",,年,月)"));
             Assert.False(functions.VerifyFormula("QM(\"10a2\",,年,月)"));
+            // a later call is checked too, also after one whose arguments hold a sign
+            Assert.False(functions.VerifyFormula("QM(\"1002\",,年,月)+QM(\"10a2\",,年,月)"));
+            Assert.False(functions.VerifyFormula("QM(\"1002\",,年,月-1)*2+QM(\"10a2\",,年,月)"));
         }
 
         [Fact]

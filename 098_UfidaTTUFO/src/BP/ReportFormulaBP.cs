@@ -136,11 +136,14 @@ namespace Ufida.T.TUFO.BP
                     argv = de.Value;
                     if (CheckFormula(argv))
                     {
-                        return true;
+                        continue;
                     }
                     strFormulaName = FormulaUtil.GetFormulName(argv);
                     IForumula formula = FormulFactory.GetFotmulsObject(strFormulaName, argv, null);
-                    return formula.FormulaVerify();
+                    if (!formula.FormulaVerify())
+                    {
+                        return false;
+                    }
                 }
             }
             return true;

@@ -64,13 +64,14 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         /// <summary>The first SM_Period row in that order that meets the condition, as a period DTO; null if none.</summary>
         private static Ufida.T.SM.PeriodSetting.DTO.PeriodDTO Period(string where, string order)
         {
-            System.Data.DataTable table = DBSessionFactory.getDBSession().findDataTable("select currentyear, currentperiod, begindate, enddate from sm_period"
+            System.Data.DataTable table = DBSessionFactory.getDBSession().findDataTable("select id, currentyear, currentperiod, begindate, enddate from sm_period"
                 + (where == null ? "" : " where " + where) + " order by " + order + " limit 1");
             if (table.Rows.Count == 0)
                 return null;
             System.Data.DataRow row = table.Rows[0];
             return new Ufida.T.SM.PeriodSetting.DTO.PeriodDTO
             {
+                ID = row["id"],
                 CurrentYear = System.Convert.ToInt32(row["currentyear"]),
                 CurrentPeriod = System.Convert.ToInt32(row["currentperiod"]),
                 BeginDate = System.Convert.ToDateTime(row["begindate"]),

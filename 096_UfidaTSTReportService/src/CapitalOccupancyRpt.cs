@@ -1075,7 +1075,7 @@ namespace Ufida.T.ST.Report.Service
                 // When grouped by period, the cumulative amount simply shows the row amount,
                 // because period rows already hold running balances.
                 if (isPeriodGrouped)
-                    reportTableCol.OutputValue = "Fields!Amount" + ".Value";
+                    reportTableCol.OutputValue = "=Fields!Amount" + ".Value";
                 else
                     reportTableCol.OutputValue = "=RunningValue(Fields!Amount" + ".Value,Sum,Nothing)";
                 cols.Add(reportTableCol);

@@ -203,6 +203,25 @@ namespace StockReports.Tests
                 string.Join(", ", rows));
         }
 
+        [Fact]
+        public void CapitalOccupancyGroupedByPeriodShowsEachRowsAmountAsItsCumulativeAmount()
+        {
+            // the user groups the report by period (a group item of its solution); the run lays its columns out again for that
+            SiteFixture.Sql("update eap_reportsolution set userdefined = null where name = 'ST_CapitalOccupancyRpt'; insert into eap_searchplanitemgroupinfo_ext"
+                + " (id, ideap_reportsolution, columnname, fieldname, grouptitle, isgroup, issum) values (@p0, md5('ST_CapitalOccupancyRpt'), 'Period', 'Period', '期间', 1, 1)", "g" + k);
+            try
+            {
+                // a row for each item's balance at the end of periods 1 to 3 (A 50, 150, 110; B 160 each time): its cumulative amount is its amount
+                List<string> rows = Search("ST_CapitalOccupancyRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3");
+                Assert.Equal(new[] { "A|110.00|110.00", "A|150.00|150.00", "A|50.00|50.00", "B|160.00|160.00", "B|160.00|160.00", "B|160.00|160.00" },
+                    rows.Select(r => r.Split('|')).Where(c => c[0] != "合计").Select(c => c[0] + "|" + c[3] + "|" + c[5]).OrderBy(r => r, StringComparer.Ordinal));
+            }
+            finally
+            {
+                SiteFixture.Sql("delete from eap_searchplanitemgroupinfo_ext where id = @p0", "g" + k);
+            }
+        }
+
         [Theory]
         [InlineData("ST_CapitalOccupancyRpt", "&sp:RDRecord.VoucherDate=2041.1&sp:RDRecord.VoucherDate:end=2041.3", "A,B", "sessionname: 'fromreport'")]
         [InlineData("ST_CurrentStockRpt", "", "A,B,C", "sessionname: 'fromreport'")]

@@ -294,7 +294,7 @@ namespace Ufida.T.ST.Report.Service
 
         public static string AddLeftJoinForRDVoucherType(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("ON RDRecord.idVoucherType=VoucherType.id"))
+            if (!leftJoinString.ToLower().Contains("on rdrecord.idvouchertype=vouchertype.id"))
             {
                 return " INNER JOIN SM_VoucherType AS VoucherType ON RDRecord.idVoucherType=VoucherType.id ";
             }
@@ -302,7 +302,7 @@ namespace Ufida.T.ST.Report.Service
         }
         public static string AddLeftJoinForRDSourceVoucherType(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("ON RDRecord_b.idSourceVoucherType=SourceVoucherType.id"))
+            if (!leftJoinString.ToLower().Contains("on rdrecord_b.idsourcevouchertype=sourcevouchertype.id"))
             {
                 return " Left " + @" JOIN SM_VoucherType AS SourceVoucherType ON RDRecord_b.idSourceVoucherType=SourceVoucherType.id ";
             }
@@ -403,7 +403,7 @@ namespace Ufida.T.ST.Report.Service
         }
         public static string AddLeftJoinForRDTraceOutVoucherDetailID(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on rdstrace.outvoucherdetailid=rdecord_b.id  "))
+            if (!leftJoinString.ToLower().Contains("on rdstrace.outvoucherdetailid=drecord_b.id  "))
             {
                 return " " + " Left" + @" JOIN ST_RDRecord_b AS DRecord_b ON RDSTrace.OutVoucherDetailID=DRecord_b.id   ";
             }
@@ -462,7 +462,7 @@ namespace Ufida.T.ST.Report.Service
         }
         public static string AddLeftJoinForRDTraceidVoucherType(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on (drecord.idvouchertype=dVouchertype.id or drecord.idsourcevouchertype=dvouchertype.id ) "))
+            if (!leftJoinString.ToLower().Contains("on (drecord.idvouchertype=dvouchertype.id or drecord.idsourcevouchertype=dvouchertype.id ) "))
             {
                 return "" + " Left" + @" JOIN SM_VoucherType AS DVoucherType ON (DRecord.idVoucherType=DVoucherType.id or DRecord.idSourceVoucherType=DVoucherType.id )  ";
             }
@@ -470,7 +470,7 @@ namespace Ufida.T.ST.Report.Service
         }
         public static string AddLeftJoinForRDTraceDSourceVoucherType(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on drecord.idsourcevouchertype=dSourcevouchertype.id "))
+            if (!leftJoinString.ToLower().Contains("on drecord.idsourcevouchertype=dsourcevouchertype.id "))
             {
                 return " " + " Left" + @" JOIN SM_VoucherType AS DSourceVoucherType ON DRecord.idSourceVoucherType=DSourceVoucherType.id   ";
             }
@@ -487,7 +487,7 @@ namespace Ufida.T.ST.Report.Service
         }
         public static string AddLeftJoinForRDTraceBaseUnit(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on rrecord_b.idbaseunit=baseUnit.id  "))
+            if (!leftJoinString.ToLower().Contains("on rrecord_b.idbaseunit=baseunit.id  "))
             {
                 // Uses the RRecord_b alias, so it needs the AddLeftJoinForRDTraceinvoucherdetailid
                 // join placed before it.
@@ -502,7 +502,7 @@ namespace Ufida.T.ST.Report.Service
         /// <returns></returns>
         public static string AddLeftJoinForBaseUnitRecordwhcap(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on RDRecord.idbaseunit=baseunit.id"))
+            if (!leftJoinString.ToLower().Contains("on rdrecord.idbaseunit=baseunit.id"))
             {
                 return " inner join AA_unit as BaseUnit on RDRecord.idBaseUnit=BaseUnit.id ";
             }
@@ -511,7 +511,7 @@ namespace Ufida.T.ST.Report.Service
 
         public static string AddLeftJoinForSubUnitRecordwhcap(string leftJoinString)
         {
-            if (!leftJoinString.ToLower().Contains("on RDRecord.idsubunit=subunit.id"))
+            if (!leftJoinString.ToLower().Contains("on rdrecord.idsubunit=subunit.id"))
             {
                 return " left join AA_Unit as SubUnit on RDRecord.idSubUnit=SubUnit.id ";
             }

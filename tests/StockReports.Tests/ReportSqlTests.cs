@@ -185,5 +185,16 @@ namespace StockReports.Tests
             Assert.Equal(1, rows.Rows.Count);
             Assert.Equal(8m, Convert.ToDecimal(rows.Rows[0]["basequantity"]));
         }
+
+        /// <summary>Each join helper of the stock reports, given join text that already holds the join it adds, adds none: a second
+        /// join under the same alias makes the report's SQL fail.</summary>
+        [Fact]
+        public void JoinHelpersAddNoJoinTheTextAlreadyHolds()
+        {
+            var twice = typeof(Ufida.T.ST.Report.Service.STSqlHelper).GetMethods().Where(m => m.Name.StartsWith("AddLeftJoinFor"))
+                .Where(m => (string)m.Invoke(null, new object[] { " from ST_RDRecord_b as RDRecord_b " + (string)m.Invoke(null, new object[] { "" }) }) != "")
+                .Select(m => m.Name).ToList();
+            Assert.Empty(twice);
+        }
     }
 }

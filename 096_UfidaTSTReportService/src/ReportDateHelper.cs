@@ -206,9 +206,9 @@ public class ReportDateHelper
     public static Ufida.T.EAP.DataStruct.Context.PeriodDTO GetSysEndPeriodDTO()
     {
         Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo iAccountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)) as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
-        Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetLastPeriodInfo();
-        // This starts from the last period, so the loop moves forward only when GetNextPeriodInfo
-        // finds a later period. Each step calls it twice.
+        Ufida.T.EAP.DataStruct.Context.PeriodDTO objPeriodDTO = iAccountInfo.GetFirstNoTerminalProcessedPeriod();
+        // As in GetSysEndPeriod, this advances at most two periods past the first unclosed one.
+        // Each step calls GetNextPeriodInfo twice.
         for (int i = 0; i <= 1; i++)
         {
             if (iAccountInfo.GetNextPeriodInfo(objPeriodDTO) == null)

@@ -126,16 +126,24 @@ namespace Ufida.T.IDE.BE
 
             //直接执行SQL，不采用聚合
             dBSession.beginTransaction();
-            // All the inserts run as one batch inside the transaction. A failure in any statement
-            // aborts the whole save.
-            dBSession.executeNonQuery(sqlPara);
+            try
+            {
+                // All the inserts run as one batch inside the transaction. A failure in any statement
+                // rolls the whole save back and is rethrown.
+                dBSession.executeNonQuery(sqlPara);
 
-            // The tree node hangs under a fixed parent ID, and the name, title and voucher ID are
-            // escaped with ToSqlLiteral before being inlined.
-            string CreatesqlPara = "INSERT INTO [dbo].[eap_VoucherTree]([ID],[ParentID],[Name],[Title],[VoucherID],[TableID])VALUES(newid(),'9F1C85D8-FCE1-4227-8B6B-B87C90FFDE59','" + ToSqlLiteral(DTO.Name) + "','" + ToSqlLiteral(DTO.Title) + "','" + ToSqlLiteral(DTO.ID) + "',Null)";
-            dBSession.executeNonQuery(CreatesqlPara);
-            // OnCreated fires only after the commit, so handlers see rows that are already saved.
-            dBSession.endTransaction();
+                // The tree node hangs under a fixed parent ID, and the name, title and voucher ID are
+                // escaped with ToSqlLiteral before being inlined.
+                string CreatesqlPara = "INSERT INTO [dbo].[eap_VoucherTree]([ID],[ParentID],[Name],[Title],[VoucherID],[TableID])VALUES(newid(),'9F1C85D8-FCE1-4227-8B6B-B87C90FFDE59','" + ToSqlLiteral(DTO.Name) + "','" + ToSqlLiteral(DTO.Title) + "','" + ToSqlLiteral(DTO.ID) + "',Null)";
+                dBSession.executeNonQuery(CreatesqlPara);
+                // OnCreated fires only after the commit, so handlers see rows that are already saved.
+                dBSession.endTransaction();
+            }
+            catch
+            {
+                dBSession.rollback();
+                throw;
+            }
             OnCreated();
         }
 
@@ -299,14 +307,22 @@ namespace Ufida.T.IDE.BE
 
             //直接执行SQL，不采用聚合
             dBSession.beginTransaction();
-            dBSession.executeNonQuery(temp);
+            try
+            {
+                dBSession.executeNonQuery(temp);
 
-            // The voucher's tree node is deleted and reinserted inside the same transaction, so a
-            // renamed voucher updates its Name and Title in the tree.
-            string DeletesqlPara = "delete from [dbo].[eap_VoucherTree] where VoucherID = '" + ToSqlLiteral(DTO.ID) + "'   INSERT INTO [dbo].[eap_VoucherTree]([ID],[ParentID],[Name],[Title],[VoucherID],[TableID])VALUES(newid(),'9F1C85D8-FCE1-4227-8B6B-B87C90FFDE59','" + ToSqlLiteral(DTO.Name) + "','" + ToSqlLiteral(DTO.Title) + "','" + ToSqlLiteral(DTO.ID) + "',Null)";
-            dBSession.executeNonQuery(DeletesqlPara);
+                // The voucher's tree node is deleted and reinserted inside the same transaction, so a
+                // renamed voucher updates its Name and Title in the tree.
+                string DeletesqlPara = "delete from [dbo].[eap_VoucherTree] where VoucherID = '" + ToSqlLiteral(DTO.ID) + "'   INSERT INTO [dbo].[eap_VoucherTree]([ID],[ParentID],[Name],[Title],[VoucherID],[TableID])VALUES(newid(),'9F1C85D8-FCE1-4227-8B6B-B87C90FFDE59','" + ToSqlLiteral(DTO.Name) + "','" + ToSqlLiteral(DTO.Title) + "','" + ToSqlLiteral(DTO.ID) + "',Null)";
+                dBSession.executeNonQuery(DeletesqlPara);
 
-            dBSession.endTransaction();
+                dBSession.endTransaction();
+            }
+            catch
+            {
+                dBSession.rollback();
+                throw;
+            }
             // OnUpdated fires after the commit, so handlers see the changes that were saved.
             OnUpdated();
         }

@@ -40,6 +40,42 @@ public class DesignerCardTests
         Assert.Equal("单据名称不能重复", Assert.Throws<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto })).Message);
     }
 
+    /// <summary>The database's sessions left in a transaction that a failed statement ended, which nothing has rolled back.</summary>
+    private static int SessionsLeftInAFailedTransaction()
+    {
+        return Convert.ToInt32(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue(
+            "select count(*) from pg_stat_activity where datname = current_database() and state = 'idle in transaction (aborted)'"));
+    }
+
+    [Fact]
+    public void AVoucherSaveThatFailsOnAGridColumnLeavesNoTransactionOpenAndTheCorrectedSaveGoesThrough()
+    {
+        var dto = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "New", new { NodeValue = "root" }).Data;
+        dto.Name = "IdeVchRetry" + run;
+        dto.Title = "单据" + run;
+        var table = new TableInfo { Name = "Details", Title = "明细" };
+        var column = new TableColumnInfo { Name = "Qty", Title = new string('数', 201), FieldName = "Qty" }; // longer than a title is kept
+        table.Columns.Add(column);
+        dto.Tables.Add(table);
+        int left = SessionsLeftInAFailedTransaction();
+        Assert.ThrowsAny<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto }));
+        Assert.Equal(left, SessionsLeftInAFailedTransaction());
+        column.Title = "数量";
+        ReportCardTests.Post(new VoucherEditController(), "Save", new { dto });
+
+        var back = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "Load", new { ID = dto.ID }).Data;
+        back.Title = "单据改" + run;
+        var added = new TableColumnInfo { ID = Guid.NewGuid().ToString(), Name = "Price", Title = new string('价', 201), FieldName = "Price" };
+        back.Tables.Single().Columns.Add(added);
+        Assert.ThrowsAny<Exception>(() => ReportCardTests.Post(new VoucherEditController(), "Save", new { dto = back }));
+        Assert.Equal(left, SessionsLeftInAFailedTransaction());
+        added.Title = "单价";
+        ReportCardTests.Post(new VoucherEditController(), "Save", new { dto = back });
+        back = (VoucherInfo)ReportCardTests.Post(new VoucherEditController(), "Load", new { ID = dto.ID }).Data;
+        Assert.Equal("单据改" + run, back.Title);
+        Assert.Equal(new[] { "单价", "数量" }, back.Tables.Single().Columns.Select(c => c.Title).OrderBy(t => t).ToArray());
+    }
+
     [Fact]
     public void VoucherCardOffersAnEntitysPropertiesAsTextBoxColumnsOfTheirFieldTypes()
     {

@@ -4,7 +4,7 @@
 // convert(type, x[, style]) -> cast(x as type) or to_char(x, format), nvarchar/datetime/... -> PostgreSQL's types,
 // CREATE TABLE ... ON [PRIMARY] -> CREATE TABLE ... , insert T -> insert into T, exec procedure -> call procedure(), select alias=Identity(int,1,1) ... into -> row_number() over () as alias
 // (over the statement's order by where the row number stands before *, or where that sorts on select items, by their expressions),
-// top 100 percent -> nothing, a batch of updates or deletes -> each ended by ";", a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
+// top 100 percent -> nothing, a batch of updates or deletes (and an insert after a literal) -> each ended by ";", a select item '2031-01-01 00:00:00' alias -> a timestamp, a group by or order by with nothing after it
 // -> nothing, and a statement if [not] exists (...) <statement> or if [not] exists (...) begin ... end -> a DO block that runs it
 // under that condition, the column name notnull (a keyword of PostgreSQL only) -> "notnull", order by ... desc -> desc nulls last
 // (SQL Server sorts nulls as the lowest values), a name longer than 63 characters -> a shorter one kept apart by a hash,
@@ -141,9 +141,11 @@ namespace Ufida.T.EAP.Dal.Common
                         toks.Insert(Next(toks, i) + 1, new Tok(Kind.Other, "("));
                         toks.Add(new Tok(Kind.Other, ")"));
                     }
-                    else if ((word == "update" || word == "delete") && depth == 0 && StatementEnds(toks, Prev(toks, i)))
+                    else if (((word == "update" || word == "delete") && depth == 0 && StatementEnds(toks, Prev(toks, i)))
+                        || (word == "insert" && depth == 0 && Prev(toks, i) >= 0 && toks[Prev(toks, i)].Kind == Kind.Str))
                     {
-                        // a batch of updates or deletes with no ";" between them -> one ";" before each next one
+                        // a batch of updates or deletes with no ";" between them -> one ";" before each next one, and before an
+                        // insert that follows a statement ending in a literal (delete ... where id = '..' insert into ...)
                         toks.Insert(i, new Tok(Kind.Other, ";"));
                         i++;
                     }

@@ -277,7 +277,7 @@ namespace Ufida.T.IDE.LANVAVIA
 
         /// <summary>
         /// Voucher styles chosen for each menu type: 1 uses 2 and 6, 2 uses 1 and 5, 3 uses 1, 2
-        /// and 5. Any other code leaves voucherTable null, and the loop below then throws.
+        /// and 5. Any other code (GetMenuTypeCode gives "" for any other page) finds no copy source.
         /// </summary>
         [AjaxMethod]
         public List<Array> GetCopyOriginals(string menuTypeCode)
@@ -298,14 +298,15 @@ namespace Ufida.T.IDE.LANVAVIA
             {
                 voucherTable = voucherService.FindTable("ID,Name,Title", " VoucherStyle in(1,2,5)");
             }
-            foreach (DataRow row in voucherTable.DataTable.Rows)
-            {
-                string[] temp = new string[3];
-                temp[0] = row["ID"].ToString();
-                temp[1] = row["Name"].ToString();
-                temp[2] = row["Title"].ToString();
-                ret.Add(temp);
-            }
+            if (voucherTable != null)
+                foreach (DataRow row in voucherTable.DataTable.Rows)
+                {
+                    string[] temp = new string[3];
+                    temp[0] = row["ID"].ToString();
+                    temp[1] = row["Name"].ToString();
+                    temp[2] = row["Title"].ToString();
+                    ret.Add(temp);
+                }
 
             // Record and document menus also offer a blank template as the first choice,
             // identified by a fixed id. Reports get no blank entry.

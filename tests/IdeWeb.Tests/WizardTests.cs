@@ -177,6 +177,12 @@ public class WizardTests
             dict.getDtoByName("IdeWizCopy" + run + "DTO").Properties.Select(p => p.Name).OrderBy(n => n));
     }
     [Fact]
+    public void APageOfNoKnownMenuTypeOffersNoCopyOriginals()
+    {
+        Assert.Empty(new CreateNewEditController().GetCopyOriginals("")); // the type GetMenuTypeCode gives a menu of any other page
+    }
+
+    [Fact]
     public void CopyingAnArchiveWhoseColumnLayoutWasDeletedMakesTheCopy()
     {
         MenuInfoDTO original = NewFunction("CN" + run, "1", "IdeWizNoCols" + run);

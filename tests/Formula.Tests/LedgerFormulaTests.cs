@@ -58,17 +58,23 @@ namespace Formula.Tests
             return list.ToArray();
         }
 
-        [Fact]
-        public void ReportFormulasOfAnAccountAndPeriodComeFromItsLedgerRows()
+        /// <summary>The report's keywords: the year 2031, March, and KeyProof empty (posted rows only).</summary>
+        static List<ReportKeyWordsDataDTO> Keywords()
         {
-            Ledger();
-            BusinessContext.Current.UserInfo = new UserInfo { AccountantYear = 2031, LoginDate = new DateTime(2031, 3, 10) };
-            var keywords = new List<ReportKeyWordsDataDTO>
+            return new List<ReportKeyWordsDataDTO>
             {
                 new ReportKeyWordsDataDTO { KeyName = "keyyear", KeyValue = "2031" },
                 new ReportKeyWordsDataDTO { KeyName = "keymonth", KeyValue = "3" },
                 new ReportKeyWordsDataDTO { KeyName = "keyproof", KeyValue = "" }
             };
+        }
+
+        [Fact]
+        public void ReportFormulasOfAnAccountAndPeriodComeFromItsLedgerRows()
+        {
+            Ledger();
+            BusinessContext.Current.UserInfo = new UserInfo { AccountantYear = 2031, LoginDate = new DateTime(2031, 3, 10) };
+            var keywords = Keywords();
             var calls = new Dictionary<string, string[]>();
             foreach (string[] call in new[] { Call("QM(\"6601\",,年,月)", "6601", "", "年", "月"), Call("QM(\"6602\",,年,月)", "6602", "", "年", "月"),
                 Call("QM(\"6601\",\"USD\",年,月)", "6601", "USD", "年", "月"), Call("QM(\"6602\",\"USD\",年,月)", "6602", "USD", "年", "月"),
@@ -118,12 +124,7 @@ namespace Formula.Tests
         {
             Ledger();
             BusinessContext.Current.UserInfo = new UserInfo { AccountantYear = 2031, LoginDate = new DateTime(2031, 3, 10) };
-            var keywords = new List<ReportKeyWordsDataDTO>
-            {
-                new ReportKeyWordsDataDTO { KeyName = "keyyear", KeyValue = "2031" },
-                new ReportKeyWordsDataDTO { KeyName = "keymonth", KeyValue = "3" },
-                new ReportKeyWordsDataDTO { KeyName = "keyproof", KeyValue = "" }
-            };
+            var keywords = Keywords();
             string zccz = "ZCCZ(\"6601\",\"6602\",,年,月,本币,Y)";
 
             // the seventh argument Y takes the unposted 1000 of March in, whatever KeyProof says

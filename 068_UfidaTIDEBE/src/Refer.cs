@@ -157,8 +157,8 @@ namespace Ufida.T.IDE.BE
             string strSql = " DataSourceKey = '" + DataSourceKey.Replace("'", "''") + "'";
             //复制的时候已经有了解决方案表和字段的数据，现在去解决方案表查询数据
             Ufida.T.EAP.Data.UFTable table = this.FindTable("", strSql);
-            // If no match is found, an empty RefSetDTO with no ID is still saved, and the method
-            // returns true unless that save throws.
+            // If no match is found, nothing is saved and the method returns false; otherwise it
+            // returns true unless the save throws.
             if (table.Count > 0)
             {
                 refSetdto.ID = ObjectID.NewObjectID();
@@ -173,6 +173,8 @@ namespace Ufida.T.IDE.BE
                 refSetdto.ReturnFieldNames = "Code,Name";
                 refSetdto.Status = DTOStatus.New;
             }
+            else
+                return false;
             try
             {
                 NewDTOPersister newDtoPersister = new NewDTOPersister();

@@ -217,6 +217,15 @@ public class IdeTests
     }
 
     [Fact]
+    public void CopyingALookupThatIsNotThereSavesNothingAndFails()
+    {
+        var svc = (IReferService)ServiceFactory.getService(typeof(IReferService));
+        int empty = DBSessionFactory.getDBSession().getCount("eap_refset", "datasourcekey is null");
+        Assert.False(svc.Copy(new ParamContext { Dtoobjdto = new DTOObjDTO { Name = "IdeNoRef" + run, Title = "无参照" } }));
+        Assert.Equal(empty, DBSessionFactory.getDBSession().getCount("eap_refset", "datasourcekey is null"));
+    }
+
+    [Fact]
     public void ToolbarsOfAnArchiveAreClonedFromTheTemplates()
     {
         var mains = (IBusOperationMainService)ServiceFactory.getService(typeof(IBusOperationMainService));

@@ -433,7 +433,7 @@ namespace Ufida.T.IDE.LANVAVIA
         /// </summary>
         void InitPersistMenuDto_Report()
         {
-            _persistMenuDto.RequestUrl = "BAPView/ReportWithSimpleSearch.aspx?ReportName={0}";
+            _persistMenuDto.RequestUrl = string.Format("BAPView/ReportWithSimpleSearch.aspx?ReportName={0}", _orgMenuDto.GetDynamicFieldValue("reportname"));
         }
 
         /// <summary>

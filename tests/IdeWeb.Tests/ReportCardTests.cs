@@ -69,6 +69,14 @@ public class ReportCardTests
     }
 
     [Fact]
+    public void ReportMenuOfTheGeneralCreateOpensItsReport()
+    {
+        var dto = WizardReportCard("RU" + run, "报表菜单" + run);
+        dto.SetDynamicFieldValue("reportname", "IdeRptUrl" + run);
+        Assert.Equal("BAPView/ReportWithSimpleSearch.aspx?ReportName=IdeRptUrl" + run, new CreateNewOperate(dto, "IDE", "IDE20").PersistMenuDto.RequestUrl);
+    }
+
+    [Fact]
     public void SearchItemCardCarriesAWizardReportsFilterItemAndTakesItOffAgain()
     {
         var dto = WizardReportCard("C" + run, "携带报表" + run);

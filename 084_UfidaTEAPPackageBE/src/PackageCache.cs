@@ -155,10 +155,11 @@ namespace Ufida.T.EAP.Package.BE
             }
             catch (Exception ex)
             {
-                // On failure the error is only logged and an empty table is cached, so every
-                // certificate lookup then falls back to release.
+                // On failure the error is logged and passed on and nothing is cached, so the next
+                // certificate lookup queries the issues again.
                 dbSession.close(); 
                 logService.Error(ex.Message);
+                throw;
             }
             Hashtable hs = new Hashtable();
             ICache memoryCache = CacheManager.getMemoryCache(ISSUEKEY);

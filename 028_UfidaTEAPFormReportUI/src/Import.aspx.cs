@@ -995,7 +995,8 @@ namespace Ufida.T.EAP.FormReport.UI
                 }
                 try
                 {
-                    xml = xml.ToLower();
+                    // Tag and attribute names are read in lower case; the cells' text keeps its case.
+                    xml = System.Text.RegularExpressions.Regex.Replace(xml, "<[^!][^>]*>", m => m.Value.ToLower());
                     xmlDoc.LoadXml(xml);
                     XmlElement root = xmlDoc.DocumentElement;
 
@@ -1049,7 +1050,7 @@ namespace Ufida.T.EAP.FormReport.UI
                                     cellValue = cellValue.Replace("\r", "");
                                     cellValue = cellValue.Replace("\n", "");
                                     cellValue = HttpUtility.JavaScriptStringEncode(cellValue);
-                                    cellValue = cellValue.Replace("#error", "");
+                                    cellValue = System.Text.RegularExpressions.Regex.Replace(cellValue, "#error", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                                     cellValue = cellValue.Trim();
                                     if (cellValue.Length > 0)
                                     {

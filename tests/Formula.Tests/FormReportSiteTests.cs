@@ -165,6 +165,16 @@ namespace Formula.Tests
         }
 
         [Fact]
+        public void ASheetImportedAsXmlKeepsTheCaseOfItsCellsText()
+        {
+            string template = Template("Xml", Cells);
+            string script = Upload("FormReport/Import.aspx?OperatorType=ReportData&opFlag=importxml&TypeId=" + template, "R7.xml",
+                "<ReportModel><Sheet><Total Rows=\"2\" Cols=\"2\"/><Cell Row=\"1\" Col=\"1\">Cash at Bank</Cell></Sheet></ReportModel>", "Button1", "Import", "year", "2025", "month", "7", "deptname", "HQ");
+
+            Assert.Contains("obj.S(1,1,0,\"Cash at Bank\")", script);
+        }
+
+        [Fact]
         public void AnEmptyTypeAndATemplateWithoutReportsAreDeletedAndTheTemplateRestored()
         {
             string kept = Template("Kept", Cells), spare = Template("Spare", Cells);

@@ -188,7 +188,7 @@ namespace Ufida.T.SA.Report.LANVAVIA
                     }
                     return new ResponseData() { Data = table };
                 }
-                else if (data.ContainsKey("FromSourceName") && data.ContainsKey("partnerID") && !data.ContainsKey("FinishSearch") && data["searchStyle"].ToString() != "Simple")
+                else if (data.ContainsKey("FromSourceName") && data.ContainsKey("partnerID") && !data.ContainsKey("FinishSearch") && data["SearchStyle"].ToString() != "Simple")
                 {
                     this.partnerID = data["partnerID"].ToString();
                     if (!string.IsNullOrEmpty(this.partnerID) && this.partnerID != "undefined" && this.partnerID != "null")

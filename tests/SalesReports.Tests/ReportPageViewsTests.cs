@@ -42,6 +42,17 @@ namespace SalesReports.Tests
         }
 
         [Fact]
+        public void SalePriceListFromTheCustomerCentreTakesThePartnerOfItsRequest()
+        {
+            var list = new Ufida.T.SA.Report.LANVAVIA.SalePriceListController();
+
+            // the request carries the page's search style under the name the page gives it
+            list.ExecuteAjaxActionInternal("Search", new System.Collections.Generic.Dictionary<string, object> { { "FromSourceName", "CustomerCentre" }, { "partnerID", "c1" }, { "SearchStyle", "Advanced" } });
+
+            Assert.Equal("c1", list.partnerID);
+        }
+
+        [Fact]
         public void ReportPageOpensTheSearchDialogTheViewSetOfItsSearchNames()
         {
             // 094 SaleExcuteRptAdvanceSearch, which names no report of its own: outside the invoice reports, with promotions off, the price

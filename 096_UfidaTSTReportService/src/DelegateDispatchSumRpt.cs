@@ -84,8 +84,8 @@ namespace Ufida.T.ST.Report.Service
             context.FieldsAndLeftTablesMappingInfo = ST_ReportJoinDictionary.GetDelegateDispatchSumLeftJoin();
             string whereSqlForDetail = ReportSqlBuilder.GetWhereSql(context);
 
-            // The drill-down applies the plan filters but not the voucher type, date or marketing
-            // organization limits used by the summary.
+            // The drill-down's ids carry only the plan filters; DelegateDispatchDetailRpt adds the summary's
+            // voucher type and start-date limits to them.
             string selectSqlForDetail = " select id from ST_RDRecord_b " + whereSqlForDetail;
             return new ReportAssociateResult() { DetailIDSql = selectSqlForDetail };
         }

@@ -86,8 +86,8 @@ namespace Ufida.T.ST.Report.Service
             ReportSqlContext context = new ReportSqlContextBuilder<ReportSqlContext>(para).GenerateReportSqlContext();
             context.FieldsAndLeftTablesMappingInfo = ST_ReportJoinDictionary.GetDelegateReceiveSumLeftJoin();
             string whereSqlForDetail = ReportSqlBuilder.GetWhereSql(context);
-            // The drill-down uses only the plan where clause, without the voucher type or date
-            // limits.
+            // The drill-down's ids carry only the plan where clause; DelegateReceiveDetailRpt adds the
+            // voucher type and start-date limits to them.
             string selectSqlForDetail = " select id from ST_RDRecord_b " + whereSqlForDetail;
             return new ReportAssociateResult() { DetailIDSql = selectSqlForDetail };
         }

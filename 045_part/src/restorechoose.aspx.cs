@@ -164,8 +164,10 @@ public partial class RestoreChoose : BasePage
                 if (Convert.ToBoolean((Session["IsRestoreAfterRefresh"])))
                 {
                     accInfo = Session["accountInfo"] as BackupFileAdditionalInfo;
-                    RestoreByRecoverTheSameNameAccount();
-                    this.AfterRestore();
+                    if (RestoreByRecoverTheSameNameAccount())
+                    {
+                        this.AfterRestore();
+                    }
                     Session.Remove("databaseName");
                     Session.Remove("tempFile");
                     Session.Remove("backName");
@@ -1118,7 +1120,7 @@ public partial class RestoreChoose : BasePage
             this.Label4.Text = "<script language='javascript'>HideProcessBar('" + accountName.Replace("'", "\\'") + "');TalertOnServer('" + noIdentifyFailed + "',5);</script>";
         }
     }
-    private void RestoreByRecoverTheSameNameAccount()
+    private bool RestoreByRecoverTheSameNameAccount()
     {
         try
         {
@@ -1167,8 +1169,10 @@ public partial class RestoreChoose : BasePage
         catch (Exception ex)
         {
             ClearSession();
+            this.Label4.Text = "<script language='javascript'>HideProcessBar();TalertOnServer('" + ex.Message.Replace("'", "\\'") + "',5);</script>";
+            return false;
         }
-
+        return true;
     }
 
     private bool CheckEnvirement(ref BackupFileAdditionalInfo accountInfo, string tempPath, string tempFile, UserInfo ctx, string accountName)
